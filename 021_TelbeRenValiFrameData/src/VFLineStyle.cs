@@ -1,0 +1,112 @@
+using System;
+using TelbeRen.ValiFrame.Base;
+using TelbeRen.ValiFrame.Log2;
+using System.IO;
+
+namespace TelbeRen.ValiFrame.Data
+{
+  /// <summary>
+  /// Line style of the ValiFrame2 data package.
+  /// </summary>
+  public class VFLineStyle : VFObject, IVFEnum
+  {
+    //========
+    // Member
+    //========
+    LineStyleType m_value;
+
+
+    //==============
+    // Constructors
+    //==============
+    /// <summary>
+    /// Creates an instance of the VFLineStyle class.
+    /// </summary>
+    /// <param name="lineStyle">Line style type.</param>
+    public VFLineStyle(LineStyleType lineStyle)
+    {
+      // Name is fixed; the constructor argument only sets Value.
+      Name = "Line Style";
+      Value = lineStyle;
+    }
+    /// <summary>
+    /// Copies the instance to anouther empty object.
+    /// </summary>
+    /// <param name="obj">Variable the instance will be copied to.</param>
+    public override void CopyTo(VFObject obj)
+    {
+      // Throws if obj is not a VFLineStyle.
+      base.CopyTo(obj);
+      ((VFLineStyle)obj).Value = Value;
+    }
+
+    public LineStyleType Value
+    {
+      get { return m_value; }
+      set { m_value = value; }
+    }
+    //=========================
+    // Convertion to/from string
+    //=========================
+    public override string ToString()
+    {
+      return Value.ToString();
+    }
+
+    /// <summary>
+    /// Matching is exact and case-sensitive on the enum member name; on no match Value is left
+    /// unchanged.
+    /// </summary>
+    public override bool FromString(string str)
+    {
+      // find value
+      foreach (LineStyleType type in Enum.GetValues(typeof(LineStyleType)))
+      {
+        if (str == type.ToString())
+        {
+          m_value = type;
+          return true;
+        }
+      }
+      // value not found
+      return false;
+    }
+ 
+    //=======================
+    // Convertion to/from binary
+    //=========================
+    public override void ToBinary(BinaryWriter binaryWriter)
+    {
+      // Written as a 16-bit value, so FromBinary must read Int16 to stay in step with the stream.
+      binaryWriter.Write((Int16)Value);
+    }
+    public override bool FromBinary(BinaryReader binaryReader)
+    {
+      try
+      {
+        // The cast accepts any short, including values that name no LineStyleType member.
+        Value = (LineStyleType)binaryReader.ReadInt16();
+      }
+      catch (Exception ex)
+      {
+        Log(ex);
+        Log(VFLogSeverityTypeE.eFailure, "Could not initialize enum from read short value");
+        return false;
+      }
+      return true;
+    }
+
+    public string AllowedValues
+    {
+      get
+      {
+        string result = "Allowed values:";
+        foreach (LineStyleType type in Enum.GetValues(typeof(LineStyleType)))
+        {
+          result += "\n" + type.ToString();
+        }
+        return result;
+      }
+    }
+  }
+}

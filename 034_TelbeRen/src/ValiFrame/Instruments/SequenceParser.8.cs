@@ -1,0 +1,145 @@
+namespace TelbeRen.ValiFrame.Instruments {
+	using Antlr.Runtime;
+	using Antlr.Runtime.Debug;
+	using IToken = Antlr.Runtime.IToken;
+	using Stack = System.Collections.Stack;
+	using ArrayList = System.Collections.ArrayList;
+
+	using TelbeRen.ValiFrame.Core;
+	using System.Collections.Generic;
+	using Antlr.Runtime.Tree;
+	using System.Numerics;
+	using TelbeRen.ValiFrame.MultiDim8b10b;
+
+	public partial class SequenceParser : Parser {
+		/// <summary>
+		/// Each rule return type holds only the start and stop tokens, which is why its constructor
+		/// stays empty.
+		/// </summary>
+		public class fileskeywords_return : ParserRuleReturnScope {
+			public fileskeywords_return()
+			{
+			}
+		};
+		public class macroargvalue_return : ParserRuleReturnScope {
+			public macroargvalue_return()
+			{
+			}
+		};
+		public class sequencenumber_return : ParserRuleReturnScope {
+			public sequencenumber_return()
+			{
+			}
+		};
+		public class sequenceblock_return : ParserRuleReturnScope {
+			public sequenceblock_return()
+			{
+			}
+		};
+		public class seqBranchDef_return : ParserRuleReturnScope {
+			public seqBranchDef_return()
+			{
+			}
+		};
+		public class seqLoopDef_return : ParserRuleReturnScope {
+			public seqLoopDef_return()
+			{
+			}
+		};
+		public class seqTrigOutDef_return : ParserRuleReturnScope {
+			public seqTrigOutDef_return()
+			{
+			}
+		};
+		public class seqSyncDef_return : ParserRuleReturnScope {
+			public seqSyncDef_return()
+			{
+			}
+		};
+		public class integer_return : ParserRuleReturnScope {
+			public integer_return()
+			{
+			}
+		};
+		public class fpoint_return : ParserRuleReturnScope {
+			public fpoint_return()
+			{
+			}
+		};
+		public class fpointtext_return : ParserRuleReturnScope {
+			public fpointtext_return()
+			{
+			}
+		};
+		public class unittext_return : ParserRuleReturnScope {
+			public unittext_return()
+			{
+			}
+		};
+		public class blockname_return : ParserRuleReturnScope {
+			public blockname_return()
+			{
+			}
+		};
+		public class macroname_return : ParserRuleReturnScope {
+			public macroname_return()
+			{
+			}
+		};
+		public class macroargname_return : ParserRuleReturnScope {
+			public macroargname_return()
+			{
+			}
+		};
+		public class symbol_return : ParserRuleReturnScope {
+			public symbol_return()
+			{
+			}
+		};
+		public class pattern_return : ParserRuleReturnScope {
+			public pattern_return()
+			{
+			}
+		};
+
+		// $ANTLR start "fileskeywords"
+		// Scripts/SequenceGrammar.g:68:1: fileskeywords : ( 'globalvars' | 'global' | 'schematics' );
+		partial void EnterRule_fileskeywords();
+		/// <summary>
+		/// Partial hooks compile away unless another part of the class implements them.
+		/// </summary>
+		partial void LeaveRule_fileskeywords();
+
+		#region DFA
+		/// <summary>
+		/// Predicts which of the six alternatives, from fileref to multiblock, comes next by
+		/// reading ahead through the shared tables.
+		/// </summary>
+		protected class DFA25 : DFA {
+			public DFA25(BaseRecognizer recognizer)
+			{
+				this.recognizer = recognizer;
+				// The decision number identifies this decision inside the parser, so it has to
+				// match the decision the DFA25 tables were built for.
+				this.decisionNumber = 25;
+				// The seven tables are read together as one state machine, so they must all come
+				// from the same decision and change together.
+				this.eot = DFA25_eot;
+				this.eof = DFA25_eof;
+				this.min = DFA25_min;
+				this.max = DFA25_max;
+				this.accept = DFA25_accept;
+				this.special = DFA25_special;
+				this.transition = DFA25_transition;
+			}
+			public override string Description {
+				get {
+					// The text names the grammar position and its six alternatives, and it appears
+					// in the error raised when no alternative matches.
+					return "134:16: ( fileref | blockref | rawpatterns | macro | repetition | multiblock )";
+				}
+			}
+		}
+		#endregion
+	}
+}

@@ -159,7 +159,7 @@ namespace TelbeRen.ValiFrame.Base
         public bool GetFeatureState()
         {
 
-            if (m_LicenseType == LicenseTypeE.Unlimited)
+            if (m_LicenseType == LicenseTypeE.Available)
                 return true;
 
             if (m_LicenseType == LicenseTypeE.Evaluation)

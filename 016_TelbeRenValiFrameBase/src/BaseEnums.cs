@@ -20,6 +20,10 @@ namespace TelbeRen.ValiFrame.Base
 		None  = 0,
 		Increasing = 1,
 		Decreasing = 2,
+		/// <summary>
+		/// No direction was specified, so none is checked.
+		/// </summary>
+		NotSpecified = 3,
     }
 
     /// <summary>
@@ -34,6 +38,10 @@ namespace TelbeRen.ValiFrame.Base
         EditableInExpertModeButNotVisibleInReport = 3,
         Editable = 4,
         ReadOnlyVisibleInReport = 5,
+        /// <summary>
+        /// Hidden like NotVisible, but always reset to default and always copied into result tables.
+        /// </summary>
+        Internal = 6,
     }
 
     /// <summary>

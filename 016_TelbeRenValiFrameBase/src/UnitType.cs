@@ -37,6 +37,10 @@ namespace TelbeRen.ValiFrame.Base
         public const int Points                      = 22;
         public const int LogVoltageMilliVolt         = 23;
         public const int PartsPerMillionPerMicroSecond = 24;
+        /// <summary>
+        /// Not yet known; unlike NoUnit it matches any unit.
+        /// </summary>
+        public const int Unknown                     = 25;
 
         int m_unit;
 

@@ -32,7 +32,7 @@ namespace TelbeRen.ValiFrame.Base
 				if (m_DllFolder == null || m_DllFolder == "")
 				{
 					System.Reflection.Assembly ass =  System.Reflection.Assembly.GetExecutingAssembly();
-					string path = ass.CodeBase.Replace("file:///", "");
+					string path = new Uri(ass.CodeBase).LocalPath;
 					return new FileInfo(path).DirectoryName;
 				}               
 				else

@@ -46,6 +46,12 @@ namespace TelbeRen.ValiFrame.Base
 		/// </summary>
 		Registry = 0x3039,
 		XmlDocument2 = 0x303A,
+		/// <summary>
+		/// Stored like XmlDocument.
+		/// </summary>
+		Run,
+		Debug,
+		Verification,
 	}
 
   public enum ListStorageModeType
@@ -54,7 +60,11 @@ namespace TelbeRen.ValiFrame.Base
     /// Either every list item is stored, or only its external properties.
     /// </summary>
     All,
-    ExternalProperties
+    ExternalProperties,
+    /// <summary>
+    /// Stored like All.
+    /// </summary>
+    AllAsString
   }
 
   public enum LicenseTypeE

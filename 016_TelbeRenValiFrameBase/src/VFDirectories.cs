@@ -61,7 +61,10 @@ namespace TelbeRen.ValiFrame.Base
 		/// <returns>The system directory.</returns>
 		public static string GetDirectory(string name)
 		{				
-			string shareDirectoryPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+			// Under Mono on Linux the common folder is /usr/share, which users cannot write; the
+			// user's own data folder (~/.local/share) takes its place there.
+			string shareDirectoryPath = Environment.GetFolderPath(Environment.OSVersion.Platform == PlatformID.Unix ?
+				Environment.SpecialFolder.LocalApplicationData : Environment.SpecialFolder.CommonApplicationData);
 
 			string bifeyeDirectoryPath = Path.Combine(shareDirectoryPath, "TelbeRen");
 			string rootDirectoryPath = Path.Combine(bifeyeDirectoryPath, "ValiFrame");

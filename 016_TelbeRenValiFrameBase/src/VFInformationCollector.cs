@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using TelbeRen.ValiFrame.Base.Instrument;
 using Ionic.Zip;
 
 namespace TelbeRen.ValiFrame.Base

@@ -4,7 +4,6 @@ using System.Text;
 using System.Runtime.Serialization;
 
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Database;
 
 namespace TelbeRen.ValiFrame.Base
 {

@@ -1397,7 +1397,7 @@ namespace TelbeRen.ValiFrame.Base
         {
             // A non-positive amplitude leaves the -1e100 sentinel in place, and the method still
             // reports true.
-            logPower = new VFValue("Power", -1e100, UnitType.LogarithmicPower);
+            logPower = new VFValue("Power", -1e100, UnitType.LogPower);
             if (ppAmplitudeAt50Ohm.Value > 0.0)
             {
                 // Vpp / 2 is the peak and peak / √2 is the RMS, so P = Vpp² / 8 / 50 Ω, in units
@@ -1410,7 +1410,7 @@ namespace TelbeRen.ValiFrame.Base
 
         public static bool CalculatePPAmplitudeAt50OhmFromLogPower(VFValue logPower, out VFValue ppAmplitudeAt50Ohm)
         {
-            ppAmplitudeAt50Ohm = new VFValue("PP Amplitude", 0.0, UnitType.Ampere);
+            ppAmplitudeAt50Ohm = new VFValue("PP Amplitude", 0.0, UnitType.Current);
             // Inverse of the conversion above: Vpp = 2√2·√(50 Ω · P). For example, 0 dBm gives ≈
             // 0.632 Vpp.
             ppAmplitudeAt50Ohm.Value = 2.0 * Math.Sqrt(2.0) * Math.Sqrt(50.0 * Math.Pow(10.0, logPower.Value / 10.0) * 0.001);

@@ -129,9 +129,9 @@ namespace TelbeRen.ValiFrame.Base {
 			// grid is being built.
 			PropertyDescriptorCollection col = new PropertyDescriptorCollection(null);
 			for (int i=0;i<ObjectList.Count;i++) {	
-				// Parameters with Visibility.Never are always left out; ExpertMode is handed to
+				// Parameters with VFVisibilityE.NotVisible or Internal are always left out; ExpertMode is handed to
 				// each descriptor to decide the remaining cases.
-				if (((IVFParameter)ObjectList[i]).Visibility != Visibility.Never) {
+				if (((IVFParameter)ObjectList[i]).Visibility != VFVisibilityE.NotVisible && ((IVFParameter)ObjectList[i]).Visibility != VFVisibilityE.Internal) {
 					// Each descriptor refers to its parameter by list index, so reordering
 					// ObjectList while the grid is showing points descriptors at other items.
 					VFPropertyDescriptor prop = new VFPropertyDescriptor (this,i,m_ExpertMode);

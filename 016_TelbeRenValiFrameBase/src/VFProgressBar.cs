@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Threading;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Color;
 
 namespace TelbeRen.ValiFrame.Base
 {

@@ -64,6 +64,14 @@ namespace TelbeRen.ValiFrame.Base
 		}
 
 		/// <summary>
+		/// True when the range is a single point (Start equals End).
+		/// </summary>
+		public bool Equal
+		{
+			get { return Start == End; }
+		}
+
+		/// <summary>
 		/// Always succeeds, even with NumberOfSteps 0, and returns Start without using Scale.
 		/// </summary>
 		public bool GetFirst(out double step)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Runtime.Serialization;
-using TelbeRen.ValiFrame.Diagnostic;
 using TelbeRen.ValiFrame.Log2;
 
 namespace TelbeRen.ValiFrame.Base

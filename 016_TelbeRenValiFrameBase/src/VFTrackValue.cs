@@ -1,5 +1,4 @@
 using System;
-using TelbeRen.ValiFrame.Diagnostic;
 
 namespace TelbeRen.ValiFrame.Base
 {
@@ -41,7 +40,7 @@ namespace TelbeRen.ValiFrame.Base
 
         public VFTrackValue()
         {
-            m_Value = new VFValue(0, UnitType.NONE);
+            m_Value = new VFValue(0, UnitType.NoUnit);
             Resolution = 0.1;
             LogScale = false;
         }

@@ -63,7 +63,7 @@ namespace TelbeRen.ValiFrame.Base
                     Name = "Resistance Value"; break;
                 case (int)UnitType.Power:
                     Name = "Power Value"; break;
-                case (int)UnitType.LogarithmicPower:
+                case (int)UnitType.LogPower:
                     Name = "Logarithmic Power Value"; break;
                 case (int)UnitType.DataRate:
                     Name = "Data Rate Value"; break;
@@ -73,13 +73,13 @@ namespace TelbeRen.ValiFrame.Base
                     Name = "Unit Interval Value"; break;
                 case (int)UnitType.Angle:
                     Name = "Angle Value"; break;
-                case (int)UnitType.BitsPerSecond:
+                case (int)UnitType.BER:
                     Name = "Bit Error Rate Value"; break;
                 case (int)UnitType.TBit:
                     Name = "TBit Value"; break;
                 case (int)UnitType.PartsPerMillion:
                     Name = "Parts Per Million"; break;
-                case (int)UnitType.VoltTimes:
+                case (int)UnitType.VoltSec:
                     Name = "Volt sec"; break;
                 case (int)UnitType.SampleRate:
                     Name = "Sample Rate"; break;
@@ -443,7 +443,7 @@ namespace TelbeRen.ValiFrame.Base
             String prefix, exp;
             double newValue;
 
-            if (unitType == UnitType.BitsPerSecond)
+            if (unitType == UnitType.BER)
             {
                 VFValue.FindSuitableUnitExponent(roundValue, out exp, out newValue);
                 return String.Format("{" + mask + "}{1}{2}", newValue, exp, UnitText(unitType));
@@ -493,10 +493,10 @@ namespace TelbeRen.ValiFrame.Base
             String prefix, exp;
             double newValue;
 
-            if (m_unit == UnitType.BitsPerSecond)
+            if (m_unit == UnitType.BER)
             {
                 VFValue.FindSuitableUnitExponent(value, out exp, out newValue);
-                // Bit rates get exponent text with no space, such as "2.5E+9Bit/s".
+                // Bit error rates get exponent text, such as "1E-12 ".
                 return String.Format("{0}{1}{2}", newValue, exp, UnitText(Unit));
             }
 
@@ -749,7 +749,7 @@ namespace TelbeRen.ValiFrame.Base
         /// array entry!
         /// </summary>
         private static String[] m_unitText = { "", "x/x", "%", "dB", "meter", "s", "Hz", "dBc/Hz", "V", "A", 
-            "Ohm", "W","dBm", "Bit/s", "°C", "UI", "°", " ", "TBit", "ppm", "Vs", "Sa/s", "pts", "dBmV", "ppm/us"};
+            "Ohm", "W","dBm", "Bit/s", "°C", "UI", "°", " ", "TBit", "ppm", "Vs", "Sa/s", "pts", "dBmV", "ppm/us", ""};
 
         protected static char[] m_digits = { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9'};
 
@@ -759,7 +759,7 @@ namespace TelbeRen.ValiFrame.Base
 
         /// <summary>
         /// Same search as FindSuitableUnitPrefix, but it yields exponent text such as "E+6" instead
-        /// of a letter. Bit rates use it.
+        /// of a letter. Bit error rates use it.
         /// </summary>
         public static void FindSuitableUnitExponent(double number, out string exponent, out double newNumber)
         {
@@ -864,7 +864,7 @@ namespace TelbeRen.ValiFrame.Base
                     case (int)UnitType.Length:
                     case (int)UnitType.PhaseNoise:
                     case (int)UnitType.Resistance:
-                    case (int)UnitType.BitsPerSecond:
+                    case (int)UnitType.BER:
                         break;
                     case (int)UnitType.NoUnit:
                         if (unit.Value == (int)UnitType.Ratio)
@@ -924,10 +924,10 @@ namespace TelbeRen.ValiFrame.Base
                             retVal = new VFValue(name, Math.Sqrt(Value * 50.0), unit);
                         else if (unit.Value == (int)UnitType.Current && Value >= 0.0)
                             retVal = new VFValue(name, Math.Sqrt(Value / 50.0), unit);
-                        else if (unit.Value == (int)UnitType.LogarithmicPower && Value > 0.0)
+                        else if (unit.Value == (int)UnitType.LogPower && Value > 0.0)
                             retVal = new VFValue(name, 10 * Math.Log10(Value), unit);
                         break;
-                    case (int)UnitType.LogarithmicPower:
+                    case (int)UnitType.LogPower:
                         if (unit.Value == (int)UnitType.Power)
                             retVal = new VFValue(name, Math.Pow(10.0, Value / 10.0), unit);
                         break;

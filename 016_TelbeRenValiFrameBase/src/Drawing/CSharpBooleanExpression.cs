@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using TelbeRen.ValiFrame.Util.LoggerClasses;
 using System;
 using System.Globalization;
 

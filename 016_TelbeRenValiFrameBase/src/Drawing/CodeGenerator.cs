@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using TelbeRen.ValiFrame.Util.LoggerClasses;
 using System;
 using System.Globalization;
 using System.Threading;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using TelbeRen.ValiFrame.Base.Operation;
-using TelbeRen.ValiFrame.Base.Localization;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 using System.CodeDom;

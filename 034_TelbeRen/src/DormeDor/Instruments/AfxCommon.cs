@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace TelbeRen.DormeDor.Instruments {
+namespace TelbeRen.ValiFrame.Instruments {
     public interface IScriptTokenPosition {
         int TokenLine { get; }
         int TokenCol { get; }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace TelbeRen.DormeDor.Instruments {
+namespace TelbeRen.ValiFrame.Instruments {
     public class SequencePreprocessor {
         private ScriptConstraints m_Constraints;
         private bool m_CheckRestrictions;

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Text;
 
-namespace TelbeRen.DormeDor.Instruments {
+namespace TelbeRen.ValiFrame.Instruments {
     public class SequenceScriptMaker {
         /// <summary>
         /// A soft limit: lines are only wrapped at ", " separators, so a single long token can

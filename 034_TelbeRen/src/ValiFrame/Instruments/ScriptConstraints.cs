@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using TelbeRen.ValiFrame.Parsing;
 
 
 namespace TelbeRen.ValiFrame.Instruments

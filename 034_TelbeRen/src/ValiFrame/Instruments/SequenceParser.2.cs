@@ -30,7 +30,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_sequenceitem_in_anaseqarea205);
         	    sequenceitem();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -70,7 +70,7 @@ namespace TelbeRen.ValiFrame.Instruments {
       try {
         PushFollow(FOLLOW_fpoint_in_datarate217);
         fpoint2 = fpoint();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 
@@ -100,7 +100,7 @@ namespace TelbeRen.ValiFrame.Instruments {
       try {
         PushFollow(FOLLOW_blockname_in_block237);
         blockname3 = blockname();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 
@@ -110,7 +110,7 @@ namespace TelbeRen.ValiFrame.Instruments {
 
         PushFollow(FOLLOW_blockelement_in_block241);
         blockelement();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 
@@ -132,7 +132,7 @@ namespace TelbeRen.ValiFrame.Instruments {
 
         	    PushFollow(FOLLOW_blockelement_in_block246);
         	    blockelement();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -156,7 +156,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_datarateref_in_block250);
         	    datarateref();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -192,13 +192,13 @@ namespace TelbeRen.ValiFrame.Instruments {
       try {
         PushFollow(FOLLOW_multiblockstart_in_multiblock267);
         multiblockstart();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 
         PushFollow(FOLLOW_multiblockpart_in_multiblock269);
         multiblockpart();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 
@@ -222,7 +222,7 @@ namespace TelbeRen.ValiFrame.Instruments {
 
         	    PushFollow(FOLLOW_multiblockpart_in_multiblock274);
         	    multiblockpart();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -280,7 +280,7 @@ namespace TelbeRen.ValiFrame.Instruments {
       try {
         PushFollow(FOLLOW_channel_in_multiblockpart306);
         channel();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 
@@ -290,7 +290,7 @@ namespace TelbeRen.ValiFrame.Instruments {
 
         PushFollow(FOLLOW_blockelement_in_multiblockpart310);
         blockelement();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 
@@ -312,7 +312,7 @@ namespace TelbeRen.ValiFrame.Instruments {
 
         	    PushFollow(FOLLOW_blockelement_in_multiblockpart315);
         	    blockelement();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -365,7 +365,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_channeldefault_in_channel332);
         	    channeldefault();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -375,7 +375,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_channelitem_in_channel337);
         	    channelitem();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -397,7 +397,7 @@ namespace TelbeRen.ValiFrame.Instruments {
 
         	    	    PushFollow(FOLLOW_channelitem_in_channel342);
         	    	    channelitem();
-        	    	    state.followingStackPointer--;
+        	    	    state._fsp--;
         	    	    if (state.failed)
         	    	      return;
 
@@ -434,7 +434,7 @@ namespace TelbeRen.ValiFrame.Instruments {
       try {
         PushFollow(FOLLOW_defaultkeyword_in_channeldefault359);
         defaultkeyword();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 
@@ -475,7 +475,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_channelrange_in_channelitem373);
         	    channelrange();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -485,7 +485,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_channelindex_in_channelitem375);
         	    channelindex();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -530,7 +530,7 @@ namespace TelbeRen.ValiFrame.Instruments {
       try {
         PushFollow(FOLLOW_integer_in_channelindex398);
         integer5 = integer();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 
@@ -556,7 +556,7 @@ namespace TelbeRen.ValiFrame.Instruments {
       try {
         PushFollow(FOLLOW_fileelement_in_patternfile414);
         fileelement();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 
@@ -578,7 +578,7 @@ namespace TelbeRen.ValiFrame.Instruments {
 
         	    PushFollow(FOLLOW_fileelement_in_patternfile419);
         	    fileelement();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -665,7 +665,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_rawpattern_in_fileelement433);
         	    rawpattern();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -675,7 +675,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_rawsymbol_in_fileelement435);
         	    rawsymbol();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -685,7 +685,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_filekeyword_in_fileelement437);
         	    filekeyword();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -794,7 +794,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	    	  {
         	    	    PushFollow(FOLLOW_rawpattern_in_fileelement445);
         	    	    rawpattern();
-        	    	    state.followingStackPointer--;
+        	    	    state._fsp--;
         	    	    if (state.failed)
         	    	      return;
 
@@ -804,7 +804,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	    	  {
         	    	    PushFollow(FOLLOW_rawsymbol_in_fileelement447);
         	    	    rawsymbol();
-        	    	    state.followingStackPointer--;
+        	    	    state._fsp--;
         	    	    if (state.failed)
         	    	      return;
 
@@ -814,7 +814,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	    	  {
         	    	    PushFollow(FOLLOW_filekeyword_in_fileelement449);
         	    	    filekeyword();
-        	    	    state.followingStackPointer--;
+        	    	    state._fsp--;
         	    	    if (state.failed)
         	    	      return;
 
@@ -849,7 +849,7 @@ namespace TelbeRen.ValiFrame.Instruments {
       try {
         PushFollow(FOLLOW_fileskeywords_in_filekeyword461);
         fileskeywords6 = fileskeywords();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 
@@ -903,7 +903,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_skeyword_in_fileskeywords475);
         	    skeyword();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return retval;
 
@@ -913,7 +913,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_ukeyword_in_fileskeywords477);
         	    ukeyword();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return retval;
 
@@ -942,7 +942,7 @@ namespace TelbeRen.ValiFrame.Instruments {
       try {
         PushFollow(FOLLOW_compoundargtype_in_compoundarg488);
         compoundargtype();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 
@@ -964,7 +964,7 @@ namespace TelbeRen.ValiFrame.Instruments {
 
         	    PushFollow(FOLLOW_compoundargtype_in_compoundarg493);
         	    compoundargtype();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -1033,7 +1033,7 @@ namespace TelbeRen.ValiFrame.Instruments {
             alt24 = 4;
           }
         }
-        else if ((LA24_0 == STRING)) {
+        else if ((LA24_0 == FILENAME)) {
           alt24 = 2;
         }
         else {
@@ -1086,7 +1086,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	    	  {
         	    	    PushFollow(FOLLOW_rawpattern_in_compoundargtype508);
         	    	    rawpattern();
-        	    	    state.followingStackPointer--;
+        	    	    state._fsp--;
         	    	    if (state.failed)
         	    	      return;
 
@@ -1096,7 +1096,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	    	  {
         	    	    PushFollow(FOLLOW_rawsymbol_in_compoundargtype510);
         	    	    rawsymbol();
-        	    	    state.followingStackPointer--;
+        	    	    state._fsp--;
         	    	    if (state.failed)
         	    	      return;
 
@@ -1184,7 +1184,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	    	    	  {
         	    	    	    PushFollow(FOLLOW_rawpattern_in_compoundargtype517);
         	    	    	    rawpattern();
-        	    	    	    state.followingStackPointer--;
+        	    	    	    state._fsp--;
         	    	    	    if (state.failed)
         	    	    	      return;
 
@@ -1194,7 +1194,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	    	    	  {
         	    	    	    PushFollow(FOLLOW_rawsymbol_in_compoundargtype519);
         	    	    	    rawsymbol();
-        	    	    	    state.followingStackPointer--;
+        	    	    	    state._fsp--;
         	    	    	    if (state.failed)
         	    	    	      return;
 
@@ -1220,7 +1220,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_fileref_in_compoundargtype527);
         	    fileref();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -1230,7 +1230,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_compoundargmacro_in_compoundargtype531);
         	    compoundargmacro();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -1240,7 +1240,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         	  {
         	    PushFollow(FOLLOW_compoundargname_in_compoundargtype535);
         	    compoundargname();
-        	    state.followingStackPointer--;
+        	    state._fsp--;
         	    if (state.failed)
         	      return;
 
@@ -1266,7 +1266,7 @@ namespace TelbeRen.ValiFrame.Instruments {
       try {
         PushFollow(FOLLOW_macroname_in_compoundargmacro543);
         macroname7 = macroname();
-        state.followingStackPointer--;
+        state._fsp--;
         if (state.failed)
           return;
 

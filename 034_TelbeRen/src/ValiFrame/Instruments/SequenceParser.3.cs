@@ -65,7 +65,7 @@ public partial class SequenceParser : Parser
             	    	// Pops the follow set pushed just above. Every PushFollow in this file is
             	    	// paired with a decrement right after the call, and removing either one
             	    	// leaves the stack unbalanced for later recovery.
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return ;
 
             	    }
@@ -75,7 +75,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_blockref_in_blockelement588);
             	    	blockref();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return ;
 
             	    }
@@ -85,7 +85,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_rawpatterns_in_blockelement592);
             	    	rawpatterns();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return ;
 
             	    }
@@ -95,7 +95,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_macro_in_blockelement596);
             	    	macro();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return ;
 
             	    }
@@ -105,7 +105,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_repetition_in_blockelement600);
             	    	repetition();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return ;
 
             	    }
@@ -115,7 +115,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_multiblock_in_blockelement604);
             	    	multiblock();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return ;
 
             	    }
@@ -149,7 +149,7 @@ public partial class SequenceParser : Parser
             	Match(input,AT,FOLLOW_AT_in_datarateref613); if (state.failed) return ;
             	PushFollow(FOLLOW_integer_in_datarateref615);
             	integer166 = integer();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
             	if ( (state.backtracking==0) )
             	{ 
@@ -196,7 +196,7 @@ public partial class SequenceParser : Parser
             	}
             	PushFollow(FOLLOW_blockname_in_blockref633);
             	blockname167 = blockname();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
             	if ( (state.backtracking==0) )
             	{ 
@@ -232,14 +232,14 @@ public partial class SequenceParser : Parser
             {
             	PushFollow(FOLLOW_repetitioncount_in_repetition647);
             	repetitioncount();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
             	// At least one element is required inside the braces. An empty "{}" fails at the
             	// blockelement call that follows.
             	Match(input,LCPAREN,FOLLOW_LCPAREN_in_repetition649); if (state.failed) return ;
             	PushFollow(FOLLOW_blockelement_in_repetition651);
             	blockelement();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
             	// Sequence.g:456:11: ( COMMA blockelement )*
             	while (true) 
@@ -260,7 +260,7 @@ public partial class SequenceParser : Parser
             	    Match(input,COMMA,FOLLOW_COMMA_in_repetition654); if (state.failed) return ;
             	    PushFollow(FOLLOW_blockelement_in_repetition656);
             	    blockelement();
-            	    state.followingStackPointer--;
+            	    state._fsp--;
             	    if (state.failed) return ;
             	}
 
@@ -299,7 +299,7 @@ public partial class SequenceParser : Parser
             {
             	PushFollow(FOLLOW_integer_in_repetitioncount674);
             	integer168 = integer();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
             	if ( (state.backtracking==0) )
             	{ 
@@ -418,7 +418,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_rawpattern_in_rawpatterns704);
             	    	rawpattern();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return ;
 
             	    }
@@ -427,7 +427,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_rawsymbol_in_rawpatterns706);
             	    	rawsymbol();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return ;
 
             	    }
@@ -525,7 +525,7 @@ public partial class SequenceParser : Parser
                 	    {
                 	    	PushFollow(FOLLOW_rawpattern_in_rawpatterns713);
                 	    	rawpattern();
-                	    	state.followingStackPointer--;
+                	    	state._fsp--;
                 	    	if (state.failed) return ;
 
                 	    }
@@ -534,7 +534,7 @@ public partial class SequenceParser : Parser
                 	    {
                 	    	PushFollow(FOLLOW_rawsymbol_in_rawpatterns715);
                 	    	rawsymbol();
-                	    	state.followingStackPointer--;
+                	    	state._fsp--;
                 	    	if (state.failed) return ;
 
                 	    }
@@ -567,7 +567,7 @@ public partial class SequenceParser : Parser
             {
             	PushFollow(FOLLOW_pattern_in_rawpattern727);
             	pattern170 = pattern();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
             	if ( (state.backtracking==0) )
             	{ 
@@ -603,7 +603,7 @@ public partial class SequenceParser : Parser
             {
             	PushFollow(FOLLOW_symbol_in_rawsymbol741);
             	symbol171 = symbol();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
             	if ( (state.backtracking==0) )
             	{ 
@@ -639,7 +639,7 @@ public partial class SequenceParser : Parser
             {
             	PushFollow(FOLLOW_macroname_in_macro758);
             	macroname172 = macroname();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
             	Match(input,LPAREN,FOLLOW_LPAREN_in_macro760); if (state.failed) return ;
             	// ( macroarg ( COMMA macroarg )* )?
@@ -666,7 +666,7 @@ public partial class SequenceParser : Parser
             	{
             	    PushFollow(FOLLOW_macroarg_in_macro763);
             	    macroarg();
-            	    state.followingStackPointer--;
+            	    state._fsp--;
             	    if (state.failed) return ;
 
             	    // ( COMMA macroarg )*
@@ -685,7 +685,7 @@ public partial class SequenceParser : Parser
             	        Match(input,COMMA,FOLLOW_COMMA_in_macro766); if (state.failed) return ;
             	        PushFollow(FOLLOW_macroarg_in_macro768);
             	        macroarg();
-            	        state.followingStackPointer--;
+            	        state._fsp--;
             	        if (state.failed) return ;
             	    }
             	}
@@ -813,7 +813,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_plainmacroarg_in_macroarg789);
             	    	plainmacroarg();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return ;
 
             	    }
@@ -823,7 +823,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_namedmacroarg_in_macroarg791);
             	    	namedmacroarg();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return ;
 
             	    }
@@ -856,7 +856,7 @@ public partial class SequenceParser : Parser
             {
             	PushFollow(FOLLOW_macroargvalue_in_plainmacroarg800);
             	macroargvalue173 = macroargvalue();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
             	if ( (state.backtracking==0) )
             	{ 
@@ -894,12 +894,12 @@ public partial class SequenceParser : Parser
             {
             	PushFollow(FOLLOW_macroargname_in_namedmacroarg814);
             	macroargname174 = macroargname();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
             	Match(input,EQUALS,FOLLOW_EQUALS_in_namedmacroarg816); if (state.failed) return ;
             	PushFollow(FOLLOW_macroargvalue_in_namedmacroarg818);
             	macroargvalue175 = macroargvalue();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
             	if ( (state.backtracking==0) )
             	{ 
@@ -1017,7 +1017,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_fpoint_in_macroargvalue843);
             	    	fpoint();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return retval;
 
             	    }
@@ -1041,7 +1041,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_oldhexint_in_macroargvalue856);
             	    	oldhexint();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return retval;
 
             	    }
@@ -1051,7 +1051,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_rawdataarg_in_macroargvalue860);
             	    	rawdataarg();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return retval;
 
             	    }
@@ -1137,7 +1137,7 @@ public partial class SequenceParser : Parser
             			    {
             			    	PushFollow(FOLLOW_symbol_in_rawdataarg870);
             			    	symbol();
-            			    	state.followingStackPointer--;
+            			    	state._fsp--;
             			    	if (state.failed) return ;
 
             			    }
@@ -1147,7 +1147,7 @@ public partial class SequenceParser : Parser
             			    {
             			    	PushFollow(FOLLOW_pattern_in_rawdataarg872);
             			    	pattern();
-            			    	state.followingStackPointer--;
+            			    	state._fsp--;
             			    	if (state.failed) return ;
 
             			    }
@@ -1205,7 +1205,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_sequencestep_in_sequenceitem885);
             	    	sequencestep();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return ;
 
             	    }
@@ -1215,7 +1215,7 @@ public partial class SequenceParser : Parser
             	    {
             	    	PushFollow(FOLLOW_loopto_in_sequenceitem887);
             	    	loopto();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return ;
 
             	    }

@@ -46,12 +46,12 @@ public partial class SequenceParser : Parser {
             	// exception.
             	PushFollow(FOLLOW_sequencenumber_in_sequencestep896);
             	sequencenumber1 = sequencenumber();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
 
             	PushFollow(FOLLOW_sequenceblock_in_sequencestep898);
             	sequenceblock2 = sequenceblock();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
 
             	// ( COMMA seqBranchDef )?
@@ -83,7 +83,7 @@ public partial class SequenceParser : Parser {
             	        	Match(input,COMMA,FOLLOW_COMMA_in_sequencestep902); if (state.failed) return ;
             	        	PushFollow(FOLLOW_seqBranchDef_in_sequencestep904);
             	        	seqBranchDef3 = seqBranchDef();
-            	        	state.followingStackPointer--;
+            	        	state._fsp--;
             	        	if (state.failed) return ;
 
             	        }
@@ -119,7 +119,7 @@ public partial class SequenceParser : Parser {
             	        	Match(input,COMMA,FOLLOW_COMMA_in_sequencestep911); if (state.failed) return ;
             	        	PushFollow(FOLLOW_seqLoopDef_in_sequencestep913);
             	        	seqLoopDef4 = seqLoopDef();
-            	        	state.followingStackPointer--;
+            	        	state._fsp--;
             	        	if (state.failed) return ;
 
             	        }
@@ -150,7 +150,7 @@ public partial class SequenceParser : Parser {
             	        	Match(input,COMMA,FOLLOW_COMMA_in_sequencestep920); if (state.failed) return ;
             	        	PushFollow(FOLLOW_seqTrigOutDef_in_sequencestep922);
             	        	seqTrigOutDef5 = seqTrigOutDef();
-            	        	state.followingStackPointer--;
+            	        	state._fsp--;
             	        	if (state.failed) return ;
 
             	        }
@@ -176,7 +176,7 @@ public partial class SequenceParser : Parser {
             	        	Match(input,COMMA,FOLLOW_COMMA_in_sequencestep929); if (state.failed) return ;
             	        	PushFollow(FOLLOW_seqSyncDef_in_sequencestep931);
             	        	seqSyncDef6 = seqSyncDef();
-            	        	state.followingStackPointer--;
+            	        	state._fsp--;
             	        	if (state.failed) return ;
 
             	        }
@@ -215,9 +215,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "sequencestep"
 
 
+#if false // built from SequenceParser.8.cs
     public class sequencenumber_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "sequencenumber"
@@ -235,7 +237,7 @@ public partial class SequenceParser : Parser {
             {
             	PushFollow(FOLLOW_ordinal_in_sequencenumber950);
             	ordinal();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return retval;
 
             }
@@ -259,9 +261,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "sequencenumber"
 
 
+#if false // built from SequenceParser.8.cs
     public class sequenceblock_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "sequenceblock"
@@ -277,7 +281,7 @@ public partial class SequenceParser : Parser {
             {
             	PushFollow(FOLLOW_blockname_in_sequenceblock959);
             	blockname();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return retval;
 
             }
@@ -316,12 +320,12 @@ public partial class SequenceParser : Parser {
             {
             	PushFollow(FOLLOW_looptokeyword_in_loopto969);
             	looptokeyword();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
 
             	PushFollow(FOLLOW_integer_in_loopto971);
             	integer7 = integer();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
 
             	// ( COMMA seqLoopDef )?
@@ -342,7 +346,7 @@ public partial class SequenceParser : Parser {
             	        	Match(input,COMMA,FOLLOW_COMMA_in_loopto975); if (state.failed) return ;
             	        	PushFollow(FOLLOW_seqLoopDef_in_loopto977);
             	        	seqLoopDef8 = seqLoopDef();
-            	        	state.followingStackPointer--;
+            	        	state._fsp--;
             	        	if (state.failed) return ;
 
             	        }
@@ -377,9 +381,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "loopto"
 
 
+#if false // built from SequenceParser.8.cs
     public class seqBranchDef_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "seqBranchDef"
@@ -395,7 +401,7 @@ public partial class SequenceParser : Parser {
             {
             	PushFollow(FOLLOW_ifkeyword_in_seqBranchDef996);
             	ifkeyword();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return retval;
 
             	// A branch condition is one NAME in parentheses after the if keyword, optionally
@@ -420,7 +426,7 @@ public partial class SequenceParser : Parser {
             	        {
             	        	PushFollow(FOLLOW_integer_in_seqBranchDef1006);
             	        	integer();
-            	        	state.followingStackPointer--;
+            	        	state._fsp--;
             	        	if (state.failed) return retval;
 
             	        }
@@ -448,9 +454,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "seqBranchDef"
 
 
+#if false // built from SequenceParser.8.cs
     public class seqLoopDef_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "seqLoopDef"
@@ -491,7 +499,7 @@ public partial class SequenceParser : Parser {
                     {
                     	PushFollow(FOLLOW_integer_in_seqLoopDef1018);
                     	integer();
-                    	state.followingStackPointer--;
+                    	state._fsp--;
                     	if (state.failed) return retval;
 
                     }
@@ -523,9 +531,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "seqLoopDef"
 
 
+#if false // built from SequenceParser.8.cs
     public class seqTrigOutDef_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "seqTrigOutDef"
@@ -561,9 +571,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "seqTrigOutDef"
 
 
+#if false // built from SequenceParser.8.cs
     public class seqSyncDef_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "seqSyncDef"
@@ -599,9 +611,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "seqSyncDef"
 
 
+#if false // built from SequenceParser.8.cs
     public class integer_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "integer"
@@ -654,9 +668,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "integer"
 
 
+#if false // built from SequenceParser.8.cs
     public class fpoint_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "fpoint"
@@ -675,7 +691,7 @@ public partial class SequenceParser : Parser {
             {
             	PushFollow(FOLLOW_fpointtext_in_fpoint1065);
             	fpointtext9 = fpointtext();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return retval;
             	// Spacing is checked only outside backtracking, so a speculative pass never
             	// reports the same number twice.
@@ -706,9 +722,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "fpoint"
 
 
+#if false // built from SequenceParser.8.cs
     public class fpointtext_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "fpointtext"
@@ -754,7 +772,7 @@ public partial class SequenceParser : Parser {
             	        {
             	        	PushFollow(FOLLOW_unit_in_fpointtext1084);
             	        	unit();
-            	        	state.followingStackPointer--;
+            	        	state._fsp--;
             	        	if (state.failed) return retval;
 
             	        }
@@ -796,7 +814,7 @@ public partial class SequenceParser : Parser {
             {
             	PushFollow(FOLLOW_unittext_in_unit1095);
             	unittext10 = unittext();
-            	state.followingStackPointer--;
+            	state._fsp--;
             	if (state.failed) return ;
             	if ( (state.backtracking==0) )
             	{
@@ -820,9 +838,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "unit"
 
 
+#if false // built from SequenceParser.8.cs
     public class unittext_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "unittext"
@@ -963,9 +983,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "ordinal"
 
 
+#if false // built from SequenceParser.8.cs
     public class blockname_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "blockname"
@@ -1014,9 +1036,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "blockname"
 
 
+#if false // built from SequenceParser.8.cs
     public class macroname_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "macroname"
@@ -1063,9 +1087,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "macroname"
 
 
+#if false // built from SequenceParser.8.cs
     public class macroargname_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "macroargname"
@@ -1112,9 +1138,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "macroargname"
 
 
+#if false // built from SequenceParser.8.cs
     public class symbol_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "symbol"
@@ -1156,7 +1184,7 @@ public partial class SequenceParser : Parser {
                     {
                     	PushFollow(FOLLOW_symbolname_in_symbol1181);
                     	symbolname();
-                    	state.followingStackPointer--;
+                    	state._fsp--;
                     	if (state.failed) return retval;
 
                     }
@@ -1233,9 +1261,11 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "symbolname"
 
 
+#if false // built from SequenceParser.8.cs
     public class pattern_return : ParserRuleReturnScope
 	{
 	};
+#endif
 
 
     // $ANTLR start "pattern"
@@ -1277,7 +1307,7 @@ public partial class SequenceParser : Parser {
                     {
                     	PushFollow(FOLLOW_hexpattern_in_pattern1212);
                     	hexpattern();
-                    	state.followingStackPointer--;
+                    	state._fsp--;
                     	if (state.failed) return retval;
 
                     }
@@ -1287,7 +1317,7 @@ public partial class SequenceParser : Parser {
                     {
                     	PushFollow(FOLLOW_binpattern_in_pattern1214);
                     	binpattern();
-                    	state.followingStackPointer--;
+                    	state._fsp--;
                     	if (state.failed) return retval;
 
                     }
@@ -1348,7 +1378,7 @@ public partial class SequenceParser : Parser {
                     {
                     	PushFollow(FOLLOW_longhexpattern_in_hexpattern1223);
                     	longhexpattern();
-                    	state.followingStackPointer--;
+                    	state._fsp--;
                     	if (state.failed) return ;
 
                     }
@@ -1358,7 +1388,7 @@ public partial class SequenceParser : Parser {
                     {
                     	PushFollow(FOLLOW_shorthexpattern_in_hexpattern1225);
                     	shorthexpattern();
-                    	state.followingStackPointer--;
+                    	state._fsp--;
                     	if (state.failed) return ;
 
                     }

@@ -151,7 +151,7 @@ public partial class SequenceParser : Parser
         {
         	PushFollow(FOLLOW_fpoint_in_synpred1_Sequence838);
         	fpoint();
-        	state.followingStackPointer--;
+        	state._fsp--;
         	if (state.failed) return ;
 
         }
@@ -184,8 +184,7 @@ public partial class SequenceParser : Parser
 
 	private void InitializeCyclicDFAs()
 	{
-    this.dfa25 = new DFA25(this);
-	    this.dfa25.specialStateTransitionHandler = new DFA.SpecialStateTransitionHandler(DFA25_SpecialStateTransition);
+    this.dfa25 = new DFA25(this, new SpecialStateTransitionHandler(DFA25_SpecialStateTransition));
 	}
 
 	protected internal int DFA25_SpecialStateTransition(DFA dfa, int s, IIntStream _input) //throws NoViableAltException
@@ -201,7 +200,7 @@ public partial class SequenceParser : Parser
 		        // Semantic predicates look at the token text, so the stream is rewound and then
 		        // sought back to the saved index. The prediction consumes no input whatever the
 		        // outcome.
-		        int index25_3 = input.Index();
+		        int index25_3 = input.Index;
 		        input.Rewind();
 		        s = -1;
 		        // An opening parenthesis wins first, then a defined block name, then a symbol. In
@@ -220,7 +219,7 @@ public partial class SequenceParser : Parser
 		        int LA25_5 = input.LA(1);
 		        
 		         
-		        int index25_5 = input.Index();
+		        int index25_5 = input.Index;
 		        input.Rewind();
 		        s = -1;
 		        if ( (LA25_5 == LPAREN) ) { s = 8; }

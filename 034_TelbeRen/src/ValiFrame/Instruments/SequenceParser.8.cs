@@ -5,98 +5,96 @@ namespace TelbeRen.ValiFrame.Instruments {
 	using Stack = System.Collections.Stack;
 	using ArrayList = System.Collections.ArrayList;
 
-	using TelbeRen.ValiFrame.Core;
 	using System.Collections.Generic;
 	using Antlr.Runtime.Tree;
 	using System.Numerics;
-	using TelbeRen.ValiFrame.MultiDim8b10b;
 
 	public partial class SequenceParser : Parser {
 		/// <summary>
 		/// Each rule return type holds only the start and stop tokens, which is why its constructor
 		/// stays empty.
 		/// </summary>
-		public class fileskeywords_return : ParserRuleReturnScope {
+		public class fileskeywords_return : ParserRuleReturnScope<IToken> {
 			public fileskeywords_return()
 			{
 			}
 		};
-		public class macroargvalue_return : ParserRuleReturnScope {
+		public class macroargvalue_return : ParserRuleReturnScope<IToken> {
 			public macroargvalue_return()
 			{
 			}
 		};
-		public class sequencenumber_return : ParserRuleReturnScope {
+		public class sequencenumber_return : ParserRuleReturnScope<IToken> {
 			public sequencenumber_return()
 			{
 			}
 		};
-		public class sequenceblock_return : ParserRuleReturnScope {
+		public class sequenceblock_return : ParserRuleReturnScope<IToken> {
 			public sequenceblock_return()
 			{
 			}
 		};
-		public class seqBranchDef_return : ParserRuleReturnScope {
+		public class seqBranchDef_return : ParserRuleReturnScope<IToken> {
 			public seqBranchDef_return()
 			{
 			}
 		};
-		public class seqLoopDef_return : ParserRuleReturnScope {
+		public class seqLoopDef_return : ParserRuleReturnScope<IToken> {
 			public seqLoopDef_return()
 			{
 			}
 		};
-		public class seqTrigOutDef_return : ParserRuleReturnScope {
+		public class seqTrigOutDef_return : ParserRuleReturnScope<IToken> {
 			public seqTrigOutDef_return()
 			{
 			}
 		};
-		public class seqSyncDef_return : ParserRuleReturnScope {
+		public class seqSyncDef_return : ParserRuleReturnScope<IToken> {
 			public seqSyncDef_return()
 			{
 			}
 		};
-		public class integer_return : ParserRuleReturnScope {
+		public class integer_return : ParserRuleReturnScope<IToken> {
 			public integer_return()
 			{
 			}
 		};
-		public class fpoint_return : ParserRuleReturnScope {
+		public class fpoint_return : ParserRuleReturnScope<IToken> {
 			public fpoint_return()
 			{
 			}
 		};
-		public class fpointtext_return : ParserRuleReturnScope {
+		public class fpointtext_return : ParserRuleReturnScope<IToken> {
 			public fpointtext_return()
 			{
 			}
 		};
-		public class unittext_return : ParserRuleReturnScope {
+		public class unittext_return : ParserRuleReturnScope<IToken> {
 			public unittext_return()
 			{
 			}
 		};
-		public class blockname_return : ParserRuleReturnScope {
+		public class blockname_return : ParserRuleReturnScope<IToken> {
 			public blockname_return()
 			{
 			}
 		};
-		public class macroname_return : ParserRuleReturnScope {
+		public class macroname_return : ParserRuleReturnScope<IToken> {
 			public macroname_return()
 			{
 			}
 		};
-		public class macroargname_return : ParserRuleReturnScope {
+		public class macroargname_return : ParserRuleReturnScope<IToken> {
 			public macroargname_return()
 			{
 			}
 		};
-		public class symbol_return : ParserRuleReturnScope {
+		public class symbol_return : ParserRuleReturnScope<IToken> {
 			public symbol_return()
 			{
 			}
 		};
-		public class pattern_return : ParserRuleReturnScope {
+		public class pattern_return : ParserRuleReturnScope<IToken> {
 			public pattern_return()
 			{
 			}
@@ -116,7 +114,8 @@ namespace TelbeRen.ValiFrame.Instruments {
 		/// reading ahead through the shared tables.
 		/// </summary>
 		protected class DFA25 : DFA {
-			public DFA25(BaseRecognizer recognizer)
+			public DFA25(BaseRecognizer recognizer, SpecialStateTransitionHandler specialStateTransition)
+				: base(specialStateTransition)
 			{
 				this.recognizer = recognizer;
 				// The decision number identifies this decision inside the parser, so it has to

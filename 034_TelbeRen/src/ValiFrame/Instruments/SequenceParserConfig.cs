@@ -1,6 +1,5 @@
 using System.Xml.Schema;
 
-using TelbeRen.ValiFrame.Core;
 
 namespace TelbeRen.ValiFrame.Instruments
 {

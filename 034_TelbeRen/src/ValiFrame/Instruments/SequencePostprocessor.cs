@@ -526,10 +526,8 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 m_CurrentBlockIndex = blockIndices[i];
 
-                // i is the position in the block order, and it is used here as a block index.
-                // blockIndices holds the actual block index.
-                bool isBlockReferenced = IsBlockReferenced(i, sequence.Sequence);
-                bool isBlockAnalyzerReferenced = IsBlockReferenced(i, analyzerSequence);
+                bool isBlockReferenced = IsBlockReferenced(m_CurrentBlockIndex, sequence.Sequence);
+                bool isBlockAnalyzerReferenced = IsBlockReferenced(m_CurrentBlockIndex, analyzerSequence);
 
                 for (int iChannel = 0; iChannel < m_Constraints.NumberOfChannels; iChannel++)
                 {
@@ -1425,6 +1423,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 // 8b/10b encoding
                 Process8b10bEncoding(m_Sequence, subBlocks);
+                DoErrorInsertion(subBlocks);
                 CoalesceSubBlocks(subBlocks, true);
 
                 // spread (or PWM)
@@ -2388,7 +2387,7 @@ namespace TelbeRen.ValiFrame.Instruments
             long lengthToFill = (long)Math.Ceiling(t * (double)m_Sequence.DataRates[m_Sequence.GetHighestDataRateIndex()] * loopCount);
             if (lengthToFill / m_Constraints.MaxLoopCount > m_Constraints.ChannelMemorySize)
                 throw new PlaintextScriptException("Script Post-Processor", macroName + "() macro with " +
-                    new VFValue(t, UnitType.Second).ToFormattedNumberString() + " times " + loopCount.ToString() + " loops is too long for the hardware.");
+                    new VFValue(t, UnitType.Time).ToFormattedNumberString() + " times " + loopCount.ToString() + " loops is too long for the hardware.");
 
             StringBuilder[] channelData = new StringBuilder[m_Constraints.NumberOfChannels];
             for (int i = 0; i < m_Constraints.NumberOfChannels; i++)
@@ -2410,7 +2409,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 if (blockLength > m_Constraints.ChannelMemorySize)
                     throw new PlaintextScriptException("Script Post-Processor", macroName + "() macro with " +
-                        new VFValue(t, UnitType.Second).ToFormattedNumberString() + " times " +
+                        new VFValue(t, UnitType.Time).ToFormattedNumberString() + " times " +
                         loopCount.ToString() + " loops is too long for the hardware.");
 
                 // Rounding up means the pause may run slightly longer than requested, never

@@ -4,7 +4,6 @@
 using Antlr.Runtime;
 using IList 		= System.Collections.IList;
 using ArrayList 	= System.Collections.ArrayList;
-using Stack 		= Antlr.Runtime.Collections.StackList;
 
 using IDictionary	= System.Collections.IDictionary;
 using Hashtable 	= System.Collections.Hashtable;
@@ -59,17 +58,17 @@ public partial class SequenceParser : Parser {
 	public const int UINT = 24;
 
 	private const string DFA25_eotS =
-		"\n\uffff";
+		"\u0002\uffff\u0001\u0003\u0007\uffff";
 	private const string DFA25_eofS =
 		"\n\uffff";
 	private const string DFA25_minS =
-		"";
+		"\u0001\u000d\u0001\u0000\u0001\u0013\u0007\u0000";
 	private const string DFA25_maxS =
-		"";
+		"\u0001\u0022\u0001\u0000\u0001\u0013\u0007\u0000";
 	private const string DFA25_acceptS =
-		"";
+		"\u0001\uffff\u0001\u0001\u0001\uffff\u0001\u0003\u0002\uffff\u0001\u0005\u0001\u0006\u0001\u0004\u0001\u0002";
 	private const string DFA25_specialS =
-		"";
+		"\u0004\uffff\u0001\u0000\u0001\u0001\u0004\uffff";
 	public static readonly string[] tokenNames = new string[] {
 		"", 
 		"", 
@@ -207,7 +206,7 @@ public partial class SequenceParser : Parser {
                	        {
                	        	PushFollow(FOLLOW_dataratearea_in_basestruct111);
                	        	dataratearea();
-               	        	--state.followingStackPointer;
+               	        	--state._fsp;
                	        	if (state.failed) return ;
 
                	        }
@@ -217,7 +216,7 @@ public partial class SequenceParser : Parser {
 
                	PushFollow(FOLLOW_blockarea_in_basestruct114);
                	blockarea();
-               	--state.followingStackPointer;
+               	--state._fsp;
                	if (state.failed) return ;
                	// C:\\SVN\\trunk\\ValiFrame\\Instruments\\FrameGenerator\\Sequence.g:160:19: (singleseqarea | mixedseqarea )
                	int alt2 = 2;
@@ -246,7 +245,7 @@ public partial class SequenceParser : Parser {
                	        {
                	        	PushFollow(FOLLOW_singleseqarea_in_basestruct117);
                	        	singleseqarea();
-               	        	--state.followingStackPointer;
+               	        	--state._fsp;
                	        	if (state.failed) return ;
 
                	        }
@@ -256,7 +255,7 @@ public partial class SequenceParser : Parser {
                	        {
                	        	PushFollow(FOLLOW_mixedseqarea_in_basestruct119);
                	        	mixedseqarea();
-               	        	--state.followingStackPointer;
+               	        	--state._fsp;
                	        	if (state.failed) return ;
 
                	        }
@@ -293,7 +292,7 @@ public partial class SequenceParser : Parser {
                	Match(input,DATARATEKEYWORD,FOLLOW_DATARATEKEYWORD_in_dataratearea131); if (state.failed) return ;
                	PushFollow(FOLLOW_datarate_in_dataratearea133);
                	datarate();
-               	--state.followingStackPointer;
+               	--state._fsp;
                	if (state.failed) return ;
                	// C:\\SVN\\trunk\\ValiFrame\\Instruments\\FrameGenerator\\Sequence.g:165:35: ( COMMA datarate )*
                	while (true) 
@@ -312,7 +311,7 @@ public partial class SequenceParser : Parser {
                	    Match(input,COMMA,FOLLOW_COMMA_in_dataratearea136); if (state.failed) return ;
                	    PushFollow(FOLLOW_datarate_in_dataratearea138);
                	    datarate();
-               	    --state.followingStackPointer;
+               	    --state._fsp;
                	    if (state.failed) return ;
                	}
 
@@ -361,7 +360,7 @@ public partial class SequenceParser : Parser {
                	        // C:\\SVN\\trunk\\ValiFrame\\Instruments\\FrameGenerator\\Sequence.g:170:25: block
                	        PushFollow(FOLLOW_block_in_blockarea153);
                	        block();
-               	        --state.followingStackPointer;
+               	        --state._fsp;
                	        if (state.failed) return ;
                	    }
                	    else
@@ -425,7 +424,7 @@ public partial class SequenceParser : Parser {
                	        // C:\\SVN\\trunk\\ValiFrame\\Instruments\\FrameGenerator\\Sequence.g:175:29: sequenceitem
                	        PushFollow(FOLLOW_sequenceitem_in_singleseqarea165);
                	        sequenceitem();
-               	        --state.followingStackPointer;
+               	        --state._fsp;
                	        if (state.failed) return ;
                	    }
                	    else
@@ -466,11 +465,11 @@ public partial class SequenceParser : Parser {
             {
                	PushFollow(FOLLOW_genseqarea_in_mixedseqarea175);
                	genseqarea();
-               	--state.followingStackPointer;
+               	--state._fsp;
                	if (state.failed) return ;
                	PushFollow(FOLLOW_anaseqarea_in_mixedseqarea177);
                	anaseqarea();
-               	--state.followingStackPointer;
+               	--state._fsp;
                	if (state.failed) return ;
 
             }
@@ -523,7 +522,7 @@ public partial class SequenceParser : Parser {
                	        // C:\\SVN\\trunk\\ValiFrame\\Instruments\\FrameGenerator\\Sequence.g:183:26: sequenceitem
                	        PushFollow(FOLLOW_sequenceitem_in_genseqarea188);
                	        sequenceitem();
-               	        --state.followingStackPointer;
+               	        --state._fsp;
                	        if (state.failed) return ;
                	    }
                	    else
@@ -565,7 +564,17 @@ public partial class SequenceParser : Parser {
 		protected DFA25 dfa25;
 	#pragma warning disable 169
 
+		// State 0 reads the first token, state 2 the token after an integer; NAME (4) and
+		// SHORTHEXALPHA (5) are decided by DFA25_SpecialStateTransition.
 		private static readonly string[] DFA25_transitionS = {
+				"\u0001\u0007\u0003\uffff\u0001\u0004\u0003\uffff\u0001\u0001\u0002\uffff\u0001\u0002\u0001\u0006\u0001\uffff\u0001\u0005\u0003\uffff\u0004\u0003",
+				"",
+				"\u0001\u0006",
+				"",
+				"",
+				"",
+				"",
+				"",
 				"",
 				""
 		};

@@ -9,7 +9,6 @@ using Microsoft.Win32;
 using System.Drawing;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Base.Log2;
 
 
 

@@ -58,16 +58,16 @@ namespace TelbeRen.DPhyEditor.DPhy
             List<ILicenseReporting> reports = new List<ILicenseReporting>();
             # region M8085A
 
-            reports.Add(new LicenseReporting("1.0", "DT1", "MIPI D-PHY Editor for M819xA AWG, Transportable, Perpetual License", LicenseType.FULLY_LICENSE));
-            reports.Add(new LicenseReporting("1.0", "DN1", "MIPI D-PHY Editor for M819xA AWG, Network/Floating, Perpetual License", LicenseType.NODE_LOCKED_LICENSE));
-            reports.Add(new LicenseReporting("1.0", "DD1", "MIPI D-PHY Editor for M819xA AWG, 30 Day Trial License", LicenseType.TRIAL_LICENSE));
+            reports.Add(new LicenseReporting("1.0", "DT1", "MIPI D-PHY Editor for M819xA AWG, Transportable, Perpetual License", LicenseType.Transportable));
+            reports.Add(new LicenseReporting("1.0", "DN1", "MIPI D-PHY Editor for M819xA AWG, Network/Floating, Perpetual License", LicenseType.Floating));
+            reports.Add(new LicenseReporting("1.0", "DD1", "MIPI D-PHY Editor for M819xA AWG, 30 Day Trial License", LicenseType.Trial30Day));
 
             // The second argument names the full licence of each group, DT1 here and DTA below.
             this.m_pluginEnvironment.ReportLicenses("M8085A", "DT1", reports, true);
 
-            reports.Add(new LicenseReporting("1.0", "DTA", "MIPI D-PHY Calibration, Conformance and Characterization Procedures for M819xA AWG, Transportable, Perpetual License", LicenseType.FULLY_LICENSE));
-            reports.Add(new LicenseReporting("1.0", "DNA", "MIPI D-PHY Calibration, Conformance and Characterization Procedures for M819xA AWG, Network/Floating, Perpetual License", LicenseType.NODE_LOCKED_LICENSE));
-            reports.Add(new LicenseReporting("1.0", "DDA", "MIPI D-PHY Calibration, Conformance and Characterization Procedures for M819xA AWG, 30 Day Trial License", LicenseType.TRIAL_LICENSE));
+            reports.Add(new LicenseReporting("1.0", "DTA", "MIPI D-PHY Calibration, Conformance and Characterization Procedures for M819xA AWG, Transportable, Perpetual License", LicenseType.Transportable));
+            reports.Add(new LicenseReporting("1.0", "DNA", "MIPI D-PHY Calibration, Conformance and Characterization Procedures for M819xA AWG, Network/Floating, Perpetual License", LicenseType.Floating));
+            reports.Add(new LicenseReporting("1.0", "DDA", "MIPI D-PHY Calibration, Conformance and Characterization Procedures for M819xA AWG, 30 Day Trial License", LicenseType.Trial30Day));
 
             this.m_pluginEnvironment.ReportLicenses("M8085A", "DTA", reports, true);
             #endregion

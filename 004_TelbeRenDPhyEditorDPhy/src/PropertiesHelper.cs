@@ -181,7 +181,7 @@ namespace TelbeRen.DPhyEditor.DPhy
         {
             // Only queues the read; the value is available after the command has run and can be
             // picked up with GetQuerySetValue.
-            cmd.QuerySet.Add(new PropertyReading(property, PropertyReadingType.PropertyValue));
+            cmd.QuerySet.Add(new PropertyReading(property, PropertyReadingType.Value));
 
         }
 
@@ -194,7 +194,7 @@ namespace TelbeRen.DPhyEditor.DPhy
         {
             // Queues a read of the default rather than the current value for the same property
             // element.
-            cmd.QuerySet.Add(new PropertyReading(property, PropertyReadingType.PropertyDefault));
+            cmd.QuerySet.Add(new PropertyReading(property, PropertyReadingType.Default));
         }
 
 

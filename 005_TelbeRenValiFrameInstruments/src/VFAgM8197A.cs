@@ -2,7 +2,6 @@ using System;
 
 using TelbeRen.ValiFrame.Attributes;
 using TelbeRen.ValiFrame.Base;
-using TelbeRen.ValiFrame.Utility;
 
 namespace TelbeRen.ValiFrame.Instruments
 {
@@ -36,7 +35,7 @@ namespace TelbeRen.ValiFrame.Instruments
             Name = "Keysight M8197A AWG";
             m_company.Value = "Keysight Technologies";
             m_model.Value = "M8197A";
-            m_instrumentType = InstrumentType.ArbitraryWaveMultiChannel;
+            m_instrumentType = InstrumentType.ArbitraryWaveGenerator;
             // New instances start offline; only Connect clears this flag.
             m_offline.Value = true;
         }
@@ -145,7 +144,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Internal is not sent by its enum name, because the internal reference is selected
             // with the AXI keyword; every other source is sent by its enum name.
-            if (source == ClockSourceE.Internal)
+            if (source == ClockSourceE.INTernal)
             {
                 SendCommand("SOUR:ROSC:SOUR AXI");
             }
@@ -229,9 +228,9 @@ namespace TelbeRen.ValiFrame.Instruments
         [VFDescription("Sets arming mode.")]
         public void SetStartMode(ArmSourceE mode)
         {
-            // Auto makes continuous output start by itself; every other arming mode waits for an
+            // IMMediate makes continuous output start by itself; every other arming mode waits for an
             // arm event.
-            if (mode == ArmSourceE.Auto)
+            if (mode == ArmSourceE.IMMediate)
                 SendCommand(":INIT:CONT:ENAB SELF");
             else
                 SendCommand(":INIT:CONT:ENAB ARM");
@@ -358,6 +357,60 @@ namespace TelbeRen.ValiFrame.Instruments
                 SendCommand(":INST:MMOD:CONF 1");
             else
                 SendCommand(":INST:MMOD:CONF 0");
+        }
+
+        /// <summary>The module has no output channels (see GetNumberOfChannels).</summary>
+        public IVFArbChannel GetChannel(int channel)
+        {
+            throw new NotSupportedException(Name + " has no output channels.");
+        }
+
+
+        /// <summary>Sets the reference clock source, see SetReferenceClockSource.</summary>
+        /// <param name="clockSource">Clock source</param>
+        public void SetClockSource(ClockSourceE clockSource)
+        {
+            SetReferenceClockSource(clockSource);
+        }
+
+
+        /// <summary>The module reports no output protection trip: it has no outputs.</summary>
+        /// <returns>Always false</returns>
+        public bool GetOutputProtectionState()
+        {
+            return false;
+        }
+
+
+        // The remaining members of IVFArb and IVFStimulus concern outputs, which the module does
+        // not have: its slave AWGs have them.
+        public void CombineChannels(bool combine) { throw NoOutputs(); }
+        public void SetExternalFrequency(double frequency) { throw NoOutputs(); }
+        public void SetFrequencyCouplingState(bool state) { throw NoOutputs(); }
+        public AwgParameter GetAwgParameter() { throw NoOutputs(); }
+        public void SetTriggerParameters(double threshold, ArmSlopeE slope, bool terminated) { throw NoOutputs(); }
+        public void SetTriggerSource(ArmSourceE source) { throw NoOutputs(); }
+        public double GetAmplitude() { throw NoOutputs(); }
+        public void SetAmplitude(double amplitude) { throw NoOutputs(); }
+        public double GetMaxAmplitude() { throw NoOutputs(); }
+        public double GetMinAmplitude() { throw NoOutputs(); }
+        public double GetMaxFrequency() { throw NoOutputs(); }
+        public double GetMinFrequency() { throw NoOutputs(); }
+        public double GetOffset() { throw NoOutputs(); }
+        public void SetOffset(double offset) { throw NoOutputs(); }
+        public double GetMaxOffset() { throw NoOutputs(); }
+        public double GetMinOffset() { throw NoOutputs(); }
+        public double GetTermination() { throw NoOutputs(); }
+        public void SetTermination(double termination) { throw NoOutputs(); }
+        public double GetMaxTermination() { throw NoOutputs(); }
+        public double GetMinTermination() { throw NoOutputs(); }
+        public void SetLevels(double amplitude, double offset) { throw NoOutputs(); }
+        public void SetLevels(double amplitude, double offset, double termination) { throw NoOutputs(); }
+        public void SetOutput(bool enable) { throw NoOutputs(); }
+
+        private NotSupportedException NoOutputs()
+        {
+            return new NotSupportedException(Name + " has no outputs.");
         }
     }
 }

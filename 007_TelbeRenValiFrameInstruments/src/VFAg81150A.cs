@@ -116,7 +116,7 @@ namespace TelbeRen.ValiFrame.Instruments
       if (!Connected) return;
       // Internal selects automatic reference source; any other value is sent by its enum name
       // after :ROSC:SOUR.
-      if (source == ClockSourceE.Internal)
+      if (source == ClockSourceE.INTernal)
         SendCommand(":ROSC:SOUR:AUTO");
       else
         SendCommand(":ROSC:SOUR " + source);
@@ -270,7 +270,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
     public double GetMaxOffset()
     {
-      return m_Channels[0].GetOffset();
+      return m_Channels[0].GetMaxOffset();
     }
     public double GetMinOffset()
     {

@@ -340,19 +340,19 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             switch (factor)
             {
-                case VFCrestFactorE.Sqrt2:
+                case VFCrestFactorE.Crest_31:
                     SendCommand("FUNC" + m_Channel + ":NOISe:PDFunction PDF1");
                     break;
-                case VFCrestFactorE.Sqrt3:
+                case VFCrestFactorE.Crest_48:
                     SendCommand("FUNC" + m_Channel + ":NOISe:PDFunction PDF2");
                     break;
-                case VFCrestFactorE.Sqrt4:
+                case VFCrestFactorE.Crest_60:
                     SendCommand("FUNC" + m_Channel + ":NOISe:PDFunction PDF3");
                     break;
-                case VFCrestFactorE.Sqrt5:
+                case VFCrestFactorE.Crest_70:
                     SendCommand("FUNC" + m_Channel + ":NOISe:PDFunction PDF4");
                     break;
-                case VFCrestFactorE.User:
+                case VFCrestFactorE.UserDefinedPdf:
                     SendCommand("FUNC" + m_Channel + ":NOISe:PDFunction USER");
                     break;
                 default:
@@ -761,9 +761,8 @@ namespace TelbeRen.ValiFrame.Instruments
         public VFAg81150AUpdateModeE GetUpdateMode()
         {
             string r = QueryString(":DIG" + m_Channel + ":UPD?");
-            // Enum.Parse needs the reply to match a member name exactly, including case, or it
-            // throws ArgumentException.
-            return (VFAg81150AUpdateModeE)Enum.Parse(typeof(VFAg81150AUpdateModeE), r);
+            // The instrument answers in upper case (ON, OFF, ONCE), so the case is ignored.
+            return (VFAg81150AUpdateModeE)Enum.Parse(typeof(VFAg81150AUpdateModeE), r, true);
         }
 
         [InstrumentOption("PAT Pattern Option")]
@@ -794,9 +793,8 @@ namespace TelbeRen.ValiFrame.Instruments
         public VFAg81150ABitShapeE GetBitShapeMode()
         {
             string r = QueryString(":DIG" + m_Channel + ":SIGN:FORM?");
-            // Same rule as GetUpdateMode: the reply must be an exact member name of
-            // VFAg81150ABitShapeE.
-            return (VFAg81150ABitShapeE)Enum.Parse(typeof(VFAg81150ABitShapeE), r);
+            // Same rule as GetUpdateMode: the reply (NRZ, USER) is a member name in any case.
+            return (VFAg81150ABitShapeE)Enum.Parse(typeof(VFAg81150ABitShapeE), r, true);
         }
 
         [InstrumentOption("PAT Pattern Option")]
@@ -1033,7 +1031,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 default:
                     break;
             }
-            SendCommand(":PULSe:TRANsition" + m_Channel + ":TRAiling: AUTO " + sMode);
+            SendCommand(":PULSe:TRANsition" + m_Channel + ":TRAiling:AUTO " + sMode);
         }
 
 

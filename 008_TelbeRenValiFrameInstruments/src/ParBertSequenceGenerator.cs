@@ -203,7 +203,7 @@ namespace TelbeRen.ValiFrame.Instruments
 				output.WriteLine("      { _Logic (NORMAL) }");				
 				output.WriteLine("    }");	// end of :parameters:
 				output.WriteLine("  }");	// end of :paraPatternVar:
-				output.WriteLine("}");	// end of :vectorVariablesDefinitions:
+				output.WriteLine(sendToParBert ? "})" : "}");	// end of :vectorVariablesDefinitions: (and the parenthesis opened for the instrument)
 				return;
 			}
 
@@ -384,8 +384,8 @@ namespace TelbeRen.ValiFrame.Instruments
 						throw new Exception("Explicit sequence synchronization is not supported with ParBERT");
 
 					// A wrapping loop is needed for any step other than a plain single pass, i.e.
-					// not Repeat with count 1. It always uses loop level 1.
-					bool addLoop = (stepDescr.LoopType != SequenceStepLoopE.Repeat || stepDescr.LoopCount != 1);
+					// not Counted with count 1. It always uses loop level 1.
+					bool addLoop = (stepDescr.LoopType != SequenceStepLoopE.Counted || stepDescr.LoopCount != 1);
 					if (addLoop)
 					{
 						if (loopLevel < 1)
@@ -602,7 +602,7 @@ namespace TelbeRen.ValiFrame.Instruments
 				// Infinite loops always map to LOOP5 with the INF count, whatever the given level.
 				return ",(LOOP5,1,INF,\"00\"";
 			}
-			else if (loop.LoopType == SequenceStepLoopE.Repeat)
+			else if (loop.LoopType == SequenceStepLoopE.Counted)
 			{
 				return ",(LOOP" + loopLevel + ",0," + loop.LoopCount + ",\"00\"";
 			}

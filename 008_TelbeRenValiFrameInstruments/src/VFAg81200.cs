@@ -27,7 +27,7 @@ namespace TelbeRen.ValiFrame.Instruments
 		#endregion
 
 		protected Hp81200 m_PnP;
-        private BertSpeedClassE m_SpeedClass = BertSpeedClassE.ghz13_5;
+        private BertSpeedClassE m_SpeedClass = BertSpeedClassE.G13;
         private string m_Model = "ParBERT Clock System";
         private List<BertConnectorInfo> m_ConnectorList;
         private DateTime    m_StartTime = new DateTime();
@@ -241,15 +241,15 @@ namespace TelbeRen.ValiFrame.Instruments
             // The order of the checks matters because Contains matches substrings; a type string
             // holding more than one of these numbers takes the first match.
             if (type.Contains("13500"))
-                m_SpeedClass = BertSpeedClassE.ghz13_5;
+                m_SpeedClass = BertSpeedClassE.G13;
             else if (type.Contains("7000"))
-                m_SpeedClass = BertSpeedClassE.ghz7_0;
+                m_SpeedClass = BertSpeedClassE.G7;
             else if (type.Contains("2640"))
-                m_SpeedClass = BertSpeedClassE.ghz2_64;
+                m_SpeedClass = BertSpeedClassE.G2_7;
             else if (type.Contains("3300"))
-                m_SpeedClass = BertSpeedClassE.ghz3_3;
+                m_SpeedClass = BertSpeedClassE.G3;
             else
-                m_SpeedClass = BertSpeedClassE.unkownSpeed;
+                m_SpeedClass = BertSpeedClassE.Unknown;
 
             // The list is cleared so that calling Identify again rebuilds it instead of adding
             // duplicates.
@@ -292,7 +292,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 retVal.ConnectorString = "";
                 retVal.ModelNo = "unknown";
                 retVal.ModuleNo = moduleNo;
-                retVal.SpeedClass = BertSpeedClassE.ghz13_5;
+                retVal.SpeedClass = BertSpeedClassE.G13;
                 retVal.Type = BertConnectorTypeE.Generator;
                 return retVal;
             }
@@ -302,15 +302,15 @@ namespace TelbeRen.ValiFrame.Instruments
 
             //set speed class
             if (connectorInfo.Contains("13500"))
-                retVal.SpeedClass = BertSpeedClassE.ghz13_5;
+                retVal.SpeedClass = BertSpeedClassE.G13;
             else if (connectorInfo.Contains("7000"))
-                retVal.SpeedClass = BertSpeedClassE.ghz7_0;
+                retVal.SpeedClass = BertSpeedClassE.G7;
             else if (connectorInfo.Contains("3300"))
-                retVal.SpeedClass = BertSpeedClassE.ghz3_3;
+                retVal.SpeedClass = BertSpeedClassE.G3;
             else if (connectorInfo.Contains("2640"))
-                retVal.SpeedClass = BertSpeedClassE.ghz2_64;
+                retVal.SpeedClass = BertSpeedClassE.G2_7;
             else
-                retVal.SpeedClass = BertSpeedClassE.unkownSpeed;
+                retVal.SpeedClass = BertSpeedClassE.Unknown;
 
 
             //set connector type
@@ -558,7 +558,7 @@ namespace TelbeRen.ValiFrame.Instruments
             get
             {
                 if (!Connected)
-                    return BertStartModeE.Star;
+                    return BertStartModeE.Started;
 
                 StringBuilder sbResponse = new StringBuilder(100);
                 m_PnP.SystemTriggerInputSourceQ(sbResponse);
@@ -566,11 +566,11 @@ namespace TelbeRen.ValiFrame.Instruments
                 switch (sbResponse.ToString())
                 {
                     case "IMM":
-                        return BertStartModeE.Immediate;
+                        return BertStartModeE.Immediately;
                     case "STAR":
-                        return BertStartModeE.Star;
+                        return BertStartModeE.Started;
                     default:
-                        return BertStartModeE.Immediate;
+                        return BertStartModeE.Immediately;
                 }
             }
             set
@@ -581,10 +581,10 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     switch (value)
                     {
-                        case BertStartModeE.Immediate:
+                        case BertStartModeE.Immediately:
                             m_PnP.SystemTriggerInputSource("IMM");
                             break;
-                        case BertStartModeE.Star:
+                        case BertStartModeE.Started:
                             m_PnP.SystemTriggerInputSource("STAR");
                             break;
                     }
@@ -599,7 +599,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public BertSystemStateE GetState()
         {
-            BertSystemStateE retVal = BertSystemStateE.Finished;
+            BertSystemStateE retVal = BertSystemStateE.FINished;
 
             if (!Connected)
                 return retVal;
@@ -611,17 +611,17 @@ namespace TelbeRen.ValiFrame.Instruments
                 // The order is important because Contains matches substrings; a reply with none of
                 // the keywords is reported as Finished.
                 if (state.ToString().Contains("FIN"))
-                    retVal = BertSystemStateE.Finished;
+                    retVal = BertSystemStateE.FINished;
                 else if (state.ToString().Contains("RUNN"))
-                    retVal = BertSystemStateE.Running;
+                    retVal = BertSystemStateE.RUNNing;
                 else if (state.ToString().Contains("HALT"))
-                    retVal = BertSystemStateE.Halted;
+                    retVal = BertSystemStateE.HALTed;
                 else if (state.ToString().Contains("PROG"))
-                    retVal = BertSystemStateE.Programming;
+                    retVal = BertSystemStateE.PROGram;
                 else if (state.ToString().Contains("SAB"))
-                    retVal = BertSystemStateE.Sabotage;
+                    retVal = BertSystemStateE.SABorted;
                 else if (state.ToString().Contains("SYNC"))
-                    retVal = BertSystemStateE.Synchronized;
+                    retVal = BertSystemStateE.SYNChronizing;
                 return retVal;
             }
             catch (Exception ex)
@@ -935,7 +935,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 return;
             try
             {
-                if (termination == TerminationE.Unipolar)
+                if (termination == TerminationE.CenterTapped50)
                     m_PnP.PortInputTermConfig(port, "VOLT");
                 else
                     m_PnP.PortInputTermConfig(port, "DIFF");
@@ -953,7 +953,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 return;
             try
             {
-                if (termination == TerminationE.Unipolar)
+                if (termination == TerminationE.CenterTapped50)
                     m_PnP.TerminalInputTermConfig(port, terminal, "VOLT");
                 else
                     m_PnP.TerminalInputTermConfig(port, terminal, "DIFF");
@@ -998,7 +998,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 stateSt = "OFF";
             try
             {
-                if (connector == ConnectorE.Direct)
+                if (connector == ConnectorE.Normal)
                 {
                     m_PnP.TerminalOutputState(command, port, terminal, stateSt);
                     return;
@@ -1008,7 +1008,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     m_PnP.TerminalOutputCompState(command, port, terminal, stateSt);
                     return;
                 }
-                // Any ConnectorE value other than Direct or Complement switches both outputs.
+                // Any ConnectorE value other than Normal or Complement switches both outputs.
                 m_PnP.TerminalOutputState(command, port, terminal, stateSt);
                 m_PnP.TerminalOutputCompState(command, port, terminal, stateSt);
             }
@@ -1052,7 +1052,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             try
             {
-                if (connector == ConnectorE.Direct)
+                if (connector == ConnectorE.Normal)
                 {
                     m_PnP.ConnectorOutputState(clockGroupNumber, moduleNumber, connectorNumber, stateSt);
                     return;
@@ -1538,7 +1538,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 return;
             try
             {
-                if (termination == TerminationE.Unipolar)
+                if (termination == TerminationE.CenterTapped50)
                     m_PnP.PortOutputTermConfig("DATA", port, "VOLT");
                 else
                     m_PnP.PortOutputTermConfig("DATA", port, "DIFF");
@@ -1555,7 +1555,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 return;
             try
             {
-                if (termination == TerminationE.Unipolar)
+                if (termination == TerminationE.CenterTapped50)
                     m_PnP.TerminalOutputTermConfig("DATA", port, terminal, "VOLT");
                 else
                     m_PnP.TerminalOutputTermConfig("DATA", port, terminal, "DIFF");
@@ -1755,25 +1755,25 @@ namespace TelbeRen.ValiFrame.Instruments
                     case BertClockSourceE.Internal:
                         m_PnP.SystemClkSource("INT10");
                         break;
-                    case BertClockSourceE.Vxi:
+                    case BertClockSourceE.VxiInternal:
                         m_PnP.SystemClkSource("VXI10");
                         break;
-                    case BertClockSourceE.External1:
+                    case BertClockSourceE.External1MHz:
                         m_PnP.SystemClkSource("EXT1");
                         break;
-                    case BertClockSourceE.External2:
+                    case BertClockSourceE.External2MHz:
                         m_PnP.SystemClkSource("EXT2");
                         break;
-                    case BertClockSourceE.External5:
+                    case BertClockSourceE.External5MHz:
                         m_PnP.SystemClkSource("EXT5");
                         break;
-                    case BertClockSourceE.External10:
+                    case BertClockSourceE.External10MHz:
                         m_PnP.SystemClkSource("EXT10");
                         break;
                     case BertClockSourceE.External:
                         m_PnP.SystemClkSource("EXT");
                         break;
-                    case BertClockSourceE.ExternalDiv:
+                    case BertClockSourceE.ExternalDirect:
                         m_PnP.SystemClkSource("EXTD");
                         break;
                 }
@@ -1809,7 +1809,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     case "EXT10":
                         return BertClockSourceE.External;
                     case "EXTD":
-                        return BertClockSourceE.ExternalDiv;
+                        return BertClockSourceE.ExternalDirect;
                     default:
                         break;
                 }

@@ -1,8 +1,5 @@
 using System;
-using TelbeRen.ValiFrame.GenericInstrument;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.MathTools;
-using TelbeRen.ValiFrame.Util;
 using TelbeRen.ValiFrame.VisaInstrument;
 
 namespace TelbeRen.ValiFrame.Instruments
@@ -32,7 +29,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // the error is both logged and thrown.
             if (period > 1E9)
             {
-                Log(VFLogSeverityTypeE.Error, "Period measurement failed. No valid signals were found.");
+                Log(VFLogSeverityTypeE.Critical, "Period measurement failed. No valid signals were found.");
                 throw new ApplicationException("Period measurement failed. No valid signals were found.");
             }
 
@@ -117,12 +114,12 @@ namespace TelbeRen.ValiFrame.Instruments
 
             // A lowpass filter has only a stop frequency and a highpass only a start, so only the
             // edges that apply to the type are sent; other types get both.
-            if (type != VFTIETypeE.Lowpass)
+            if (type != VFTIETypeE.LOWPass)
             {
                 SendCommand(":MEASure:TIEFilter:STARt " + startFreq);
             }
 
-            if (type != VFTIETypeE.Highpass)
+            if (type != VFTIETypeE.HIGHpass)
             {
                 SendCommand(":MEASure:TIEFilter:STOP " + stopFreq);
             }
@@ -151,7 +148,7 @@ namespace TelbeRen.ValiFrame.Instruments
             ScopeMeasResult result = GetResult("Data TIE", source, ScopeSourceE.Unknown);
             // The source is checked only after the wait and the read, so an unsupported source
             // still costs the whole integration time before it throws.
-            if (source != ScopeSourceE.C1 && source != ScopeSourceE.C2 && source != ScopeSourceE.C3 && source != ScopeSourceE.C4 && source != ScopeSourceE.Function1 && source != ScopeSourceE.Function2 && source != ScopeSourceE.Function3 && source != ScopeSourceE.Function4)
+            if (source != ScopeSourceE.CHANnel1 && source != ScopeSourceE.CHANnel2 && source != ScopeSourceE.CHANnel3 && source != ScopeSourceE.CHANnel4 && source != ScopeSourceE.FUNCtion1 && source != ScopeSourceE.FUNCtion2 && source != ScopeSourceE.FUNCtion3 && source != ScopeSourceE.FUNCtion4)
             {
                 throw new ApplicationException("Scope Source " + source.ToString() + " not supported for TIE error measurement");
             }
@@ -159,7 +156,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // sending is off, so turning sending off makes every call fail here.
             if (result.ResultState == -1)
             {
-                Log(VFLogSeverityTypeE.Error, "Time interval error measurement failed. No result was found.");
+                Log(VFLogSeverityTypeE.Critical, "Time interval error measurement failed. No result was found.");
                 throw new ApplicationException("Time interval error measurement failed. No result was found.");
             }
             // Abs keeps the span positive even if Min and Max arrive swapped. Example: Min -3E-12
@@ -188,7 +185,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     switch (mt)
                     {
-                        case DsoMeasParTypeE.Delay:
+                        case DsoMeasParTypeE.DELTatime:
                             if (series == VFDsoSeriesE._80000_Series || series == VFDsoSeriesE._50000_Series)
                             {
                                 // Both edges are measured at the middle threshold, so the
@@ -204,7 +201,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                             }
                             break;
-                        case DsoMeasParTypeE.Edge:
+                        case DsoMeasParTypeE.EWINdow:
                             if (series == VFDsoSeriesE._80000_Series || series == VFDsoSeriesE._50000_Series)
                             {
                                 SendCommand(":MEAS:DEF EWIN, " + measurementSetup.HorizontalStartingPoint + ", " +
@@ -217,7 +214,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                             }
                             break;
-                        case DsoMeasParTypeE.Threshold:
+                        case DsoMeasParTypeE.THResholds:
                             if (series == VFDsoSeriesE._80000_Series || series == VFDsoSeriesE._50000_Series)
                             {
 
@@ -268,7 +265,7 @@ namespace TelbeRen.ValiFrame.Instruments
                                 }
                             }
                             break;
-                        case DsoMeasParTypeE.TopBotSpecification:
+                        case DsoMeasParTypeE.TOPBase:
                             if (series == VFDsoSeriesE._80000_Series || series == VFDsoSeriesE._50000_Series)
                             {
                                 cmd = ":MEAS:DEF TOPB";
@@ -314,7 +311,7 @@ namespace TelbeRen.ValiFrame.Instruments
                             }
                             break;
 
-                        case DsoMeasParTypeE.Hysteresis:
+                        case DsoMeasParTypeE.HYSTeresis:
                             if (series == VFDsoSeriesE._80000_Series || series == VFDsoSeriesE._50000_Series)
                             {
                                 cmd = ":MEAS:DEF THR,VOLT";
@@ -500,7 +497,7 @@ namespace TelbeRen.ValiFrame.Instruments
             bool isSource1Differential = IsSourceDifferentialChannel(source1);
             switch (source1)
             {
-                case ScopeSourceE.C1:
+                case ScopeSourceE.CHANnel1:
                     if (isSource1Differential)
                     {
                         source1String = "1-3";
@@ -510,7 +507,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         source1String = "1";
                     }
                     break;
-                case ScopeSourceE.C2:
+                case ScopeSourceE.CHANnel2:
                     if (isSource1Differential)
                     {
                         source1String = "2-4";
@@ -520,7 +517,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         source1String = "2";
                     }
                     break;
-                case ScopeSourceE.C3:
+                case ScopeSourceE.CHANnel3:
                     if (isSource1Differential)
                     {
                         source1String = "1+3";
@@ -530,7 +527,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         source1String = "3";
                     }
                     break;
-                case ScopeSourceE.C4:
+                case ScopeSourceE.CHANnel4:
                     if (isSource1Differential)
                     {
                         source1String = "2+4";
@@ -540,16 +537,16 @@ namespace TelbeRen.ValiFrame.Instruments
                         source1String = "4";
                     }
                     break;
-                case ScopeSourceE.Function1:
+                case ScopeSourceE.FUNCtion1:
                     source1String = "f1";
                     break;
-                case ScopeSourceE.Function2:
+                case ScopeSourceE.FUNCtion2:
                     source1String = "f2";
                     break;
-                case ScopeSourceE.Function3:
+                case ScopeSourceE.FUNCtion3:
                     source1String = "f3";
                     break;
-                case ScopeSourceE.Function4:
+                case ScopeSourceE.FUNCtion4:
                     source1String = "f4";
                     break;
                 case ScopeSourceE.Math:
@@ -561,7 +558,7 @@ namespace TelbeRen.ValiFrame.Instruments
             bool isSource2Differential = IsSourceDifferentialChannel(source2);
             switch (source2)
             {
-                case ScopeSourceE.C1:
+                case ScopeSourceE.CHANnel1:
                     if (isSource2Differential)
                     {
                         source2String = "1-3";
@@ -571,7 +568,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         source2String = "1";
                     }
                     break;
-                case ScopeSourceE.C2:
+                case ScopeSourceE.CHANnel2:
                     if (isSource2Differential)
                     {
                         source2String = "2-4";
@@ -581,7 +578,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         source2String = "2";
                     }
                     break;
-                case ScopeSourceE.C3:
+                case ScopeSourceE.CHANnel3:
                     if (isSource2Differential)
                     {
                         source2String = "1+3";
@@ -591,7 +588,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         source2String = "3";
                     }
                     break;
-                case ScopeSourceE.C4:
+                case ScopeSourceE.CHANnel4:
                     if (isSource2Differential)
                     {
                         source2String = "2+4";
@@ -601,16 +598,16 @@ namespace TelbeRen.ValiFrame.Instruments
                         source2String = "4";
                     }
                     break;
-                case ScopeSourceE.Function1:
+                case ScopeSourceE.FUNCtion1:
                     source2String = "f1";
                     break;
-                case ScopeSourceE.Function2:
+                case ScopeSourceE.FUNCtion2:
                     source2String = "f2";
                     break;
-                case ScopeSourceE.Function3:
+                case ScopeSourceE.FUNCtion3:
                     source2String = "f3";
                     break;
-                case ScopeSourceE.Function4:
+                case ScopeSourceE.FUNCtion4:
                     source2String = "f4";
                     break;
                 case ScopeSourceE.Math:
@@ -742,19 +739,19 @@ namespace TelbeRen.ValiFrame.Instruments
 
             switch (measType)
             {
-                case DsoMeasE.Data_TIE:
+                case DsoMeasE.DataTIE:
                     measurementString = "Data TIE";
                     break;
-                case DsoMeasE.Rise_time:
+                case DsoMeasE.RiseTime:
                     measurementString = "Rise time";
                     break;
-                case DsoMeasE.Fall_time:
+                case DsoMeasE.FallTime:
                     measurementString = "Fall time";
                     break;
-                case DsoMeasE.Time:
+                case DsoMeasE.DeltaTime:
                     measurementString = "Time";
                     break;
-                case DsoMeasE.V_min:
+                case DsoMeasE.V_middle:
                     measurementString = "V middle";
                     break;
                 case DsoMeasE.V_amptd:
@@ -800,40 +797,40 @@ namespace TelbeRen.ValiFrame.Instruments
             // listed sends nothing.
             switch (clkMethType)
             {
-                case DsoClockMethodE.Explicit_fiexed_OPLL:
+                case DsoClockMethodE.EXPFOPLL:
                     {
                         SendCommand(":MEAS:CLOCk:METHod EXPFOPLL, " + clockSetup.Source + ", " + clockSetup.GetSCPIforTransitions(clockSetup.ClockEdges) + ", " + clockSetup.ClockMultiplier +
                                      ", " + clockSetup.Frequency + ", " + clockSetup.LoopBandwidth);
                     }
                     break;
-                case DsoClockMethodE.Explicit_clock:
+                case DsoClockMethodE.EXPlicit:
                     cmd = ":MEAS:CLOCk:METHod EXPlicit, " + clockSetup.Source + ", " + clockSetup.GetSCPIforTransitions(clockSetup.ClockEdges) + ", " + clockSetup.ClockMultiplier;
                     SendCommand(cmd);
                     break;
-                case DsoClockMethodE.Explicit_second_OPLL:
+                case DsoClockMethodE.EXPSOPLL:
                     SendCommand(":MEAS:CLOCk:METHod EXPSOPLL, " + clockSetup.Source + ", " + clockSetup.GetSCPIforTransitions(clockSetup.ClockEdges) + ", " + clockSetup.ClockMultiplier + ", " + clockSetup.Frequency +
                                  ", " + clockSetup.LoopBandwidth + ", " + clockSetup.DampingFactor);
                     break;
-                case DsoClockMethodE.Fixed:
+                case DsoClockMethodE.FIXed:
                     // A fixed mode not listed sends no command, which leaves the previous clock
                     // method active.
-                    if (clockSetup.FixedMode == FixedModeE.None)
+                    if (clockSetup.FixedMode == FixedModeE.AUTO)
                     {
-                        SendCommand(":MEAS:CLOCk:METHod FIXed, " + FixedModeE.None.ToString());
+                        SendCommand(":MEAS:CLOCk:METHod FIXed, " + FixedModeE.AUTO.ToString());
                     }
-                    else if (clockSetup.FixedMode == FixedModeE.Rate)
+                    else if (clockSetup.FixedMode == FixedModeE.SEMI)
                     {
-                        SendCommand(":MEAS:CLOCk:METHod FIXed, " + FixedModeE.Rate.ToString() + ", " + clockSetup.Frequency);
+                        SendCommand(":MEAS:CLOCk:METHod FIXed, " + FixedModeE.SEMI.ToString() + ", " + clockSetup.Frequency);
                     }
-                    else if (clockSetup.FixedMode == FixedModeE.RateWithMultiplier)
+                    else if (clockSetup.FixedMode == FixedModeE.MAN)
                     {
                         SendCommand(":MEAS:CLOCk:METHod FIXed, " + clockSetup.Frequency);
                     }
                     break;
-                case DsoClockMethodE.Fixed_OPLL:
+                case DsoClockMethodE.FOPLL:
                     SendCommand(":MEAS:CLOCk:METHod FOPLL, " + clockSetup.Frequency + ", " + clockSetup.LoopBandwidth);
                     break;
-                case DsoClockMethodE.Second_OPLL:
+                case DsoClockMethodE.SOPLL:
                     SendCommand(":MEAS:CLOCk:METHod SOPLL, " + clockSetup.Frequency + ", " + clockSetup.LoopBandwidth + ", " + clockSetup.DampingFactor);
                     break;
             }

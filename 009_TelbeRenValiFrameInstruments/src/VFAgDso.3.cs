@@ -1,10 +1,6 @@
 using System;
 
 using TelbeRen.ValiFrame;
-using TelbeRen.ValiFrame.Bitif;
-using TelbeRen.ValiFrame.VirtualHardware;
-using TelbeRen.ValiFrame.Instrument;
-using TelbeRen.ValiFrame.VisaHardware;
 
 namespace TelbeRen.ValiFrame.Instruments
 {
@@ -67,19 +63,19 @@ namespace TelbeRen.ValiFrame.Instruments
                 // empty one, is read as END.
                 if (result.StartsWith("L"))
                 {
-                    delayReference = DelayReferenceE.START;
+                    delayReference = DelayReferenceE.LEFT;
                 }
                 else if (result.StartsWith("C"))
                 {
-                    delayReference = DelayReferenceE.CENTER;
+                    delayReference = DelayReferenceE.CENTer;
                 }
                 else
                 {
-                    delayReference = DelayReferenceE.END;
+                    delayReference = DelayReferenceE.RIGHt;
                 }
                 return true;
             }
-            delayReference = DelayReferenceE.CENTER;
+            delayReference = DelayReferenceE.CENTer;
             return false;
         }
         public void SetRollEnable(bool enable)
@@ -220,10 +216,10 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else if (result.StartsWith("GLIT")) //GLIT
             {
-                return DsoTriggerModeE.GLITch;
+                return DsoTriggerModeE.GLIT;
             }
             //ADV
-            return DsoTriggerModeE.ADVanced;
+            return DsoTriggerModeE.ADV;
         }
 
         // :TRIGger:HOLDoff
@@ -275,7 +271,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else
             {
-                hysteresis = DsoTriggerHysteresisE.HIGH;
+                hysteresis = DsoTriggerHysteresisE.HSENsitivity;
             }
             return true;
         }
@@ -324,10 +320,10 @@ namespace TelbeRen.ValiFrame.Instruments
                     result = DsoTriggerSweepE.AUTO;
                     break;
                 case "TRIG":
-                    result = DsoTriggerSweepE.TRIGGERED;
+                    result = DsoTriggerSweepE.TRIG;
                     break;
                 case "SING":
-                    result = DsoTriggerSweepE.SINGLE;
+                    result = DsoTriggerSweepE.SING;
                     break;
             }
             return result;
@@ -348,7 +344,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // The defaults are written before the query so the out parameter is always assigned,
             // even on a false return.
-            triggerSetup.Source = DsoTriggerSourceE.CHAN1;
+            triggerSetup.Source = DsoTriggerSourceE.CHANnel1;
             triggerSetup.Slope = DsoTriggerSlopeE.POSitive;
             string result = "";
             result = QueryString(":TRIGger:EDGE:SOURce?");
@@ -356,28 +352,28 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 return false;
             }
-            // The last two characters of the source reply are parsed as the channel number before
+            // The last character of the source reply are parsed as the channel number before
             // the prefix is checked.
-            int num = int.Parse(result.Substring(result.Length - 2));
+            int num = int.Parse(result.Substring(result.Length - 1));
             // Only a "CHAN" prefix looks at the number. A number of 4 or any value other than 1 to
             // 3 maps to channel 4.
             if (result.StartsWith("CHAN"))
             {
                 if (num == 1)
                 {
-                    triggerSetup.Source = DsoTriggerSourceE.CHAN1;
+                    triggerSetup.Source = DsoTriggerSourceE.CHANnel1;
                 }
                 else if (num == 2)
                 {
-                    triggerSetup.Source = DsoTriggerSourceE.CHAN2;
+                    triggerSetup.Source = DsoTriggerSourceE.CHANnel2;
                 }
                 else if (num == 3)
                 {
-                    triggerSetup.Source = DsoTriggerSourceE.CHAN3;
+                    triggerSetup.Source = DsoTriggerSourceE.CHANnel3;
                 }
                 else
                 {
-                    triggerSetup.Source = DsoTriggerSourceE.CHAN4;
+                    triggerSetup.Source = DsoTriggerSourceE.CHANnel4;
                 }
             }
             else if (result.StartsWith("AUX"))
@@ -388,7 +384,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 // Any source that is neither a channel nor AUX is reported as channel 1, and the
                 // method still returns true.
-                triggerSetup.Source = DsoTriggerSourceE.CHAN1;
+                triggerSetup.Source = DsoTriggerSourceE.CHANnel1;
             }
 
             // A false return after the source has been read still leaves the parsed source in
@@ -414,13 +410,13 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetTriggerGlitchMode(VFTriggerGlitchSetup glitchSetup)
         {
             // Glitch mode is selected before its source, polarity and width are set.
-            SetTriggerMode(DsoTriggerModeE.GLITch);
+            SetTriggerMode(DsoTriggerModeE.GLIT);
             SendCommand(":TRIGger:GLITch:SOURce " + glitchSetup.Source.ToString() + ";:TRIGger:GLITch:POLarity " + glitchSetup.Polarity.ToString() + ";:TRIGger:GLITch:WIDTh " + glitchSetup.Width);
         }
 
         public bool GetTriggerGlitchMode(out VFTriggerGlitchSetup glitchSetup)
         {
-            glitchSetup.Source = DsoTriggerSourceE.CHAN1;
+            glitchSetup.Source = DsoTriggerSourceE.CHANnel1;
             glitchSetup.Polarity = DsoTriggerSlopeE.POSitive;
             // The width defaults to 1.5E-9 and keeps that value whenever the method returns before
             // the width query.
@@ -431,24 +427,24 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 return false;
             }
-            int num = int.Parse(result.Substring(result.Length - 2));
+            int num = int.Parse(result.Substring(result.Length - 1));
             if (result.StartsWith("CHAN"))
             {
                 if (num == 1)
                 {
-                    glitchSetup.Source = DsoTriggerSourceE.CHAN1;
+                    glitchSetup.Source = DsoTriggerSourceE.CHANnel1;
                 }
                 else if (num == 2)
                 {
-                    glitchSetup.Source = DsoTriggerSourceE.CHAN2;
+                    glitchSetup.Source = DsoTriggerSourceE.CHANnel2;
                 }
                 else if (num == 3)
                 {
-                    glitchSetup.Source = DsoTriggerSourceE.CHAN3;
+                    glitchSetup.Source = DsoTriggerSourceE.CHANnel3;
                 }
                 else
                 {
-                    glitchSetup.Source = DsoTriggerSourceE.CHAN4;
+                    glitchSetup.Source = DsoTriggerSourceE.CHANnel4;
                 }
             }
             else if (result.StartsWith("AUX"))
@@ -457,7 +453,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else
             {
-                glitchSetup.Source = DsoTriggerSourceE.CHAN1;
+                glitchSetup.Source = DsoTriggerSourceE.CHANnel1;
             }
 
             result = QueryString(":TRIGger:GLITch:POLarity?");
@@ -483,7 +479,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Selecting the advanced mode and then the COMM submode must come before the COMM
             // settings are sent.
-            SetTriggerMode(DsoTriggerModeE.ADVanced);
+            SetTriggerMode(DsoTriggerModeE.ADV);
             SendCommand(":TRIGger:ADVanced:MODE COMM");
             // The level is tied to ChannelNumber, while Source is sent separately, so the level
             // channel and the source can differ.
@@ -496,7 +492,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public bool GetTriggerAdvancedCommMode(out VFTriggerAdvancedCommSetup commSetup, int channel)
         {
-            commSetup.Source = DsoTriggerSourceE.CHAN1;
+            commSetup.Source = DsoTriggerSourceE.CHANnel1;
             commSetup.Polarity = DsoTriggerSlopeE.POSitive;
             commSetup.Pattern = "";
             commSetup.Level = 0;
@@ -525,9 +521,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
 
             result = QueryString(":TRIGger:ADVanced:COMM:PATTern?");
-            // The stored pattern is the reply with its last character removed, so the caller gets
-            // one character fewer than the instrument returned.
-            commSetup.Pattern = result.Substring(0, result.Length - 1);
+            commSetup.Pattern = result;
 
             result = QueryString(":TRIGger:ADVanced:COMM:POLarity?");
             if (result.Equals(""))
@@ -548,24 +542,24 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 return false;
             }
-            int num = int.Parse(result.Substring(result.Length - 2));
+            int num = int.Parse(result.Substring(result.Length - 1));
             if (result.StartsWith("CHAN"))
             {
                 if (num == 1)
                 {
-                    commSetup.Source = DsoTriggerSourceE.CHAN1;
+                    commSetup.Source = DsoTriggerSourceE.CHANnel1;
                 }
                 else if (num == 2)
                 {
-                    commSetup.Source = DsoTriggerSourceE.CHAN2;
+                    commSetup.Source = DsoTriggerSourceE.CHANnel2;
                 }
                 else if (num == 3)
                 {
-                    commSetup.Source = DsoTriggerSourceE.CHAN3;
+                    commSetup.Source = DsoTriggerSourceE.CHANnel3;
                 }
                 else
                 {
-                    commSetup.Source = DsoTriggerSourceE.CHAN4;
+                    commSetup.Source = DsoTriggerSourceE.CHANnel4;
                 }
             }
             else if (result.StartsWith("AUX"))
@@ -574,7 +568,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else
             {
-                commSetup.Source = DsoTriggerSourceE.CHAN1;
+                commSetup.Source = DsoTriggerSourceE.CHANnel1;
             }
             commSetup.Level = QueryDouble("Comm voltagel level", ":TRIGger:ADVanced:COMM:LEVel? CHANnel" + channel);
             return true;
@@ -583,21 +577,21 @@ namespace TelbeRen.ValiFrame.Instruments
         // :TRIGger:ADVanced:PATTern:CONDition/:TRIGger:ADVanced:PATTern:LOGic/:TRIGger:ADVanced:PATTern:THReshold:LEVel
         public void SetTriggerAdvancedPatternMode(VFTriggerAdvancedPatternSetup patternSetup)
         {
-            SetTriggerMode(DsoTriggerModeE.ADVanced);
+            SetTriggerMode(DsoTriggerModeE.ADV);
             SendCommand(":TRIGger:ADVanced:MODE PATTern");
             string str = "";
             // Each condition needs a different argument list. Enter and exit take no time,
             // greater-than adds a time and a mode, less-than adds one time, and range adds two
             // times.
-            if (patternSetup.PatternCondition == DsoTriggerPatternCondition.ENTer || patternSetup.PatternCondition == DsoTriggerPatternCondition.EXIT)
+            if (patternSetup.PatternCondition == DsoTriggerPatternCondition.ENTered || patternSetup.PatternCondition == DsoTriggerPatternCondition.EXITed)
             {
                 str = ":TRIGger:ADVanced:PATTern:CONDition " + patternSetup.PatternCondition.ToString();
             }
-            else if (patternSetup.PatternCondition == DsoTriggerPatternCondition.GREaterthan)
+            else if (patternSetup.PatternCondition == DsoTriggerPatternCondition.GT)
             {
                 str = ":TRIGger:ADVanced:PATTern:CONDition " + patternSetup.PatternCondition.ToString() + "," + patternSetup.Time + "," + patternSetup.GtMode;
             }
-            else if (patternSetup.PatternCondition == DsoTriggerPatternCondition.LESSthan)
+            else if (patternSetup.PatternCondition == DsoTriggerPatternCondition.LT)
             {
                 str = ":TRIGger:ADVanced:PATTern:CONDition " + patternSetup.PatternCondition.ToString() + "," + patternSetup.Time;
             }
@@ -622,9 +616,9 @@ namespace TelbeRen.ValiFrame.Instruments
             patternSetup.ThresholdLevel = 0;
             patternSetup.LtTime = 0.00000005;
             patternSetup.GtTime = 0.00000002;
-            patternSetup.PatternLogic = DsoPatternE.DONTcare;
-            patternSetup.PatternCondition = DsoTriggerPatternCondition.ENTer;
-            patternSetup.GtMode = DsoPatternGTModeE.POSitive;
+            patternSetup.PatternLogic = DsoPatternE.DONT;
+            patternSetup.PatternCondition = DsoTriggerPatternCondition.ENTered;
+            patternSetup.GtMode = DsoPatternGTModeE.PEXits;
             patternSetup.ChannelPatternLogic = channelLogic;
             patternSetup.ChannelThreshold = channelThreshold;
 
@@ -647,11 +641,11 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (strArray[0].StartsWith("EN"))
                 {
-                    patternSetup.PatternCondition = DsoTriggerPatternCondition.ENTer;
+                    patternSetup.PatternCondition = DsoTriggerPatternCondition.ENTered;
                 }
                 else
                 {
-                    patternSetup.PatternCondition = DsoTriggerPatternCondition.EXIT;
+                    patternSetup.PatternCondition = DsoTriggerPatternCondition.EXITed;
                 }
             }
             else if (strArray.Length == 2)
@@ -660,11 +654,11 @@ namespace TelbeRen.ValiFrame.Instruments
                 // greater-than; the second field is the time in both cases.
                 if (strArray[0].StartsWith("L"))
                 {
-                    patternSetup.PatternCondition = DsoTriggerPatternCondition.LESSthan;
+                    patternSetup.PatternCondition = DsoTriggerPatternCondition.LT;
                 }
                 else
                 {
-                    patternSetup.PatternCondition = DsoTriggerPatternCondition.GREaterthan;
+                    patternSetup.PatternCondition = DsoTriggerPatternCondition.GT;
                 }
                 patternSetup.Time = double.Parse(strArray[1]);
             }
@@ -675,16 +669,16 @@ namespace TelbeRen.ValiFrame.Instruments
                 // and the less-than time second.
                 if (strArray[0].StartsWith("G"))
                 {
-                    patternSetup.PatternCondition = DsoTriggerPatternCondition.GREaterthan;
+                    patternSetup.PatternCondition = DsoTriggerPatternCondition.GT;
                     patternSetup.Time = double.Parse(strArray[1]);
                     string gtModeString = strArray[2];
                     if (gtModeString.StartsWith("P"))
                     {
-                        patternSetup.GtMode = DsoPatternGTModeE.POSitive;
+                        patternSetup.GtMode = DsoPatternGTModeE.PEXits;
                     }
                     else
                     {
-                        patternSetup.GtMode = DsoPatternGTModeE.NEGative;
+                        patternSetup.GtMode = DsoPatternGTModeE.TIMeout;
                     }
                 }
                 else
@@ -712,15 +706,15 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else if (result.StartsWith("D"))
             {
-                patternSetup.PatternLogic = DsoPatternE.DONTcare;
+                patternSetup.PatternLogic = DsoPatternE.DONT;
             }
             else if (result.StartsWith("R"))
             {
-                patternSetup.PatternLogic = DsoPatternE.RISing;
+                patternSetup.PatternLogic = DsoPatternE.RIS;
             }
             else
             {
-                patternSetup.PatternLogic = DsoPatternE.FALLing;
+                patternSetup.PatternLogic = DsoPatternE.FALL;
             }
 
             patternSetup.ThresholdLevel = QueryDouble("Pattern threshold level", ":TRIGger:ADVanced:PATTern:THReshold:LEVel? CHANnel" + patternSetup.ChannelThreshold);
@@ -733,7 +727,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // The advanced mode and then the STATe submode are selected before the clock, logic,
             // type, slope and threshold are sent.
-            SetTriggerMode(DsoTriggerModeE.ADVanced);
+            SetTriggerMode(DsoTriggerModeE.ADV);
             string command = ":TRIGger:ADVanced:MODE STATe";
             SendCommand(command);
             string str = "";
@@ -757,11 +751,11 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             stateSetup.ThresholdLevel = 0.0;
             stateSetup.DontCare = false;
-            stateSetup.ClockSource = DsoTriggerSourceE.CHAN1;
+            stateSetup.ClockSource = DsoTriggerSourceE.CHANnel1;
             stateSetup.ChannelThreshold = channelThreshold;
             stateSetup.ChannelPatternLogic = channelLogic;
-            stateSetup.LogicType = DsoTriggerStateLTypeE.ARBitrary;
-            stateSetup.PatternLogic = DsoPatternE.DONTcare;
+            stateSetup.LogicType = DsoTriggerStateLTypeE.AND;
+            stateSetup.PatternLogic = DsoPatternE.DONT;
             stateSetup.Slope = DsoTriggerSlopeE.POSitive;
             string result = "";
             result = QueryString(":TRIGger:ADVanced:STATe:CLOCk?");
@@ -769,26 +763,26 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 return false;
             }
-            // The clock reply is parsed as a number from its last two characters before the prefix
+            // The clock reply is parsed as a number from its last character before the prefix
             // decides whether that number is used.
-            int num = int.Parse(result.Substring(result.Length - 2));
+            int num = int.Parse(result.Substring(result.Length - 1));
             if (result.StartsWith("CHAN"))
             {
                 if (num == 1)
                 {
-                    stateSetup.ClockSource = DsoTriggerSourceE.CHAN1;
+                    stateSetup.ClockSource = DsoTriggerSourceE.CHANnel1;
                 }
                 else if (num == 2)
                 {
-                    stateSetup.ClockSource = DsoTriggerSourceE.CHAN2;
+                    stateSetup.ClockSource = DsoTriggerSourceE.CHANnel2;
                 }
                 else if (num == 3)
                 {
-                    stateSetup.ClockSource = DsoTriggerSourceE.CHAN3;
+                    stateSetup.ClockSource = DsoTriggerSourceE.CHANnel3;
                 }
                 else
                 {
-                    stateSetup.ClockSource = DsoTriggerSourceE.CHAN4;
+                    stateSetup.ClockSource = DsoTriggerSourceE.CHANnel4;
                 }
             }
             else if (result.StartsWith("DONT"))
@@ -811,15 +805,15 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else if (result.StartsWith("D"))
             {
-                stateSetup.PatternLogic = DsoPatternE.DONTcare;
+                stateSetup.PatternLogic = DsoPatternE.DONT;
             }
             else if (result.StartsWith("R"))
             {
-                stateSetup.PatternLogic = DsoPatternE.RISing;
+                stateSetup.PatternLogic = DsoPatternE.RIS;
             }
             else
             {
-                stateSetup.PatternLogic = DsoPatternE.FALLing;
+                stateSetup.PatternLogic = DsoPatternE.FALL;
             }
 
             result = QueryString(":TRIGger:ADVanced:STATe:LTYPe?");
@@ -830,11 +824,11 @@ namespace TelbeRen.ValiFrame.Instruments
             // Only a leading "A" means arbitrary; any other non-empty reply is read as setup/hold.
             if (result.StartsWith("A"))
             {
-                stateSetup.LogicType = DsoTriggerStateLTypeE.ARBitrary;
+                stateSetup.LogicType = DsoTriggerStateLTypeE.AND;
             }
             else
             {
-                stateSetup.LogicType = DsoTriggerStateLTypeE.SETHold;
+                stateSetup.LogicType = DsoTriggerStateLTypeE.NAND;
             }
 
             result = QueryString(":TRIGger:ADVanced:STATe:SLOPe?");
@@ -863,7 +857,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Advanced mode, then the DELay submode, then TDLY or EDLY must be selected in this
             // order before the matching settings.
-            SetTriggerMode(DsoTriggerModeE.ADVanced);
+            SetTriggerMode(DsoTriggerModeE.ADV);
             string command = ":TRIGger:ADVanced:MODE DELay";
             SendCommand(command);
             // Selecting by time sends TimeDelay; selecting by events sends EventNoOfEdges and the

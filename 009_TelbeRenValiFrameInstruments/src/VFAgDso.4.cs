@@ -1,10 +1,6 @@
 using System;
 
-using NationalInstruments.Visa;
-
 using TelbeRen.ValiFrame;
-using TelbeRen.ValiFrame.Plugin;
-using TelbeRen.ValiFrame.PluginSys;
 
 using TelbeRen.ValiFrame.Instruments;
 
@@ -36,14 +32,14 @@ namespace TelbeRen.ValiFrame.Instruments
             // Every field of the out struct is set here, before any early return, so the struct is
             // definitely assigned on every path. A caller that gets false sees these defaults,
             // plus any fields read before the failing query.
-            delaySetup.TriggerSource = DsoTriggerSourceE.Channel1;
-            delaySetup.TriggerSlope = DsoTriggerSlopeE.PositiveRising;
+            delaySetup.TriggerSource = DsoTriggerSourceE.CHANnel1;
+            delaySetup.TriggerSlope = DsoTriggerSlopeE.POSitive;
             delaySetup.TimeDelay = 0.0;
-            delaySetup.EventSource = DsoTriggerSourceE.Channel1;
-            delaySetup.EventSlope = DsoTriggerSlopeE.PositiveRising;
+            delaySetup.EventSource = DsoTriggerSourceE.CHANnel1;
+            delaySetup.EventSlope = DsoTriggerSlopeE.POSitive;
             delaySetup.EventNoOfEdges = 0;
-            delaySetup.ArmSource = DsoTriggerSourceE.Channel1;
-            delaySetup.ArmSlope = DsoTriggerSlopeE.PositiveRising;
+            delaySetup.ArmSource = DsoTriggerSourceE.CHANnel1;
+            delaySetup.ArmSlope = DsoTriggerSlopeE.POSitive;
 
             string lastSource;
 
@@ -53,24 +49,23 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (data.Equals(""))
                     return false;
 
-                // The source reply is read by its last two characters, parsed as an integer.
-                // Int32.Parse throws FormatException if they are not numeric, so a reply shorter
-                // than two characters or with a non-digit ending escapes as an exception, not as
-                // false.
+                // The source reply is read by its last character, parsed as an integer.
+                // Int32.Parse throws FormatException if it is not numeric, so a reply with a
+                // non-digit ending escapes as an exception, not as false.
                 int iVal = -1;
-                lastSource = data.Substring(data.Length - 2);
+                lastSource = data.Substring(data.Length - 1);
                 iVal = Int32.Parse(lastSource);
 
                 // Only 1, 2 and 3 map to their own channels. Every other parsed value, including 4
                 // and anything larger, becomes Channel4.
                 if (iVal == 1)
-                    delaySetup.ArmSource = DsoTriggerSourceE.Channel1;
+                    delaySetup.ArmSource = DsoTriggerSourceE.CHANnel1;
                 else if (iVal == 2)
-                    delaySetup.ArmSource = DsoTriggerSourceE.Channel2;
+                    delaySetup.ArmSource = DsoTriggerSourceE.CHANnel2;
                 else if (iVal == 3)
-                    delaySetup.ArmSource = DsoTriggerSourceE.Channel3;
+                    delaySetup.ArmSource = DsoTriggerSourceE.CHANnel3;
                 else
-                    delaySetup.ArmSource = DsoTriggerSourceE.Channel4;
+                    delaySetup.ArmSource = DsoTriggerSourceE.CHANnel4;
 
                 data = QueryString(":TRIGger:ADVanced:DELay:TDLY:ARM:SLOPe?");
                 if (data.Equals(""))
@@ -78,9 +73,9 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 // Any slope reply not starting with "P" counts as falling.
                 if (data.StartsWith("P"))
-                    delaySetup.ArmSlope = DsoTriggerSlopeE.PositiveRising;
+                    delaySetup.ArmSlope = DsoTriggerSlopeE.POSitive;
                 else
-                    delaySetup.ArmSlope = DsoTriggerSlopeE.NegativeFalling;
+                    delaySetup.ArmSlope = DsoTriggerSlopeE.NEGative;
 
                 // QueryDouble and QueryInt replies are not checked for empty here, so only the
                 // string queries can make this method return false.
@@ -90,26 +85,26 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (data.Equals(""))
                     return false;
 
-                lastSource = data.Substring(data.Length - 2);
+                lastSource = data.Substring(data.Length - 1);
                 iVal = Int32.Parse(lastSource);
 
                 if (iVal == 1)
-                    delaySetup.TriggerSource = DsoTriggerSourceE.Channel1;
+                    delaySetup.TriggerSource = DsoTriggerSourceE.CHANnel1;
                 else if (iVal == 2)
-                    delaySetup.TriggerSource = DsoTriggerSourceE.Channel2;
+                    delaySetup.TriggerSource = DsoTriggerSourceE.CHANnel2;
                 else if (iVal == 3)
-                    delaySetup.TriggerSource = DsoTriggerSourceE.Channel3;
+                    delaySetup.TriggerSource = DsoTriggerSourceE.CHANnel3;
                 else
-                    delaySetup.TriggerSource = DsoTriggerSourceE.Channel4;
+                    delaySetup.TriggerSource = DsoTriggerSourceE.CHANnel4;
 
                 data = QueryString(":TRIGger:ADVanced:DELay:TDLY:TRIGger:SLOPe?");
                 if (data.Equals(""))
                     return false;
 
                 if (data.StartsWith("P"))
-                    delaySetup.TriggerSlope = DsoTriggerSlopeE.PositiveRising;
+                    delaySetup.TriggerSlope = DsoTriggerSlopeE.POSitive;
                 else
-                    delaySetup.TriggerSlope = DsoTriggerSlopeE.NegativeFalling;
+                    delaySetup.TriggerSlope = DsoTriggerSlopeE.NEGative;
 
                 // In delay-by-time mode only the arm, delay and trigger settings are read.
                 // EventSource, EventSlope and EventNoOfEdges keep their defaults.
@@ -122,26 +117,26 @@ namespace TelbeRen.ValiFrame.Instruments
                     return false;
 
                 int iVal = -1;
-                lastSource = data.Substring(data.Length - 2);
+                lastSource = data.Substring(data.Length - 1);
                 iVal = Int32.Parse(lastSource);
 
                 if (iVal == 1)
-                    delaySetup.ArmSource = DsoTriggerSourceE.Channel1;
+                    delaySetup.ArmSource = DsoTriggerSourceE.CHANnel1;
                 else if (iVal == 2)
-                    delaySetup.ArmSource = DsoTriggerSourceE.Channel2;
+                    delaySetup.ArmSource = DsoTriggerSourceE.CHANnel2;
                 else if (iVal == 3)
-                    delaySetup.ArmSource = DsoTriggerSourceE.Channel3;
+                    delaySetup.ArmSource = DsoTriggerSourceE.CHANnel3;
                 else
-                    delaySetup.ArmSource = DsoTriggerSourceE.Channel4;
+                    delaySetup.ArmSource = DsoTriggerSourceE.CHANnel4;
 
                 data = QueryString(":TRIGger:ADVanced:DELay:EDLY:ARM:SLOPe?");
                 if (data.Equals(""))
                     return false;
 
                 if (data.StartsWith("P"))
-                    delaySetup.ArmSlope = DsoTriggerSlopeE.PositiveRising;
+                    delaySetup.ArmSlope = DsoTriggerSlopeE.POSitive;
                 else
-                    delaySetup.ArmSlope = DsoTriggerSlopeE.NegativeFalling;
+                    delaySetup.ArmSlope = DsoTriggerSlopeE.NEGative;
 
                 // In delay-by-event mode the edge count goes into EventNoOfEdges, and TimeDelay
                 // stays 0.0.
@@ -151,51 +146,51 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (data.Equals(""))
                     return false;
 
-                lastSource = data.Substring(data.Length - 2);
+                lastSource = data.Substring(data.Length - 1);
                 iVal = Int32.Parse(lastSource);
 
                 if (iVal == 1)
-                    delaySetup.EventSource = DsoTriggerSourceE.Channel1;
+                    delaySetup.EventSource = DsoTriggerSourceE.CHANnel1;
                 else if (iVal == 2)
-                    delaySetup.EventSource = DsoTriggerSourceE.Channel2;
+                    delaySetup.EventSource = DsoTriggerSourceE.CHANnel2;
                 else if (iVal == 3)
-                    delaySetup.EventSource = DsoTriggerSourceE.Channel3;
+                    delaySetup.EventSource = DsoTriggerSourceE.CHANnel3;
                 else
-                    delaySetup.EventSource = DsoTriggerSourceE.Channel4;
+                    delaySetup.EventSource = DsoTriggerSourceE.CHANnel4;
 
                 data = QueryString(":TRIGger:ADVanced:DELay:EDLY:EVENt:SLOPe?");
                 if (data.Equals(""))
                     return false;
 
                 if (data.StartsWith("P"))
-                    delaySetup.EventSlope = DsoTriggerSlopeE.PositiveRising;
+                    delaySetup.EventSlope = DsoTriggerSlopeE.POSitive;
                 else
-                    delaySetup.EventSlope = DsoTriggerSlopeE.NegativeFalling;
+                    delaySetup.EventSlope = DsoTriggerSlopeE.NEGative;
 
                 data = QueryString(":TRIGger:ADVanced:DELay:EDLY:TRIGger:SOURce?");
                 if (data.Equals(""))
                     return false;
 
-                lastSource = data.Substring(data.Length - 2);
+                lastSource = data.Substring(data.Length - 1);
                 iVal = Int32.Parse(lastSource);
 
                 if (iVal == 1)
-                    delaySetup.TriggerSource = DsoTriggerSourceE.Channel1;
+                    delaySetup.TriggerSource = DsoTriggerSourceE.CHANnel1;
                 else if (iVal == 2)
-                    delaySetup.TriggerSource = DsoTriggerSourceE.Channel2;
+                    delaySetup.TriggerSource = DsoTriggerSourceE.CHANnel2;
                 else if (iVal == 3)
-                    delaySetup.TriggerSource = DsoTriggerSourceE.Channel3;
+                    delaySetup.TriggerSource = DsoTriggerSourceE.CHANnel3;
                 else
-                    delaySetup.TriggerSource = DsoTriggerSourceE.Channel4;
+                    delaySetup.TriggerSource = DsoTriggerSourceE.CHANnel4;
 
                 data = QueryString(":TRIGger:ADVanced:DELay:EDLY:TRIGger:SLOPe?");
                 if (data.Equals(""))
                     return false;
 
                 if (data.StartsWith("P"))
-                    delaySetup.TriggerSlope = DsoTriggerSlopeE.PositiveRising;
+                    delaySetup.TriggerSlope = DsoTriggerSlopeE.POSitive;
                 else
-                    delaySetup.TriggerSlope = DsoTriggerSlopeE.NegativeFalling;
+                    delaySetup.TriggerSlope = DsoTriggerSlopeE.NEGative;
 
                 // Both branches return, so nothing after the if/else runs.
                 return true;
@@ -216,7 +211,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             // The instrument must be in advanced trigger mode before the TV sub-mode and its
             // settings take effect, so this step comes first.
-            this.SetTriggerMode(DsoTriggerModeE.Advanced);
+            this.SetTriggerMode(DsoTriggerModeE.ADV);
             SendCommand(":TRIGger:ADVanced:MODE TV");
 
             // Any mode other than L525 is sent as L625.
@@ -226,7 +221,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 SendCommand(":TRIGger:ADVanced:TV:MODE L625");
 
             // Any field other than One is sent as field 2.
-            if (stvSetup.Field == DsoTriggerSTVFieldE.One)
+            if (stvSetup.Field == DsoTriggerSTVFieldE.one)
                 sMode = ":TRIGger:ADVanced:TV:STV:FIELd 1";
             else
                 sMode = ":TRIGger:ADVanced:TV:STV:FIELd 2";
@@ -256,14 +251,14 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else
             {
-                stvSetup.Mode = DsoTriggerSTVModedE.L625;
+                stvSetup.Mode = DsoTriggerSTVModedE.L626;
             }
 
             // All out fields get a default before the first early return, so the struct is
             // definitely assigned on every path.
-            stvSetup.Source = DsoTriggerSourceE.Channel1;
-            stvSetup.Polarity = DsoTriggerSlopeE.PositiveRising;
-            stvSetup.Field = DsoTriggerSTVFieldE.One;
+            stvSetup.Source = DsoTriggerSourceE.CHANnel1;
+            stvSetup.Polarity = DsoTriggerSlopeE.POSitive;
+            stvSetup.Field = DsoTriggerSTVFieldE.one;
             stvSetup.LineNumber = 0;
 
 
@@ -277,11 +272,11 @@ namespace TelbeRen.ValiFrame.Instruments
             // field Two.
             if (data.StartsWith("1"))
             {
-                stvSetup.Field = DsoTriggerSTVFieldE.One;
+                stvSetup.Field = DsoTriggerSTVFieldE.one;
             }
             else
             {
-                stvSetup.Field = DsoTriggerSTVFieldE.Two;
+                stvSetup.Field = DsoTriggerSTVFieldE.two;
             }
 
             // The line number comes from QueryInt and is not checked for an empty reply.
@@ -293,19 +288,19 @@ namespace TelbeRen.ValiFrame.Instruments
             if (data.Equals(""))
                 return false;
 
-            // The last two characters are parsed as the channel number. Values other than 1 to 3
+            // The last character are parsed as the channel number. Values other than 1 to 3
             // map to Channel4.
-            lastSource = data.Substring(data.Length - 2);
+            lastSource = data.Substring(data.Length - 1);
             iVal = Int32.Parse(lastSource);
 
             if (iVal == 1)
-                stvSetup.Source = DsoTriggerSourceE.Channel1;
+                stvSetup.Source = DsoTriggerSourceE.CHANnel1;
             else if (iVal == 2)
-                stvSetup.Source = DsoTriggerSourceE.Channel2;
+                stvSetup.Source = DsoTriggerSourceE.CHANnel2;
             else if (iVal == 3)
-                stvSetup.Source = DsoTriggerSourceE.Channel3;
+                stvSetup.Source = DsoTriggerSourceE.CHANnel3;
             else
-                stvSetup.Source = DsoTriggerSourceE.Channel4;
+                stvSetup.Source = DsoTriggerSourceE.CHANnel4;
 
 
             data = QueryString(":TRIGger:ADVanced:TV:STV:SPOLarity?");
@@ -314,9 +309,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 return false;
 
             if (data.StartsWith("P"))
-                stvSetup.Polarity = DsoTriggerSlopeE.PositiveRising;
+                stvSetup.Polarity = DsoTriggerSlopeE.POSitive;
             else
-                stvSetup.Polarity = DsoTriggerSlopeE.NegativeFalling;
+                stvSetup.Polarity = DsoTriggerSlopeE.NEGative;
 
             return true;
         }
@@ -330,7 +325,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Advanced mode is set first, then TV, then UDTV. The UDTV settings in the last send
             // belong to that sub-mode.
-            SetTriggerMode(DsoTriggerModeE.Advanced);
+            SetTriggerMode(DsoTriggerModeE.ADV);
             SendCommand(":TRIGger:ADVanced:MODE TV");
             SendCommand(":TRIGger:ADVanced:TV:MODE UDTV");
             // The numbers are appended with default ToString formatting, so the current culture
@@ -351,8 +346,8 @@ namespace TelbeRen.ValiFrame.Instruments
             // later string query returns false.
             udtvSetup.MinPulseWidth = 0.0;
             udtvSetup.NumberOfEvents = 0;
-            udtvSetup.Polarity = DsoTriggerSlopeE.PositiveRising;
-            udtvSetup.Source = DsoTriggerSourceE.Channel1;
+            udtvSetup.Polarity = DsoTriggerSlopeE.POSitive;
+            udtvSetup.Source = DsoTriggerSourceE.CHANnel1;
             // This replaces the default 0 set just above. Only the polarity and source replies can
             // cause a false return.
             udtvSetup.NumberOfEvents = QueryInt("TV User Trigger Event Number", ":TRIGger:ADVanced:TV:UDTV:ENUMber?");
@@ -365,9 +360,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 return false;
 
             if (data.StartsWith("P"))
-                udtvSetup.Polarity = DsoTriggerSlopeE.PositiveRising;
+                udtvSetup.Polarity = DsoTriggerSlopeE.POSitive;
             else
-                udtvSetup.Polarity = DsoTriggerSlopeE.NegativeFalling;
+                udtvSetup.Polarity = DsoTriggerSlopeE.NEGative;
 
             data = QueryString(":TRIGger:ADVanced:TV:UDTV:SOURce?");
             if (data.Equals(""))
@@ -375,19 +370,19 @@ namespace TelbeRen.ValiFrame.Instruments
 
             int iVal;
             string sTmp;
-            // The last two characters of the source reply give the channel number. Values other
+            // The last character of the source reply give the channel number. Values other
             // than 1 to 3 map to Channel4.
-            sTmp = data.Substring(data.Length - 2);
+            sTmp = data.Substring(data.Length - 1);
             iVal = Int32.Parse(sTmp);
 
             if (iVal == 1)
-                udtvSetup.Source = DsoTriggerSourceE.Channel1;
+                udtvSetup.Source = DsoTriggerSourceE.CHANnel1;
             else if (iVal == 2)
-                udtvSetup.Source = DsoTriggerSourceE.Channel2;
+                udtvSetup.Source = DsoTriggerSourceE.CHANnel2;
             else if (iVal == 3)
-                udtvSetup.Source = DsoTriggerSourceE.Channel3;
+                udtvSetup.Source = DsoTriggerSourceE.CHANnel3;
             else
-                udtvSetup.Source = DsoTriggerSourceE.Channel4;
+                udtvSetup.Source = DsoTriggerSourceE.CHANnel4;
 
 
             return true;
@@ -403,7 +398,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // The steps are set advanced mode, then violation mode, then pulse-width sub-mode,
             // then the settings, so the settings apply to the pulse-width violation trigger.
-            SetTriggerMode(DsoTriggerModeE.Advanced);
+            SetTriggerMode(DsoTriggerModeE.ADV);
             SendCommand(":TRIGger:ADVanced:MODE VIOLation");
             SendCommand(":TRIGger:ADVanced:VIOLation:MODE PWIDth");
             // Width uses default double.ToString. A small value such as 1.5e-9 is sent in exponent
@@ -422,9 +417,9 @@ namespace TelbeRen.ValiFrame.Instruments
             // The defaults go in before the first query, so every early return still hands back a
             // fully assigned struct.
             pwSetup.Width = 1.5e-9;
-            pwSetup.Source = DsoTriggerSourceE.Channel1;
-            pwSetup.Polarity = DsoTriggerSlopeE.PositiveRising;
-            pwSetup.Direction = DsoTriggerPWViolationDirE.Less;
+            pwSetup.Source = DsoTriggerSourceE.CHANnel1;
+            pwSetup.Polarity = DsoTriggerSlopeE.POSitive;
+            pwSetup.Direction = DsoTriggerPWViolationDirE.LTHan;
 
             string data = QueryString(":TRIGger:ADVanced:VIOLation:PWIDth:DIRection?");
             if (data.Equals(""))
@@ -433,9 +428,9 @@ namespace TelbeRen.ValiFrame.Instruments
             // Only a reply starting with "G" means Greater. Every other non-empty reply is read as
             // Less.
             if (data.StartsWith("G"))
-                pwSetup.Direction = DsoTriggerPWViolationDirE.Greater;
+                pwSetup.Direction = DsoTriggerPWViolationDirE.GTHan;
             else
-                pwSetup.Direction = DsoTriggerPWViolationDirE.Less;
+                pwSetup.Direction = DsoTriggerPWViolationDirE.LTHan;
 
 
             data = QueryString(":TRIGger:ADVanced:VIOLation:PWIDth:POLarity?");
@@ -443,28 +438,28 @@ namespace TelbeRen.ValiFrame.Instruments
                 return false;
 
             if (data.StartsWith("P"))
-                pwSetup.Polarity = DsoTriggerSlopeE.PositiveRising;
+                pwSetup.Polarity = DsoTriggerSlopeE.POSitive;
             else
-                pwSetup.Polarity = DsoTriggerSlopeE.NegativeFalling;
+                pwSetup.Polarity = DsoTriggerSlopeE.NEGative;
 
             data = QueryString(":TRIGger:ADVanced:VIOLation:PWIDth:SOURce?");
             if (data.Equals(""))
                 return false;
 
             int iVal = -1;
-            string sTmp = data.Substring(data.Length - 2);
-            // The last two characters are parsed as the channel number. Values other than 1 to 3
+            string sTmp = data.Substring(data.Length - 1);
+            // The last character are parsed as the channel number. Values other than 1 to 3
             // map to Channel4.
             iVal = Int32.Parse(sTmp);
 
             if (iVal == 1)
-                pwSetup.Source = DsoTriggerSourceE.Channel1;
+                pwSetup.Source = DsoTriggerSourceE.CHANnel1;
             else if (iVal == 2)
-                pwSetup.Source = DsoTriggerSourceE.Channel2;
+                pwSetup.Source = DsoTriggerSourceE.CHANnel2;
             else if (iVal == 3)
-                pwSetup.Source = DsoTriggerSourceE.Channel3;
+                pwSetup.Source = DsoTriggerSourceE.CHANnel3;
             else
-                pwSetup.Source = DsoTriggerSourceE.Channel4;
+                pwSetup.Source = DsoTriggerSourceE.CHANnel4;
 
             // Width is read last and without an empty check, so a false return leaves Width at the
             // 1.5e-9 default.
@@ -483,24 +478,24 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // The violation sub-mode is chosen first, then the setup, hold or both mode, and only
             // then the matching branch's settings.
-            SetTriggerMode(DsoTriggerModeE.Advanced);
+            SetTriggerMode(DsoTriggerModeE.ADV);
             SendCommand(":TRIGger:ADVanced:MODE VIOLation");
             SendCommand(":TRIGger:ADVanced:VIOLation:MODE SETup");
             // The enum name is sent as the mode argument as it stands.
             SendCommand(":TRIGger:ADVanced:VIOLation:SETup:MODE " + setupModeSetup.Mode.ToString());
             // Each mode writes only its own branch's settings. A Mode value outside the three
             // handled here sends the mode command and nothing more.
-            if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.Setup)
+            if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.SETup)
             {
                 // Level and threshold commands send "CHANnel<n>,<value>". The channel numbers come
                 // from the Channel... fields, not from ClockSource or DataSource.
                 SendCommand(":TRIGger:ADVanced:VIOLation:SETup:SETup:CSOurce " + setupModeSetup.ClockSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:CSOurce:EDGE " + setupModeSetup.ClockEdge.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:CSOurce:LEVel CHANnel" + setupModeSetup.ChannelClockSourceLevel + "," + setupModeSetup.ClockSourceLevel + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:DSOurce " + setupModeSetup.DataSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:DSOurce:HTHReshold CHANnel" + setupModeSetup.ChannelHighThreshold + "," + setupModeSetup.HighThreshold + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:DSOurce:LTHReshold CHANnel" + setupModeSetup.ChannelLowThreshold + "," + setupModeSetup.LowThreshold + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:TIME " + setupModeSetup.SetupTime);
             }
-            else if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.Hold)
+            else if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.HOLD)
             {
                 SendCommand(":TRIGger:ADVanced:VIOLation:SETup:HOLD:CSOurce " + setupModeSetup.ClockSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:CSOurce:EDGE " + setupModeSetup.ClockEdge.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:CSOurce:LEVel CHANnel" + setupModeSetup.ChannelClockSourceLevel + "," + setupModeSetup.ClockSourceLevel + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:DSOurce " + setupModeSetup.DataSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:DSOurce:HTHReshold CHANnel" + setupModeSetup.ChannelHighThreshold + "," + setupModeSetup.HighThreshold + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:DSOurce:LTHReshold CHANnel" + setupModeSetup.ChannelLowThreshold + "," + setupModeSetup.LowThreshold + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:TIME " + setupModeSetup.HoldTime);
             }
-            else if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.SetupHold)
+            else if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.SHOLd)
             {
                 // The setup-and-hold branch sends both HoldTime and SetupTime. The setup branch
                 // sends only SetupTime, and the hold branch sends only HoldTime.
@@ -525,10 +520,10 @@ namespace TelbeRen.ValiFrame.Instruments
             setupModeSetup.ChannelLowThreshold = channelLowThreshold;
             // All other fields get defaults before any query, so every return path hands back a
             // fully assigned struct.
-            setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.Rising;
-            setupModeSetup.ClockSource = DsoTriggerSourceE.Channel2;
+            setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.RISing;
+            setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel2;
             setupModeSetup.ClockSourceLevel = 0.0;
-            setupModeSetup.DataSource = DsoTriggerSourceE.Channel1;
+            setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel1;
             setupModeSetup.HighThreshold = 0.0;
             setupModeSetup.HoldTime = 1.5e-9;
             setupModeSetup.LowThreshold = -0.2;
@@ -542,30 +537,30 @@ namespace TelbeRen.ValiFrame.Instruments
             // "H" is tested before "SH", and a reply starting with "S" but not "SH" falls through
             // to Setup. An empty reply also becomes Setup.
             if (data.StartsWith("H"))
-                setupModeSetup.Mode = DsoTriggerSetupViolationModeE.Hold;
+                setupModeSetup.Mode = DsoTriggerSetupViolationModeE.HOLD;
             else if (data.StartsWith("SH"))
-                setupModeSetup.Mode = DsoTriggerSetupViolationModeE.SetupHold;
+                setupModeSetup.Mode = DsoTriggerSetupViolationModeE.SHOLd;
             else
-                setupModeSetup.Mode = DsoTriggerSetupViolationModeE.Setup;
+                setupModeSetup.Mode = DsoTriggerSetupViolationModeE.SETup;
 
-            if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.Hold)
+            if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.HOLD)
             {
                 data = QueryString(":TRIGger:ADVanced:VIOLation:SETup:HOLD:CSOurce?");
                 if (data.Equals(""))
                     return false;
 
-                // The last two characters of the reply are parsed as the channel number. Values
+                // The last character of the reply are parsed as the channel number. Values
                 // other than 1 to 3 map to Channel4.
-                iVal = Int32.Parse(data.Substring(data.Length - 2));
+                iVal = Int32.Parse(data.Substring(data.Length - 1));
 
                 if (iVal == 1)
-                    setupModeSetup.ClockSource = DsoTriggerSourceE.Channel1;
+                    setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel1;
                 else if (iVal == 2)
-                    setupModeSetup.ClockSource = DsoTriggerSourceE.Channel2;
+                    setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel2;
                 else if (iVal == 3)
-                    setupModeSetup.ClockSource = DsoTriggerSourceE.Channel3;
+                    setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel3;
                 else
-                    setupModeSetup.ClockSource = DsoTriggerSourceE.Channel4;
+                    setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel4;
 
 
                 data = QueryString(":TRIGger:ADVanced:VIOLation:SETup:HOLD:CSOurce:EDGE?");
@@ -573,9 +568,9 @@ namespace TelbeRen.ValiFrame.Instruments
                     return false;
 
                 if (data.StartsWith("R"))
-                    setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.Rising;
+                    setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.RISing;
                 else
-                    setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.Falling;
+                    setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.FALLing;
 
 
                 // The level query names the caller's clock channel, so the value returned is for
@@ -587,16 +582,16 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (data.Equals(""))
                     return false;
 
-                iVal = Int32.Parse(data.Substring(data.Length - 2));
+                iVal = Int32.Parse(data.Substring(data.Length - 1));
 
                 if (iVal == 1)
-                    setupModeSetup.DataSource = DsoTriggerSourceE.Channel1;
+                    setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel1;
                 else if (iVal == 2)
-                    setupModeSetup.DataSource = DsoTriggerSourceE.Channel2;
+                    setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel2;
                 else if (iVal == 3)
-                    setupModeSetup.DataSource = DsoTriggerSourceE.Channel3;
+                    setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel3;
                 else
-                    setupModeSetup.DataSource = DsoTriggerSourceE.Channel4;
+                    setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel4;
 
 
                 // Each threshold query is sent with the caller's channel number for that
@@ -608,23 +603,23 @@ namespace TelbeRen.ValiFrame.Instruments
                 // In hold mode SetupTime keeps its 1.5e-9 default.
                 return true;
             }
-            else if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.Setup)
+            else if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.SETup)
             {
                 data = QueryString(":TRIGger:ADVanced:VIOLation:SETup:SETup:CSOurce?");
 
                 if (data.Equals(""))
                     return false;
 
-                iVal = Int32.Parse(data.Substring(data.Length - 2));
+                iVal = Int32.Parse(data.Substring(data.Length - 1));
 
                 if (iVal == 1)
-                    setupModeSetup.ClockSource = DsoTriggerSourceE.Channel1;
+                    setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel1;
                 else if (iVal == 2)
-                    setupModeSetup.ClockSource = DsoTriggerSourceE.Channel2;
+                    setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel2;
                 else if (iVal == 3)
-                    setupModeSetup.ClockSource = DsoTriggerSourceE.Channel3;
+                    setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel3;
                 else
-                    setupModeSetup.ClockSource = DsoTriggerSourceE.Channel4;
+                    setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel4;
 
 
 
@@ -634,9 +629,9 @@ namespace TelbeRen.ValiFrame.Instruments
                     return false;
 
                 if (data.StartsWith("R"))
-                    setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.Rising;
+                    setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.RISing;
                 else
-                    setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.Falling;
+                    setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.FALLing;
 
                 setupModeSetup.ClockSourceLevel = QueryDouble("Trigger violation Setup Clock Source level", ":TRIGger:ADVanced:VIOLation:SETup:SETup:CSOurce:LEVel? CHANnel" + setupModeSetup.ChannelClockSourceLevel);
 
@@ -644,16 +639,16 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (data.Equals(""))
                     return false;
 
-                iVal = Int32.Parse(data.Substring(data.Length - 2));
+                iVal = Int32.Parse(data.Substring(data.Length - 1));
 
                 if (iVal == 1)
-                    setupModeSetup.DataSource = DsoTriggerSourceE.Channel1;
+                    setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel1;
                 else if (iVal == 2)
-                    setupModeSetup.DataSource = DsoTriggerSourceE.Channel2;
+                    setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel2;
                 else if (iVal == 3)
-                    setupModeSetup.DataSource = DsoTriggerSourceE.Channel3;
+                    setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel3;
                 else
-                    setupModeSetup.DataSource = DsoTriggerSourceE.Channel4;
+                    setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel4;
 
                 setupModeSetup.HighThreshold = QueryDouble("Trigger Violation Setup data source high threshold", ":TRIGger:ADVanced:VIOLation:SETup:SETup:DSOurce:HTHReshold? CHANnel" + setupModeSetup.ChannelHighThreshold);
                 setupModeSetup.LowThreshold = QueryDouble("Trigger Violation Setup data source low threshold", ":TRIGger:ADVanced:VIOLation:SETup:SETup:DSOurce:LTHReshold? CHANnel" + setupModeSetup.ChannelLowThreshold);
@@ -662,32 +657,32 @@ namespace TelbeRen.ValiFrame.Instruments
                 // In setup mode HoldTime keeps its 1.5e-9 default.
                 return true;
             }
-            else if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.SetupHold)
+            else if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.SHOLd)
             {
                 data = QueryString(":TRIGger:ADVanced:VIOLation:SETup:SHOLd:CSOurce?");
 
                 if (data.Equals(""))
                     return false;
 
-                iVal = Int32.Parse(data.Substring(data.Length - 2));
+                iVal = Int32.Parse(data.Substring(data.Length - 1));
 
                 if (iVal == 1)
-                    setupModeSetup.ClockSource = DsoTriggerSourceE.Channel1;
+                    setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel1;
                 else if (iVal == 2)
-                    setupModeSetup.ClockSource = DsoTriggerSourceE.Channel2;
+                    setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel2;
                 else if (iVal == 3)
-                    setupModeSetup.ClockSource = DsoTriggerSourceE.Channel3;
+                    setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel3;
                 else
-                    setupModeSetup.ClockSource = DsoTriggerSourceE.Channel4;
+                    setupModeSetup.ClockSource = DsoTriggerSourceE.CHANnel4;
 
                 data = QueryString(":TRIGger:ADVanced:VIOLation:SETup:SHOLd:CSOurce:EDGE?");
                 if (data.Equals(""))
                     return false;
 
                 if (data.StartsWith("R"))
-                    setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.Rising;
+                    setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.RISing;
                 else
-                    setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.Falling;
+                    setupModeSetup.ClockEdge = DsoTriggerViolationEdgeE.FALLing;
 
 
                 setupModeSetup.ClockSourceLevel = QueryDouble("Trigger violation Setup Clock Source level", ":TRIGger:ADVanced:VIOLation:SETup:SHOLd:CSOurce:LEVel? CHANnel" + setupModeSetup.ChannelClockSourceLevel);
@@ -696,16 +691,16 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (data.Equals(""))
                     return false;
 
-                iVal = Int32.Parse(data.Substring(data.Length - 2));
+                iVal = Int32.Parse(data.Substring(data.Length - 1));
 
                 if (iVal == 1)
-                    setupModeSetup.DataSource = DsoTriggerSourceE.Channel1;
+                    setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel1;
                 else if (iVal == 2)
-                    setupModeSetup.DataSource = DsoTriggerSourceE.Channel2;
+                    setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel2;
                 else if (iVal == 3)
-                    setupModeSetup.DataSource = DsoTriggerSourceE.Channel3;
+                    setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel3;
                 else
-                    setupModeSetup.DataSource = DsoTriggerSourceE.Channel4;
+                    setupModeSetup.DataSource = DsoTriggerSourceE.CHANnel4;
 
 
                 setupModeSetup.HighThreshold = QueryDouble("Trigger Violation Setup data source high threshold", ":TRIGger:ADVanced:VIOLation:SETup:SHOLd:DSOurce:HTHReshold? CHANnel" + setupModeSetup.ChannelHighThreshold);

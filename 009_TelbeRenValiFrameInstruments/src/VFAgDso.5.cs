@@ -1,9 +1,7 @@
 using System;
-using TelbeRen.PlugIn.Base;
 using System.Linq;
 using System.Threading;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.PlugIn;
 
 
 
@@ -20,7 +18,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public void SetTriggerAdvancedViolationTransitionMode(VFTriggerAdvancedViolationTransitionSetup transitionSetup)//overridden from VFInstrument
         {
-            SetTriggerMode(DsoTriggerModeE.VIOLATION);
+            SetTriggerMode(DsoTriggerModeE.ADV);
             SendCommand(":TRIGger:ADVanced:MODE VIOLation");
             SendCommand(":TRIGger:ADVanced:VIOLation:MODE TRANsition");
             // The time threshold is sent as either less-than or greater-than, never both,
@@ -46,7 +44,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public void SetTriggerSequenceABMode(VFTriggerSetup triggerA, VFTriggerSetup triggerB)//overridden from VFInstrument
         {
-            SetTriggerMode(DsoTriggerModeE.SEQUENCE_AB);
+            SetTriggerMode(DsoTriggerModeE.SEQ);
             if (triggerA.GetType().ToString().EndsWith("VFTriggerEdgeSetupClass"))
                 SetTriggerSequenceTermEdge(triggerA);
             else if (triggerA.GetType().ToString().EndsWith("VFTriggerGlitchSetupClass"))
@@ -88,10 +86,10 @@ namespace TelbeRen.ValiFrame.Instruments
             transitionSetup.LessThan = lessThan;
             transitionSetup.ChannelLowThreshold = channelLowThreshold;
             transitionSetup.ChannelHighThreshold = channelHighThreshold;
-            transitionSetup.Source = DsoTriggerSourceE.CHANNEL1;
+            transitionSetup.Source = DsoTriggerSourceE.CHANnel1;
             transitionSetup.HighThreshold = 0;
             transitionSetup.LowThreshold = (-0.2);
-            transitionSetup.Type = DsoTriggerTransitionviolationTypeE.RISING;
+            transitionSetup.Type = DsoTriggerTransitionviolationTypeE.RISetime;
             transitionSetup.Time = 1.5e-9;
             if (transitionSetup.LessThan == true)
                 transitionSetup.Time = QueryDouble("Trigger Transition Violation time", ":TRIGger:ADVanced:VIOLation:TRANsition:LTHAN?");
@@ -100,22 +98,22 @@ namespace TelbeRen.ValiFrame.Instruments
             string reply = QueryString(":TRIGger:ADVanced:VIOLation:TRANsition:SOURce?");
             // An empty reply returns false. The fields set above stay in the out value.
             if (reply.Equals("")) return false;
-            // The channel number is taken from the last two characters, so the reply must end in a
+            // The channel number is taken from the last character, so the reply must end in a
             // number that int.Parse accepts; anything other than 1 to 3 maps to CHANNEL4.
-            int source = int.Parse(reply.Substring(reply.Length - 2));
-            if (source == 1) transitionSetup.Source = DsoTriggerSourceE.CHANNEL1;
-            else if (source == 2) transitionSetup.Source = DsoTriggerSourceE.CHANNEL2;
-            else if (source == 3) transitionSetup.Source = DsoTriggerSourceE.CHANNEL3;
-            else transitionSetup.Source = DsoTriggerSourceE.CHANNEL4;
+            int source = int.Parse(reply.Substring(reply.Length - 1));
+            if (source == 1) transitionSetup.Source = DsoTriggerSourceE.CHANnel1;
+            else if (source == 2) transitionSetup.Source = DsoTriggerSourceE.CHANnel2;
+            else if (source == 3) transitionSetup.Source = DsoTriggerSourceE.CHANnel3;
+            else transitionSetup.Source = DsoTriggerSourceE.CHANnel4;
             transitionSetup.HighThreshold = QueryDouble("Trigger Violation Transition high threshold", ":TRIGger:ADVanced:VIOLation:TRANsition:SOURce:HTHReshold? CHANnel" + transitionSetup.ChannelHighThreshold);
             transitionSetup.LowThreshold = QueryDouble("Trigger Violation Transition low threshold", ":TRIGger:ADVanced:VIOLation:TRANsition:SOURce:LTHReshold? CHANnel" + transitionSetup.ChannelLowThreshold);
             reply = QueryString(":TRIGger:ADVanced:VIOLation:TRANsition:TYPE?");
             if (reply.Equals("")) return false;
             // Any reply not starting with R is treated as falling.
             if (reply.StartsWith("R"))
-                transitionSetup.Type = DsoTriggerTransitionviolationTypeE.RISING;
+                transitionSetup.Type = DsoTriggerTransitionviolationTypeE.RISetime;
             else
-                transitionSetup.Type = DsoTriggerTransitionviolationTypeE.FALLING;
+                transitionSetup.Type = DsoTriggerTransitionviolationTypeE.FALLtime;
             return true;
         }
         #endregion
@@ -164,15 +162,15 @@ namespace TelbeRen.ValiFrame.Instruments
                 string result = QueryString(":MARKer:MODE?");
                 // The reply is matched by its prefix. MA is needed to tell MEASUREMENTS apart from
                 // MANUAL, and anything unmatched becomes MANUAL.
-                if (result.StartsWith("O")) mode = MarkerModeE.OFF_DISABLE;
-                else if (result.StartsWith("MA")) mode = MarkerModeE.MEASUREMENTS;
+                if (result.StartsWith("O")) mode = MarkerModeE.OFF;
+                else if (result.StartsWith("MA")) mode = MarkerModeE.MEASUREMENT;
                 else if (result.StartsWith("W")) mode = MarkerModeE.WAVEFORM;
                 else mode = MarkerModeE.MANUAL;
                 return true;
             }
             else
             {
-                mode = MarkerModeE.OFF_DISABLE;
+                mode = MarkerModeE.OFF;
                 return false;
             }
         }
@@ -186,10 +184,10 @@ namespace TelbeRen.ValiFrame.Instruments
             if (Offline == false)
             {
                 string result = QueryString(":MARKer:X1Y1source?");
-                // The number is parsed from the last two characters before the prefix is checked.
+                // The number is parsed from the last character before the prefix is checked.
                 // Any source that is not CHAN or FUNC is taken to be memory, and numbers other
                 // than 1 to 3 map to the fourth.
-                int number = int.Parse(result.Substring(result.Length - 2));
+                int number = int.Parse(result.Substring(result.Length - 1));
                 //result starts with term
                 if (result.StartsWith("CHAN"))
                 {
@@ -207,10 +205,10 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 else
                 {
-                    if (number == 1) source = MarkerSourceE.MEMORY1;
-                    else if (number == 2) source = MarkerSourceE.MEMORY2;
-                    else if (number == 3) source = MarkerSourceE.MEMORY3;
-                    else source = MarkerSourceE.MEMORY4;
+                    if (number == 1) source = MarkerSourceE.WMEMORY1;
+                    else if (number == 2) source = MarkerSourceE.WMEMORY2;
+                    else if (number == 3) source = MarkerSourceE.WMEMORY3;
+                    else source = MarkerSourceE.WMEMORY4;
                 }
                 return true;
             }
@@ -231,9 +229,9 @@ namespace TelbeRen.ValiFrame.Instruments
             if (Offline == false)
             {
                 string result = QueryString(":MARKer:X2Y2source?");
-                // This uses the same parsing as the A source: the last two characters give the
+                // This uses the same parsing as the A source: the last character give the
                 // number, and non-CHAN, non-FUNC replies are taken to be memory.
-                int number = int.Parse(result.Substring(result.Length - 2));
+                int number = int.Parse(result.Substring(result.Length - 1));
                 //result starts with term
                 if (result.StartsWith("CHAN"))
                 {
@@ -251,10 +249,10 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 else
                 {
-                    if (number == 1) source = MarkerSourceE.MEMORY1;
-                    else if (number == 2) source = MarkerSourceE.MEMORY2;
-                    else if (number == 3) source = MarkerSourceE.MEMORY3;
-                    else source = MarkerSourceE.MEMORY4;
+                    if (number == 1) source = MarkerSourceE.WMEMORY1;
+                    else if (number == 2) source = MarkerSourceE.WMEMORY2;
+                    else if (number == 3) source = MarkerSourceE.WMEMORY3;
+                    else source = MarkerSourceE.WMEMORY4;
                 }
                 return true;
             }
@@ -464,7 +462,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     extra = " ," + channel;
                 }
-                else Log(VFLogSeverityTypeE.LOG_WARNING, "Can't enable Eye Folding for selected channels in this Infiniium version");
+                else Log(VFLogSeverityTypeE.Warning, "Can't enable Eye Folding for selected channels in this Infiniium version");
 
             }
             if (enable == true)
@@ -701,20 +699,20 @@ namespace TelbeRen.ValiFrame.Instruments
             ScopeSourceE source = default(ScopeSourceE);
             string result = QueryString(":MTES:TRIG:SOUR?");
             // Numbers outside 1 to 4 leave the default enum value.
-            int number = int.Parse(result.Substring(result.Length - 2));
+            int number = int.Parse(result.Substring(result.Length - 1));
             switch (number)
             {
                 case 1:
-                    source = ScopeSourceE.CHANNEL1;
+                    source = ScopeSourceE.CHANnel1;
                     break;
                 case 2:
-                    source = ScopeSourceE.CHANNEL2;
+                    source = ScopeSourceE.CHANnel2;
                     break;
                 case 3:
-                    source = ScopeSourceE.CHANNEL3;
+                    source = ScopeSourceE.CHANnel3;
                     break;
                 case 4:
-                    source = ScopeSourceE.CHANNEL4;
+                    source = ScopeSourceE.CHANnel4;
                     break;
             }
             return source;
@@ -725,13 +723,13 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetMaskTriggerSource(ScopeSourceE source)
         {
             if (Offline == true) return;
-            if (source == ScopeSourceE.CHANNEL1)
+            if (source == ScopeSourceE.CHANnel1)
                 SendCommand(":MTES:TRIG:SOUR CHAN1");
-            else if (source == ScopeSourceE.CHANNEL2)
+            else if (source == ScopeSourceE.CHANnel2)
                 SendCommand(":MTES:TRIG:SOUR CHAN2");
-            else if (source == ScopeSourceE.CHANNEL3)
+            else if (source == ScopeSourceE.CHANnel3)
                 SendCommand(":MTES:TRIG:SOUR CHAN3");
-            else if (source == ScopeSourceE.CHANNEL4)
+            else if (source == ScopeSourceE.CHANnel4)
                 SendCommand(":MTES:TRIG:SOUR CHAN4");
         }
         /// <summary>
@@ -883,7 +881,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 string result = QueryString(":MTESt:AMASk:SOURce?");
                 if (result.StartsWith("CHAN")) source = MaskSourceE.CHANNEL;
                 else source = MaskSourceE.FUNCTION;
-                number = int.Parse(result.Substring(result.Length - 2));
+                number = int.Parse(result.Substring(result.Length - 1));
                 return true;
             }
             else

@@ -43,8 +43,8 @@ namespace TelbeRen.ValiFrame.Instruments
 		public string GetDigitizedPattern(VFScopeDigitizeSetup setup)
 		{
 			SetTriggerSweep(setup.TriggerSweep);
-			SetTriggerMode(DsoTriggerModeE.Edge);
-			SetTriggerEdgeMode(new VFTriggerEdgeSetup { Source = setup.TriggerSource, Slope = DsoTriggerSlopeE.Positive });
+			SetTriggerMode(DsoTriggerModeE.EDGE);
+			SetTriggerEdgeMode(new VFTriggerEdgeSetup { Source = (DsoTriggerSourceE)setup.TriggerSource, Slope = DsoTriggerSlopeE.POSitive });
 			SetTriggerLevel(setup.TriggerSource, setup.TriggerLevel);
 			SetSampling(setup.NrOfSamples, setup.SampleRate);
 			SetTimeBasePosition(setup.TriggerOffset);
@@ -56,14 +56,14 @@ namespace TelbeRen.ValiFrame.Instruments
 			SetInterpolate(false);
 
 			// Deactivate all scope waveforms
-			DisplaySource(ScopeSourceE.CHANNEL1, false);
-			DisplaySource(ScopeSourceE.CHANNEL2, false);
-			DisplaySource(ScopeSourceE.CHANNEL3, false);
-			DisplaySource(ScopeSourceE.CHANNEL4, false);
-			DisplaySource(ScopeSourceE.FUNCTION1, false);
-			DisplaySource(ScopeSourceE.FUNCTION2, false);
-			DisplaySource(ScopeSourceE.FUNCTION3, false);
-			DisplaySource(ScopeSourceE.FUNCTION4, false);
+			DisplaySource(ScopeSourceE.CHANnel1, false);
+			DisplaySource(ScopeSourceE.CHANnel2, false);
+			DisplaySource(ScopeSourceE.CHANnel3, false);
+			DisplaySource(ScopeSourceE.CHANnel4, false);
+			DisplaySource(ScopeSourceE.FUNCtion1, false);
+			DisplaySource(ScopeSourceE.FUNCtion2, false);
+			DisplaySource(ScopeSourceE.FUNCtion3, false);
+			DisplaySource(ScopeSourceE.FUNCtion4, false);
 
 			DisplaySource(setup.Source, true);
 
@@ -184,9 +184,9 @@ namespace TelbeRen.ValiFrame.Instruments
 		public bool SearchPattern(VFScopePatternSearchSetup setup, out double startPosition)
 		{
 			// Set up the scope trigger
-			SetTriggerSweep(DsoTriggerSweepE.Auto);
-			SetTriggerMode(DsoTriggerModeE.Edge);
-			SetTriggerEdgeMode(new VFTriggerEdgeSetup { Source = setup.TriggerSource, Slope = DsoTriggerSlopeE.Positive });
+			SetTriggerSweep(DsoTriggerSweepE.AUTO);
+			SetTriggerMode(DsoTriggerModeE.EDGE);
+			SetTriggerEdgeMode(new VFTriggerEdgeSetup { Source = (DsoTriggerSourceE)setup.TriggerSource, Slope = DsoTriggerSlopeE.POSitive });
 			SetTriggerLevel(setup.TriggerSource, setup.TriggerLevel);
 			SetSampling(setup.NrOfSamples, setup.SampleRate);
 			SetTimeBasePosition(setup.TriggerOffset);
@@ -195,14 +195,14 @@ namespace TelbeRen.ValiFrame.Instruments
 			SetInterpolate(false);
 
 			// Deactivate all scope waveforms
-			DisplaySource(ScopeSourceE.CHANNEL1, false);
-			DisplaySource(ScopeSourceE.CHANNEL2, false);
-			DisplaySource(ScopeSourceE.CHANNEL3, false);
-			DisplaySource(ScopeSourceE.CHANNEL4, false);
-			DisplaySource(ScopeSourceE.FUNCTION1, false);
-			DisplaySource(ScopeSourceE.FUNCTION2, false);
-			DisplaySource(ScopeSourceE.FUNCTION3, false);
-			DisplaySource(ScopeSourceE.FUNCTION4, false);
+			DisplaySource(ScopeSourceE.CHANnel1, false);
+			DisplaySource(ScopeSourceE.CHANnel2, false);
+			DisplaySource(ScopeSourceE.CHANnel3, false);
+			DisplaySource(ScopeSourceE.CHANnel4, false);
+			DisplaySource(ScopeSourceE.FUNCtion1, false);
+			DisplaySource(ScopeSourceE.FUNCtion2, false);
+			DisplaySource(ScopeSourceE.FUNCtion3, false);
+			DisplaySource(ScopeSourceE.FUNCtion4, false);
 
 			DisplaySource(setup.Source, true);
 
@@ -661,47 +661,47 @@ namespace TelbeRen.ValiFrame.Instruments
 				{
 					if (chanNo == 1)
 					{
-						formSource = ScopeSourceE.CHANNEL1;
+						formSource = ScopeSourceE.CHANnel1;
 					}
 					else if (chanNo == 2)
 					{
-						formSource = ScopeSourceE.CHANNEL2;
+						formSource = ScopeSourceE.CHANnel2;
 					}
 					else if (chanNo == 3)
 					{
-						formSource = ScopeSourceE.CHANNEL3;
+						formSource = ScopeSourceE.CHANnel3;
 					}
 					else
 					{
-						formSource = ScopeSourceE.CHANNEL4;
+						formSource = ScopeSourceE.CHANnel4;
 					}
 				}
 				else if (response.StartsWith("FUNC"))
 				{
 					if (chanNo == 1)
 					{
-						formSource = ScopeSourceE.FUNCTION1;
+						formSource = ScopeSourceE.FUNCtion1;
 					}
 					else if (chanNo == 2)
 					{
-						formSource = ScopeSourceE.FUNCTION2;
+						formSource = ScopeSourceE.FUNCtion2;
 					}
 					else if (chanNo == 3)
 					{
-						formSource = ScopeSourceE.FUNCTION3;
+						formSource = ScopeSourceE.FUNCtion3;
 					}
 					else
 					{
-						formSource = ScopeSourceE.FUNCTION4;
+						formSource = ScopeSourceE.FUNCtion4;
 					}
 				}
 				else
 				{
-					formSource = ScopeSourceE.CHANNEL1;
+					formSource = ScopeSourceE.CHANnel1;
 				}
 				return true;
 			}
-			formSource = ScopeSourceE.CHANNEL1;
+			formSource = ScopeSourceE.CHANnel1;
 			return false;
 		}
 
@@ -853,15 +853,15 @@ namespace TelbeRen.ValiFrame.Instruments
 			{
 				// Set channel to single-ended first, will later be set back
 				GetChannel((int)source).SetDifferential(false);
-				if (source == ScopeSourceE.CHANNEL1 || source == ScopeSourceE.CHANNEL3)
+				if (source == ScopeSourceE.CHANnel1 || source == ScopeSourceE.CHANnel3)
 				{   // Either S0+ or S0-
-					AutoScale(ScopeSourceE.CHANNEL1, expectedSwing, expectedOffset, desiredHeight, false);
-					AutoScale(ScopeSourceE.CHANNEL3, expectedSwing, expectedOffset, desiredHeight, false);
+					AutoScale(ScopeSourceE.CHANnel1, expectedSwing, expectedOffset, desiredHeight, false);
+					AutoScale(ScopeSourceE.CHANnel3, expectedSwing, expectedOffset, desiredHeight, false);
 				}
 				else
 				{
-					AutoScale(ScopeSourceE.CHANNEL2, expectedSwing, expectedOffset, desiredHeight, false);
-					AutoScale(ScopeSourceE.CHANNEL4, expectedSwing, expectedOffset, desiredHeight, false);
+					AutoScale(ScopeSourceE.CHANnel2, expectedSwing, expectedOffset, desiredHeight, false);
+					AutoScale(ScopeSourceE.CHANnel4, expectedSwing, expectedOffset, desiredHeight, false);
 				}
 				// Set back to diff
 				GetChannel((int)source).SetDifferential(true);
@@ -887,15 +887,15 @@ namespace TelbeRen.ValiFrame.Instruments
 				savedDisplayStates[8] = GetEqualCtleDisplay();
 
 				// Show only the source to adjust
-				GetChannel(1).SetDisplay(source == ScopeSourceE.CHANNEL1);
-				GetChannel(2).SetDisplay(source == ScopeSourceE.CHANNEL2);
-				GetChannel(3).SetDisplay(source == ScopeSourceE.CHANNEL3);
-				GetChannel(4).SetDisplay(source == ScopeSourceE.CHANNEL4);
+				GetChannel(1).SetDisplay(source == ScopeSourceE.CHANnel1);
+				GetChannel(2).SetDisplay(source == ScopeSourceE.CHANnel2);
+				GetChannel(3).SetDisplay(source == ScopeSourceE.CHANnel3);
+				GetChannel(4).SetDisplay(source == ScopeSourceE.CHANnel4);
 
-				GetFunction(1).SetDisplay(source == ScopeSourceE.FUNCTION1);
-				GetFunction(2).SetDisplay(source == ScopeSourceE.FUNCTION2);
-				GetFunction(3).SetDisplay(source == ScopeSourceE.FUNCTION3);
-				GetFunction(4).SetDisplay(source == ScopeSourceE.FUNCTION4);
+				GetFunction(1).SetDisplay(source == ScopeSourceE.FUNCtion1);
+				GetFunction(2).SetDisplay(source == ScopeSourceE.FUNCtion2);
+				GetFunction(3).SetDisplay(source == ScopeSourceE.FUNCtion3);
+				GetFunction(4).SetDisplay(source == ScopeSourceE.FUNCtion4);
 
 				if (teqEnabled == true)
 				{ 
@@ -905,7 +905,7 @@ namespace TelbeRen.ValiFrame.Instruments
 				// Handle the different maximum scale for the Infiniium InfiniiMax probes
 				double maxScale = 1.0;
 				// Channels with an Im52 probe amplifier allow up to 1.5 V/div instead of 1.0.
-				if ((source >= ScopeSourceE.CHANNEL1) && (source <= ScopeSourceE.CHANNEL4) &&
+				if ((source >= ScopeSourceE.CHANnel1) && (source <= ScopeSourceE.CHANnel4) &&
 					(GetChannel((int)source).GetProbeAmplifierType() == VFDsoProbeAmplifierE.Im52))
 					maxScale = 1.5;
 
@@ -1002,7 +1002,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			}
 			catch (Exception e)
 			{
-				Log(Log2.VFLogSeverityTypeE.ERROR, e.Message, e);
+				Log(Log2.VFLogSeverityTypeE.Critical, e.Message, e);
 				throw new Instruments.VFInstrumentException("Autoscaling failed; probably the signal connection is wrong or the signal amplitude is too low",
 					e);
 			}
@@ -1064,7 +1064,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			SetHistogramHorizontalLimits(startHoriPos - 5 * timeScale, startHoriPos + 5 * timeScale);
 
 			// Always use the waveform as the vertical axis
-			SetHistogramAxis(HistogramAxisE.V);
+			SetHistogramAxis(HistogramAxisE.VERTical);
 
 			// Enable the histogram measurements and acquire a waveform
 			SetHistogramDisplay(true);
@@ -1125,7 +1125,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			{
 				// Handle the different maximum scale for the Infiniium InfiniiMax probes
 				double maxScale = 1.0;
-				if ((source >= ScopeSourceE.CHANNEL1) && (source <= ScopeSourceE.CHANNEL4) &&
+				if ((source >= ScopeSourceE.CHANnel1) && (source <= ScopeSourceE.CHANnel4) &&
 					(GetChannel((int)source).GetProbeAmplifierType() == VFDsoProbeAmplifierE.Im52))
 					maxScale = 1.5;
 
@@ -1183,7 +1183,7 @@ namespace TelbeRen.ValiFrame.Instruments
 		{
 
 			// Has OscilliscopeChannel code
-			if (scopeSource >= ScopeSourceE.CHANNEL1 && scopeSource <= ScopeSourceE.CHANNEL4)
+			if (scopeSource >= ScopeSourceE.CHANnel1 && scopeSource <= ScopeSourceE.CHANnel4)
 			{
 				// Differential channels are scaled through the display scale rather than the
 				// channel scale.
@@ -1196,9 +1196,9 @@ namespace TelbeRen.ValiFrame.Instruments
 					GetChannel((int)scopeSource).SetScale(scale);
 				}
 			}
-			else if (scopeSource >= ScopeSourceE.FUNCTION1 && scopeSource <= ScopeSourceE.FUNCTION4)
+			else if (scopeSource >= ScopeSourceE.FUNCtion1 && scopeSource <= ScopeSourceE.FUNCtion4)
 			{
-					GetFunction((int)scopeSource - (int)ScopeSourceE.FUNCTION1 + 1).SetScale(scale);
+					GetFunction((int)scopeSource - (int)ScopeSourceE.FUNCtion1 + 1).SetScale(scale);
 			}
 			else if (scopeSource == ScopeSourceE.EQ)
 			{

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Timers;
-using TelbeRen.ValiFrame.PluginInterfaces;
 
 namespace TelbeRen.ValiFrame.Instruments
 {
@@ -471,9 +470,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 case "N2801A": return VFDsoProbeAmplifierE.N2801A;
                 case "N2802A": return VFDsoProbeAmplifierE.N2802A;
                 case "N2803A": return VFDsoProbeAmplifierE.N2803A;
-                case "No Probe": return VFDsoProbeAmplifierE.NoProbe;
+                case "No Probe": return VFDsoProbeAmplifierE.No_Probe;
                 case "Unknown": return VFDsoProbeAmplifierE.Unknown;
-                case "User Defined Probe": return VFDsoProbeAmplifierE.UserDefined;
+                case "User Defined Probe": return VFDsoProbeAmplifierE.User_Defined_Probe;
                 // Any ID not listed, including an empty reply or one with surrounding whitespace,
                 // maps to Unknown rather than throwing.
                 default: return VFDsoProbeAmplifierE.Unknown;
@@ -495,7 +494,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Only internal termination carries a voltage argument; the enum name is sent as the
             // SCPI token, so its member names must match the instrument's keywords.
-            if (terminationType == VFDsoProbeHeadTerminationE.TevenInternal)
+            if (terminationType == VFDsoProbeHeadTerminationE.INT)
                 SendCommand(m_Chan + ":PROBe:HEAD:VTERm " + terminationType + "," + voltageForInternalTermination);
             else
                 SendCommand(m_Chan + ":PROBe:HEAD:VTERm " + terminationType);

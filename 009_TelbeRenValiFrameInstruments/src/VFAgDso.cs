@@ -4,9 +4,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Base;
-using TelbeRen.ValiFrame.Communication;
 using TelbeRen.ValiFrame.Data;
-using TelbeRen.ValiFrame.Measurements;
 
 namespace TelbeRen.ValiFrame.Instruments
 {
@@ -312,7 +310,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 catch (Exception)
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.Error, string.Format("Could not restore scope BW of {0} Hz", currentBandWidth));
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, string.Format("Could not restore scope BW of {0} Hz", currentBandWidth));
                 }
             }
             return bandwidth;
@@ -742,7 +740,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // An operation not listed below leaves the operation part empty, so the command is
             // sent without it.
             string operationCommand = "";
-            if (operation == DsoMathFunctionE.SUBTRACT)
+            if (operation == DsoMathFunctionE.SUBT)
             {
                 operationCommand = ":SUBTract";
             }
@@ -750,19 +748,19 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 operationCommand = ":ADD";
             }
-            else if (operation == DsoMathFunctionE.MULTIPLY)
+            else if (operation == DsoMathFunctionE.MULT)
             {
                 operationCommand = ":MULTiply";
             }
-            else if (operation == DsoMathFunctionE.DIVIDE)
+            else if (operation == DsoMathFunctionE.DIV)
             {
                 operationCommand = ":DIVide";
             }
-            else if (operation == DsoMathFunctionE.COMMONMODE)
+            else if (operation == DsoMathFunctionE.COMM)
             {
                 operationCommand = ":COMM";
             }
-            else if (operation == DsoMathFunctionE.VERSUS)
+            else if (operation == DsoMathFunctionE.VERS)
             {
                 operationCommand = ":VERS";
             }
@@ -780,15 +778,15 @@ namespace TelbeRen.ValiFrame.Instruments
             string operationCommand;
             switch (operation)
             {
-                case DsoMathFunctionE.ABSOLUTE:
-                case DsoMathFunctionE.INVERT:
+                case DsoMathFunctionE.ABS:
+                case DsoMathFunctionE.INV:
                 case DsoMathFunctionE.DIFF:
-                case DsoMathFunctionE.FFTMAGNITUDE:
-                case DsoMathFunctionE.FFTPHASE:
-                case DsoMathFunctionE.INTEGRATE:
-                case DsoMathFunctionE.MAGNIFY:
+                case DsoMathFunctionE.FFTM:
+                case DsoMathFunctionE.FFTP:
+                case DsoMathFunctionE.INT:
+                case DsoMathFunctionE.MAGN:
                 case DsoMathFunctionE.SQRT:
-                case DsoMathFunctionE.SQUARE:
+                case DsoMathFunctionE.SQU:
                     // The enum member name is used directly as the instrument keyword, so these
                     // member names must match the command syntax.
                     operationCommand = ":" + operation.ToString();
@@ -811,12 +809,12 @@ namespace TelbeRen.ValiFrame.Instruments
             switch (operation)
             {
                 case DsoMathFunctionE.ADD:
-                case DsoMathFunctionE.SUBTRACT:
-                case DsoMathFunctionE.MULTIPLY:
-                case DsoMathFunctionE.DIVIDE:
-                case DsoMathFunctionE.COMMONMODE:
-                case DsoMathFunctionE.HIGHPASS:
-                case DsoMathFunctionE.LOWPASS:
+                case DsoMathFunctionE.SUBT:
+                case DsoMathFunctionE.MULT:
+                case DsoMathFunctionE.DIV:
+                case DsoMathFunctionE.COMM:
+                case DsoMathFunctionE.HIGH:
+                case DsoMathFunctionE.LOWP:
                     operationCommand = ":" + operation.ToString();
                     break;
                 default:
@@ -940,8 +938,8 @@ namespace TelbeRen.ValiFrame.Instruments
                 testChannel.SetDisplay(true);
                 testChannel.SetScale(initialVerticalScale);
 
-                this.SetHistogramSource(HistogramSourceE.Channel, channelNo);
-                this.SetHistogramAxis(HistogramAxisE.VERTICAL);
+                this.SetHistogramSource(HistogramSourceE.CHANnel, channelNo);
+                this.SetHistogramAxis(HistogramAxisE.VERTical);
                 // The initial vertical window is ±5 divisions at the initial scale. For example,
                 // 0.1 V/div gives a window from -0.5 V to +0.5 V.
                 this.SetHistogramVerticalLimits(initialVerticalScale * 5.0, -initialVerticalScale * 5);
@@ -1065,7 +1063,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // Readings above 1e9 are treated as the scope's no-signal result.
             if (readout > 1e+9)
             {
-                this.Log(VFLogSeverityTypeE.Alert, "V amptd measurement failed. No valid signals were found.");
+                this.Log(VFLogSeverityTypeE.Warning, "V amptd measurement failed. No valid signals were found.");
                 throw new ApplicationException("V amptd measurement failed. No valid signals were found.");
             }
 
@@ -1087,7 +1085,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (readout > 1e+9)
             {
-                this.Log(VFLogSeverityTypeE.Alert, "V amptd measurement failed. No valid signals were found.");
+                this.Log(VFLogSeverityTypeE.Warning, "V amptd measurement failed. No valid signals were found.");
                 throw new ApplicationException("V amptd measurement failed. No valid signals were found.");
             }
 
@@ -1165,7 +1163,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (readout > 1e+9)
             {
-                this.Log(VFLogSeverityTypeE.Alert, "Rise time measurement failed. No valid signals were found.");
+                this.Log(VFLogSeverityTypeE.Warning, "Rise time measurement failed. No valid signals were found.");
                 throw new ApplicationException("Rise time measurement failed. No valid signals were found.");
             }
 
@@ -1186,7 +1184,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (readout > 1e+9)
             {
-                this.Log(VFLogSeverityTypeE.Alert, "Fall time measurement failed. No valid signals were found.");
+                this.Log(VFLogSeverityTypeE.Warning, "Fall time measurement failed. No valid signals were found.");
                 throw new ApplicationException("Fall time measurement failed. No valid signals were found.");
             }
 
@@ -1207,7 +1205,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // The no-signal threshold is 1e20 here because valid frequencies can exceed 1e9 Hz.
             if (readout > 1e+20)
             {
-                this.Log(VFLogSeverityTypeE.Alert, "Frequency measurement failed. No valid signals were found.");
+                this.Log(VFLogSeverityTypeE.Warning, "Frequency measurement failed. No valid signals were found.");
                 throw new ApplicationException("Frequency measurement failed. No valid signals were found.");
             }
 
@@ -1225,7 +1223,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (readout > 1e+20)
             {
-                this.Log(VFLogSeverityTypeE.Alert, "Frequency measurement failed. No valid signals were found.");
+                this.Log(VFLogSeverityTypeE.Warning, "Frequency measurement failed. No valid signals were found.");
                 throw new ApplicationException("Frequency measurement failed. No valid signals were found.");
             }
 
@@ -1245,7 +1243,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (readout > 1e+9)
             {
-                this.Log(VFLogSeverityTypeE.Alert, "Period measurement failed. No valid signals were found.");
+                this.Log(VFLogSeverityTypeE.Warning, "Period measurement failed. No valid signals were found.");
                 throw new ApplicationException("Period measurement failed. No valid signals were found.");
             }
 

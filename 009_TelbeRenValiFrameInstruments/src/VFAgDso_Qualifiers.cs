@@ -1,5 +1,4 @@
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.FileTypes;
 using System;
 using System.Linq;
 using System.Threading;
@@ -301,7 +300,7 @@ namespace TelbeRen.ValiFrame.Instruments
             else
             {
                 separatedJitterData = new VFSeparatedJitterData(double.NaN);
-                if (m_SeparatedJitterData.ErrorCode != VFSeparatedJitterErrorCodeE.NoError) separatedJitterData.ErrorCode = m_SeparatedJitterData.ErrorCode;
+                if (m_SeparatedJitterData.ErrorCode != VFSeparatedJitterErrorCodeE.Result_Correct) separatedJitterData.ErrorCode = m_SeparatedJitterData.ErrorCode;
             }
             return true;
         }
@@ -332,7 +331,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     break;
                 case EzJitDataLengthModeE.Auto: SendCommand(":MEAS:RJDJ:PLEN AUTO");
                     break;
-                case EzJitDataLengthModeE.FixedPattern: SendCommand(":MEAS:RJDJ:PLEN " + numberOfBits);
+                case EzJitDataLengthModeE.FixedLength: SendCommand(":MEAS:RJDJ:PLEN " + numberOfBits);
                     break;
             }
 
@@ -350,11 +349,11 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (this.Offline) return true;
             // Any method other than these two sends no command and still returns true.
-            if (rjDjMethod == EzJitRjDjMethodE.SpectralMethodOnly)
+            if (rjDjMethod == EzJitRjDjMethodE.SPECtral)
             {
                 SendCommand(":MEASure:RJDJ:METHod SPECtral");
             }
-            else if (rjDjMethod == EzJitRjDjMethodE.Compare)
+            else if (rjDjMethod == EzJitRjDjMethodE.BOTH)
             {
                 SendCommand(":MEASure:RJDJ:METHod BOTH");
                 // Compare mode also switches the report to the tail-fit result.
@@ -452,7 +451,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // voltage.
             if (value > 1e9)
             {
-                Log(VFLogSeverityTypeE.Error, "V max measurement failed. No valid signals were found.");
+                Log(VFLogSeverityTypeE.Critical, "V max measurement failed. No valid signals were found.");
                 throw new ApplicationException("V max time measurement failed. No valid signals were found.");
             }
             return value;
@@ -467,7 +466,7 @@ namespace TelbeRen.ValiFrame.Instruments
             value = GetResult("V max", source, ScopeSourceE.NONE).Mean;
             if (value > 1e9)
             {
-                Log(VFLogSeverityTypeE.Error, "V max measurement failed. No valid signals were found.");
+                Log(VFLogSeverityTypeE.Critical, "V max measurement failed. No valid signals were found.");
                 throw new ApplicationException("V max measurement failed. No valid signals were found.");
             }
             return value;
@@ -648,7 +647,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // A mean above 1e9 is treated as the no-signal marker, the same as for V max.
             if (value > 1e9)
             {
-                Log(VFLogSeverityTypeE.Error, "DDPWS measurement failed. No valid signals were found.");
+                Log(VFLogSeverityTypeE.Critical, "DDPWS measurement failed. No valid signals were found.");
                 throw new ApplicationException("DDPWS measurement failed. No valid signals were found.");
             }
             return value;
@@ -666,7 +665,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (!this.Offline)
             {
-                if (axis == HistogramAxisE.Vertical)
+                if (axis == HistogramAxisE.VERTical)
                 {
                     SendCommand(":HISTOGRAM:AXIS VERT");
                 }
@@ -732,7 +731,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Error, "Could not read number of histogram hits: " + error);
+                Log(VFLogSeverityTypeE.Critical, "Could not read number of histogram hits: " + error);
                 // "throw ex" resets the stack trace to this line. The logged text always says "not
                 // read" because error is never updated.
                 throw ex;
@@ -755,7 +754,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Error, "Could not read number of histogram hits: " + error);
+                Log(VFLogSeverityTypeE.Critical, "Could not read number of histogram hits: " + error);
                 throw ex;
             }
 
@@ -776,7 +775,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Error, "Could not read width of histogram hits: " + error);
+                Log(VFLogSeverityTypeE.Critical, "Could not read width of histogram hits: " + error);
                 throw ex;
             }
             return val;
@@ -796,7 +795,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Error, "Could not read minimum of histogram hits: " + error);
+                Log(VFLogSeverityTypeE.Critical, "Could not read minimum of histogram hits: " + error);
                 throw ex;
             }
             return val;
@@ -816,7 +815,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Error, "Could not read maximum of histogram hits: " + error);
+                Log(VFLogSeverityTypeE.Critical, "Could not read maximum of histogram hits: " + error);
                 throw ex;
             }
             return val;
@@ -836,7 +835,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Error, "Could not read mean of histogram hits: " + error);
+                Log(VFLogSeverityTypeE.Critical, "Could not read mean of histogram hits: " + error);
                 throw ex;
             }
             return val;
@@ -856,7 +855,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Error, "Could not read median of histogram hits: " + error);
+                Log(VFLogSeverityTypeE.Critical, "Could not read median of histogram hits: " + error);
                 throw ex;
             }
             return val;
@@ -876,7 +875,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Error, "Could not read standard deviation of histogram hits: " + error);
+                Log(VFLogSeverityTypeE.Critical, "Could not read standard deviation of histogram hits: " + error);
                 throw ex;
             }
             return val;
@@ -893,11 +892,11 @@ namespace TelbeRen.ValiFrame.Instruments
             string src = "";
             switch (source)
             {
-                case HistogramSourceE.Channel: src = "CHAN";
+                case HistogramSourceE.CHANnel: src = "CHAN";
                     break;
-                case HistogramSourceE.Function: src = "FUNC";
+                case HistogramSourceE.FUNCtion: src = "FUNC";
                     break;
-                case HistogramSourceE.Reference: src = "WMEM";
+                case HistogramSourceE.WMEMory: src = "WMEM";
                     break;
             }
             // The source text is built before the offline check, but the command and the stored
@@ -918,11 +917,11 @@ namespace TelbeRen.ValiFrame.Instruments
             string setMode = "";
             switch (mode)
             {
-                case HistogramModeE.Off: setMode = "OFF";
+                case HistogramModeE.OFF: setMode = "OFF";
                     break;
-                case HistogramModeE.Measuring: setMode = "MEAS";
+                case HistogramModeE.MEASurement: setMode = "MEAS";
                     break;
-                case HistogramModeE.Waveform: setMode = "WAV";
+                case HistogramModeE.WAVeforms: setMode = "WAV";
                     break;
             }
             // An unlisted mode sends an empty mode argument.

@@ -26,7 +26,7 @@ namespace TelbeRen.ValiFrame.Instruments
             instance = new VFAgDso();
             // Registration happens before OnCreate, so the host's registry holds the instance even
             // before it is initialised.
-            VFVersions.GetInstance().AddInstrumentVersion(instance, "");
+            VFVersions.GetInstance().AddInstrumentVersion(instance);
             instance.OnCreate();
             return true;
         }
@@ -34,7 +34,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public override bool CreateOfflineInstance(out IVFComponentClass instance)
         {
             instance = new VFAgDso();
-            VFVersions.GetInstance().AddInstrumentVersion(instance, "");
+            VFVersions.GetInstance().AddInstrumentVersion(instance);
             instance.OnCreate();
             // The offline path registers the version a second time, after OnCreate, through the
             // single-argument overload; the live path makes only the earlier call.

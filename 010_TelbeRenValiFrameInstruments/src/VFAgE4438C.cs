@@ -73,7 +73,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public override VFVersion GetVersion()
         {
-            return new VFVersion(1, 3, GetBuildDateTime());
+            return new VFVersion(1, 3, GetBuildDateTime(), "");
         }
 
         public void SetOutput(bool OutputOn)

@@ -329,15 +329,15 @@ namespace TelbeRen.ValiFrame.Instruments
 		/// Physical channel to convert.
 		/// </param>
 		/// <param name="format">
-		/// Defines the output data format (optional; default: <variable>PatternFormatE.HEX</variable>). 
+		/// Defines the output data format (optional; default: <variable>PatternFormatE.HEXadecimal</variable>). 
 		/// </param>
 		/// <param name="encoding">
-		/// Defines the data encoding used (optional; default: <variable>PatternEncodingE.ENC_NONE</variable>).
+		/// Defines the data encoding used (optional; default: <variable>PatternEncodingE.NORMal</variable>).
 		/// </param>
 		/// <returns>
 		/// The size of the converted block (bits for unencoded data, symbols or blocks for encoded data).
 		/// </returns>
-		public long GenerateBlockData(TextWriter output, PatternBlock block, int channel, PatternFormatE format = PatternFormatE.HEX, PatternEncodingE encoding = PatternEncodingE.ENC_NONE)
+		public long GenerateBlockData(TextWriter output, PatternBlock block, int channel, PatternFormatE format = PatternFormatE.HEXadecimal, PatternEncodingE encoding = PatternEncodingE.NORMal)
 		{
 			// The whole block is first rendered as binary into memory and then converted to text,
 			// so memory use grows with the block size.
@@ -358,7 +358,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 			// For binary format the hex data is converted into
 			// an ASCII representation of the single bits
-			if (format == PatternFormatE.BIN) {
+			if (format == PatternFormatE.BINary) {
 				StringBuilder convertedASCIIData    = new StringBuilder ();
 				// Each hex digit becomes four '0'/'1' characters. For example, "A5" becomes
 				// "10100101", so BIN output is four times as long as HEX output.
@@ -456,7 +456,7 @@ namespace TelbeRen.ValiFrame.Instruments
 						outBlockLength += rawDescBlockLength;
 
 						// Prepare unencoded pattern
-						if (encoding == PatternEncodingE.ENC_NONE) {
+						if (encoding == PatternEncodingE.NORMal) {
 							int rawDescLengthInBits = rawDesc.LengthInBits;
 
 							// Check length for divided by 8
@@ -1178,7 +1178,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			XmlComment loopComment;
 			XmlElement xmlLoopNode = xmlDocument.CreateElement("loop", xmlDocument.DocumentElement.NamespaceURI);
 			string loopCountString   = "";
-			if (loop.LoopType == SequenceStepLoopE.Count) {
+			if (loop.LoopType == SequenceStepLoopE.Counted) {
 				loopComment = xmlDocument.CreateComment("counted sequence loop " + loop.LoopCount + "x");
 				loopCountString    = loop.LoopCount.ToString();
 			} else if (loop.LoopType == SequenceStepLoopE.Infinite) {
@@ -1186,7 +1186,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			} else if (loop.LoopType == SequenceStepLoopE.Manual) {
 				loopComment = xmlDocument.CreateComment("sequence loop until software trigger");
 				loopCountString = "manual";
-			} else if (loop.LoopType == SequenceStepLoopE.Trigger) {
+			} else if (loop.LoopType == SequenceStepLoopE.Triggered) {
 				loopComment = xmlDocument.CreateComment("sequence loop until external trigger");
 				loopCountString = "trigger";
 			} else {
@@ -1261,7 +1261,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			XmlElement xmlBlockNode             = xmlDocument.CreateElement("block", xmlDocument.DocumentElement.NamespaceURI);
 			XmlElement xmlLoopNode              = xmlDocument.CreateElement ("loop", xmlDocument.DocumentElement.NamespaceURI);
 			// force a single loop element for all abnormal loop behavior cases (loops > 1, manual, infinite, trigger)
-			bool needLoopEl                     = patternStep.LoopType == SequenceStepLoopE.Count && patternStep.LoopCount == 1 && patternStep.LoopType != SequenceStepLoopE.Manual && patternStep.LoopType != SequenceStepLoopE.Infinite ? (patternStep.LoopType == SequenceStepLoopE.Trigger) : true;
+			bool needLoopEl                     = patternStep.LoopType == SequenceStepLoopE.Counted && patternStep.LoopCount == 1 && patternStep.LoopType != SequenceStepLoopE.Manual && patternStep.LoopType != SequenceStepLoopE.Infinite ? (patternStep.LoopType == SequenceStepLoopE.Triggered) : true;
 
 			if (needLoopEl) {
 				// The wrapping loop counts toward the nesting limit, so a looped block at depth
@@ -1277,7 +1277,7 @@ namespace TelbeRen.ValiFrame.Instruments
 				}
 
 
-				if (patternStep.LoopType == SequenceStepLoopE.Count) {
+				if (patternStep.LoopType == SequenceStepLoopE.Counted) {
 					// Avoid adding a count attribute for all non-counted blocks
 					xmlLoopNode.SetAttribute("count", patternStep.LoopCount.ToString());
 				}
@@ -1314,7 +1314,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			if (sync == true) {
 				sync                            = false;
 				xmlBlockNode.SetAttribute ("sync", "true");
-				if (encoding != PatternEncodingE.ENC_NONE)
+				if (encoding != PatternEncodingE.NORMal)
 					xmlBlockNode.SetAttribute("startWordAlign", "true");
 			}
 
@@ -1411,7 +1411,7 @@ namespace TelbeRen.ValiFrame.Instruments
 					xmlBlockNode.AppendChild(xmlIfNode);
 				}
 
-				if (((SequenceStep)patternStep).LoopType == SequenceStepLoopE.Trigger)
+				if (((SequenceStep)patternStep).LoopType == SequenceStepLoopE.Triggered)
 				{
 					XmlElement xmlIfNode = xmlDocument.CreateElement("if", xmlDocument.DocumentElement.NamespaceURI);
 					xmlIfNode.SetAttribute("source", "SysInA");
@@ -1518,7 +1518,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 
 			// Add word align flag if not binary
-			if (encoding != PatternEncodingE.ENC_NONE)
+			if (encoding != PatternEncodingE.NORMal)
 				xmlBlockNode.SetAttribute("startWordAlign", "true");
 
 

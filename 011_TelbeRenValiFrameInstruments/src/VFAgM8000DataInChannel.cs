@@ -3,9 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using TelbeRen.ValiFrame.Base;
-using TelbeRen.ValiFrame.Common;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Parameter;
 
 namespace TelbeRen.ValiFrame.Instruments
     {
@@ -487,13 +485,13 @@ namespace TelbeRen.ValiFrame.Instruments
                 abort = delegate { return false; };
                 }
 
-            VFLog2.Instance.Log(VFLogSeverityTypeE.Debug, "Align start");
+            VFLog2.Instance.Log(VFLogSeverityTypeE.Internal, "Align start");
             try
                 {
                 bool analyzerRunning = this.Parent.IsAnalyzerRunningStable();  
                 if(!analyzerRunning) 
                     {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.Debug, "Align stopped because the analyzer was not running");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Internal, "Align stopped because the analyzer was not running");
                     return M8000AutoAlignStateE.Failed;
                     }
 
@@ -501,11 +499,11 @@ namespace TelbeRen.ValiFrame.Instruments
                 bool dataReceived = this.IsDataReceived();  
                 if(!dataReceived) 
                     {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.Debug, "Align stopped because no data was received");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Internal, "Align stopped because no data was received");
                     return M8000AutoAlignStateE.Failed;
                     }
 
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Debug, "Align pre-checks done");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Internal, "Align pre-checks done");
                 DateTime endTime = DateTime.Now + timeout; 
                 M8000AutoAlignStateE state;
                 StartAlign(alignType);
@@ -530,13 +528,13 @@ namespace TelbeRen.ValiFrame.Instruments
                 // Counters are restarted after alignment so that errors logged during the eye
                 // search are not included in later readings.
                 this.ResetErrorCounter();
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Debug, "Align end");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Internal, "Align end");
 
                 return state;
                 }
             catch(Exception e)
                 {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Debug, "Align failed with exception: " + e.ToString());
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Internal, "Align failed with exception: " + e.ToString());
                 return M8000AutoAlignStateE.Failed;
                 }
             }
@@ -651,19 +649,19 @@ namespace TelbeRen.ValiFrame.Instruments
             string strTrigger = "IMM";
             switch (mode)
                 {
-                case CaptureModeE.OnDataIn:
+                case CaptureModeE.Immediate:
                     strTrigger = "IMM";
                     break;
 
-                case CaptureModeE.OnTrigger:
+                case CaptureModeE.OnError:
                     strTrigger = "ERR";
                     break;
 
-                case CaptureModeE.OnCondA:
+                case CaptureModeE.OnTriggerA:
                     strTrigger = "CINA";
                     break;
 
-                case CaptureModeE.OnCondB:
+                case CaptureModeE.OnTriggerB:
                     strTrigger = "CINB";
                     break;
 

@@ -578,7 +578,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <inheritdoc/>	
         public JBertAutoAlignStateE AutoAlign(TimeSpan timeout, VFFunc<bool> abort)
         {
-            return Align(timeout, abort, AlignType.TimingOptimumVoltageThresholdCenter);
+            return Align(timeout, abort, AlignType.Full);
         }
 
         /// <inheritdoc/>	
@@ -1638,7 +1638,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public JBertSscTypeE GetSSCDeviationType()
         {
             M8000SscTypeE ssctype = m_ClkGen.GetSscType();
-            if (ssctype == M8000SscTypeE.DOWN)
+            if (ssctype == M8000SscTypeE.DOWNspread)
             {
                 return JBertSscTypeE.Down;
             }
@@ -1974,7 +1974,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // M8xxx
 
-            format = PatternFormatE.Hex;
+            format = PatternFormatE.HEXadecimal;
 
             bool formatFound = false;
             var data = File.ReadAllBytes(filePath);
@@ -2004,7 +2004,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         else if (line.Contains("hex") || line.Contains("text"))
                         {
                             formatFound = true;
-                            format = PatternFormatE.Hex;
+                            format = PatternFormatE.HEXadecimal;
                         }
                         else if (line.Contains("bin") || line.Contains("symbol"))
                         {
@@ -2236,11 +2236,11 @@ namespace TelbeRen.ValiFrame.Instruments
             // Hex holds 4 bits per character, while Dual uses one bit per character. For example,
             // the hex "FF00" is 16 bits. Results shorter than Granularity are raised to
             // Granularity.
-            if (length < Granularity)
+            if (length < (int)Granularity)
             {
                 length = (int)Granularity;
             }
-            SetPattern(m_DefaultPatternPath + patternName, pattern, format, PatternEncodingE.Hex, length, false, false);
+            SetPattern(m_DefaultPatternPath + patternName, pattern, format, PatternEncodingE.NORMal, length, false, false);
             SetAnalyzerPattern(patternName);
         }
 
@@ -2954,7 +2954,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetPattern(string pattern, string patternName)
         {
             // M8xxx
-            SetPattern(pattern, patternName, PatternFormatE.Hex);
+            SetPattern(pattern, patternName, PatternFormatE.HEXadecimal);
         }
 
         /// <inheritdoc/>	
@@ -2963,11 +2963,11 @@ namespace TelbeRen.ValiFrame.Instruments
             // This length rule is the same one used in SetAnalyzerPattern, so generator and
             // analyzer patterns get matching lengths.
             int length = (format == PatternFormatE.Dual) ? pattern.Length : pattern.Length * 4;
-            if (length < Granularity)
+            if (length < (int)Granularity)
             {
                 length = (int)Granularity;
             }
-            SetPattern(m_DefaultPatternPath + patternName, pattern, format, PatternEncodingE.Hex, length, false, false);
+            SetPattern(m_DefaultPatternPath + patternName, pattern, format, PatternEncodingE.NORMal, length, false, false);
         }
 
         /// <inheritdoc/>	
@@ -3535,7 +3535,18 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetSSCDeviationType(JBertSscTypeE deviationType)
         {
             // M8xxx
-            m_ClkGen.SetSscType(deviationType);
+            switch (deviationType)
+            {
+                case JBertSscTypeE.Down:
+                    m_ClkGen.SetSscType(M8000SscTypeE.DOWNspread);
+                    break;
+                case JBertSscTypeE.Center:
+                    m_ClkGen.SetSscType(M8000SscTypeE.CENTerspread);
+                    break;
+                default:
+                    m_ClkGen.SetSscType(M8000SscTypeE.UPSPread);
+                    break;
+            }
             WaitForRunning(RunningStateTimeOut);
         }
 
@@ -3774,7 +3785,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <inheritdoc/>	
         public JBertAutoAlignStateE TimeCenter(TimeSpan timeout, VFFunc<bool> abort)
         {
-            return Align(timeout, abort, AlignType.TimingOptimum);
+            return Align(timeout, abort, AlignType.Time);
         }
 
         /// <inheritdoc/>	
@@ -3796,7 +3807,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <inheritdoc/>	
         public JBertAutoAlignStateE VoltageThresholdCenter(TimeSpan timeout, VFFunc<bool> abort)
         {
-            return Align(timeout, abort, AlignType.AmplitudeOptimum);
+            return Align(timeout, abort, AlignType.Voltage);
         }
 
         /// <inheritdoc/>	
@@ -4003,7 +4014,18 @@ namespace TelbeRen.ValiFrame.Instruments
         public void StartAlign(AlignType alignType)
         {
             // M8xxx
-            m_DataIn1.StartAlign(alignType);
+            switch (alignType)
+            {
+                case AlignType.Time:
+                    m_DataIn1.StartAlign(M8000AlignTypeE.Time);
+                    break;
+                case AlignType.Voltage:
+                    m_DataIn1.StartAlign(M8000AlignTypeE.Voltage);
+                    break;
+                default:
+                    m_DataIn1.StartAlign(M8000AlignTypeE.Full);
+                    break;
+            }
         }
 
         /// <inheritdoc/>	

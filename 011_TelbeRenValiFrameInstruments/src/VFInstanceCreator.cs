@@ -1,6 +1,5 @@
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Instruments;
-using TelbeRen.ValiFrame.Parser;
 using System.Windows.Forms;
 
 namespace TelbeRen.ValiFrame.Instruments

@@ -33,7 +33,7 @@ namespace TelbeRen.ValiFrame.Instruments
             Name = "Keysight M8195A AWG";
             m_company.Value = "Keysight Technologies";
             m_model.Value = "M8195A";
-            m_instrumentType = InstrumentType.InstrumentTypeArbitraryWaveGenerator;
+            m_instrumentType = InstrumentType.ArbitraryWaveGenerator;
 
             m_offline.Value = true;
 
@@ -360,16 +360,16 @@ namespace TelbeRen.ValiFrame.Instruments
         }
 
         /// <summary>
-        /// Any mode other than CONTinuous or TRIGgered is treated as gated.
+        /// Any mode other than Continuous or Triggered is treated as gated.
         /// </summary>
         public void SetTriggerMode(TriggerModeE mode)
         {
             switch (mode)
             {
-                case TriggerModeE.CONTinuous:
+                case TriggerModeE.Continuous:
                     SendCommand("INIT:CONT 1");
                     break;
-                case TriggerModeE.TRIGgered:
+                case TriggerModeE.Triggered:
                     SendCommand("INIT:CONT 0");
                     SendCommand(":INIT:GATE 0");
                     break;
@@ -612,7 +612,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetStartMode(ArmSourceE mode)
         {
-            if (mode == ArmSourceE.INTernal)
+            if (mode == ArmSourceE.IMMediate)
             {
                 SendCommand(":INIT:CONT:ENAB SELF");
             }

@@ -199,7 +199,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     var data = new float[2];
                     SetUserFunctionData(data);
                     SetUserFunction("VOLATILE");
-                    SetFunctionInternally(SignalFunctionE.USER);
+                    SetFunctionInternally(SignalFunctionE.User);
                 }
                 else
                 {
@@ -572,7 +572,7 @@ namespace TelbeRen.ValiFrame.Instruments
             string ser = nAddress.ToString() + ", 0";
             for (int i = 0; i < sequence.BlockNumber.Length; i++)
             {
-                if (sequence.Loops[i].Condition != LoopConditionE.NONE)
+                if (sequence.Loops[i].Condition != LoopConditionE.Counted)
                 {
                     throw new NotImplementedException();
                 }
@@ -607,11 +607,11 @@ namespace TelbeRen.ValiFrame.Instruments
                 // Only the last entry carries the end-of-scenario bit.
                 if (sequencePosition == nLastSequenceId)
                     uiSeqProgLine |= 0x20000000u;
-                if (sequence.Loops[sequencePosition].Condition != LoopConditionE.NONE)
+                if (sequence.Loops[sequencePosition].Condition != LoopConditionE.Counted)
                 {
                     // Only TRIGGER is handled as a loop condition. Any other condition except NONE
                     // throws here and leaves the table half built.
-                    if (sequence.Loops[sequencePosition].Condition == LoopConditionE.TRIGGER)
+                    if (sequence.Loops[sequencePosition].Condition == LoopConditionE.UntilEvent)
                         uiSeqProgLine |= 0x00010000u;
                     else
                         throw new NotImplementedException();
@@ -624,9 +624,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 liSequence.Add(1); // This will make the barrel shifter work properly. One flush instead of no flush count.
 
                 // Add loops
-                if (sequence.Loops[sequencePosition].Condition == LoopConditionE.NONE)
+                if (sequence.Loops[sequencePosition].Condition == LoopConditionE.Counted)
                     liSequence.Add((uint)sequence.Loops[sequencePosition].Count);
-                else if (sequence.Loops[sequencePosition].Condition == LoopConditionE.TRIGGER)
+                else if (sequence.Loops[sequencePosition].Condition == LoopConditionE.UntilEvent)
                     liSequence.Add(1);
                 else
                     throw new NotImplementedException();
@@ -994,7 +994,7 @@ namespace TelbeRen.ValiFrame.Instruments
             SetUserFunctionData(lData);
             SetUserFunction("VOLATILE");
 
-            SetFunction(SignalFunctionE.USER);
+            SetFunction(SignalFunctionE.User);
 
             this.SetFrequency(4e9 / nLength);
             this.SetAmplitude(amplitude1 + amplitude2);
@@ -1026,7 +1026,7 @@ namespace TelbeRen.ValiFrame.Instruments
             int nLength = 0;
             // The two-tone length and periods are derived for a 12e9 rate and at most 64000
             // samples. The tone spacing sets the repetition frequency.
-            VFMath.CalculateTwoToneSinusParameters(frequency1, frequency2, 1.2e10/*12G sa^m-1 */, 64000, ref nLength, ref dToneSpacing, ref dPeriod1, ref dPeriod2);
+            VFMath.CalculateTwoToneSinusParameters(frequency1, frequency2, 1.2e10/*12G sa^m-1 */, 64000, out nLength, out dToneSpacing, out dPeriod1, out dPeriod2);
 
             var lData = new float[nLength];
             double dPercent1 = amplitude1 / (amplitude1 + amplitude2);
@@ -1041,7 +1041,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             SetUserFunctionData(lData);
             SetUserFunction("VOLATILE");
-            SetFunction(SignalFunctionE.USER);
+            SetFunction(SignalFunctionE.User);
             
             SetFrequency(1.0d / dToneSpacing);
             SetAmplitude(amplitude1 + amplitude2);
@@ -1091,7 +1091,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void InitNoise()
         {
-            SetFunction(SignalFunctionE.NOISE);
+            SetFunction(SignalFunctionE.Noise);
             // Noise starts at zero amplitude and is then enabled. In ForceAmplitudeToZero mode,
             // this loads the zero waveform.
             SetAmplitude(0);

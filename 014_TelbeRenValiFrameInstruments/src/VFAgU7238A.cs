@@ -34,9 +34,9 @@ namespace TelbeRen.ValiFrame.Instruments
             // infinium = "MIPI D-PHY"
             // other series = "MIPI D-PHY Test"
             string appName;
-            // Only the Infinium series uses the short name; every other or unrecognised series
-            // falls through to the longer name.
-            if (VFAgDso.GetDsoSeries(scopeModel) == VFDsoSeriesE.eVFDso_Infinium)
+            // Every series GetDsoSeries recognises is an Infinium series and uses the short name;
+            // an unrecognised model falls through to the longer name.
+            if (VFAgDso.GetDsoSeries(scopeModel) != VFDsoSeriesE.unknown)
             {
                 appName = "MIPI D-PHY";
             }
@@ -60,7 +60,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // Determine which DSO series we are working with
             // infinium = "MIPI D-PHY"
             // other series = "U7238C/U7238D MIPI D-PHY Test App"
-            if (VFAgDso.GetDsoSeries(scopeModel) == VFDsoSeriesE.eVFDso_Infinium)
+            if (VFAgDso.GetDsoSeries(scopeModel) != VFDsoSeriesE.unknown)
             {
                 // The start name differs from the default name only off Infinium, where the full
                 // product title is used.

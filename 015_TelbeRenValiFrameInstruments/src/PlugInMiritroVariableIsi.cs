@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using TelbeRen.ValiFrame.Base;
-using TelbeRen.ValiFrame.Serial;
 
 
 namespace TelbeRen.ValiFrame.Instruments

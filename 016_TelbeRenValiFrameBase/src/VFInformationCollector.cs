@@ -42,8 +42,9 @@ namespace TelbeRen.ValiFrame.Base
         {
             string tempDirPath = VFDirectories.GetDirectory("Temp");
             // Log files come from all Temp subfolders into one flat folder; files with the same
-            // name overwrite each other, so the last one copied wins.
-            string[] logFiles = Directory.GetFiles(tempDirPath, "*logfile*", SearchOption.AllDirectories);
+            // name overwrite each other, so the last one copied wins. The pattern is spelt as the
+            // log files are named (*_Logfile.txt), because on Linux it is case-sensitive.
+            string[] logFiles = Directory.GetFiles(tempDirPath, "*Logfile*", SearchOption.AllDirectories);
             foreach (string logFile in logFiles)
             {
                 string logFileName = Path.GetFileName(logFile);

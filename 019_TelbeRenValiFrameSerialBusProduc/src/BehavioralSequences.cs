@@ -510,7 +510,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 Log(VFLogSeverityTypeE.Failed, "Could not initialize graph table \"{0}\"", Name);
                 return false;
             }
-            AttachViewer();
+            AttachViewer(false);
             return true;
         }
 

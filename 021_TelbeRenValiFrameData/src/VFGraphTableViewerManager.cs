@@ -88,7 +88,7 @@ namespace TelbeRen.ValiFrame.Data
       // Only one viewer thread may run per manager.
       if (Running)
       {
-        Log(VFLogSeverityTypeE.eFailure, "Graph table viewer thread is already running");
+        Log(VFLogSeverityTypeE.Critical, "Graph table viewer thread is already running");
         return false;
       }
       // All calls into the viewer happen on this thread; the public methods only queue commands.
@@ -136,11 +136,11 @@ namespace TelbeRen.ValiFrame.Data
                   break;
                 case ViewerCommandType.ViewerSaveTo:
                   if (Viewer.SaveTo((string)cmd.ParameterList[0]) == false)
-                    Log(VFLogSeverityTypeE.eFailure, "Could not save graph table viewer content to \"{0}\"", (string)cmd.ParameterList[0]);
+                    Log(VFLogSeverityTypeE.Critical, "Could not save graph table viewer content to \"{0}\"", (string)cmd.ParameterList[0]);
                   break;
                 case ViewerCommandType.ViewerPrint:
                   if (Viewer.Print((bool)cmd.ParameterList[0], (bool)cmd.ParameterList[1]) == false)
-                    Log(VFLogSeverityTypeE.eFailure, "Could not print graph table viewer content");
+                    Log(VFLogSeverityTypeE.Critical, "Could not print graph table viewer content");
                   break;
                 case ViewerCommandType.ViewerHide:
                   Viewer.Hide();
@@ -157,7 +157,7 @@ namespace TelbeRen.ValiFrame.Data
                   {
                     IVFGraphTableView view = ((VFGraphTableViewManager)ViewManagerList[(int)cmd.ParameterList[0]]).View;
                     if (view != null && view.Init((VFTableData)cmd.ParameterList[1], (bool)cmd.ParameterList[2]) == false)
-                      Log(VFLogSeverityTypeE.eFailure, "Could not initialize graph table view from table data \"{0}\" content", ((VFTableData)cmd.ParameterList[1]).Name);
+                      Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table view from table data \"{0}\" content", ((VFTableData)cmd.ParameterList[1]).Name);
                   }
                   break;
                 case ViewerCommandType.ViewSetParameter:
@@ -165,7 +165,7 @@ namespace TelbeRen.ValiFrame.Data
                   {
                     IVFGraphTableView view = ((VFGraphTableViewManager)ViewManagerList[(int)cmd.ParameterList[0]]).View;
                     if (view != null && view.SetParameter((string)cmd.ParameterList[1], (string)cmd.ParameterList[2]) == false)
-                      Log(VFLogSeverityTypeE.eFailure, "Could not set parameter in graph table view");
+                      Log(VFLogSeverityTypeE.Critical, "Could not set parameter in graph table view");
                   }
                   break;
                 case ViewerCommandType.ViewAddEntry:
@@ -179,11 +179,11 @@ namespace TelbeRen.ValiFrame.Data
                       if (cmd.ParameterList[2].GetType() == typeof(string))
                       {
                         if (view.AddEntry((long)cmd.ParameterList[1], (string)cmd.ParameterList[2]) == false)
-                          Log(VFLogSeverityTypeE.eFailure, "Could not add string entry to graph table view");
+                          Log(VFLogSeverityTypeE.Critical, "Could not add string entry to graph table view");
                       }
                       else
                         if (view.AddEntry((long)cmd.ParameterList[1], (VFValue)cmd.ParameterList[2]) == false)
-                        Log(VFLogSeverityTypeE.eFailure, "Could not add number entry to graph table view");
+                        Log(VFLogSeverityTypeE.Critical, "Could not add number entry to graph table view");
                     }
                   }
                   break;
@@ -197,11 +197,11 @@ namespace TelbeRen.ValiFrame.Data
                       if (cmd.ParameterList[3].GetType() == typeof(string))
                       {
                         if (view.SetEntry((long)cmd.ParameterList[1], (int)cmd.ParameterList[2], (string)cmd.ParameterList[3]) == false)
-                          Log(VFLogSeverityTypeE.eFailure, "Could not set string entry in graph table view");
+                          Log(VFLogSeverityTypeE.Critical, "Could not set string entry in graph table view");
                       }
                       else
                         if (view.SetEntry((long)cmd.ParameterList[1], (int)cmd.ParameterList[2], (VFValue)cmd.ParameterList[3]) == false)
-                        Log(VFLogSeverityTypeE.eFailure, "Could not set number entry in graph table view");
+                        Log(VFLogSeverityTypeE.Critical, "Could not set number entry in graph table view");
                     }
                   }
                   break;
@@ -212,7 +212,7 @@ namespace TelbeRen.ValiFrame.Data
                     if (view != null)
                     {
                       if (view.SetX((VFValue)cmd.ParameterList[1]) == false)
-                        Log(VFLogSeverityTypeE.eFailure, "Could not set common x value in graph table view");
+                        Log(VFLogSeverityTypeE.Critical, "Could not set common x value in graph table view");
                     }
                   }
                   break;
@@ -223,7 +223,7 @@ namespace TelbeRen.ValiFrame.Data
                     if (view != null)
                     {
                       if (view.AddY((long)cmd.ParameterList[1], (VFValue)cmd.ParameterList[2]) == false)
-                        Log(VFLogSeverityTypeE.eFailure, "Could not add y value to graph table view");
+                        Log(VFLogSeverityTypeE.Critical, "Could not add y value to graph table view");
                     }
                   }
                   break;
@@ -234,7 +234,7 @@ namespace TelbeRen.ValiFrame.Data
                     if (view != null)
                     {
                       if (view.AddYdY((long)cmd.ParameterList[1], (VFUncertainValue)cmd.ParameterList[2]) == false)
-                        Log(VFLogSeverityTypeE.eFailure, "Could not add uncertain y value to graph table view");
+                        Log(VFLogSeverityTypeE.Critical, "Could not add uncertain y value to graph table view");
                     }
                   }
                   break;
@@ -245,7 +245,7 @@ namespace TelbeRen.ValiFrame.Data
                     if (view != null)
                     {
                       if (view.AddXY((long)cmd.ParameterList[1], (VFValue)cmd.ParameterList[2], (VFValue)cmd.ParameterList[3]) == false)
-                        Log(VFLogSeverityTypeE.eFailure, "Could not add (x,y) pair to graph table view");
+                        Log(VFLogSeverityTypeE.Critical, "Could not add (x,y) pair to graph table view");
                     }
                   }
                   break;
@@ -256,7 +256,7 @@ namespace TelbeRen.ValiFrame.Data
                     if (view != null)
                     {
                       if (view.AddXYdY((long)cmd.ParameterList[1], (VFValue)cmd.ParameterList[2], (VFUncertainValue)cmd.ParameterList[3]) == false)
-                        Log(VFLogSeverityTypeE.eFailure, "Could not add (x,uncertain y) pair to graph table view");
+                        Log(VFLogSeverityTypeE.Critical, "Could not add (x,uncertain y) pair to graph table view");
                     }
                   }
                   break;
@@ -267,7 +267,7 @@ namespace TelbeRen.ValiFrame.Data
                     if (view != null)
                     {
                       if (view.Print((bool)cmd.ParameterList[1], (bool)cmd.ParameterList[2]) == false)
-                        Log(VFLogSeverityTypeE.eFailure, "Could not print graph table view content");
+                        Log(VFLogSeverityTypeE.Critical, "Could not print graph table view content");
                     }
                   }
                   break;
@@ -286,7 +286,7 @@ namespace TelbeRen.ValiFrame.Data
       catch (Exception ex)
       {
         Log(ex);
-        Log(VFLogSeverityTypeE.eFailure, string.Format("Exception occurred in a graph table viewer manager thread"));
+        Log(VFLogSeverityTypeE.Critical, string.Format("Exception occurred in a graph table viewer manager thread"));
         // On an exception Running stays true, so a later Close waits the full 30 seconds and
         // OnCreate refuses to start a new thread.
         return;
@@ -424,7 +424,7 @@ namespace TelbeRen.ValiFrame.Data
         if (DateTime.Now - startTimeStamp > waitTimeSpan)
         {
           Running = false;
-          Log(VFLogSeverityTypeE.eWarning, "Could not close a graph/table viewer");
+          Log(VFLogSeverityTypeE.Warning, "Could not close a graph/table viewer");
           break;
         }
       }// while...

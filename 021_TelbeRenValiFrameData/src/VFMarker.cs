@@ -85,7 +85,7 @@ namespace TelbeRen.ValiFrame.Data
       catch (Exception ex)
       {
         Log(ex);
-        Log(VFLogSeverityTypeE.eFailure, "Could not initialize enum from read short value");
+        Log(VFLogSeverityTypeE.Critical, "Could not initialize enum from read short value");
         return false;
       }
       return true;

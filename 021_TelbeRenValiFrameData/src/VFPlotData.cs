@@ -54,7 +54,7 @@ namespace TelbeRen.ValiFrame.Data
             m_xColumn.Value = VFColumnData.GetObject(columnID) as VFColumnData;
             if (XColumn == null)
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "A column with ID {0} does not exist.", columnID);
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "A column with ID {0} does not exist.", columnID);
                 return false;
             }
 
@@ -71,12 +71,12 @@ namespace TelbeRen.ValiFrame.Data
                 }
                 catch (InvalidCastException)
                 {
-                    Log(VFLog2.VFLogSeverityTypeE.Error, "X-column is not a number column");
+                    Log(VFLog2.VFLogSeverityTypeE.Critical, "X-column is not a number column");
                     return false;
                 }
                 catch (FormatException)
                 {
-                    Log(VFLog2.VFLogSeverityTypeE.Error, "X-column is not a number column");
+                    Log(VFLog2.VFLogSeverityTypeE.Critical, "X-column is not a number column");
                     return false;
                 }
             }
@@ -102,14 +102,14 @@ namespace TelbeRen.ValiFrame.Data
             m_yColumn.Value = VFColumnData.GetObject(columnID) as VFColumnData;
             if (YColumn == null)
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "A column with ID {0} does not exist.", columnID);
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "A column with ID {0} does not exist.", columnID);
                 return false;
             }
             // Unlike the x column, the y column must be typed as Number; convertible text entries
             // are not enough.
             if (YColumn.EntryType != ColumnEntryType.Number)
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "y column is not a number column");
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "y column is not a number column");
                 return false;
             }
             return true;
@@ -133,12 +133,12 @@ namespace TelbeRen.ValiFrame.Data
             m_uncertaintyColumn.Value = VFColumnData.GetObject(columnID) as VFColumnData;
             if (UncertaintyColumn == null)
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "A column with ID {0} does not exist.", columnID);
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "A column with ID {0} does not exist.", columnID);
                 return false;
             }
             if (UncertaintyColumn.EntryType != ColumnEntryType.Number)
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "Uncertainty column is not a number column");
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "Uncertainty column is not a number column");
                 return false;
             }
             return true;
@@ -213,16 +213,16 @@ namespace TelbeRen.ValiFrame.Data
         {
             if (YColumn == null)
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "No y column found");
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "No y column found");
                 return false;
             }
-            // A y value with UnitType.Unknown is accepted into any column; only a known unit that
+            // A y value with UnitType.Unknown or NoUnit is accepted into any column; only a known unit that
             // differs from the column's unit is rejected.
             if (YColumn.Unit != y.Unit)
             {
-                if (y.Unit != UnitType.Unknown)
+                if (y.Unit != UnitType.Unknown && y.Unit != UnitType.NoUnit)
                 {
-                    Log(VFLog2.VFLogSeverityTypeE.Error, "y column unit mismatch");
+                    Log(VFLog2.VFLogSeverityTypeE.Critical, "y column unit mismatch");
                     return false;
                 }
             }
@@ -235,14 +235,14 @@ namespace TelbeRen.ValiFrame.Data
         {
             if (!AddY(y))
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "Could not add y value");
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "Could not add y value");
                 return false;
             }
             // AddY has already appended the y value by this point, so a missing uncertainty column
             // leaves y stored without a matching uncertainty entry.
             if (UncertaintyColumn == null)
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "No uncertainty column found");
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "No uncertainty column found");
                 return false;
             }
             UncertaintyColumn.EntryList.Add(y.Uncertainty);
@@ -250,16 +250,16 @@ namespace TelbeRen.ValiFrame.Data
         }
         public bool AddXY(VFValue x, VFValue y)
         {
-            // Y is added before x, so when AddX fails the y entry already appended stays in the y
-            // column and the two columns differ in length by one.
+            // Y is added before x, so when AddX fails the y entry already appended is taken back.
             if (!AddY(y))
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "Could not add y value");
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "Could not add y value");
                 return false;
             }
             if (!AddX(x))
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "Could not add x value");
+                YColumn.EntryList.RemoveAt(YColumn.EntryList.Count - 1);
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "Could not add x value");
                 return false;
             }
             return true;
@@ -268,15 +268,17 @@ namespace TelbeRen.ValiFrame.Data
         public bool AddXYdY(VFValue x, VFUncertainValue y)
         {
             // AddYdY runs first, so if AddX then fails, the y value and its uncertainty are
-            // already stored.
+            // taken back.
             if (!AddYdY(y))
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "Could not add uncertain y value");
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "Could not add uncertain y value");
                 return false;
             }
             if (!AddX(x))
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "Could not add x value");
+                YColumn.EntryList.RemoveAt(YColumn.EntryList.Count - 1);
+                UncertaintyColumn.EntryList.RemoveAt(UncertaintyColumn.EntryList.Count - 1);
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "Could not add x value");
                 return false;
             }
             return true;
@@ -285,15 +287,15 @@ namespace TelbeRen.ValiFrame.Data
         {
             if (XColumn == null)
             {
-                Log(VFLog2.VFLogSeverityTypeE.Error, "No x-column found");
+                Log(VFLog2.VFLogSeverityTypeE.Critical, "No x-column found");
                 return false;
             }
-            // As for y, an x value with UnitType.Unknown passes whatever unit the column has.
+            // As for y, an x value with UnitType.Unknown or NoUnit passes whatever unit the column has.
             if (XColumn.Unit != x.Unit)
             {
-                if (x.Unit != UnitType.Unknown)
+                if (x.Unit != UnitType.Unknown && x.Unit != UnitType.NoUnit)
                 {
-                    Log(VFLog2.VFLogSeverityTypeE.Error, "X-column unit mismatch");
+                    Log(VFLog2.VFLogSeverityTypeE.Critical, "X-column unit mismatch");
                     return false;
                 }
             }

@@ -132,7 +132,7 @@ namespace TelbeRen.ValiFrame.Data
       {
         // The error is only logged and the title is still assigned. An attached view is not told
         // about the new value.
-        if (this.View != null)  Log(VFLogSeverityTypeE.Error, "Set title is not allowed after a view has been attached");
+        if (this.View != null)  Log(VFLogSeverityTypeE.Critical, "Set title is not allowed after a view has been attached");
         m_title.Value = value;
       }
     }
@@ -142,7 +142,7 @@ namespace TelbeRen.ValiFrame.Data
       set
       {
         // Same rule as Title: the error is logged and the value is still stored.
-        if (this.View != null) Log(VFLogSeverityTypeE.Error, "Set subtitle is not allowed after a view has been attached");
+        if (this.View != null) Log(VFLogSeverityTypeE.Critical, "Set subtitle is not allowed after a view has been attached");
         m_subTitle.Value = value;
       }
     }
@@ -152,7 +152,7 @@ namespace TelbeRen.ValiFrame.Data
       set
       {
         // Same rule as Title: the error is logged and the value is still stored.
-        if (this.View != null) Log(VFLogSeverityTypeE.Error, "Set caption is not allowed after a view has been attached");
+        if (this.View != null) Log(VFLogSeverityTypeE.Critical, "Set caption is not allowed after a view has been attached");
         m_caption.Value = value;
       }
     }
@@ -228,7 +228,7 @@ namespace TelbeRen.ValiFrame.Data
     public int AddParameter(string parameterName, string parameterValue)
     {
       // Only logged. The parameter is still added even after a viewer exists.
-      if (Viewer != null) Log(VFLogSeverityTypeE.Error, "Add Parameter is not allowed after graph/table initialization");
+      if (Viewer != null) Log(VFLogSeverityTypeE.Critical, "Add Parameter is not allowed after graph/table initialization");
       // Any exception while adding the name is swallowed, and the value below is added anyway. The
       // two lists can then differ in length, which SetParameter rejects and UpdateHashTables trims
       // with Math.Min.
@@ -290,7 +290,7 @@ namespace TelbeRen.ValiFrame.Data
           if (m_firstWarning)
           {
             m_firstWarning = false;
-            Log(VFLogSeverityTypeE.HighInfo, "Could not set parameter in graph table view");
+            Log(VFLogSeverityTypeE.Info, "Could not set parameter in graph table view");
           }
         }
       }
@@ -360,7 +360,7 @@ namespace TelbeRen.ValiFrame.Data
     public long AddColumn(VFColumnData column)
     {
       // Only logged. The column is still added, but an attached view is not told about it.
-      if (View != null) Log(VFLogSeverityTypeE.Error, "Add column is not allowed after a view has been attached");
+      if (View != null) Log(VFLogSeverityTypeE.Critical, "Add column is not allowed after a view has been attached");
 
       ColumnList.Add(column);
       // Remove then Add, so a same-named column replaces the earlier one in name lookups. Lookups
@@ -460,7 +460,7 @@ namespace TelbeRen.ValiFrame.Data
           if (m_firstWarning)
           {
             m_firstWarning = false;
-            Log(VFLogSeverityTypeE.HighInfo, "Could not add string entry to graph table view");
+            Log(VFLogSeverityTypeE.Info, "Could not add string entry to graph table view");
           }
         }
       }
@@ -484,7 +484,7 @@ namespace TelbeRen.ValiFrame.Data
           if (m_firstWarning)
           {
             m_firstWarning = false;
-            Log(VFLogSeverityTypeE.HighInfo, "Could not add string entry to graph table view");
+            Log(VFLogSeverityTypeE.Info, "Could not add string entry to graph table view");
           }
         }
       }
@@ -539,9 +539,9 @@ namespace TelbeRen.ValiFrame.Data
         Log(VFLogSeverityTypeE.Warning, "Column {0} is not a number column", column.Name);
         return false;
       }
-      // An entry with unit None is accepted into any number column and takes the column's unit. A
+      // An entry with unit NoUnit or Unknown is accepted into any number column and takes the column's unit. A
       // different explicit unit is refused and no conversion is done.
-      if ((entry.Unit != column.Unit) && (entry.Unit != VFUnitE.None))
+      if ((entry.Unit != column.Unit) && (entry.Unit != UnitType.NoUnit) && (entry.Unit != UnitType.Unknown))
       {
         Log(VFLogSeverityTypeE.Warning, "Column unit differs from new entry unit");
         return false;
@@ -556,7 +556,7 @@ namespace TelbeRen.ValiFrame.Data
           if (m_firstWarning)
           {
             m_firstWarning = false;
-            Log(VFLogSeverityTypeE.HighInfo, "Could not add number entry to graph table view");
+            Log(VFLogSeverityTypeE.Info, "Could not add number entry to graph table view");
           }
         }
       }
@@ -629,7 +629,7 @@ namespace TelbeRen.ValiFrame.Data
           if (m_firstWarning)
           {
             m_firstWarning = false;
-            Log(VFLogSeverityTypeE.HighInfo, "Could not overwrite string entry in graph table view");
+            Log(VFLogSeverityTypeE.Info, "Could not overwrite string entry in graph table view");
           }
         }
       }
@@ -701,7 +701,7 @@ namespace TelbeRen.ValiFrame.Data
           if (m_firstWarning)
           {
             m_firstWarning = false;
-            Log(VFLogSeverityTypeE.HighInfo, "Could not overwrite number entry in graph table view");
+            Log(VFLogSeverityTypeE.Info, "Could not overwrite number entry in graph table view");
           }
         }
       }

@@ -44,7 +44,7 @@ namespace TelbeRen.ValiFrame.Data
             tableData = null;
             if (graphTable == null)
             {
-                Log(VFLogSeverityTypeE.Error, "Could not create table data because graph table reference is null");
+                Log(VFLogSeverityTypeE.Critical, "Could not create table data because graph table reference is null");
                 return false;
             }
             // NoPlots tables still get columns and parameters, but no graphs are built for them.
@@ -80,7 +80,7 @@ namespace TelbeRen.ValiFrame.Data
                 // If graph table has plots, create graph data objects
                 if (!AddGraphs(graphTable, tableData))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not add graphs to table data object");
+                    Log(VFLogSeverityTypeE.Critical, "Could not add graphs to table data object");
                     return false;
                 }
             }
@@ -90,7 +90,7 @@ namespace TelbeRen.ValiFrame.Data
             {
                 if (!AddFurtherColumns(graphTable, tableData))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not add further columns to table data object");
+                    Log(VFLogSeverityTypeE.Critical, "Could not add further columns to table data object");
                     return false;
                 }
             }
@@ -98,7 +98,7 @@ namespace TelbeRen.ValiFrame.Data
             // Add parameters
             if (!AddParameters(graphTable, tableData))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not add parameters to table data object");
+                Log(VFLogSeverityTypeE.Critical, "Could not add parameters to table data object");
                 return false;
             }
 
@@ -137,7 +137,7 @@ namespace TelbeRen.ValiFrame.Data
             // Check if graph should have plots
             if (graphTable.Type == GraphTableType.NoPlots)
             {
-                Log(VFLogSeverityTypeE.Error, "Cannot create graph since graph type says it has no plots");
+                Log(VFLogSeverityTypeE.Critical, "Cannot create graph since graph type says it has no plots");
                 return false;
             }
 
@@ -145,13 +145,13 @@ namespace TelbeRen.ValiFrame.Data
             VFAxisData xAxis;
             if (!CreateXAxis(graphTable, out xAxis))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not create x-axis");
+                Log(VFLogSeverityTypeE.Critical, "Could not create x-axis");
                 return false;
             }
             VFAxisData y1Axis;
             if (!CreateYAxis(graphTable, true, out y1Axis))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not create y1-axis");
+                Log(VFLogSeverityTypeE.Critical, "Could not create y1-axis");
                 return false;
             }
             VFAxisData y2Axis;
@@ -160,7 +160,7 @@ namespace TelbeRen.ValiFrame.Data
             // Y2PlotCount > 0.
             if (!CreateYAxis(graphTable, false, out y2Axis))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not create y2-axis");
+                Log(VFLogSeverityTypeE.Critical, "Could not create y2-axis");
                 return false;
             }
 
@@ -176,7 +176,7 @@ namespace TelbeRen.ValiFrame.Data
             // Add plots
             if (graphTable.Y1PlotCount <= 0)
             {
-                Log(VFLogSeverityTypeE.Error, "At least one y1 plot is needed");
+                Log(VFLogSeverityTypeE.Critical, "At least one y1 plot is needed");
                 return false;
             }
             // Only OneXMultipleY and XYPairs add plots. Any other plot-bearing type falls through
@@ -200,7 +200,7 @@ namespace TelbeRen.ValiFrame.Data
                 // Create y1-plots
                 if (!AddYPlots(graphTable, tableData, graphData, xColumn.ColumnID, true))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not add y1 plots to graph data");
+                    Log(VFLogSeverityTypeE.Critical, "Could not add y1 plots to graph data");
                     return false;
                 }
                 // Spec plots are added after the measured y1 plots. This keeps Y1PlotList[0] a
@@ -221,7 +221,7 @@ namespace TelbeRen.ValiFrame.Data
                 {
                     if (!AddYPlots(graphTable, tableData, graphData, xColumn.ColumnID, false))
                     {
-                        Log(VFLogSeverityTypeE.Error, "Could not add y2 plots to graph data");
+                        Log(VFLogSeverityTypeE.Critical, "Could not add y2 plots to graph data");
                         return false;
                     }
 
@@ -236,7 +236,7 @@ namespace TelbeRen.ValiFrame.Data
                 // Create xy1 plots
                 if (!AddXYPlots(graphTable, tableData, graphData, true))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not add xy1 plots to graph data");
+                    Log(VFLogSeverityTypeE.Critical, "Could not add xy1 plots to graph data");
                     return false;
                 }
                 if (graphTable.LowerSpecY1 || graphTable.UpperSpecY1)
@@ -253,7 +253,7 @@ namespace TelbeRen.ValiFrame.Data
                 {
                     if (!AddXYPlots(graphTable, tableData, graphData, false))
                     {
-                        Log(VFLogSeverityTypeE.Error, "Could not add xy2 plots to graph data");
+                        Log(VFLogSeverityTypeE.Critical, "Could not add xy2 plots to graph data");
                         return false;
                     }
 
@@ -267,7 +267,7 @@ namespace TelbeRen.ValiFrame.Data
             // Add main graph to table data object
             if (!tableData.AddGraph(graphData))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not add main graph to table data object");
+                Log(VFLogSeverityTypeE.Critical, "Could not add main graph to table data object");
                 return false;
             }
 
@@ -347,17 +347,17 @@ namespace TelbeRen.ValiFrame.Data
             // Add graphs
             if (!tableData.AddGraph(essentialGraphData))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not add essential graph to table data object");
+                Log(VFLogSeverityTypeE.Critical, "Could not add essential graph to table data object");
                 return false;
             }
             if (!tableData.AddGraph(plotsGraphData))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not add plots graph to table data object");
+                Log(VFLogSeverityTypeE.Critical, "Could not add plots graph to table data object");
                 return false;
             }
             if (!tableData.AddGraph(specsGraphData))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not add specs graph to table data object");
+                Log(VFLogSeverityTypeE.Critical, "Could not add specs graph to table data object");
                 return false;
             }
 
@@ -383,7 +383,7 @@ namespace TelbeRen.ValiFrame.Data
             // mismatched bound would otherwise be silently reinterpreted in the wrong unit.
             if (start.Unit != end.Unit || minStart.Unit != maxEnd.Unit || minStart.Unit != start.Unit || maxEnd.Unit != end.Unit)
             {
-                Log(VFLogSeverityTypeE.Error, "Unit mismatch between axis start and end values");
+                Log(VFLogSeverityTypeE.Critical, "Unit mismatch between axis start and end values");
                 return false;
             }
 
@@ -420,12 +420,12 @@ namespace TelbeRen.ValiFrame.Data
             {
                 if (start.Value <= 0 || minStart.Value <= 0)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Axis start values less or equal 0 not allowed for logarithmic scale");
+                    Log(VFLogSeverityTypeE.Critical, "Axis start values less or equal 0 not allowed for logarithmic scale");
                     return false;
                 }
                 if (end.Value <= 0 || maxEnd.Value <= 0)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Axis end values less or equal 0 not allowed for logarithmic scale");
+                    Log(VFLogSeverityTypeE.Critical, "Axis end values less or equal 0 not allowed for logarithmic scale");
                     return false;
                 }
             }
@@ -466,7 +466,7 @@ namespace TelbeRen.ValiFrame.Data
             }
             if (start.Unit != end.Unit || minStart.Unit != maxEnd.Unit || minStart.Unit != start.Unit || maxEnd.Unit != end.Unit)
             {
-                Log(VFLogSeverityTypeE.Error, "Unit mismatch between axis start and end values");
+                Log(VFLogSeverityTypeE.Critical, "Unit mismatch between axis start and end values");
                 return false;
             }
 
@@ -501,12 +501,12 @@ namespace TelbeRen.ValiFrame.Data
             {
                 if (start.Value <= 0 || minStart.Value <= 0)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Axis start values less or equal 0 not allowed for logarithmic scale");
+                    Log(VFLogSeverityTypeE.Critical, "Axis start values less or equal 0 not allowed for logarithmic scale");
                     return false;
                 }
                 if (end.Value <= 0 || maxEnd.Value <= 0)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Axis end values less or equal 0 not allowed for logarithmic scale");
+                    Log(VFLogSeverityTypeE.Critical, "Axis end values less or equal 0 not allowed for logarithmic scale");
                     return false;
                 }
             }

@@ -31,7 +31,7 @@ namespace TelbeRen.ValiFrame.DataBase
             VFProduct product = new VFProduct(name);
             if (!product.OnCreate())
             {
-                Log2.VFLog2.Instance.Log(Log2.VFLogSeverityTypeE.ERROR, string.Format("Failed to create product '{0}'", name));
+                Log2.VFLog2.Instance.Log(Log2.VFLogSeverityTypeE.Critical, string.Format("Failed to create product '{0}'", name));
                 return null;
             }
             return product;

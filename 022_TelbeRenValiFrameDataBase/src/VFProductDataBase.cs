@@ -118,11 +118,11 @@ namespace TelbeRen.ValiFrame.DataBase
 
             try
             {
-                // A socket failure is turned into an ApplicationException so the plug-in is not
-                // loaded without a server.
+                // A socket failure (a RemotingException on Mono) is turned into an
+                // ApplicationException so the plug-in is not loaded without a server.
                 m_AppServer.ConnectToDataBase();
             }
-            catch (System.Net.Sockets.SocketException )
+            catch (Exception e) when (e is System.Net.Sockets.SocketException || e is RemotingException)
             {
                 throw new ApplicationException("Can not connect to database application server! Please make sure the application server service is running on the configrued PC and the firewalls are configured properly!");
             }
@@ -332,7 +332,7 @@ namespace TelbeRen.ValiFrame.DataBase
                         Bitmap bitmap = (Bitmap)Bitmap.FromStream(image);
                         // Images are written to the temp folder and referenced by filename; tick
                         // counts keep names apart, e.g. "Eye_Diagram638...DB.png".
-                        string imageFilename = VFDirectories.GetDirectory("Temp") + "\\" + ToFileNamePart(tableData.Name) + DateTime.Now.Ticks + "DB.png";
+                        string imageFilename = Path.Combine(VFDirectories.GetDirectory("Temp"), ToFileNamePart(tableData.Name) + DateTime.Now.Ticks + "DB.png");
                         bitmap.Save(imageFilename);
                         tableData.AddImageFilename(imageFilename);
                         image.Close();
@@ -376,7 +376,7 @@ namespace TelbeRen.ValiFrame.DataBase
                 {
                     MemoryStream imageStream = new MemoryStream(imageData);
                     Bitmap bitmap = (Bitmap)Bitmap.FromStream(imageStream);
-                    string imageFilename = VFDirectories.GetDirectory("Temp") + "\\" + ToFileNamePart(tableData.Name) + DateTime.Now.Ticks + "DB.png";
+                    string imageFilename = Path.Combine(VFDirectories.GetDirectory("Temp"), ToFileNamePart(tableData.Name) + DateTime.Now.Ticks + "DB.png");
                     bitmap.Save(imageFilename);
                     tableData.AddImageFilename(imageFilename);
                     

@@ -88,7 +88,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     // A failure here is only appended, not thrown. If creation leaves
                     // m_PlugInModel null, the cast below throws NullReferenceException.
-                    es.Append(m_Environment.PluginAdministration.CreateNewPluginModel(plugin_kind, plugin_model, ref m_PlugInModel));
+                    es.Append(m_Environment.PluginAdministration.CreateNewPluginModel(plugin_kind, plugin_model, out m_PlugInModel));
                     es.Append(m_Environment.PluginAdministration.Register(m_PlugInModel, m_UniqueName));
                 }
 

@@ -603,7 +603,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
 
 
-            AttachViewer();
+            AttachViewer(false);
 
             return true;
 

@@ -17,7 +17,7 @@ namespace TelbeRen.ValiFrame.Instruments
         private InfiniiSimChannelSettings m_LinkedChannel;
         private bool m_SlaveMode;
         private VFVisibilityE m_OffVisibility;
-        private VFVisibilityE m_OnVisibility = VFVisibilityE.UserAdd;
+        private VFVisibilityE m_OnVisibility = VFVisibilityE.Editable;
 
         private VFEnum<StateE> m_State;
         private VFEnum<PortExtractionE> m_PortExtraction;
@@ -90,12 +90,12 @@ namespace TelbeRen.ValiFrame.Instruments
             m_BandwidthLimitEnabled.Visibility = m_OffVisibility;
             m_BandwidthLimitEnabled.ValueChanged += ValueChanged;
             // Default 12 GHz, allowed range 36.623 MHz to 26.25 GHz.
-            m_BandwidthLimit = new VFValue("InfiniiSim Channel " + (channelNumber + 1) + " Bandwidth Limit", 12e9, 36.623e6, 26.25e9, UnitType.Hz);
+            m_BandwidthLimit = new VFValue("InfiniiSim Channel " + (channelNumber + 1) + " Bandwidth Limit", 12e9, 36.623e6, 26.25e9, UnitType.Frequency);
             m_BandwidthLimit.Category = instrumentCategory;
             m_BandwidthLimit.Visibility = m_OffVisibility;
             m_BandwidthLimit.ValueChanged += ValueChanged;
             // Default 10 ns, allowed range 600 ps to 409.575 ns.
-            m_MaxTimeSpan = new VFValue("InfiniiSim Channel " + (channelNumber + 1) + " Max Time Span", 10e-9, 600e-12, 409.575e-9, UnitType.Second);
+            m_MaxTimeSpan = new VFValue("InfiniiSim Channel " + (channelNumber + 1) + " Max Time Span", 10e-9, 600e-12, 409.575e-9, UnitType.Time);
             m_MaxTimeSpan.Category = instrumentCategory;
             m_MaxTimeSpan.Visibility = m_OffVisibility;
             m_MaxTimeSpan.ValueChanged += ValueChanged;

@@ -208,7 +208,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (Exception e)
             {
                 Log(e);
-                Log(VFLogSeverityTypeE.Error, "Could not open connection to the automated test application running on the scope. Make sure you have started this application on the scope, by clicking Analyze > Automated Test App > [Your Application] " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "Could not open connection to the automated test application running on the scope. Make sure you have started this application on the scope, by clicking Analyze > Automated Test App > [Your Application] " + e.Message);
             }
         }
 
@@ -513,7 +513,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception e)
             {
-                Log(VFLogSeverityTypeE.Fatal, "Exception occurred during VFDvdFramework.OnUserMessage(). Message: " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "Exception occurred during VFDvdFramework.OnUserMessage(). Message: " + e.Message);
             }
         }
 
@@ -543,7 +543,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 m_ConnectionSetupDialog.Text = "Connection Setup for " + Name;
                 if (VFDialogManager.GetInstance().ShowDialog(m_ConnectionSetupDialog) == DialogResult.Cancel)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Procedure aborted by user.");
+                    Log(VFLogSeverityTypeE.Critical, "Procedure aborted by user.");
                     Abort();
                 }
             }
@@ -894,7 +894,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                                 if (result.TestId != id)
                                 {
-                                    m_DvdFramework.Log(VFLogSeverityTypeE.Debug, "Ran test with id " + id + " but returned id is " + result.TestId);
+                                    m_DvdFramework.Log(VFLogSeverityTypeE.Internal, "Ran test with id " + id + " but returned id is " + result.TestId);
                                     result = null;
                                     return false;
                                 }
@@ -915,7 +915,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                                     if (!found)
                                     {
-                                        m_DvdFramework.Log(VFLogSeverityTypeE.Debug, "No worst-case result found");
+                                        m_DvdFramework.Log(VFLogSeverityTypeE.Internal, "No worst-case result found");
                                         result = null;
                                         return false;
                                     }
@@ -937,13 +937,13 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 catch (Keysight.DigitalTestApps.Framework.Remote.Exceptions.TestCancelledException e)
                 {
-                    m_DvdFramework.Log(VFLogSeverityTypeE.Error, "Exception from Scope: " + e.Message);
+                    m_DvdFramework.Log(VFLogSeverityTypeE.Critical, "Exception from Scope: " + e.Message);
                     result = null;
                     return false;
                 }
                 catch (Keysight.DigitalTestApps.Framework.Remote.Exceptions.RemoteException ex)
                 {
-                    m_DvdFramework.Log(VFLogSeverityTypeE.Error, "Connection Exception from Scope: " + ex.Message);
+                    m_DvdFramework.Log(VFLogSeverityTypeE.Critical, "Connection Exception from Scope: " + ex.Message);
                     result = null;
                     return false;
                 }
@@ -1157,7 +1157,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 m_RemoteTester.SaveProjectCustom(opt);
 
                 string fullPath = Path.Combine(Path.Combine(m_DvdFramework.m_TxSwitchCalPath, fileName), fileName + ".proj");
-                m_DvdFramework.Log(VFLogSeverityTypeE.Information, "Saved oscilloscope application project to \"" + fullPath + "\"");
+                m_DvdFramework.Log(VFLogSeverityTypeE.Info, "Saved oscilloscope application project to \"" + fullPath + "\"");
                 return true;
             }
 
@@ -1176,7 +1176,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 string fullPath = Path.Combine(Path.Combine(m_DvdFramework.m_TxSwitchCalPath, fileName), fileName + ".proj");
                 try
                 {
-                    m_DvdFramework.Log(VFLogSeverityTypeE.Debug, "Loading oscilloscope application project from \"" + fullPath + "\"");
+                    m_DvdFramework.Log(VFLogSeverityTypeE.Internal, "Loading oscilloscope application project from \"" + fullPath + "\"");
                     Keysight.DigitalTestApps.Framework.Remote.OpenProjectOptions openOptions = new Keysight.DigitalTestApps.Framework.Remote.OpenProjectOptions();
                     openOptions.FullPath = fullPath;
                     openOptions.DiscardUnsaved = true;
@@ -2112,7 +2112,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                                 if (result.TestId != id)
                                 {
-                                    m_DvdFramework.Log(VFLogSeverityTypeE.Debug, "Ran test with id " + id + " but returned id is " + result.TestId);
+                                    m_DvdFramework.Log(VFLogSeverityTypeE.Internal, "Ran test with id " + id + " but returned id is " + result.TestId);
                                     result = null;
                                     return false;
                                 }
@@ -2133,7 +2133,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                                     if (!found)
                                     {
-                                        m_DvdFramework.Log(VFLogSeverityTypeE.Debug, "No worst-case result found");
+                                        m_DvdFramework.Log(VFLogSeverityTypeE.Internal, "No worst-case result found");
                                         result = null;
                                         return false;
                                     }
@@ -2155,13 +2155,13 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 catch (Agilent.Infiniium.AppFW.Remote.Exceptions.TestCancelledException e)
                 {
-                    m_DvdFramework.Log(VFLogSeverityTypeE.Error, "Exception from Scope: " + e.Message);
+                    m_DvdFramework.Log(VFLogSeverityTypeE.Critical, "Exception from Scope: " + e.Message);
                     result = null;
                     return false;
                 }
                 catch (Agilent.Infiniium.AppFW.Remote.Exceptions.RemoteException ex)
                 {
-                    m_DvdFramework.Log(VFLogSeverityTypeE.Error, "Connection Exception from Scope: " + ex.Message);
+                    m_DvdFramework.Log(VFLogSeverityTypeE.Critical, "Connection Exception from Scope: " + ex.Message);
                     result = null;
                     return false;
                 }
@@ -2375,7 +2375,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 m_RemoteTester.SaveProjectCustom(opt);
 
                 string fullPath = Path.Combine(Path.Combine(m_DvdFramework.m_TxSwitchCalPath, fileName), fileName + ".proj");
-                m_DvdFramework.Log(VFLogSeverityTypeE.Information, "Saved oscilloscope application project to \"" + fullPath + "\"");
+                m_DvdFramework.Log(VFLogSeverityTypeE.Info, "Saved oscilloscope application project to \"" + fullPath + "\"");
                 return true;
             }
 
@@ -2394,7 +2394,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 string fullPath = Path.Combine(Path.Combine(m_DvdFramework.m_TxSwitchCalPath, fileName), fileName + ".proj");
                 try
                 {
-                    m_DvdFramework.Log(VFLogSeverityTypeE.Debug, "Loading oscilloscope application project from \"" + fullPath + "\"");
+                    m_DvdFramework.Log(VFLogSeverityTypeE.Internal, "Loading oscilloscope application project from \"" + fullPath + "\"");
                     Agilent.Infiniium.AppFW.Remote.OpenProjectOptions openOptions = new Agilent.Infiniium.AppFW.Remote.OpenProjectOptions();
                     openOptions.FullPath = fullPath;
                     openOptions.DiscardUnsaved = true;

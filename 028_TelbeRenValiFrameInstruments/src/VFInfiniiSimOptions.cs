@@ -31,18 +31,18 @@ namespace TelbeRen.ValiFrame.Instruments
         }
 
         /// <summary>
-        /// Builds the options from the Agilent remote type. The assignments compile against this
-        /// class's own property types, so the State and PortExtraction types of both must match.
+        /// Builds the options from the Agilent remote type. The enums are converted by their
+        /// numbers, so the State, PortExtraction and Delay enums of both must keep the same order.
         /// </summary>
         public VFInfiniiSimOptions(Agilent.Infiniium.AppFW.Remote.InfiniiSimOptions iso)
         {
-            State = iso.State;
-            PortExtraction = iso.PortExtraction;
+            State = (InfiniiSimState)iso.State;
+            PortExtraction = (InfiniiSimPortExtraction)iso.PortExtraction;
             BandwidthLimitEnabled = iso.BandwidthLimitEnabled;
             Bandwidth = iso.Bandwidth;
             Span = iso.Span;
             TransferFunction = iso.TransferFunction;
-            Delay = iso.Delay;
+            Delay = (IVFInfiniiSimDelay)iso.Delay;
             ResponseCorrection = iso.ResponseCorrection;
         }
 
@@ -52,13 +52,13 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public VFInfiniiSimOptions(Keysight.DigitalTestApps.Framework.Remote.InfiniiSimOptions iso)
         {
-            State = iso.State;
-            PortExtraction = iso.PortExtraction;
+            State = (InfiniiSimState)iso.State;
+            PortExtraction = (InfiniiSimPortExtraction)iso.PortExtraction;
             BandwidthLimitEnabled = iso.BandwidthLimitEnabled;
             Bandwidth = iso.Bandwidth;
             Span = iso.Span;
             TransferFunction = iso.TransferFunction;
-            Delay = iso.Delay;
+            Delay = (IVFInfiniiSimDelay)iso.Delay;
             ResponseCorrection = iso.ResponseCorrection;
         }
 
@@ -69,13 +69,13 @@ namespace TelbeRen.ValiFrame.Instruments
         public void CopyTo(out Agilent.Infiniium.AppFW.Remote.InfiniiSimOptions agIso)
         {
             agIso = new Agilent.Infiniium.AppFW.Remote.InfiniiSimOptions();
-            agIso.State = State;
-            agIso.PortExtraction = PortExtraction;
+            agIso.State = (Agilent.Infiniium.AppFW.Remote.InfiniiSimOptions.InfiniiSimState)State;
+            agIso.PortExtraction = (Agilent.Infiniium.AppFW.Remote.InfiniiSimOptions.InfiniiSimPortExtraction)PortExtraction;
             agIso.BandwidthLimitEnabled = BandwidthLimitEnabled;
             agIso.Bandwidth = Bandwidth;
             agIso.Span = Span;
             agIso.TransferFunction = TransferFunction;
-            agIso.Delay = Delay;
+            agIso.Delay = (Agilent.Infiniium.AppFW.Remote.InfiniiSimOptions.InfiniiSimDelay)Delay;
             agIso.ResponseCorrection = ResponseCorrection;
         }
 
@@ -85,13 +85,13 @@ namespace TelbeRen.ValiFrame.Instruments
         public void CopyTo(out Keysight.DigitalTestApps.Framework.Remote.InfiniiSimOptions ksIso)
         {
             ksIso = new Keysight.DigitalTestApps.Framework.Remote.InfiniiSimOptions();
-            ksIso.State = State;
-            ksIso.PortExtraction = PortExtraction;
+            ksIso.State = (Keysight.DigitalTestApps.Framework.Remote.InfiniiSimOptions.InfiniiSimState)State;
+            ksIso.PortExtraction = (Keysight.DigitalTestApps.Framework.Remote.InfiniiSimOptions.InfiniiSimPortExtraction)PortExtraction;
             ksIso.BandwidthLimitEnabled = BandwidthLimitEnabled;
             ksIso.Bandwidth = Bandwidth;
             ksIso.Span = Span;
             ksIso.TransferFunction = TransferFunction;
-            ksIso.Delay = Delay;
+            ksIso.Delay = (Keysight.DigitalTestApps.Framework.Remote.InfiniiSimOptions.InfiniiSimDelay)Delay;
             ksIso.ResponseCorrection = ResponseCorrection;
         }
 

@@ -4,10 +4,8 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 
 using Agilent.SeriesM80XX.Api.Presentation;
-using Agilent.SeriesM80XX.Api.Presentation.Infrastructure.Interfaces;
 using Agilent.SeriesM80XX.Api.Presentation.ViewModels;
 using Agilent.SeriesM80XX.Api.Presentation.Views;
-using Agilent.SeriesM80XX.Api.Presentation.Service.Models;
 using System.Windows.Threading;
 
 using System.Windows;

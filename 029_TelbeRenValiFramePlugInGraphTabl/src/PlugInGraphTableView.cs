@@ -5,7 +5,6 @@ using System.Windows.Threading;
 using Agilent.SeriesM80XX.Api.Enums;
 using Agilent.SeriesM80XX.Api.Presentation.Views;
 using Agilent.SeriesM80XX.Api.Presentation.ViewModels;
-using Agilent.SeriesM80XX.Api.ViewModels;
 using AxisType = Agilent.SeriesM80XX.Api.Presentation.ViewModels.AxisType;
 using AxisUnit = Agilent.SeriesM80XX.Api.Presentation.ViewModels.AxisUnit;
 using TelbeRen.ValiFrame.Base;

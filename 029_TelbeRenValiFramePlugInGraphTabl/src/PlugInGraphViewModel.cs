@@ -154,16 +154,16 @@ namespace TelbeRen.ValiFrame.PlugInGraphTableViewer
         }
 
         /// <summary>
-        /// Every scale other than logarithmical maps to linear.
+        /// Every scale other than Logarithmic maps to linear.
         /// </summary>
         private AxisScale AxisScaleConverter(ScaleType type)
         {
             AxisScale aScale = AxisScale.Liner;
             switch (type)
             {
-                case ScaleType.normal:
+                case ScaleType.Linear:
                     aScale = AxisScale.Liner; break;
-                case ScaleType.logarithmical:
+                case ScaleType.Logarithmic:
                     aScale = AxisScale.Logarithmic; break;
                 default:
                     aScale = AxisScale.Liner; break;
@@ -186,25 +186,25 @@ namespace TelbeRen.ValiFrame.PlugInGraphTableViewer
             PointMarkerShape pms = PointMarkerShape.Cross;
             switch (mrkType)
             {
-                case MarkerType.circle:
+                case MarkerType.Circle:
                     pms = PointMarkerShape.Cross;
                     break;
-                case MarkerType.cross:
+                case MarkerType.Cross:
                     pms = PointMarkerShape.FullDiamond;
                     break;
-                case MarkerType.none:
+                case MarkerType.NoMarker:
                     pms = PointMarkerShape.Cross;
                     break;
-                case MarkerType.square:
+                case MarkerType.Square:
                     pms = PointMarkerShape.Cross;
                     break;
-                case MarkerType.star:
+                case MarkerType.Star:
                     pms = PointMarkerShape.FullStar;
                     break;
-                case MarkerType.triangle:
+                case MarkerType.Triangle:
                     pms = PointMarkerShape.FullCircle;
                     break;
-                case MarkerType.triangleDown:
+                case MarkerType.TriangleDown:
                     pms = PointMarkerShape.FullTriangle;
                     break;
                 default:
@@ -216,25 +216,25 @@ namespace TelbeRen.ValiFrame.PlugInGraphTableViewer
         }
 
         /// <summary>
-        /// none maps to Solid, but AddLineGraphData hides such lines; styles not listed give Dash.
+        /// NoLine maps to Solid, but AddLineGraphData hides such lines; styles not listed give Dash.
         /// </summary>
         private DashStyle DashTypeConverter(LineStyleType lineStyle)
         {
             switch (lineStyle)
             {
-                case LineStyleType.solid:
+                case LineStyleType.Continuous:
                     return DashStyles.Solid;
 
-                case LineStyleType.dashdot:
+                case LineStyleType.DashDot:
                     return DashStyles.DashDot;
 
-                case LineStyleType.longdash:
+                case LineStyleType.Dashed:
                     return DashStyles.Dash;
 
-                case LineStyleType.shortdash:
+                case LineStyleType.Dot:
                     return DashStyles.Dot;
 
-                case LineStyleType.none:
+                case LineStyleType.NoLine:
                     return DashStyles.Solid;
 
                 default:
@@ -242,22 +242,22 @@ namespace TelbeRen.ValiFrame.PlugInGraphTableViewer
             }
         }
         /// <summary>
-        /// Values not listed get 1.5, the same as normal.
+        /// Values not listed get 1.5, the same as Normal.
         /// </summary>
         private double LineThicknessConverter(LineThicknessType lineThicknessType)
         {
             switch (lineThicknessType)
             {
-                case LineThicknessType.thin:
+                case LineThicknessType.Thin:
                     return 0.5;
 
-                case LineThicknessType.normal:
+                case LineThicknessType.Normal:
                     return 1.5;
 
-                case LineThicknessType.thick:
+                case LineThicknessType.Thick:
                     return 2;
 
-                case LineThicknessType.veryThick:
+                case LineThicknessType.VeryThick:
                     return 2.5;
 
                 default:
@@ -274,7 +274,7 @@ namespace TelbeRen.ValiFrame.PlugInGraphTableViewer
                 {
                     ILineGraphData line = m_ChartPlotterViewModel.CreateLineGraphData();
 
-                    if (plotData.LineStyle == LineStyleType.none)
+                    if (plotData.LineStyle == LineStyleType.NoLine)
                     {
                         line.LineGraphVisible = false;
                     }

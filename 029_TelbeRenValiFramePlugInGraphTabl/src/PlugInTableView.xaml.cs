@@ -10,7 +10,6 @@ using System.Dynamic;
 using System.Collections;
 using System.Windows.Threading;
 using System.ComponentModel.Composition;
-using Agilent.SeriesM80XX.Api.Presentation.Infrastructure.Interfaces;
 using Agilent.SeriesM80XX.Api.Presentation.ViewModels;
 using Agilent.SeriesM80XX.Api.Presentation.Views;
 using TelbeRen.ValiFrame.Base;
@@ -168,7 +167,7 @@ namespace TelbeRen.ValiFrame.PlugInGraphTableViewer
                         // throws. The multiplier only affects the displayed text; the sentinel
                         // checks below use the raw value.
                         double multipliedData = (double)column.EntryList[i] * multiplier;
-                        VFValue dataHandler = new VFValue((double)column.EntryList[i]);
+                        VFValue dataHandler = new VFValue((double)column.EntryList[i], UnitType.NoUnit);
 
                         // Sentinel values are shown as VFValue's text instead of being formatted
                         // as numbers.
@@ -193,7 +192,7 @@ namespace TelbeRen.ValiFrame.PlugInGraphTableViewer
                             tableResult.SetPropertyValue("Column" + j.ToString(), dataHandler.ToString());
                         }
                     }
-                    else if (column.EntryType == ColumnEntryType.Source)
+                    else if (column.EntryType == ColumnEntryType.String)
                     {
                         tableResult.SetPropertyValue("Column" + j.ToString(), column.EntryList[i]);
                     }

@@ -318,7 +318,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
                     return ZedGraph.SymbolType.HDash;
                 case MarkerType.Cross:
                     return ZedGraph.SymbolType.Plus;
-                case MarkerType.None:
+                case MarkerType.NoMarker:
                     return ZedGraph.SymbolType.None;
                 default:
                     // Marker values without a mapping are drawn as squares.
@@ -335,16 +335,16 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
         {
             switch (lineStyle)
             {
-                case LineStyleType.Solid:
+                case LineStyleType.Continuous:
                     return DashStyle.Solid;
                 case LineStyleType.DashDotDot:
                     return DashStyle.DashDotDot;
-                case LineStyleType.Dash:
+                case LineStyleType.Dashed:
                     return DashStyle.Dash;
                 case LineStyleType.Dot:
                     return DashStyle.Dot;
                 // None is drawn as a solid line, so a line still appears.
-                case LineStyleType.None: //No equal for "None" in ZedGraph.
+                case LineStyleType.NoLine: //No equal for "None" in ZedGraph.
                     return DashStyle.Solid;
                 default:
                     return DashStyle.Solid;

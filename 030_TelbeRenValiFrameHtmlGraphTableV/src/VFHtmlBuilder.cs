@@ -50,13 +50,13 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
 
         /// <summary>
         /// With null table data, or a template that is missing or lacks a tag, the constructor logs
-        /// and returns early. The converter then stays null and no file is written, so Reload and
-        /// RelocateToStationTemp need a fully constructed builder.
+        /// and returns early. The converter then stays null and no file is written; Reload and
+        /// RelocateToStationTemp then do nothing.
         /// </summary>
         public VFHtmlBuilder(VFTableData tableData, object fileLock) : base("HTML Builder") {
             if (tableData == null)
             {
-                Log(VFLogSeverityTypeE.LOG_ERR, "Empty VFTableData!");
+                Log(VFLogSeverityTypeE.Critical, "Empty VFTableData!");
                 return;
             }
             m_TableData = tableData;
@@ -70,7 +70,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             // CheckHtmlTemplateTags then reports it as corrupted.
             LoadHtmlTemplate();
             if (!CheckHtmlTemplateTags()) {
-                Log(VFLogSeverityTypeE.LOG_FATAL, "The HTML template is corrupted!");
+                Log(VFLogSeverityTypeE.Critical, "The HTML template is corrupted!");
                 return;
             }
 
@@ -94,14 +94,14 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             
             if (!File.Exists(pathTemplate))
             {
-                Log(VFLogSeverityTypeE.LOG_FATAL, "Is not possible to load the HTML template to display the results!");
+                Log(VFLogSeverityTypeE.Critical, "Is not possible to load the HTML template to display the results!");
                 return false;                
             }
 
             string pathCSS = string.Format("{0}\\{1}", VFDirectories.GetDirectory("Root"), StyleSheetName);
             // A missing stylesheet fails the whole load before the template is read.
             if (!File.Exists(pathCSS)) {
-                Log(VFLogSeverityTypeE.LOG_WARN, "Is not possible to load the HTML style! Formating the results is not possible.");
+                Log(VFLogSeverityTypeE.Warning, "Is not possible to load the HTML style! Formating the results is not possible.");
                 return false;
             }
 
@@ -118,7 +118,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.LOG_EXCEPTION, ex.Message);
+                Log(VFLogSeverityTypeE.Exception, ex.Message);
                 return false;
             }
             return true;
@@ -128,6 +128,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
         /// Re-renders current data into the same temp file, whose name is fixed at construction.
         /// </summary>
         public void Reload() {
+            if (m_TableDataConverter == null) return;
             m_TableDataConverter.Render();            
             BuildHtmlFile();
             SaveInTemp();
@@ -191,7 +192,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.LOG_EXCEPTION, ex.ToString());
+                Log(VFLogSeverityTypeE.Exception, ex.ToString());
             }
         }
 
@@ -202,6 +203,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
         /// </summary>
         public void RelocateToStationTemp(string filePathName)
         {
+            if (m_TableDataConverter == null) return;
             string path = GetPath(filePathName);
             string fileName = GetFileName(filePathName);
 
@@ -217,7 +219,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.LOG_EXCEPTION, ex.ToString());
+                Log(VFLogSeverityTypeE.Exception, ex.ToString());
                 return;
             }
 
@@ -239,7 +241,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.LOG_FATAL, ex.ToString());
+                Log(VFLogSeverityTypeE.Critical, ex.ToString());
             }
         }
 

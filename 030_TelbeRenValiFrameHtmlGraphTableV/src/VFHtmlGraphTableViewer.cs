@@ -158,7 +158,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             }
             catch (Exception e)
             {
-                Log(VFLogSeverityTypeE.error, "Exception occurred during VFHtmlGraphTableViewer.RunInSTAThread(). Message: " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "Exception occurred during VFHtmlGraphTableViewer.RunInSTAThread(). Message: " + e.Message);
             }
         }
 

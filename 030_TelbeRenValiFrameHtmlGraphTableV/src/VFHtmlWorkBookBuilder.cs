@@ -89,7 +89,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
                 {
                     // Returning here leaves the support files uncopied; SaveWorkBook still runs
                     // later and only fails when it writes into the folder.
-                    Log(VFLogSeverityTypeE.FATAL, "Could not create the workbook directory!");
+                    Log(VFLogSeverityTypeE.Critical, "Could not create the workbook directory!");
                     return;
                 }
 
@@ -106,7 +106,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             {
                 // Any failure during directory creation or copying is logged and swallowed, so a
                 // constructed builder may lack its support files.
-                this.Log(VFLogSeverityTypeE.FATAL, e.Message);
+                this.Log(VFLogSeverityTypeE.Critical, e.Message);
                 return;
             }
         }

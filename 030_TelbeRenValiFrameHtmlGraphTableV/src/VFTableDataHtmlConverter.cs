@@ -154,7 +154,8 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             {
                 throw new Exception("The graph and images path does not exist!");
             }
-            m_GraphImgPath = absolutePath;
+            // Images are saved by native GDI+, which takes no '\' separators on Linux.
+            m_GraphImgPath = absolutePath.Replace('\\', Path.DirectorySeparatorChar);
             m_GraphImgRelativePath = relativePath;
             m_AutoSave = autoSave;
         }
@@ -204,7 +205,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
                     {
                         // Saved without an explicit format argument; the ".png" name does not set
                         // the encoding.
-                        m_Graph.Save(string.Format("{0}\\{1}", m_GraphImgPath, filename));
+                        m_Graph.Save(Path.Combine(m_GraphImgPath, filename));
                     }
                     // The src uses a backslash separator, e.g. "run_files\\P1_Graph.png".
                     writer.AddAttribute(HtmlTextWriterAttribute.Src, string.Format("{0}\\{1}", m_GraphImgRelativePath, filename));
@@ -252,7 +253,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
 
                         if (m_AutoSave == true)
                         {
-                            image.Save(string.Format("{0}\\{1}", m_GraphImgPath, fileName));
+                            image.Save(Path.Combine(m_GraphImgPath, fileName));
                         }
                         writer.AddAttribute(HtmlTextWriterAttribute.Src, string.Format("{0}\\{1}", m_GraphImgRelativePath, fileName));
                         writer.RenderBeginTag(HtmlTextWriterTag.Img);
@@ -399,7 +400,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
                             writer.RenderBeginTag(HtmlTextWriterTag.Td);
 
                             // Check if it's a text
-                            if (column.EntryType == ColumnEntryType.TEXT)
+                            if (column.EntryType == ColumnEntryType.String || column.EntryType == ColumnEntryType.Link)
                             {
                                 // AKA it's a hyperlink (for exemple jumping within workbook)
                                 string textValue = (string)column.EntryList[i];
@@ -426,14 +427,14 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
                                     writer.Write(textValue);
                                 }
                             }
-                            else if (column.EntryType == ColumnEntryType.NUMBER)
+                            else if (column.EntryType == ColumnEntryType.Number)
                             {
                                 double multiplier = column.Multiplier;
                                 double precision = column.DisplayedPrecision;
                                 // Only the displayed value is scaled; the checks below use the
                                 // unscaled entry.
                                 double value = (double)(column.EntryList[i]) * multiplier;
-                                VFValue parameter = new VFValue((double)(column.EntryList[i]), UnitType.TIMES);
+                                VFValue parameter = new VFValue((double)(column.EntryList[i]), UnitType.Ratio);
 
                                 double result = parameter.Value;
                                 if (result.Equals(VFNumber.NotApplicable) || result.Equals(VFNumber.Invalid) || parameter.Value.Equals(VFNumber.EmptyString))
@@ -455,7 +456,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
                                     }
                                 }
                             }
-                            else if (column.EntryType == ColumnEntryType.TEXTAREA)
+                            else if (column.EntryType == ColumnEntryType.TextArea)
                             {
                                 // Send it to the table direct.
                                 string paragraphValue = (string)column.EntryList[i];

@@ -242,12 +242,12 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (File.Exists(currFilePath))
                 {
                     // Import cal data from text file
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.logSevDebug, "Loading calibration data file from \"" + currFilePath + "\".");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Internal, "Loading calibration data file from \"" + currFilePath + "\".");
                     loaded = table.ImportFromTextFile(currFilePath);
                     if (loaded)
                         break;
 
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.logSevInfo, "Could not load calibration data. Please check calibration file + \"" + currFilePath + "\"!");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Info, "Could not load calibration data. Please check calibration file + \"" + currFilePath + "\"!");
                     break;
                 }
             }
@@ -295,7 +295,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     // If directory can't be created, there is not much sense in
                     // keeping on with saving the cal table.
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.logSevInfo, "Could not create folder: " + path);
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Info, "Could not create folder: " + path);
                     return false;
                 }
             }
@@ -317,7 +317,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 // The reload uses the normal load order, so an existing online file for this name
                 // is read in preference to the offline file just saved.
                 if (!LoadCalTable(table, subdirectory, offline))
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.logSevWarning, "Could not re-load calibration data after saving it.");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, "Could not re-load calibration data after saving it.");
             }
 
 
@@ -427,7 +427,7 @@ namespace TelbeRen.ValiFrame.Instruments
         private void UpdateDirectories(string rootPath, string oldName, string newName)
         {
             // Only folders directly inside the standard's folder are searched.
-            var directoryList = VFDirectories.GetDirectoriesContaining(rootPath, oldName, VFDirectories.DirectorySearchDepthE.CurrentRootContents);
+            var directoryList = VFDirectories.GetDirectoriesContaining(rootPath, oldName, VFDirectories.DirectorySearchDepthE.FirstLevel);
             foreach (string fromDirectory in directoryList)
             {
                 // Replace changes every occurrence in the full path, including parent folder names
@@ -445,7 +445,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         // A failed rename is only logged; the remaining folders are still
                         // processed.
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.logSevWarning, "Exception while trying to rename a calibration data folder from '" + fromDirectory + "' to '" + toDirectory + "'. Exception details: " + e.Message);
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, "Exception while trying to rename a calibration data folder from '" + fromDirectory + "' to '" + toDirectory + "'. Exception details: " + e.Message);
                     }
                 }
             }

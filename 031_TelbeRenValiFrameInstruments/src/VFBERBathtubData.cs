@@ -169,7 +169,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // An Unknown XStart unit accepts any unit, but XStart is not updated from the points.
             if (XStart.Unit != UnitType.Unknown && unit != XStart.Unit)
             {
-                Log(Log2.VFLogSeverityTypeE.Error, "Unit mismatch: Found {0} but expected {1}", VFValue.UnitText(unit), VFValue.UnitText(XStart.Unit));
+                Log(Log2.VFLogSeverityTypeE.Critical, "Unit mismatch: Found {0} but expected {1}", VFValue.UnitText(unit), VFValue.UnitText(XStart.Unit));
                 return false;
             }
             return true;

@@ -165,7 +165,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (unit != YStart.Unit)
             {
-                Log(Log2.VFLogSeverityTypeE.Error, "Unit mismatch: Found {0} but expected {1}", VFValue.UnitText(unit), VFValue.UnitText(YStart.Unit));
+                Log(Log2.VFLogSeverityTypeE.Critical, "Unit mismatch: Found {0} but expected {1}", VFValue.UnitText(unit), VFValue.UnitText(YStart.Unit));
                 return false;
             }
             return true;
@@ -173,7 +173,7 @@ namespace TelbeRen.ValiFrame.Instruments
         #endregion
 
         #region Private members
-        private VFValue m_yStart = new VFValue("Y Start", 0.0, (UnitType.Millivolt));
+        private VFValue m_yStart = new VFValue("Y Start", 0.0, (UnitType.Voltage));
         private VFNumberArray1D m_relativeY = new VFNumberArray1D("Relative Y");
         private VFObjectList m_bathTubArray = new VFObjectList("Bathtub Array");
         #endregion

@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Text;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Exceptions;
 
 namespace TelbeRen.ValiFrame.Instruments
 {
@@ -57,18 +56,18 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (!m_offline.Load(registryParentKey))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not get offline flag from registry at \"{0}\"", registryParentKey);
+                Log(VFLogSeverityTypeE.Critical, "Could not get offline flag from registry at \"{0}\"", registryParentKey);
                 return false;
             }
             if (!m_address.Load(registryParentKey))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not get address from registry at \"{0}\"", registryParentKey);
+                Log(VFLogSeverityTypeE.Critical, "Could not get address from registry at \"{0}\"", registryParentKey);
                 return false;
             }
             m_description.Load(registryParentKey);
             if (!m_timeOut.Load(registryParentKey))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not get timeout from registry at \"{0}\"", registryParentKey);
+                Log(VFLogSeverityTypeE.Critical, "Could not get timeout from registry at \"{0}\"", registryParentKey);
                 return false;
             }
          
@@ -84,17 +83,17 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (!m_offline.Save(RegistryParentKey))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not store offline flag to registry under \"{0}\"", RegistryParentKey);
+                Log(VFLogSeverityTypeE.Critical, "Could not store offline flag to registry under \"{0}\"", RegistryParentKey);
                 return false;
             }
             if (!m_address.Save(RegistryParentKey))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not store address to registry under \"{0}\"", RegistryParentKey);
+                Log(VFLogSeverityTypeE.Critical, "Could not store address to registry under \"{0}\"", RegistryParentKey);
                 return false;
             }
             if (!m_timeOut.Save(RegistryParentKey))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not store timeout to registry under \"{0}\"", RegistryParentKey);
+                Log(VFLogSeverityTypeE.Critical, "Could not store timeout to registry under \"{0}\"", RegistryParentKey);
                 return false;
             }
             return true;
@@ -109,27 +108,27 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (!m_offline.Save(registryParentKey))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not store offline flag to registry under \"{0}\"", registryParentKey);
+                Log(VFLogSeverityTypeE.Critical, "Could not store offline flag to registry under \"{0}\"", registryParentKey);
                 return false;
             }
             if (!m_address.Save(registryParentKey))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not store address to registry under \"{0}\"", registryParentKey);
+                Log(VFLogSeverityTypeE.Critical, "Could not store address to registry under \"{0}\"", registryParentKey);
                 return false;
             }
             if (!m_timeOut.Save(registryParentKey))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not store timeout to registry under \"{0}\"", registryParentKey);
+                Log(VFLogSeverityTypeE.Critical, "Could not store timeout to registry under \"{0}\"", registryParentKey);
                 return false;
             }
             if (!m_description.Save(registryParentKey))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not store description to registry under \"{0}\"", registryParentKey);
+                Log(VFLogSeverityTypeE.Critical, "Could not store description to registry under \"{0}\"", registryParentKey);
                 return false;
             }
             if (!m_dllName.Save(registryParentKey))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not store DLL name to registry under \"{0}\"", registryParentKey);
+                Log(VFLogSeverityTypeE.Critical, "Could not store DLL name to registry under \"{0}\"", registryParentKey);
                 return false;
             }
             return true;

@@ -276,7 +276,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (Exception e)
             {
                 VFLog2.Instance.Log(e);
-                VFLog2.Instance.Log(VFLogSeverityTypeE.logSevInfo, "Could not get cal table info from text file \"{0}\"", fileName);
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Info, "Could not get cal table info from text file \"{0}\"", fileName);
                 return false;
             }
 
@@ -308,7 +308,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (Exception e)
             {
                 VFLog2.Instance.Log(e);
-                VFLog2.Instance.Log(VFLogSeverityTypeE.logSevInfo, "Could not get cal table info from string \"{0}\"", calTable);
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Info, "Could not get cal table info from string \"{0}\"", calTable);
                 return false;
             }
 
@@ -342,7 +342,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // parameter still load.
             if (p == null)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.logSevDebug, Name + " data, parameter '" + param.Name + "' was not found.");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Internal, Name + " data, parameter '" + param.Name + "' was not found.");
                 return true;
             }
 
@@ -357,7 +357,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 return true;
             else
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.logSevWarning, Name + " data is inconsistent. '" + p.Name + "' used for cal: " + p.Value + "; Current '" + param.Name + "': " + param.Value);
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, Name + " data is inconsistent. '" + p.Name + "' used for cal: " + p.Value + "; Current '" + param.Name + "': " + param.Value);
                 return false;
             }
         }
@@ -446,7 +446,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     // instrument name found in the instrument list, but it's not in use right now!
                     // somone should connect that instrument before using the plugin...
-                    VFLog2.Instance.Log(verbose ? VFLogSeverityTypeE.logSevWarning : VFLogSeverityTypeE.logSevDebug, Name + " data is inconsistent. Instrument used for cal: " + s.Value + "; Current instrument: not found");
+                    VFLog2.Instance.Log(verbose ? VFLogSeverityTypeE.Warning : VFLogSeverityTypeE.Internal, Name + " data is inconsistent. Instrument used for cal: " + s.Value + "; Current instrument: not found");
                     return false;
                 }
 
@@ -459,7 +459,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     // current instrument with this name not found, but one or more with other name found... sounds weird!
                     // someone shoud connect that instrument before using the plugin...
-                    VFLog2.Instance.Log(verbose ? VFLogSeverityTypeE.logSevWarning : VFLogSeverityTypeE.logSevDebug, Name + " data is inconsistent. Instrument used for cal: " + s.Value + "; Current instrument: " + InstrumentToParameter(foundInstruments[0]));
+                    VFLog2.Instance.Log(verbose ? VFLogSeverityTypeE.Warning : VFLogSeverityTypeE.Internal, Name + " data is inconsistent. Instrument used for cal: " + s.Value + "; Current instrument: " + InstrumentToParameter(foundInstruments[0]));
                     return false;
                 }
             }

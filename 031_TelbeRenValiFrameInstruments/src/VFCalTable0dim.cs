@@ -72,9 +72,9 @@ public class VFCalTable0dim : VFCalTable
       TableType             = (CalTableType)CalTableHexToInt(entries[1]);
 
       CalTableBasicType type = GetCalTableBasicType(TableType);
-      if (type!=CalTableBasicType.ZERO_DIMENSIONAL)
+      if (type!=CalTableBasicType.CalTable0dim)
       {
-        VFLog2.Instance.Log(VFLogSeverityTypeE.FAULT_ERROR,"Cal table type \"{0}\" not supported",TableType.ToString());
+        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,"Cal table type \"{0}\" not supported",TableType.ToString());
         return false;
       }
 
@@ -97,7 +97,7 @@ public class VFCalTable0dim : VFCalTable
             m_x.Add(CalTableFloatToDouble(entries[i])); 
             break;
           default:
-            VFLog2.Instance.Log(VFLogSeverityTypeE.FAULT_ERROR,"Cal table type \"{0}\" not yet implemented",TableType.ToString());
+            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,"Cal table type \"{0}\" not yet implemented",TableType.ToString());
             return false;
         }
       }
@@ -115,7 +115,7 @@ public class VFCalTable0dim : VFCalTable
     catch (Exception e)
     {
       VFLog2.Instance.Log(e);
-      VFLog2.Instance.Log(VFLogSeverityTypeE.FAULT_ERROR,"Could not initialize cal table from string \"{0}\"",str);
+      VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,"Could not initialize cal table from string \"{0}\"",str);
       return false;
     }
 
@@ -127,7 +127,7 @@ public class VFCalTable0dim : VFCalTable
     // An empty table is only logged; the string is still built with a count of zero.
     if (Count<1)
     {
-      VFLog2.Instance.Log(VFLogSeverityTypeE.ERROR_ERROR,"Cal table does not contain any elements");
+      VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,"Cal table does not contain any elements");
     }
 
     StringBuilder sb = new StringBuilder();
@@ -150,7 +150,7 @@ public class VFCalTable0dim : VFCalTable
           break;
             
         default:
-          VFLog2.Instance.Log(VFLogSeverityTypeE.FAULT_ERROR,"Cal table type \"{0}\" not yet implemented",TableType.ToString());
+          VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,"Cal table type \"{0}\" not yet implemented",TableType.ToString());
           // Returns null, not a string, for an unsupported type, so callers must allow for it.
           return null;
       }
@@ -220,7 +220,7 @@ public class VFCalTable0dim : VFCalTable
             s.WriteLine(m_x[i].ToString());
             break;
           default:
-            VFLog2.Instance.Log(VFLogSeverityTypeE.FAULT_ERROR,"Cal table type \"{0}\" not yet implemented",TableType.ToString());
+            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,"Cal table type \"{0}\" not yet implemented",TableType.ToString());
             s.Close();
             return false;
         }
@@ -241,7 +241,7 @@ public class VFCalTable0dim : VFCalTable
     catch(Exception e)
     {
       VFLog2.Instance.Log(e);
-      VFLog2.Instance.Log(VFLogSeverityTypeE.FAULT_ERROR,"Could not export cal table to text file \"{0}\"",fileName);
+      VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,"Could not export cal table to text file \"{0}\"",fileName);
       return false;
     }
     
@@ -288,9 +288,9 @@ public class VFCalTable0dim : VFCalTable
       TableType            = (CalTableType)Convert.ToInt32(tempLine.Substring(0,2));
       
       CalTableBasicType type = GetCalTableBasicType(TableType);
-      if (type != CalTableBasicType.ZERO_DIMENSIONAL)
+      if (type != CalTableBasicType.CalTable0dim)
       {
-        VFLog2.Instance.Log(VFLogSeverityTypeE.FAULT_ERROR,"Cal table type \"{0}\" not supported",TableType.ToString());
+        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,"Cal table type \"{0}\" not supported",TableType.ToString());
         s.Close();
         return false;
       }
@@ -339,7 +339,7 @@ public class VFCalTable0dim : VFCalTable
     catch (Exception e)
     {
       VFLog2.Instance.Log(e);
-      VFLog2.Instance.Log(VFLogSeverityTypeE.FAULT_ERROR,"Could not import cal table from text file \"{0}\"",fileName);
+      VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,"Could not import cal table from text file \"{0}\"",fileName);
       return false;
     }
 
@@ -425,7 +425,7 @@ public class VFCalTable0dim : VFCalTable
   {
     if ((i<0) || (i>=Count))
     {
-      VFLog2.Instance.Log(VFLogSeverityTypeE.FAULT_ERROR,"Index {0} out of range (0...{1})",i,Count-1);
+      VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,"Index {0} out of range (0...{1})",i,Count-1);
       return false;
     }
 

@@ -104,7 +104,7 @@ namespace TelbeRen.ValiFrame.Instruments
 		/// <summary>
 		/// Monotony of the x values
 		/// </summary>
-		private VFInteger m_monotonyX = new VFInteger("X Monotony", (int)(MonotonyType.MonotonicIncreasing));
+		private VFInteger m_monotonyX = new VFInteger("X Monotony", (int)(MonotonyType.Increasing));
 		
 		/// <summary>
 		/// Monotony of the y values
@@ -179,7 +179,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 CalTableBasicType basicTableType = VFCalTable.GetCalTableBasicType(TableType);
                 if (basicTableType != CalTableBasicType.CalTable1dim)
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                         "Cal table type \"{0}\" not supported", TableType.ToString());
 
                     // wrong cal table type
@@ -248,7 +248,7 @@ namespace TelbeRen.ValiFrame.Instruments
                             value = CalTableFloatToDouble(entries[i]);
                             break;
                         default:
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                                 "Cal table type \"{0}\" not yet implemented", TableType.ToString());
                             return false;
                     }
@@ -277,7 +277,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			catch (Exception e)
 			{
 				VFLog2.Instance.Log(e);
-				VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+				VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
 					"Could not initialize cal table from string \"{0}\"",
 					str);
 				
@@ -351,16 +351,16 @@ namespace TelbeRen.ValiFrame.Instruments
                         stringBuilder.AppendFormat(",{0}f", (float)(setVal));
                         break;
                     default:
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                             "Cal table type \"{0}\" not yet implemented", TableType.ToString());
                         return null;
                 }
             }
 
 			// parameters
-            if (ParameterList.Count > 0)
+            if (m_ParameterList.Count > 0)
             {
-                foreach (VFString str in ParameterList)
+                foreach (VFString str in m_ParameterList)
                 {
                     stringBuilder.Append("," + str.Name + ":" + str.Value);
                 }
@@ -446,7 +446,7 @@ namespace TelbeRen.ValiFrame.Instruments
                             sw.WriteLine(string.Format("{0}, {1}", m_x[i], setVal));
                             break;
                         default:
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                                 "Cal table type \"{0}\" not yet implemented", TableType.ToString());
                             return false;
                     }
@@ -455,9 +455,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 // parameters
                 sw.WriteLine("");
                 sw.WriteLine("Parameters:");
-                if (ParameterList.Count > 0)
+                if (m_ParameterList.Count > 0)
 				{
-                    foreach (VFString str in ParameterList)
+                    foreach (VFString str in m_ParameterList)
 					{
 						sw.WriteLine(str.Name + ": " + str.Value);
 					}
@@ -472,7 +472,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (Exception e)
             {
                 VFLog2.Instance.Log(e);
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                     "Could not export cal table to text file \"{0}\"", fileName);
                 
                 return false;
@@ -537,7 +537,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 CalTableBasicType basicTableType = VFCalTable.GetCalTableBasicType(TableType);
                 if (basicTableType != CalTableBasicType.CalTable1dim)
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                         "Cal table type \"{0}\" not supported", TableType.ToString());
 
                     // wrong cal table type
@@ -641,7 +641,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (Exception e)
             {
                 VFLog2.Instance.Log(e);
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                     "Could not import cal table from text file \"{0}\"", fileName);
                 
                 return false;
@@ -1028,7 +1028,7 @@ namespace TelbeRen.ValiFrame.Instruments
 		{
 			if ((i < 0) || (i >= this.Count))
 			{
-				VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+				VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
 					"Index {0} out of range (0...{1})", i, this.Count-1);
 				return false;
 			}
@@ -1044,7 +1044,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if ((i < 0) || (i >= this.CountInitial))
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                     "Index {0} out of range (0...{1})", i, this.CountInitial - 1);
                 return false;
             }
@@ -1093,7 +1093,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 // when MonotonyY has been set to something other than NotSpecified.
                 if (MonotonyX != MonotonyType.NotSpecified)
                 {
-                    MonotonyType monotony = MonotonyType.NonMonotonic;
+                    MonotonyType monotony = MonotonyType.None;
                     int failedIndex = -1;
                     // If GetMonotony itself fails, the check fails without a message from this
                     // method.
@@ -1106,14 +1106,14 @@ namespace TelbeRen.ValiFrame.Instruments
                     // The detected monotony must equal the configured one exactly.
                     if (monotony != MonotonyX)
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                             "Cal table x values show an unexpected monotonic behavior");
                         return false;
                     }
                 }
                 if (MonotonyY != MonotonyType.NotSpecified)
                 {
-                    MonotonyType monotony = MonotonyType.NonMonotonic;
+                    MonotonyType monotony = MonotonyType.None;
                     int failedIndex = -1;
                     if (!VFMath.GetMonotony((double[])(y.Value.ToArray(typeof(double))),
                         out monotony, out failedIndex))
@@ -1123,7 +1123,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                     if (monotony != MonotonyY)
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                             "Cal table y values show an unexpected monotonic behavior");
                         return false;
                     }
@@ -1147,13 +1147,13 @@ namespace TelbeRen.ValiFrame.Instruments
                     // Negative values pass with only a warning.
                     if ((y > 32767) || (y < -32768))
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                             "Cal table element y = {0} out of absolute range (-32768...32767)", y);
                         return false;
                     }
                     if (y > MaxDAC)
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                             "Cal table element y = {0} exceeds max DAC value {1}", y, MaxDAC);
                         return false;
                     }
@@ -1166,14 +1166,14 @@ namespace TelbeRen.ValiFrame.Instruments
                 case CalTableType.DAC_CAL1_UINT16:
                     if ((y > 65535) || (y < 0))
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                             "Cal table element y = {0} out of absolute range (0...65535)", y);
                         return false;
                     }
                     // For UINT16, MaxDAC is an absolute upper value.
                     if (y > MaxDAC)
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                             "Cal table element y = {0} exceeds max DAC value {1}", y, MaxDAC);
                         return false;
                     }
@@ -1181,7 +1181,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 case CalTableType.DAC_CAL1_UINT32:
                     if ((y > 4294967295) || (y < 0))
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                             "Cal table element y = {0} out of absolute range (0...4294967295)", y);
                         return false;
                     }
@@ -1190,7 +1190,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     UInt64 maxDAC = (((UInt64)(1)) << MaxDAC) - 1;
                     if (y > maxDAC)
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error,
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                             "Cal table element y = {0} exceeds max DAC value {1}", y, maxDAC);
                         return false;
                     }

@@ -140,7 +140,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 // sizes or values are parsed.
                 if (basicType != CalTableBasicType.CalTable2dim)
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table type \"{0}\" not supported", TableType.ToString());
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table type \"{0}\" not supported", TableType.ToString());
                     return false;
                 }
                 // Third entry is reserved
@@ -211,7 +211,7 @@ namespace TelbeRen.ValiFrame.Instruments
                                 value = CalTableFloatToDouble(entries[index]);
                                 break;
                             default:
-                                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table type \"{0}\" not yet implemented", TableType.ToString());
+                                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table type \"{0}\" not yet implemented", TableType.ToString());
                                 return false;
                         }
                         row.Add(value);
@@ -244,7 +244,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (Exception ex)
             {
                 VFLog2.Instance.Log(ex);
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Could not initialize cal table from string \"{0}\"", str);
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Could not initialize cal table from string \"{0}\"", str);
                 return false;
             }
             return true;
@@ -258,7 +258,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // An empty table is only warned about; the header is still written with zero counts.
             if (CountX < 1 || CountY < 1)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Warning, "Cal table does not contain any elements");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, "Cal table does not contain any elements");
             }
             if (!CheckMonotony())
             {
@@ -308,7 +308,7 @@ namespace TelbeRen.ValiFrame.Instruments
                             strB.AppendFormat(",{0}f", (float)val);
                             break;
                         default:
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table type \"{0}\" not yet implemented", TableType.ToString());
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table type \"{0}\" not yet implemented", TableType.ToString());
                             return null;
                     }
                 }
@@ -423,7 +423,7 @@ namespace TelbeRen.ValiFrame.Instruments
                                 strB.AppendFormat(", {0}", val);
                                 break;
                             default:
-                                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table type \"{0}\" not yet implemented", TableType.ToString());
+                                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table type \"{0}\" not yet implemented", TableType.ToString());
                                 return false;
                         }
                     }
@@ -443,7 +443,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (Exception ex)
             {
                 VFLog2.Instance.Log(ex);
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Could not export cal table to text file \"{0}\"", fileName);
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Could not export cal table to text file \"{0}\"", fileName);
                 return false;
             }
             return true;
@@ -498,7 +498,7 @@ namespace TelbeRen.ValiFrame.Instruments
             CalTableBasicType basicType = VFCalTable.GetCalTableBasicType(TableType);
             if (basicType != CalTableBasicType.CalTable2dim)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table type \"{0}\" not supported", TableType.ToString());
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table type \"{0}\" not supported", TableType.ToString());
                 return false;
             }
             // Reserved value
@@ -1229,7 +1229,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // The new list must match the current count; it is copied over, not resized.
             if (x.Count != CountX)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Size mismatch between old and new x entries");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Size mismatch between old and new x entries");
                 return false;
             }
             VFNumberArray1D temp = new VFNumberArray1D("X", x);
@@ -1269,7 +1269,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // An empty y list accepts any length, so this is also how the first y header is set.
             if (CountY != y.Count && CountY != 0)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Size mismatch between old and new y entries");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Size mismatch between old and new y entries");
                 return false;
             }
             VFNumberArray1D temp = new VFNumberArray1D("Y", y);
@@ -1333,7 +1333,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             if (z.Count != CountY)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Size mismatch between existing rows and new row");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Size mismatch between existing rows and new row");
                 return false;
             }
             for (int j = 0; j < CountY; ++j)
@@ -1368,7 +1368,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             if (z.Count != CountX)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Size mismatch between existing columns and new column");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Size mismatch between existing columns and new column");
                 return false;
             }
             for (int i = 0; i < CountX; ++i)
@@ -1403,7 +1403,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             if (z.Count != CountY)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Size mismatch between existing rows and new row");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Size mismatch between existing rows and new row");
                 return false;
             }
             for (int j = 0; j < CountY; ++j)
@@ -1438,7 +1438,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             if (z.Count != CountX)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Size mismatch between existing columns and new column");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Size mismatch between existing columns and new column");
                 return false;
             }
             for (int i = 0; i < CountX; ++i)
@@ -1499,7 +1499,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // Only z and x are added; the y header must already hold CountY entries.
             if (z.Count != CountY)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Size mismatch between existing rows and new row");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Size mismatch between existing rows and new row");
                 return false;
             }
             for (int j = 0; j < CountY; ++j)
@@ -1567,7 +1567,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (z.Count != CountX)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Size mismatch between existing columns and new column");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Size mismatch between existing columns and new column");
                 return false;
             }
             for (int i = 0; i < CountX; ++i)
@@ -1616,7 +1616,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // initial table corrects z to the set y.
             if (measY.Count != CountY)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Size mismatch between existing rows and new row");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Size mismatch between existing rows and new row");
                 return false;
             }
             ArrayList newZ = new ArrayList();
@@ -1698,7 +1698,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (measX.Count != CountX)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Size mismatch between existing columns and new column");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Size mismatch between existing columns and new column");
                 return false;
             }
             ArrayList newZ = new ArrayList();
@@ -1884,7 +1884,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (i < 0 || i >= CountX)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Index {0} out of range (0...{1})", i, (CountX - 1));
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Index {0} out of range (0...{1})", i, (CountX - 1));
                 return false;
             }
             return true;
@@ -1898,7 +1898,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (j < 0 || j >= CountY)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Index {0} out of range (0...{1})", j, (CountY - 1));
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Index {0} out of range (0...{1})", j, (CountY - 1));
                 return false;
             }
             return true;
@@ -1930,7 +1930,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (i < 0 || i >= CountInitialX)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Index {0} out of range (0...{1})", i, (CountInitialX - 1));
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Index {0} out of range (0...{1})", i, (CountInitialX - 1));
                 return false;
             }
             return true;
@@ -1944,7 +1944,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (j < 0 || j >= CountInitialY)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Index {0} out of range (0...{1})", j, (CountInitialY - 1));
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Index {0} out of range (0...{1})", j, (CountInitialY - 1));
                 return false;
             }
             return true;
@@ -2014,7 +2014,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // x and z along x are checked only when there are at least two x values and x is
             // expected to be monotonic; z along x is not checked at all when x is exempt.
-            if (countX > 1 && MonotonyX != MonotonyType.NotMonotonic)
+            if (countX > 1 && MonotonyX != MonotonyType.None)
             {
                 MonotonyType monotonyType;
                 int iLastDecreasing;
@@ -2024,10 +2024,10 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 if (monotonyType != MonotonyX)
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table x values show an unexpected monotonic behavior");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table x values show an unexpected monotonic behavior");
                     return false;
                 }
-                if (MonotonyZAlongXAxis != MonotonyType.NotMonotonic)
+                if (MonotonyZAlongXAxis != MonotonyType.None)
                 {
                     ArrayList list = new ArrayList();
                     for (int j = 0; j < countY; j++)
@@ -2041,7 +2041,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         }
                         if (monotonyType != MonotonyZAlongXAxis)
                         {
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table z values show an unexpected monotonic behavior along the x axis");
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table z values show an unexpected monotonic behavior along the x axis");
                             return false;
                         }
                     }
@@ -2049,7 +2049,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             // y and z along y are checked only when there are at least two y values and y is
             // expected to be monotonic.
-            if (countY > 1 && MonotonyY != MonotonyType.NotMonotonic)
+            if (countY > 1 && MonotonyY != MonotonyType.None)
             {
                 MonotonyType monotonyType;
                 int iLastDecreasing;
@@ -2059,10 +2059,10 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 if (monotonyType != MonotonyY)
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table y values show an unexpected monotonic behavior");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table y values show an unexpected monotonic behavior");
                     return false;
                 }
-                if (MonotonyZAlongYAxis != MonotonyType.NotMonotonic)
+                if (MonotonyZAlongYAxis != MonotonyType.None)
                 {
                     for (int i = 0; i < countX; i++)
                     {
@@ -2074,7 +2074,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         }
                         if (monotonyType != MonotonyZAlongYAxis)
                         {
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table z values show an unexpected monotonic behavior along the y axis");
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table z values show an unexpected monotonic behavior along the y axis");
                             return false;
                         }
                     }
@@ -2099,20 +2099,20 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         if (y > 32767 || y < -32768)
                         {
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table element y = {0} out of absolute range (-32768...32767)", y);
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table element y = {0} out of absolute range (-32768...32767)", y);
                             return false;
                         }
                         // MaxDAC is compared as a direct upper limit here, so a MaxDAC of 0
                         // rejects every positive value.
                         if (y > MaxDAC)
                         {
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table element y = {0} exceeds max DAC value {1}", y, MaxDAC);
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table element y = {0} exceeds max DAC value {1}", y, MaxDAC);
                             return false;
                         }
                         // Negative DAC values pass with a warning only.
                         if (y < 0)
                         {
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Warning, "Cal table element y = {0} negative", y);
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, "Cal table element y = {0} negative", y);
                         }
                     }
                     break;
@@ -2121,12 +2121,12 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         if (y > 65535 || y < 0)
                         {
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table element y = {0} out of absolute range (0...65535)", y);
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table element y = {0} out of absolute range (0...65535)", y);
                             return false;
                         }
                         if (y > MaxDAC)
                         {
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table element y = {0} exceeds max DAC value {1}", y, MaxDAC);
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table element y = {0} exceeds max DAC value {1}", y, MaxDAC);
                             return false;
                         }
                     }
@@ -2136,7 +2136,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         if (y > 4294967295 || y < 0)
                         {
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table element y = {0} out of absolute range (0...4294967295)", y);
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table element y = {0} out of absolute range (0...4294967295)", y);
                             return false;
                         }
                         // For this type MaxDAC is a bit count: the limit is 2^MaxDAC - 1, e.g.
@@ -2145,7 +2145,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         max--;
                         if (y > max)
                         {
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Severity_Error, "Cal table element y = {0} exceeds max DAC value {1}", y, max);
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table element y = {0} exceeds max DAC value {1}", y, max);
                             return false;
                         }
                     }

@@ -13,8 +13,8 @@ namespace TelbeRen.ValiFrame.Instruments
   {
     private VFValue m_minTemperature = new VFValue("Min Temperature", 0, UnitType.Temperature);
     private VFValue m_maxTemperature = new VFValue("Max Temperature", 0, UnitType.Temperature);
-    private VFValue m_minHumidity = new VFValue("Min Humidity", 0, UnitType.Humidity);
-    private VFValue m_maxHumidity = new VFValue("Max Humidity", 0, UnitType.Humidity);
+    private VFValue m_minHumidity = new VFValue("Min Humidity", 0, UnitType.Percentage);
+    private VFValue m_maxHumidity = new VFValue("Max Humidity", 0, UnitType.Percentage);
     /// <summary>
     /// Changing this through NumberOfDigitalChannels reallocates the state array. A direct
     /// assignment from a subclass does not, and would leave the array at its old length.
@@ -26,8 +26,8 @@ namespace TelbeRen.ValiFrame.Instruments
       new VFMeasurementResult("temperature", 25, 1, UnitType.Temperature);
     private VFValue m_targetTemperature = new VFValue("target temperature", 25, UnitType.Temperature);
     private VFMeasurementResult m_humidity =
-      new VFMeasurementResult("humidity", 50, 1, UnitType.Humidity);
-    private VFValue m_targetHumidity = new VFValue("target humidity", 50, UnitType.Humidity);
+      new VFMeasurementResult("humidity", 50, 1, UnitType.Percentage);
+    private VFValue m_targetHumidity = new VFValue("target humidity", 50, UnitType.Percentage);
 
     protected bool[]                m_digitalChannelStateList;
 
@@ -164,7 +164,7 @@ namespace TelbeRen.ValiFrame.Instruments
     public virtual bool Start(DigitalChannelType digitalChannel)
     {
       m_digitalChannelStateList[(int)digitalChannel] = true;
-      Log(VFLogSeverityTypeE.VFInfoMessage, string.Format("Starting '{0}'", digitalChannel.ToString()));
+      Log(VFLogSeverityTypeE.Info, string.Format("Starting '{0}'", digitalChannel.ToString()));
 
       return true;
     }
@@ -172,7 +172,7 @@ namespace TelbeRen.ValiFrame.Instruments
     public virtual bool Stop(DigitalChannelType digitalChannel)
     {
       m_digitalChannelStateList[(int)digitalChannel] = false;
-      Log(VFLogSeverityTypeE.VFInfoMessage, string.Format("Stopping '{0}'", digitalChannel.ToString()));
+      Log(VFLogSeverityTypeE.Info, string.Format("Stopping '{0}'", digitalChannel.ToString()));
 
       return true;
     }
@@ -229,7 +229,7 @@ namespace TelbeRen.ValiFrame.Instruments
       // target.
       m_targetTemperature = temperature;
 
-      Log(VFLogSeverityTypeE.VFInfoMessage, string.Format("Setting temperature: {0}", temperature.ToFormattedNumberString()));
+      Log(VFLogSeverityTypeE.Info, string.Format("Setting temperature: {0}", temperature.ToFormattedNumberString()));
 
       return true;
     }
@@ -241,7 +241,7 @@ namespace TelbeRen.ValiFrame.Instruments
     {
       m_targetTemperature = temperature;
 
-      Log(VFLogSeverityTypeE.VFInfoMessage, string.Format("Setting temperature: {0} with delta temperature limit: {1}",
+      Log(VFLogSeverityTypeE.Info, string.Format("Setting temperature: {0} with delta temperature limit: {1}",
           temperature.ToFormattedNumberString(), deltaTemperatureLimit.ToFormattedNumberString()));
 
       return true;
@@ -251,7 +251,7 @@ namespace TelbeRen.ValiFrame.Instruments
     {
       m_targetHumidity = humidity;
 
-      Log(VFLogSeverityTypeE.VFInfoMessage, string.Format("Setting humidity: {0}", humidity.ToFormattedNumberString()));
+      Log(VFLogSeverityTypeE.Info, string.Format("Setting humidity: {0}", humidity.ToFormattedNumberString()));
 
       return true;
     }
@@ -260,7 +260,7 @@ namespace TelbeRen.ValiFrame.Instruments
     {
       m_targetHumidity = humidity;
 
-      Log(VFLogSeverityTypeE.VFInfoMessage, string.Format("Setting humididty: {0} with delta humidity limit: {1}",
+      Log(VFLogSeverityTypeE.Info, string.Format("Setting humididty: {0} with delta humidity limit: {1}",
           humidity.ToFormattedNumberString(), deltaHumidityLimit.ToFormattedNumberString()));
 
       return true;
@@ -271,7 +271,7 @@ namespace TelbeRen.ValiFrame.Instruments
       m_targetTemperature = temperature;
       m_targetHumidity = humidity;
 
-      Log(VFLogSeverityTypeE.VFInfoMessage, string.Format("Setting temperature: {0}   humidity: {1}",
+      Log(VFLogSeverityTypeE.Info, string.Format("Setting temperature: {0}   humidity: {1}",
           temperature.ToFormattedNumberString(), humidity.ToFormattedNumberString()));
 
       return true;
@@ -283,7 +283,7 @@ namespace TelbeRen.ValiFrame.Instruments
       m_targetTemperature = temperature;
       m_targetHumidity = humidity;
 
-      Log(VFLogSeverityTypeE.VFInfoMessage, string.Format("Setting temperature: {0} with delta temperature limit: {1}   humidity: {2} with delta humidity limit: {3}",
+      Log(VFLogSeverityTypeE.Info, string.Format("Setting temperature: {0} with delta temperature limit: {1}   humidity: {2} with delta humidity limit: {3}",
           temperature.ToFormattedNumberString(), deltaTemperatureLimit.ToFormattedNumberString(),
           humidity.ToFormattedNumberString(), deltaHumidityLimit.ToFormattedNumberString()));
 
@@ -301,7 +301,7 @@ namespace TelbeRen.ValiFrame.Instruments
     {
       m_digitalChannelStateList[digitalChannel] = state;
 
-      Log(VFLogSeverityTypeE.VFInfoMessage, string.Format("Setting digital channel: {0}   state:  {1}",
+      Log(VFLogSeverityTypeE.Info, string.Format("Setting digital channel: {0}   state:  {1}",
           digitalChannel, state ? "On" : "Off"));
 
       return true;
@@ -324,7 +324,7 @@ namespace TelbeRen.ValiFrame.Instruments
       // Extra states beyond the channel count are dropped, and that is only reported as a warning.
       if (states.Length > m_digitalChannelStateList.Length)
       {
-         Log(VFLogSeverityTypeE.VFWarningMessage, string.Format("Too much digital channel states passed, truncating to {0} digital channels",
+         Log(VFLogSeverityTypeE.Warning, string.Format("Too much digital channel states passed, truncating to {0} digital channels",
              m_digitalChannelStateList.Length));
       }
       return true;

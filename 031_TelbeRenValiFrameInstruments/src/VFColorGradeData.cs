@@ -17,8 +17,8 @@ namespace TelbeRen.ValiFrame.Instruments
     private VFSignal m_expectedSignal = new VFSignal("Expected Signal");
     private VFValue  m_startTime = new VFValue("Start Time", 0, UnitType.Time);
     private VFValue  m_deltaTime = new VFValue("Delta Time", 1, UnitType.Time);
-    private VFValue  m_startLevel = new VFValue("Start Level", 0, UnitType.Level);
-    private VFValue  m_deltaLevel = new VFValue("Delta Level", 1, UnitType.Level);
+    private VFValue  m_startLevel = new VFValue("Start Level", 0, UnitType.Voltage);
+    private VFValue  m_deltaLevel = new VFValue("Delta Level", 1, UnitType.Voltage);
     private VFNumberArray2D m_data = new VFNumberArray2D("Data");
 
     public VFColorGradeData(string name)

@@ -8,11 +8,13 @@ using TelbeRen.ValiFrame.Log2;
 
 namespace TelbeRen.ValiFrame.Instruments
 {
+#if DUPLICATE
   public interface IVFFrequencyLimits
   {
     VFValue MinFrequency { get; }
     VFValue MaxFrequency { get; }
   }
+#endif
 
   public interface IVFPowerLimits
   {

@@ -3,6 +3,7 @@ using TelbeRen.ValiFrame.Log2;
 
 namespace TelbeRen.ValiFrame.Instruments
 {
+#if DUPLICATE
   public interface IVFLevelLimits
   {
     VFValue MinLevel { get; }
@@ -16,6 +17,7 @@ namespace TelbeRen.ValiFrame.Instruments
     VFValue MinOffset { get; }
     VFValue MaxOffset { get; }
   }
+#endif
 
   /// <summary>
   /// Simulated DC multimeter. It returns the expected level with Gaussian noise, and its derived
@@ -23,16 +25,16 @@ namespace TelbeRen.ValiFrame.Instruments
   /// </summary>
   public class VFDigitalMultiMeter : VFBaseInstrument, IVFMeasDCLevel, IVFLevelLimits
   {
-    private VFValue m_minLevel = new VFValue("Min Level", -1, UnitType.Level);
-    private VFValue m_maxLevel = new VFValue("Max Level", 1, UnitType.Level);
-    private VFValue m_minAmplitude = new VFValue("Min Amplitude", 0, UnitType.Level);
-    private VFValue m_maxAmplitude = new VFValue("Max Amplitude", 0.5, UnitType.Level);
-    private VFValue m_minOffset = new VFValue("Min Offset", 0, UnitType.Level);
-    private VFValue m_maxOffset = new VFValue("Max Offset", 0, UnitType.Level);
-    private VFValue m_minHIL = new VFValue("Min HIL", 0, UnitType.Level);
-    private VFValue m_maxHIL = new VFValue("Max HIL", 0, UnitType.Level);
-    private VFValue m_minLOL = new VFValue("Min LOL", 0, UnitType.Level);
-    private VFValue m_maxLOL = new VFValue("Max LOL", 0, UnitType.Level);
+    private VFValue m_minLevel = new VFValue("Min Level", -1, UnitType.Voltage);
+    private VFValue m_maxLevel = new VFValue("Max Level", 1, UnitType.Voltage);
+    private VFValue m_minAmplitude = new VFValue("Min Amplitude", 0, UnitType.Voltage);
+    private VFValue m_maxAmplitude = new VFValue("Max Amplitude", 0.5, UnitType.Voltage);
+    private VFValue m_minOffset = new VFValue("Min Offset", 0, UnitType.Voltage);
+    private VFValue m_maxOffset = new VFValue("Max Offset", 0, UnitType.Voltage);
+    private VFValue m_minHIL = new VFValue("Min HIL", 0, UnitType.Voltage);
+    private VFValue m_maxHIL = new VFValue("Max HIL", 0, UnitType.Voltage);
+    private VFValue m_minLOL = new VFValue("Min LOL", 0, UnitType.Voltage);
+    private VFValue m_maxLOL = new VFValue("Max LOL", 0, UnitType.Voltage);
 
     public VFDigitalMultiMeter()
       : base("Digital Multimeter")
@@ -52,14 +54,14 @@ namespace TelbeRen.ValiFrame.Instruments
       level = null;
 
       // Only level units are accepted. Anything else is logged as an error and rejected.
-      if (expectedLevel.Unit != UnitType.Level)
+      if (expectedLevel.Unit != UnitType.Voltage)
       {
-        Log(VFLogSeverityTypeE.VFErrorMessage, "Expected level unit (\"{0}\") is not correct. Expected: \"{1}\"",
-              expectedLevel.Unit.ToString(), UnitType.Level.ToString());
+        Log(VFLogSeverityTypeE.Critical, "Expected level unit (\"{0}\") is not correct. Expected: \"{1}\"",
+              expectedLevel.Unit.ToString(), UnitType.Voltage.ToString());
         return false;
       }
 
-      level = new VFMeasurementResult("DC Level", expectedLevel.Value, expectedLevel.Uncertainty, UnitType.Level);
+      level = new VFMeasurementResult("DC Level", expectedLevel.Value, expectedLevel.Uncertainty, UnitType.Voltage);
       level.ApplyGaussianDistribution();
 
       return true;

@@ -31,6 +31,7 @@ namespace TelbeRen.ValiFrame.Instruments {
 
 		No_Probe,
 		Unknown,
-		User_Defined_Probe
+		User_Defined_Probe,
+		Im52
 	}
 }

@@ -9,15 +9,15 @@ namespace TelbeRen.ValiFrame.Instruments
 	public class VFFrequencyDomainSetup : VFPropertyOwner
 	{
 		private VFInteger m_channel = new VFInteger("Channel", 1);
-		private VFValue m_channelAttenuation = new VFValue("Channel Attenuation", 0.0, UnitType.dB);
-		private VFValue m_referenceLevel = new VFValue("Reference Level", 0.0, UnitType.dBm);
+		private VFValue m_channelAttenuation = new VFValue("Channel Attenuation", 0.0, UnitType.Decibel);
+		private VFValue m_referenceLevel = new VFValue("Reference Level", 0.0, UnitType.LogPower);
 		private VFInteger m_averages = new VFInteger("Averages", 10);
 		private VFBoolean m_automaticBandWidthResolution = new VFBoolean("Automatic Bandwidth Resolution", true);
 		/// <summary>
 		/// The default of -1 Hz sits alongside automatic resolution being on, so this value only
 		/// matters once AutomaticBandWidthResolution is set to false.
 		/// </summary>
-		private VFValue m_bandWidthResolution = new VFValue("Bandwidth Resolution", -1.0, UnitType.Hz);
+		private VFValue m_bandWidthResolution = new VFValue("Bandwidth Resolution", -1.0, UnitType.Frequency);
 
 		public VFFrequencyDomainSetup(string name)
 			: base(name)

@@ -38,8 +38,8 @@ namespace TelbeRen.ValiFrame.Instruments
 		public VFFrequencyDomainWindow(string name, double startFrequency, double endFrequency, double minPower, double maxPower, UnitType powerUnit)
 			: base(name)
 		{
-			m_startFrequency = new VFValue("Start Frequency", startFrequency, UnitType.Hz);
-			m_endFrequency = new VFValue("End Frequency", endFrequency, UnitType.Hz);
+			m_startFrequency = new VFValue("Start Frequency", startFrequency, UnitType.Frequency);
+			m_endFrequency = new VFValue("End Frequency", endFrequency, UnitType.Frequency);
 			m_minPower = new VFValue("Min Power", minPower, powerUnit);
 			m_maxPower = new VFValue("Max Power", maxPower, powerUnit);
 

@@ -8,13 +8,13 @@ namespace TelbeRen.ValiFrame.Instruments
 	/// </summary>
 	public class VFHistogramData : VFObjectList
 	{
-		private VFValue			m_start = new VFValue("Start", 0.0, UnitType.None);
-		private VFValue			m_delta = new VFValue("Delta", 1.0, UnitType.None);
+		private VFValue			m_start = new VFValue("Start", 0.0, UnitType.NoUnit);
+		private VFValue			m_delta = new VFValue("Delta", 1.0, UnitType.NoUnit);
 		private VFNumberArray1D m_data = new VFNumberArray1D("Data");
 
-		private VFMeasurementResult m_mean = new VFMeasurementResult("Mean", 0.0, 0.0, UnitType.None);
-		private VFMeasurementResult m_sigma = new VFMeasurementResult("Sigma", 0.0, 0.0, UnitType.None);
-		private VFMeasurementResult m_peakPeak = new VFMeasurementResult("Peak-Peak", 0.0, 0.0, UnitType.None);
+		private VFMeasurementResult m_mean = new VFMeasurementResult("Mean", 0.0, 0.0, UnitType.NoUnit);
+		private VFMeasurementResult m_sigma = new VFMeasurementResult("Sigma", 0.0, 0.0, UnitType.NoUnit);
+		private VFMeasurementResult m_peakPeak = new VFMeasurementResult("Peak-Peak", 0.0, 0.0, UnitType.NoUnit);
 
 		public VFHistogramData(string name)
 			: base(name)
@@ -113,10 +113,10 @@ namespace TelbeRen.ValiFrame.Instruments
 		{
 			// Histogram points are unitless, so any point with a unit is logged and rejected, and
 			// the data and Start stay unchanged.
-			if(unit != UnitType.None)
+			if(unit != UnitType.NoUnit)
 			{
 				Log(Log2.VFLogSeverityTypeE.Warning, "Unit mismatch: Found {0} but expected " +
-					"({1})", VFValue.UnitText(unit), VFValue.UnitText(UnitType.None));
+					"({1})", VFValue.UnitText(unit), VFValue.UnitText(UnitType.NoUnit));
 				return false;
 			}
 

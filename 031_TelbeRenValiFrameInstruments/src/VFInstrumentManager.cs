@@ -82,7 +82,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (instrumentType.IsAssignableFrom(instrument.GetType()))
                     return instrument;
             }
-            Log(VFLogSeverityTypeE.Error, "Could not find an instrument of type '{0}'.", instrumentType);
+            Log(VFLogSeverityTypeE.Critical, "Could not find an instrument of type '{0}'.", instrumentType);
             throw new ApplicationException("Could not find an instrument of type '" + instrumentType + "'.");
         }
 
@@ -144,7 +144,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             if (instrument == null)
             {
-                Log(VFLogSeverityTypeE.Error, "Could not find an instrument of type \"{0}\"", instrumentType.ToString());
+                Log(VFLogSeverityTypeE.Critical, "Could not find an instrument of type \"{0}\"", instrumentType.ToString());
                 return false;
             }
             return true;
@@ -254,7 +254,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 // Duplicates are not checked; adding the same instrument twice gives it two
                 // entries and two version records.
                 m_InstrumentInUseList.Add(instrument); 
-                VFVersions.GetInstance().AddInstrumentVersion(instrument);
+                if (instrument is IVFComponentClass) VFVersions.GetInstance().AddInstrumentVersion((IVFComponentClass)instrument);
             }
             catch
             {
@@ -266,7 +266,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public virtual void AddInstrumentInUse(IVFInstrument instrument)
         {
             m_InstrumentInUseList.Add(instrument);
-            VFVersions.GetInstance().AddInstrumentVersion(instrument);
+            if (instrument is IVFComponentClass) VFVersions.GetInstance().AddInstrumentVersion((IVFComponentClass)instrument);
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     SaveInstrumentsToRegistry(registryKeyString);
                 }
-                else if (SettingsMode == SettingsModeE.Xml)
+                else if (SettingsMode == SettingsModeE.XmlDocument)
                 {
                     SaveInstrumentsToSettingFile(registryParentKey);
                 }
@@ -296,7 +296,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (Exception ex)
             {
                 Log(ex);
-                Log(VFLogSeverityTypeE.Error, "Could not get instrument dll filenames from registry");
+                Log(VFLogSeverityTypeE.Critical, "Could not get instrument dll filenames from registry");
                 return false;
             }
             return true;
@@ -395,7 +395,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (Exception ex)
             {
                 Log(ex);
-                Log(VFLogSeverityTypeE.Error, "Could not get instrument dll filenames from registry");
+                Log(VFLogSeverityTypeE.Critical, "Could not get instrument dll filenames from registry");
                 return false;
             }
             return true;
@@ -421,11 +421,11 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 IVFInstrument instrumentOld = InstrumentList[i];
                 VFComponentLoader loader = new VFComponentLoader();
-                Log(VFLogSeverityTypeE.Notice, "Loading \"{0}\"", dllFileName);
+                Log(VFLogSeverityTypeE.Info, "Loading \"{0}\"", dllFileName);
                 VFComponent dllFile;
                 if (!loader.Load(dllFileName, out dllFile))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not load instrument assembly \"{0}\"", dllFileName);
+                    Log(VFLogSeverityTypeE.Critical, "Could not load instrument assembly \"{0}\"", dllFileName);
                     return false;
                 }
 
@@ -452,7 +452,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 else
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not create instrument from \"{0}\"", dllFileName);
+                    Log(VFLogSeverityTypeE.Critical, "Could not create instrument from \"{0}\"", dllFileName);
                     return false;
                 }
 
@@ -492,7 +492,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     return false;
                 }
             }
-            else if (SettingsMode == SettingsModeE.Xml)
+            else if (SettingsMode == SettingsModeE.XmlDocument)
             {
                 try
                 {
@@ -523,14 +523,14 @@ namespace TelbeRen.ValiFrame.Instruments
                     string dllFileName = dllFileNames[i];
                     bool offline = offlineFlags[i];
 
-                    Log(VFLogSeverityTypeE.Notice, "Loading \"{0}\"", dllFileName);
+                    Log(VFLogSeverityTypeE.Info, "Loading \"{0}\"", dllFileName);
                     VFComponent dllFile;
                     // A driver that fails to load is skipped, so later instruments shift down one
                     // index; any failure to read settings aborts the whole load with the earlier
                     // instruments already added.
                     if (!loader.Load(dllFileName, out dllFile))
                     {
-                        Log(VFLogSeverityTypeE.Error, "Could not load instrument assembly \"{0}\"", dllFileName);
+                        Log(VFLogSeverityTypeE.Critical, "Could not load instrument assembly \"{0}\"", dllFileName);
                         continue;
                     }
 
@@ -545,7 +545,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         ae.DllName = dllFileName;
                         if (!ae.GetSettings(registryKeyNames[i]))
                         {
-                            Log(VFLogSeverityTypeE.Error, "Could not get settings from registry for instrument {0}", i);
+                            Log(VFLogSeverityTypeE.Critical, "Could not get settings from registry for instrument {0}", i);
                             return false;
                         }
 
@@ -560,7 +560,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (Exception ex)
             {
                 Log(ex);
-                Log(VFLogSeverityTypeE.Error, "Could not load all instrument dlls");
+                Log(VFLogSeverityTypeE.Critical, "Could not load all instrument dlls");
                 return false;
             }
  
@@ -582,7 +582,7 @@ namespace TelbeRen.ValiFrame.Instruments
             
             // Forces every instrument offline when the OnlyOffline feature is on, unless running
             // as a plug-in.
-            if (!m_PlugInMode && VFFeatureManager.Instance.FeatureAvailable(VFFeatureE.OnlyOffline))
+            if (!m_PlugInMode && VFFeatureManager.Instance.FeatureAvailable(VFFeatureE.OfflineOnly))
             {
                 Log(VFLogSeverityTypeE.Warning, "You are running a ValiFrame offline only version, all instruments stay offline!");
                 for (int i=0; i<offlineFlags.Count; i++)
@@ -640,7 +640,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (Exception ex)
             {
                 Log(ex);
-                Log(VFLogSeverityTypeE.Error, "Could not get instrument dll filenames from registry");
+                Log(VFLogSeverityTypeE.Critical, "Could not get instrument dll filenames from registry");
                 throw ex;
             }
 
@@ -689,7 +689,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 
                     bool offlineOnlyVersion = false;
-                    if (VFFeatureManager.Instance.FeatureAvailable(VFFeatureE.OnlyOffline))
+                    if (VFFeatureManager.Instance.FeatureAvailable(VFFeatureE.OfflineOnly))
                     {
                         Log(VFLogSeverityTypeE.Warning, "You are running a ValiFrame offline only version, all instruments stay offline!");
                         offlineOnlyVersion = true;
@@ -719,7 +719,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (Exception ex)
             {
                 Log(ex);
-                Log(VFLogSeverityTypeE.Error, "Could not get instrument dll filenames from registry");
+                Log(VFLogSeverityTypeE.Critical, "Could not get instrument dll filenames from registry");
                 throw ex;
             }
 
@@ -734,11 +734,11 @@ namespace TelbeRen.ValiFrame.Instruments
         public IVFInstrument GetInstrumentFromDllFileName(String dllName, bool offline)
         {
             VFComponentLoader loader = new VFComponentLoader();
-            Log(VFLogSeverityTypeE.Notice, "Loading \"{0}\"", dllName);
+            Log(VFLogSeverityTypeE.Info, "Loading \"{0}\"", dllName);
             VFComponent dllFile;
             if (!loader.Load(dllName, out dllFile))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not load instrument assembly \"{0}\"", dllName);
+                Log(VFLogSeverityTypeE.Critical, "Could not load instrument assembly \"{0}\"", dllName);
             }
             IVFComponentClass instrument;
 
@@ -761,18 +761,18 @@ namespace TelbeRen.ValiFrame.Instruments
         public virtual bool ConnectInstruments()
         {
 
-            Log(VFLogSeverityTypeE.Message, "Instrument Connections");
+            Log(VFLogSeverityTypeE.Info, "Instrument Connections");
             try
             {
                 if( !DisconnectInstruments() )
                     return false;
 
-                Log(VFLogSeverityTypeE.Notice, "Connecting instruments");
+                Log(VFLogSeverityTypeE.Info, "Connecting instruments");
                 for (int i = 0; i < InstrumentInUseList.Count; i++)
                 {
                     IVFInstrument instrument = InstrumentInUseList[i];
                     VFSplashScreen.Instance.SetStatusMessage(string.Format("Opening {0} connection to {1} at {2}", instrument.Offline ? "offline" : "online", instrument.Model, instrument.Address));
-                    Log(VFLogSeverityTypeE.Message, string.Format("Opening {0} connection to\n{1} at {2}\n", instrument.Offline ? "offline" : "online", instrument.Model, instrument.Address));
+                    Log(VFLogSeverityTypeE.Info, string.Format("Opening {0} connection to\n{1} at {2}\n", instrument.Offline ? "offline" : "online", instrument.Model, instrument.Address));
                     try
                     {
                         // Offline instruments are never connected but are still reported.
@@ -814,7 +814,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         }
                     }
                     
-                    Log(VFLogSeverityTypeE.Notice, "Connecting {0} at {1}, SN {2}, Firmware {3}", instrument.Model, instrument.Address, instrument.SerialNumber, instrument.InstrumentRevision);
+                    Log(VFLogSeverityTypeE.Info, "Connecting {0} at {1}, SN {2}, Firmware {3}", instrument.Model, instrument.Address, instrument.SerialNumber, instrument.InstrumentRevision);
                 }
             }
             catch (Exception ex)
@@ -834,19 +834,19 @@ namespace TelbeRen.ValiFrame.Instruments
         public virtual bool DisconnectInstruments()
         {
 
-            Log(VFLogSeverityTypeE.Notice, "Closing instrument connections");
+            Log(VFLogSeverityTypeE.Info, "Closing instrument connections");
             bool retVal = true;
             for (int i = 0; i < InstrumentInUseList.Count; i++)
             {
                 IVFInstrument instrument = InstrumentInUseList[i];
-                Log(VFLogSeverityTypeE.Notice, "Closing connection to {0} at {1}", instrument.Model, instrument.Address);
+                Log(VFLogSeverityTypeE.Info, "Closing connection to {0} at {1}", instrument.Model, instrument.Address);
                 try
                 {
                     instrument.Disconnect();
                 }
                 catch (Exception)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not close connection to instrument {0} at {1}", i, instrument.Address);
+                    Log(VFLogSeverityTypeE.Critical, "Could not close connection to instrument {0} at {1}", i, instrument.Address);
                     retVal = false;
                 }
             }

@@ -106,11 +106,11 @@ namespace TelbeRen.ValiFrame.Instruments
         // ----- Vertical parameters.
 
         private VFValue m_ThresholdUpperVoltage =
-            new VFValue("Threshold Upper Voltage", 0.0, UnitType.Volt);                 // Upper voltage threshold.
+            new VFValue("Threshold Upper Voltage", 0.0, UnitType.Voltage);                 // Upper voltage threshold.
         private VFValue m_ThresholdMiddleVoltage =
-            new VFValue("Threshold Middle Voltage", 0.0, UnitType.Volt);                 // Middle voltage threshold.
+            new VFValue("Threshold Middle Voltage", 0.0, UnitType.Voltage);                 // Middle voltage threshold.
         private VFValue m_ThresholdLowerVoltage =
-            new VFValue("Threshold Lower Voltage", 0.0, UnitType.Volt);                 // Lower voltage threshold.
+            new VFValue("Threshold Lower Voltage", 0.0, UnitType.Voltage);                 // Lower voltage threshold.
 
         private VFEnum<ScopeSourceE> m_Source =
             new VFEnum<ScopeSourceE>("Source", ScopeSourceE.CHANnel1);             // Measurement source.
@@ -134,9 +134,9 @@ namespace TelbeRen.ValiFrame.Instruments
         /// V if the range is read as the full width centred on the level.
         /// </summary>
         private VFValue m_ThresholdHysteresisRange =
-            new VFValue("Threshold Hysteresis Range", 0.1, UnitType.Volt);              // Hysteresis value in Volt (threshold method hysteresis).
+            new VFValue("Threshold Hysteresis Range", 0.1, UnitType.Voltage);              // Hysteresis value in Volt (threshold method hysteresis).
         private VFValue m_ThresholdHysteresisLevel =
-            new VFValue("Threshold Hysteresis level", 0.0, UnitType.Volt);              // Hysteresis center value in Volt (threshold method hysteresis).
+            new VFValue("Threshold Hysteresis level", 0.0, UnitType.Voltage);              // Hysteresis center value in Volt (threshold method hysteresis).
 
 
         #region Constructor
@@ -514,7 +514,8 @@ namespace TelbeRen.ValiFrame.Instruments
         G3,
         G7,
         G13,
-        G40
+        G40,
+        Unknown
     }
 
     public enum BertStartModeE
@@ -777,7 +778,11 @@ namespace TelbeRen.ValiFrame.Instruments
         MAX,
         MIN,
         SMO,
-        VERS
+        VERS,
+        FFTM,
+        FFTP,
+        SQRT,
+        SQU
     }
 
     /// <summary>
@@ -1040,7 +1045,8 @@ namespace TelbeRen.ValiFrame.Instruments
     public enum EzJitRjDjMethodE
     {
         SPECtral,
-        TAILfit
+        TAILfit,
+        BOTH
     }
 
     public enum FilterTypeE
@@ -1199,5 +1205,643 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         void SetDataOutputCouling(JBertCouplingE coupling);
         void SetDataOutputTerminationVoltage(double voltage);
+    }
+
+    /// <summary>
+    /// Kind of instrument a driver reports through IVFInstrument.Type.
+    /// </summary>
+    public enum InstrumentType
+    {
+        ArbitraryWaveGenerator,
+        ClimateChamber,
+        Counter,
+        DigitalMultiMeter,
+        DvdFramework,
+        IOPlatform,
+        SpectrumAnalyzer,
+        Sweeper,
+        SweeperGenerator
+    }
+
+    public enum JBert10bAlignmentModeE
+    {
+        Off,
+        On
+    }
+
+    public enum JBert10bAlignmentSymbolE
+    {
+        K28_5,
+        K28_1
+    }
+
+    public enum JBertAlignmentBerThresholdE
+    {
+        Threshold1E01,
+        Threshold1E02,
+        Threshold1E03,
+        Threshold1E04,
+        Threshold1E05,
+        Threshold1E06,
+        Threshold1E07,
+        Threshold1E08,
+        Threshold1E09
+    }
+
+    public enum JBertAutoAlignStateE
+    {
+        OK,
+        Running,
+        Failed,
+        Aborted,
+        PassedWithLimits
+    }
+
+    public enum JBertAuxDataModeE
+    {
+        Complement,
+        DataRate2,
+        Interference,
+        PassThrough
+    }
+
+    public enum JBertBUjLowPassE
+    {
+        BUJ_LP_50,
+        BUJ_LP_100,
+        BUJ_LP_200
+    }
+
+    public enum JBertBUjPRBSDataRateE
+    {
+        Rate625,
+        Rate2500
+    }
+
+    public enum JBertBUjPRBSTypeE
+    {
+        PRBS7,
+        PRBS8,
+        PRBS9,
+        PRBS10,
+        PRBS11,
+        PRBS15,
+        PRBS23,
+        PRBS31
+    }
+
+    public enum JBertClockEdgeE
+    {
+        Rising,
+        Falling
+    }
+
+    public enum JBertCouplingE
+    {
+        AC,
+        DC
+    }
+
+    public enum JBertDeModeE
+    {
+        DB,
+        Percentage
+    }
+
+    public enum JBertDeemphasisOutputE
+    {
+        Output1
+    }
+
+    public enum JBertDelayLineE
+    {
+        LongDelay
+    }
+
+    public enum JBertErrorAdditionChannelE
+    {
+        Ch1,
+        Ch2
+    }
+
+    public enum JBertErrorAdditionSourceE
+    {
+        Internal,
+        External
+    }
+
+    public enum JBertErrorLocationModeE
+    {
+        Off,
+        On
+    }
+
+    public enum JBertErrorRatioModeE
+    {
+        Bit,
+        Symbol
+    }
+
+    public enum JBertExtClkMultMode
+    {
+        Pll,
+        PllRef,
+        FbkAxx2500,
+        FbkAxx5000,
+        FbkAxx8000
+    }
+
+    public enum JBertGenClockSourceE
+    {
+        Internal,
+        Carrier,
+        Direct,
+        Div2,
+        ExternalClkMultiplier,
+        ExternalPllRef10MHz
+    }
+
+    public enum JBertGeneratorOutputE
+    {
+        Output1,
+        Output2,
+        Clock,
+        Trigger
+    }
+
+    public enum JBertInputModeE
+    {
+        Differential,
+        SingleNormal,
+        SingleComplement
+    }
+
+    public enum JBertIsiTraceE
+    {
+        Trace1,
+        Trace2
+    }
+
+    public enum JBertJitterDistributionModeE
+    {
+        OnClkOut,
+        OnDataOut,
+        OnDataAndClkOut
+    }
+
+    public enum JBertOptionE
+    {
+        BitErrorRatioTest,
+        Generator1Gbps,
+        Generator8Gbps,
+        Generator16Gbps,
+        Generator32Gbps,
+        InterferenceModulation,
+        JitterGeneration,
+        JitterGeneration5G,
+        SecondGeneratorChannel
+    }
+
+    public enum JBertPolarityE
+    {
+        Normal,
+        Inverted
+    }
+
+    public enum JBertRjLowPassE
+    {
+        RJ_LP_100,
+        RJ_LP_500
+    }
+
+    public enum JBertSequenceEventE
+    {
+        Start
+    }
+
+    public enum JBertSerBerConversionFactorMode
+    {
+        Auto,
+        Manual
+    }
+
+    public enum JBertSinInterferenceModeE
+    {
+        CMI,
+        DMI,
+        DMCMI,
+        DMFMI
+    }
+
+    public enum JBertSscProfileE
+    {
+        Triangle,
+        ArbitraryShape
+    }
+
+    public enum JBertSscTypeE
+    {
+        Up,
+        Down,
+        Center
+    }
+
+    public enum JBertStatusE
+    {
+        IN1clockLoss,
+        IN1dataLoss,
+        IN1syncLoss,
+        labRunning
+    }
+
+    public enum JBertSymbolFramePresetE
+    {
+        None,
+        Option_10GBaseKR,
+        Option_SAS,
+        Option_SAS1X,
+        Option_SATA,
+        Option_USB3AndPCIeGen2Gen3_Pattern_Only,
+        Option_USB3AndPCIeGen2Gen3_Symbol_Framing,
+        Option_USB3_0_Symbol_Framing,
+        Option_XAUI
+    }
+
+    public enum JitterSweepDistE
+    {
+        Automatic,
+        Equidistant
+    }
+
+    public enum JitterSweepLevelE
+    {
+        Constant
+    }
+
+    public enum JitterSweepStandardE
+    {
+        Constant
+    }
+
+    public enum LevelType
+    {
+        Top,
+        High,
+        Middle,
+        Low,
+        Base
+    }
+
+    /// <summary>
+    /// Sent by name as the SCPI marker mode.
+    /// </summary>
+    public enum MarkerModeE
+    {
+        OFF,
+        MANUAL,
+        MEASUREMENT,
+        WAVEFORM,
+        XONLY
+    }
+
+    /// <summary>
+    /// Sent by name as the SCPI marker source.
+    /// </summary>
+    public enum MarkerSourceE
+    {
+        CHANNEL1,
+        CHANNEL2,
+        CHANNEL3,
+        CHANNEL4,
+        FUNCTION1,
+        FUNCTION2,
+        FUNCTION3,
+        FUNCTION4,
+        WMEMORY1,
+        WMEMORY2,
+        WMEMORY3,
+        WMEMORY4
+    }
+
+    public enum MaskFoldingTypeE
+    {
+        BYTE,
+        TRIPLET,
+        UNIT_INTERVAL
+    }
+
+    public enum MaskImpedanceE
+    {
+        NONE,
+        IMP50,
+        IMP75,
+        IMP100,
+        IMP110
+    }
+
+    public enum MaskRunModeE
+    {
+        FOREVER,
+        TIME,
+        WAVEFORMS
+    }
+
+    public enum MaskSourceE
+    {
+        CHANNEL,
+        FUNCTION
+    }
+
+    public enum MaskUnitE
+    {
+        CURRENT,
+        DIVISIONS
+    }
+
+    /// <summary>
+    /// Pattern mode of a MIPI signal source. Names are passed on as text (COMpliance, PROtocol, ...),
+    /// so each mode has one spelling.
+    /// </summary>
+    public enum MipiModeE
+    {
+        Alt8B8B,
+        BBF_Burst,
+        BBF_Burst_Scaled,
+        BitstreamHs,
+        Burst,
+        BurstClock,
+        BurstHS,
+        COMpliance,
+        CUSTOM,
+        Calibration,
+        Clk,
+        Clock,
+        ClockCont,
+        ContHs,
+        Continuous,
+        ContinuousBurst,
+        ContinuousClock,
+        CsiBurst,
+        DPhy,
+        DataClk,
+        DataLane,
+        Default,
+        Forced_Init,
+        Frame,
+        FrameContinuousClock,
+        Frames,
+        FreeRun,
+        HSLock,
+        HSTA,
+        HighSpeed,
+        HighSpeedOnly,
+        Hs,
+        HsBurst,
+        HsLp,
+        HsTrain,
+        LP,
+        LST,
+        LSTA,
+        LSTAP,
+        LpmDpsi,
+        MIPI,
+        NRZ,
+        NoBurst,
+        Off,
+        PACKETLINKCPHY,
+        PROtocol,
+        PROtocol_continuous,
+        Pattern,
+        PureBurst,
+        SINGLELANE,
+        SKEW,
+        SPG,
+        SPG_BP,
+        SSC_DSC,
+        SYNC_HS,
+        SchemeFile,
+        SequenceFile,
+        SoftPrbs15,
+        SoftPrbs7,
+        SymbolClocks,
+        SymbolFrames,
+        dphBurst,
+        dphBurstContinuous,
+        dphBurstSyncStartStreaming,
+        dphFrame,
+        dphFrameContinuous,
+        dphPureClock
+    }
+
+    /// <summary>
+    /// Hardware set-up of a MIPI signal source. M8190A and M8195A are the two AWG configurations:
+    /// their names minus the last character give the AWG model ("M8190", "M8195").
+    /// </summary>
+    public enum MipiParBERTConfigE
+    {
+        M8190A,
+        M8195A,
+        AbacusParBERT,
+        Awg,
+        BiDirectional,
+        ClockDataAwgDelay,
+        ConstClockConstDataAwgDelayLP,
+        D035yt,
+        DoubleHs,
+        Dual,
+        EsgClockAwgData,
+        EyeMask,
+        J721E,
+        Lane_1,
+        Lane_4,
+        Lane_6,
+        Lane_8,
+        LowDataRate,
+        MIPICB320,
+        MipiParBERTConfig1Dim,
+        MipiParBERTConfig2Dim,
+        MipiParBERTConfig4Dim,
+        MipiTx,
+        NoParBERT,
+        ReceiverLongTransp,
+        Single,
+        Split,
+        _2G5,
+        _3G
+    }
+
+    public enum MipiSignalType
+    {
+        COMMON,
+        DIFFERENTIAL,
+        HS_SIGNAL,
+        INVERTED,
+        Off,
+        SinusComplementary,
+        SinusOrdinary,
+        VoltageAmplitudeDifferential,
+        dphSTDifferential
+    }
+
+    public enum PatternFormatE
+    {
+        BINary,
+        HEXadecimal,
+        Dual
+    }
+
+    public enum PjShapeE
+    {
+        Sinusoidal
+    }
+
+    /// <summary>
+    /// Oscilloscope sources. The names are sent as SCPI mnemonics (":" + source + ":DISPlay"), so
+    /// they must stay the instrument's words. CHANnel1..4 are 1..4 and FUNCtion1..4 follow on, as
+    /// channel and function numbers are computed from the values.
+    /// </summary>
+    public enum ScopeSourceE
+    {
+        NONE = 0,
+        CHANnel1 = 1,
+        CHANnel2 = 2,
+        CHANnel3 = 3,
+        CHANnel4 = 4,
+        FUNCtion1,
+        FUNCtion2,
+        FUNCtion3,
+        FUNCtion4,
+        CHANnel1A,
+        CHANnel2A,
+        CHANnel3A,
+        CHANnel4A,
+        DPORt3,
+        DPORt4,
+        Math,
+        CTLE,
+        CtleVirtualChan,
+        EQ,
+        ALL,
+        AUX,
+        Unknown
+    }
+
+    public enum SequenceStartBlockE
+    {
+        Init,
+        Lp00,
+        Lp11,
+        LpMode,
+        Hs10,
+        InitialSkewCal,
+        Pause_25us,
+        SerialStart,
+        Trigger,
+        Wakeup,
+        OwenStartTrigger
+    }
+
+    public enum SequencerStateIndicatorColorType
+    {
+        Green,
+        Orange,
+        Red,
+        AllColors
+    }
+
+    /// <summary>
+    /// Sent by name as the SCPI coupling of the FM input.
+    /// </summary>
+    public enum SgAnFMCouplingE
+    {
+        AC,
+        DC
+    }
+
+    /// <summary>
+    /// Sent by name as the SCPI FM source.
+    /// </summary>
+    public enum SgAnFMSource
+    {
+        EXTernal,
+        INTernal
+    }
+
+    public enum SgTriggerModeE
+    {
+        FreeRun,
+        SingleGatedTTL,
+        Closed
+    }
+
+    /// <summary>
+    /// Sent by name to the ParBERT driver as its signal format.
+    /// </summary>
+    public enum SignalFormatE
+    {
+        NRZ,
+        RZ,
+        R1
+    }
+
+    public enum SignalFunctionE
+    {
+        Sine,
+        Square,
+        Pulse,
+        Ramp,
+        Noise,
+        DC,
+        User,
+        Modulated
+    }
+
+    public enum TerminationModeE
+    {
+        Open,
+        Middle,
+        Ground
+    }
+
+    public enum ThresholdMethodE
+    {
+        Standard,
+        Absolute,
+        HistogramOnly,
+        Min,
+        Statistics
+    }
+
+    public enum TimeViewE
+    {
+        MAIN,
+        WINDOW
+    }
+
+    public enum TransitionType
+    {
+        Rising,
+        Falling,
+        CrossOver
+    }
+
+    /// <summary>
+    /// Gated starts output on a gate; it is not Triggered, which some generators refuse.
+    /// </summary>
+    public enum TriggerModeE
+    {
+        Continuous,
+        Triggered,
+        Gated
+    }
+
+    /// <summary>
+    /// Sent by name as the SCPI arm trigger source.
+    /// </summary>
+    public enum TriggerSourceE
+    {
+        TRIGger,
+        INTernal,
+        TRIGger3
     }
 }

@@ -13,7 +13,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Default is 20e9 at 4096 samples.
         /// </summary>
-        private VFValue m_SampleRate = new VFValue("Sample Rate", 20000000000.0D, UnitType.SampleRelative);
+        private VFValue m_SampleRate = new VFValue("Sample Rate", 20000000000.0D, UnitType.SampleRate);
         private VFInteger m_NrOfSamples = new VFInteger("Number of Samples", 4096);
         private VFValue m_TriggerOffset = new VFValue("Trigger Offset", 0.0, UnitType.Time);
         private VFString m_Source = new VFString("Source", "CHAN1");
@@ -23,7 +23,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Default is 2.5e9. With the 20e9 sample rate that gives 8 samples per bit (20e9 / 2.5e9).
         /// </summary>
-        private VFValue m_DataRate = new VFValue("Data Rate", 2500000000, UnitType.BitRate);
+        private VFValue m_DataRate = new VFValue("Data Rate", 2500000000, UnitType.DataRate);
         private VFValue m_Threshold = new VFValue("Threshold", 0.0, UnitType.Voltage);
         private VFString m_Pattern = new VFString("Pattern", "01010101");
 

@@ -58,5 +58,7 @@ namespace TelbeRen.ValiFrame.Instruments
 		Bad_Clock_Recovery,
 		Too_Much_Jitter,
 		Turn_On_Interp,
+		FewerTransitionsThanExpected,
+		LargeDutyDistortionMayProduceInaccurateResult,
 	}
 }

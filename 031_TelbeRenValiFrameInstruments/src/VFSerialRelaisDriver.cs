@@ -40,7 +40,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception e)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Error, string.Format("Failed to open serial connection: '{0}'", e.Message));
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, string.Format("Failed to open serial connection: '{0}'", e.Message));
                 return false;
             }
 

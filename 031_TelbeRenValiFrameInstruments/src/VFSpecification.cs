@@ -30,21 +30,21 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // A null absolute part becomes 0.0 with unit uNone, so it adds nothing to the limits
             // and skips the unit check in IsWithin.
-            if (absolute != null) m_minAbsolute = new VFValue(absolute); else m_minAbsolute = new VFValue(0.0, UnitType.uNone);
+            if (absolute != null) m_minAbsolute = new VFValue(absolute); else m_minAbsolute = new VFValue(0.0, UnitType.NoUnit);
             // The symmetrical constructor stores the lower limit as the negated copy of the given
             // value. For example, an absolute value of 0.5 gives limits of -0.5..0.5.
             m_minAbsolute.Value = -m_minAbsolute.Value;
             m_minAbsolute.Name = "Minimum Absolute";
-            if (absolute != null) m_maxAbsolute = new VFValue(absolute); else m_maxAbsolute = new VFValue(0.0, UnitType.uNone);
+            if (absolute != null) m_maxAbsolute = new VFValue(absolute); else m_maxAbsolute = new VFValue(0.0, UnitType.NoUnit);
             m_maxAbsolute.Name = "Maximum Absolute";
 
             // Relative parts are always stored in per-unit, so any percentage given is converted
             // here. The limit formulas multiply by this value directly.
-            if (relative != null) m_minRelative = relative.ConvertTo("Minimum Relative", UnitType.uPu); else m_minRelative = new VFValue("Minimum Relative", 0.0, UnitType.uPu);
+            if (relative != null) m_minRelative = relative.ConvertTo("Minimum Relative", UnitType.Ratio); else m_minRelative = new VFValue("Minimum Relative", 0.0, UnitType.Ratio);
             // The negation happens after conversion, so the lower relative limit is the mirror
             // image of the upper one.
             m_minRelative.Value = -m_minRelative.Value;
-            if (relative != null) m_maxRelative = relative.ConvertTo("Maximum Relative", UnitType.uPu); else m_maxRelative = new VFValue("Maximum Relative", 0.0, UnitType.uPu);
+            if (relative != null) m_maxRelative = relative.ConvertTo("Maximum Relative", UnitType.Ratio); else m_maxRelative = new VFValue("Maximum Relative", 0.0, UnitType.Ratio);
 
             // The same objects held in the fields are added as properties, so changing them
             // through Properties changes the limits used by IsWithin.
@@ -67,15 +67,15 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Unlike the symmetrical constructor, no value is negated here. The caller must pass
             // the lower limits with their sign already set, for example -0.5 rather than 0.5.
-            if (minAbsolute != null) m_minAbsolute = new VFValue(minAbsolute); else m_minAbsolute = new VFValue(0.0, UnitType.uNone);
+            if (minAbsolute != null) m_minAbsolute = new VFValue(minAbsolute); else m_minAbsolute = new VFValue(0.0, UnitType.NoUnit);
             m_minAbsolute.Name = "Minimum Absolute";
-            if (maxAbsolute != null) m_maxAbsolute = new VFValue(maxAbsolute); else m_maxAbsolute = new VFValue(0.0, UnitType.uNone);
+            if (maxAbsolute != null) m_maxAbsolute = new VFValue(maxAbsolute); else m_maxAbsolute = new VFValue(0.0, UnitType.NoUnit);
             m_maxAbsolute.Name = "Maximum Absolute";
 
             // Relative values are converted to per-unit, as in the symmetrical constructor. A null
             // relative value yields 0.0 pu, which leaves only the absolute limit.
-            if (minRelative != null) m_minRelative = minRelative.ConvertTo("Minimum Relative", UnitType.uPu); else m_minRelative = new VFValue("Minimum Relative", 0.0, UnitType.uPu);
-            if (maxRelative != null) m_maxRelative = maxRelative.ConvertTo("Maximum Relative", UnitType.uPu); else m_maxRelative = new VFValue("Maximum Relative", 0.0, UnitType.uPu);
+            if (minRelative != null) m_minRelative = minRelative.ConvertTo("Minimum Relative", UnitType.Ratio); else m_minRelative = new VFValue("Minimum Relative", 0.0, UnitType.Ratio);
+            if (maxRelative != null) m_maxRelative = maxRelative.ConvertTo("Maximum Relative", UnitType.Ratio); else m_maxRelative = new VFValue("Maximum Relative", 0.0, UnitType.Ratio);
 
             this.Properties.Add(m_minAbsolute);
             this.Properties.Add(m_maxAbsolute);
@@ -117,7 +117,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="uncertainty">The uncertainty in which the measured value should be checked</param>
         /// <param name="setValue">The set value</param>
         /// <returns>True if the measured value is within the spec, false otherwise</returns>
-        public bool IsWithin(double measValue, double uncertainty, double setValue) { return IsWithin(new VFUncertainValue("dummy", measValue, uncertainty, UnitType.uNone), new VFValue(setValue, UnitType.uNone)); }
+        public bool IsWithin(double measValue, double uncertainty, double setValue) { return IsWithin(new VFUncertainValue("dummy", measValue, uncertainty, UnitType.NoUnit), new VFValue(setValue, UnitType.NoUnit)); }
         /// <summary>
         /// Checks whether a measurement is within spec
         /// </summary>
@@ -137,11 +137,11 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Unit mismatches are only logged; the check still goes on and compares the plain
             // numbers.
-            if ((setValue != null) && (measValue.Unit != setValue.Unit)) this.Log(VFLogSeverityTypeE.Error, "Unit mismatch between set value and measured value");
+            if ((setValue != null) && (measValue.Unit != setValue.Unit)) this.Log(VFLogSeverityTypeE.Critical, "Unit mismatch between set value and measured value");
             // A spec limit with unit uNone, such as the default created for a null argument, is
             // never compared for units.
-            if ((measValue.Unit != this.MinAbsolute.Unit) && (this.MinAbsolute.Unit != UnitType.uNone)) this.Log(VFLogSeverityTypeE.Error, "Unit mismatch between spec min absolute value and value to be checked");
-            if ((measValue.Unit != this.MaxAbsolute.Unit) && (this.MaxAbsolute.Unit != UnitType.uNone)) this.Log(VFLogSeverityTypeE.Error, "Unit mismatch between spec max absolute value and value to be checked");
+            if ((measValue.Unit != this.MinAbsolute.Unit) && (this.MinAbsolute.Unit != UnitType.NoUnit)) this.Log(VFLogSeverityTypeE.Critical, "Unit mismatch between spec min absolute value and value to be checked");
+            if ((measValue.Unit != this.MaxAbsolute.Unit) && (this.MaxAbsolute.Unit != UnitType.NoUnit)) this.Log(VFLogSeverityTypeE.Critical, "Unit mismatch between spec max absolute value and value to be checked");
 
             // Infinite or NaN readings always fail, whatever the limits are.
             if (Double.IsInfinity(measValue.Value)) return false;
@@ -323,12 +323,12 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     // The constructors always store relative values in uPu, so this branch only
                     // matters if a property's unit is changed afterwards.
-                    if (this.MaxRelative.Unit == UnitType.uPercent)
+                    if (this.MaxRelative.Unit == UnitType.Percentage)
                     {
                         if (Math.Abs(this.MaxRelative.Value) >= 0.1) relText = String.Format("±{0}%", this.MaxRelative.Value);
                         else relText = String.Format("±{0}ppm", this.MaxRelative.Value * 100.0);
                     }
-                    else if (this.MaxRelative.Unit == UnitType.uPu)
+                    else if (this.MaxRelative.Unit == UnitType.Ratio)
                     {
                         // Per-unit values are shown as percent from 0.001 upward, and as ppm below
                         // that. For example, 0.002 gives "±0.2%" and 0.0005 gives "±500ppm".
@@ -342,24 +342,24 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 // An asymmetric relative part is always written out, even when both ends are zero.
                 relText = "and ";
-                if (this.MinRelative.Unit == UnitType.uPercent)
+                if (this.MinRelative.Unit == UnitType.Percentage)
                 {
                     if (Math.Abs(this.MinRelative.Value) >= 0.1) relText += String.Format("{0}%", this.MinRelative.Value);
                     else relText += String.Format("{0}ppm", this.MinRelative.Value * 100.0);
                 }
-                else if (this.MinRelative.Unit == UnitType.uPu)
+                else if (this.MinRelative.Unit == UnitType.Ratio)
                 {
                     if (Math.Abs(this.MinRelative.Value) >= 0.001) relText += String.Format("{0}%", this.MinRelative.Value * 100.0);
                     else relText += String.Format("{0}ppm", this.MinRelative.Value * 1e6);
                 }
                 else throw new ApplicationException(String.Format("I don't know how to format unit type '{0}' as min. relative part of a spec", this.MinRelative.Unit.ToString()));
                 relText += " to ";
-                if (this.MaxRelative.Unit == UnitType.uPercent)
+                if (this.MaxRelative.Unit == UnitType.Percentage)
                 {
                     if (Math.Abs(this.MaxRelative.Value) >= 0.1) relText += String.Format("{0}%", this.MaxRelative.Value);
                     else relText += String.Format("{0}ppm", this.MaxRelative.Value * 100.0);
                 }
-                else if (this.MaxRelative.Unit == UnitType.uPu)
+                else if (this.MaxRelative.Unit == UnitType.Ratio)
                 {
                     if (Math.Abs(this.MaxRelative.Value) >= 0.001) relText += String.Format("{0}%", this.MaxRelative.Value * 100.0);
                     else relText += String.Format("{0}ppm", this.MaxRelative.Value * 1e6);

@@ -177,7 +177,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // case the error is logged and 0 Hz is returned.
             if (m_signal.Period.Value <= 0)
             {
-                Log(VFLogSeverityTypeE.ERROR, "Signal period {0}s is not valid.", m_signal.Period.Value);
+                Log(VFLogSeverityTypeE.Critical, "Signal period {0}s is not valid.", m_signal.Period.Value);
                 return 0;
             }
             double frequency;
@@ -200,12 +200,12 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFFrequencyDomainWindow m_displayWindow = new VFFrequencyDomainWindow("Display Window", 0, 1, 0, 1, UnitType.V2);
+        private VFFrequencyDomainWindow m_displayWindow = new VFFrequencyDomainWindow("Display Window", 0, 1, 0, 1, UnitType.Power);
         /// <summary>
         /// m_displayWindow is a scratch window the helper overloads fill in. m_window holds the
         /// window actually in effect after Display(window) has clamped it.
         /// </summary>
-        private VFFrequencyDomainWindow m_window = new VFFrequencyDomainWindow("Current Window", 0, 1, 0, 1, UnitType.V2);
+        private VFFrequencyDomainWindow m_window = new VFFrequencyDomainWindow("Current Window", 0, 1, 0, 1, UnitType.Power);
         /// <summary>
         /// Defines the frequency span and the power level range
         /// to display the signal.
@@ -273,15 +273,15 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // These placeholder results are 1 Hz and 0 V^2. The base class neither updates nor
             // reads LastMeasPeakFrequency or LastMeasPeakPower.
-            frequency = new VFMeasurementResult("Peak Frequency", 1, 0, UnitType.Hertz);
-            power = new VFMeasurementResult("Peak Power", 0, 0, UnitType.V2);
+            frequency = new VFMeasurementResult("Peak Frequency", 1, 0, UnitType.Frequency);
+            power = new VFMeasurementResult("Peak Power", 0, 0, UnitType.Power);
             return true;
         }
 
         /// <summary>
         /// Internal vaiables
         /// </summary>
-        private VFMeasurementResult m_lastMeasPeakFrequency = new VFMeasurementResult("Last Measured Peak Frequency", 0, 0, UnitType.Hertz);
+        private VFMeasurementResult m_lastMeasPeakFrequency = new VFMeasurementResult("Last Measured Peak Frequency", 0, 0, UnitType.Frequency);
 
         /// <summary>
         /// Returns the last measured peak frequency. 
@@ -297,7 +297,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal vaiables
         /// </summary>
-        private VFMeasurementResult m_lastMeasPeakPower = new VFMeasurementResult("Last Measured Peak Power", 0, 0, UnitType.V2);
+        private VFMeasurementResult m_lastMeasPeakPower = new VFMeasurementResult("Last Measured Peak Power", 0, 0, UnitType.Power);
 
         /// <summary>
         /// Returns the last measured peak power. 
@@ -430,7 +430,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 // Each result is named by its offset in E6 notation, for example "Phase Noise at
                 // 1.000000E+004Hz". The base value is 0 dBc/Hz.
-                phaseNoise[i] = new VFMeasurementResult(String.Format("Phase Noise at {0}Hz", frequencyDistanceToCarrier[i].ToString("E6")), 0, 0, UnitType.dBc_Hz);
+                phaseNoise[i] = new VFMeasurementResult(String.Format("Phase Noise at {0}Hz", frequencyDistanceToCarrier[i].ToString("E6")), 0, 0, UnitType.PhaseNoise);
             }
             return true;
         }
@@ -438,7 +438,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_minFrequency = new VFValue("Min Frequency", 0, UnitType.Hertz);
+        private VFValue m_minFrequency = new VFValue("Min Frequency", 0, UnitType.Frequency);
         /// <summary>
         /// Return the minimum frequency possible on the instrument
         /// </summary>
@@ -453,7 +453,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_maxFrequency = new VFValue("Max Frequency", 50000000000.0, UnitType.Hertz);
+        private VFValue m_maxFrequency = new VFValue("Max Frequency", 50000000000.0, UnitType.Frequency);
         /// <summary>
         /// Return the maximum frequency possible on the instrument
         /// </summary>
@@ -468,7 +468,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_minPeriod = new VFValue("Min Period", 0, UnitType.second);
+        private VFValue m_minPeriod = new VFValue("Min Period", 0, UnitType.Time);
         /// <summary>
         /// Return the minimum period possible on the instrument
         /// </summary>
@@ -486,7 +486,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_maxPeriod = new VFValue("Max Period", 1, UnitType.second);
+        private VFValue m_maxPeriod = new VFValue("Max Period", 1, UnitType.Time);
         /// <summary>
         /// Return the maximum period possible on the instrument
         /// </summary>
@@ -504,7 +504,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_minPower = new VFValue("Min Power", 0, UnitType.V2);
+        private VFValue m_minPower = new VFValue("Min Power", 0, UnitType.Power);
         /// <summary>
         /// Return the minimum power possible on the instrument
         /// </summary>
@@ -519,7 +519,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_maxPower = new VFValue("Max Power", 1, UnitType.V2);
+        private VFValue m_maxPower = new VFValue("Max Power", 1, UnitType.Power);
         /// <summary>
         /// Return the maximum power possible on the instrument
         /// </summary>

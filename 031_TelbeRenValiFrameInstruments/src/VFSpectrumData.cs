@@ -55,7 +55,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_startFrequency = new VFValue("Start Frequency", 0, UnitType.Hertz);
+        private VFValue m_startFrequency = new VFValue("Start Frequency", 0, UnitType.Frequency);
         /// <summary>
         /// Start frequency in Hz
         /// </summary>
@@ -76,7 +76,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_deltaFrequency = new VFValue("Delta Frequency", 1, UnitType.Hertz);
+        private VFValue m_deltaFrequency = new VFValue("Delta Frequency", 1, UnitType.Frequency);
         /// <summary>
         /// Delta frequency in Hz
         /// </summary>
@@ -95,7 +95,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_minPower = new VFValue("Min Power", -200, UnitType.V2);
+        private VFValue m_minPower = new VFValue("Min Power", -200, UnitType.Power);
         /// <summary>
         /// Minimum power in V^2 or dB
         /// </summary>
@@ -116,7 +116,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_maxPower = new VFValue("Max Power", 100, UnitType.V2);
+        private VFValue m_maxPower = new VFValue("Max Power", 100, UnitType.Power);
         /// <summary>
         /// Maximum power in V^2 or dB
         /// </summary>
@@ -222,7 +222,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // power unit exactly.
             if (unit != ExpectedSignal.AveragePower.Unit)
             {
-                Log(VFLogSeverityTypeE.ERROR, "Unit mismatch: Found {0} but expected ({1})", VFValue.UnitText(unit), VFValue.UnitText(ExpectedSignal.AveragePower.Unit));
+                Log(VFLogSeverityTypeE.Critical, "Unit mismatch: Found {0} but expected ({1})", VFValue.UnitText(unit), VFValue.UnitText(ExpectedSignal.AveragePower.Unit));
                 return false;
             }
             return true;

@@ -33,7 +33,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_frequency = new VFValue("Frequency", 1, UnitType.Hertz);
+        private VFValue m_frequency = new VFValue("Frequency", 1, UnitType.Frequency);
         /// <summary>
         /// Set the center frequency of the sweeper in Hertz.
         /// </summary>
@@ -66,7 +66,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_period = new VFValue("Period", 1, UnitType.second);
+        private VFValue m_period = new VFValue("Period", 1, UnitType.Time);
         /// <summary>
         /// Set the period of the oscillator in seconds.
         /// </summary>
@@ -97,7 +97,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_power = new VFValue("Power", 0, UnitType.V2);
+        private VFValue m_power = new VFValue("Power", 0, UnitType.Power);
         /// <summary>
         /// Sets the output power
         /// </summary>
@@ -161,7 +161,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_minFrequency = new VFValue("Min Frequency", 0, UnitType.Hertz);
+        private VFValue m_minFrequency = new VFValue("Min Frequency", 0, UnitType.Frequency);
         /// <summary>
         /// Return the minimum frequency possible on the instrument
         /// </summary>
@@ -176,7 +176,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_maxFrequency = new VFValue("Max Frequency", 50000000000.0, UnitType.Hertz);
+        private VFValue m_maxFrequency = new VFValue("Max Frequency", 50000000000.0, UnitType.Frequency);
         /// <summary>
         /// Return the maximum frequency possible on the instrument
         /// </summary>
@@ -191,7 +191,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_minPeriod = new VFValue("Min Period", 0, UnitType.second);
+        private VFValue m_minPeriod = new VFValue("Min Period", 0, UnitType.Time);
         /// <summary>
         /// Return the minimum period possible on the instrument
         /// </summary>
@@ -209,7 +209,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_maxPeriod = new VFValue("Max Period", 1, UnitType.second);
+        private VFValue m_maxPeriod = new VFValue("Max Period", 1, UnitType.Time);
         /// <summary>
         /// Return the maximum period possible on the instrument
         /// </summary>
@@ -226,7 +226,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_minPower = new VFValue("Min Power", 0, UnitType.V2);
+        private VFValue m_minPower = new VFValue("Min Power", 0, UnitType.Power);
         /// <summary>
         /// Return the minimum power possible on the instrument
         /// </summary>
@@ -241,7 +241,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Internal variable
         /// </summary>
-        private VFValue m_maxPower = new VFValue("Max Power", 1, UnitType.V2);
+        private VFValue m_maxPower = new VFValue("Max Power", 1, UnitType.Power);
         /// <summary>
         /// Return the maximum power possible on the instrument
         /// </summary>

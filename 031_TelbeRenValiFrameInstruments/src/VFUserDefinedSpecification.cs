@@ -128,7 +128,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <returns>True if within specification</returns>
         public bool IsWithin( VFValue measValue, double xValue )
         {
-            return IsWithin(new VFUncertainValue(measValue.Name, measValue.Value, 0, measValue.Unit), new VFValue(xValue, UnitType.unit));
+            return IsWithin(new VFUncertainValue(measValue.Name, measValue.Value, 0, measValue.Unit), new VFValue(xValue, UnitType.NoUnit));
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Only the number is checked, so the name and unit given here play no part in the
             // result.
-            return IsWithin(new VFUncertainValue("dummy", measValue, uncertainty, UnitType.unit), new VFValue(xValue, UnitType.unit));
+            return IsWithin(new VFUncertainValue("dummy", measValue, uncertainty, UnitType.NoUnit), new VFValue(xValue, UnitType.NoUnit));
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <returns>True if within specification</returns>
         public bool IsWithin(double measValue, double uncertainty, VFValue xValue)
         {
-            return IsWithin(new VFUncertainValue("dummy", measValue, uncertainty, UnitType.unit), xValue);
+            return IsWithin(new VFUncertainValue("dummy", measValue, uncertainty, UnitType.NoUnit), xValue);
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <returns>True if within specification</returns>
         public bool IsWithin(VFUncertainValue measValue, double xValue)
         {
-            return IsWithin(measValue, new VFValue(xValue, UnitType.unit));
+            return IsWithin(measValue, new VFValue(xValue, UnitType.NoUnit));
         }
 
         /// <summary>

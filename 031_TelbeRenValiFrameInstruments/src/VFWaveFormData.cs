@@ -22,10 +22,10 @@ namespace TelbeRen.ValiFrame.Instruments
         private Random m_random = new Random();
 
         private VFSignal m_expectedSignal = new VFSignal("Expected Signal");
-        private VFValue m_startTime = new VFValue("Start Time", 0, UnitType.s);
-        private VFValue m_deltaTime = new VFValue("Delta Time", 1, UnitType.s);
-        private VFValue m_minLevel = new VFValue("Min Level", 0, UnitType.V);
-        private VFValue m_maxLevel = new VFValue("Max Level", 1, UnitType.V);
+        private VFValue m_startTime = new VFValue("Start Time", 0, UnitType.Time);
+        private VFValue m_deltaTime = new VFValue("Delta Time", 1, UnitType.Time);
+        private VFValue m_minLevel = new VFValue("Min Level", 0, UnitType.Voltage);
+        private VFValue m_maxLevel = new VFValue("Max Level", 1, UnitType.Voltage);
         private VFNumberArray1D m_data = new VFNumberArray1D("Data");  // this is the direct sampled voltages
 
         /// <summary>
@@ -84,13 +84,13 @@ namespace TelbeRen.ValiFrame.Instruments
                     double value = colorGrade.StartLevel.Value + weightedLevel / totalCounts * colorGrade.DeltaLevel.Value;
                     // The sample is added with unit "unit", so CheckUnit rejects it unless the
                     // expected signal's amplitude also uses that unit.
-                    AddTail(new VFValue(value, UnitType.unit));
+                    AddTail(new VFValue(value, UnitType.NoUnit));
                 }
                 else
                 {
                     // Columns with no hits get -1e+30 as a marker, so the sample count stays equal
                     // to the column count.
-                    AddTail(new VFValue(-1e+30, UnitType.unit));
+                    AddTail(new VFValue(-1e+30, UnitType.NoUnit));
                 }
             }
         }
@@ -149,13 +149,13 @@ namespace TelbeRen.ValiFrame.Instruments
                     // Adding 0.5 rounds to the nearest index within 0 to Count-1. This gives the
                     // first and last entries half the chance of the others.
                     int index = (int)((levels.Count - 1) * m_random.NextDouble() + 0.5);
-                    AddTail(new VFValue((double)levels[index], UnitType.unit));
+                    AddTail(new VFValue((double)levels[index], UnitType.NoUnit));
                 }
                 else
                 {
                     // Columns with no hits get the same -1e+30 marker as the averaging
                     // constructor.
-                    AddTail(new VFValue(-1e+30, UnitType.unit));
+                    AddTail(new VFValue(-1e+30, UnitType.NoUnit));
                 }
             }
         }
@@ -298,7 +298,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (unit != ExpectedSignal.Amplitude.Unit)
             {
-                Log(VFLogSeverityTypeE.VFET_ERROR, "Unit mismatch: Found {0} but expected {1}", VFValue.UnitText(unit), VFValue.UnitText(ExpectedSignal.Amplitude.Unit));
+                Log(VFLogSeverityTypeE.Critical, "Unit mismatch: Found {0} but expected {1}", VFValue.UnitText(unit), VFValue.UnitText(ExpectedSignal.Amplitude.Unit));
                 return false;
             }
             return true;

@@ -133,7 +133,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Time)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of period must be \"Time\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of period must be \"Time\" and not \"{0}\"", value.Unit.ToString());
                 }
                 // A wrong unit is only logged and never rejected. The value and its unit are still
                 // copied into the stored result, so a caller cannot rely on the unit having been
@@ -156,7 +156,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Time)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of width must be \"Time\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of width must be \"Time\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_width);
             }
@@ -180,7 +180,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     && (value.Unit != UnitType.Power)
                     && (value.Unit != UnitType.LogPower))
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of amplitude must be \"Voltage\", \"Power\", or \"LogPower\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of amplitude must be \"Voltage\", \"Power\", or \"LogPower\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_amplitude);
             }
@@ -204,7 +204,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     && (value.Unit != UnitType.Power)
                     && (value.Unit != UnitType.LogPower))
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of offset must be \"Voltage\", \"Power\", or \"LogPower\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of offset must be \"Voltage\", \"Power\", or \"LogPower\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_offset);
             }
@@ -226,7 +226,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 if ((value.Unit != UnitType.Power)
                     && (value.Unit != UnitType.LogPower))
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of average power must be \"Power\" or \"LogPower\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of average power must be \"Power\" or \"LogPower\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_averagePower);
             }
@@ -245,7 +245,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Ratio)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of extinction ratio must be \"Ratio\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of extinction ratio must be \"Ratio\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_extinctionRatio);
             }
@@ -268,7 +268,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Ratio)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of signal-to-noise ratio must be \"Ratio\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of signal-to-noise ratio must be \"Ratio\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_signalToNoiseRatio);
             }
@@ -292,7 +292,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Time)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of rising transition time must be \"Time\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of rising transition time must be \"Time\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_risingTransitionTime);
             }
@@ -312,7 +312,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Time)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of falling transition time must be \"Time\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of falling transition time must be \"Time\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_fallingTransitionTime);
             }
@@ -336,7 +336,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Percentage)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of overshoot must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of overshoot must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_overShoot);
             }
@@ -353,7 +353,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Percentage)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of overshoot must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of overshoot must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_overShoot2);
             }
@@ -372,7 +372,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Percentage)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of preshoot must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of preshoot must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_preShoot);
             }
@@ -389,7 +389,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Percentage)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of preshoot must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of preshoot must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_preShoot2);
             }
@@ -409,7 +409,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Percentage)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of ringing must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of ringing must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_ringing);
             }
@@ -425,7 +425,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Percentage)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of ringing must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of ringing must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_ringing2);
             }
@@ -445,7 +445,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Time)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of rms jitter must be \"Time\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of rms jitter must be \"Time\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_rmsJitter);
             }
@@ -461,7 +461,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Time)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of rms jitter must be \"Time\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of rms jitter must be \"Time\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_rmsJitter2);
             }
@@ -480,7 +480,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Time)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of peak-peak jitter must be \"Time\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of peak-peak jitter must be \"Time\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_peakPeakJitter);
             }
@@ -496,7 +496,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Time)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of peak-peak jitter must be \"Time\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of peak-peak jitter must be \"Time\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_peakPeakJitter2);
             }
@@ -520,7 +520,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 // assigned right after.
                 if (value.Unit != Amplitude.Unit)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of rms noise must be \"{0}\" and not \"{1}\"", Amplitude.Unit.ToString(), value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of rms noise must be \"{0}\" and not \"{1}\"", Amplitude.Unit.ToString(), value.Unit.ToString());
                 }
                 value.CopyTo(m_rmsNoise);
             }
@@ -536,7 +536,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 // noise results are compared against the unit the amplitude will actually carry.
                 if (value.Unit != Amplitude.Unit)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of rms noise must be \"{0}\" and not \"{1}\"", Amplitude.Unit.ToString(), value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of rms noise must be \"{0}\" and not \"{1}\"", Amplitude.Unit.ToString(), value.Unit.ToString());
                 }
                 value.CopyTo(m_rmsNoise2);
             }
@@ -558,7 +558,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Percentage)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of droop must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of droop must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_droop);
             }
@@ -574,7 +574,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (value.Unit != UnitType.Percentage)
                 {
-                    Log(VFLogSeverityTypeE.ERROR, "Unit of droop must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
+                    Log(VFLogSeverityTypeE.Critical, "Unit of droop must be \"Percentage\" and not \"{0}\"", value.Unit.ToString());
                 }
                 value.CopyTo(m_droop2);
             }

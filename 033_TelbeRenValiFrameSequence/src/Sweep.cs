@@ -71,7 +71,7 @@ namespace TelbeRen.ValiFrame.Sequence
             this.m_Range = SweepRange.FromNumberOfSteps(startValue,
                                                         stopValue,
                                                         numberOfSteps,
-                                                        ScaleType.Addative);
+                                                        ScaleType.Linear);
 
             this.LastPassedValue = double.NaN;
         }
@@ -146,7 +146,7 @@ namespace TelbeRen.ValiFrame.Sequence
             this.m_Range = SweepRange.FromNumberOfSteps(startValue,
                                                         stopValue,
                                                         (uint) this.m_CoarseStep,
-                                                        ScaleType.Addative);
+                                                        ScaleType.Linear);
 
             this.LastPassedValue = double.NaN;
             this.m_InnerLoopStarted = false;
@@ -198,7 +198,7 @@ namespace TelbeRen.ValiFrame.Sequence
                     return SweepRange.FromNumberOfSteps(this.LastPassedValue,
                                                         this.m_Range.Current,
                                                         (uint)this.m_FineStep,
-                                                        ScaleType.Addative);
+                                                        ScaleType.Linear);
 
                 default:
                     return null;
@@ -272,7 +272,7 @@ namespace TelbeRen.ValiFrame.Sequence
             this.m_Range = SweepRange.FromNumberOfSteps(startValue,
                                                         stopValue,
                                                         (uint) this.m_CoarseStep,
-                                                        ScaleType.Addative);
+                                                        ScaleType.Linear);
 
             this.LastPassedValue = double.NaN;
 
@@ -374,7 +374,7 @@ namespace TelbeRen.ValiFrame.Sequence
                     return SweepRange.FromNumberOfSteps(startValue,
                                                         stopValue,
                                                         (uint) step,
-                                                        ScaleType.Addative);
+                                                        ScaleType.Linear);
 
                 default:
                     return null;
@@ -491,7 +491,7 @@ namespace TelbeRen.ValiFrame.Sequence
             }
             
             var rangeValues = new SweepRange();
-            rangeValues.AddValuesInRange(start, stop, step, ScaleType.Addative);
+            rangeValues.AddValuesInRange(start, stop, step, ScaleType.Linear);
             // Checked before rounding, so near-equal values throw instead of merging after
             // rounding.
             rangeValues.CheckSteps();
@@ -536,7 +536,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
                 switch (scaleType)
                 {
-                    case ScaleType.Addative:
+                    case ScaleType.Linear:
                         // Step between n evenly spaced values; e.g. 0 to 10 with 5 steps gives
                         // 2.5.
                         stepParameter = Abs(start - stop) / (numberOfSteps - 1);
@@ -582,7 +582,7 @@ namespace TelbeRen.ValiFrame.Sequence
                                               double stop, 
                                               ScaleType scaleType)
         {
-            if (scaleType == ScaleType.Addative)
+            if (scaleType == ScaleType.Linear)
             {
                 CalculateNextValueAdditive(ref value, stepSizeOrFactor, start, stop);
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic; 
 
 using TelbeRen.ValiFrame.Base; 
-using TelbeRen.ValiFrame.Base.DataHandling;
 
 namespace TelbeRen.ValiFrame.Sequence
 {

@@ -76,7 +76,7 @@ namespace TelbeRen.ValiFrame.Sequence
             else
             {
 
-                Log(VFLogSeverityTypeE.Fatal, "Invalid null-handle to station received");
+                Log(VFLogSeverityTypeE.Critical, "Invalid null-handle to station received");
 
                 return false;
 
@@ -112,7 +112,7 @@ namespace TelbeRen.ValiFrame.Sequence
             VFComponent assy;
             if (!m_loader.Load(fileName + ending, out assy))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not load product assembly {0}", fileName + ending);
+                Log(VFLogSeverityTypeE.Critical, "Could not load product assembly {0}", fileName + ending);
 
                 return false;
             }
@@ -127,7 +127,7 @@ namespace TelbeRen.ValiFrame.Sequence
             if (product == null)
             {
 
-                Log(VFLogSeverityTypeE.Error, "Could not create product instance from {0}", fileName + ending);
+                Log(VFLogSeverityTypeE.Critical, "Could not create product instance from {0}", fileName + ending);
 
                 return false;
 
@@ -193,7 +193,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
             if (!newProduct.OnCreate())
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize product {0}", newProduct.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize product {0}", newProduct.Name);
 
                 return false;
             }
@@ -247,7 +247,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
             if (!Init())
             {
-                Log(VFLogSeverityTypeE.Error, "Init of family failed");
+                Log(VFLogSeverityTypeE.Critical, "Init of family failed");
 
                 return false;
 
@@ -273,7 +273,7 @@ namespace TelbeRen.ValiFrame.Sequence
             // Cleanup receives true for a completed sequence only when no abort is in progress.
             if (!CleanUp(!stepInfo.AbortInProgress))
             {
-                Log(VFLogSeverityTypeE.Error, "Cleanup of family failed");
+                Log(VFLogSeverityTypeE.Critical, "Cleanup of family failed");
                 return false;
             }
 

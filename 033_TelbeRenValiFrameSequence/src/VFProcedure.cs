@@ -38,18 +38,18 @@ namespace TelbeRen.ValiFrame.Sequence
             this.Add(m_TableDataList);
 
             m_ErrorCaseBehavior.Description = "Instruction for sequencer in error cases";
-            m_ErrorCaseBehavior.Visibility = VFVisibilityE.TemporarilyExternal;
+            m_ErrorCaseBehavior.Visibility = VFVisibilityE.NotVisible;
             m_ErrorCaseBehavior.Category = "Sequencer";
             this.Properties.Add(m_ErrorCaseBehavior);
 
             m_FailedCaseBehavior.Name = "Procedure Failed Case Behavior";
             m_FailedCaseBehavior.Description = "Instruction for sequencer in procedure fail case";
             m_FailedCaseBehavior.Category = "Sequencer";
-            m_FailedCaseBehavior.Visibility = VFVisibilityE.TemporarilyExternal;
+            m_FailedCaseBehavior.Visibility = VFVisibilityE.NotVisible;
             this.Properties.Add(m_FailedCaseBehavior);
 
             m_Repetitions.Category = "Sequencer";
-            m_Repetitions.Visibility = VFVisibilityE.TemporarilyExternal;
+            m_Repetitions.Visibility = VFVisibilityE.NotVisible;
             this.Properties.Add(m_Repetitions);
 
             this.Properties.Add(m_Offline);
@@ -111,7 +111,7 @@ namespace TelbeRen.ValiFrame.Sequence
         {
             if (Offline)
             {
-                Log(VFLogSeverityTypeE.Notice, "Procedure is running offline");
+                Log(VFLogSeverityTypeE.Info, "Procedure is running offline");
                 return true;
             }
             return false;
@@ -168,7 +168,7 @@ namespace TelbeRen.ValiFrame.Sequence
                 }
                 else if (!Product.ComplianceMode)
                 {
-                    if (param.Visibility == VFVisibilityE.Visible || param.Visibility == VFVisibilityE.TemporarilyExternal)
+                    if (param.Visibility == VFVisibilityE.Editable || param.Visibility == VFVisibilityE.NotVisible)
                     {
                         param.SetToDefault();
                     }
@@ -422,7 +422,7 @@ namespace TelbeRen.ValiFrame.Sequence
             // marked Incomplete.
             if (!CompileResult(sequenceComplete))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not compile procedure result");
+                Log(VFLogSeverityTypeE.Critical, "Could not compile procedure result");
                 m_State.Value = SequenceTargetStateE.Incomplete;
                 return false;
             }
@@ -541,7 +541,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
                 if (m_Viewer == null)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not create empty graph/table viewer");
+                    Log(VFLogSeverityTypeE.Critical, "Could not create empty graph/table viewer");
                     return;
                 }
 
@@ -552,7 +552,7 @@ namespace TelbeRen.ValiFrame.Sequence
                     // temporary viewer is then still held in m_Viewer.
                     if (!tbl.AttachViewer(m_Viewer, true, out view))
                     {
-                        Log(VFLogSeverityTypeE.Error, "Could not attach graph/table viewer to table data \"{0}\"", tbl.Name);
+                        Log(VFLogSeverityTypeE.Critical, "Could not attach graph/table viewer to table data \"{0}\"", tbl.Name);
                         return;
                     }
                 }
@@ -563,7 +563,7 @@ namespace TelbeRen.ValiFrame.Sequence
             // save is not reported.
             System.IO.FileInfo fi = new System.IO.FileInfo(path);
             if (!fi.Directory.Exists) System.IO.Directory.CreateDirectory(fi.Directory.FullName);
-            if (m_Viewer.SaveTo(path)) Log(VFLogSeverityTypeE.Notice, "Test result saved to " + path);
+            if (m_Viewer.SaveTo(path)) Log(VFLogSeverityTypeE.Info, "Test result saved to " + path);
 
             if (clorupViewer)
             {
@@ -652,8 +652,8 @@ namespace TelbeRen.ValiFrame.Sequence
                                    ScaleType.Linear);
 
             graphTable.DefineY1Axis("BER",
-                                    new VFValue(floopLowestBer, UnitType.Linear),
-                                    new VFValue(floopHighestBer, UnitType.Linear),
+                                    new VFValue(floopLowestBer, UnitType.NoUnit),
+                                    new VFValue(floopHighestBer, UnitType.NoUnit),
                                     0,
                                     ScaleType.Logarithmic);
 
@@ -670,17 +670,17 @@ namespace TelbeRen.ValiFrame.Sequence
             // styling looks the table up in m_TableDataHashTable by the same name.
             if (!InitTableData(graphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", graphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", graphTable.Name);
                 return false;
             }
 
             ((m_TableDataHashTable[bathTub.Name] as VFTableData).Graph.Y1PlotList[0] as VFPlotData).LineStyle =
                 LineStyleType.NoLine;
             ((m_TableDataHashTable[bathTub.Name] as VFTableData).Graph.Y1PlotList[0] as VFPlotData).Marker =
-                MarkerType.rectangle;
+                MarkerType.Square;
 
             VFValue floopX = new VFValue("X", 0, UnitType.Time);
-            VFValue floopY = new VFValue("Y", 0, UnitType.Linear);
+            VFValue floopY = new VFValue("Y", 0, UnitType.NoUnit);
 
             for (int bathTubPointIndex = 0; bathTubPointIndex < bathTub.BER.Count; bathTubPointIndex++)
             {
@@ -740,14 +740,14 @@ namespace TelbeRen.ValiFrame.Sequence
 
             if (!InitTableData(graphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", graphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", graphTable.Name);
                 return false;
             }
 
             ((m_TableDataHashTable[spectrum.Name]
               as VFTableData).Graph.Y1PlotList[0]
               as VFPlotData).Marker =
-                MarkerType.circle;
+                MarkerType.Circle;
 
             VFValue floopFrequency = new VFValue("X", 0, UnitType.Frequency);
             VFValue floopPower = new VFValue("Y", 0, spectrum.MinPower.Unit);
@@ -814,14 +814,14 @@ namespace TelbeRen.ValiFrame.Sequence
 
             if (!InitTableData(graphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", graphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", graphTable.Name);
                 return false;
             }
 
             ((m_TableDataHashTable[waveForm.Name] as VFTableData).Graph.Y1PlotList[0] as VFPlotData).LineStyle =
                 LineStyleType.NoLine;
             ((m_TableDataHashTable[waveForm.Name] as VFTableData).Graph.Y1PlotList[0] as VFPlotData).Marker =
-                MarkerType.rectangle;
+                MarkerType.Square;
 
             VFValue floopX = new VFValue("X", 0, UnitType.Time);
             VFValue floopY = new VFValue("Y", 0, waveForm.MinLevel.Unit);
@@ -946,7 +946,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
             if (!InitTableData(graphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", graphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", graphTable.Name);
                 return false;
             }
 
@@ -958,7 +958,7 @@ namespace TelbeRen.ValiFrame.Sequence
             for (Int32 floopCurrentBin = 0; floopCurrentBin < floopNeededBunches; floopCurrentBin++)
             {
                 ((m_TableDataHashTable[colorGrade.Name] as VFTableData).Graph.Y1PlotList[floopCurrentBin] as VFPlotData).Marker =
-                  MarkerType.rectangle;
+                  MarkerType.Square;
             }
 
             // Colours are fixed for bins 0 to 7. Every bin from 8 up (counts above 128) shares the
@@ -1094,7 +1094,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
                         if (floopViewerFactory == null)
                         {
-                            Log(VFLogSeverityTypeE.Error, "Could not create graph/table viewer factory");
+                            Log(VFLogSeverityTypeE.Critical, "Could not create graph/table viewer factory");
                             return false;
                         }
 
@@ -1104,7 +1104,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
                         if (floopViewer == null)
                         {
-                            Log(VFLogSeverityTypeE.Error, "Could not create empty graph/table viewer");
+                            Log(VFLogSeverityTypeE.Critical, "Could not create empty graph/table viewer");
 
                             return false;
                         }
@@ -1135,7 +1135,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
                                 if (!tbl.CreateView(floopViewer, out view))
                                 {
-                                    Log(VFLogSeverityTypeE.Error, "Could not create graph/table view for table data \"{0}\"", tbl.Name);
+                                    Log(VFLogSeverityTypeE.Critical, "Could not create graph/table view for table data \"{0}\"", tbl.Name);
                                     return false;
                                 }
 
@@ -1162,7 +1162,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
                             if (floopViewerFactory == null)
                             {
-                                Log(VFLogSeverityTypeE.Error, "Could not create graph/table viewer factory");
+                                Log(VFLogSeverityTypeE.Critical, "Could not create graph/table viewer factory");
                                 return false;
                             }
 
@@ -1172,7 +1172,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
                             if (floopViewer == null)
                             {
-                                Log(VFLogSeverityTypeE.Error, "Could not create empty graph/table viewer");
+                                Log(VFLogSeverityTypeE.Critical, "Could not create empty graph/table viewer");
 
                                 return false;
                             }
@@ -1185,7 +1185,7 @@ namespace TelbeRen.ValiFrame.Sequence
                                 {
                                     if (!tbl.CreateView(floopViewer, out view))
                                     {
-                                        Log(VFLogSeverityTypeE.Error, "Could not create graph/table view for table data \"{0}\"", tbl.Name);
+                                        Log(VFLogSeverityTypeE.Critical, "Could not create graph/table view for table data \"{0}\"", tbl.Name);
                                         return false;
                                     }
                                 }
@@ -1216,7 +1216,7 @@ namespace TelbeRen.ValiFrame.Sequence
                 // Internal and ReadOnly properties are always recorded. Visible ones are recorded
                 // only outside compliance mode. Properties already set on the graph table win over
                 // the inherited ones.
-                if ((!Product.ComplianceMode && floopProperty.Visibility == VFVisibilityE.Visible) ||
+                if ((!Product.ComplianceMode && floopProperty.Visibility == VFVisibilityE.Editable) ||
                      (floopProperty.Visibility == VFVisibilityE.Internal || floopProperty.Visibility == VFVisibilityE.ReadOnly))
                 {
                     if (!keys.Contains(floopProperty.Name))
@@ -1250,13 +1250,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
             if (!m_TableDataFactory.CreateTableData(graphTable, out tableData))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not create table data object");
+                Log(VFLogSeverityTypeE.Critical, "Could not create table data object");
                 return false;
             }
 
             if (tableData == null)
             {
-                Log(VFLogSeverityTypeE.Error, "Table data object not properly created");
+                Log(VFLogSeverityTypeE.Critical, "Table data object not properly created");
                 return false;
             }
 
@@ -1283,7 +1283,7 @@ namespace TelbeRen.ValiFrame.Sequence
         {
             if (tableData == null)
             {
-                Log(VFLogSeverityTypeE.Error, "Table data object not properly created");
+                Log(VFLogSeverityTypeE.Critical, "Table data object not properly created");
                 return false;
             }
 
@@ -1369,7 +1369,7 @@ namespace TelbeRen.ValiFrame.Sequence
 			Result.StationName = this.Station.Name;
 			Result.ProcedureID = this.ProcedureID;
 			Result.ProductInfo = this.Product.ProductInfo;
-            Result.SequenceInfo = this.Sequencer.SequenceInfo;
+            Result.SequenceInfo = Sequencer.SequenceInfo;
 
             // Duration is measured from the StartTime stored on the result to now.
             Result.Duration = DateTime.Now - Result.StartTime;
@@ -1405,7 +1405,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (m_Viewer == null)
 			{
-				Log(VFLogSeverityTypeE.Error, "Could not create empty graph/table viewer");
+				Log(VFLogSeverityTypeE.Critical, "Could not create empty graph/table viewer");
 				return false;
 			}
 
@@ -1415,7 +1415,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 				if (! tableData.AttachViewer(m_Viewer, exportColumnData, out view))
 				{
-					Log(VFLogSeverityTypeE.Error, "Could not attach graph/table viewer to table data \"{0}\"", tableData.Name);
+					Log(VFLogSeverityTypeE.Critical, "Could not attach graph/table viewer to table data \"{0}\"", tableData.Name);
 					return false;
 				}
 			}
@@ -1476,13 +1476,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (tableData == null)
 			{
-				Log(VFLogSeverityTypeE.Error, "Table with name \"{0}\" does not exist", tableName);
+				Log(VFLogSeverityTypeE.Critical, "Table with name \"{0}\" does not exist", tableName);
 				return false;
 			}
  
 			if (!tableData.AddEntry(columnName,entry))
 			{
-				Log(VFLogSeverityTypeE.Error, "Could not add string entry to column \"{0}\" in table \"{1}\"",columnName, tableData.Name);
+				Log(VFLogSeverityTypeE.Critical, "Could not add string entry to column \"{0}\" in table \"{1}\"",columnName, tableData.Name);
 				return false;
 			}
 			
@@ -1495,13 +1495,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (tableData == null)
 			{
-				Log(VFLogSeverityTypeE.Error, "Table with name \"{0}\" does not exist", tableName);
+				Log(VFLogSeverityTypeE.Critical, "Table with name \"{0}\" does not exist", tableName);
 				return false;
 			}
 
 			if (!tableData.AddEntry(columnName, entry, Red, Green, Blue))
 			{
-                Log(VFLogSeverityTypeE.Error, "Could not add string entry to column \"{0}\" in table \"{1}\"", columnName, tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not add string entry to column \"{0}\" in table \"{1}\"", columnName, tableData.Name);
 				return false;
 			}
 
@@ -1514,13 +1514,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (tableData == null)
 			{
-				Log(VFLogSeverityTypeE.Error, "Table with name \"{0}\" does not exist", tableName);
+				Log(VFLogSeverityTypeE.Critical, "Table with name \"{0}\" does not exist", tableName);
 				return false;
 			}
 
 			if (!tableData.AddEntry(columnName, entry))
 			{
-				Log(VFLogSeverityTypeE.Error, "Could not add number entry to column \"{0}\" in table \"{1}\"", columnName, tableData.Name);
+				Log(VFLogSeverityTypeE.Critical, "Could not add number entry to column \"{0}\" in table \"{1}\"", columnName, tableData.Name);
 				return false;
 			}
 
@@ -1529,7 +1529,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 		protected bool AddEntry(string tableName, string columnName, double entry)
 		{
-			return AddEntry(tableName, columnName, new VFValue(entry));
+			return AddEntry(tableName, columnName, new VFValue(entry, UnitType.NoUnit));
 		}
 
         protected bool SetParameter(string tableName, string parameterName, string parameterValue)
@@ -1538,7 +1538,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
             if (tableData == null)
             {
-                Log(VFLogSeverityTypeE.Error, "Table with name \"{0}\" does not exist", tableName);
+                Log(VFLogSeverityTypeE.Critical, "Table with name \"{0}\" does not exist", tableName);
                 return false;
             }
 
@@ -1550,7 +1550,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 		protected bool SetX(string tableName, double x)
 		{
-			return SetX(tableName, new VFValue(x));
+			return SetX(tableName, new VFValue(x, UnitType.NoUnit));
 		}
 
 		protected bool SetX(string tableName, VFValue x)
@@ -1559,7 +1559,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (tableData == null)
 			{
-				Log(VFLogSeverityTypeE.Error, "Table with name \"{0}\" does not exist", tableName);
+				Log(VFLogSeverityTypeE.Critical, "Table with name \"{0}\" does not exist", tableName);
 				return false;
 			}
 
@@ -1567,15 +1567,15 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphTableDescription == null)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph/table description with name \"{0}\" does not exist", tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph/table description with name \"{0}\" does not exist", tableData.Name);
 				return false;
 			}
 
 			// SetX, AddY and AddYdY require a description of type Graph. AddXY and AddXYdY require
 			// ParametricGraph. All of them write to the graph named "Main".
-			if (graphTableDescription.Type != GraphTableType.Graph)
+			if (graphTableDescription.Type != GraphTableType.OneXMultipleY)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph/table description for table \"{0}\" says that this table does not support SetX(...) calls", tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph/table description for table \"{0}\" says that this table does not support SetX(...) calls", tableData.Name);
 				return false;
 			}
 
@@ -1583,13 +1583,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphData == null)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph with name \"{0}\" does not exist in table \"{1}\"", m_MainStr, tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph with name \"{0}\" does not exist in table \"{1}\"", m_MainStr, tableData.Name);
 				return false;
 			}
 
 			if (!graphData.SetX(x))
 			{
-                Log(VFLogSeverityTypeE.Error, "Could not set x value in table \"{0}\"", tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not set x value in table \"{0}\"", tableData.Name);
                 return false;
 			}
 
@@ -1599,7 +1599,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 		protected bool AddY(string tableName, string plotName, double y)
 		{
-			return AddY(tableName, plotName, new VFValue(y));
+			return AddY(tableName, plotName, new VFValue(y, UnitType.NoUnit));
 		}
 
 		protected bool AddY(string tableName, string plotName, VFValue y)
@@ -1608,7 +1608,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (tableData == null)
 			{
-				Log(VFLogSeverityTypeE.Error, "Table with name \"{0}\" does not exist", tableName);
+				Log(VFLogSeverityTypeE.Critical, "Table with name \"{0}\" does not exist", tableName);
 				return false;
 			}
 
@@ -1616,13 +1616,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphTableDescription == null)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph/table description with name \"{0}\" does not exist", tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph/table description with name \"{0}\" does not exist", tableData.Name);
 				return false;
 			}
 
-			if (graphTableDescription.Type != GraphTableType.Graph)
+			if (graphTableDescription.Type != GraphTableType.OneXMultipleY)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph/table description for table \"{0}\" says that this table does not support AddY(...) calls", tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph/table description for table \"{0}\" says that this table does not support AddY(...) calls", tableData.Name);
 				return false;
 			}
 
@@ -1630,13 +1630,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphData == null)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph with name \"{0}\" does not exist in table \"{1}\"", m_MainStr, tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph with name \"{0}\" does not exist in table \"{1}\"", m_MainStr, tableData.Name);
 				return false;
 			}
 
 			if (!graphData.AddY(plotName,y))
 			{
-                Log(VFLogSeverityTypeE.Error, "Could not add y value to plot \"{0}\" in table \"{1}\"", plotName, tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not add y value to plot \"{0}\" in table \"{1}\"", plotName, tableData.Name);
 				return false;
 			}
 			return true;
@@ -1648,7 +1648,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (tableData == null)
 			{
-				Log(VFLogSeverityTypeE.Error, "Table with name \"{0}\" does not exist", tableName);
+				Log(VFLogSeverityTypeE.Critical, "Table with name \"{0}\" does not exist", tableName);
 				return false;
 			}
 
@@ -1656,13 +1656,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphTableDescription == null)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph/table description with name \"{0}\" does not exist", tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph/table description with name \"{0}\" does not exist", tableData.Name);
 				return false;
 			}
 
-			if (graphTableDescription.Type != GraphTableType.Graph)
+			if (graphTableDescription.Type != GraphTableType.OneXMultipleY)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph/table description for table \"{0}\" says that this table does not support AddYdY(...) calls", tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph/table description for table \"{0}\" says that this table does not support AddYdY(...) calls", tableData.Name);
 				return false;
 			}
 
@@ -1670,13 +1670,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphData == null)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph with name \"{0}\" does not exist in table \"{1}\"", m_MainStr, tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph with name \"{0}\" does not exist in table \"{1}\"", m_MainStr, tableData.Name);
 				return false;
 			}
 
 			if (!graphData.AddYdY(plotName, y))
 			{
-                Log(VFLogSeverityTypeE.Error, "Could not add y value to plot \"{0}\" in table \"{1}\"", plotName, tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not add y value to plot \"{0}\" in table \"{1}\"", plotName, tableData.Name);
 				return false;
 			}
 			return true;
@@ -1688,7 +1688,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (tableData == null)
 			{
-				Log(VFLogSeverityTypeE.Error, "Table with name \"{0}\" does not exist", tableName);
+				Log(VFLogSeverityTypeE.Critical, "Table with name \"{0}\" does not exist", tableName);
 				return false;
 			}
 
@@ -1696,13 +1696,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphTableDescription == null)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph/table description with name \"{0}\" does not exist", tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph/table description with name \"{0}\" does not exist", tableData.Name);
 				return false;
 			}
 
-			if (graphTableDescription.Type != GraphTableType.ParametricGraph)
+			if (graphTableDescription.Type != GraphTableType.XYPairs)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph/table description for table \"{0}\" says that this table does not support AddXY(...) calls", tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph/table description for table \"{0}\" says that this table does not support AddXY(...) calls", tableData.Name);
 				return false;
 			}
 
@@ -1710,13 +1710,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphData == null)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph with name \"{0}\" does not exist in table \"{1}\"", m_MainStr, tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph with name \"{0}\" does not exist in table \"{1}\"", m_MainStr, tableData.Name);
 				return false;
 			}
 
 			if (!graphData.AddXY(plotName, x, y))
 			{
-                Log(VFLogSeverityTypeE.Error, "Could not add (x,y) pair to plot \"{0}\" in table \"{1}\"", plotName, tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not add (x,y) pair to plot \"{0}\" in table \"{1}\"", plotName, tableData.Name);
 				return false;
 			}
 
@@ -1729,7 +1729,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (tableData == null)
 			{
-				Log(VFLogSeverityTypeE.Error, "Table with name \"{0}\" does not exist", tableName);
+				Log(VFLogSeverityTypeE.Critical, "Table with name \"{0}\" does not exist", tableName);
 				return false;
 			}
 
@@ -1737,13 +1737,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphTableDescription == null)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph/table description with name \"{0}\" does not exist", tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph/table description with name \"{0}\" does not exist", tableData.Name);
 				return false;
 			}
 
-			if (graphTableDescription.Type != GraphTableType.ParametricGraph)
+			if (graphTableDescription.Type != GraphTableType.XYPairs)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph/table description for table \"{0}\" says that this table does not support AddXYdY(...) calls", tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph/table description for table \"{0}\" says that this table does not support AddXYdY(...) calls", tableData.Name);
 				return false;
 			}
 
@@ -1751,13 +1751,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphData == null)
 			{
-                Log(VFLogSeverityTypeE.Error, "Graph with name \"{0}\" does not exist in table \"{1}\"", m_MainStr, tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Graph with name \"{0}\" does not exist in table \"{1}\"", m_MainStr, tableData.Name);
 				return false;
 			}
 
 			if (!graphData.AddXYdY(plotName, x, y))
 			{
-                Log(VFLogSeverityTypeE.Error, "Could not add (x,uncertain y) pair to plot \"{0}\" in table \"{1}\"", plotName, tableData.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not add (x,uncertain y) pair to plot \"{0}\" in table \"{1}\"", plotName, tableData.Name);
 				return false;
 			}
 
@@ -1774,7 +1774,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (tableData == null)
 			{
-				Log( VFLogSeverityTypeE.Error,"Table with name \"{0}\" does not exist",tableName);
+				Log( VFLogSeverityTypeE.Critical,"Table with name \"{0}\" does not exist",tableName);
 				return false;
 			}
 
@@ -1782,19 +1782,19 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphTableDescription == null)
 			{
-				Log( VFLogSeverityTypeE.Error,"Graph/table description with name \"{0}\" does not exist",tableData.Name);
+				Log( VFLogSeverityTypeE.Critical,"Graph/table description with name \"{0}\" does not exist",tableData.Name);
 				return false;
 			}
 
-            if (graphTableDescription.PassFailColumn == PassFailColumnType.None)
+            if (graphTableDescription.PassFailColumn == PassFailColumnType.NoPassFailColumn)
 			{
-				Log( VFLogSeverityTypeE.Error,"Graph/table description for table \"{0}\" says that this table does not support AddResult(...) calls",tableData.Name);
+				Log( VFLogSeverityTypeE.Critical,"Graph/table description for table \"{0}\" says that this table does not support AddResult(...) calls",tableData.Name);
 				return false;
 			}
 
             if (!tableData.AddEntry("Result", result ? m_PassStr : m_FailStr))
 			{
-				Log( VFLogSeverityTypeE.Error,"Cannot add result entry to table");
+				Log( VFLogSeverityTypeE.Critical,"Cannot add result entry to table");
 				return false;
 			}
 
@@ -1820,7 +1820,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (tableData == null)
 			{
-				Log( VFLogSeverityTypeE.Error,"Table with name \"{0}\" does not exist",tableName);
+				Log( VFLogSeverityTypeE.Critical,"Table with name \"{0}\" does not exist",tableName);
 				return false;
 			}
 
@@ -1828,13 +1828,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphTableDescription == null)
 			{
-				Log( VFLogSeverityTypeE.Error,"Graph/table description with name \"{0}\" does not exist",tableData.Name);
+				Log( VFLogSeverityTypeE.Critical,"Graph/table description with name \"{0}\" does not exist",tableData.Name);
 				return false;
 			}
 
-            if (graphTableDescription.PassFailColumn != PassFailColumnType.DualY)
+            if (graphTableDescription.PassFailColumn != PassFailColumnType.OneForAllYPlusOneForAllY1PlusOneForAllY2)
 			{
-				Log( VFLogSeverityTypeE.Error,"Graph/table description for table \"{0}\" says that this table does not support AddY1Result(...) or AddY2Result(...) calls", tableData.Name);
+				Log( VFLogSeverityTypeE.Critical,"Graph/table description for table \"{0}\" says that this table does not support AddY1Result(...) or AddY2Result(...) calls", tableData.Name);
 				return false;
 			}
 
@@ -1851,7 +1851,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
             if (!tableData.AddEntry(columnName, result ? m_PassStr : m_FailStr))
 			{
-				Log( VFLogSeverityTypeE.Error,"Cannot add result entry to table");
+				Log( VFLogSeverityTypeE.Critical,"Cannot add result entry to table");
 				return false;
 			}
 
@@ -1868,7 +1868,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (tableData == null)
 			{
-				Log( VFLogSeverityTypeE.Error,"Table with name \"{0}\" does not exist",tableName);
+				Log( VFLogSeverityTypeE.Critical,"Table with name \"{0}\" does not exist",tableName);
 				return false;
 			}
 
@@ -1876,13 +1876,13 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (graphTableDescription == null)
 			{
-				Log( VFLogSeverityTypeE.Error,"Graph/table description with name \"{0}\" does not exist",tableData.Name);
+				Log( VFLogSeverityTypeE.Critical,"Graph/table description with name \"{0}\" does not exist",tableData.Name);
 				return false;
 			}
 
-            if (graphTableDescription.PassFailColumn != PassFailColumnType.MultiY)
+            if (graphTableDescription.PassFailColumn != PassFailColumnType.OneForAllYPlusOneForEachY)
 			{
-				Log( VFLogSeverityTypeE.Error,"Graph/table description for table \"{0}\" says that this table does not support AddResult(...) calls",tableData.Name);
+				Log( VFLogSeverityTypeE.Critical,"Graph/table description for table \"{0}\" says that this table does not support AddResult(...) calls",tableData.Name);
 				return false;
 			}
 
@@ -1890,7 +1890,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
             if (!tableData.AddEntry(columnName, result ? m_PassStr : m_FailStr))
 			{
-				Log( VFLogSeverityTypeE.Error,"Cannot add result entry to table");
+				Log( VFLogSeverityTypeE.Critical,"Cannot add result entry to table");
 				return false;
 			}
 
@@ -1910,7 +1910,7 @@ namespace TelbeRen.ValiFrame.Sequence
             {
                 if (!AddY(tableName, m_LowerSpecY1Str, lowerSpec))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not add lower spec for y1 plots");
+                    Log(VFLogSeverityTypeE.Critical, "Could not add lower spec for y1 plots");
                     return false;
                 }
             }
@@ -1919,7 +1919,7 @@ namespace TelbeRen.ValiFrame.Sequence
             {
                 if (!AddY(tableName, m_UpperSpecY1Str, upperSpec))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not add upper spec for y1 plots");
+                    Log(VFLogSeverityTypeE.Critical, "Could not add upper spec for y1 plots");
                     return false;
                 }
             }
@@ -1935,7 +1935,7 @@ namespace TelbeRen.ValiFrame.Sequence
             {
                 if (!AddY(tableName, m_CustomerLowerSpecY1Str, lowerSpec))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not add customer lower spec for y1 plots");
+                    Log(VFLogSeverityTypeE.Critical, "Could not add customer lower spec for y1 plots");
                     return false;
                 }
             }
@@ -1944,7 +1944,7 @@ namespace TelbeRen.ValiFrame.Sequence
             {
                 if (!AddY(tableName, m_CustomerUpperSpecY1Str, upperSpec))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not add customer upper spec for y1 plots");
+                    Log(VFLogSeverityTypeE.Critical, "Could not add customer upper spec for y1 plots");
                     return false;
                 }
             }
@@ -1959,7 +1959,7 @@ namespace TelbeRen.ValiFrame.Sequence
 			{
 				if (!AddY(tableName,m_LowerSpecY2Str,lowerSpec))
 				{
-					Log( VFLogSeverityTypeE.Error,"Could not add lower spec for y2 plots");
+					Log( VFLogSeverityTypeE.Critical,"Could not add lower spec for y2 plots");
 					return false;
 				}
 			}
@@ -1968,7 +1968,7 @@ namespace TelbeRen.ValiFrame.Sequence
 			{
                 if (!AddY(tableName, m_UpperSpecY2Str, upperSpec))
                 {
-					Log( VFLogSeverityTypeE.Error,"Could not add upper spec for y2 plots");
+					Log( VFLogSeverityTypeE.Critical,"Could not add upper spec for y2 plots");
 					return false;
 				}
 			}
@@ -1982,7 +1982,7 @@ namespace TelbeRen.ValiFrame.Sequence
             {
                 if (!AddXY(tableName, m_LowerSpecY1Str, x, lowerSpec))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not add lower spec for xy1 plots");
+                    Log(VFLogSeverityTypeE.Critical, "Could not add lower spec for xy1 plots");
                     return false;
                 }
             }
@@ -1991,7 +1991,7 @@ namespace TelbeRen.ValiFrame.Sequence
             {
                 if (!AddXY(tableName, m_UpperSpecY1Str, x, upperSpec))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not add upper spec for xy1 plots");
+                    Log(VFLogSeverityTypeE.Critical, "Could not add upper spec for xy1 plots");
                     return false;
                 }
             }
@@ -2007,7 +2007,7 @@ namespace TelbeRen.ValiFrame.Sequence
             {
                 if (!AddXY(tableName, m_CustomerLowerSpecY1Str, x, lowerSpec))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not add customer lower spec for xy1 plots");
+                    Log(VFLogSeverityTypeE.Critical, "Could not add customer lower spec for xy1 plots");
                     return false;
                 }
             }
@@ -2016,7 +2016,7 @@ namespace TelbeRen.ValiFrame.Sequence
             {
                 if (!AddXY(tableName, m_CustomerUpperSpecY1Str, x, upperSpec))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not add customer upper spec for xy1 plots");
+                    Log(VFLogSeverityTypeE.Critical, "Could not add customer upper spec for xy1 plots");
                     return false;
                 }
             }
@@ -2031,7 +2031,7 @@ namespace TelbeRen.ValiFrame.Sequence
 			{
 				if (!AddXY(tableName,m_LowerSpecY2Str,x,lowerSpec))
 				{
-					Log( VFLogSeverityTypeE.Error,"Could not add lower spec for xy1 plots");
+					Log( VFLogSeverityTypeE.Critical,"Could not add lower spec for xy1 plots");
 					return false;
 				}
 			}
@@ -2040,7 +2040,7 @@ namespace TelbeRen.ValiFrame.Sequence
 			{
                 if (!AddXY(tableName, m_UpperSpecY2Str, x, upperSpec))
                 {
-					Log( VFLogSeverityTypeE.Error,"Could not add upper spec for xy1 plots");
+					Log( VFLogSeverityTypeE.Critical,"Could not add upper spec for xy1 plots");
 					return false;
 				}
 			}
@@ -2219,7 +2219,7 @@ namespace TelbeRen.ValiFrame.Sequence
                 }
                 switch (tableBasicType)
                 {
-                    case CalTableBasicType.BasicType_0dim:
+                    case CalTableBasicType.CalTable0dim:
                         tableCount = ((VFCalTable0dim)calTable[0]).Count;
                         foreach (var c in calTable)
                         {
@@ -2228,7 +2228,7 @@ namespace TelbeRen.ValiFrame.Sequence
                                 appendingMismatched = true;
                         }
                         break;
-                    case CalTableBasicType.BasicType_1dim:
+                    case CalTableBasicType.CalTable1dim:
                         tableCount = ((VFCalTable1dim)calTable[0]).CountInitial;
                         foreach (var c in calTable)
                         {
@@ -2237,7 +2237,7 @@ namespace TelbeRen.ValiFrame.Sequence
                                 appendingMismatched = true;
                         }
                         break;
-                    case CalTableBasicType.BasicType_2dim:
+                    case CalTableBasicType.CalTable2dim:
                         tableCount = ((VFCalTable2dim)calTable[0]).CountInitialY;
                         foreach (var c in calTable)
                         {
@@ -2259,7 +2259,7 @@ namespace TelbeRen.ValiFrame.Sequence
             // further columns. A graph table with Y1 plots is filled point by point instead.
             if (graphTable.Y1PlotCount == 0)
             {
-                if (calTable[0].TableBasicType == CalTableBasicType.BasicType_0dim)
+                if (calTable[0].TableBasicType == CalTableBasicType.CalTable0dim)
                 {
                     ArrayList furtherColumn_name = new ArrayList();
                     ArrayList furtherColumn_index = new ArrayList();
@@ -2294,7 +2294,7 @@ namespace TelbeRen.ValiFrame.Sequence
                         AddEntry(graphTable.Name, (string)furtherColumn_name[i], value);
                     }
                 }
-                else if (calTable[0].TableBasicType == CalTableBasicType.BasicType_1dim || calTable[0].TableBasicType == CalTableBasicType.BasicType_2dim)
+                else if (calTable[0].TableBasicType == CalTableBasicType.CalTable1dim || calTable[0].TableBasicType == CalTableBasicType.CalTable2dim)
                 {
                     ArrayList alongXArray = new ArrayList();
                     ArrayList overYArray = new ArrayList();
@@ -2436,12 +2436,12 @@ namespace TelbeRen.ValiFrame.Sequence
                     }
                 }
             }
-            else if (calTable[0].TableBasicType == CalTableBasicType.BasicType_1dim || calTable[0].TableBasicType == CalTableBasicType.BasicType_2dim)
+            else if (calTable[0].TableBasicType == CalTableBasicType.CalTable1dim || calTable[0].TableBasicType == CalTableBasicType.CalTable2dim)
             {
                     int initialCountDim = 0;
-                    if (calTable[0].TableBasicType == CalTableBasicType.BasicType_1dim)
+                    if (calTable[0].TableBasicType == CalTableBasicType.CalTable1dim)
                         initialCountDim = (calTable[0] as VFCalTable1dim).CountInitial;
-                    if (calTable[0].TableBasicType == CalTableBasicType.BasicType_2dim)
+                    if (calTable[0].TableBasicType == CalTableBasicType.CalTable2dim)
                         initialCountDim = (calTable[0] as VFCalTable2dim).CountInitialX;
 
 
@@ -2468,19 +2468,19 @@ namespace TelbeRen.ValiFrame.Sequence
                     for (int calTable1dimCount = 0; calTable1dimCount < initialCountDim; calTable1dimCount++)
                     {
                         int columnIndexCount = 0;
-                        if (graphTable.Type != GraphTableType.Text)
+                        if (graphTable.Type != GraphTableType.NoPlots)
                         {
                             double x = 0;
                             double y = 0;
                             double z = 0;
 
-                            if (calTable[0].TableBasicType == CalTableBasicType.BasicType_1dim)
+                            if (calTable[0].TableBasicType == CalTableBasicType.CalTable1dim)
                             {
                                 (calTable[0] as VFCalTable1dim).GetInitial(calTable1dimCount, out x, out y);
                                 SetX(graphTable.Name, x);
                             }
 
-                            if (calTable[0].TableBasicType == CalTableBasicType.BasicType_2dim)
+                            if (calTable[0].TableBasicType == CalTableBasicType.CalTable2dim)
                             {
                                 (calTable[0] as VFCalTable2dim).GetInitial(calTable1dimCount, 0, out x, out y, out z);
                                 SetX(graphTable.Name, x);
@@ -2490,13 +2490,13 @@ namespace TelbeRen.ValiFrame.Sequence
                             {
                                 int calIndexInChunk = (int)Math.Floor((double)(floatValueIndex / floatValueChunkSize));
 
-                                if (calTable[calIndexInChunk].TableBasicType == CalTableBasicType.BasicType_1dim)
+                                if (calTable[calIndexInChunk].TableBasicType == CalTableBasicType.CalTable1dim)
                                 {
                                     (calTable[calIndexInChunk] as VFCalTable1dim).GetInitial(calTable1dimCount, out x, out y);
                                     AddY(graphTable.Name, (string)floatValueList[floatValueIndex], y);
                                 }
 
-                                if (calTable[calIndexInChunk].TableBasicType == CalTableBasicType.BasicType_2dim)
+                                if (calTable[calIndexInChunk].TableBasicType == CalTableBasicType.CalTable2dim)
                                 {
                                     (calTable[calIndexInChunk] as VFCalTable2dim).GetInitial(calTable1dimCount, columnIndexCount % floatValueChunkSize, out x, out y, out z);
                                     AddY(graphTable.Name, (string)floatValueList[floatValueIndex], z);
@@ -3155,7 +3155,7 @@ namespace TelbeRen.ValiFrame.Sequence
 			}
 
 			Log(this.Name + " started");
-			Log(VFLogSeverityTypeE.Trace, "Init");
+			Log(VFLogSeverityTypeE.Internal, "Init");
 
 			m_Abort = false;
 			Sequencer.Abort += OnSequencerAbort;
@@ -3178,7 +3178,7 @@ namespace TelbeRen.ValiFrame.Sequence
 			
 			if (floopFailed)
 			{
-				Log(VFLogSeverityTypeE.Error, "Init of procedure failed");
+				Log(VFLogSeverityTypeE.Critical, "Init of procedure failed");
 
 				if (Result != null)
 				{
@@ -3201,8 +3201,8 @@ namespace TelbeRen.ValiFrame.Sequence
 		{
             Sequencer.FireStatusChanged(new VFSequenceEventArgs(stepInfo, this, ChangeType.Start_Iteration));
 
-			Log(VFLogSeverityTypeE.Trace, "Iteration {0}",stepInfo.IterationCount);
-			Log(VFLogSeverityTypeE.Trace, "Start");
+			Log(VFLogSeverityTypeE.Internal, "Iteration {0}",stepInfo.IterationCount);
+			Log(VFLogSeverityTypeE.Internal, "Start");
 
 			bool floopFailed = false;
 			try
@@ -3220,7 +3220,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (floopFailed)
 			{
-				Log(VFLogSeverityTypeE.Error, "Start iteration of iteration {0} failed",stepInfo.IterationCount);
+				Log(VFLogSeverityTypeE.Critical, "Start iteration of iteration {0} failed",stepInfo.IterationCount);
 
 				if (Result != null )
 				{
@@ -3265,7 +3265,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (floopFailed)
 			{
-                Log(VFLogSeverityTypeE.Error, "Step {0} failed", stepInfo.StepCount);
+                Log(VFLogSeverityTypeE.Critical, "Step {0} failed", stepInfo.StepCount);
 
 				if (Result != null )
 				{
@@ -3283,7 +3283,7 @@ namespace TelbeRen.ValiFrame.Sequence
 		{
             Sequencer.FireStatusChanged(new VFSequenceEventArgs(stepInfo, this, ChangeType.Conclude_Iteration));
 
-			Log(VFLogSeverityTypeE.Trace, "Conclusion");
+			Log(VFLogSeverityTypeE.Internal, "Conclusion");
 
 			bool floopFailed = false;
 			try
@@ -3301,7 +3301,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (floopFailed)
 			{
-				Log(VFLogSeverityTypeE.Error, "Conclude iteration of iteration {0} failed", stepInfo.IterationCount);
+				Log(VFLogSeverityTypeE.Critical, "Conclude iteration of iteration {0} failed", stepInfo.IterationCount);
 
 				if (Result != null)
 				{
@@ -3329,7 +3329,7 @@ namespace TelbeRen.ValiFrame.Sequence
 			Sequencer.Abort -= OnSequencerAbort;
 
 
-			Log(VFLogSeverityTypeE.Trace, "Cleanup");
+			Log(VFLogSeverityTypeE.Internal, "Cleanup");
 
 			bool floopFailed = false;
 			try
@@ -3347,7 +3347,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
 			if (floopFailed)
 			{
-				Log(VFLogSeverityTypeE.Error, "Cleanup of procedure failed");
+				Log(VFLogSeverityTypeE.Critical, "Cleanup of procedure failed");
 				if (Result != null)
 				{
 					Result.Value = ProcedureResultType.Incomplete;
@@ -3393,7 +3393,7 @@ namespace TelbeRen.ValiFrame.Sequence
             switch (behavior)
             {
                 case ProblemBehavior.Abort_Sequence:
-                    Log(VFLogSeverityTypeE.Error, "Aborting sequence, because current procedure failed");
+                    Log(VFLogSeverityTypeE.Critical, "Aborting sequence, because current procedure failed");
                     Sequencer.RequestAbort();
                     break;
 
@@ -3411,7 +3411,7 @@ namespace TelbeRen.ValiFrame.Sequence
             switch (behavior)
             {
                 case ProblemBehavior.Abort_Sequence:
-                    Log(VFLogSeverityTypeE.Error,  "Aborting sequence (initiated by current procedure)");
+                    Log(VFLogSeverityTypeE.Critical,  "Aborting sequence (initiated by current procedure)");
                     Sequencer.RequestAbort();
                     break;
 
@@ -3484,7 +3484,7 @@ namespace TelbeRen.ValiFrame.Sequence
             {
                 if (!PrintResults())
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not print procedure results");
+                    Log(VFLogSeverityTypeE.Critical, "Could not print procedure results");
                     return;
                 }
             }
@@ -3522,7 +3522,7 @@ namespace TelbeRen.ValiFrame.Sequence
         /// </summary>
         protected void FireOfflineChanged()
         {
-            if (this.Sequencer != null)
+            if (Sequencer != null)
             {
                 Sequencer.RequestOfflineUpdate(this);
             }

@@ -175,7 +175,7 @@ namespace TelbeRen.ValiFrame.Sequence
 		{
 			if(!PrintResults())
 			{
-				Log(VFLogSeverityTypeE.VFLogSeverityType_Error, "Could not print results");
+				Log(VFLogSeverityTypeE.Critical, "Could not print results");
 			}
 		}
 		protected virtual bool PrintResults()
@@ -195,6 +195,14 @@ namespace TelbeRen.ValiFrame.Sequence
 			{
 				m_procedureResult.Value = value;
 			}
+		}
+
+		/// <summary>
+		/// The result value as its named child object ("Procedure Result").
+		/// </summary>
+		public VFProcedureResultType ResultValue
+		{
+			get { return m_procedureResult; }
 		}
 
 		public bool GeneratedInCurrentRunTime

@@ -13,7 +13,7 @@ namespace TelbeRen.ValiFrame.Sequence
     {
         public VFProcedureResultTreeNode()
         {
-            this.CheckBoxType = TreeNodeCheckBoxType.NoCheckBox;
+            this.CheckBoxType = TreeNodeCheckBoxType.NeverChecked;
         }
 
         /// <summary>

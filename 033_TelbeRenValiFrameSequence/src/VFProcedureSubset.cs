@@ -20,7 +20,7 @@ namespace TelbeRen.ValiFrame.Sequence
 		  : base(name)
 		{
 		  // only for representation, but not accessible for the user
-		  m_Repetitions.Visibility = VFVisibilityE.VFVisibilityNone;
+		  m_Repetitions.Visibility = VFVisibilityE.NotVisible;
 		  Properties.Add(m_Repetitions);
 		}
 
@@ -190,7 +190,7 @@ namespace TelbeRen.ValiFrame.Sequence
 	  // Procedure
 	  if (child is VFProcedure)
 	  {
-		Log(VFLogSeverityTypeE.VFLogSeverityType_Debug, "Create procedure {0}", ((VFProcedure)child).Name);
+		Log(VFLogSeverityTypeE.Internal, "Create procedure {0}", ((VFProcedure)child).Name);
 		if (Family == null)
 		{
 		  return true;
@@ -203,7 +203,7 @@ namespace TelbeRen.ValiFrame.Sequence
 		  }
 		  catch(Exception e)
 		  {
-			Log(VFLogSeverityTypeE.VFLogSeverityType_Error, "On Create of " + ((VFProcedure)child).Name + " failed. " + e.Message);
+			Log(VFLogSeverityTypeE.Critical, "On Create of " + ((VFProcedure)child).Name + " failed. " + e.Message);
 			return false;
 		  }
 		}
@@ -212,7 +212,7 @@ namespace TelbeRen.ValiFrame.Sequence
 	  else if (child is VFProcedureSubset)
 	  {
 		VFProcedureSubset subset = ((VFProcedureSubset)child);
-		Log(VFLogSeverityTypeE.VFLogSeverityType_Debug, "Create procedure subset {0}", subset.Name);
+		Log(VFLogSeverityTypeE.Internal, "Create procedure subset {0}", subset.Name);
 		if (!child.OnCreate())
 		{
 		  return false;
@@ -222,7 +222,7 @@ namespace TelbeRen.ValiFrame.Sequence
 		{
 		  if (!(InitChild(subChild)))
 		  {
-			Log(VFLogSeverityTypeE.VFLogSeverityType_Error, "OnCreate of {0} failed. Aborting.", subChild.Name);
+			Log(VFLogSeverityTypeE.Critical, "OnCreate of {0} failed. Aborting.", subChild.Name);
 			return false;
 		  }
 		}
@@ -256,13 +256,13 @@ namespace TelbeRen.ValiFrame.Sequence
 		{
 			// Fixed parameters are always reset. Factory and hidden parameters are reset only
 			// outside compliance mode. This needs a resolved Product.
-			if (parameter.Visibility == VFVisibilityE.VFVisibilityFixed)
+			if (parameter.Visibility == VFVisibilityE.EditableInExpertMode)
 			{
 				parameter.SetToDefault();
 			}
 			else if (!Product.ComplianceMode)
 			{
-				if (parameter.Visibility == VFVisibilityE.VFVisibilityFactory || parameter.Visibility == VFVisibilityE.VFVisibilityNone)
+				if (parameter.Visibility == VFVisibilityE.Editable || parameter.Visibility == VFVisibilityE.NotVisible)
 				{
 					parameter.SetToDefault();
 				}
@@ -294,11 +294,11 @@ namespace TelbeRen.ValiFrame.Sequence
 		{
 			if (!base.OnInit(stepInfo)) return false;
 
-			Log(VFLogSeverityTypeE.VFLogSeverityType_Debug, Name + " Init");
+			Log(VFLogSeverityTypeE.Internal, Name + " Init");
 
 			if (!Init())
 			{
-				Log(VFLogSeverityTypeE.VFLogSeverityType_Error, "Init of procedure subset failed");
+				Log(VFLogSeverityTypeE.Critical, "Init of procedure subset failed");
 				return false;
 			}
 			return true;
@@ -308,12 +308,12 @@ namespace TelbeRen.ValiFrame.Sequence
 		{
 			if (!base.OnCleanUp(stepInfo)) return false;
 
-			Log(VFLogSeverityTypeE.VFLogSeverityType_Debug, "{0} Cleanup", Name);
+			Log(VFLogSeverityTypeE.Internal, "{0} Cleanup", Name);
 			
 			// Passes false when an abort is in progress.
 			if (!CleanUp(!stepInfo.AbortInProgress))
 			{
-				Log(VFLogSeverityTypeE.VFLogSeverityType_Error, "Cleanup of procedure subset failed");
+				Log(VFLogSeverityTypeE.Critical, "Cleanup of procedure subset failed");
 				return false;
 			}
 			return true;

@@ -12,8 +12,8 @@ namespace TelbeRen.ValiFrame.Sequence
     {
         public VFProcedureSubsetTreeNode()
         {
-            this.CheckBoxType = TreeNodeCheckBoxType.Step;
-            this.CheckBoxState = TreeNodeCheckBoxStateType.Unchecked;
+            this.CheckBoxType = TreeNodeCheckBoxType.BiState;
+            this.CheckBoxState = TreeNodeCheckBoxStateType.UnChecked;
         }
 
         public void Init(VFProcedureSubset procedureSubset, VFSequenceTreeView sequenceTreeView)

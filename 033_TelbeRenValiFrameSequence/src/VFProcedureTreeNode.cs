@@ -7,8 +7,8 @@ namespace TelbeRen.ValiFrame.Sequence
 	{
 		public VFProcedureTreeNode()
 		{
-			CheckBoxType = TreeNodeCheckBoxType.VFTreeNodeCheckBoxTypeProcedure;
-			CheckBoxState = TreeNodeCheckBoxStateType.VFTreeNodeCheckBoxStateTypeChecked;
+			CheckBoxType = TreeNodeCheckBoxType.BiState;
+			CheckBoxState = TreeNodeCheckBoxStateType.Checked;
 		}
 
 		/// <summary>

@@ -63,14 +63,14 @@ namespace TelbeRen.ValiFrame.Sequence
         /// </summary>
         public VFProduct(string name) : base(name)
         {
-            this.m_CurrentProcedureSetIndex.Visibility = VFVisibilityE.Hidden;
+            this.m_CurrentProcedureSetIndex.Visibility = VFVisibilityE.NotVisible;
             base.Properties.Add(this.m_CurrentProcedureSetIndex);
-            this.m_Repetitions.Visibility = VFVisibilityE.Invisible;
+            this.m_Repetitions.Visibility = VFVisibilityE.NotVisible;
             base.Properties.Add(this.m_Repetitions);
-            this.m_ShowConfigDialog.Visibility = VFVisibilityE.Hidden;
+            this.m_ShowConfigDialog.Visibility = VFVisibilityE.NotVisible;
             base.Properties.Add(this.m_ShowConfigDialog);
             this.m_ComplianceMode.Category = "Global";
-            this.m_ComplianceMode.Visibility = VFVisibilityE.Hidden;
+            this.m_ComplianceMode.Visibility = VFVisibilityE.NotVisible;
             base.Properties.Add(this.m_ComplianceMode);
         }
 
@@ -96,7 +96,7 @@ namespace TelbeRen.ValiFrame.Sequence
                 this.m_FirstConfigureRequest = false;
                 if (!this.PreInit())
                 {
-                    base.Log(VFLogSeverityTypeE.Error, "Could not create procedure sets of product {0}", new object[] { base.Name });
+                    base.Log(VFLogSeverityTypeE.Critical, "Could not create procedure sets of product {0}", new object[] { base.Name });
                     return false;
                 }
             }
@@ -176,7 +176,7 @@ namespace TelbeRen.ValiFrame.Sequence
                     return specification;
                 }
             }
-            base.Log(VFLogSeverityTypeE.Error, "Spec with name \"{0}\" does not exist", new object[] { name });
+            base.Log(VFLogSeverityTypeE.Critical, "Spec with name \"{0}\" does not exist", new object[] { name });
             throw new Exception("Spec with name " + name + " was requested, but it does not exist.");
         }
 
@@ -291,7 +291,7 @@ namespace TelbeRen.ValiFrame.Sequence
         public virtual bool ReadSerialNumber(out string serialNumber)
         {
             serialNumber = "";
-            base.Log(VFLogSeverityTypeE.Error, "Read serial number is not yet implemented");
+            base.Log(VFLogSeverityTypeE.Critical, "Read serial number is not yet implemented");
             return false;
         }
 
@@ -342,7 +342,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
         public bool InitProcedureSet(VFProcedureSubset procedureSet)
         {
-            base.Log(VFLogSeverityTypeE.Debug2, "Create procedure set " + procedureSet.Name);
+            base.Log(VFLogSeverityTypeE.Internal, "Create procedure set " + procedureSet.Name);
             // Stops at the first child that fails, and then the set's own OnCreate is never
             // called.
             foreach (VFSequenceTarget target in procedureSet.Children)
@@ -545,11 +545,11 @@ namespace TelbeRen.ValiFrame.Sequence
             {
                 return false;
             }
-            base.Log(VFLogSeverityTypeE.Debug2, "Product");
-            base.Log(VFLogSeverityTypeE.Debug2, "Product Init");
+            base.Log(VFLogSeverityTypeE.Internal, "Product");
+            base.Log(VFLogSeverityTypeE.Internal, "Product Init");
             if (!this.Init())
             {
-                base.Log(VFLogSeverityTypeE.Error, "Init of product failed");
+                base.Log(VFLogSeverityTypeE.Critical, "Init of product failed");
                 return false;
             }
             // Throws if a property name is also a product-info property, so the clash shows up
@@ -587,12 +587,12 @@ namespace TelbeRen.ValiFrame.Sequence
             {
                 return false;
             }
-            base.Log(VFLogSeverityTypeE.Debug2, "Product Cleanup");
+            base.Log(VFLogSeverityTypeE.Internal, "Product Cleanup");
             // Passes false while an abort is in progress, so cleanup can tell a normal end from an
             // aborted one.
             if (!this.CleanUp(!stepInfo.AbortInProgress))
             {
-                base.Log(VFLogSeverityTypeE.Error, "Cleanup of product failed");
+                base.Log(VFLogSeverityTypeE.Critical, "Cleanup of product failed");
                 return false;
             }
             return true;
@@ -650,7 +650,7 @@ namespace TelbeRen.ValiFrame.Sequence
         {
             if (!this.PrintReport(false))
             {
-                base.Log(VFLogSeverityTypeE.Error, "Could not print product report");
+                base.Log(VFLogSeverityTypeE.Critical, "Could not print product report");
             }
         }
 
@@ -658,7 +658,7 @@ namespace TelbeRen.ValiFrame.Sequence
         {
             if (!this.PrintReport(true))
             {
-                base.Log(VFLogSeverityTypeE.Error, "Could not print product report");
+                base.Log(VFLogSeverityTypeE.Critical, "Could not print product report");
             }
         }
 
@@ -946,7 +946,7 @@ namespace TelbeRen.ValiFrame.Sequence
                 {
                     parameter.SetToDefault();
                 }
-                else if (!this.ComplianceMode && ((parameter.Visibility == VFVisibilityE.ReadOnly) || (parameter.Visibility == VFVisibilityE.Invisible)))
+                else if (!this.ComplianceMode && ((parameter.Visibility == VFVisibilityE.ReadOnly) || (parameter.Visibility == VFVisibilityE.NotVisible)))
                 {
                     parameter.SetToDefault();
                 }

@@ -10,8 +10,8 @@ using TelbeRen.ValiFrame.Base;
 	{
 		public VFProductTreeNode()
 		{
-			CheckBoxType = TreeNodeCheckBoxType.IndetCheckBox;
-			CheckBoxState = TreeNodeCheckBoxStateType.IndetCheckBoxUnchecked;
+			CheckBoxType = TreeNodeCheckBoxType.TriState;
+			CheckBoxState = TreeNodeCheckBoxStateType.UnChecked;
 		}
 
 		/// <summary>
@@ -82,19 +82,19 @@ using TelbeRen.ValiFrame.Base;
 				switch (product.State)
 				{
 					case SequenceTargetStateE.NotRun: 
-						ImageIndex = (int)TelbeRen.ValiFrame.BaseFormControls.BaseFormControlsImageListE.SequenceProductUnknownStateTreeNode;
+						ImageIndex = (int)SequenceIconType.ProductNotRun;
 						break;
 					case SequenceTargetStateE.Incomplete: 
-						ImageIndex = (int)TelbeRen.ValiFrame.BaseFormControls.BaseFormControlsImageListE.SequenceProductOpenWarningStateTreeNode;
+						ImageIndex = (int)SequenceIconType.ProductIncomplete;
 						break;
 					case SequenceTargetStateE.Passed: 
-						ImageIndex = (int)TelbeRen.ValiFrame.BaseFormControls.BaseFormControlsImageListE.SequenceProductClosedOkStateTreeNode;
+						ImageIndex = (int)SequenceIconType.ProductPassed;
 						break;
 				}
 			}
 			else
 			{
-				ImageIndex = (int)TelbeRen.ValiFrame.BaseFormControls.BaseFormControlsImageListE.SequenceProductTreeNode;
+				ImageIndex = (int)SequenceIconType.ProductNotConfigured;
 			}
 
 			// Keeps the icon unchanged when the node is selected.

@@ -8,7 +8,6 @@ using Microsoft.Win32;
 
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Serializer;
 
 namespace TelbeRen.ValiFrame.Sequence
 {
@@ -671,7 +670,7 @@ namespace TelbeRen.ValiFrame.Sequence
       if (!Properties.Load(parent))
       {
 
-        Log(VFLogSeverityTypeE.Error, "Could not load properties at \"{0}\" from registry", parent);
+        Log(VFLogSeverityTypeE.Critical, "Could not load properties at \"{0}\" from registry", parent);
 
         return false;
 
@@ -696,7 +695,7 @@ namespace TelbeRen.ValiFrame.Sequence
         if (!Properties.Save(parent))
         {
 
-          Log(VFLogSeverityTypeE.Error, "Could not save properties to \"{0}\" in the registry", parent);
+          Log(VFLogSeverityTypeE.Critical, "Could not save properties to \"{0}\" in the registry", parent);
 
           return false;
 
@@ -709,15 +708,15 @@ namespace TelbeRen.ValiFrame.Sequence
 
         Log(ex);
 
-        Properties.ListStorageMode = ListStorageModeType.Recursive;
+        Properties.ListStorageMode = ListStorageModeType.All;
 
-        Log(VFLogSeverityTypeE.Error, "Could not store settings in registry");
+        Log(VFLogSeverityTypeE.Critical, "Could not store settings in registry");
 
         return false;
 
       }
 
-      Properties.ListStorageMode = ListStorageModeType.Recursive;
+      Properties.ListStorageMode = ListStorageModeType.All;
 
       return true;
 

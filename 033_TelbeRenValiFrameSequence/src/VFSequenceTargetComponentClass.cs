@@ -56,7 +56,7 @@ namespace TelbeRen.ValiFrame.Sequence
       if ( !GetSettings () )
       {
 
-        Log (VFLogSeverityTypeE.Error, "Could not get settings for \"{0}\" from registry", Name );
+        Log (VFLogSeverityTypeE.Critical, "Could not get settings for \"{0}\" from registry", Name );
 
         return false;
 
@@ -100,7 +100,7 @@ namespace TelbeRen.ValiFrame.Sequence
       if (! Properties.Load(parent) )
       {
 
-        Log(VFLogSeverityTypeE.Error, "Could not load properties at \"{0}\" from registry", parent);
+        Log(VFLogSeverityTypeE.Critical, "Could not load properties at \"{0}\" from registry", parent);
 
         return false;
 
@@ -140,7 +140,7 @@ namespace TelbeRen.ValiFrame.Sequence
         if (m_settingsImportSuccessful && !Properties.Save(parent))
         {
 
-          Log(VFLogSeverityTypeE.Error, "Could not save properties to \"{0}\" in the registry", parent);
+          Log(VFLogSeverityTypeE.Critical, "Could not save properties to \"{0}\" in the registry", parent);
 
           return false;
 
@@ -152,15 +152,15 @@ namespace TelbeRen.ValiFrame.Sequence
       {
         Log(ex);
 
-        Properties.ListStorageMode = ListStorageModeType.Recursive;
+        Properties.ListStorageMode = ListStorageModeType.All;
         
-        Log(VFLogSeverityTypeE.Error, "Could not store settings in registry");
+        Log(VFLogSeverityTypeE.Critical, "Could not store settings in registry");
 
         return false;
 
       }
 
-      Properties.ListStorageMode = ListStorageModeType.Recursive;
+      Properties.ListStorageMode = ListStorageModeType.All;
 
       return true;
 

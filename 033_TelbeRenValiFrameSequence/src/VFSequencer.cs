@@ -200,7 +200,7 @@ namespace TelbeRen.ValiFrame.Sequence
                 // Process sequence
                 if (!m_AbortRequest && !ProcessSequenceTarget(CurrentStation))
                 {
-                    this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in station sequence");
+                    this.Log(VFLogSeverityTypeE.Critical, "Error occurred in station sequence");
                     hasError = true;
                 }
             }
@@ -213,13 +213,13 @@ namespace TelbeRen.ValiFrame.Sequence
             // end of sequence
             if (hasError)
             {
-                this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in sequence");
+                this.Log(VFLogSeverityTypeE.Critical, "Error occurred in sequence");
             }
 
             // abort if thats whats happend
             if (m_AbortRequest)
             {
-                this.Log(VFLogSeverityTypeE.ERROR, "Aborting sequence");
+                this.Log(VFLogSeverityTypeE.Critical, "Aborting sequence");
             }
 
             // Complete fires whether the run failed, was aborted or succeeded.
@@ -305,17 +305,17 @@ namespace TelbeRen.ValiFrame.Sequence
                         {
                             if (!target.OnInit(SequenceStepInfo("Initializing " + target.SequenceTargetType + " " + target.Name)))
                             {
-                                this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in " + target.Name + " init");
+                                this.Log(VFLogSeverityTypeE.Critical, "Error occurred in " + target.Name + " init");
                                 hasError = true;
                             }
                         }
-                        else this.Log(VFLogSeverityTypeE.INFO, "Skipping initialization of " + target.Name);
+                        else this.Log(VFLogSeverityTypeE.Info, "Skipping initialization of " + target.Name);
                     }
                     else
                     {
                         if (!target.OnInit(SequenceStepInfo("Initializing " + target.SequenceTargetType + " " + target.Name)))
                         {
-                            this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in " + target.Name + " init");
+                            this.Log(VFLogSeverityTypeE.Critical, "Error occurred in " + target.Name + " init");
                             hasError = true;
                         }
                     }
@@ -353,7 +353,7 @@ namespace TelbeRen.ValiFrame.Sequence
                     {
                         if ((target is VFProcedure || target is VFProcedureSubset) && !target.OnCleanUp(SequenceStepInfo("Cleaning up " + target.SequenceTargetType + " " + target.Name)))
                         {
-                            this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in " + target.SequenceTargetType + " " + target.Name + " cleanup");
+                            this.Log(VFLogSeverityTypeE.Critical, "Error occurred in " + target.SequenceTargetType + " " + target.Name + " cleanup");
                             hasError = true;
                         }
                     }
@@ -375,7 +375,7 @@ namespace TelbeRen.ValiFrame.Sequence
             // abort if thats whats happend
             if (m_AbortRequest)
             {
-                this.Log(VFLogSeverityTypeE.ERROR, "Aborting sequencer execution at " + target.SequenceTargetType + " " + target.Name);
+                this.Log(VFLogSeverityTypeE.Critical, "Aborting sequencer execution at " + target.SequenceTargetType + " " + target.Name);
             }
 
             // Sequence complete flag
@@ -388,7 +388,7 @@ namespace TelbeRen.ValiFrame.Sequence
         {
             if (!target.OnCleanUp(SequenceStepInfo("Cleaning up " + target.SequenceTargetType + " " + target.Name)))
             {
-                this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in " + target.SequenceTargetType + " " + target.Name + " cleanup");
+                this.Log(VFLogSeverityTypeE.Critical, "Error occurred in " + target.SequenceTargetType + " " + target.Name + " cleanup");
                 return false;
             }
             return true;
@@ -457,7 +457,7 @@ namespace TelbeRen.ValiFrame.Sequence
                     // Main test process
                     if (!procedure.OnInit(SequenceStepInfo("Initializing procedure")))
                     {
-                        this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in procedure init");
+                        this.Log(VFLogSeverityTypeE.Critical, "Error occurred in procedure init");
                         hasError = true;
                     }
 
@@ -469,7 +469,7 @@ namespace TelbeRen.ValiFrame.Sequence
                             // Process procedure iteration sequence
                             if (!ProcessProcedureIteration(procedure))
                             {
-                                this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in procedure iteration sequence");
+                                this.Log(VFLogSeverityTypeE.Critical, "Error occurred in procedure iteration sequence");
                                 hasError = true;
                             }
                         } while (m_NextProcedureIterationRequest && !m_AbortRequest && !m_SkipProcedureRequest);
@@ -491,7 +491,7 @@ namespace TelbeRen.ValiFrame.Sequence
                     // Clean up sequence
                     if (!procedure.OnCleanUp(SequenceStepInfo("Cleaning up procedure")))
                     {
-                        this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in procedure cleanup");
+                        this.Log(VFLogSeverityTypeE.Critical, "Error occurred in procedure cleanup");
                         hasError = true;
                     }
                 }
@@ -505,7 +505,7 @@ namespace TelbeRen.ValiFrame.Sequence
             // abort if thats whats happend
             if (m_AbortRequest)
             {
-                this.Log(VFLogSeverityTypeE.ERROR, "Aborting procedure sequence");
+                this.Log(VFLogSeverityTypeE.Critical, "Aborting procedure sequence");
             }
             // The product's state is compiled before the icon is set, so the icon reflects the
             // procedure's result.
@@ -531,7 +531,7 @@ namespace TelbeRen.ValiFrame.Sequence
             // Start iteration sequence
             if (!procedure.OnStartIteration(SequenceStepInfo("Starting procedure iteration " + m_iterationCount)))
             {
-                this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in procedure start iteration");
+                this.Log(VFLogSeverityTypeE.Critical, "Error occurred in procedure start iteration");
                 hasError = true;
             }
 
@@ -543,7 +543,7 @@ namespace TelbeRen.ValiFrame.Sequence
                     // Process procedure step sequence
                     if (!ProcessProcedureStep(procedure))
                     {
-                        this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in procedure step sequence");
+                        this.Log(VFLogSeverityTypeE.Critical, "Error occurred in procedure step sequence");
                         hasError = true;
                     }
                 } while (m_NextProcedureStepRequest && !m_AbortRequest && !m_SkipProcedureRequest);
@@ -552,7 +552,7 @@ namespace TelbeRen.ValiFrame.Sequence
             // abort if thats whats happend
             if (m_AbortRequest)
             {
-                this.Log(VFLogSeverityTypeE.ERROR, "Aborting procedure iteration sequence");
+                this.Log(VFLogSeverityTypeE.Critical, "Aborting procedure iteration sequence");
             }
 
             // Cancel "next procedure iteration request"    
@@ -561,7 +561,7 @@ namespace TelbeRen.ValiFrame.Sequence
             // Conclude iteration sequence
             if (!hasError && !m_AbortRequest && !m_SkipProcedureRequest && !procedure.OnConcludeIteration(SequenceStepInfo("Concluding procedure iteration " + m_iterationCount)))
             {
-                this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in procedure conclude iteration");
+                this.Log(VFLogSeverityTypeE.Critical, "Error occurred in procedure conclude iteration");
                 hasError = true;
             }
 
@@ -590,14 +590,14 @@ namespace TelbeRen.ValiFrame.Sequence
             if(!m_AbortRequest)
                 if (!procedure.OnStep(SequenceStepInfo("Performing procedure step " + m_stepCount + " of iteration " + m_iterationCount + ", total step count is " + m_totalStepCount)))
                 {
-                    this.Log(VFLogSeverityTypeE.ERROR, "Error occurred in procedure step");
+                    this.Log(VFLogSeverityTypeE.Critical, "Error occurred in procedure step");
                     hasError = true;
                 }
 
             // abort if thats whats happend
             if (m_AbortRequest)
             {
-                this.Log(VFLogSeverityTypeE.ERROR, "Aborting procedure step");
+                this.Log(VFLogSeverityTypeE.Critical, "Aborting procedure step");
             }
 
             return !hasError;

@@ -442,14 +442,14 @@ namespace TelbeRen.ValiFrame.Sequence
             }
 
             // Log Hardware- and Feature-Information
-            this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "Hardware information: \"" + VFFeatureManager.Instance.HardwareInfo + "\"");
+            this.Log(VFLogSeverityTypeE.Info, "Hardware information: \"" + VFFeatureManager.Instance.HardwareInfo + "\"");
 
             // Licence file details are skipped in plug-in mode; hardware, feature and demo details
             // are still logged.
             if (!PlugInMode)
             {
-                this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "License file name: \"" + VFFeatureManager.Instance.FileName + "\"");
-                this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "License is valid: " + (VFFeatureManager.Instance.LicenseValid ? "yes" : "no"));
+                this.Log(VFLogSeverityTypeE.Info, "License file name: \"" + VFFeatureManager.Instance.FileName + "\"");
+                this.Log(VFLogSeverityTypeE.Info, "License is valid: " + (VFFeatureManager.Instance.LicenseValid ? "yes" : "no"));
             }
 
             System.Text.StringBuilder StringBuilder = new System.Text.StringBuilder();
@@ -457,7 +457,7 @@ namespace TelbeRen.ValiFrame.Sequence
             // as "none" instead of an empty string.
             string[] Features = VFFeatureManager.Instance.GetFeatures();
             if (Features.Length == 0)
-                this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "Installed features: none");
+                this.Log(VFLogSeverityTypeE.Info, "Installed features: none");
             else
             {
                 foreach (string feature in Features)
@@ -466,14 +466,14 @@ namespace TelbeRen.ValiFrame.Sequence
                         StringBuilder.Append(", ");
                     StringBuilder.Append(feature);
                 }
-                this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "Installed features: " + StringBuilder.ToString());
+                this.Log(VFLogSeverityTypeE.Info, "Installed features: " + StringBuilder.ToString());
             }
 
-            this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "Demo mode: " + (VFFeatureManager.Instance.DemoMode ? "yes" : "no"));
-            this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "Demo days left: " + VFFeatureManager.Instance.DemoDaysLeft);
+            this.Log(VFLogSeverityTypeE.Info, "Demo mode: " + (VFFeatureManager.Instance.DemoMode ? "yes" : "no"));
+            this.Log(VFLogSeverityTypeE.Info, "Demo days left: " + VFFeatureManager.Instance.DemoDaysLeft);
 
-            this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "User programming hardware information: \"" + VFFeatureManager.Instance.HardwareInfoUP + "\"");
-            this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "User programming license file name: \"" + VFFeatureManager.Instance.FileNameUP + "\"");
+            this.Log(VFLogSeverityTypeE.Info, "User programming hardware information: \"" + VFFeatureManager.Instance.HardwareInfoUP + "\"");
+            this.Log(VFLogSeverityTypeE.Info, "User programming license file name: \"" + VFFeatureManager.Instance.FileNameUP + "\"");
 
             // One instance property needed by all stations
             string Key = this.RegistryParentKey + "\\" + this.Name + "\\Properties";
@@ -491,7 +491,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
             if (!m_InstrumentManager.OnCreate())
             {
-                this.Log(VFLogSeverityTypeE.TypeError, "Could not initialize instrument manager");
+                this.Log(VFLogSeverityTypeE.Critical, "Could not initialize instrument manager");
                 return false;
             }
             // Plug-in mode is passed on only after the instrument manager's OnCreate, so that call
@@ -540,7 +540,7 @@ namespace TelbeRen.ValiFrame.Sequence
             // Instruments are disconnected first; if that fails, the viewer factory is left open.
             if (!InstrumentManager.DisconnectInstruments())
             {
-                this.Log(VFLogSeverityTypeE.TypeError, "Could not close instruments");
+                this.Log(VFLogSeverityTypeE.Critical, "Could not close instruments");
                 return false;
             }
 
@@ -674,7 +674,7 @@ namespace TelbeRen.ValiFrame.Sequence
             }
             catch (Exception ex)
             {
-                this.Log(VFLogSeverityTypeE.TypeWarning, "Could not create new connection object for " + connection + ". Caught exception: " + ex.Message);
+                this.Log(VFLogSeverityTypeE.Warning, "Could not create new connection object for " + connection + ". Caught exception: " + ex.Message);
             }
 
             // A provider result is cached only if its description is set and is not the "not
@@ -733,17 +733,25 @@ namespace TelbeRen.ValiFrame.Sequence
 
             VFComponentLoader Loader = new VFComponentLoader();
 
-            this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "Graph/Table Viewer Loading Process");
+            this.Log(VFLogSeverityTypeE.Info, "Graph/Table Viewer Loading Process");
             // Test if we shall use Excel viewer but don't have MS Excel installed. In 
             // that case use HTML viewer.
             if (m_ViewerDll.Value == "VFExcelGraphTableViewer.dll")
             {
-                // A null type for this ProgID means Excel is not registered on the machine.
-                Type ExcelType = Type.GetTypeFromProgID("Excel.Application");
+                // A null type for this ProgID means Excel is not registered on the machine; Mono,
+                // which has no COM activation, throws instead.
+                Type ExcelType = null;
+                try
+                {
+                    ExcelType = Type.GetTypeFromProgID("Excel.Application");
+                }
+                catch (NotImplementedException)
+                {
+                }
                 if (ExcelType == null)
                 {
                     // MS Excel is not installed: Switch to HTML viewer
-                    this.Log(VFLogSeverityTypeE.TypeWarning, "Excel is not installed on the computer! The HTML viewer will be used to show the reports!");
+                    this.Log(VFLogSeverityTypeE.Warning, "Excel is not installed on the computer! The HTML viewer will be used to show the reports!");
                     // The fallback is written into the stored setting, so the HTML viewer name
                     // also replaces the Excel name in the persisted value.
                     m_ViewerDll.Value = "VFHtmlGraphTableViewer.dll";
@@ -752,7 +760,7 @@ namespace TelbeRen.ValiFrame.Sequence
 
             if (!Loader.Load(m_ViewerDll.Value, out m_ComponentGraphTableViewerFactory))
             {
-                this.Log(VFLogSeverityTypeE.TypeError, "Could not load graph table viewer assembly \"{0}\"", m_ViewerDll.Value);
+                this.Log(VFLogSeverityTypeE.Critical, "Could not load graph table viewer assembly \"{0}\"", m_ViewerDll.Value);
                 // A failed load leaves the viewer factory null; this is logged, but creation still
                 // goes on.
                 return;
@@ -881,11 +889,11 @@ namespace TelbeRen.ValiFrame.Sequence
                 return false;
             }
 
-            this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "Station Init");
+            this.Log(VFLogSeverityTypeE.Info, "Station Init");
 
             if (!Init())
             {
-                this.Log(VFLogSeverityTypeE.TypeError, "Init of station failed");
+                this.Log(VFLogSeverityTypeE.Critical, "Init of station failed");
                 return false;
             }
 
@@ -899,13 +907,13 @@ namespace TelbeRen.ValiFrame.Sequence
                 return false;
             }
 
-            this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "Station Cleanup");
+            this.Log(VFLogSeverityTypeE.Info, "Station Cleanup");
 
             // The flag means the sequence completed, so it is the inverse of an abort being in
             // progress.
             if (!CleanUp(!stepInfo.AbortInProgress))
             {
-                this.Log(VFLogSeverityTypeE.TypeError, "Cleanup of station failed");
+                this.Log(VFLogSeverityTypeE.Critical, "Cleanup of station failed");
                 return false;
             }
 
@@ -944,13 +952,13 @@ namespace TelbeRen.ValiFrame.Sequence
         public bool Connect()
         {
             // prior this command was executed in the constructor, but some PlugIns had problems that this station has no name at that time
-            this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "Loading instruments");
+            this.Log(VFLogSeverityTypeE.Info, "Loading instruments");
             // Instruments are read from "<RegistryParentKey>\<Name>\Instruments", so the station
             // has to be named before this point.
             string Key = this.RegistryParentKey + "\\" + this.Name + "\\Instruments";
             if (!m_InstrumentManager.LoadInstruments(Key))
             {
-                this.Log(VFLogSeverityTypeE.TypeError, "Could not load instruments");
+                this.Log(VFLogSeverityTypeE.Critical, "Could not load instruments");
                 return false;
             }
 
@@ -958,10 +966,10 @@ namespace TelbeRen.ValiFrame.Sequence
             // The in-use list is rebuilt after loading and before connecting, so only freshly
             // loaded instruments are connected.
             UpdateInstrumentInUseList();
-            this.Log(VFLogSeverityTypeE.TypeDeviceConfiguration, "Connecting instruments");
+            this.Log(VFLogSeverityTypeE.Info, "Connecting instruments");
             if (!m_InstrumentManager.ConnectInstruments())
             {
-                this.Log(VFLogSeverityTypeE.TypeError, "Could not connect instruments");
+                this.Log(VFLogSeverityTypeE.Critical, "Could not connect instruments");
                 return false;
             }
 

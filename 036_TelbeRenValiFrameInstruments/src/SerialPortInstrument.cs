@@ -179,7 +179,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 return;
             }
 
-            Log(VFLogSeverityTypeE.Debug, "Flushing serial port buffers");
+            Log(VFLogSeverityTypeE.Internal, "Flushing serial port buffers");
 
             // Just flush buffers if open.
             if (m_SerialPort.IsOpen)
@@ -201,7 +201,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception e)
             {
-                Log(VFLogSeverityTypeE.Debug, "Failed to open serial port, will now try to close and re-open it (" + e.Message + ")");
+                Log(VFLogSeverityTypeE.Internal, "Failed to open serial port, will now try to close and re-open it (" + e.Message + ")");
             }
 
             // At this point we couldn't open the serial port. Retry
@@ -215,7 +215,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 catch (Exception e)
                 {
-                    Log(VFLogSeverityTypeE.Debug, "Failed to close port, ignoring (" + e.Message + ")");
+                    Log(VFLogSeverityTypeE.Internal, "Failed to close port, ignoring (" + e.Message + ")");
                 }
                 System.Threading.Thread.Sleep(1000);
 
@@ -230,7 +230,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 catch (Exception e)
                 {
-                    Log(VFLogSeverityTypeE.Debug, "Failed to open port, will now try to close and re-open it (" + e.Message + ")");
+                    Log(VFLogSeverityTypeE.Internal, "Failed to open port, will now try to close and re-open it (" + e.Message + ")");
                 }
 
                 // If timeout was exceeded, abort and throw.
@@ -253,7 +253,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 retStr += m_SerialPort.ReadExisting();
             } while (!retStr.Contains("\n"));
-            Log(VFLogSeverityTypeE.Debug, "Read from " + Name + ": " + retStr);
+            Log(VFLogSeverityTypeE.Internal, "Read from " + Name + ": " + retStr);
             return retStr;
         }
 
@@ -265,7 +265,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else 
             {
-                Log(VFLogSeverityTypeE.Debug, "Writing to " + Name + ": " + line);
+                Log(VFLogSeverityTypeE.Internal, "Writing to " + Name + ": " + line);
                 m_SerialPort.WriteLine(line);
             }
 

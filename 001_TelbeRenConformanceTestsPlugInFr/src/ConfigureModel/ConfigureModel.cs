@@ -5,6 +5,7 @@ using System.Text;
 using System.Xml;
 using Agilent.SeriesM80XX.Api.ApplicationPlugins;
 using Agilent.SeriesM80XX.Api.Errors;
+using Plugin = Agilent.SeriesM80XX.Api.Errors.Plugin;
 using Agilent.SeriesM80XX.Api.Utilities;
 using TelbeRen.ValiFrame.Base;
 

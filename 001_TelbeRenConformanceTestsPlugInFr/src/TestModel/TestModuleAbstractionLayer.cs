@@ -1,4 +1,6 @@
 using System;
+// TelbeRen.ValiFrame.Sequence declares an Action of its own; this file means System's.
+using Action = System.Action;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -7,7 +9,7 @@ using System.Threading;
 using System.Windows;
 using System.Xml.Linq;
 using Agilent.SeriesM80XX.Api.ApplicationPlugins;
-using Agilent.SeriesM80XX.Api.ConnectionMap;
+using Agilent.SeriesM80XX.Api.Errors.Plugin;
 using Agilent.SeriesM80XX.Api.Errors;
 using Agilent.SeriesM80XX.Api.InstrumentState;
 using Agilent.SeriesM80XX.Api.Logging;

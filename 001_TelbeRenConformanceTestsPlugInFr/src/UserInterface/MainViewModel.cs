@@ -1,4 +1,6 @@
 using System;
+// TelbeRen.ValiFrame.Sequence declares an Action of its own; this file means System's.
+using Action = System.Action;
 using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;

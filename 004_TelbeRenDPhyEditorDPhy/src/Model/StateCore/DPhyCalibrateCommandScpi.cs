@@ -140,12 +140,12 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                 {
                     // Status follows the plugin's run status, so the command counts as executing
                     // for as long as the instrument is Busy, even after Go has returned.
-                    if (m_Mal.PluginModel.RunStatus == RunStatus.Busy)
+                    if (m_Mal.PluginModel.RunStatus == RunStatus.Running)
                     {
-                        return OverlappedCommandState.Executing;
+                        return OverlappedCommandState.Running;
                     }
 
-                    return OverlappedCommandState.CompletedNormally;
+                    return OverlappedCommandState.Complete;
                 }
             }
         }

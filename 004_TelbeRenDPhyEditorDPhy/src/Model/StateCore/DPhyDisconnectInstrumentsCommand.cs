@@ -200,7 +200,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             this.m_Mal.PluginModel.ShowConnectionView = true;
 
             //Disconnecting command progress
-            this.m_Status = OverlappedCommandState.InProgress;
+            this.m_Status = OverlappedCommandState.Running;
         }
 
         /// <summary>
@@ -220,7 +220,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             this.m_Status = OverlappedCommandState.Complete;
             this.m_Mal.PluginModel.Progress = 0;
             this.m_Mal.PluginModel.DetailedStatus = "";
-            this.m_Mal.PluginModel.RunStatus = RunStatus.None;
+            this.m_Mal.PluginModel.RunStatus = RunStatus.Idle;
 
             // The model flags only change the plug-in view, so the shared Connected property has
             // to be set as well for other handlers to see the disconnect.

@@ -315,7 +315,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             {
                 try
                 {
-                    m_Status = OverlappedCommandState.InProgress;
+                    m_Status = OverlappedCommandState.Running;
 
                     // mal
                     m_Mal = m_Handler.GetModuleAbstractionLayerData(m_Handler.Location) as DPhyModuleAbstractionLayer;
@@ -360,7 +360,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                         executionState.Append(-241, 58080, errorMessageText.ToString());
                     }
 
-                    m_Status = OverlappedCommandState.Done;
+                    m_Status = OverlappedCommandState.Complete;
                 }
                 catch (Exception exception)
                 {
@@ -406,10 +406,10 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             // is only tested here and before ApplyDelays. An abort that arrives during the earlier
             // Apply steps lets those steps finish first, and only the final timing and delay steps
             // are skipped.
-            if(m_Status == OverlappedCommandState.Aborted)
+            if(m_Status == OverlappedCommandState.Cancelled)
                 return;
             m_Mal.DPhyFrameGenerator.SetAwgTiming();
-            if(m_Status == OverlappedCommandState.Aborted)
+            if(m_Status == OverlappedCommandState.Cancelled)
                 return;
             // The sequence is stored on the instrument only when ApplyDelays returns false. When
             // it returns true, no store is issued here.
@@ -1356,7 +1356,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             m_Mal.DPhyFrameGenerator.Abort();
             // ApplyConfigurationOnAwgs reads this status to skip its remaining timing and delay
             // steps.
-            m_Status = OverlappedCommandState.Aborted;
+            m_Status = OverlappedCommandState.Cancelled;
             m_Mal.PluginModel.RunStatus = Agilent.SeriesM80XX.Api.ApplicationPlugins.RunStatus.Idle;
 
 

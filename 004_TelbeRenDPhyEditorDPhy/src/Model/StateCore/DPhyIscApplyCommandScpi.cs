@@ -37,13 +37,13 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                 {
                     // The framework polls this value; Apply counts as Busy only while the plugin
                     // model's run status is Busy.
-                    if (m_Mal.PluginModel.RunStatus == RunStatus.Busy)
+                    if (m_Mal.PluginModel.RunStatus == RunStatus.Running)
                     {
-                        return OverlappedCommandState.Busy;
+                        return OverlappedCommandState.Running;
                     }
                     else
                     {
-                        return OverlappedCommandState.Done;
+                        return OverlappedCommandState.Complete;
                     }
                 }
             }

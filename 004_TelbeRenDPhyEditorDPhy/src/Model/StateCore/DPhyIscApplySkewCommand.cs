@@ -146,7 +146,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             IExecutionState retVal = ExecutionState.Ok();
             // Status is Executing for the whole run and is overwritten with Completed at the end,
             // even if Cancel set Cancelled meanwhile.
-            m_Status = OverlappedCommandState.Executing;
+            m_Status = OverlappedCommandState.Running;
 
             // Some PropertiesHelper.GetQuerySetValue(command, xElement) APIs require culture to be explicitly set.
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
@@ -190,7 +190,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 
             // Completed is set on every path, including after an error, so callers must inspect
             // the returned state to see whether Apply succeeded.
-            m_Status = OverlappedCommandState.Completed;
+            m_Status = OverlappedCommandState.Complete;
             return retVal;
         }
         /// <summary>

@@ -157,7 +157,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             IExecutionState warningState = new ExecutionState();
             // Initializing is set before the lock is taken. A Cancel made before this point is
             // therefore overwritten and not seen by the abort checks.
-            _status = OverlappedCommandState.Initializing;
+            _status = OverlappedCommandState.Ready;
 
             // Invariant culture keeps number formatting and parsing of property and instrument
             // values independent of the machine locale. The setting remains on this thread after
@@ -204,7 +204,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                             // between the long hardware steps. Returning here leaves the using
                             // block and releases the lock, but the status stays Aborted instead of
                             // becoming Complete.
-                            if (_status == OverlappedCommandState.Aborted)
+                            if (_status == OverlappedCommandState.Cancelled)
                             {
                                 return executionState;
                             }
@@ -213,7 +213,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                             // is idle before the measured delays are read back.
                             _mal.DPhyFrameGenerator.DeskewAWGs();
                             _mal.DPhyFrameGenerator.Stop();
-                            if (_status == OverlappedCommandState.Aborted)
+                            if (_status == OverlappedCommandState.Cancelled)
                             {
                                 return executionState;
                             }
@@ -465,9 +465,9 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         public void Cancel()
         {
             _mal.DPhyFrameGenerator.Abort();
-            _status = OverlappedCommandState.Aborted;
+            _status = OverlappedCommandState.Cancelled;
             // The run status shows the cancellation while Go finishes its current step.
-            _mal.PluginModel.RunStatus = RunStatus.State_Cancelling;
+            _mal.PluginModel.RunStatus = RunStatus.Stopping;
         }
         #region dispose
 

@@ -145,7 +145,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 
          // Set execution flag to canceled.
          m_Status = OverlappedCommandState.Cancelled;
-         m_Mal.PluginModel.RunStatus = Agilent.SeriesM80XX.Api.ApplicationPlugins.RunStatus.Canceled;
+         m_Mal.PluginModel.RunStatus = Agilent.SeriesM80XX.Api.ApplicationPlugins.RunStatus.Aborted;
       }
 
       /// <summary>

@@ -44,7 +44,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             {
                 // Always reports Executing, whatever the restart did; the outcome is carried by
                 // the state returned from Go instead.
-                return OverlappedCommandState.Executing;
+                return OverlappedCommandState.Running;
             }
         }
 

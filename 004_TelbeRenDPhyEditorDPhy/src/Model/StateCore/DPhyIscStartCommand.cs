@@ -40,12 +40,12 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         #region Properties
 
         /// <summary>
-        /// Always return OverlappedCommandState.Done because the Start command is a non-overlapped command.
+        /// Always return OverlappedCommandState.Complete because the Start command is a non-overlapped command.
         /// </summary>
         public OverlappedCommandState Status
         {
             // The start completes within Go, so the command reports Done straight away.
-            get { return OverlappedCommandState.Done; }
+            get { return OverlappedCommandState.Complete; }
         }
 
         #endregion // Properties

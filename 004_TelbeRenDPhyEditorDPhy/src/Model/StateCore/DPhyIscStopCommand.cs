@@ -40,13 +40,13 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         #region Properties
 
         /// <summary>
-        /// Always return OverlappedCommandState.Done because the Stop command is a non-overlapped command.
+        /// Always return OverlappedCommandState.Complete because the Stop command is a non-overlapped command.
         /// </summary>
         public OverlappedCommandState Status
         {
             // Done is reported at once because the stop finishes inside Go, so the framework never
             // waits on this command.
-            get { return OverlappedCommandState.Done; }
+            get { return OverlappedCommandState.Complete; }
         }
 
         #endregion // Properties

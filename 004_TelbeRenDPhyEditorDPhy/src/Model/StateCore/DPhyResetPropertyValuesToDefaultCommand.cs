@@ -169,7 +169,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 			try
 			{
-                m_Status = OverlappedCommandState.CommandActive;
+                m_Status = OverlappedCommandState.Running;
 				ICommandGetProperty queryGetProp = m_Handler.CommandFactory.GetCommand<ICommandGetProperty>();
 				ICommandSetProperty querySetProp = m_Handler.CommandFactory.GetCommand<ICommandSetProperty>();
 				for (int i = 0; i < m_AllProperties.Count; i++)
@@ -191,7 +191,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 				state.Append(m_Handler.PostCommandAndWait(querySetProp));
 				// Set to complete only when both queries return without throwing. Cancel only
 				// changes this status, so a reset already in progress still runs to the end.
-				m_Status = OverlappedCommandState.CommandComplete;
+				m_Status = OverlappedCommandState.Complete;
 			}
 			catch (Exception ex)
 			{
@@ -208,7 +208,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 
 		public void Cancel()
 		{
-            m_Status = OverlappedCommandState.CommandCancelled;
+            m_Status = OverlappedCommandState.Cancelled;
         }
 
 		#endregion
@@ -322,7 +322,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 		public OverlappedCommandState Status
 		{
 			// Always reports active; this command never moves to complete or cancelled.
-			get { return OverlappedCommandState.CommandActive; }
+			get { return OverlappedCommandState.Running; }
 		}
 
 		/// <summary>

@@ -87,10 +87,10 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             {
                 // Execute the first GUI request
                 result.Append(m_Handler.ExecuteCommand(this.m_IscResetToDefaultCommand));
-                // Apply runs only when the reset reached WaitingForRemoteCallTermination. A failed
+                // Apply runs only when the reset reached Complete. A failed
                 // or canceled reset leaves another status, so defaults that were never fully
                 // written are not applied.
-                if (m_IscResetToDefaultCommand.Status == OverlappedCommandState.WaitingForRemoteCallTermination)
+                if (m_IscResetToDefaultCommand.Status == OverlappedCommandState.Complete)
                 {
                     result.Append(m_Handler.ExecuteCommand(this.m_IscApplyCommand));
 
@@ -111,7 +111,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 
             // Apply is canceled only while it is active at the remote site; in any other state it
             // is left alone.
-            if (this.m_IscApplyCommand != null && this.m_IscApplyCommand.Status == OverlappedCommandState.ActiveInRemoteSite)
+            if (this.m_IscApplyCommand != null && this.m_IscApplyCommand.Status == OverlappedCommandState.Running)
             {
                 this.m_IscApplyCommand.Cancel();
             }
@@ -153,8 +153,8 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         ICommandActionHandler m_Handler = null;
         IList<XElement> m_AllProperties;
         /// <summary>
-        /// Moves from ActiveInRemoteSite to WaitingForRemoteCallTermination only on a full run;
-        /// Cancel sets ActionCanceled.
+        /// Moves from Running to Complete only on a full run;
+        /// Cancel sets Cancelled.
         /// </summary>
         OverlappedCommandState m_Status;
 
@@ -228,7 +228,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 
             try
             {
-                m_Status = OverlappedCommandState.ActiveInRemoteSite;
+                m_Status = OverlappedCommandState.Running;
                 // Properties are made editable for the writes below and locked again after them.
                 m_Mal.PluginModel.PropertiesEditable = true;
                 ICommandGetProperty commandGetProperty = this.m_Handler.CommandFactory.GetCommand<ICommandGetProperty>();
@@ -258,7 +258,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                 m_Mal.PluginModel.PropertiesEditable = false;
 
                 // Reaching this status is what lets the outer handler go on to run apply.
-                m_Status = OverlappedCommandState.WaitingForRemoteCallTermination;
+                m_Status = OverlappedCommandState.Complete;
             }
 
             catch (Exception e)
@@ -267,7 +267,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                 stringBuilder.AppendLine(Properties.Resources.ResetToDefaultCommandExceptionMessage);
                 stringBuilder.AppendLine(e.Message);
                 // A failure is returned as a DataError with the resource text followed by the
-                // exception message; the status stays ActiveInRemoteSite.
+                // exception message; the status stays Running.
                 result.Append(-233, 58034, stringBuilder.ToString()); // DataError Overlapped command could not execute.
             }
 
@@ -276,7 +276,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 
         public void Cancel()
         {
-            m_Status = OverlappedCommandState.ActionCanceled;
+            m_Status = OverlappedCommandState.Cancelled;
         }
 
         #endregion ICustomCommandBase Members

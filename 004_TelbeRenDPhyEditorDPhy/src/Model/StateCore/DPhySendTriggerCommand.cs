@@ -117,7 +117,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
     #region ISC commands
 
     /// <summary>
-    /// Inner command that sends one trigger. It reports ActiveInRemoteSite at all times, because it
+    /// Inner command that sends one trigger. It reports Running at all times, because it
     /// keeps no status.
     /// </summary>
     [System.Reflection.Obfuscation(Feature = "renaming", Exclude = true)]
@@ -138,7 +138,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         {
             get
             {
-                return OverlappedCommandState.ActiveInRemoteSite;
+                return OverlappedCommandState.Running;
             }
         }
         #endregion IOverlappedCommand Members

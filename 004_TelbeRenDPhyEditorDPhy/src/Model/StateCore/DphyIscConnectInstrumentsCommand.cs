@@ -241,7 +241,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         }
       }
 
-      Status = OverlappedCommandState.Completed;
+      Status = OverlappedCommandState.Complete;
       return retVal;
     }
 

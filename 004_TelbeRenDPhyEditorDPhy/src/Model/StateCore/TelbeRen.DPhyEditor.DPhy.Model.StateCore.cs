@@ -92,7 +92,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         /// </summary>
         public override Agilent.SeriesM80XX.Api.Errors.IExecutionState Go() {
             Agilent.SeriesM80XX.Api.Errors.IExecutionState actionsResult = Agilent.SeriesM80XX.Api.Errors.ExecutionState.Ok();
-            this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Executing;
+            this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Running;
             // Forces invariant culture on the calling thread so number and text formatting inside
             // the stored script does not depend on the host locale; the change persists on that
             // thread after Go returns.
@@ -104,7 +104,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             }
             // Done is set even when Cancel ran meanwhile, overwriting Cancelling; an exception
             // from the script skips this line and leaves Executing.
-            this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Done;
+            this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Complete;
             return actionsResult;
         }
         
@@ -229,7 +229,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         /// </summary>
         public override Agilent.SeriesM80XX.Api.Errors.IExecutionState Go() {
             Agilent.SeriesM80XX.Api.Errors.IExecutionState actionsResult = Agilent.SeriesM80XX.Api.Errors.ExecutionState.Ok();
-            this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Executing;
+            this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Running;
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             // Without a connection nothing is queried and error -241 is returned, with Status
             // still ending as Done.
@@ -275,7 +275,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                 stringBuilder.AppendLine(Properties.Resources.NotConnectedExceptionMessage);
                 actionsResult.Append(-241, 58080, stringBuilder.ToString());
             }
-            this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Done;
+            this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Complete;
             return actionsResult;
         }
         /// <summary>
@@ -385,14 +385,14 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         /// </summary>
         public override Agilent.SeriesM80XX.Api.Errors.IExecutionState Go() {
             Agilent.SeriesM80XX.Api.Errors.IExecutionState actionsResult = Agilent.SeriesM80XX.Api.Errors.ExecutionState.Ok();
-            this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Executing;
+            this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Running;
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             // Serialises concurrent Go calls on this instance before running the stored script.
             using (new global::TelbeRen.DPhyEditor.Utilities.AccessLock(this.m_LockGoMethod)) {
                 actionsResult.Append(this.ExecuteModifyBlockLength());
             }
             // Set even after Cancel; an exception from the script leaves the status at Executing.
-            this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Done;
+            this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Complete;
             return actionsResult;
         }
         

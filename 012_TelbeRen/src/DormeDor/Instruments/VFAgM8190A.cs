@@ -4,9 +4,9 @@ using System.Text;
 using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
-using TelbeRen.DormeDor.Base;
+using TelbeRen.ValiFrame.Base;
 
-namespace TelbeRen.DormeDor.Instruments
+namespace TelbeRen.ValiFrame.Instruments
 {
     public class VFAgM8190A : VFVisaInstrument, IVFArb, IVFStimulus, IVFInstrument
     {
@@ -24,7 +24,7 @@ namespace TelbeRen.DormeDor.Instruments
             Name = "Agilent M8190A AWG";
             m_company.Value = "Agilent Technologies";
             m_model.Value = "M8190A";
-            m_instrumentType = InstrumentType.It_STIMULUS_ARB;
+            m_instrumentType = InstrumentType.ArbitraryWaveGenerator;
             m_offline.Value = true;
             m_Awg = GetAwgParameters();
 
@@ -47,8 +47,8 @@ namespace TelbeRen.DormeDor.Instruments
             _awgParameter.MaxSamplingRate = 12e9;
             _awgParameter.SamplingRate = _awgParameter.MaxSamplingRate;
             _awgParameter.MaxMemorySize = 2147483616L;
-            _awgParameter.MinMemorySize = 16384L;
-            _awgParameter.MinGranularity = 64L;
+            _awgParameter.MinMemorySize = 16384;
+            _awgParameter.MinGranularity = 64;
             _awgParameter.SubsegmentGranularity = _awgParameter.MinGranularity;
             _awgParameter.FixedSampleRate = false;
             _awgParameter.MinOutputAmplitude = 0.15;
@@ -85,7 +85,7 @@ namespace TelbeRen.DormeDor.Instruments
             for (int i = 0; i < m_Channels.Length; i++)
             {
                 m_Channels[i] = new VFAgM8190AChannel(this, i + 1);
-                m_Channels[i].SetDacResolution(DacResolutionE.k12Bits);
+                m_Channels[i].SetDacResolution(DacResolutionE._12Bit);
             }
 
             if (address.StartsWith("TCPIP"))
@@ -191,7 +191,7 @@ namespace TelbeRen.DormeDor.Instruments
             base.Reset();
             for (int i = 0; i < m_Channels.Length; i++)
             {
-                m_Channels[i].SetDacResolution(DacResolutionE.k12Bits);
+                m_Channels[i].SetDacResolution(DacResolutionE._12Bit);
                 m_Channels[i].SetOutputRoute(OutputRouteE.DC);
             }
             return true;
@@ -268,7 +268,7 @@ namespace TelbeRen.DormeDor.Instruments
         {
             if (!Connected)
                 return;
-            if (source == ClockSourceE.Auto)
+            if (source == ClockSourceE.AUTO)
                 throw new System.Exception("Auto Clock Mode not supported.");
             SendCommand(":FREQ:RAST:SOUR1 " + source);
             if (GetNumberOfChannels() > 1)
@@ -280,7 +280,7 @@ namespace TelbeRen.DormeDor.Instruments
         public void SetReferenceClockSource(ClockSourceE source)
         {
             // Internal is mapped to the AXI source; every other value is sent as its enum name.
-            if (source == ClockSourceE.Internal)
+            if (source == ClockSourceE.INTernal)
             {
                 SendCommand("SOUR:ROSC:SOUR AXI");
             }
@@ -404,16 +404,16 @@ namespace TelbeRen.DormeDor.Instruments
             // The order matters. The internal rate is set first through 12 GHz, then channel
             // coupling is switched off, and the external rate is registered before the clock
             // sources are switched. The register clock path and divider come last.
-            this.SetClockSource(ClockSourceE.Internal);
+            this.SetClockSource(ClockSourceE.INTernal);
             this.SetFrequency(12000000000.0);
             this.SetFrequency((double)clockRate);
             this.SetChannelCoupling(false);
             // Passes the currently stored SamplingRate, which SetExternalFrequency then stores
             // again.
             this.SetExternalFrequency(m_Awg.SamplingRate);
-            this.SetClockSource(ClockSourceE.External);
-            this.SetSampleClockSource(ClockSourceE.Internal);
-            this.SetReferenceClockSource(ClockSourceE.External);
+            this.SetClockSource(ClockSourceE.EXTernal);
+            this.SetSampleClockSource(ClockSourceE.INTernal);
+            this.SetReferenceClockSource(ClockSourceE.EXTernal);
             this.SetSequencerClockPath(true);
             // Only 2, 4, 8, 16, 32 and 64 have their own register value. Any other divider,
             // including 1 and 3, writes the default value 768.
@@ -459,7 +459,7 @@ namespace TelbeRen.DormeDor.Instruments
         public void SetTriggerSource(ArmSourceE source)
         {
             // if source is trigger settings have to be modified
-            if (source == ArmSourceE.Trigger)
+            if (source == ArmSourceE.EXTernal)
             {
                 SendCommand(":TRIG:BEG1:HWD ON");
             }

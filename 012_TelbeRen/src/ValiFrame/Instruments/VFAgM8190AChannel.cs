@@ -41,14 +41,14 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             switch (resolution)
             {
-                case DacResolutionE.Dac12Bits:
+                case DacResolutionE._12Bit:
                     SendCommand(":TRAC" + m_Channel + ":DWID WSP");
                     // The maximum sampling rate kept on the parent depends on the DAC width, so
                     // later rate checks must follow a resolution change.
                     Parent.m_Awg.MaxSamplingRate = 12e9;
                     break;
 
-                case DacResolutionE.Dac14Bits:
+                case DacResolutionE._14Bit:
                     SendCommand(":TRAC" + m_Channel + ":DWID WPR");
                     Parent.m_Awg.MaxSamplingRate = 8e9;
                     break;
@@ -204,7 +204,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     SetUserFunction("VOLATILE");
                     // Uses the internal setter so m_CurrentFunction keeps the function to restore
                     // when the amplitude becomes nonzero again.
-                    SetFunctionInternally(SignalFunctionE.UserDefined);
+                    SetFunctionInternally(SignalFunctionE.User);
                 }
                 else
                     SetFunction(m_CurrentFunction);
@@ -383,7 +383,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // The reply is discarded and Sinus is always returned.
             QueryString("FUNCtion" + m_Channel + "?");
-            SignalFunctionE function = SignalFunctionE.Sinus;
+            SignalFunctionE function = SignalFunctionE.Sine;
             return function;
         }
 
@@ -401,7 +401,7 @@ namespace TelbeRen.ValiFrame.Instruments
             string cmdData = id + ", 0";
             for (int i = 0; i < sequence.BlockNumber.Length; i++)
             {
-                if (sequence.Loops[i].Condition != LoopConditionE.Single)
+                if (sequence.Loops[i].Condition != LoopConditionE.Counted)
                     throw new NotImplementedException();
 
                 // Each entry is segment, loop count, three zeros, and 4294967295 (uint.MaxValue),
@@ -436,10 +436,10 @@ namespace TelbeRen.ValiFrame.Instruments
                     flags |= 0x40000000u;
                 if (i == lastSeg)
                     flags |= 0x20000000u;
-                if (sequence.Loops[i].Condition != LoopConditionE.Single)
+                if (sequence.Loops[i].Condition != LoopConditionE.Counted)
                     switch (sequence.Loops[i].Condition)
                     {
-                        case LoopConditionE.Ongoing:
+                        case LoopConditionE.UntilEvent:
                             flags |= 0x00010000u;
                             break;
                         default:
@@ -449,9 +449,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 // Each entry is flags, branch mode, loop count, segment number, segment offset and
                 // segment length, in this order.
                 list.Add(1);    // next branch mode
-                if (sequence.Loops[i].Condition == LoopConditionE.Single)
+                if (sequence.Loops[i].Condition == LoopConditionE.Counted)
                     list.Add((uint)sequence.Loops[i].Count);    // loopCount
-                else if (sequence.Loops[i].Condition == LoopConditionE.Ongoing)
+                else if (sequence.Loops[i].Condition == LoopConditionE.UntilEvent)
                     list.Add(1);    // loopCount
                 else
                     throw new NotImplementedException();
@@ -486,7 +486,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetStartMode(ArmSourceE mode)
         {
-            if (mode == ArmSourceE.Immediate)
+            if (mode == ArmSourceE.IMMediate)
                 SendCommand(":INIT:CONT" + m_Channel + ":ENAB SELF");
             else
                 SendCommand(":INIT:CONT" + m_Channel + ":ENAB ARM");
@@ -770,7 +770,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             SetUserFunctionData(data);
             SetUserFunction("VOLATILE");
-            SetFunction(SignalFunctionE.UserDefined);
+            SetFunction(SignalFunctionE.User);
             // The sample rate is chosen so that one pass of arbLength samples matches the assumed
             // 4 GS/s timing.
             SetFrequency(4.0E9 / arbLength);
@@ -814,7 +814,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             SetUserFunctionData(data);
             SetUserFunction("VOLATILE");
-            SetFunction(SignalFunctionE.UserDefined);
+            SetFunction(SignalFunctionE.User);
             SetFrequency(1.0 / rate);
             SetAmplitude(amplitude1 + amplitude2);
         }

@@ -389,6 +389,7 @@ namespace TelbeRen.ValiFrame.Instruments
             DetectState = 0,
             TargetState = 1,
             Error = 2,
+            RemoteCRCCorrect = 3,
         }
     }
 }

@@ -1,4 +1,4 @@
-namespace TelbeRen.DormeDor.Instruments
+namespace TelbeRen.ValiFrame.Instruments
 {
     /// <summary>
     /// One channel or channel group of the parent instrument, addressed in every command by its

@@ -13,7 +13,7 @@ namespace TelbeRen.ValiFrame.VFDatabaseApplicationServer
         public void Run()
         {
 #if DEBUG
-            VFLogWriter.SetOutputMode = VFLogWriterModeE.FileAndDebuggerOutput;
+            VFLogWriter.SetOutputMode = VFLogWriterModeE.ConsoleAndLogFileOutput;
 #else
             VFLogWriter.SetOutputMode = VFLogWriterModeE.EventLogOutput;
 #endif

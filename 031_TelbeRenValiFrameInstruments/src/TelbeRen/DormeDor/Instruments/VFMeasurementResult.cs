@@ -1,9 +1,9 @@
 using System;
 using System.Text;
 using System.Collections;
-using TelbeRen.DormeDor.Base;
+using TelbeRen.ValiFrame.Base;
 
-namespace TelbeRen.DormeDor.Instruments
+namespace TelbeRen.ValiFrame.Instruments
 {
 	/// <summary>
 	/// Container object for a measurement result
@@ -160,7 +160,7 @@ namespace TelbeRen.DormeDor.Instruments
 				string baseStr = str.Substring((int)semiColons[0]+1, (int)semiColons[1]-(int)semiColons[0]-1);
 				if(!base.FromString(baseStr))
 				{
-					Log(Log2.VFLogSeverityTypeE.Error, "Could not extract uncertain value from \"{0}\"", str);
+					Log(Log2.VFLogSeverityTypeE.Critical, "Could not extract uncertain value from \"{0}\"", str);
 					return false;
 				}
 				// Dropping the front entry moves the window one field along. For "v;1;2" the
@@ -170,7 +170,7 @@ namespace TelbeRen.DormeDor.Instruments
 				// Get min
 				if(semiColons.Count == 0)
 				{
-					Log(Log2.VFLogSeverityTypeE.Error, "No min found in string \"{0}\"", str);
+					Log(Log2.VFLogSeverityTypeE.Critical, "No min found in string \"{0}\"", str);
 					return false;
 				}
 				// If a field is missing, semiColons[1] is out of range and throws; the catch below
@@ -181,7 +181,7 @@ namespace TelbeRen.DormeDor.Instruments
 				// Get max
 				if(semiColons.Count == 0)
 				{
-					Log(Log2.VFLogSeverityTypeE.Error, "No max found in string \"{0}\"", str);
+					Log(Log2.VFLogSeverityTypeE.Critical, "No max found in string \"{0}\"", str);
 					return false;
 				}
 				Max = Convert.ToDouble(str.Substring((int)semiColons[0]+1, (int)semiColons[1]-(int)semiColons[0]-1));
@@ -190,7 +190,7 @@ namespace TelbeRen.DormeDor.Instruments
 				// Get sigma
 				if(semiColons.Count == 0)
 				{
-					Log(Log2.VFLogSeverityTypeE.Error, "No sigma found in string \"{0}\"", str);
+					Log(Log2.VFLogSeverityTypeE.Critical, "No sigma found in string \"{0}\"", str);
 					return false;
 				}
 				Sigma = Convert.ToDouble(str.Substring((int)semiColons[0]+1, (int)semiColons[1]-(int)semiColons[0]-1));
@@ -199,7 +199,7 @@ namespace TelbeRen.DormeDor.Instruments
 				// Get peak peak
 				if(semiColons.Count == 0)
 				{
-					Log(Log2.VFLogSeverityTypeE.Error, "No peak-peak found in string \"{0}\"", str);
+					Log(Log2.VFLogSeverityTypeE.Critical, "No peak-peak found in string \"{0}\"", str);
 					return false;
 				}
 				PeakPeak = Convert.ToDouble(str.Substring((int)semiColons[0]+1, (int)semiColons[1]-(int)semiColons[0]-1));
@@ -208,7 +208,7 @@ namespace TelbeRen.DormeDor.Instruments
 				// Get relative instrument spec
 				if(semiColons.Count == 0)
 				{
-					Log(Log2.VFLogSeverityTypeE.Error, "No relative instrument spec found in string \"{0}\"", str);
+					Log(Log2.VFLogSeverityTypeE.Critical, "No relative instrument spec found in string \"{0}\"", str);
 					return false;
 				}
 				RelInstrumentSpec = Convert.ToDouble(str.Substring((int)semiColons[0]+1, (int)semiColons[1]-(int)semiColons[0]-1));
@@ -217,7 +217,7 @@ namespace TelbeRen.DormeDor.Instruments
 				// Get absolute instrument spec
 				if(semiColons.Count == 0)
 				{
-					Log(Log2.VFLogSeverityTypeE.Error, "No absolute instrument spec found in string \"{0}\"", str);
+					Log(Log2.VFLogSeverityTypeE.Critical, "No absolute instrument spec found in string \"{0}\"", str);
 					return false;
 				}
 				AbsInstrumentSpec = Convert.ToDouble(str.Substring((int)semiColons[0]+1, (int)semiColons[1]-(int)semiColons[0]-1));
@@ -226,7 +226,7 @@ namespace TelbeRen.DormeDor.Instruments
 				// Get uncertainty is valid
 				if(semiColons.Count == 0)
 				{
-					Log(Log2.VFLogSeverityTypeE.Error, "No flag found for whether uncertainty is valid in string \"{0}\"", str);
+					Log(Log2.VFLogSeverityTypeE.Critical, "No flag found for whether uncertainty is valid in string \"{0}\"", str);
 					return false;
 				}
 				// Convert.ToBoolean accepts the "True"/"False" text that bool formatting writes.
@@ -237,7 +237,7 @@ namespace TelbeRen.DormeDor.Instruments
 			catch(Exception e)
 			{
 				Log(e);
-				Log(Log2.VFLogSeverityTypeE.Error, "Could not convert string \"{0}\" into a measurement result object", str);
+				Log(Log2.VFLogSeverityTypeE.Critical, "Could not convert string \"{0}\" into a measurement result object", str);
 				return false;
 			}
 

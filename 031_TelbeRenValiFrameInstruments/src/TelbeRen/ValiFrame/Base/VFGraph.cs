@@ -103,7 +103,6 @@ namespace TelbeRen.ValiFrame.Base
 			this.ClientSize = new System.Drawing.Size(496, 365);
 			this.Controls.Add(this.m_panelMain);
 			this.Controls.Add(this.m_panelMenu);
-			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.Name = "VFGraph";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = "ValiFrame Graph";

@@ -187,7 +187,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                     //NOT EXIST
                     strSql = "INSERT INTO products (ProductNumber, SerialNumber, Options, CreationDate, Comment) values (?,?,?,?,?)";
 
-                    OdbcCommand cmd = CreateCommand(strSql, product.ProductNumber, product.SerialNumber, product.Option, product.CreationDate.ToString(), product.Comment);
+                    OdbcCommand cmd = CreateCommand(strSql, product.ProductNumber, product.SerialNumber, product.Option.StringValue, product.CreationDate.ToString(), product.Comment);
                     cmd.ExecuteNonQuery();
                 } 
 
@@ -263,7 +263,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                 string   strSql = @"
                 UPDATE products SET Options=?, Comment=? WHERE SerialNumber=? AND ProductNumber=?";
 
-                OdbcCommand cmd = CreateCommand(strSql, product.Option, product.Comment, product.SerialNumber, product.ProductNumber);
+                OdbcCommand cmd = CreateCommand(strSql, product.Option.StringValue, product.Comment, product.SerialNumber, product.ProductNumber);
                 cmd.ExecuteNonQuery(); 
             }
             catch (System.Exception ex)
@@ -306,7 +306,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                 string sqlString = @"
                 INSERT INTO products values (?,?,?,?,?,'" + productSettingID + "')";
 
-                  cmd = CreateCommand(sqlString, product.ProductNumber, product.SerialNumber, product.Option, product.CreationDate.ToString(), product.Comment);
+                  cmd = CreateCommand(sqlString, product.ProductNumber, product.SerialNumber, product.Option.StringValue, product.CreationDate.ToString(), product.Comment);
                 cmd.ExecuteNonQuery();
                 
             }
@@ -332,18 +332,17 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
 
                 dataReader = cmd.ExecuteReader(CommandBehavior.Default);
 
-                int i = 0;
-
-                productNumberList = new string[dataReader.RecordsAffected];
-                serialNumberList = new string[dataReader.RecordsAffected];
+                ArrayList productNumbers = new ArrayList();
+                ArrayList serialNumbers = new ArrayList();
 
 				while (dataReader.Read())
 				{
-                    productNumberList[i] = (string)dataReader["ProductNumber"];
-                    serialNumberList[i] = (string)dataReader["SerialNumber"];
-                    i++;
+                    productNumbers.Add((string)dataReader["ProductNumber"]);
+                    serialNumbers.Add((string)dataReader["SerialNumber"]);
 				}
 				dataReader.Close();  
+                productNumberList = (string[])productNumbers.ToArray(typeof(string));
+                serialNumberList = (string[])serialNumbers.ToArray(typeof(string));
             }
             catch (Exception ex)
             {
@@ -404,7 +403,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                 byte[][][] temp = new byte[1][][] { serializedObject };
                 VFProcedureResult[] sr = Serializer.DeserializeBinaryData(temp);
 
-                string sqlString = @"INSERT INTO ProcedureResults (SerialNumber,ProductNumber,SequencesID,ProcedureID, ProcedureResultName, Result, Start, Duration, LogData, Comment) VALUES (?,?,'"
+                string sqlString = @"INSERT INTO procedureresults (SerialNumber,ProductNumber,SequencesID,ProcedureID, ProcedureResultName, Result, Start, Duration, LogData, Comment) VALUES (?,?,'"
                + sr[0].SequenceInfo.SequenceID + "','"
                + sr[0].ProcedureID + "',?,'"
                + sr[0].Value.ToString() + "','"
@@ -414,7 +413,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                 OdbcCommand cmd = CreateCommand(sqlString, sr[0].ProductInfo.SerialNumber, sr[0].ProductInfo.ProductNumber, sr[0].ProcedureName, sr[0].ErrorLogText, sr[0].Comment);
                 cmd.ExecuteNonQuery();
 
-                sqlString = "SELECT max(ProcedureResultID) FROM ProcedureResults";
+                sqlString = "SELECT max(ProcedureResultID) FROM procedureresults";
                 DataTable dtb = GetDataTableFromQuery(sqlString, m_DBConnection);
                 sr[0].ProcedureResultID = (int)dtb.Rows[0][0];
                ProcedureResultID = sr[0].ProcedureResultID;
@@ -444,7 +443,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
 
                    for (int k = 0; k < imagesPerTableData[s - 1]; k++)
                    {
-                   sqlString = "Insert INTO tableImages (TableDataID, image) Values('" + tableDataID+ "',?);";
+                   sqlString = "Insert INTO tableimages (TableDataID, image) Values('" + tableDataID+ "',?);";
                    cmd = new OdbcCommand(sqlString, m_DBConnection);
                    cmd.Parameters.Add("@TableData", OdbcType.Image);
                    cmd.Parameters["@TableData"].Value = imageBuffer[i];
@@ -477,7 +476,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                 byte[][][] temp = new byte[1][][] { serializedObject };
                 VFProcedureResult[] sr = Serializer.DeserializeBinaryData(temp);
 
-                string sqlString = @"INSERT INTO ProcedureResults (SerialNumber,ProductNumber,SequencesID,ProcedureID, ProcedureResultName, Result, Start, Duration, LogData, Comment) VALUES (?,?,'"
+                string sqlString = @"INSERT INTO procedureresults (SerialNumber,ProductNumber,SequencesID,ProcedureID, ProcedureResultName, Result, Start, Duration, LogData, Comment) VALUES (?,?,'"
                + sr[0].SequenceInfo.SequenceID + "','"
                + sr[0].ProcedureID + "',?,'"
                + sr[0].Value.ToString() + "','"
@@ -487,7 +486,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                 OdbcCommand cmd = CreateCommand(sqlString, sr[0].ProductInfo.SerialNumber, sr[0].ProductInfo.ProductNumber, sr[0].ProcedureName, sr[0].ErrorLogText, sr[0].Comment);
                 cmd.ExecuteNonQuery();
 
-                sqlString = "SELECT max(ProcedureResultID) FROM ProcedureResults";
+                sqlString = "SELECT max(ProcedureResultID) FROM procedureresults";
                 DataTable dtb = GetDataTableFromQuery(sqlString, m_DBConnection);
                 sr[0].ProcedureResultID = (int)dtb.Rows[0][0];
                ProcedureResultID = sr[0].ProcedureResultID;
@@ -531,17 +530,17 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                 {
 
 
-                    sqlString = "SELECT count(SerialNumber) FROM Instruments where SerialNumber=?";
+                    sqlString = "SELECT count(SerialNumber) FROM instruments where SerialNumber=?";
 
                     cmd = CreateCommand(sqlString, serialNumbersFromInstruments[i]);
                     dataReader = cmd.ExecuteReader(CommandBehavior.Default);
 
 
                     dataReader.Read();
-                    if ((int)dataReader[0] == 1)
+                    if (Convert.ToInt32(dataReader[0]) == 1)
                     {
-                        sqlString = "INSERT INTO StationInstruments VALUES (?,?)";
-                        cmd = CreateCommand(sqlString, serialNumbersFromInstruments[i], stationName);
+                        sqlString = "INSERT INTO stationinstruments VALUES (?,?)";
+                        cmd = CreateCommand(sqlString, serialNumbersFromInstruments[i], stationID);
                         cmd.ExecuteNonQuery();
                         dataReader.Close();
                     }
@@ -562,7 +561,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
         {
             try
             {
-                string query = "SELECT * FROM ProcedureResults where SerialNumber=? AND ProductNumber=? AND(";
+                string query = "SELECT * FROM procedureresults where SerialNumber=? AND ProductNumber=? AND(";
                 foreach (int x in procedureIDList)
                 {
 
@@ -579,7 +578,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                int i = 0;
                foreach (DataRow dr in dt.Rows)
                {
-                   query = "SELECT * FROM TableDatas where ProcedureResultID='" + (int)dr["ProcedureResultID"] + "'";
+                   query = "SELECT * FROM tabledatas where ProcedureResultID='" + (int)dr["ProcedureResultID"] + "'";
                    DataTable tableDatas = GetDataTableFromQuery(query, m_DBConnection);
                    imagesForTableData[i] = new byte[tableDatas.Rows.Count][][];
 
@@ -608,7 +607,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                        temp[position] = normal.GetBuffer();
 
                        int tableDataID = (int)curRow["TableDataID"];
-                       query = "SELECT * FROM tableImages WHERE TableDataID='" + tableDataID + "'";
+                       query = "SELECT * FROM tableimages WHERE TableDataID='" + tableDataID + "'";
                        DataTable imageDataTable = this.GetDataTableFromQuery(query, m_DBConnection);
 
                        imagesForTableData[i][position - 1] = new byte[imageDataTable.Rows.Count][];
@@ -645,8 +644,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                 OdbcCommand cmd = new OdbcCommand(query, m_DBConnection);
                 dataReader = cmd.ExecuteReader(CommandBehavior.Default);
 
-                stations = new VFSStation[dataReader.RecordsAffected];
-                int i = 0;
+                ArrayList stationList = new ArrayList();
 
 				while (dataReader.Read())
 				{
@@ -718,8 +716,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
 
                                 cmd = CreateCommand(query, prod.SerialNumber, prod.ProductNumber);
                                 OdbcDataReader resReader = cmd.ExecuteReader(CommandBehavior.Default);
-                                VFSResult[] temp1 = new VFSResult[resReader.RecordsAffected];
-                                int resultIndex = 0;
+                                ArrayList temp1 = new ArrayList();
 
                                 while (resReader.Read())
                                 {
@@ -745,11 +742,11 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                                         }
                                     }
 
-                                    temp1[resultIndex] = new VFSResult();
-                                    temp1[resultIndex].setResult(resultBuffer);
-                                    resultIndex++;
+                                    VFSResult result = new VFSResult();
+                                    result.setResult(resultBuffer);
+                                    temp1.Add(result);
                                 }
-                                prod.setTestedResults(temp1);
+                                prod.setTestedResults((VFSResult[])temp1.ToArray(typeof(VFSResult)));
                                 tmp++;
                                 products.Add(prod);
                         }
@@ -767,10 +764,10 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
 
 
 
-                    stations[i] = curStation;
-                    i++;
+                    stationList.Add(curStation);
                 }
 				dataReader.Close();
+                stations = (VFSStation[])stationList.ToArray(typeof(VFSStation));
             }
             catch (System.Exception ex)
             {
@@ -793,7 +790,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
 			{
 			ds = new DataSet();
              SQL = "SELECT DISTINCT LTRIM(RTRIM(ProductNumber)) AS ProductNumber " + 
-                                                        "FROM Instruments " +
+                                                        "FROM instruments " +
 													    "ORDER BY ProductNumber";
 
             cmd = new OdbcCommand(SQL, m_DBConnection);
@@ -830,7 +827,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                 filter = new ArrayList();
                 
                 SQL = @"SELECT LTRIM(RTRIM(ProductNumber))
-					    FROM Products
+					    FROM products
 					    ORDER BY ProductNumber";
                 dt = GetDataTableFromQuery(SQL, m_DBConnection);
                 foreach (DataRow item in dt.Rows)
@@ -885,7 +882,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
             try
 				{ 
 					string sqlString="SELECT * " +
-										 "FROM products Left join ProductInfo on ( Products.ProductNumber = ProductInfo.ProductNumber ) " +
+										 "FROM products Left join productinfo on ( products.ProductNumber = productinfo.ProductNumber ) " +
 										 "WHERE ( ( products.ProductID= "+ productID +" ) )";
 					return GetDataTableFromQuery(sqlString,m_DBConnection); 
 				}
@@ -958,9 +955,9 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
 			{  
 					DataSet dataSet = new DataSet();
                     OdbcCommand updCmd = new OdbcCommand(@"
-					SELECT TableData, TableDataID, UserLabel, Temperature, Humidity, ProcedureResults.Start
-					FROM TableDatas inner join ProcedureResults on TableDatas.ProcedureResultID = ProcedureResults.ProcedureResultID
-							inner join Sequences on ProcedureResults.SequencesID = Sequences.SequencesID
+					SELECT TableData, TableDataID, UserLabel, Temperature, Humidity, procedureresults.Start
+					FROM tabledatas inner join procedureresults on tabledatas.ProcedureResultID = procedureresults.ProcedureResultID
+							inner join sequences on procedureresults.SequencesID = sequences.SequencesID
 					WHERE (TableDataID = " + tableDataID +")",m_DBConnection);
 
 					OdbcDataAdapter dataAdapter = new OdbcDataAdapter();
@@ -979,7 +976,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
         {
             try
 				{ 
-				string query = "SELECT * FROM tableImages WHERE TableDataID='" + tableDataID + "'";
+				string query = "SELECT * FROM tableimages WHERE TableDataID='" + tableDataID + "'";
 
                DataTable dt = GetDataTableFromQuery(query, m_DBConnection);
 				byte[][] buffers = new byte[dt.Rows.Count][];
@@ -987,7 +984,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
                foreach (DataRow dr in dt.Rows)
                {
                    MemoryStream slimPos = new MemoryStream((byte[])dr["image"]);
-                   buffers[i] = slimPos.GetBuffer();      
+                   buffers[i] = slimPos.ToArray();      
                    slimPos.Close();  
                    i++;
                }
@@ -1005,7 +1002,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
         {
             try
 				{ 
-				string query = "SELECT * FROM tableImages WHERE TableDataID='" + tableDataID + "'";
+				string query = "SELECT * FROM tableimages WHERE TableDataID='" + tableDataID + "'";
 
 				System.Data.DataTable dt= GetDataTableFromQuery(query, m_DBConnection);
 			    return dt ;
@@ -1034,13 +1031,13 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
          
             foreach(int ID in productionIDList)
             {
-                builder.Append(ID.ToString() + " OR 'products'.'ProductID' =");
+                builder.Append(ID.ToString() + " OR products.ProductID =");
             }
-            builder.Remove(builder.Length - " OR 'products'.'ProductID' =".Length," OR 'products'.'ProductID' =".Length);
+            builder.Remove(builder.Length - " OR products.ProductID =".Length," OR products.ProductID =".Length);
 
                 try 
                 { 
-                    queryCmd = CreateCommand(@"SELECT 'products'.'ProductID' , 'products'.'ProductNumber' , 'procedureresults'.'ProcedureResultID' , 'procedureresults'.'ProcedureID' , 'procedureresults'.'Result' , 'procedureresults'.'Start' , 'procedureresults'.'ProcedureResultName' , 'tabledatas'.'TableDataID' , 'tabledatas'.'TableDataName' , 'procedureresults'.'SequencesID' , 'sequences'.'UserLabel' , 'sequences'.'Temperature' , 'sequences'.'Humidity' FROM 'valiframe'.'procedureresults' 'procedureresults' , 'valiframe'.'products' 'products' , 'valiframe'.'sequences' 'sequences' , 'valiframe'.'tabledatas' 'tabledatas' WHERE ('procedureresults'.'ProductNumber' = 'products'.'ProductNumber' AND 'procedureresults'.'SerialNumber' = 'products'.'SerialNumber' AND 'sequences'.'SequencesID' = 'procedureresults'.'SequencesID' AND 'tabledatas'.'ProcedureResultID' = 'procedureresults'.'ProcedureResultID') AND ('products'.'SerialNumber' ="+ builder.ToString() + ") AND 'products'.'ProductNumber' = ?", productNumber);
+                    queryCmd = CreateCommand(@"SELECT products.ProductID , products.ProductNumber , procedureresults.ProcedureResultID , procedureresults.ProcedureID , procedureresults.Result , procedureresults.Start , procedureresults.ProcedureResultName , tabledatas.TableDataID , tabledatas.TableDataName , procedureresults.SequencesID , sequences.UserLabel , sequences.Temperature , sequences.Humidity FROM valiframe.procedureresults procedureresults , valiframe.products products , valiframe.sequences sequences , valiframe.tabledatas tabledatas WHERE (procedureresults.ProductNumber = products.ProductNumber AND procedureresults.SerialNumber = products.SerialNumber AND sequences.SequencesID = procedureresults.SequencesID AND tabledatas.ProcedureResultID = procedureresults.ProcedureResultID) AND (products.ProductID ="+ builder.ToString() + ") AND products.ProductNumber = ?", productNumber);
 
     adapter = new OdbcDataAdapter();
     adapter.SelectCommand = queryCmd;
@@ -1103,7 +1100,7 @@ namespace TelbeRen.ValiFrame.DatabaseApplicationServer.RemoteObject
 
                     //GetImage
 					int tableDataID = (int)dr["TableDataID"];
-                    query = "SELECT * FROM tableImages WHERE TableDataID='" + tableDataID + "'";
+                    query = "SELECT * FROM tableimages WHERE TableDataID='" + tableDataID + "'";
                     DataTable imageDataTable = this.GetDataTableFromQuery(query, m_DBConnection);
    
                     images[i] = new byte[imageDataTable.Rows.Count][];

@@ -1,0 +1,9 @@
+namespace TelbeRen.ValiFrame.Instruments
+{
+  /// <summary>
+  /// Oscilloscope driver.
+  /// </summary>
+  public interface IVFOscilloscope
+  {
+  }
+}

@@ -1,0 +1,9 @@
+namespace TelbeRen.ValiFrame.Instruments
+{
+  /// <summary>
+  /// Spectrum analysis.
+  /// </summary>
+  public interface IVFSpectrum
+  {
+  }
+}

@@ -1,0 +1,360 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Ionic.Zip;
+using Microsoft.Win32;
+using TelbeRen.ValiFrame.Base;
+using TelbeRen.ValiFrame.Base.Drawing;
+using TelbeRen.ValiFrame.Log2;
+using Xunit;
+
+namespace TelbeRen.Tests
+{
+	/// <summary>
+	/// Part 016: the jobs of issue 2 and the rules they rest on. The tests change static state
+	/// (SettingsMode, the settings document, the log), which Dispose restores; classes that touch
+	/// it join this collection so that they do not run in parallel.
+	/// </summary>
+	[Collection("TelbeRen static state")]
+	public class BaseTests : IDisposable
+	{
+		private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "BaseTests_" + Guid.NewGuid().ToString("N"));
+		private readonly string m_Key = "UnitTest" + Guid.NewGuid().ToString("N");
+		private readonly SettingsModeE m_OldMode = VFComponent.SettingsMode;
+		private readonly string m_OldSettings = VFPropertyOwner.Settings.OuterXml;
+		private readonly string m_OldLogFile = VFLog2.Instance.Filename;
+		private readonly bool m_OldInfoHidden = VFLog2.Instance.LogFilter[VFLogSeverityTypeE.Info];
+		private readonly List<string> m_Shown = new List<string>();
+
+		public BaseTests()
+		{
+			Directory.CreateDirectory(m_Dir);
+		}
+
+		public void Dispose()
+		{
+			VFComponent.SettingsMode = m_OldMode;
+			VFXml2Serializer.Instance.LoadSettingFile("");
+			VFPropertyOwner.ClearSettings();
+			VFPropertyOwner.Settings.LoadXml(m_OldSettings);
+			if (Registry.LocalMachine.OpenSubKey(VFObject.RegistryRootKey + "\\" + m_Key) != null)
+				Registry.LocalMachine.DeleteSubKeyTree(VFObject.RegistryRootKey + "\\" + m_Key);
+			VFLog2.Instance.NewLogEntryInsertFiltered -= OnLogEntryShown;
+			VFLog2.Instance.LogFilter[VFLogSeverityTypeE.Info] = m_OldInfoHidden;
+			try
+			{
+				if (VFLog2.Instance.Filename != m_OldLogFile)
+					VFLog2.Instance.Filename = m_OldLogFile;
+			}
+			catch (ArgumentException) when (m_OldLogFile == "")
+			{
+				// Back to no file: the setter closes the file, then cannot open "".
+			}
+			Directory.Delete(m_Dir, true);
+		}
+
+		private void OnLogEntryShown(object sender, VFLogEntryEventArgs e)
+		{
+			lock (m_Shown)
+				m_Shown.Add(e.LogEntry.Text);
+		}
+
+		// The plug-in type VFComponentLoader finds in TelbeRen.Tests.dll.
+		public class TestPlugInVFInstanceCreator : VFComponent { }
+
+		// Job 1: values with units
+		[Fact]
+		public void Values_ParseFormatConvertAndCalculate()
+		{
+			VFValue level = VFValue.Parse("10 mV");
+			Assert.Equal(0.01, level.Value, 12);
+			Assert.True(level.Unit == UnitType.Voltage);
+			Assert.Equal("10 mV", level.ToFormattedNumberString());
+			Assert.Equal("15 mV", (level + VFValue.Parse("5 mV")).ToFormattedNumberString());
+			VFValue ratio = level / VFValue.Parse("2 mV");
+			Assert.Equal(5, ratio.Value, 12);
+			Assert.True(ratio.Unit == UnitType.Ratio);
+			Assert.Equal("500 MHz", VFValue.Parse("2 ns").ConvertTo("Rate", UnitType.Frequency).ToFormattedNumberString());
+
+			VFValue amplitude = new VFValue("Amplitude", 0.2, 0, 1, UnitType.Voltage);
+			amplitude.StringValue = "350 mV";
+			double volts = amplitude;
+			Assert.Equal(0.35, volts, 12);
+		}
+
+		[Fact]
+		public void Values_RefuseMixedUnits()
+		{
+			Assert.Throws<ApplicationException>(() => VFValue.Parse("1 V") + VFValue.Parse("1 s"));
+			Assert.Null(VFValue.Parse("1 s").ConvertTo("Level", UnitType.Voltage));
+		}
+
+		[Theory]
+		[InlineData("2 V", 1.0)]
+		[InlineData("-1 V", 0.0)]
+		public void Values_OutOfRangeEntryIsClampedAndReported(string text, double clamped)
+		{
+			VFValue amplitude = new VFValue("Amplitude", 0.2, 0, 1, UnitType.Voltage);
+			Assert.Throws<VFOutOfRangeException>(() => amplitude.StringValue = text);
+			Assert.Equal(clamped, amplitude.Value);
+		}
+
+		public static IEnumerable<object[]> BadTexts()
+		{
+			yield return new object[] { new VFValue("Level", 0.1, UnitType.Voltage), "abc" };
+			yield return new object[] { new VFValue("Level", 0.1, UnitType.Voltage), "10 mX" };
+			yield return new object[] { new VFInteger("Count", 3), "1.5" };
+			yield return new object[] { new VFInteger("Count", 3, 0, 10), "11" };
+		}
+
+		[Theory]
+		[MemberData(nameof(BadTexts))]
+		public void Values_BadTextIsRefusedAndLeavesValue(VFObject parameter, string text)
+		{
+			string before = parameter.ToString();
+			Assert.False(parameter.FromString(text));
+			Assert.Equal(before, parameter.ToString());
+		}
+
+		// Job 2: settings
+		private static VFObjectList CreateSettingsTree(double amplitude, bool enabled, string user, int repetitions, double delay)
+		{
+			VFObjectList timing = new VFObjectList("Timing");
+			timing.Add(new VFValue("Delay", delay, UnitType.Time));
+			VFObjectList tree = new VFObjectList("Station Settings");
+			tree.AddRange(new object[] { new VFValue("Amplitude", amplitude, 0, 1, UnitType.Voltage), new VFBoolean("Enabled", enabled),
+				new VFString("User", user), new VFInteger("Repetitions", repetitions), timing });
+			return tree;
+		}
+
+		[Theory]
+		[InlineData(SettingsModeE.XmlDocument)]
+		[InlineData(SettingsModeE.XmlDocument2)]
+		[InlineData(SettingsModeE.Registry)]
+		public void Settings_ParameterTreeIsSavedAndLoadedAgain(SettingsModeE mode)
+		{
+			string file = Path.Combine(m_Dir, "Station.xml");
+			VFComponent.SettingsMode = mode;
+			// The file does not exist yet: the settings stay, and SaveSettingFile writes this file.
+			VFXml2Serializer.Instance.LoadSettingFile(file);
+			VFPropertyOwner.ClearSettings();
+			Assert.True(CreateSettingsTree(0.35, true, "Alice", 7, 2e-9).Save(m_Key));
+			if (mode != SettingsModeE.Registry)
+			{
+				VFXml2Serializer.Instance.SaveSettingFile();
+				VFPropertyOwner.ClearSettings();
+				Assert.True(VFPropertyOwner.LoadSettingsFile(file));
+			}
+
+			VFObjectList loaded = CreateSettingsTree(0.1, false, "", 1, 1e-9);
+			Assert.True(loaded.Load(m_Key));
+			Assert.Equal(0.35, ((VFValue)loaded[0]).Value, 12);
+			Assert.True(((VFBoolean)loaded[1]).Value);
+			Assert.Equal("Alice", ((VFString)loaded[2]).Value);
+			Assert.Equal(7, ((VFInteger)loaded[3]).Value);
+			Assert.Equal(2.0, ((VFValue)((VFObjectList)loaded[4])[0]).Value * 1e9, 12);
+		}
+
+		[Fact]
+		public void Settings_MissingOrCorruptFileIsRefused()
+		{
+			string corrupt = Path.Combine(m_Dir, "Corrupt.xml");
+			File.WriteAllText(corrupt, "<ValiFrame><Station>");
+			VFPropertyOwner.ClearSettings();
+			VFPropertyOwner.Settings.DocumentElement.AppendChild(VFPropertyOwner.Settings.CreateElement("Kept"));
+			VFXml2Serializer.Instance.LoadSettingFile(Path.Combine(m_Dir, "Missing.xml"));
+			Assert.NotNull(VFPropertyOwner.Settings.SelectSingleNode("/ValiFrame/Kept"));
+			Assert.False(VFPropertyOwner.LoadSettingsFile(corrupt));
+		}
+
+		// Job 3: the log
+		[Fact]
+		public void Log_EntriesReachFileAndListAndSeveritiesFilter()
+		{
+			string file = Path.Combine(m_Dir, "CPhy_2024_01_01_00_00_00_Logfile.txt");
+			string tag = Guid.NewGuid().ToString("N");
+			VFLog2.Instance.NewLogEntryInsertFiltered += OnLogEntryShown;
+			VFLog2.Instance.LogFilter[VFLogSeverityTypeE.Info] = true;
+			VFLog2.Instance.Filename = file;
+			VFObject sender = new VFObject("Sender");
+			sender.Log(VFLogSeverityTypeE.Info, "info {0}", tag);
+			sender.Log(VFLogSeverityTypeE.Warning, "warning {0}", tag);
+
+			Assert.Equal(new[] { VFLogSeverityTypeE.Info, VFLogSeverityTypeE.Warning },
+				VFLog2.Instance.GetAllLogEntries().Where(e => e.Text.Contains(tag)).Select(e => e.Severity).ToArray());
+			lock (m_Shown)
+				Assert.Equal(new[] { "warning " + tag }, m_Shown.Where(t => t.Contains(tag)).ToArray());
+			VFLogEntry[] written = File.ReadAllLines(file).Where(l => l.Contains(tag)).Select(VFLogEntry.FromString).ToArray();
+			Assert.Equal(new[] { VFLogSeverityTypeE.Info, VFLogSeverityTypeE.Warning }, written.Select(e => e.Severity).ToArray());
+			Assert.Equal("warning " + tag, written[1].Text);
+		}
+
+		[Fact]
+		public void Log_UnopenableFileIsReportedAndListStillFills()
+		{
+			string tag = Guid.NewGuid().ToString("N");
+			Assert.ThrowsAny<IOException>(() => VFLog2.Instance.Filename = Path.Combine(m_Dir, "Missing", "x_Logfile.txt"));
+			VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, "after {0}", tag);
+			Assert.Contains(VFLog2.Instance.GetAllLogEntries(), e => e.Text == "after " + tag);
+		}
+
+		// Job 4: plug-in loading
+		[Fact]
+		public void PlugIn_LoadedFromBinByFileNameAndCreated()
+		{
+			VFComponent component;
+			Assert.True(new VFComponentLoader().Load("TelbeRen.Tests.dll", out component));
+			Assert.Equal(typeof(TestPlugInVFInstanceCreator).FullName, component.GetType().FullName);
+			IVFComponentClass instance;
+			Assert.True(component.CreateInstance(out instance));
+			Assert.Equal("Component Class", instance.Name);
+		}
+
+		[Theory]
+		[InlineData("NoSuchPlugIn.dll")]
+		[InlineData("TelbeRen.ValiFrame.Instruments.Helpers.dll")]
+		public void PlugIn_MissingFileOrNoInstanceCreatorIsRefused(string dll)
+		{
+			VFComponent component;
+			Assert.False(new VFComponentLoader().Load(dll, out component));
+			Assert.Null(component);
+			Assert.False(new VFComponentLoader().TryLoad(dll, out component));
+		}
+
+		// Job 5: numerics and the 8b/10b table
+		[Fact]
+		public void Numerics_InterpolateFitStatisticsPrbsAndCrc()
+		{
+			int left, right;
+			double yi, a, b;
+			double[] x = { 4, 3, 2, 1 }, y = { 40, 30, 20, 10 };
+			Assert.True(VFMath.FindNextNeighbors(2.5, x, out left, out right));
+			Assert.True(VFMath.LinearInterpolation(x[left], x[right], 2.5, y[left], y[right], out yi));
+			Assert.Equal(25, yi, 12);
+			Assert.True(VFMath.CalculateStraightLineParameters(new double[] { 0, 1, 2, 3 }, new double[] { 1, 3, 5, 7 }, out a, out b));
+			Assert.Equal(2, a, 9);
+			Assert.Equal(1, b, 9);
+
+			double[] samples = { 2, 4, 4, 4, 5, 5, 7, 9 };
+			Assert.Equal(5, VFMath.CalculateMean(samples), 12);
+			Assert.Equal(Math.Sqrt(32.0 / 7), VFMath.CalculateStandardDeviation(samples), 12);
+			Assert.Equal(4.5, VFMath.CalculateMedian(samples), 12);
+			Assert.DoesNotContain(50.0, VFMath.RemoveMeasurementErrors(new double[] { 10, 10.1, 9.9, 10, 10.2, 9.8, 10, 10.1, 9.9, 50 }));
+
+			uint polynomial = 0;
+			string prbs = VFMath.GeneratePrbs(7, ref polynomial);
+			Assert.Equal(0x60u, polynomial);
+			// A maximal-length sequence: 127 bits that show every non-zero 7-bit word once.
+			Assert.Equal(127, Enumerable.Range(0, prbs.Length).Select(i => (prbs + prbs).Substring(i, 7)).Distinct().Count());
+			Assert.Equal(127, prbs.Length);
+
+			// CRC-16 (0x8408 LSB first, start 0xFFFF) check value of "123456789".
+			Assert.Equal(0x6F91, VFMath.CalculateCRC16(Encoding.ASCII.GetBytes("123456789")));
+		}
+
+		[Fact]
+		public void Numerics_DegenerateInputIsRefused()
+		{
+			double result, a, b;
+			int left, right;
+			uint polynomial = 0;
+			Assert.False(VFMath.LinearInterpolation(1, 1, 1, 0, 1, out result));
+			Assert.False(VFMath.FindNextNeighbors(2, new double[] { 1, 3, 2 }, out left, out right));
+			Assert.False(VFMath.CalculateStraightLineParameters(new double[] { 1, 2 }, new double[] { 1 }, out a, out b));
+			Assert.ThrowsAny<Exception>(() => VFMath.GeneratePrbs(24, ref polynomial));
+			Assert.ThrowsAny<Exception>(() => VFMath.GeneratePrbs(2, ref polynomial));
+		}
+
+		[Fact]
+		public void CodingTable8b10b_EncodesAndDecodesWithRunningDisparity()
+		{
+			int rd = -1;
+			Assert.Equal("0011111010", CodingTable8b10b.Get10bBinary("K28.5", ref rd));
+			Assert.Equal("1100000101", CodingTable8b10b.Get10bBinaryKCode(0xBC, ref rd));
+			Assert.Equal("1001110100", CodingTable8b10b.Get10bBinary("D0.0", ref rd));
+			Assert.Equal(0xBC, CodingTable8b10b.GetKCode("K28.5", CodingTable8b10b.KCodeType.Comma));
+
+			int disparity = 0;
+			foreach (string symbol in new[] { "K28.5", "D21.5", "D7.7", "K23.7", "D31.7", "D3.0", "D28.3" })
+			{
+				string word = CodingTable8b10b.Get10bBinary(symbol, ref rd), name;
+				int value, wordDisparity;
+				Assert.True(CodingTable8b10b.Get8bSymbol(word, out name, out value, out wordDisparity));
+				Assert.Equal(symbol, name);
+				disparity += word.Count(c => c == '1') * 2 - 10;
+				Assert.InRange(disparity, -2, 2);
+			}
+		}
+
+		[Fact]
+		public void CodingTable8b10b_UnknownSymbolsAndWordsAreRefused()
+		{
+			int rd = -1, value, disparity;
+			string name;
+			Assert.Null(CodingTable8b10b.Get10bBinary("D32.0", ref rd));
+			Assert.Null(CodingTable8b10b.Get10bBinaryKCode(0x00, ref rd));
+			Assert.Equal(-1, CodingTable8b10b.GetKCode("K28.5", CodingTable8b10b.KCodeType.NonComma));
+			Assert.False(CodingTable8b10b.IsValid10bWord("1111111111"));
+			Assert.False(CodingTable8b10b.Get8bSymbol("0000011111", out name, out value, out disparity));
+		}
+
+		// Job 6: connection-setup drawings
+		private static VFDrawingInstrument CreateInstrument(string name, float x, float pointX)
+		{
+			VFDrawingInstrument instrument = new VFDrawingInstrument(name);
+			instrument.DrawingObjects.Add(new VFRectangleOutline("Body", new RectangleF(0, 0, 80, 40)));
+			instrument.DrawingObjects.Add(new VFText("Label", name));
+			instrument.AddConnectionPoint(new VFConnectionPoint(new PointF(pointX, 20), "Port"));
+			instrument.SetLocation(x, 0);
+			return instrument;
+		}
+
+		[Fact]
+		public void Drawing_SavedLoadedAndRendered()
+		{
+			VFDrawingObjectList drawing = new VFDrawingObjectList();
+			VFDrawingInstrument awg = CreateInstrument("AWG", 0, 80), scope = CreateInstrument("Scope", 200, 0);
+			drawing.Add(awg);
+			drawing.Add(scope);
+			drawing.AddConnection(awg, awg.OwnConnectionPoints[0], scope, scope.OwnConnectionPoints[0]);
+			string file = Path.Combine(m_Dir, "Setup.xml");
+			drawing.Save(file);
+
+			VFConnectionSetup setup = new VFConnectionSetup("Receiver Test", "Connect the AWG to the scope.", null, file);
+			Assert.Equal(new[] { "AWG", "Scope" }, setup.DrawingObjects.OfType<VFDrawingInstrument>().Select(i => i.Name).ToArray());
+			VFConnection connection = VFDrawingObjectList.LookForAllConnectionsIn(setup.DrawingObjects).Single();
+			Assert.Equal("AWG", connection.Start.InstIntName);
+			Assert.Equal("Scope", connection.End.InstIntName);
+			using (Bitmap picture = setup.GetPicture())
+			{
+				Assert.True(picture.Width >= 280 + 2 * setup.PicturePadding);
+				Assert.Contains(Enumerable.Range(0, picture.Width * picture.Height),
+					i => picture.GetPixel(i % picture.Width, i / picture.Width).GetBrightness() < 0.5f);
+			}
+		}
+
+		// Job 7: the support bundle
+		[Fact]
+		public void InformationCollector_WritesZipWithTheCollectedFiles()
+		{
+			string logDir = Path.Combine(m_Dir, "Temp"), zip = Path.Combine(m_Dir, "Support.zip");
+			VFComponent.SettingsMode = SettingsModeE.XmlDocument;
+			VFPropertyOwner.ClearSettings();
+			Assert.True(VFDirectories.SetDirectory("Temp", logDir));
+			Directory.CreateDirectory(logDir);
+			File.WriteAllText(Path.Combine(logDir, "CPhy_2024_01_01_00_00_00_Logfile.txt"), "log");
+			new VFInformationCollector().SaveInformationToFiles(Path.Combine(m_Dir, "Staging"), new InvalidOperationException("Broken"), zip);
+
+			using (ZipFile archive = ZipFile.Read(zip))
+			{
+				Assert.Subset(new HashSet<string>(archive.Entries.Select(e => e.FileName)), new HashSet<string> {
+					"ExceptionInfo.txt", "System_Information.txt", "Version_Information.txt", "CPhy_2024_01_01_00_00_00_Logfile.txt" });
+				using (StreamReader reader = new StreamReader(archive["ExceptionInfo.txt"].OpenReader()))
+					Assert.Contains("Broken", reader.ReadToEnd());
+			}
+		}
+	}
+}

@@ -104,7 +104,8 @@ namespace TelbeRen.ValiFrame.Instruments
         LpHsRemainingStates,
         HsBlankingPacket,
         InitialSkewCal,
-        PeriodicSkewCal
+        PeriodicSkewCal,
+        PRBS
     }
 
     public enum JitterE

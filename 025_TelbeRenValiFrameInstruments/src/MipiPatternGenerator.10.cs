@@ -84,7 +84,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     if (Configuration == MipiParBERTConfigE.AbacusParBERT)
                     {
-                        m_HsDataSystem.SetClockSource(BertClockSourceE.SignalAC);
+                        m_HsDataSystem.SetClockSource(BertClockSourceE.ExternalDirect);
                     }
                     if (Configuration == MipiParBERTConfigE.AbacusParBERT && m_MipiBusLayout.ActiveBusses > 0)
                     {
@@ -215,11 +215,11 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (Configuration == MipiParBERTConfigE.J721E || Configuration == MipiParBERTConfigE.AbacusParBERT)
             {
-                m_ClockSystem.SetTriggerMode(TriggerOutModeE.First);
-                m_HsDataSystem.SetTriggerMode(TriggerOutModeE.First);
+                m_ClockSystem.SetTriggerMode(TriggerOutModeE.Sequencer);
+                m_HsDataSystem.SetTriggerMode(TriggerOutModeE.Sequencer);
             }
             m_LpDataSystem.SetTriggerVoltage(1.0, -1);
-            m_LpDataSystem.SetTriggerMode(TriggerOutModeE.First);
+            m_LpDataSystem.SetTriggerMode(TriggerOutModeE.Sequencer);
 
             m_LpDataSystem.SetOutputPolarity(1, false);
             m_LpDataSystem.SetOutputPolarity(2, false);
@@ -232,12 +232,12 @@ namespace TelbeRen.ValiFrame.Instruments
                 // slot 1 after the first deletion.
                 m_LpDataSystem.DeletePort(1);
                 m_LpDataSystem.DeletePort(1);
-                m_LpDataSystem.SetChannelAddMode(2, 2, ChannelAddModeE.Off); // Adder off
-                m_LpDataSystem.SetChannelAddMode(2, 4, ChannelAddModeE.Off); // Adder off
-                m_LpDataSystem.SetChannelAddMode(3, 2, ChannelAddModeE.Off); // Adder off
-                m_LpDataSystem.SetChannelAddMode(3, 4, ChannelAddModeE.Off); // Adder off
-                m_LpDataSystem.SetChannelAddMode(4, 2, ChannelAddModeE.Off); // Adder off
-                m_LpDataSystem.SetChannelAddMode(4, 4, ChannelAddModeE.Off); // Adder off
+                m_LpDataSystem.SetChannelAddMode(2, 2, ChannelAddModeE.OFF); // Adder off
+                m_LpDataSystem.SetChannelAddMode(2, 4, ChannelAddModeE.OFF); // Adder off
+                m_LpDataSystem.SetChannelAddMode(3, 2, ChannelAddModeE.OFF); // Adder off
+                m_LpDataSystem.SetChannelAddMode(3, 4, ChannelAddModeE.OFF); // Adder off
+                m_LpDataSystem.SetChannelAddMode(4, 2, ChannelAddModeE.OFF); // Adder off
+                m_LpDataSystem.SetChannelAddMode(4, 4, ChannelAddModeE.OFF); // Adder off
 
 
 
@@ -261,15 +261,15 @@ namespace TelbeRen.ValiFrame.Instruments
                         {
                             m_LpDataSystem.ConnectModuleConnectorToDataTerminal("010" + ((connectorNumber / 2) + 2) + "003", i + 1 - activeOffset, 2);
                             m_LpDataSystem.ConnectModuleConnectorToDataTerminal("010" + ((connectorNumber / 2) + 2) + "004", i + 1 - activeOffset, 4);
-                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 2, 3, ConnectorE.External, true);
-                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 2, 4, ConnectorE.External, true);
+                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 2, 3, ConnectorE.Both, true);
+                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 2, 4, ConnectorE.Both, true);
                         }
                         else
                         {
                             m_LpDataSystem.ConnectModuleConnectorToDataTerminal("010" + ((connectorNumber / 2) + 3) + "001", i + 1 - activeOffset, 2);
                             m_LpDataSystem.ConnectModuleConnectorToDataTerminal("010" + ((connectorNumber / 2) + 3) + "002", i + 1 - activeOffset, 4);
-                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 3, 1, ConnectorE.External, true);
-                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 3, 2, ConnectorE.External, true);
+                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 3, 1, ConnectorE.Both, true);
+                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 3, 2, ConnectorE.Both, true);
                         }
 
                         m_LpDataSystem.SetOutputPolarity(i + 1 - activeOffset, false);
@@ -296,15 +296,15 @@ namespace TelbeRen.ValiFrame.Instruments
                         {
                             m_LpDataSystem.ConnectModuleConnectorToDataTerminal("010" + ((connectorNumber / 2) + 2) + "003", nn, 2);
                             m_LpDataSystem.ConnectModuleConnectorToDataTerminal("010" + ((connectorNumber / 2) + 2) + "004", nn, 4);
-                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 2, 3, ConnectorE.External, true);
-                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 2, 4, ConnectorE.External, true);
+                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 2, 3, ConnectorE.Both, true);
+                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 2, 4, ConnectorE.Both, true);
                         }
                         else // odd
                         {
                             m_LpDataSystem.ConnectModuleConnectorToDataTerminal("010" + ((connectorNumber / 2) + 3) + "001", nn, 2);
                             m_LpDataSystem.ConnectModuleConnectorToDataTerminal("010" + ((connectorNumber / 2) + 3) + "002", nn, 4);
-                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 3, 1, ConnectorE.External, true);
-                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 3, 2, ConnectorE.External, true);
+                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 3, 1, ConnectorE.Both, true);
+                            m_LpDataSystem.SetOutputStateConnector(1, (connectorNumber / 2) + 3, 2, ConnectorE.Both, true);
                         }
 
                         m_LpDataSystem.SetOutputPolarity(nn, false);
@@ -320,12 +320,12 @@ namespace TelbeRen.ValiFrame.Instruments
                 // Connector 001 of module 2 goes to terminal 1, and 002 goes to the first lane
                 // terminal. Both are driven from the DAC at amplitude 1 with offset 0.
                 m_LpDataSystem.ConnectModuleConnectorToDataTerminal("0102001", 1, 1);
-                m_LpDataSystem.SetOutputStateConnector(1, 2, 1, ConnectorE.DAC, true);
+                m_LpDataSystem.SetOutputStateConnector(1, 2, 1, ConnectorE.Both, true);
                 m_LpDataSystem.SetVoltageAmplitudeAndOffset(1, 1, 1, 0);
                 m_LpDataSystem.SetOutputPolarity(1, false);
 
                 m_LpDataSystem.ConnectModuleConnectorToDataTerminal("0102002", n_l, 1);
-                m_LpDataSystem.SetOutputStateConnector(1, 2, 2, ConnectorE.DAC, true);
+                m_LpDataSystem.SetOutputStateConnector(1, 2, 2, ConnectorE.Both, true);
                 m_LpDataSystem.SetVoltageAmplitudeAndOffset(n_l, 1, 1, 0);
                 m_LpDataSystem.SetOutputPolarity(n_l, false);
             }
@@ -342,12 +342,12 @@ namespace TelbeRen.ValiFrame.Instruments
                     connectorNumber = i + 3;
                     // The adder is enabled on connectors 2 and 4 of each module. The switch path
                     // above turns the adder off instead.
-                    m_LpDataSystem.SetChannelAddMode(connectorNumber, 2, ChannelAddModeE.ADD);
-                    m_LpDataSystem.SetChannelAddMode(connectorNumber, 4, ChannelAddModeE.ADD);
+                    m_LpDataSystem.SetChannelAddMode(connectorNumber, 2, ChannelAddModeE.A2);
+                    m_LpDataSystem.SetChannelAddMode(connectorNumber, 4, ChannelAddModeE.A2);
                     m_LpDataSystem.ConnectModuleConnectorToDataTerminal((connectorNumber < 10 ? "010" : "01") + connectorNumber + "002", i + 2, 1);
                     m_LpDataSystem.ConnectModuleConnectorToDataTerminal((connectorNumber < 10 ? "010" : "01") + connectorNumber + "004", i + 2, 2);
-                    m_LpDataSystem.SetOutputStateConnector(1, connectorNumber, 2, ConnectorE.DAC, true);
-                    m_LpDataSystem.SetOutputStateConnector(1, connectorNumber, 4, ConnectorE.DAC, true);
+                    m_LpDataSystem.SetOutputStateConnector(1, connectorNumber, 2, ConnectorE.Both, true);
+                    m_LpDataSystem.SetOutputStateConnector(1, connectorNumber, 4, ConnectorE.Both, true);
                     m_LpDataSystem.SetOutputPolarity(i + 2, false);
                 }
             }
@@ -396,7 +396,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // Without either external signal generator, the HS system runs from its internal
             // clock.
             if (m_DataSignalGenerator == null && m_ClockSignalGenerator == null)
-                m_HsDataSystem.SetClockSource(BertClockSourceE.InternalNormal);
+                m_HsDataSystem.SetClockSource(BertClockSourceE.Internal);
 
             if (m_DataSignalGenerator != null)
             {
@@ -459,9 +459,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 Awg1stIdx = 1;  // Exclude the M8197A master module from the others
                 ((VFAgM8197A)m_Awgs[0]).Stop();
                 ((VFAgM8197A)m_Awgs[0]).SetConfigMode(true);
-                ((VFAgM8197A)m_Awgs[0]).SetTriggerParameters(0, ArmSlopeE.PosSlope, ArmOperationE.Add);
-                ((VFAgM8197A)m_Awgs[0]).SetStartMode(ArmSourceE.Auto);
-                ((VFAgM8197A)m_Awgs[0]).SetTriggerMode(TriggerModeE.Trigger);
+                ((VFAgM8197A)m_Awgs[0]).SetTriggerParameters(0, ArmSlopeE.POSitive, ArmOperationE.SYNChronous);
+                ((VFAgM8197A)m_Awgs[0]).SetStartMode(ArmSourceE.IMMediate);
+                ((VFAgM8197A)m_Awgs[0]).SetTriggerMode(TriggerModeE.Triggered);
                 ((VFAgM8197A)m_Awgs[0]).DeleteAllSlaves();
             }
 
@@ -480,21 +480,21 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 m_Awgs[i].Stop();
                 m_Awgs[i].SetOutput(false);
-                m_Awgs[i].SetTriggerParameters(0, ArmSlopeE.PosSlope, true);
+                m_Awgs[i].SetTriggerParameters(0, ArmSlopeE.POSitive, true);
                 if(m_Awgs[i] is VFAgM8190A)
-                    ((VFAgM8190A)m_Awgs[i]).SetAdvancedTriggerSource(AdvancedArmSourceE.ForceOff);
+                    ((VFAgM8190A)m_Awgs[i]).SetAdvancedTriggerSource(AdvancedArmSourceE.TRIGger);
                 // Clock sources are set only without an M8197A master. Module 0 takes the PXI
                 // clock and all others follow an external clock.
                 if(!(m_Awgs[0] is VFAgM8197A))
                 {
                     if (i == 0)                   // For MIPI setting M1970A is the master
-                        m_Awgs[i].SetClockSource(ClockSourceE.PXINeDefault);
+                        m_Awgs[i].SetClockSource(ClockSourceE.INTernal);
                     else
-                        m_Awgs[i].SetClockSource(ClockSourceE.ExternalClock);
+                        m_Awgs[i].SetClockSource(ClockSourceE.EXTernal);
                 }
                 if (m_Awgs[i] is VFAgM8195A)
                 {
-                    ((VFAgM8195A)m_Awgs[i]).SetChannelMode(VFAgM8195AChannelModeE.MOD8);
+                    ((VFAgM8195A)m_Awgs[i]).SetChannelMode(VFAgM8195AChannelModeE.FOUR);
                     ((VFAgM8195A)m_Awgs[i]).SetSampleMemorySource(true);
                     ((VFAgM8195A)m_Awgs[i]).SetExtendedDelayRange(true);
                 }
@@ -504,7 +504,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     if (m_Awgs[i] is VFAgM8190A)
                     {
                         VFAgM8190AChannel channel = (VFAgM8190AChannel)m_Awgs[i].GetChannel(j);
-                        channel.SetDacResolution(DacResolutionE.SixteenBit);
+                        channel.SetDacResolution(DacResolutionE._16Bit);
                         channel.SetOutputRoute(OutputRouteE.DAC);
                         channel.SetOutputNormal(true);
                     }
@@ -523,7 +523,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (m_Awgs[0] is VFAgM8190A)
                 {
                     VFAgM8190AChannel channel = (VFAgM8190AChannel)m_Awgs[0].GetChannel(i);
-                    channel.SetStartMode(ArmSourceE.Auto);
+                    channel.SetStartMode(ArmSourceE.IMMediate);
                     channel.SetSyncMarkerLevels(1, 0);
                     channel.SetSampleMarkerLevels(0.5, 0);
                 }
@@ -539,7 +539,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     for (int j = 0; j < m_Awgs[i].GetNumberOfChannels(); j++)
                     {
                         VFAgM8190AChannel channel = (VFAgM8190AChannel)m_Awgs[i].GetChannel(j);
-                        channel.SetTriggerMode(VFAgM8190ATriggerModeE.ForceEvent);
+                        channel.SetTriggerMode(VFAgM8190ATriggerModeE.Triggered);
                     }
                 }
             }

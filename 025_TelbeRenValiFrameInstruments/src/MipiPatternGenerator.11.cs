@@ -117,15 +117,15 @@ namespace TelbeRen.ValiFrame.Instruments
             for (i = 0; i < n; i += 2)
             {
                 m_DiffAmplCalibrationHsOutput[i] = new VFCalTable1dim("DiffAmplitudeCalibrationHs" + channels[i] + pdx);
-                InitCalTable(m_DiffAmplCalibrationHsOutput[i], MonotonyType.decreasing);
+                InitCalTable(m_DiffAmplCalibrationHsOutput[i], MonotonyType.Decreasing);
                 m_DiffAmplCalibrationHsOutput[i + 1] = new VFCalTable1dim("DiffAmplitudeCalibrationHs" + channels[i + 1] + pdx);
-                InitCalTable(m_DiffAmplCalibrationHsOutput[i + 1], MonotonyType.decreasing);
+                InitCalTable(m_DiffAmplCalibrationHsOutput[i + 1], MonotonyType.Decreasing);
 
                 m_LowLevelCalibrationHsOutput[i] = new VFCalTable1dim("LowLevelCalibrationHs" + channels[i] + pdx);
                 // Unlike the other defaults, the HS low level maps every setting to 0 rather than
                 // to itself. It is a neutral offset, not an identity gain.
                 m_LowLevelCalibrationHsOutput[i].Clear();
-                m_LowLevelCalibrationHsOutput[i].MonotonyX = MonotonyType.decreasing;
+                m_LowLevelCalibrationHsOutput[i].MonotonyX = MonotonyType.Decreasing;
                 m_LowLevelCalibrationHsOutput[i].Append(100, 0);
                 m_LowLevelCalibrationHsOutput[i].Append(0, 0);
                 // Stores the default as the initial table as well, the same way the InitCalTable
@@ -133,7 +133,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 m_LowLevelCalibrationHsOutput[i].CopyToInitialCalTable();
                 m_LowLevelCalibrationHsOutput[i + 1] = new VFCalTable1dim("LowLevelCalibrationHs" + channels[i + 1] + pdx);
                 m_LowLevelCalibrationHsOutput[i + 1].Clear();
-                m_LowLevelCalibrationHsOutput[i + 1].MonotonyX = MonotonyType.decreasing;
+                m_LowLevelCalibrationHsOutput[i + 1].MonotonyX = MonotonyType.Decreasing;
                 m_LowLevelCalibrationHsOutput[i + 1].Append(100, 0);
                 m_LowLevelCalibrationHsOutput[i + 1].Append(0, 0);
                 m_LowLevelCalibrationHsOutput[i + 1].CopyToInitialCalTable();
@@ -150,21 +150,21 @@ namespace TelbeRen.ValiFrame.Instruments
                 // These are only created at even indices and carry no channel name, so every pair
                 // gets a table with the same name. Odd entries stay null.
                 m_LpInterferenceCalibrationLow[i] = new VFCalTable1dim("LpInterferenceCalibrationLow" + pdx);
-                InitCalTable(m_LpInterferenceCalibrationLow[i], MonotonyType.decreasing);
+                InitCalTable(m_LpInterferenceCalibrationLow[i], MonotonyType.Decreasing);
                 m_LpInterferenceCalibrationHigh[i] = new VFCalTable1dim("LpInterferenceCalibrationHigh" + pdx);
-                InitCalTable(m_LpInterferenceCalibrationHigh[i], MonotonyType.decreasing);
+                InitCalTable(m_LpInterferenceCalibrationHigh[i], MonotonyType.Decreasing);
 
                 // Only index 0 of the eye opening tables is loaded later, in
                 // LoadFrequencyDependentCalTables.
                 m_EyeOpeningJitter[i] = new VFCalTable1dim("EyeOpeningCalibrationJitter" + pdx);
-                InitCalTable(m_EyeOpeningJitter[i], MonotonyType.decreasing);
+                InitCalTable(m_EyeOpeningJitter[i], MonotonyType.Decreasing);
                 m_EyeOpeningVoltage[i] = new VFCalTable1dim("EyeOpeningCalibrationVoltage" + pdx);
-                InitCalTable(m_EyeOpeningVoltage[i], MonotonyType.decreasing);
+                InitCalTable(m_EyeOpeningVoltage[i], MonotonyType.Decreasing);
 
                 m_VicmCalibrationLpOutput[i] = new VFCalTable1dim("VicmCalibrationLp" + channels[i] + pdx);
-                InitCalTable(m_VicmCalibrationLpOutput[i], MonotonyType.decreasing);
+                InitCalTable(m_VicmCalibrationLpOutput[i], MonotonyType.Decreasing);
                 m_VicmCalibrationLpOutput[i + 1] = new VFCalTable1dim("VicmCalibrationLp" + channels[i + 1] + pdx);
-                InitCalTable(m_VicmCalibrationLpOutput[i + 1], MonotonyType.decreasing);
+                InitCalTable(m_VicmCalibrationLpOutput[i + 1], MonotonyType.Decreasing);
             }
             for (i = 0; i < intermodules; i++)
             {
@@ -173,7 +173,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 // There is one output amplifier table per module, so it is indexed by module and
                 // not by output.
                 m_OutAmplifierCalibration[i] = new VFCalTable1dim("OutputAmplifierm" + (i + 1) + pdx);
-                InitCalTable(m_OutAmplifierCalibration[i], MonotonyType.non_known);
+                InitCalTable(m_OutAmplifierCalibration[i], MonotonyType.NotSpecified);
                 // Overwrites the identity default with the default AWG amplitude and offset on
                 // every row. InitCalTable leaves two rows.
                 for (Int32 o = 0; o < m_OutAmplifierCalibration[i].Count; o++)
@@ -190,26 +190,26 @@ namespace TelbeRen.ValiFrame.Instruments
             }
 
             m_SJCalibrationSingleLane[0] = new VFCalTable1dim("SJCalibrationSingle" + pdx);
-            InitCalTable(m_SJCalibrationSingleLane[0], MonotonyType.increasing);
+            InitCalTable(m_SJCalibrationSingleLane[0], MonotonyType.Increasing);
             m_JitterCalibration[0] = new VFCalTable1dim("ISICalibration" + pdx);
-            InitCalTable(m_JitterCalibration[0], MonotonyType.increasing);
+            InitCalTable(m_JitterCalibration[0], MonotonyType.Increasing);
             m_SJCalibrationAllLanes[0] = new VFCalTable1dim("SJCalibrationAll" + pdx);
-            InitCalTable(m_SJCalibrationAllLanes[0], MonotonyType.increasing);
+            InitCalTable(m_SJCalibrationAllLanes[0], MonotonyType.Increasing);
             m_VariableISICalibration[0] = new VFCalTable1dim("VariableISICalibration" + pdx);
-            InitCalTable(m_VariableISICalibration[0], MonotonyType.increasing);
+            InitCalTable(m_VariableISICalibration[0], MonotonyType.Increasing);
             m_VariableISIFreqSweepCalibration[0] = new VFCalTable1dim("VariableISIFreqSweepCalibration" + pdx);
-            InitCalTable(m_VariableISIFreqSweepCalibration[0], MonotonyType.non_known);
+            InitCalTable(m_VariableISIFreqSweepCalibration[0], MonotonyType.NotSpecified);
             m_VariableISISkewCalibration[0] = new VFCalTable1dim("VariableISISkewCalibration" + pdx);
-            InitCalTable(m_VariableISISkewCalibration[0], MonotonyType.increasing);
+            InitCalTable(m_VariableISISkewCalibration[0], MonotonyType.Increasing);
             m_IsiTraceCalibration[0] = new VFCalTable1dim("ISITraceCalibration" + pdx);
-            InitCalTable(m_IsiTraceCalibration[0], MonotonyType.increasing);
+            InitCalTable(m_IsiTraceCalibration[0], MonotonyType.Increasing);
             m_IsiTraceSkew[0] = new VFCalTable0dim("ISITraceSkewCalibration" + pdx);
             InitCalTable(m_IsiTraceSkew[0]);
 
             m_InterferenceCalibration[0] = new VFCalTable2dim("MipiInterference" + pdx);
             InitCalTable(m_InterferenceCalibration[0], true);
             m_InterferenceCalibrationSE[0] = new VFCalTable1dim("MipiInterferenceSE" + pdx);
-            InitCalTable(m_InterferenceCalibrationSE[0], MonotonyType.increasing);
+            InitCalTable(m_InterferenceCalibrationSE[0], MonotonyType.Increasing);
             m_InterferenceSkew[0] = new VFCalTable0dim("MipiInterferenceSkew" + pdx);
             InitCalTable(m_InterferenceSkew[0]);
             m_eSpikeCalibration[0] = new VFCalTable2dim("MipiESpike" + pdx);
@@ -264,16 +264,16 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (LoadCalTable(m_DiffAmplCalibrationHsOutput[i], path, true) == false)
                 {
-                    InitCalTable(m_DiffAmplCalibrationHsOutput[i], MonotonyType.decreasing);
+                    InitCalTable(m_DiffAmplCalibrationHsOutput[i], MonotonyType.Decreasing);
                 }
                 if (LoadCalTable(m_DiffAmplCalibrationHsOutput[i + 1], path, true) == false)
                 {
-                    InitCalTable(m_DiffAmplCalibrationHsOutput[i + 1], MonotonyType.decreasing);
+                    InitCalTable(m_DiffAmplCalibrationHsOutput[i + 1], MonotonyType.Decreasing);
                 }
                 if (LoadCalTable(m_LowLevelCalibrationHsOutput[i], path, true) == false)
                 {
                     m_LowLevelCalibrationHsOutput[i].Clear();
-                    m_LowLevelCalibrationHsOutput[i].MonotonyX = MonotonyType.decreasing;
+                    m_LowLevelCalibrationHsOutput[i].MonotonyX = MonotonyType.Decreasing;
                     m_LowLevelCalibrationHsOutput[i].Append(100, 0);
                     m_LowLevelCalibrationHsOutput[i].Append(0, 0);
                     m_LowLevelCalibrationHsOutput[i].CopyToInitialCalTable();
@@ -281,7 +281,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (LoadCalTable(m_LowLevelCalibrationHsOutput[i + 1], path, true) == false)
                 {
                     m_LowLevelCalibrationHsOutput[i + 1].Clear();
-                    m_LowLevelCalibrationHsOutput[i + 1].MonotonyX = MonotonyType.decreasing;
+                    m_LowLevelCalibrationHsOutput[i + 1].MonotonyX = MonotonyType.Decreasing;
                     m_LowLevelCalibrationHsOutput[i + 1].Append(100, 0);
                     m_LowLevelCalibrationHsOutput[i + 1].Append(0, 0);
                     m_LowLevelCalibrationHsOutput[i + 1].CopyToInitialCalTable();
@@ -304,19 +304,19 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 if (LoadCalTable(m_LpInterferenceCalibrationLow[i], path, true) == false)
                 {
-                    InitCalTable(m_LpInterferenceCalibrationLow[i], MonotonyType.decreasing);
+                    InitCalTable(m_LpInterferenceCalibrationLow[i], MonotonyType.Decreasing);
                 }
                 if (LoadCalTable(m_LpInterferenceCalibrationHigh[i], path, true) == false)
                 {
-                    InitCalTable(m_LpInterferenceCalibrationHigh[i], MonotonyType.decreasing);
+                    InitCalTable(m_LpInterferenceCalibrationHigh[i], MonotonyType.Decreasing);
                 }
                 if (LoadCalTable(m_VicmCalibrationLpOutput[i], path, true) == false)
                 {
-                    InitCalTable(m_VicmCalibrationLpOutput[i], MonotonyType.decreasing);
+                    InitCalTable(m_VicmCalibrationLpOutput[i], MonotonyType.Decreasing);
                 }
                 if (LoadCalTable(m_VicmCalibrationLpOutput[i + 1], path, true) == false)
                 {
-                    InitCalTable(m_VicmCalibrationLpOutput[i + 1], MonotonyType.decreasing);
+                    InitCalTable(m_VicmCalibrationLpOutput[i + 1], MonotonyType.Decreasing);
                 }
             }
 
@@ -343,7 +343,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             if (LoadCalTable(m_InterferenceCalibrationSE[0], path, true) == false)
             {
-                InitCalTable(m_InterferenceCalibrationSE[0], MonotonyType.increasing);
+                InitCalTable(m_InterferenceCalibrationSE[0], MonotonyType.Increasing);
             }
             if (LoadCalTable(m_InterferenceSkew[0], path, true) == false)
             {
@@ -360,7 +360,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (LoadCalTable(m_VariableISISkewCalibration[0], path, true) == false)
             {
-                InitCalTable(m_VariableISISkewCalibration[0], MonotonyType.decreasing);
+                InitCalTable(m_VariableISISkewCalibration[0], MonotonyType.Decreasing);
             }
             if (LoadCalTable(m_IsiTraceSkew[0], path, true) == false)
             {
@@ -368,11 +368,11 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             if (LoadCalTable(m_VariableISICalibration[0], path, true) == false)
             {
-                InitCalTable(m_VariableISICalibration[0], MonotonyType.increasing);
+                InitCalTable(m_VariableISICalibration[0], MonotonyType.Increasing);
             }
             if (LoadCalTable(m_VariableISIFreqSweepCalibration[0], path, true) == false)
             {
-                InitCalTable(m_VariableISIFreqSweepCalibration[0], MonotonyType.non_known);
+                InitCalTable(m_VariableISIFreqSweepCalibration[0], MonotonyType.NotSpecified);
             }
 
             LoadFrequencyDependentCalTables(path);
@@ -396,11 +396,11 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (LoadCalTable(m_JitterCalibration[0], path, true) == false)
             {
-                InitCalTable(m_JitterCalibration[0], MonotonyType.increasing);
+                InitCalTable(m_JitterCalibration[0], MonotonyType.Increasing);
             }
             if (LoadCalTable(m_IsiTraceCalibration[0], path, true) == false)
             {
-                InitCalTable(m_IsiTraceCalibration[0], MonotonyType.increasing);
+                InitCalTable(m_IsiTraceCalibration[0], MonotonyType.Increasing);
             }
 
             // In the 1Dim configuration below 2.27 GHz the SJ tables are not reloaded and keep
@@ -409,21 +409,21 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (LoadCalTable(m_SJCalibrationSingleLane[0], path, true) == false)
                 {
-                    InitCalTable(m_SJCalibrationSingleLane[0], MonotonyType.increasing);
+                    InitCalTable(m_SJCalibrationSingleLane[0], MonotonyType.Increasing);
                 }
                 if (LoadCalTable(m_SJCalibrationAllLanes[0], path, true) == false)
                 {
-                    InitCalTable(m_SJCalibrationAllLanes[0], MonotonyType.increasing);
+                    InitCalTable(m_SJCalibrationAllLanes[0], MonotonyType.Increasing);
                 }
             }
             // Only the first entry is used; the other entries are not reloaded here.
             if (LoadCalTable(m_EyeOpeningJitter[0], path, true) == false)
             {
-                InitCalTable(m_EyeOpeningJitter[0], MonotonyType.decreasing);
+                InitCalTable(m_EyeOpeningJitter[0], MonotonyType.Decreasing);
             }
             if (LoadCalTable(m_EyeOpeningVoltage[0], path, true) == false)
             {
-                InitCalTable(m_EyeOpeningVoltage[0], MonotonyType.decreasing);
+                InitCalTable(m_EyeOpeningVoltage[0], MonotonyType.Decreasing);
             }
             return true;
         }
@@ -463,15 +463,15 @@ namespace TelbeRen.ValiFrame.Instruments
             calTable.Clear();
             if (increasingMonotony)
             {
-                calTable.MonotonyX = MonotonyType.increasing;
-                calTable.MonotonyY = MonotonyType.increasing;
+                calTable.MonotonyX = MonotonyType.Increasing;
+                calTable.MonotonyY = MonotonyType.Increasing;
                 calTable.AppendFirstColumn(0, new ArrayList(new double[] { 0, 1 }), new ArrayList(new double[] { 0, 1 }));
                 calTable.AppendFurtherColumn(1e10, new ArrayList(new double[] { 0, 1 }));
             }
             else
             {
-                calTable.MonotonyX = MonotonyType.decreasing;
-                calTable.MonotonyY = MonotonyType.decreasing;
+                calTable.MonotonyX = MonotonyType.Decreasing;
+                calTable.MonotonyY = MonotonyType.Decreasing;
                 calTable.AppendFirstColumn(1e10, new ArrayList(new double[] { 1, 0 }), new ArrayList(new double[] { 1, 0 }));
                 calTable.AppendFurtherColumn(0, new ArrayList(new double[] { 1, 0 }));
             }
@@ -487,25 +487,25 @@ namespace TelbeRen.ValiFrame.Instruments
         public void InitCalTable(VFCalTable1dim calTable, MonotonyType monotony)
         {
             calTable.Clear();
-            if (monotony == MonotonyType.increasing)
+            if (monotony == MonotonyType.Increasing)
             {
-                calTable.MonotonyX = MonotonyType.increasing;
-                calTable.MonotonyY = MonotonyType.increasing;
+                calTable.MonotonyX = MonotonyType.Increasing;
+                calTable.MonotonyY = MonotonyType.Increasing;
                 calTable.Append(0, 0);
                 calTable.Append(100, 100);
             }
-            else if (monotony == MonotonyType.decreasing)
+            else if (monotony == MonotonyType.Decreasing)
             {
-                calTable.MonotonyX = MonotonyType.decreasing;
-                calTable.MonotonyY = MonotonyType.decreasing;
+                calTable.MonotonyX = MonotonyType.Decreasing;
+                calTable.MonotonyY = MonotonyType.Decreasing;
                 calTable.Append(100, 100);
                 calTable.Append(0, 0);
 
             }
             else
             {
-                calTable.MonotonyX = MonotonyType.non_known;
-                calTable.MonotonyY = MonotonyType.non_known;
+                calTable.MonotonyX = MonotonyType.NotSpecified;
+                calTable.MonotonyY = MonotonyType.NotSpecified;
                 calTable.Append(0, 0);
                 calTable.Append(100, 100);
             }

@@ -2,9 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Windows.Forms;
-using AgilentArbitraryWaveformGenerator;
-using AgilentWaveformMemory;
-using WindowsDisplay;
 
 namespace TelbeRen.ValiFrame.Instruments
 {

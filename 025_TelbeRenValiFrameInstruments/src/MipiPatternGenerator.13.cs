@@ -2,12 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using TelbeRen.ValiFrame;
-using TelbeRen.ValiFrame.Setting;
-using TelbeRen.ValiFrame.Setting.Dso;
-using TelbeRen.ValiFrame.Setting.ParBert;
-using TelbeRen.ValiFrame.Setting.ESource;
-using TelbeRen.ValiFrame.Setting.Analyzer;
-using TelbeRen.ValiFrame.Setting.FrameGenerator;
 
 namespace TelbeRen.ValiFrame.Instruments
 {

@@ -130,8 +130,8 @@ namespace TelbeRen.ValiFrame.Instruments
                                     calibrationType = "Clock" + BusLayout.GetCalibrationIndex(testChannel);
                                 }
 
-                                VFCalTable1dim[] lowLevelInterference = GetCalibrationTable(calibrationType, MipiCalibrationTypeE.LowLevelLpInterference);
-                                VFCalTable1dim[] highLevelInterference = GetCalibrationTable(calibrationType, MipiCalibrationTypeE.HighLevelLpInterference);
+                                VFCalTable1dim[] lowLevelInterference = (VFCalTable1dim[])GetCalibrationTable(calibrationType, MipiCalibrationTypeE.LowLevelLpInterference);
+                                VFCalTable1dim[] highLevelInterference = (VFCalTable1dim[])GetCalibrationTable(calibrationType, MipiCalibrationTypeE.HighLevelLpInterference);
 
                                 // Either table may be null and this branch is still taken, so both
                                 // tables must be present for the [0] lookups to succeed.

@@ -229,7 +229,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 if (m_LpDataSystem != null)
                 {
-                    lpStarted = (m_LpDataSystem.GetState() == BertSystemStateE.Running);
+                    lpStarted = (m_LpDataSystem.GetState() == BertSystemStateE.RUNNing);
                 }
 
                 if (m_LpDataSystem != null && lpStarted == false)
@@ -239,14 +239,14 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         if (m_SwitchAvailable)
                         {
-                            m_LpDataSystem.SetOutputState(port, 2, ConnectorE.C1, true);
-                            m_LpDataSystem.SetOutputState(port, 4, ConnectorE.C1, true);
+                            m_LpDataSystem.SetOutputState(port, 2, ConnectorE.Both, true);
+                            m_LpDataSystem.SetOutputState(port, 4, ConnectorE.Both, true);
                         }
                         else
                         {
 
-                            m_LpDataSystem.SetOutputState(port, 1, ConnectorE.C1, true);
-                            m_LpDataSystem.SetOutputState(port, 2, ConnectorE.C1, true);
+                            m_LpDataSystem.SetOutputState(port, 1, ConnectorE.Both, true);
+                            m_LpDataSystem.SetOutputState(port, 2, ConnectorE.Both, true);
                         }
                     }
                     m_LpDataSystem.SequenceControl(0);
@@ -258,8 +258,8 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         if (m_ClockSystem.SpeedClass == BertSpeedClassE.ED || m_ClockSystem.SpeedClass == BertSpeedClassE.ET)
                         {
-                            m_ClockSystem.SetOutputState(1, 1, ConnectorE.C1, true);
-                            m_ClockSystem.SetOutputState(1, 2, ConnectorE.C1, true);
+                            m_ClockSystem.SetOutputState(1, 1, ConnectorE.Both, true);
+                            m_ClockSystem.SetOutputState(1, 2, ConnectorE.Both, true);
                         }
 
                     }
@@ -287,13 +287,13 @@ namespace TelbeRen.ValiFrame.Instruments
                         {
                             if (m_SwitchAvailable)
                             {                               
-                                m_HsDataSystem.SetOutputState(port, 1, ConnectorE.C3, true);
+                                m_HsDataSystem.SetOutputState(port, 1, ConnectorE.Both, true);
                                 
                             }
                             else
                             {
-                                m_HsDataSystem.SetOutputState(port, 1, ConnectorE.C1, true);
-                                m_HsDataSystem.SetOutputState(port, 2, ConnectorE.C1, true);
+                                m_HsDataSystem.SetOutputState(port, 1, ConnectorE.Both, true);
+                                m_HsDataSystem.SetOutputState(port, 2, ConnectorE.Both, true);
                             }
                         }
                     }
@@ -404,7 +404,7 @@ namespace TelbeRen.ValiFrame.Instruments
             catch (OutOfMemoryException )
             {
                 stream.Close();
-                m_LpDataSystem.Log(Log2.VFLogSeverityTypeE.Error, "Out of memory exception. Select a sequence with less LP States or use a higher LP Data Rate");
+                m_LpDataSystem.Log(Log2.VFLogSeverityTypeE.Critical, "Out of memory exception. Select a sequence with less LP States or use a higher LP Data Rate");
                 throw new Exception("Out of memory");
             }
             return retVal;
@@ -1201,7 +1201,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (m_ClockSignalGenerator != null)
                 {
-                    if (m_InterferenceGenerator == null || m_ClockSignalGenerator.Address!=m_InterferenceGenerator.Address)
+                    if (m_InterferenceGenerator == null || m_ClockSignalGenerator.Address!=((IVFInstrument)m_InterferenceGenerator).Address)
                     {
                         if (m_ClockSignalGenerator.GetFrequency() != ParBertParameter.HsFrequency)
                         {
@@ -1211,7 +1211,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 if (m_DataSignalGenerator != null)
                 {
-                    if(m_InterferenceGenerator==null || m_DataSignalGenerator.Address != m_InterferenceGenerator.Address)
+                    if(m_InterferenceGenerator==null || m_DataSignalGenerator.Address != ((IVFInstrument)m_InterferenceGenerator).Address)
                     {
                         if (m_DataSignalGenerator.GetFrequency() != ParBertParameter.HsFrequency)
                         {

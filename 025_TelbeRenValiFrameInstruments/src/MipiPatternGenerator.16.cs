@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Communication;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Base;
-using TelbeRen.ValiFrame.Calibration;
-using TelbeRen.ValiFrame.Exceptions;
 
 namespace TelbeRen.ValiFrame.Instruments
 {
@@ -121,7 +118,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // channel to modulated and keeps its previous frequency.
             if (jitterType1 == JitterE.Periodic)
             {
-                channel.SetFunction(SignalFunctionE.Sinusoidal);
+                channel.SetFunction(SignalFunctionE.Sine);
                 channel.SetFrequency(freq1);
             }
             else
@@ -146,7 +143,7 @@ namespace TelbeRen.ValiFrame.Instruments
             channel = m_Arb.GetChannel(1);
             if (jitterType2 == JitterE.Periodic)
             {
-                channel.SetFunction(SignalFunctionE.Sinusoidal);
+                channel.SetFunction(SignalFunctionE.Sine);
                 channel.SetFrequency(freq2);
             }
             else
@@ -220,7 +217,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (!m_SJCalibrationSingleLane[0].GetInitialX(
                     (amplitudeUI / m_MipiTimings.HsFrequency), out amplitude))
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.Error, "Can't load valid jitter calibration data");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Can't load valid jitter calibration data");
                 }
 
                 amplitude = amplitude * m_MipiTimings.HsFrequency;
@@ -347,14 +344,14 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 else
                 {
-                    m_Arb.GetChannel(0).SetFunction(SignalFunctionE.Sinusoidal);
+                    m_Arb.GetChannel(0).SetFunction(SignalFunctionE.Sine);
                     m_Arb.GetChannel(0).SetAmplitude(delayModulationAmplitude);
                     m_Arb.GetChannel(0).SetFrequency(jFrequency1);
                     m_Arb.GetChannel(0).SetOutput(true);
                     
                     if (m_Arb.GetNumberOfChannels() == 2)
                     {
-                        m_Arb.GetChannel(1).SetFunction(SignalFunctionE.Sinusoidal);
+                        m_Arb.GetChannel(1).SetFunction(SignalFunctionE.Sine);
                         m_Arb.GetChannel(1).SetAmplitude(delayModulationAmplitude);
                         m_Arb.GetChannel(1).SetFrequency(jFrequency1);
                         m_Arb.GetChannel(1).SetOutput(true);
@@ -393,7 +390,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     if (!m_SJCalibrationAllLanes[0].GetInitialX(amp,
                         out amp))
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Fatal,
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                             "Wrong SJ calibration data, please rerun calibration");
                     }
 
@@ -408,7 +405,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     }
                     else
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Fatal,
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                             "Could not read attenuation data from SJ calibration, please rerun calibration");
                     }
                 }
@@ -417,7 +414,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     if (!m_SJCalibrationSingleLane[0].GetInitialX(amp,
                         out amp))
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Fatal,
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,
                             "Wrong SJ calibration data, please rerun calibration");
                     }
                     // some old cal data (summer 2009) has no attenuation value, so eventually switch on here.
@@ -480,7 +477,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     IVFArbChannel c = m_Arb.GetChannel(channel);
                     if (jitterType == JitterE.Periodic)
                     {
-                        c.SetFunction(SignalFunctionE.Sinusoidal);
+                        c.SetFunction(SignalFunctionE.Sine);
                         c.SetFrequency(frequency);
                     }
                     else
@@ -870,7 +867,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     }
                     else if (skewedChannel.StartsWith("Clock"))
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error, "Can't skew individual clock channels");
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Can't skew individual clock channels");
                     }
                     else
                     {
@@ -1080,7 +1077,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 // limits for M8195A the interval set in the driver.
                 VFAgM8195AChannel c = (VFAgM8195AChannel)m_Awgs[awgIndex].GetChannel(0);
-                c.GetDelayLimits(ref min, ref max);
+                c.GetDelayLimits(out min, out max);
             }
 
             // find the middle of the delay range

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Globalization;
 using System.Threading;
-using TelbeRen.ValiFrame.BaseClasses.VFInstruments;
 
 namespace TelbeRen.ValiFrame.Instruments
 {
@@ -156,7 +155,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Defaults to Running so that, for non-high-speed systems, the restart condition below
             // is decided by SpeedClass alone.
-            BertSystemStateE state = BertSystemStateE.Running;
+            BertSystemStateE state = BertSystemStateE.RUNNing;
             if (system.SpeedClass == BertSpeedClassE.HighSpeed)
             {
                 state = system.GetState();
@@ -165,7 +164,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             system.SetDelay(port, cycles, offset);
 
-            if (system.SpeedClass == BertSpeedClassE.HighSpeed && state == BertSystemStateE.Running)
+            if (system.SpeedClass == BertSpeedClassE.HighSpeed && state == BertSystemStateE.RUNNing)
             {
                 Start();
             }
@@ -177,7 +176,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         private void SetDelay(VFAg81200 system, int port, int terminal, double cycles, double offset)
         {
-            BertSystemStateE state = BertSystemStateE.Running;
+            BertSystemStateE state = BertSystemStateE.RUNNing;
             if (system.SpeedClass == BertSpeedClassE.HighSpeed)
             {
                 state = system.GetState();
@@ -186,7 +185,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             system.SetDelay(port, terminal, cycles, offset);
 
-            if (system.SpeedClass == BertSpeedClassE.HighSpeed && state == BertSystemStateE.Running)
+            if (system.SpeedClass == BertSpeedClassE.HighSpeed && state == BertSystemStateE.RUNNing)
             {
                 Start();
             }
@@ -218,16 +217,16 @@ namespace TelbeRen.ValiFrame.Instruments
                     }
 
                     m_Abort = false;
-                    ScopeSourceE sourceData = ScopeSourceE.DPort3;
-                    ScopeSourceE sourcePg = ScopeSourceE.DPort4;
+                    ScopeSourceE sourceData = ScopeSourceE.DPORt3;
+                    ScopeSourceE sourcePg = ScopeSourceE.DPORt4;
                     // The coarse loop stops once the residual skew is within 5 % of one HS period;
                     // at an HsFrequency of 1e9 this is 0.05 / 1e9 = 50 ps.
                     double targetTimingUncertainty = 0.05 / MipiTiming.HsFrequency;
 
                     m_Progress = 0;
-                    if (e != null)
+                    if (Progress != null)
                     {
-                        e(this, new ProgressStatusArg("Init DSO", m_Progress));
+                        Progress(this, new ProgressStatusArg("Init DSO", m_Progress));
                     }
                     InitDso();
 
@@ -235,9 +234,9 @@ namespace TelbeRen.ValiFrame.Instruments
                     // screen even when channels are far apart.
                     m_Dso.SetTimeBaseScale(1e-6);
 
-                    if (e != null)
+                    if (Progress != null)
                     {
-                        e(this, new ProgressStatusArg("Autoscale Channels", 0.05));
+                        Progress(this, new ProgressStatusArg("Autoscale Channels", 0.05));
                     }
 
                     double min;
@@ -261,7 +260,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     m_Dso.DisplaySource(sourceData, true);
 
                     VFScopeMeasurementSetup measurementSetup = new VFScopeMeasurementSetup("default", new DsoMeasParTypeE[] { });
-                    measurementSetup.SetTransitions(TransitionType.RisingEdge, TransitionType.RisingEdge, 1, 1);
+                    measurementSetup.SetTransitions(TransitionType.Rising, TransitionType.Rising, 1, 1);
 
                     // All clock and data delays are zeroed before measuring, so the measured skew
                     // is relative to an undelayed setup.
@@ -271,9 +270,9 @@ namespace TelbeRen.ValiFrame.Instruments
                         SetDelay("Data" + channel, 0);
                     }
 
-                    if (e != null)
+                    if (Progress != null)
                     {
-                        e(this, new ProgressStatusArg("Measure Skew", 0.2));
+                        Progress(this, new ProgressStatusArg("Measure Skew", 0.2));
                     }
                     double skew = m_Dso.MeasureSkew(sourceData, sourcePg, measurementSetup, 2);
 
@@ -289,9 +288,9 @@ namespace TelbeRen.ValiFrame.Instruments
                     CalculatePatternParameter(m_MipiTimings, false);
                     SetAwgTiming();
 
-                    if (e != null)
+                    if (Progress != null)
                     {
-                        e(this, new ProgressStatusArg("Adjust Skew", 0.3));
+                        Progress(this, new ProgressStatusArg("Adjust Skew", 0.3));
                     }
                     StoreSequence("@Instrument");
 
@@ -338,9 +337,9 @@ namespace TelbeRen.ValiFrame.Instruments
                         if (Math.Abs(actSkew) > targetTimingUncertainty)
                         {
                             Stop();
-                            if (e != null)
+                            if (Progress != null)
                             {
-                                e(this, new ProgressStatusArg("Adjust Skew", m_Progress));
+                                Progress(this, new ProgressStatusArg("Adjust Skew", m_Progress));
                             }
                             m_InstrumentParameter.DefaultLpHsTimingAdjustment += actSkew;
                             CalculatePatternParameter(m_MipiTimings, false);
@@ -365,9 +364,9 @@ namespace TelbeRen.ValiFrame.Instruments
                         System.Threading.Thread.Sleep(1000);
                         try
                         {
-                            if (e != null)
+                            if (Progress != null)
                             {
-                                e(this, new ProgressStatusArg("Measure Skew", m_Progress));
+                                Progress(this, new ProgressStatusArg("Measure Skew", m_Progress));
                             }
                             actSkew = m_Dso.MeasureSkewRepeated(sourceData, sourcePg, 2);
                             nos++;
@@ -404,18 +403,18 @@ namespace TelbeRen.ValiFrame.Instruments
                         // 19248 unit intervals of a double-data-rate link; at an HsFrequency of
                         // 1e9 this gives 19248 / 2e9 = 9.624 µs.
                         m_Dso.SetTimeBasePosition(19248 / (MipiTiming.HsFrequency * 2));
-                        m_Dso.SetTriggerSweep(DsoTriggerSweepE.Normal);
-                        VFTriggerEdgeSetup trigger = new VFTriggerEdgeSetup(sourceData, DsoTriggerSlopeE.Positive);
+                        m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
+                        VFTriggerEdgeSetup trigger = new VFTriggerEdgeSetup(DsoTriggerSourceE.CHANnel3, DsoTriggerSlopeE.POSitive);
                         m_Dso.SetTriggerEdgeMode(trigger);
-                        AutoScaleChannel(ScopeSourceE.One, 2, out min, out max, out cycles, out offset);
+                        AutoScaleChannel(ScopeSourceE.CHANnel1, 2, out min, out max, out cycles, out offset);
 
                         // Trigger thresholds sit at 80 % of each channel's autoscaled maximum;
                         // with a max of 0.4 V the level is 0.32 V.
-                        VFTriggerEdgeSetupClass triggerA = new VFTriggerEdgeSetupClass(1, max * 0.8, DsoTriggerSlopeE.Negative);
+                        VFTriggerEdgeSetupClass triggerA = new VFTriggerEdgeSetupClass(1, max * 0.8, DsoTriggerSlopeE.NEGative);
 
-                        AutoScaleChannel(ScopeSourceE.Two, 2, out min, out max, out cycles, out offset);
+                        AutoScaleChannel(ScopeSourceE.CHANnel2, 2, out min, out max, out cycles, out offset);
 
-                        VFTriggerEdgeSetupClass triggerB = new VFTriggerEdgeSetupClass(2, max * 0.8, DsoTriggerSlopeE.Negative);
+                        VFTriggerEdgeSetupClass triggerB = new VFTriggerEdgeSetupClass(2, max * 0.8, DsoTriggerSlopeE.NEGative);
                         System.Threading.Thread.Sleep(500);
                         try
                         {
@@ -426,7 +425,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         catch (Exception)
                         {
                         }
-                        m_Dso.DisplaySource(ScopeSourceE.One, true);
+                        m_Dso.DisplaySource(ScopeSourceE.CHANnel1, true);
                         m_Dso.SetTimeBaseScale(5e-9);
                         // The view is centred at HS prepare plus HS zero time, the point where HS
                         // data begins after the start of transmission.
@@ -443,9 +442,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
 
                 m_Progress = 1;
-                if (e != null)
+                if (Progress != null)
                 {
-                    e(this, new ProgressStatusArg("System is deskewed.", m_Progress));
+                    Progress(this, new ProgressStatusArg("System is deskewed.", m_Progress));
                 }
             }
             catch (Exception ex)

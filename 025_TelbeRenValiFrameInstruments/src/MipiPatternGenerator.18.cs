@@ -1,18 +1,8 @@
 using System;
-using TelbeRen.ValiFrame.PlugInBase;
 using TelbeRen.ValiFrame.Log2;
 
-using TelbeRen.ValiFrame.Instruments.AgilentPGU;
 using System.Threading;
 
-using TelbeRen.ValiFrame.Instruments.AgE4438C;
-using TelbeRen.ValiFrame.Instruments.AgAg81150A;
-using TelbeRen.ValiFrame.Instruments.M8190A;
-using TelbeRen.ValiFrame.Instruments.M8195A;
-using TelbeRen.ValiFrame.Instruments.M8197A;
-using TelbeRen.ValiFrame.Instruments.Ag81200;
-using TelbeRen.ValiFrame.Instruments.AgVariableIsi;
-using TelbeRen.ValiFrame.Instruments.Ag86100;
 namespace TelbeRen.ValiFrame.Instruments
 {
     public partial class MipiPatternGenerator
@@ -447,7 +437,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // (-1) falls through and the method still returns true.
             if (m_SetupSystemSuccessful == 0)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Fatal, "Restart pattern upload");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Restart pattern upload");
 
                 // Reconnect handlers run on this thread before the stalled worker is suspended and
                 // the new one starts. The new upload therefore talks to a freshly connected
@@ -505,7 +495,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                     }
 
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.Fatal, "Could not upload pattern.");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Could not upload pattern.");
                     return false;
                 }
             }
@@ -529,7 +519,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception ex)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Fatal, "Could not upload pattern. " + ex.Message);
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Could not upload pattern. " + ex.Message);
                 m_SetupSystemSuccessful = -1;
             }
         }

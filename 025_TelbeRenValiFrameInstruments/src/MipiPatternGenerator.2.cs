@@ -41,8 +41,8 @@ namespace TelbeRen.ValiFrame.Instruments
                     m_Arb.GetChannel(0).SetAmplitude(0.03);
                     m_Arb.GetChannel(1).SetAmplitude(0.03);
 
-                    m_Arb.GetChannel(0).SetOutputNormal(true);
-                    m_Arb.GetChannel(1).SetOutputNormal(true);
+                    ((VFAg81150AChannel)m_Arb.GetChannel(0)).SetOutputNormal(true);
+                    ((VFAg81150AChannel)m_Arb.GetChannel(1)).SetOutputNormal(true);
                 }
 
                 else if (!m_DelayJitterSourceIsArb)
@@ -1026,7 +1026,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 if (!m_eSpikeCalibration[0].GetInitialX(thresholdDifference, energy, out _riseTime))
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.Error, "Can't load valid eSpike calibration data for 1-bit spike");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Can't load valid eSpike calibration data for 1-bit spike");
                 }
             }
 
@@ -1046,7 +1046,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                     if (!m_eSpikeCalibration[0].GetInitialX(thresholdDifference, energy, out _riseTime))
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error, "Can't load valid eSpike calibration data for 1-bit spike");
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Can't load valid eSpike calibration data for 1-bit spike");
                     }
 
                     // The 1-bit rise time is capped at 4.5 ns. Below 0.5 ns a 1-bit spike cannot
@@ -1064,7 +1064,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                         if (!m_eSpikeCalibration[1].GetInitialX(thresholdDifference, energy, out _riseTime))
                         {
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.Error, "Can't load valid eSpike calibration data for 2-bit spike");
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Can't load valid eSpike calibration data for 2-bit spike");
                         }
 
                         if (_riseTime < 0.5e-9)

@@ -944,9 +944,9 @@ namespace TelbeRen.ValiFrame.Instruments
 
             // ############ END #############
             this.m_Progress = this.m_MaxProgress;
-            if (this.e != null)
+            if (this.Progress != null)
             {
-                this.e(this, new ProgressStatusArg("Download of sequence done.", this.m_Progress));
+                this.Progress(this, new ProgressStatusArg("Download of sequence done.", this.m_Progress));
             }
 
             // Indexes m_Awgs[0] and m_Awgs[1], so both entries must exist when this branch is
@@ -955,11 +955,11 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (this.m_Sequence.Triggered)
                 {
-                    ((VFAgM8190A)this.m_Awgs[1]).SetAdvancedTriggerSource(AdvancedArmSourceE.Event);
+                    ((VFAgM8190A)this.m_Awgs[1]).SetAdvancedTriggerSource(AdvancedArmSourceE.EVENt);
                 }
                 else
                 {
-                    ((VFAgM8190A)this.m_Awgs[1]).SetAdvancedTriggerSource(AdvancedArmSourceE.Continuous);
+                    ((VFAgM8190A)this.m_Awgs[1]).SetAdvancedTriggerSource(AdvancedArmSourceE.INTernal);
                 }
             }
 
@@ -989,12 +989,12 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     // Loop index 1 waits for the trigger event, so at least two loops are
                     // required.
-                    ds.Loops[1].Condition = LoopConditionE.AdvanceOnEvent;
+                    ds.Loops[1].Condition = LoopConditionE.UntilEvent;
                 }
 
                 if (this.m_Awgs[0] is VFAgM8190A)
                 {
-                    ds.Loops[1].Condition = LoopConditionE.AdvanceOnEvent;
+                    ds.Loops[1].Condition = LoopConditionE.UntilEvent;
                 }
             }
 

@@ -18,9 +18,9 @@ namespace TelbeRen.ValiFrame.Instruments
             m_Progress = 0.0;
             m_Abort = false;
 
-            if (e != null)
+            if (Progress != null)
             {
-                e(this, new ProgressStatusArg("Calculation started", m_Progress));
+                Progress(this, new ProgressStatusArg("Calculation started", m_Progress));
             }
 
             m_DeltaProgress = 1.0 / (m_Channels + 1);

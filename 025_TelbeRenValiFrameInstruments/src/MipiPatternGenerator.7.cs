@@ -11,7 +11,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             m_Progress = 0;
             m_Abort = false;
-            e?.Invoke(this, new ProgressStatusArg("Calculation started", m_Progress));
+            Progress?.Invoke(this, new ProgressStatusArg("Calculation started", m_Progress));
             // An empty block list ends the frame before any instrument is touched. Progress has
             // already been reset and the start event raised.
             if (m_GeneratedSequence.Blocks == null || m_GeneratedSequence.Blocks.Length == 0) { return; }
@@ -90,11 +90,11 @@ namespace TelbeRen.ValiFrame.Instruments
                 // The pre-trigger block is 2^14 = 16384 HS bits long, scaled by LpDivider so that
                 // it also holds whole LP states.
                 const int hsLength = 1 << 14;
-                if (TriggeredSequenceStart == SequenceStartBlockE.LP00)
+                if (TriggeredSequenceStart == SequenceStartBlockE.Lp00)
                 {
                     AddLpHsState(MipiLpCodingE.Lp00, hsLength * m_InstrumentParameter.LpDivider, lpD, hsD);
                 }
-                else if (TriggeredSequenceStart == SequenceStartBlockE.LP11)
+                else if (TriggeredSequenceStart == SequenceStartBlockE.Lp11)
                 {
                     AddLpHsState(MipiLpCodingE.Lp11, hsLength * m_InstrumentParameter.LpDivider, lpD, hsD);
                 }
@@ -111,7 +111,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     MipiBlock triggerBlock = new MipiBlock(m_Channels);
                     triggerBlock.Name = "PreTrigger";
                     triggerBlock.Descriptions = new MipiBlockDescription[1];
-                    if (TriggeredSequenceStart == SequenceStartBlockE.LP00 || TriggeredSequenceStart == SequenceStartBlockE.LP11)
+                    if (TriggeredSequenceStart == SequenceStartBlockE.Lp00 || TriggeredSequenceStart == SequenceStartBlockE.Lp11)
                         triggerBlock.Descriptions[0].DescriptionType = MipiDataTypeE.LpStates;
                     else
                         triggerBlock.Descriptions[0].DescriptionType = MipiDataTypeE.HsData;

@@ -50,9 +50,9 @@ public partial class MipiPatternGenerator
         string preHsPosData = null;
         string preHsNegData = null;
 
-        if (e != null)
+        if (Progress != null)
         {
-            e(this, new ProgressStatusArg("Converting " + articleName, m_Progress));
+            Progress(this, new ProgressStatusArg("Converting " + articleName, m_Progress));
         }
 
         // The first block in the sequence has no predecessor, so its tails stay null.
@@ -245,9 +245,9 @@ public partial class MipiPatternGenerator
         {
             m_Progress = m_MaxProgress * 0.95;
         }
-        if (e != null)
+        if (Progress != null)
         {
-            e(this, new ProgressStatusArg("Calculating pos. LP Block " + articleName, m_Progress));
+            Progress(this, new ProgressStatusArg("Calculating pos. LP Block " + articleName, m_Progress));
         }
         // Impairments are set on the shared generator before each render because the LP and HS
         // passes need different jitter, transition time and interference settings.
@@ -261,7 +261,7 @@ public partial class MipiPatternGenerator
             {
                 return;
             }
-            float[] waveFormPos = m_WFGpos.GetWaveForm(ref triggerDelay);
+            float[] waveFormPos = m_WFGpos.GetWaveForm(out triggerDelay);
             // A positive count selects one spike polarity and a negative count the other. Zero
             // disables spikes.
             if (m_SpikeCount != 0)
@@ -277,9 +277,9 @@ public partial class MipiPatternGenerator
             {
                 m_Progress = m_MaxProgress * 0.95;
             }
-            if (e != null)
+            if (Progress != null)
             {
-                e(this, new ProgressStatusArg("Calculating pos. HS Block " + articleName, m_Progress));
+                Progress(this, new ProgressStatusArg("Calculating pos. HS Block " + articleName, m_Progress));
             }
             ApplyAwgImpairments(true, m_AwgChannelSettings[channelSettingNo], m_WFGpos, true);
             m_WFGpos.SetSerialData(hsPositiveData.ToString(), preHsPosData, 1);
@@ -287,16 +287,16 @@ public partial class MipiPatternGenerator
             {
                 return;
             }
-            float[] hsWaveFormPos = m_WFGpos.GetWaveForm(ref triggerDelay);
+            float[] hsWaveFormPos = m_WFGpos.GetWaveForm(out triggerDelay);
 
             m_Progress += calculateProgress;
             if (m_Progress > m_MaxProgress * 0.95)
             {
                 m_Progress = m_MaxProgress * 0.95;
             }
-            if (e != null)
+            if (Progress != null)
             {
-                e(this, new ProgressStatusArg("Mixing " + articleName, m_Progress));
+                Progress(this, new ProgressStatusArg("Mixing " + articleName, m_Progress));
             }
             // The positive waveform is mapped to scale and offset index channel * 2, and the
             // negative one to channel * 2 + 1. The swing string selects, sample by sample, between
@@ -321,9 +321,9 @@ public partial class MipiPatternGenerator
             {
                 m_Progress = m_MaxProgress * 0.95;
             }
-            if (e != null)
+            if (Progress != null)
             {
-                e(this, new ProgressStatusArg("Downloading " + articleName, m_Progress));
+                Progress(this, new ProgressStatusArg("Downloading " + articleName, m_Progress));
             }
             if (m_Awgs[bladeNo] is VFAgM8190A)
             {
@@ -370,15 +370,15 @@ public partial class MipiPatternGenerator
         {
             m_Progress = m_MaxProgress * 0.95;
         }
-        if (e != null)
+        if (Progress != null)
         {
-            e(this, new ProgressStatusArg("Calculating neg. LP Block " + articleName, m_Progress));
+            Progress(this, new ProgressStatusArg("Calculating neg. LP Block " + articleName, m_Progress));
         }
         ApplyAwgImpairments(false, m_AwgChannelSettings[channelSettingNo], m_WFGneg, false);
         if (m_Awgs[bladeNo].Connected)
         {
             m_WFGneg.SetSerialData(lpNegativeData.ToString(), preLpNegData, hsSamples);
-            float[] waveFormNeg = m_WFGneg.GetWaveForm(ref triggerDelay);
+            float[] waveFormNeg = m_WFGneg.GetWaveForm(out triggerDelay);
             if (m_SpikeCount != 0)
             {
                 for (int i = 0; i < lpStates.Count; i++)
@@ -396,22 +396,22 @@ public partial class MipiPatternGenerator
             {
                 m_Progress = m_MaxProgress * 0.95;
             }
-            if (e != null)
+            if (Progress != null)
             {
-                e(this, new ProgressStatusArg("Calculating neg. HS Block " + articleName, m_Progress));
+                Progress(this, new ProgressStatusArg("Calculating neg. HS Block " + articleName, m_Progress));
             }
             ApplyAwgImpairments(true, m_AwgChannelSettings[channelSettingNo], m_WFGneg, false);
             m_WFGneg.SetSerialData(hsNegativeData.ToString(), preHsNegData, 1);
-            float[] hsWaveFormNeg = m_WFGneg.GetWaveForm(ref triggerDelay);
+            float[] hsWaveFormNeg = m_WFGneg.GetWaveForm(out triggerDelay);
 
             m_Progress += calculateProgress;
             if (m_Progress > m_MaxProgress * 0.95)
             {
                 m_Progress = m_MaxProgress * 0.95;
             }
-            if (e != null)
+            if (Progress != null)
             {
-                e(this, new ProgressStatusArg("Mixing " + articleName, m_Progress));
+                Progress(this, new ProgressStatusArg("Mixing " + articleName, m_Progress));
             }
             waveFormNeg = m_WFGneg.MixWaveforms(
                 GetAwgScales((channel * 2) + 1), GetAwgOffsets((channel * 2) + 1),
@@ -436,9 +436,9 @@ public partial class MipiPatternGenerator
             {
                 m_Progress = m_MaxProgress * 0.95;
             }
-            if (e != null)
+            if (Progress != null)
             {
-                e(this, new ProgressStatusArg("Downloading " + articleName, m_Progress));
+                Progress(this, new ProgressStatusArg("Downloading " + articleName, m_Progress));
             }
             ((IVFSequencing)m_Awgs[bladeNo].GetChannel(awgChannel)).SetSegment(sequenceBlock + 1, waveFormNeg.Length, 0,
                 128, waveFormNeg);

@@ -586,11 +586,11 @@ namespace TelbeRen.ValiFrame.Instruments
 
 			// Set attributes for the Dso.
 			m_Dso.SetSampling(m_SamplingPoints, 20000000000.0);
-			m_Dso.SetTriggerSweep(DsoTriggerSweepE.Triggered);
-			VFTriggerEdgeSetup triggerType = new VFTriggerEdgeSetup(DsoTriggerSourceE.External, DsoTriggerSlopeE.Positive);
+			m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
+			VFTriggerEdgeSetup triggerType = new VFTriggerEdgeSetup(DsoTriggerSourceE.AUX, DsoTriggerSlopeE.POSitive);
 			m_Dso.SetTriggerEdgeMode(triggerType);
-			m_Dso.DisplaySource(ScopeSourceE.Channel1, show: false);
-			m_Dso.DisplaySource(ScopeSourceE.Channel3, show: true);
+			m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+			m_Dso.DisplaySource(ScopeSourceE.CHANnel3, true);
 			m_Dso.GetChannel(1).SetScale(0.15);
 			m_Dso.GetChannel(1).SetOffset(0.22);
 		}
@@ -615,13 +615,13 @@ namespace TelbeRen.ValiFrame.Instruments
 			m_Dso.GetChannel(4).SetDisplay(false);
 			IVFAgDsoChannel channel = m_Dso.GetChannel(1);
 			channel.SetDisplay(true);
-			m_Dso.SetHistogramSource(HistogramSourceE.VerticalChannel, 1);
-			m_Dso.SetHistogramAxis(HistogramAxisE.VerticalAxis);
+			m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, 1);
+			m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
 			m_Dso.SetHistogramVerticalLimits(1.5, -1.0);
 			m_Dso.SetHistogramHorizontalLimits(minH, maxH);
 			m_Dso.ClearDisplay();
 			m_Dso.Run();
-			m_Dso.SetHistogramDisplay(show: true);
+			m_Dso.SetHistogramDisplay(true);
 			int ct = 0;
 			double minV;
 			double maxV;
@@ -678,32 +678,32 @@ namespace TelbeRen.ValiFrame.Instruments
 				break;
 			}
 			double num = ((maxTL + minTL) / 2.0);
-			m_Dso.SetHistogramDisplay(show: false);
+			m_Dso.SetHistogramDisplay(false);
 
-			m_Dso.SetTriggerLevel(ScopeSourceE.Channel1, num);
+			m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel1, num);
 			return num;
 		}
 
 		protected void AutoScaleChannel(ScopeSourceE channel, double initialAmplitude, out double scale, out double offset, out double maxVoltage, out double minVoltage)
 		{
-			m_Dso.DisplaySource(ScopeSourceE.Channel1, show: false);
-			m_Dso.DisplaySource(ScopeSourceE.Channel2, show: false);
-			m_Dso.DisplaySource(ScopeSourceE.Channel3, show: false);
-			m_Dso.DisplaySource(ScopeSourceE.Channel4, show: false);
-			m_Dso.DisplaySource(ScopeSourceE.Channel1A, show: false);
-			m_Dso.DisplaySource(ScopeSourceE.Channel2A, show: false);
-			m_Dso.DisplaySource(ScopeSourceE.Channel3A, show: false);
-			m_Dso.DisplaySource(ScopeSourceE.Channel4A, show: false);
-			m_Dso.DisplaySource(channel, show: true);
+			m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+			m_Dso.DisplaySource(ScopeSourceE.CHANnel2, false);
+			m_Dso.DisplaySource(ScopeSourceE.CHANnel3, false);
+			m_Dso.DisplaySource(ScopeSourceE.CHANnel4, false);
+			m_Dso.DisplaySource(ScopeSourceE.CHANnel1A, false);
+			m_Dso.DisplaySource(ScopeSourceE.CHANnel2A, false);
+			m_Dso.DisplaySource(ScopeSourceE.CHANnel3A, false);
+			m_Dso.DisplaySource(ScopeSourceE.CHANnel4A, false);
+			m_Dso.DisplaySource(channel, true);
 			m_Dso.GetChannel((int)channel).SetScale(initialAmplitude / 4.0);
 			m_Dso.SetTriggerLevel(channel, initialAmplitude / 10.0);
-			m_Dso.SetTriggerSweep(DsoTriggerSweepE.Triggered);
+			m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
 			Thread.Sleep(2000);
 			m_Dso.SetHistogramVerticalLimits(initialAmplitude * 2.0, (0.0 - initialAmplitude) * 2.0);
 			m_Dso.SetHistogramHorizontalLimits(m_Dso.GetTimeBasePosition() - m_Dso.GetTimeBaseScale() * 5.0, m_Dso.GetTimeBasePosition() + m_Dso.GetTimeBaseScale() * 5.0);
-			m_Dso.SetHistogramAxis(HistogramAxisE.VerticalAxis);
+			m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
 			m_Dso.ClearDisplay();
-			m_Dso.SetHistogramDisplay(show: true);
+			m_Dso.SetHistogramDisplay(true);
 			int timeSlice = 0;
 			double minV;
 			double maxV;
@@ -729,12 +729,12 @@ namespace TelbeRen.ValiFrame.Instruments
 			maxV = m_Dso.GetHistogramMax();
 			maxVoltage = maxV;
 			minVoltage = minV;
-			VFScopeMeasurementSetup measurementSetup = new VFScopeMeasurementSetup("Jitter Separation", DsoMeasParTypeE.TI1V1);
+			VFScopeMeasurementSetup measurementSetup = new VFScopeMeasurementSetup("Jitter Separation", new DsoMeasParTypeE[] { DsoMeasParTypeE.HYSTeresis });
 			measurementSetup.ThresholdHysteresisLevel = offset;
 			measurementSetup.Source = channel;
 			measurementSetup.ThresholdHysteresisRange = (maxV - minV) * 0.05;
 			m_Dso.SetMeasurementParameter(measurementSetup);
-			m_Dso.SetHistogramDisplay(show: false);
+			m_Dso.SetHistogramDisplay(false);
 		}
 
 		public void SetParBertTiming()
@@ -766,7 +766,7 @@ namespace TelbeRen.ValiFrame.Instruments
 							int i = 0;
 							while (i < maximumRetries)
 							{
-								VFLog2.Instance.Log(VFLogSeverityTypeE.Debug, "Could not lock clock...retrying (" + i + ")");
+								VFLog2.Instance.Log(VFLogSeverityTypeE.Internal, "Could not lock clock...retrying (" + i + ")");
 								Math.Round(m_HsDataSystem.MeasureExternalClock() / 1000000.0);
 								Thread.Sleep(1000);
 								if (m_HsDataSystem.GetPllLocked())
@@ -794,7 +794,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			}
 			if (m_LpDataSystem != null)
 			{
-				m_LpDataSystem.SetSegmentResolutionMode(SegmentResolutionModeE.Playback);
+				m_LpDataSystem.SetSegmentResolutionMode(SegmentResolutionModeE.AUTomatic);
 				// The LP clock is programmed again only when its settings string has changed,
 				// which avoids needless instrument writes.
 				if (m_LpFrequencyStored != GenerateLpClockString())

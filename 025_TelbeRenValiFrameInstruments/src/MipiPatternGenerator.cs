@@ -27,7 +27,6 @@ namespace TelbeRen.ValiFrame.Instruments
         private string m_OutputPath;
         private VFAg81200 m_ClockSystem;
         private VFAg81200 m_HsDataSystem;
-        private VFAg81200 m_LpDataSystem;
         private IVFSignalGenerator m_ClockSignalGenerator;
         private IVFSignalGenerator m_DataSignalGenerator;
         private IVFArb[] m_Awgs;
@@ -620,11 +619,10 @@ namespace TelbeRen.ValiFrame.Instruments
         }
         #region SetupSystem
 
-        public event ProgressEventHandler Progress;
         /// <summary>
         /// Progress values are reported against m_MaxProgress, which the constructor sets to 1.0.
         /// </summary>
-        public delegate void ProgressEventHandler(double progress);
+        public event ProgressEventHandler Progress;
         public event EventHandler Aborted;
         /// <summary>
         /// Marked volatile so that an abort request set from another thread is seen by a running

@@ -132,7 +132,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (m_ConnectionInfo.AwgMode)
             {
                 int nmax = 2;
-                if (m_ConnectionInfo.ParBERTConfig == MipiParBERTConfigE.AgM8190A)
+                if (m_ConnectionInfo.ParBERTConfig == MipiParBERTConfigE.M8190A)
                 {
                     m_Awg = new IVFArb[5];
                     m_Awg[0] = new VFAgM8190A();

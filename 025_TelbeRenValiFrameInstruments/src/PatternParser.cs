@@ -972,6 +972,26 @@ namespace TelbeRen.ValiFrame.Instruments
         }
 
         /// <summary>
+        /// Reads a C-PHY sequence file (*.xml) as written by the CPhyFrameGeneratorTool: the XML
+        /// serialization of a DataSequence, root element &lt;DataSequence&gt; with HsFrequency,
+        /// LpFrequency, Blocks (DataBlock: Name, TotalLength, OriginalLength, Descriptions of
+        /// DataBlockDescription: DescriptionType as CPhyDataTypeE name, Number, Data), BlockNumber
+        /// (indices into Blocks in sending order), Loops (one Loop per BlockNumber entry, its Count
+        /// repeats that block) and LoopTo (first entry of the repeated part).
+        /// </summary>
+        public DataSequence ReadSequence(string filename)
+        {
+            if (File.Exists(filename) == false)
+            {
+                throw new System.IO.IOException("Sequence file " + filename + " not found!");
+            }
+            using (StreamReader fs = new StreamReader(filename))
+            {
+                return (DataSequence)new System.Xml.Serialization.XmlSerializer(typeof(DataSequence)).Deserialize(fs);
+            }
+        }
+
+        /// <summary>
         /// Parses one "LP..." block entry into the description and adds its length, in HS bits, to
         /// totalLength. An optional "C" or "D&lt;n&gt;" after "LP" selects the clock or one data
         /// lane. A trailing 'c' sets continuous clock.
@@ -1474,6 +1494,39 @@ namespace TelbeRen.ValiFrame.Instruments
                 answer += s[i];
             }
             return answer;
+        }
+
+        /// <summary>
+        /// Converts a hex string into one bit string per word of bitsPerWord bits, joined by ", ".
+        /// Spaces, commas, semicolons and tabs separate words, a longer token is read as
+        /// consecutive words. A word is written LSB first when lsbFirst is set, else MSB first.
+        /// Example with 8 bits: "1D" gives "00011101", or "10111000" LSB first.
+        /// </summary>
+        public string ConvertHexToBinary(bool lsbFirst, int bitsPerWord, string hex)
+        {
+            int digits = (bitsPerWord + 3) / 4;
+            List<string> words = new List<string>();
+            foreach (string token in hex.Split(',', ';', ' ', '\t'))
+            {
+                string value = token.Trim();
+                if ((value.Length % digits) != 0)
+                {
+                    throw new Exception("Wrong string format for conversion from hex to binary: " + value);
+                }
+                for (int i = 0; i < value.Length; i += digits)
+                {
+                    string word = "";
+                    // Byte2Binary gives 8 bits with the LSB leftmost, so the word is built byte by
+                    // byte from its low end.
+                    for (long w = Convert.ToInt64(value.Substring(i, digits), 16); word.Length < bitsPerWord; w >>= 8)
+                    {
+                        word += Byte2Binary((int)(w & 0xFF));
+                    }
+                    word = word.Substring(0, bitsPerWord);
+                    words.Add(lsbFirst ? word : RevertString(word));
+                }
+            }
+            return string.Join(", ", words.ToArray());
         }
 
         /// <summary>

@@ -459,7 +459,8 @@ namespace TelbeRen.ValiFrame.Instruments
     {
         IMMediate,
         MANual,
-        EXTernal
+        EXTernal,
+        BusLocal
     }
 
     public enum AuxOutputModeE
@@ -515,13 +516,23 @@ namespace TelbeRen.ValiFrame.Instruments
         G7,
         G13,
         G40,
-        Unknown
+        Unknown,
+        HighSpeed,
+        HighSpeed3,
+        ED,
+        ET,
+        P16GHz,
+        P17GHz,
+        P70GHz,
+        P83GHz
     }
 
     public enum BertStartModeE
     {
         Immediately,
-        Started
+        Started,
+        MACR,
+        STAR_Amp
     }
 
     public enum BertSystemStateE

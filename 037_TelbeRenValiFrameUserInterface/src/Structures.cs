@@ -49,6 +49,10 @@ namespace TelbeRen.ValiFrame.UserInterface
         Red,
         /// <summary><para>the enumeration</para></summary>
         Back,
+        /// <summary><para>the enumeration</para></summary>
+        Retry,
+        /// <summary><para>no button pressed yet</para></summary>
+        None,
     }
 
     /// <summary>
@@ -71,6 +75,13 @@ namespace TelbeRen.ValiFrame.UserInterface
         /// Symbol to display fail result.
         /// </summary>
         SequenceResultFailed
+    }
+
+    /// <summary>
+    /// Bitmaps loaded by VFUIBitmapCollection (none are used at present).
+    /// </summary>
+    public enum UIBitmapType
+    {
     }
 
     /// <summary>

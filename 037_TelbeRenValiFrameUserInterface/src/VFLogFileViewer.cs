@@ -199,7 +199,8 @@ namespace TelbeRen.ValiFrame.UserInterface
         }
 
         /// <summary>
-        /// Offsets assume every line ends in a two-character CR LF break. A negative id selects
+        /// Offsets count each line break as CR LF (two characters) or, in a file written with LF
+        /// alone, as one character. A negative id selects
         /// from the start of the second-to-last Lines element to the end of the text. For
         /// "a\r\nbc\r\n", Lines is "a","bc","" and the selection runs from 3 to 7, which is
         /// "bc\r\n".
@@ -210,6 +211,7 @@ namespace TelbeRen.ValiFrame.UserInterface
 
             string[] lines = m_logFileText.Lines;
             int lineCount = lines.GetLength(0);
+            int lineBreak = m_logFileText.Text.Contains("\r\n") ? 2 : 1;
 
             int pos1, pos2;
 
@@ -221,7 +223,7 @@ namespace TelbeRen.ValiFrame.UserInterface
                 for (int i = 0; i < (lineCount - 2); i++)
                 {
                     pos1 += lines[i].Length;
-                    pos1 += 2;
+                    pos1 += lineBreak;
                 }
             }
             else
@@ -238,10 +240,10 @@ namespace TelbeRen.ValiFrame.UserInterface
                     if (lines[i].IndexOf(entryIDStr) > 0)
                         break;
                     pos1 += lines[i].Length;
-                    pos1 += 2;
+                    pos1 += lineBreak;
                 }
-                // The selection includes the line's trailing two-character break.
-                pos2 = pos1 + lines[i].Length + 2;
+                // The selection includes the line's trailing break.
+                pos2 = pos1 + lines[i].Length + lineBreak;
             }
 
             m_logFileText.Select(pos1, pos2 - pos1);

@@ -160,6 +160,8 @@ namespace TelbeRen.ValiFrame.UserInterface
 				return;
 			}
 			propertyGrid.SelectedObject = selectedObject;
+			// Mono ignores the assignment of the object already shown; Refresh re-reads the values.
+			propertyGrid.Refresh();
 		}
 
 		#endregion

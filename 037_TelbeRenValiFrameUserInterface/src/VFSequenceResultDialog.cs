@@ -77,7 +77,7 @@ namespace TelbeRen.ValiFrame.UserInterface
                 m_resultPictureBox[i].TabIndex = 2 + i * 2;
                 m_resultPictureBox[i].TabStop = false;
                 // Each row gets its own bitmap copy of the shared cached icon.
-                Icon icon = (Icon)VFUIIconCollection.Icons[(bool)productResultList[deviceId] ? UIIconType.Ok : UIIconType.Fail];
+                Icon icon = (Icon)VFUIIconCollection.Icons[(bool)productResultList[deviceId] ? UIIconType.SequenceResultPassed : UIIconType.SequenceResultFailed];
                 m_resultPictureBox[i].BackgroundImage = (Image)icon.ToBitmap();
                 //
                 // m_resultTextBox

@@ -4,9 +4,11 @@
 // - a command with arguments stores them under its header (headers compare in SCPI short form,
 //   so ":FREQuency:RASTer" and ":FREQ:RAST" are the same); with several arguments the rest is also
 //   stored under header + first argument (a selector such as CHAN1 or 'M1.DataOut1');
-// - a query returns what was stored under its header (+ its first argument), or 0;
+// - a query returns what was stored under its header (+ its first argument), or 0; a number
+//   written with a unit (2.5E9Hz, 0.35V, 50PCT) reads back as the number;
 // - IEEE 488.2 definite blocks (#<n><len><bytes>) are accepted and stored, and returned as a block;
 // - *IDN? answers the identity given at start, *OPC? 1, *RST forgets the settings, *CLS the errors;
+// - Configure sets device data that *RST keeps (e.g. the modules or characterisation it reports);
 // - SYST:ERR? answers the next queued error (QueueError), else 0,"No error";
 // - option and licence queries (*OPT?, ...:LIC...?) answer nothing: no options, no licences.
 using System;
@@ -15,6 +17,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace ScpiDevice
@@ -31,6 +34,7 @@ namespace ScpiDevice
         private readonly TcpListener m_Listener;
         private readonly List<TcpClient> m_Clients = new List<TcpClient>();
         private readonly Dictionary<string, object> m_Settings = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, object> m_Configuration = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private readonly Queue<string> m_Errors = new Queue<string>();
 
         /// <summary>Starts listening on 127.0.0.1:port (0 = any free port, see Port).</summary>
@@ -53,6 +57,19 @@ namespace ScpiDevice
             lock (m_Settings)
             {
                 m_Errors.Enqueue(error);
+            }
+        }
+
+        /// <summary>Stores device data as the command would, kept by *RST, e.g. ":CHAR1 \"1e9,0.9,0.1\"".</summary>
+        public void Configure(string command)
+        {
+            lock (m_Settings)
+            {
+                foreach (Unit unit in ReadMessage(new MemoryStream(Latin1(command + "\n"))))
+                {
+                    Store(m_Configuration, Key(unit.Header), unit.Args);
+                    Store(m_Settings, Key(unit.Header), unit.Args);
+                }
             }
         }
 
@@ -146,15 +163,15 @@ namespace ScpiDevice
                 if (!query)
                 {
                     if (key == "*RST")
+                    {
                         m_Settings.Clear();
+                        foreach (KeyValuePair<string, object> data in m_Configuration)
+                            m_Settings.Add(data.Key, data.Value);
+                    }
                     else if (key == "*CLS")
                         m_Errors.Clear();
                     else if (unit.Args.Count > 0)
-                    {
-                        m_Settings[key] = Value(unit.Args, 0);
-                        if (unit.Args.Count > 1)
-                            m_Settings[key + " " + unit.Args[0]] = Value(unit.Args, 1);
-                    }
+                        Store(m_Settings, key, unit.Args);
                     return null;
                 }
                 if (key == "*IDN")
@@ -168,8 +185,18 @@ namespace ScpiDevice
                 if (unit.Args.Count > 0)
                     key += " " + unit.Args[0];
                 object value;
-                return m_Settings.TryGetValue(key, out value) ? value : "0";
+                if (!m_Settings.TryGetValue(key, out value))
+                    return "0";
+                Match number = Regex.Match(value as string ?? "", @"^([-+]?[0-9.]+(E[-+]?[0-9]+)?)(HZ|V|PCT)$", RegexOptions.IgnoreCase);
+                return number.Success ? number.Groups[1].Value : value;
             }
+        }
+
+        private static void Store(Dictionary<string, object> settings, string key, List<object> args)
+        {
+            settings[key] = Value(args, 0);
+            if (args.Count > 1)
+                settings[key + " " + args[0]] = Value(args, 1);
         }
 
         /// <summary>A block argument stands for itself; text arguments are joined with ','.</summary>

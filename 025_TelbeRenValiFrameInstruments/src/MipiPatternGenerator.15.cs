@@ -348,7 +348,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Generate a block. WRite it to a file and return an optimized string
         /// </summary>
-        /// <param name="filename">Filename in which to write. Start with @ParBERT for no file.</param>
+        /// <param name="filename">Filename in which to write. Start with @ (@ParBERT, @Instrument) for no file.</param>
         /// <param name="blockName">Name of the ParBERT block.</param>
         /// <param name="data">String with data in Hex (without <code>0x</code>).</param>
         /// <param name="vectors">Vectorwitdh (8 x number of streams).</param>
@@ -361,7 +361,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             TextWriter stream;
             string retVal = "";
-            if (filename.StartsWith("@ParBERT"))
+            if (filename.StartsWith("@"))
             {
                 stream = new StringWriter(new StringBuilder(data.Length + 1000));
                 stream.Write("(");
@@ -394,7 +394,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 stream.WriteLine("    }");
                 stream.WriteLine("  }");
                 stream.WriteLine("}");
-                if (filename.StartsWith("@ParBERT"))
+                if (filename.StartsWith("@"))
                 {
                     stream.Write(")");
                     retVal = ((StringWriter)stream).GetStringBuilder().ToString();

@@ -771,9 +771,9 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Set filename and path for 2nd step.
             m_OutputPath = path;
-            // Any path that starts with "@Instrument" sends to the instrument instead of writing
-            // files.
-            if (path.StartsWith("@Instrument"))
+            // Any path that starts with "@" (@Instrument, @ParBERT) sends to the instrument instead
+            // of writing files.
+            if (path.StartsWith("@"))
             {
                 m_SendToInstrument = true;
             }
@@ -951,7 +951,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             // Indexes m_Awgs[0] and m_Awgs[1], so both entries must exist when this branch is
             // reached.
-            if (this.m_Awgs[0] is VFAgM8190A)
+            if (this.m_AwgMode && this.m_Awgs[0] is VFAgM8190A)
             {
                 if (this.m_Sequence.Triggered)
                 {

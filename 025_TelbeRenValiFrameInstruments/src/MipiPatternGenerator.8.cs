@@ -40,7 +40,7 @@ public partial class MipiPatternGenerator
         // Link channel 0 is the clock and channel n > 0 is data lane n - 1. The name is used only
         // in progress messages.
         string articleName = "\"" + blockName + "\" for Clock";
-        if (channel > 1)
+        if (channel > 0)
         {
             articleName = "\"" + blockName + "\" for Data" + (channel - 1).ToString();
         }

@@ -39,7 +39,7 @@ using System.Runtime.Serialization;
 		/// Keys and formats here must match GetObjectData; a missing key makes the
 		/// SerializationInfo getter throw.
 		/// </summary>
-		protected VFProductInfo(SerializationInfo info, StreamingContext context)
+		protected VFProductInfo(SerializationInfo info, StreamingContext context) : this(info.GetString("Name"))
 		{
 			SerialNumber = info.GetString("SerialNumber");
             Name = info.GetString("Name");

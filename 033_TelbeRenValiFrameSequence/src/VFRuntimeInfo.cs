@@ -41,7 +41,7 @@ namespace TelbeRen.ValiFrame.Sequence
 		/// <param name="info"></param>
 		/// <param name="context"></param>
 		public VFRuntimeInfo(SerializationInfo info, StreamingContext context)
-			: base("Runtime Info")
+			: this()
 		{
 			// Restore serialized values to all members of VFRuntimeInfo
 

@@ -26,7 +26,7 @@ namespace TelbeRen.ValiFrame.Sequence
         /// Deserialization constructor. The matching writer is GetObjectData; key names must stay
         /// identical on both sides.
         /// </summary>
-        public VFSequenceInfo(SerializationInfo info, StreamingContext context) : base(info.GetString("Name"))
+        public VFSequenceInfo(SerializationInfo info, StreamingContext context) : this(info.GetString("Name"))
         {
             // Set sequence ID
             this.SequenceID = info.GetInt32("SequenceID");

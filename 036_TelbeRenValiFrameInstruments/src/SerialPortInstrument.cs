@@ -243,18 +243,15 @@ namespace TelbeRen.ValiFrame.Instruments
             }
         }
 
-        //reads until a line terminator was received, then returns the text read; throws if none arrives within TimeOut
+        //reads until a line terminator was received, then returns the text read
         public string ReadLine()
         {
             if (m_RemoteServer != null)
                 return m_RemoteServer.ReadLine();
             String retStr = "";
-            DateTime start = DateTime.UtcNow;
             do 
             {
                 retStr += m_SerialPort.ReadExisting();
-                if (!retStr.Contains("\n") && DateTime.UtcNow - start > TimeOut)
-                    throw new TimeoutException("No reply from " + Name + " within " + TimeOut + ".");
             } while (!retStr.Contains("\n"));
             Log(VFLogSeverityTypeE.Internal, "Read from " + Name + ": " + retStr);
             return retStr;

@@ -1,12 +1,7 @@
 using TelbeRen.ValiFrame.Base;
-using TelbeRen.ValiFrame.Base.ProductInformation;
-using TelbeRen.ValiFrame.Base.ProductPropertyTypes;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
-using TelbeRen.ValiFrame.UserInterface.Info;
-using TelbeRen.ValiFrame.UserInterface.ProductTest;
-using Ionic.Utils.Zip;
-using PlugInBase.UserInterface;
+using Ionic.Zip;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -209,7 +204,7 @@ namespace TelbeRen.ValiFrame.UserInterface
                 // Load settings
                 m_main.Properties.Clear();
                 m_main.Properties.RegistryParentKey = "Settings\\Main";
-                VFComponent.SettingsMode = SettingsModeE.ONLINE_OFFLINE_CHECK;
+                VFComponent.SettingsMode = SettingsModeE.XmlDocument2;
                 VFXml2Serializer.Instance.LoadSettingFile(m_XmlSettingFilePath);
                 m_main.Properties.Clear();
                 m_main.Properties.RegistryParentKey = "";
@@ -343,9 +338,9 @@ namespace TelbeRen.ValiFrame.UserInterface
             }
 
             m_main.Properties.Save("Settings\\" + m_main.Name);
-            // Returns early only when the settings mode is ONLINE_OFFLINE and writing the settings
+            // Returns early only when the settings mode is XmlDocument and writing the settings
             // file fails. In that case FinalizeStation and the hiding of windows are skipped.
-            if (!((VFComponent.SettingsMode != SettingsModeE.ONLINE_OFFLINE) || (VFPropertyOwner.SaveSettingsFile())))
+            if (!((VFComponent.SettingsMode != SettingsModeE.XmlDocument) || (VFPropertyOwner.SaveSettingsFile())))
             {
                 return;
             }
@@ -364,8 +359,8 @@ namespace TelbeRen.ValiFrame.UserInterface
             string info = "";
             if (e.Target != null)
             {
-                // Family, subset and property changes are not forwarded to StatusChanged.
-                if (e.Target is VFFamily || e.Target is VFProcedureSubset || e.ChangeType == ChangeType.PROPERTY)
+                // Family and subset changes are not forwarded to StatusChanged.
+                if (e.Target is VFFamily || e.Target is VFProcedureSubset)
                 {
                     return;
                 }
@@ -379,15 +374,15 @@ namespace TelbeRen.ValiFrame.UserInterface
                 }
             }
             // Underscores in the change type become spaces. An iteration reads like "<type> <name>
-            // ITERATE 3", and the station's own name is left out.
+            // Start Iteration 3", and the station's own name is left out.
             info += e.ChangeType.ToString().Replace('_',' ');
 
-            if (e.ChangeType == ChangeType.ITERATE )
+            if (e.ChangeType == ChangeType.Start_Iteration )
             {
                 info += " " + e.SequenceStepInfo.IterationCount;
             }
 
-            if (e.ChangeType == ChangeType.PROCEDURE)
+            if (e.ChangeType == ChangeType.Step)
             {
                 info += " " + e.SequenceStepInfo.StepCount;
             }
@@ -424,7 +419,7 @@ namespace TelbeRen.ValiFrame.UserInterface
         {
             station = null;
 
-            VFLog2.Instance.Log( VFLogSeverityTypeE.INFO, "Station Loading Process" );
+            VFLog2.Instance.Log( VFLogSeverityTypeE.Info, "Station Loading Process" );
             VFComponent stationComponent;
 
             if (StartParameter[1])
@@ -468,7 +463,7 @@ namespace TelbeRen.ValiFrame.UserInterface
         {
             family = null;
 
-            m_main.Log(VFLogSeverityTypeE.INFO, "Family Loading Process");
+            m_main.Log(VFLogSeverityTypeE.Info, "Family Loading Process");
             VFComponent familyComponent;
             if (!m_loader.Load(m_familyDllName.Value, out familyComponent))
             {
@@ -497,7 +492,7 @@ namespace TelbeRen.ValiFrame.UserInterface
             }
             catch (Exception e)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.WARNING, "Could not create log file " + string.Format("{0}\\" + filename , VFDirectories.GetDirectory("Temp")) + "! Reason: " + e.Message);
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, "Could not create log file " + string.Format("{0}\\" + filename , VFDirectories.GetDirectory("Temp")) + "! Reason: " + e.Message);
             }
         }
         #endregion
@@ -752,7 +747,7 @@ namespace TelbeRen.ValiFrame.UserInterface
                         }
                         else
                         {
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.ERROR, String.Format("Could not store procedure result '{0}', because it has not the type VFSerialBusProcedureResult.", proc.Name));
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, String.Format("Could not store procedure result '{0}', because it has not the type VFSerialBusProcedureResult.", proc.Name));
                         }
                     }
                 }
@@ -899,7 +894,7 @@ namespace TelbeRen.ValiFrame.UserInterface
                 }
                 // Overwrite is on, so leftovers with the same names from an earlier load or save
                 // are replaced.
-                projectFile.ExtractAll(tempDir, true);
+                projectFile.ExtractAll(tempDir, ExtractExistingFileAction.OverwriteSilently);
             }
             finally
             {
@@ -1098,7 +1093,7 @@ namespace TelbeRen.ValiFrame.UserInterface
                             {
                                 if (!product.Configure())
                                 {
-                                    VFLog2.Instance.Log(VFLogSeverityTypeE.WARNING, "Could not configure product " + product.Name);
+                                    VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, "Could not configure product " + product.Name);
                                     // The first failing product ends the whole call, and products
                                     // after it in the list are not visited.
                                     return false;
@@ -1111,7 +1106,7 @@ namespace TelbeRen.ValiFrame.UserInterface
                                 if (!m_PlugInMode)
                                 {
                                     VFFeatureManager featureManager = VFFeatureManager.Instance;
-                                    if (featureManager.FeatureAvailable(VFFeatureE.USER_PROCEDURES_SUPPORTED))
+                                    if (featureManager.FeatureAvailable(VFFeatureE.UserProgramming))
                                     {
                                         VFComponentLoader loader = new VFComponentLoader();
                                         string strPath = new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).DirectoryName;
@@ -1122,7 +1117,7 @@ namespace TelbeRen.ValiFrame.UserInterface
                                                 VFComponent component;
                                                 if (!loader.Load("UserProcedures.dll", out component))
                                                 {
-                                                    VFLog2.Instance.Log(VFLogSeverityTypeE.INFO, "Could not find user procedures.");
+                                                    VFLog2.Instance.Log(VFLogSeverityTypeE.Info, "Could not find user procedures.");
                                                 }
                                                 else
                                                 {
@@ -1145,7 +1140,7 @@ namespace TelbeRen.ValiFrame.UserInterface
                                                 // only. The product is still marked configured
                                                 // below.
                                                 VFLog2.Instance.Log(e);
-                                                VFLog2.Instance.Log(VFLogSeverityTypeE.WARNING, "Could not load existing UserProcedures.dll for " + product.Name);
+                                                VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, "Could not load existing UserProcedures.dll for " + product.Name);
                                             }
                                         }
                                     }
@@ -1164,7 +1159,7 @@ namespace TelbeRen.ValiFrame.UserInterface
                         catch (Exception e)
                         {
                             VFLog2.Instance.Log(e);
-                            VFLog2.Instance.Log(VFLogSeverityTypeE.WARNING, "Could not configure product " + product.Name);
+                            VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, "Could not configure product " + product.Name);
                             product.Configured = false;
                             return false;
                         }

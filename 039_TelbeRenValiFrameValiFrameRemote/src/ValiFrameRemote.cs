@@ -2,7 +2,6 @@ using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
-using TelbeRen.ValiFrame.Sequence.UserCode;
 using TelbeRen.ValiFrame.UserInterface;
 using System;
 using System.Collections.Generic;
@@ -375,7 +374,7 @@ namespace TelbeRen.ValiFrame.ValiFrameRemote
                 return null;
             }
             VFObjectListForPropertyGrid properties;
-            properties = m_Product.Properties;
+            properties = (VFObjectListForPropertyGrid)m_Product.Properties;
             return properties;
         }
 
@@ -498,7 +497,7 @@ namespace TelbeRen.ValiFrame.ValiFrameRemote
             }
             catch (Exception ex)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.Error, "Load Project failed: " + ex);
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Load Project failed: " + ex);
                 // Rethrowing with "throw ex" resets the stack trace to this method. The logged
                 // text keeps the original trace.
                 throw (ex);
@@ -1054,7 +1053,7 @@ namespace TelbeRen.ValiFrame.ValiFrameRemote
                             // example, a start at 10:00:00 with a duration of 90 s gives
                             // "..._2000-01-01_10-01-30" for that date. The format uses no colons,
                             // which are not allowed in file names.
-                            m_ValiFrame.Sequencer.CurrentProcedure.SaveToWorksheet(Path.Combine(m_WorkSheetDirectory, proc.NameWithoutSpecialCharacters + "_" + String.Format("{0:yyyy-MM-dd_HH-mm-ss}", (proc.Result.StartTime + proc.Result.Duration))));
+                            m_ValiFrame.Sequencer.CurrentProcedure.SaveToWorksheet(Path.Combine(m_WorkSheetDirectory, VFObject.ReplaceSpecialCharacters(proc.Name) + "_" + String.Format("{0:yyyy-MM-dd_HH-mm-ss}", (proc.Result.StartTime + proc.Result.Duration))));
                         }
                     }
                     m_Results.Add(procedureResult);
@@ -1224,10 +1223,10 @@ namespace TelbeRen.ValiFrame.ValiFrameRemote
                         {
                             case DialogResult.Yes:
                             case DialogResult.OK:
-                                dform.PerformClick(ButtonE.Ok);
+                                dform.PerformClick(ButtonE.Green);
                                 break;
                             case DialogResult.No:
-                                dform.PerformClick(ButtonE.NotOk);
+                                dform.PerformClick(ButtonE.Red);
                                 break;
                             case DialogResult.Retry:
                                 dform.PerformClick(ButtonE.Retry);
@@ -1237,7 +1236,7 @@ namespace TelbeRen.ValiFrame.ValiFrameRemote
                             // sets no result causes the decision dialog to abort.
                             case DialogResult.Cancel:
                             case DialogResult.Abort:
-                                dform.PerformClick(ButtonE.Abort);
+                                dform.PerformClick(ButtonE.Cancel);
                                 break;
                             case DialogResult.Ignore:
                                 break;
@@ -1265,11 +1264,11 @@ namespace TelbeRen.ValiFrame.ValiFrameRemote
                     // process.
                     if (modal)
                     {
-                        dialog.Show();
+                        dialog.ShowDialog();
                     }
                     else
                     {
-                        dialog.ShowDialog();
+                        dialog.Show();
                     }
                 }
             }

@@ -223,7 +223,7 @@ namespace TelbeRen.Tests
 			VFDialogManager.GetInstance().ShowDialogEvent += host;
 			try
 			{
-				Assert.Equal(DialogResult.Yes, VFMessageBox.Show("Continue?", "Host", MessageBoxButtons.YesNo, MessageBoxIcon.Question));
+				Assert.Equal(DialogResult.Yes, Done(Task.Run(() => VFMessageBox.Show("Continue?", "Host", MessageBoxButtons.YesNo, MessageBoxIcon.Question))));
 				Assert.Empty(OnUI(() => Application.OpenForms.OfType<VFMessageBox>().ToArray()));
 			}
 			finally

@@ -329,7 +329,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
         }
 
         // Set Result format
-        m_ParentModel.VFRemote.SetXmlResultFormat(ResultFormatE.XMLResults);
+        m_ParentModel.VFRemote.SetXmlResultFormat(ResultFormatE.Version2);
         // Get Xml Result
         string[] resultXmls = m_ParentModel.VFRemote.GetXMLProcedureResult(m_ProcedureID);
         if (resultXmls != null)

@@ -315,13 +315,13 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
 
         private void vfRemote_DialogPopUp(object sender, VFDialogInformation dialogInformation) 
         {
-            if (dialogInformation.DialogType == VFDialogE.SynchronizedUserAction)
+            if (dialogInformation.DialogType == VFDialogE.UserInformationDialog)
             {
                 ShowSynchronizedUserActionForm(dialogInformation);
                 return;
             }
 
-            if (dialogInformation.DialogType == VFDialogE.SynchronizedUserDecision)
+            if (dialogInformation.DialogType == VFDialogE.UserDecisionDialog)
             {
                 ShowSynchronizedUserDecisionForm(dialogInformation);
             }

@@ -222,7 +222,7 @@ namespace TelbeRen.ValiFrame.Sequence
                             xmlWriter.WriteAttributeString("unit", VFValue.UnitText(columnData.Unit));
                             // Precision is written only for double columns. On read, it is applied
                             // only when the column also has a non-empty unit.
-                            if (columnData.EntryType == TelbeRen.ValiFrame.Data.ColumnEntryType.DoubleType)
+                            if (columnData.EntryType == TelbeRen.ValiFrame.Data.ColumnEntryType.Number)
                             {
                                 xmlWriter.WriteAttributeString("precision", columnData.DisplayedPrecision.ToString());
                             }
@@ -287,7 +287,7 @@ namespace TelbeRen.ValiFrame.Sequence
                 }
                 catch (Exception ex)
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.vFLogSeverityTypeError, "Could not save current test result. " + ex.Message);
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Could not save current test result. " + ex.Message);
                 }
             }
             xmlWriter.WriteEndElement();
@@ -625,7 +625,7 @@ namespace TelbeRen.ValiFrame.Sequence
                     }
                     catch (System.Exception ex)
                     {
-                        Log2.VFLog2.Instance.Log(Log2.VFLogSeverityTypeE.vFLogSeverityTypeError, "Could not convert current test result! " + ex.Message);
+                        Log2.VFLog2.Instance.Log(Log2.VFLogSeverityTypeE.Critical, "Could not convert current test result! " + ex.Message);
                     }
                 }
             }

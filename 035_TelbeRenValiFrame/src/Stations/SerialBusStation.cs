@@ -104,7 +104,7 @@ namespace TelbeRen.ValiFrame.Stations
 			else
 			{
                 VFSplashScreen.Instance.SetStatusMessage("Connecting to Database");
-				if (VFFeatureManager.Instance.FeatureAvailable(VFFeatureE.DataBase))
+				if (VFFeatureManager.Instance.FeatureAvailable(VFFeatureE.Database))
 				{
 					m_dataBase = new VFProductDataBase();
 				}
@@ -136,11 +136,11 @@ namespace TelbeRen.ValiFrame.Stations
 					runtimeInfo.TestSoftwareVersion = this.SoftwareVersion;
 					if (!this.DataBase.StoreRuntimeInfo(ref runtimeInfo))
 					{
-						Log(VFLogSeverityTypeE.Error, "Could not store runtime info in database");
+						Log(VFLogSeverityTypeE.Critical, "Could not store runtime info in database");
 						return false;
 					}
 					VFSequenceTarget.Sequencer.RuntimeInfo.RuntimeID = runtimeInfo.RuntimeID;
-          Log(VFLogSeverityTypeE.Highlight, "Runtime info successfully stored in database");
+          Log(VFLogSeverityTypeE.Info, "Runtime info successfully stored in database");
 
 					this.m_FirstStationInit = false;
 				}
@@ -149,11 +149,11 @@ namespace TelbeRen.ValiFrame.Stations
 				VFSequenceInfo seqInfo = VFSequenceTarget.Sequencer.SequenceInfo;
 				if (!this.DataBase.StoreSequenceInfo(ref seqInfo))
 				{
-					Log(VFLogSeverityTypeE.Error, "Could not store sequence info in database");
+					Log(VFLogSeverityTypeE.Critical, "Could not store sequence info in database");
 					return false;
 				}
 				VFSequenceTarget.Sequencer.SequenceInfo.SequenceID = seqInfo.SequenceID;
-				Log(VFLogSeverityTypeE.Highlight, "Sequence info successfully stored in database");
+				Log(VFLogSeverityTypeE.Info, "Sequence info successfully stored in database");
 			}
 			else
 			{

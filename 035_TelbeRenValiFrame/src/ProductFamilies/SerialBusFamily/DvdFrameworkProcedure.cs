@@ -51,7 +51,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
 		protected VFDvdFramework m_Framework;
 		private int m_WaitMilliseconds = 200;
 		private int m_Exponent;
-		private UnitType m_Unit = UnitType.None;
+		private UnitType m_Unit = UnitType.NoUnit;
 		private int m_Precision = 2;
         private bool m_OfflineMode;
 		private double m_Period = 0;
@@ -88,9 +88,9 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
 				
 				// The unit also sets the scaling exponent: -12 for seconds, -3 for volts, 0 for
 				// anything else. Set Exponent after Unit to override it.
-				if(m_Unit == UnitType.Seconds) {
+				if(m_Unit == UnitType.Time) {
 					this.Exponent = -12;
-				} else if(m_Unit == UnitType.Volt) {
+				} else if(m_Unit == UnitType.Voltage) {
 					this.Exponent = -3;
 				} else {
 					this.Exponent = 0;
@@ -179,7 +179,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
 				// no specification set
 				// create temporary specification which is automatically removed as soon as the procedure is destroyed
 				this.Specification = new VFSpecification("Default Specification",
-					new VFValue(0, this.Unit), new VFValue(0, UnitType.None));
+					new VFValue(0, this.Unit), new VFValue(0, UnitType.NoUnit));
 			}
 			else
 			{
@@ -235,7 +235,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             if (!m_Framework.RunTest(m_TestID, m_AdditionalDescription, out result, m_ExpectedResultIds))
 			{
 				if (m_CancelingMessage != "No Message")
-					Log(VFLogSeverityTypeE.Error, "Test was Canceled: " + m_CancelingMessage);
+					Log(VFLogSeverityTypeE.Critical, "Test was Canceled: " + m_CancelingMessage);
                 return false;
 			}
             if (this.Abort) return false;
@@ -306,7 +306,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
 			
 			if (!InitTableData(GraphTable))
 			{
-				Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+				Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
 				return false;
 			}
 			int count = this.Result.HistoryCount;
@@ -351,9 +351,9 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                 {
                     name = DateTime.Now.Ticks.ToString() + a.Name;
                 }
-                img.Save(VFDirectories.GetDirectory("Temp") + @"\" + count + name);
+                img.Save(Path.Combine(VFDirectories.GetDirectory("Temp"), count + name));
                 s.Close();
-                ((VFTableData)TableDataList[TableDataList.CurrentIndex]).AddImageFilename(VFDirectories.GetDirectory("Temp") + @"\" + count + name);
+                ((VFTableData)TableDataList[TableDataList.CurrentIndex]).AddImageFilename(Path.Combine(VFDirectories.GetDirectory("Temp"), count + name));
             }
 
             if (m_MultiTrialTestItem)
@@ -410,11 +410,11 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
 			// The overall verdict comes from the report even when the rows are per trial.
 			if (v.GetProcedureResult())
 			{
-				this.Result.Value = ProcedureResultType.Pass;
+				this.Result.Value = ProcedureResultType.Passed;
 			}
 			else
 			{
-				this.Result.Value = ProcedureResultType.Fail;
+				this.Result.Value = ProcedureResultType.Failed;
 			}
             #endregion
             }
@@ -427,7 +427,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
 
                 if (!InitTableData(GraphTable))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                    Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                     return false;
                 }
                 AddEntry(TableName, "name", "ParameterName");
@@ -451,7 +451,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                     AddEntry(TableName, "Pass Limits", "Pass/Fail");
                 }
                 AddEntry(TableName, "Result", "Pass");
-                this.Result.Value = ProcedureResultType.Pass;
+                this.Result.Value = ProcedureResultType.Passed;
             }
             return true;
         }
@@ -561,7 +561,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                 // checks through Abort.
                 if (VFDialogManager.GetInstance().ShowDialog(this.m_ConnectionSetupDialog) == DialogResult.Cancel)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Procedure aborted by user.");
+                    Log(VFLogSeverityTypeE.Critical, "Procedure aborted by user.");
                     FireAbortRequest();
                 }
             }

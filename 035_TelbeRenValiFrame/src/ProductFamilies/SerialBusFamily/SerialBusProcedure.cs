@@ -4,6 +4,7 @@ using TelbeRen.ValiFrame.Sequence;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.DataBase;
 using TelbeRen.ValiFrame.Log2;
+using TelbeRen.ValiFrame.Base;
 
 namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
 {
@@ -122,14 +123,14 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                         IVFGraphTableViewerFactory factory = station.CreateViewerFactory();
                         if (null == factory)
                         {
-                            Log(VFLogSeverityTypeE.Error, "Could not create graph/table viewer factory");
+                            Log(VFLogSeverityTypeE.Critical, "Could not create graph/table viewer factory");
                             return false;
                         }
                         Log("Printing results");
                         IVFGraphTableViewer viewer = factory.CreateViewer();
                         if (null == viewer)
                         {
-                            Log(VFLogSeverityTypeE.Error, "Could not create empty graph/table viewer");
+                            Log(VFLogSeverityTypeE.Critical, "Could not create empty graph/table viewer");
                             return false;
                         }
 
@@ -145,7 +146,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                             {
                                 if (!table.CreateView(viewer, out view))
                                 {
-                                    Log(VFLogSeverityTypeE.Error,
+                                    Log(VFLogSeverityTypeE.Critical,
                                         "Could not create graph/table view for table data \"{0}\"",
                                         table.Name);
                                     return false;
@@ -175,7 +176,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                             viewer = factory.CreateViewer();
                             if (null == viewer)
                             {
-                                Log(VFLogSeverityTypeE.Error, "Could not create empty graph/table viewer");
+                                Log(VFLogSeverityTypeE.Critical, "Could not create empty graph/table viewer");
                                 return false;
                             }
 
@@ -184,7 +185,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                                 if (table.ParameterHashTable["Result Details"] != null)
                                     if (!table.CreateView(viewer, out view))
                                     {
-                                        Log(VFLogSeverityTypeE.Error,
+                                        Log(VFLogSeverityTypeE.Critical,
                                             "Could not create graph/table view for table data \"{0}\"",
                                             table.Name);
                                         return false;
@@ -227,7 +228,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                     // database hands back.
                     if (!station.DataBase.StoreProcedureResult(ref res))
                     {
-                        Log(VFLogSeverityTypeE.Error, "Could not store procedure result in database");
+                        Log(VFLogSeverityTypeE.Critical, "Could not store procedure result in database");
                         return false;
                     }
                     else
@@ -245,7 +246,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                             if (dvdResultFamily != null)
                                 dvdResultFamily.TableDataList.Clear();
                         }
-                        Log(VFLogSeverityTypeE.Highlight, "Procedure result successfully stored in database");
+                        Log(VFLogSeverityTypeE.Info, "Procedure result successfully stored in database");
                     }
                 }
                 else
@@ -277,7 +278,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                 // logged; m_TableName then holds the cut name. A null value throws here.
                 if (value.Length > 30)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Table name '" + value + "' has been truncated for Excel compatibility!");
+                    Log(VFLogSeverityTypeE.Critical, "Table name '" + value + "' has been truncated for Excel compatibility!");
                     value = value.Substring(0, 30);
                 }
                 this.m_TableName = value;

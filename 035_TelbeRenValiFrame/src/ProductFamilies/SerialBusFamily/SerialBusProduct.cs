@@ -93,7 +93,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
           //Registers the product instance in the database
           if (!RegisterProduct())
           {
-            this.Log(VFLogSeverityTypeE.Fatal, "Failed to register product");
+            this.Log(VFLogSeverityTypeE.Critical, "Failed to register product");
             return false;
           }
         }
@@ -235,7 +235,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
     {
       if (!base.OnCleanUp(stepInfo))
       {
-        Log(VFLogSeverityTypeE.Error, "OnCleanup of base product failed");
+        Log(VFLogSeverityTypeE.Critical, "OnCleanup of base product failed");
         return false;
       }
       DateTime curr = System.DateTime.Now;      
@@ -263,23 +263,23 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
 
       foreach (VFProcedure proc in procedureSet.Procedures)
       {
-        Log(VFLogSeverityTypeE.Debug, "Found " + proc.Name);
+        Log(VFLogSeverityTypeE.Internal, "Found " + proc.Name);
         // Procedures that never ran are skipped and write only a log line.
-        if (proc.State != SequenceTargetStateE.Unknown)
+        if (proc.State != SequenceTargetStateE.NotRun)
         {
 
           if (proc.Result != null)
           {
             if (proc.ReloadResults() == false)
             {
-              Log(VFLogSeverityTypeE.Debug, "Could not load results from " + proc.Name);
+              Log(VFLogSeverityTypeE.Internal, "Could not load results from " + proc.Name);
               // A failed reload stops the whole scan with break, not continue. Procedures after it
               // are left out of the workbook.
               break;
             }
             if (proc.Result.ResultData.Count > 0)
             {
-              Log(VFLogSeverityTypeE.Debug, "Added historic result from " + proc.Name);
+              Log(VFLogSeverityTypeE.Internal, "Added historic result from " + proc.Name);
               resultList.Add(proc.Result);
             }
           }
@@ -287,7 +287,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
           {
             if (proc.ReloadResults() == false)
             {
-              Log(VFLogSeverityTypeE.Debug, "Could not load results from " + proc.Name);
+              Log(VFLogSeverityTypeE.Internal, "Could not load results from " + proc.Name);
               break;
             }
 
@@ -295,18 +295,18 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             VFProcedureResult res = (VFProcedureResult)(proc.ResultHistory[proc.ResultHistory.Count - 1]);
             if (res.ResultData.Count > 0)
             {
-              Log(VFLogSeverityTypeE.Debug, "Added historic result from " + proc.Name);
+              Log(VFLogSeverityTypeE.Internal, "Added historic result from " + proc.Name);
               resultList.Add(res);
             }
           }
           else
           {
-            Log(VFLogSeverityTypeE.Debug, "No Results found for " + proc.Name);
+            Log(VFLogSeverityTypeE.Internal, "No Results found for " + proc.Name);
           }
         }
         else
         {
-          Log(VFLogSeverityTypeE.Debug, "Not Run");
+          Log(VFLogSeverityTypeE.Internal, "Not Run");
         }
       }
 
@@ -320,7 +320,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
 
       string s;
       string s2;
-      Log(VFLogSeverityTypeE.Debug, "Found " + resultList.Count + " Results");
+      Log(VFLogSeverityTypeE.Internal, "Found " + resultList.Count + " Results");
       if (resultList.Count > 0)
       {
         //Generate one workbook file
@@ -505,7 +505,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
           VFProductInfo vfProductInfo = ProductInfo;
           if (!serialBusStation.DataBase.RegisterProduct(ref vfProductInfo))
           {
-            Log(VFLogSeverityTypeE.Error, "Could not check product instance in database");
+            Log(VFLogSeverityTypeE.Critical, "Could not check product instance in database");
             return false;
           }
 
@@ -514,7 +514,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
           ProductInfo.ProductID = vfProductInfo.ProductID;
           ProductInfo.ProductionID = vfProductInfo.ProductionID;
           ProductInfo.ProductDescription = vfProductInfo.ProductDescription;
-          Log(VFLogSeverityTypeE.Debug, "Product instance successfully registered in database");
+          Log(VFLogSeverityTypeE.Internal, "Product instance successfully registered in database");
         }
         else
         {

@@ -100,14 +100,14 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                     IVFGraphTableViewerFactory viewerFactory = station.CreateViewerFactory();
                     if (viewerFactory == null)
                     {
-                        Log(VFLogSeverityTypeE.Error, "Could not create graph/table viewer factory");
+                        Log(VFLogSeverityTypeE.Critical, "Could not create graph/table viewer factory");
                         return false;
                     }
                     Log("Showing results");
                     IVFGraphTableViewer viewer = viewerFactory.CreateViewer();
                     if (viewer == null)
                     {
-                        Log(VFLogSeverityTypeE.Error, "Could not create empty graph/table viewer");
+                        Log(VFLogSeverityTypeE.Critical, "Could not create empty graph/table viewer");
                         return false;
                     }
 
@@ -138,7 +138,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                             // added stay in a viewer that is never shown.
                             if (!tableData.CreateView(viewer, out view))
                             {
-                                Log(VFLogSeverityTypeE.Error, "Could not create graph/table view for table data \"{0}\"", tableData.Name);
+                                Log(VFLogSeverityTypeE.Critical, "Could not create graph/table view for table data \"{0}\"", tableData.Name);
                                 return false;
                             }
                             found_resulttables = true;
@@ -160,14 +160,14 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                         viewerFactory = station.CreateViewerFactory();
                         if (viewerFactory == null)
                         {
-                            Log(VFLogSeverityTypeE.Error, "Could not create graph/table viewer factory");
+                            Log(VFLogSeverityTypeE.Critical, "Could not create graph/table viewer factory");
                             return false;
                         }
                         Log("Showing result details");
                         viewer = viewerFactory.CreateViewer();
                         if (viewer == null)
                         {
-                            Log(VFLogSeverityTypeE.Error, "Could not create empty graph/table viewer");
+                            Log(VFLogSeverityTypeE.Critical, "Could not create empty graph/table viewer");
                             return false;
                         }
                         foreach (VFTableData tableData in TableDataList)
@@ -177,7 +177,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                                 IVFGraphTableView view;
                                 if (!tableData.CreateView(viewer, out view))
                                 {
-                                    Log(VFLogSeverityTypeE.Error, "Could not create graph/table view for table data \"{0}\"", tableData.Name);
+                                    Log(VFLogSeverityTypeE.Critical, "Could not create graph/table view for table data \"{0}\"", tableData.Name);
                                     return false;
                                 }
                             }
@@ -208,14 +208,14 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                     IVFGraphTableViewerFactory viewerFactory = station.CreateViewerFactory();
                     if (viewerFactory == null)
                     {
-                        Log(VFLogSeverityTypeE.Error, "Could not create graph/table viewer factory");
+                        Log(VFLogSeverityTypeE.Critical, "Could not create graph/table viewer factory");
                         return false;
                     }
                     Log("Printing results");
                     IVFGraphTableViewer viewer = viewerFactory.CreateViewer();
                     if (viewer == null)
                     {
-                        Log(VFLogSeverityTypeE.Error, "Could not create empty graph/table viewer");
+                        Log(VFLogSeverityTypeE.Critical, "Could not create empty graph/table viewer");
                         return false;
                     }
 
@@ -228,7 +228,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                             IVFGraphTableView view;
                             if (!tableData.CreateView(viewer, out view))
                             {
-                                Log(VFLogSeverityTypeE.Error, "Could not create graph/table view for table data \"{0}\"", tableData.Name);
+                                Log(VFLogSeverityTypeE.Critical, "Could not create graph/table view for table data \"{0}\"", tableData.Name);
                                 return false;
                             }
                             found_resulttables = true;
@@ -251,7 +251,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                         viewer = viewerFactory.CreateViewer();
                         if (viewer == null)
                         {
-                            Log(VFLogSeverityTypeE.Error, "Could not create empty graph/table viewer");
+                            Log(VFLogSeverityTypeE.Critical, "Could not create empty graph/table viewer");
                             return false;
                         }
                         foreach (VFTableData tableData in TableDataList)
@@ -261,7 +261,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                                 IVFGraphTableView view;
                                 if (!tableData.CreateView(viewer, out view))
                                 {
-                                    Log(VFLogSeverityTypeE.Error, "Could not create graph/table view for table data \"{0}\"", tableData.Name);
+                                    Log(VFLogSeverityTypeE.Critical, "Could not create graph/table view for table data \"{0}\"", tableData.Name);
                                     return false;
                                 }
                             }
@@ -300,7 +300,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             
             if (!this.ImportResults())
             {
-                Log(VFLogSeverityTypeE.Error, "Import Results fails");
+                Log(VFLogSeverityTypeE.Critical, "Import Results fails");
                 return false;
             }
             if (TableDataList.Count > 0)
@@ -311,7 +311,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                     IVFGraphTableViewerFactory viewerFactory = station.CreateViewerFactory();
                     if (viewerFactory == null)
                     {
-                        Log(VFLogSeverityTypeE.Error, "Could not create graph/table viewer factory");
+                        Log(VFLogSeverityTypeE.Critical, "Could not create graph/table viewer factory");
                         return false;
                     }
 
@@ -346,7 +346,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                     }
                     catch (Exception e)
                     { 
-                        Log(VFLogSeverityTypeE.Error, e.Message);
+                        Log(VFLogSeverityTypeE.Critical, e.Message);
                         return false;
                     }
                 }

@@ -113,7 +113,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             }
             catch (XmlException e)
             {
-                Log(VFLogSeverityTypeE.Error, e.Message);
+                Log(VFLogSeverityTypeE.Critical, e.Message);
             }
 
             return list;
@@ -163,7 +163,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             }
             catch (XmlException e)
             {
-                Log(VFLogSeverityTypeE.Error, e.Message);
+                Log(VFLogSeverityTypeE.Critical, e.Message);
             }
 
             return list;
@@ -360,7 +360,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             }
             catch (XmlException e)
             {
-                Log(VFLogSeverityTypeE.Error, "XML Error: " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "XML Error: " + e.Message);
                 return "XML Error: " + e.Message;
             }
         }
@@ -383,7 +383,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             }
             catch (XmlException e)
             {
-                Log(VFLogSeverityTypeE.Error, "XML Error: " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "XML Error: " + e.Message);
                 return "XML Error: " + e.Message;
             }
         }
@@ -406,7 +406,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             }
             catch (XmlException e)
             {
-                Log(VFLogSeverityTypeE.Error, "XML Error: " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "XML Error: " + e.Message);
             }
             return table;
         }
@@ -445,7 +445,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                     // "0.4V", and the preceding ">=" makes it the minimum.
                     if (ContainsNumber(element) && element != "VALUE" && !element.Contains("<"))
                     {
-                        VFValue val = new VFValue(0.0);
+                        VFValue val = new VFValue(0.0, UnitType.NoUnit);
 
                         // The following token is treated as the unit when it carries no relation
                         // sign. noOfElementsInValue records that it was consumed.
@@ -486,7 +486,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             }
             catch (XmlException e)
             {
-                Log(VFLogSeverityTypeE.Error, "XML Error: " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "XML Error: " + e.Message);
             }
             return VFNumber.NotApplicable;
         }
@@ -521,7 +521,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                     // it.
                     if (ContainsNumber(element) && element != "VALUE" && !element.Contains(">"))
                     {
-                        VFValue val = new VFValue(0.0);
+                        VFValue val = new VFValue(0.0, UnitType.NoUnit);
 
                         if (elements.Length > i + 1 && !elements[i + 1].Contains("<") && !elements[i + 1].Contains(">"))
                         {
@@ -556,7 +556,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             }
             catch (XmlException e)
             {
-                Log(VFLogSeverityTypeE.Error, "XML Error: " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "XML Error: " + e.Message);
             }
             return VFNumber.NotApplicable;
         }
@@ -660,7 +660,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             }
             catch (XmlException e)
             {
-                Log(VFLogSeverityTypeE.Error, "XML Error: " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "XML Error: " + e.Message);
             }
 
             return table;
@@ -710,7 +710,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                 if (s.Contains(">"))
                 {
                     s = s = s.Replace(">", "");
-                    VFValue val = new VFValue(0.0);
+                    VFValue val = new VFValue(0.0, UnitType.NoUnit);
                     val.FromString(s);
                     return val.Value;
                 }
@@ -722,7 +722,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             }
             catch (XmlException e)
             {
-                Log(VFLogSeverityTypeE.Error, "XML Error: " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "XML Error: " + e.Message);
                 return double.NaN;
             }
         }
@@ -746,7 +746,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                 if (s.Contains("<"))
                 {
                     s = s = s.Replace("<", "");
-                    VFValue val = new VFValue(0.0);
+                    VFValue val = new VFValue(0.0, UnitType.NoUnit);
                     val.FromString(s);
                     return val.Value;
                 }
@@ -758,7 +758,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             }
             catch (XmlException e)
             {
-                Log(VFLogSeverityTypeE.Error, "XML Error: " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "XML Error: " + e.Message);
                 return double.NaN;
             }
         }

@@ -1,0 +1,166 @@
+using System;
+using System.Collections;
+using System.Windows.Forms;
+using TelbeRen.ValiFrame.Log2;
+using TelbeRen.ValiFrame.Sequence;
+
+namespace TelbeRen.ValiFrame.UserInterface
+{
+	/// <summary>
+	/// Main window: sequence tree, properties of the selected node, station configuration panel,
+	/// log list and the commands of the ValiFrame class. The compact variant hides the panes
+	/// beside the tree.
+	/// </summary>
+	public class MainWindow : Form
+	{
+		#region Fields
+		private ValiFrame m_ValiFrame;
+		private TreeView m_TreeView = new TreeView();
+		private VFPropertyGrid m_PropertyGrid = new VFPropertyGrid();
+		private ToolStripStatusLabel m_StatusLabel = new ToolStripStatusLabel();
+		#endregion
+
+		#region Construction
+		public MainWindow(ValiFrame valiFrame, bool compact)
+		{
+			m_ValiFrame = valiFrame;
+			Text = "ValiFrame - " + valiFrame.Station.Name;
+			Width = 1000;
+			Height = 700;
+
+			SplitContainer logSplit = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal, SplitterDistance = 450, Panel2Collapsed = compact };
+			SplitContainer treeSplit = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 450, Panel2Collapsed = compact };
+			TabControl tabs = new TabControl { Dock = DockStyle.Fill };
+			m_TreeView.Dock = m_PropertyGrid.Dock = DockStyle.Fill;
+			m_TreeView.AfterSelect += OnTreeViewAfterSelect;
+			tabs.TabPages.Add("Properties");
+			tabs.TabPages[0].Controls.Add(m_PropertyGrid);
+			if (valiFrame.Station.ConfigurationPanel != null)
+			{
+				tabs.TabPages.Add("Station Configuration");
+				valiFrame.Station.ConfigurationPanel.Dock = DockStyle.Fill;
+				tabs.TabPages[1].Controls.Add(valiFrame.Station.ConfigurationPanel);
+			}
+			treeSplit.Panel1.Controls.Add(m_TreeView);
+			treeSplit.Panel2.Controls.Add(tabs);
+			logSplit.Panel1.Controls.Add(treeSplit);
+			logSplit.Panel2.Controls.Add(new VFLogListView { Dock = DockStyle.Fill });
+			Controls.Add(logSplit);
+
+			StatusStrip statusStrip = new StatusStrip();
+			statusStrip.Items.Add(m_StatusLabel);
+			Controls.Add(statusStrip);
+			Controls.Add(CreateMenu());
+
+			// The products exist since CreateFamily; ConfigureProduct needs the tree.
+			valiFrame.SetSequencTreeView(new VFSequenceTreeView(m_TreeView), valiFrame.Station);
+			valiFrame.StatusChanged += OnStatusChanged;
+			VFDialogManager.GetInstance();
+		}
+
+		private MenuStrip CreateMenu()
+		{
+			MenuStrip menu = new MenuStrip();
+			ToolStripMenuItem file = new ToolStripMenuItem("File");
+			file.DropDownItems.Add("Load Configuration or Project...", null, (s, e) => LoadFile());
+			file.DropDownItems.Add("Save Configuration...", null, (s, e) => SaveFile("ValiFrame configuration (*.vfc)|*.vfc", f => m_ValiFrame.SaveConfiguration(f, FirstProduct)));
+			file.DropDownItems.Add("Save Project...", null, (s, e) => SaveFile("ValiFrame project (*.vfp)|*.vfp", m_ValiFrame.SaveProjectFile));
+			file.DropDownItems.Add("Exit", null, (s, e) => Close());
+
+			ToolStripMenuItem sequence = new ToolStripMenuItem("Sequence");
+			sequence.DropDownItems.Add("Configure...", null, (s, e) => m_ValiFrame.ConfigureProduct(true));
+			sequence.DropDownItems.Add("New Product", null, (s, e) => { m_ValiFrame.NewProduct(); m_ValiFrame.SequenceTreeView.Init(m_ValiFrame.Station); });
+			sequence.DropDownItems.Add("Start", null, (s, e) => m_ValiFrame.Start());
+			sequence.DropDownItems.Add("Abort", null, (s, e) => m_ValiFrame.Abort());
+			ToolStripMenuItem pause = new ToolStripMenuItem("Pause") { CheckOnClick = true };
+			pause.CheckedChanged += (s, e) => { if (pause.Checked) m_ValiFrame.PauseOn(); else m_ValiFrame.PauseOff(); };
+			ToolStripMenuItem virtualRun = new ToolStripMenuItem("Virtual Run") { CheckOnClick = true };
+			virtualRun.CheckedChanged += (s, e) => { if (virtualRun.Checked) m_ValiFrame.StartVirtualRun(); else m_ValiFrame.EndVirtualRun(); };
+			sequence.DropDownItems.Add(pause);
+			sequence.DropDownItems.Add(virtualRun);
+			sequence.DropDownItems.Add("Result Summary...", null, (s, e) => ShowResultSummary());
+
+			ToolStripMenuItem station = new ToolStripMenuItem("Station");
+			station.DropDownItems.Add("Connection...", null, (s, e) => m_ValiFrame.Station.Show());
+
+			ToolStripMenuItem help = new ToolStripMenuItem("Help");
+			help.DropDownItems.Add("Log File...", null, (s, e) => { VFLogFileViewer viewer = new VFLogFileViewer(); viewer.LoadLogFile(VFLog2.Instance.Filename, -1); viewer.Show(); });
+			help.DropDownItems.Add("Licence...", null, (s, e) => new VFLicensingDialog().ShowDialog(this));
+
+			menu.Items.AddRange(new ToolStripItem[] { file, sequence, station, help });
+			return menu;
+		}
+		#endregion
+
+		#region Handlers
+		protected override void OnShown(EventArgs e)
+		{
+			base.OnShown(e);
+			m_ValiFrame.EndVirtualRun();
+			m_ValiFrame.ConfigureProduct(true);
+		}
+
+		private void OnTreeViewAfterSelect(object sender, TreeViewEventArgs e)
+		{
+			VFSequenceTargetTreeNode node = e.Node as VFSequenceTargetTreeNode;
+			if (node != null && node.SequenceTarget != null)
+			{
+				m_PropertyGrid.SetProperties(node.SequenceTarget);
+			}
+		}
+
+		// Raised on the sequencer thread "Sequence".
+		private void OnStatusChanged(object sender, string description)
+		{
+			if (IsHandleCreated)
+			{
+				BeginInvoke(new MethodInvoker(() => m_StatusLabel.Text = description));
+			}
+		}
+
+		private VFProduct FirstProduct
+		{
+			get { return (VFProduct)m_ValiFrame.Family.Products[0]; }
+		}
+
+		private void LoadFile()
+		{
+			OpenFileDialog dialog = new OpenFileDialog { Filter = "ValiFrame configuration or project (*.vfc;*.vfp)|*.vfc;*.vfp|All files|*.*" };
+			if (dialog.ShowDialog(this) == DialogResult.OK)
+			{
+				m_ValiFrame.LoadConfigurationOrProjectFile(dialog.FileName, FirstProduct);
+			}
+		}
+
+		private void SaveFile(string filter, Action<string> save)
+		{
+			SaveFileDialog dialog = new SaveFileDialog { Filter = filter };
+			if (dialog.ShowDialog(this) == DialogResult.OK)
+			{
+				save(dialog.FileName);
+			}
+		}
+
+		/// <summary>
+		/// A product passed when every procedure with a result passed.
+		/// </summary>
+		private void ShowResultSummary()
+		{
+			Hashtable names = new Hashtable();
+			Hashtable results = new Hashtable();
+			for (int i = 0; i < m_ValiFrame.Family.Products.Count; i++)
+			{
+				VFProduct product = (VFProduct)m_ValiFrame.Family.Products[i];
+				bool passed = true;
+				foreach (VFProcedure procedure in product.Procedures)
+				{
+					passed &= procedure.Result == null || procedure.Result.Value == ProcedureResultType.Passed;
+				}
+				names[i] = product.Name;
+				results[i] = passed;
+			}
+			new VFSequenceResultDialog(names, results).ShowDialog(this);
+		}
+		#endregion
+	}
+}

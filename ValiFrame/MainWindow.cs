@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
+using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
 
@@ -15,7 +16,7 @@ namespace TelbeRen.ValiFrame.UserInterface
 	{
 		#region Fields
 		private ValiFrame m_ValiFrame;
-		private TreeView m_TreeView = new TreeView();
+		private VFTreeView m_TreeView = new VFTreeView();
 		private VFPropertyGrid m_PropertyGrid = new VFPropertyGrid();
 		private ToolStripStatusLabel m_StatusLabel = new ToolStripStatusLabel();
 		#endregion
@@ -33,6 +34,7 @@ namespace TelbeRen.ValiFrame.UserInterface
 			TabControl tabs = new TabControl { Dock = DockStyle.Fill };
 			m_TreeView.Dock = m_PropertyGrid.Dock = DockStyle.Fill;
 			m_TreeView.AfterSelect += OnTreeViewAfterSelect;
+			m_TreeView.MouseClick += (s, e) => ShowCheckStates(m_TreeView.Nodes);
 			tabs.TabPages.Add("Properties");
 			tabs.TabPages[0].Controls.Add(m_PropertyGrid);
 			if (valiFrame.Station.ConfigurationPanel != null)
@@ -44,7 +46,11 @@ namespace TelbeRen.ValiFrame.UserInterface
 			treeSplit.Panel1.Controls.Add(m_TreeView);
 			treeSplit.Panel2.Controls.Add(tabs);
 			logSplit.Panel1.Controls.Add(treeSplit);
-			logSplit.Panel2.Controls.Add(new VFLogListView { Dock = DockStyle.Fill });
+			if (!compact)
+			{
+				// Not in the hidden pane: Mono's ListView throws when it scrolls with no height.
+				logSplit.Panel2.Controls.Add(new VFLogListView { Dock = DockStyle.Fill });
+			}
 			Controls.Add(logSplit);
 
 			StatusStrip statusStrip = new StatusStrip();
@@ -68,8 +74,8 @@ namespace TelbeRen.ValiFrame.UserInterface
 			file.DropDownItems.Add("Exit", null, (s, e) => Close());
 
 			ToolStripMenuItem sequence = new ToolStripMenuItem("Sequence");
-			sequence.DropDownItems.Add("Configure...", null, (s, e) => m_ValiFrame.ConfigureProduct(true));
-			sequence.DropDownItems.Add("New Product", null, (s, e) => { m_ValiFrame.NewProduct(); m_ValiFrame.SequenceTreeView.Init(m_ValiFrame.Station); });
+			sequence.DropDownItems.Add("Configure...", null, (s, e) => { m_ValiFrame.ConfigureProduct(true); ShowCheckStates(m_TreeView.Nodes); });
+			sequence.DropDownItems.Add("New Product", null, (s, e) => { m_ValiFrame.NewProduct(); m_ValiFrame.SequenceTreeView.Init(m_ValiFrame.Station); ShowCheckStates(m_TreeView.Nodes); });
 			sequence.DropDownItems.Add("Start", null, (s, e) => m_ValiFrame.Start());
 			sequence.DropDownItems.Add("Abort", null, (s, e) => m_ValiFrame.Abort());
 			ToolStripMenuItem pause = new ToolStripMenuItem("Pause") { CheckOnClick = true };
@@ -98,6 +104,21 @@ namespace TelbeRen.ValiFrame.UserInterface
 			base.OnShown(e);
 			m_ValiFrame.EndVirtualRun();
 			m_ValiFrame.ConfigureProduct(true);
+			ShowCheckStates(m_TreeView.Nodes);
+		}
+
+		/// <summary>
+		/// Windows draws a node's Checked with the state images 0 and 1 of VFTreeView, Mono only
+		/// the StateImageIndex: it follows Checked here (2 stays for a partly checked node).
+		/// </summary>
+		private void ShowCheckStates(TreeNodeCollection nodes)
+		{
+			foreach (TreeNode node in nodes)
+			{
+				VFTreeNode vfNode = node as VFTreeNode;
+				node.StateImageIndex = (vfNode != null && vfNode.CheckBoxState == TreeNodeCheckBoxStateType.PartiallyChecked) ? 2 : (node.Checked ? 1 : 0);
+				ShowCheckStates(node.Nodes);
+			}
 		}
 
 		private void OnTreeViewAfterSelect(object sender, TreeViewEventArgs e)
@@ -129,6 +150,7 @@ namespace TelbeRen.ValiFrame.UserInterface
 			if (dialog.ShowDialog(this) == DialogResult.OK)
 			{
 				m_ValiFrame.LoadConfigurationOrProjectFile(dialog.FileName, FirstProduct);
+				ShowCheckStates(m_TreeView.Nodes);
 			}
 		}
 

@@ -4,12 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.ComponentModel;
-using Microsoft.Practices.Prism.Mvvm;
 using TelbeRen.ConformanceTestsPlugInFramework.ConfigureModel;
 using TelbeRen.ConformanceTestsPlugInFramework.TestModel;
-using Agilent.SeriesM80XX.Api.Extensions;
-using ValiFrame.Common;
-using TelbeRen.ConformanceTestsPlugInFramework.DataModel;
 using System.Xml;
 using TelbeRen.CPhyConformanceTests.Properties;
 

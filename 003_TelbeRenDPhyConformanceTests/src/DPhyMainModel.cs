@@ -13,13 +13,13 @@ namespace TelbeRen.DPhyConformanceTests
     public class DPhyMainModel : MainModel
     {
         const string m_ProductName = "PlugInDPhy";
-        const UnitType UnitNone = (UnitType)0;
-        const UnitType UnitCycles = (UnitType)1;
-        const UnitType UnitTime = (UnitType)5;
-        const UnitType UnitVoltage = (UnitType)8;
-        const UnitType UnitUI = (UnitType)15;
-        const UnitType UnitBitErrorRatio = (UnitType)17;
-        const UnitType UnitRejectionTime = (UnitType)20;
+        static readonly UnitType UnitNone = 0;
+        static readonly UnitType UnitCycles = 1;
+        static readonly UnitType UnitTime = 5;
+        static readonly UnitType UnitVoltage = 8;
+        static readonly UnitType UnitUI = 15;
+        static readonly UnitType UnitBitErrorRatio = 17;
+        static readonly UnitType UnitRejectionTime = 20;
         string m_SettingFileName;
         private List<VFSpecification> m_Specs = new List<VFSpecification>();
         private List<VFUserDefinedSpecification> m_UserSpecs = new List<VFUserDefinedSpecification>();

@@ -102,6 +102,13 @@ namespace TelbeRen.DPhyConformanceTests {
 		[UINameAttribute("M8195A")]
 		M8195 = 1,
 
+		/// <summary>
+		/// UXG AWG Model
+		/// </summary>
+		[UserDescriptionAttribute("UXG AWG Model")]
+		[UINameAttribute("UXG")]
+		UXG = 2,
+
 	};
 	#endregion
 

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
-using Agilent.SeriesM80XX.Api.Presentation.Model;
 using Agilent.SeriesM80XX.Api.InstrumentState;
 using Agilent.SeriesM80XX.Api.ApplicationPlugins;
-using Agilent.SeriesM80XX.Api.OwnedInstruments;
 using Agilent.SeriesM80XX.Api.Enums;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -229,14 +227,14 @@ namespace TelbeRen.DPhyEditor.DPhy
         {
             // M8190 is the result for any model other than the two handled, so an unmapped model
             // quietly becomes M8190.
-            MipiParBERTConfigE ParBERT = MipiParBERTConfigE.ParBERT_M8190;
+            MipiParBERTConfigE ParBERT = MipiParBERTConfigE.M8190A;
             switch (awgModel)
             {
                 case AwgModelType.M8190:
-                    ParBERT = MipiParBERTConfigE.ParBERT_M8190;
+                    ParBERT = MipiParBERTConfigE.M8190A;
                     break;
                 case AwgModelType.M8195:
-                    ParBERT = MipiParBERTConfigE.ParBERT_M8195;
+                    ParBERT = MipiParBERTConfigE.M8195A;
                     break;
             }
             return ParBERT;
@@ -251,10 +249,10 @@ namespace TelbeRen.DPhyEditor.DPhy
             AwgModelType ParBERT = AwgModelType.M8190;
             switch (awgModel)
             {
-                case MipiParBERTConfigE.ParBERT_M8190:
+                case MipiParBERTConfigE.M8190A:
                     ParBERT = AwgModelType.M8190;
                     break;
-                case MipiParBERTConfigE.ParBERT_M8195:
+                case MipiParBERTConfigE.M8195A:
                     ParBERT = AwgModelType.M8195;
                     break;
             }

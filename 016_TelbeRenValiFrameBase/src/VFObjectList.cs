@@ -791,15 +791,15 @@ namespace TelbeRen.ValiFrame.Base
 			}
 			else if(typeName == typeof(VFValue).ToString())
 			{
-				item = new VFValue(name, 0, default(UnitType));
+				item = new VFValue(name, 0, UnitType.NoUnit);
 			}			
 			else if(typeName == typeof(VFValueArray1D).ToString())
 			{
-				item = new VFValueArray1D(name, default(UnitType));
+				item = new VFValueArray1D(name, UnitType.NoUnit);
 			}	
 			else if(typeName == typeof(VFUncertainValue).ToString())
 			{
-				item = new VFUncertainValue(name, 0, 0, default(UnitType));
+				item = new VFUncertainValue(name, 0, 0, UnitType.NoUnit);
 			}
 			else if(typeName == typeof(VFString).ToString())
 			{

@@ -39,9 +39,9 @@ namespace TelbeRen.ValiFrame.Base
             VFTreeNode vfNode = e.Node as VFTreeNode;
             if (vfNode != null)
             {
-                // BiState nodes are forced back to checked when cleared, and NeverChecked nodes
+                // AlwaysChecked nodes are forced back to checked when cleared, and NeverChecked nodes
                 // are forced back to unchecked when set.
-                if (vfNode.CheckBoxType == TreeNodeCheckBoxType.BiState)
+                if (vfNode.CheckBoxType == TreeNodeCheckBoxType.AlwaysChecked)
                 {
                     if (!e.Node.Checked)
                     {

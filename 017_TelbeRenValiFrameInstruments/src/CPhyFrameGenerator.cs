@@ -79,6 +79,10 @@ namespace TelbeRen.ValiFrame.Instruments
 
         protected bool m_Started;
 
+        /// <summary> HS delay and skew of the lines, as last set by AdjustAlignment </summary>
+        protected double m_HsDelay;
+        protected double m_AlignmentSkew;
+
         protected CPhyConfigE m_Configuration;
 
         public CPhyFrameGenerator()
@@ -188,13 +192,13 @@ namespace TelbeRen.ValiFrame.Instruments
             // second is dropped.
             if (awg1 is VFAgM8190A)
             {
-                m_Configuration = CPhyConfigE.C_PHY_DUAL_AWG;
+                m_Configuration = CPhyConfigE.M8190A;
                 m_Awg1 = awg1;
                 m_Awg2 = awg2;
             }
             else
             {
-                m_Configuration = CPhyConfigE.C_PHY_SINGLE_AWG;
+                m_Configuration = CPhyConfigE.M8195A;
                 m_Awg1 = awg1;
                 m_Awg2 = null;
             }
@@ -220,13 +224,13 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (awg1 is VFAgM8190A)
             {
-                m_Configuration = CPhyConfigE.C_PHY_DUAL_AWG;
+                m_Configuration = CPhyConfigE.M8190A;
                 m_Awg1 = awg1;
                 m_Awg2 = awg2;
             }
             else
             {
-                m_Configuration = CPhyConfigE.C_PHY_SINGLE_AWG;
+                m_Configuration = CPhyConfigE.M8195A;
                 m_Awg1 = awg1;
                 m_Awg2 = null;
             }
@@ -340,22 +344,22 @@ namespace TelbeRen.ValiFrame.Instruments
                 int channelNumber = int.Parse(channel.Substring(4));
                 localML = GetCorrectedLevels(channelNumber, ml, useCalibration);
 
-                m_PlugIn.SetHsHighLevel(CPhyLineE.C_PHY_LINE_1, localML.V_AHigh);
-                m_PlugIn.SetHsMidLevel(CPhyLineE.C_PHY_LINE_1, localML.V_AMid);
-                m_PlugIn.SetHsLowLevel(CPhyLineE.C_PHY_LINE_1, localML.V_ALow);
-                m_PlugIn.SetHsHighLevel(CPhyLineE.C_PHY_LINE_2, localML.V_BHigh);
-                m_PlugIn.SetHsMidLevel(CPhyLineE.C_PHY_LINE_2, localML.V_BMid);
-                m_PlugIn.SetHsLowLevel(CPhyLineE.C_PHY_LINE_2, localML.V_BLow);
-                m_PlugIn.SetHsHighLevel(CPhyLineE.C_PHY_LINE_3, localML.V_CHigh);
-                m_PlugIn.SetHsMidLevel(CPhyLineE.C_PHY_LINE_3, localML.V_CMid);
-                m_PlugIn.SetHsLowLevel(CPhyLineE.C_PHY_LINE_3, localML.V_CLow);
+                m_PlugIn.SetHsHighLevel(CPhyLineE.A, localML.V_AHigh);
+                m_PlugIn.SetHsMidLevel(CPhyLineE.A, localML.V_AMid);
+                m_PlugIn.SetHsLowLevel(CPhyLineE.A, localML.V_ALow);
+                m_PlugIn.SetHsHighLevel(CPhyLineE.B, localML.V_BHigh);
+                m_PlugIn.SetHsMidLevel(CPhyLineE.B, localML.V_BMid);
+                m_PlugIn.SetHsLowLevel(CPhyLineE.B, localML.V_BLow);
+                m_PlugIn.SetHsHighLevel(CPhyLineE.C, localML.V_CHigh);
+                m_PlugIn.SetHsMidLevel(CPhyLineE.C, localML.V_CMid);
+                m_PlugIn.SetHsLowLevel(CPhyLineE.C, localML.V_CLow);
 
-                m_PlugIn.SetLpHighLevel(CPhyLineE.C_PHY_LINE_1, localML.V_LPHighA);
-                m_PlugIn.SetLpLowLevel(CPhyLineE.C_PHY_LINE_1, localML.V_LPLowA);
-                m_PlugIn.SetLpHighLevel(CPhyLineE.C_PHY_LINE_2, localML.V_LPHighB);
-                m_PlugIn.SetLpLowLevel(CPhyLineE.C_PHY_LINE_2, localML.V_LPLowB);
-                m_PlugIn.SetLpHighLevel(CPhyLineE.C_PHY_LINE_3, localML.V_LPHighC);
-                m_PlugIn.SetLpLowLevel(CPhyLineE.C_PHY_LINE_3, localML.V_LPLowC);
+                m_PlugIn.SetLpHighLevel(CPhyLineE.A, localML.V_LPHighA);
+                m_PlugIn.SetLpLowLevel(CPhyLineE.A, localML.V_LPLowA);
+                m_PlugIn.SetLpHighLevel(CPhyLineE.B, localML.V_LPHighB);
+                m_PlugIn.SetLpLowLevel(CPhyLineE.B, localML.V_LPLowB);
+                m_PlugIn.SetLpHighLevel(CPhyLineE.C, localML.V_LPHighC);
+                m_PlugIn.SetLpLowLevel(CPhyLineE.C, localML.V_LPLowC);
 
                 m_PlugIn.SetHsTerminationResistor(localML.HSTermResistor);
 
@@ -396,18 +400,16 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (useCalibration)
             {
-                // The length check uses >=, so a channel equal to the array length passes here and
-                // then throws IndexOutOfRange on the indexing below. The tables hold one entry
-                // after InitCalTables, so only channel 0 is safe.
-                if (m_HsALevel != null && m_HsALevel.Length >= channel &&
-                    m_HsBLevel != null && m_HsBLevel.Length >= channel &&
-                    m_HsCLevel != null && m_HsCLevel.Length >= channel &&
-                    m_LpAHighLevel != null && m_LpAHighLevel.Length >= channel &&
-                    m_LpALowLevel != null && m_LpALowLevel.Length >= channel &&
-                    m_LpBHighLevel != null && m_LpBHighLevel.Length >= channel &&
-                    m_LpBLowLevel != null && m_LpBLowLevel.Length >= channel &&
-                    m_LpCHighLevel != null && m_LpCHighLevel.Length >= channel &&
-                    m_LpCLowLevel != null && m_LpCLowLevel.Length >= channel)
+                // The tables hold one entry after InitCalTables, so only channel 0 is corrected.
+                if (m_HsALevel != null && m_HsALevel.Length > channel &&
+                    m_HsBLevel != null && m_HsBLevel.Length > channel &&
+                    m_HsCLevel != null && m_HsCLevel.Length > channel &&
+                    m_LpAHighLevel != null && m_LpAHighLevel.Length > channel &&
+                    m_LpALowLevel != null && m_LpALowLevel.Length > channel &&
+                    m_LpBHighLevel != null && m_LpBHighLevel.Length > channel &&
+                    m_LpBLowLevel != null && m_LpBLowLevel.Length > channel &&
+                    m_LpCHighLevel != null && m_LpCHighLevel.Length > channel &&
+                    m_LpCLowLevel != null && m_LpCLowLevel.Length > channel)
 
                 {
                     tableAHighLevelHS = m_HsALevel[channel];
@@ -602,13 +604,13 @@ namespace TelbeRen.ValiFrame.Instruments
                 // still looks up through the identity default.
                 if (m_TrtfCalibration[0].CountInitial == 2)
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.C_WARNING_LEVEL, "No TRTF calibration data available.");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, "No TRTF calibration data available.");
                 }
                 // If the lookup fails, tTrtf is left at whatever GetInitialX wrote to its out
                 // parameter, not necessarily valuePs.
                 if (!m_TrtfCalibration[0].GetInitialX(valuePs, out tTrtf))
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.C_ERROR_LEVEL, "Can't load valid trtf calibration data");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Can't load valid trtf calibration data");
                 }
             }
 
@@ -644,7 +646,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 if (!m_SJCalibration[0].GetInitialX(amplitudeUI / m_CPhyTimings.HsFrequency, out tJitterSeconds))
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.C_ERROR_LEVEL, "Can't load valid jitter calibration data");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Can't load valid jitter calibration data");
                 }
             }
 
@@ -682,7 +684,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     if (!m_DCDCalibration[0].GetInitialX(value2, out value2))
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.C_ERROR_LEVEL, "Can't load valid jitter calibration data");
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Can't load valid jitter calibration data");
                     }
                 }
             }
@@ -728,7 +730,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // No calibration exists for ISI scaling, so requesting it logs and throws.
             if (useCalibration)
             {
-                VFLog2.Instance.Log(VFLogSeverityTypeE.C_ERROR_LEVEL, "No calibration for the scaling available");
+                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "No calibration for the scaling available");
                 throw new NotImplementedException();
             }
             else
@@ -736,12 +738,12 @@ namespace TelbeRen.ValiFrame.Instruments
                 //only 0 to 10 range is allowed
                 if (value < 0.0)
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.C_WARNING_LEVEL, "ISI Scale Value clipped to 0");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, "ISI Scale Value clipped to 0");
                     value = 0;
                 }
                 else if (value > 10.0)
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.C_WARNING_LEVEL, "ISI Scale Value clipped to 10");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Warning, "ISI Scale Value clipped to 10");
                     value = 10.0;
                 }
             }
@@ -764,7 +766,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (!m_ISICalibration[0].GetInitialX(value / m_CPhyTimings.HsFrequency, out tValue))
                 {
-                    VFLog2.Instance.Log(VFLogSeverityTypeE.C_ERROR_LEVEL, "Can't load valid jitter calibration data");
+                    VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Can't load valid jitter calibration data");
                 }
             }
 
@@ -777,17 +779,17 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             Stop();
             System.Threading.Thread.Sleep(500); //wait 500ms
-            VFLog2.Instance.Log(VFLogSeverityTypeE.C_INFO_LEVEL, "Start deskew");
-            m_PlugIn.CalibrateAWG(CPhyDeskewModeE.C_PHY_DESKEW_QUICK);
-            VFLog2.Instance.Log(VFLogSeverityTypeE.C_INFO_LEVEL, "Deskew complete");
+            VFLog2.Instance.Log(VFLogSeverityTypeE.Info, "Start deskew");
+            m_PlugIn.CalibrateAWG(CPhyDeskewModeE.NORM);
+            VFLog2.Instance.Log(VFLogSeverityTypeE.Info, "Deskew complete");
         }
 
         public void SetISI(string spA, string spB, string spC)
         {
             m_PlugIn.StartTransaction();
-            m_PlugIn.SetISI(CPhyLineE.C_PHY_LINE_1, spA);
-            m_PlugIn.SetISI(CPhyLineE.C_PHY_LINE_2, spB);
-            m_PlugIn.SetISI(CPhyLineE.C_PHY_LINE_3, spC);
+            m_PlugIn.SetISI(CPhyLineE.A, spA);
+            m_PlugIn.SetISI(CPhyLineE.B, spB);
+            m_PlugIn.SetISI(CPhyLineE.C, spC);
             m_PlugIn.EndTransaction();
         }
 
@@ -811,7 +813,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             System.IO.File.Copy(sp6FileName, targetPath, true);
 
-            m_PlugIn.SetISI(CPhyLineE.C_PHY_LINE_UNKNOWN, sp6FileName);
+            m_PlugIn.SetISI(CPhyLineE.All, sp6FileName);
 
             return true;
         }
@@ -821,16 +823,16 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="skew"></param>
         public void SetSkewA(double skew)
         {
-            m_PlugIn.SetDelay(CPhyLineE.C_PHY_LINE_1, skew);
+            m_PlugIn.SetDelay(CPhyLineE.A, skew);
         }
 
         public void SetSkewB(double skew)
         {
-            m_PlugIn.SetDelay(CPhyLineE.C_PHY_LINE_2, skew);
+            m_PlugIn.SetDelay(CPhyLineE.B, skew);
         }
         public void SetSkewC(double skew)
         {
-            m_PlugIn.SetDelay(CPhyLineE.C_PHY_LINE_3, skew);
+            m_PlugIn.SetDelay(CPhyLineE.C, skew);
         }
 
         /// <summary>
@@ -902,24 +904,24 @@ namespace TelbeRen.ValiFrame.Instruments
             double logicCiVal = logic0Voltage;
             double areaVal = area;
 
-            // C_PHY_LINE_UNKNOWN stands for all three lines, and each is configured through its
+            // All stands for all three lines, and each is configured through its
             // own recursive call.
-            if (line == CPhyLineE.C_PHY_LINE_UNKNOWN)
+            if (line == CPhyLineE.All)
             {
-                SetSpikeMode(useCalibration, CPhyLineE.C_PHY_LINE_1, mode, area, logic1Voltage, logic0Voltage);
-                SetSpikeMode(useCalibration, CPhyLineE.C_PHY_LINE_2, mode, area, logic1Voltage, logic0Voltage);
-                SetSpikeMode(useCalibration, CPhyLineE.C_PHY_LINE_3, mode, area, logic1Voltage, logic0Voltage);
+                SetSpikeMode(useCalibration, CPhyLineE.A, mode, area, logic1Voltage, logic0Voltage);
+                SetSpikeMode(useCalibration, CPhyLineE.B, mode, area, logic1Voltage, logic0Voltage);
+                SetSpikeMode(useCalibration, CPhyLineE.C, mode, area, logic1Voltage, logic0Voltage);
             }
             else
             {
                 if (useCalibration)
                 {
                     VFCalTable2dim[] table;
-                    if (line == CPhyLineE.C_PHY_LINE_1)
+                    if (line == CPhyLineE.A)
                     {
                         table = m_eSpikeCalibrationA;
                     }
-                    else if (line == CPhyLineE.C_PHY_LINE_2)
+                    else if (line == CPhyLineE.B)
                     {
                         table = m_eSpikeCalibrationB;
                     }
@@ -943,21 +945,21 @@ namespace TelbeRen.ValiFrame.Instruments
                         logicCaVal = Convert.ToDouble(((VFParameter<string>)table[0].GetParameter("Logic1")).Value);
                         logicCiVal = Convert.ToDouble(((VFParameter<string>)table[0].GetParameter("Logic0")).Value);
 
-                        if (mode == CPhyESpikeModeE.C_PHY_ESPIKE_MODE_CONSTANT)
+                        if (mode == CPhyESpikeModeE.HLEV)
                         {
-                            // In constant mode the lookup key is the LP-high A level minus the
+                            // In high-level mode the lookup key is the LP-high A level minus the
                             // logic-1 voltage. This needs SetLevels to have been called, otherwise
                             // CPhyLevels is null.
                             if (!table[0].GetInitialX(CPhyLevels.V_LPHighA- logic1Voltage, area, out areaVal))
                             {
-                                VFLog2.Instance.Log(VFLogSeverityTypeE.C_ERROR_LEVEL, "Can't load valid eSpike calibration data");
+                                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Can't load valid eSpike calibration data");
                             }
                         }
                         else
                         {
                             if (!table[0].GetInitialX(logic0Voltage, area, out areaVal))
                             {
-                                VFLog2.Instance.Log(VFLogSeverityTypeE.C_ERROR_LEVEL, "Can't load valid eSpike calibration data");
+                                VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Can't load valid eSpike calibration data");
                             }
                         }
                     }
@@ -1024,7 +1026,7 @@ namespace TelbeRen.ValiFrame.Instruments
             path = Environment.ExpandEnvironmentVariables(cmpPath);
             File.WriteAllText(path, loopPattern);
 
-            m_PlugIn.SetPatternLoop(CPhyPatternLoopE.C_PHY_PATTERN_LOOP_INLINE);
+            m_PlugIn.SetPatternLoop(CPhyPatternLoopE.PATT);
             m_PlugIn.SetPatternLoopFile(fileName);
         }
 
@@ -1192,10 +1194,10 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (increasingXMonotony)
             {
-                calTable.MonotonyX = MonotonyType.C_MONOTONY_INCREASING;
+                calTable.MonotonyX = MonotonyType.Increasing;
                 if (increasingYMonotony)
                 {
-                    calTable.MonotonyY = MonotonyType.C_MONOTONY_INCREASING;
+                    calTable.MonotonyY = MonotonyType.Increasing;
 
                     // The default 2D table maps the unit square to itself, which gives an identity
                     // lookup.
@@ -1204,7 +1206,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 else
                 {
-                    calTable.MonotonyY = MonotonyType.C_MONOTONY_DECREASING;
+                    calTable.MonotonyY = MonotonyType.Decreasing;
 
                     calTable.AppendFirstRow(0.0, new ArrayList { 1.0, 0.0 }, new ArrayList { 1.0, 0.0 });
                     calTable.AppendFurtherRow(1.0, new ArrayList { 1.0, 0.0 });
@@ -1213,12 +1215,12 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else
             {
-                calTable.MonotonyX = MonotonyType.C_MONOTONY_DECREASING;
+                calTable.MonotonyX = MonotonyType.Decreasing;
                 if (increasingYMonotony)
                 {
                     // With decreasing X, MonotonyY is set to decreasing even when
                     // increasingYMonotony is true, while the rows still hold increasing Y values.
-                    calTable.MonotonyY = MonotonyType.C_MONOTONY_DECREASING;
+                    calTable.MonotonyY = MonotonyType.Decreasing;
 
                     calTable.AppendFirstRow(1.0, new ArrayList { 0.0, 1.0 }, new ArrayList { 0.0, 1.0 });
                     calTable.AppendFurtherRow(0.0, new ArrayList { 0.0, 1.0 });
@@ -1226,7 +1228,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 else
                 {
-                    calTable.MonotonyY = MonotonyType.C_MONOTONY_DECREASING;
+                    calTable.MonotonyY = MonotonyType.Decreasing;
 
                     calTable.AppendFirstRow(1.0, new ArrayList { 1.0, 0.0 }, new ArrayList { 1.0, 0.0 });
                     calTable.AppendFurtherRow(0.0, new ArrayList { 1.0, 0.0 });
@@ -1243,10 +1245,10 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (increasingMonotony)
             {
-                calTable.MonotonyX = MonotonyType.C_MONOTONY_INCREASING;
+                calTable.MonotonyX = MonotonyType.Increasing;
                 if (isMonotonic)
                 {
-                    calTable.MonotonyY = MonotonyType.C_MONOTONY_INCREASING;
+                    calTable.MonotonyY = MonotonyType.Increasing;
                 }
                 // The default 1D table is the identity line from 0 to 100, giving two initial
                 // points, which is the count that callers treat as uncalibrated.
@@ -1255,10 +1257,10 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else
             {
-                calTable.MonotonyX = MonotonyType.C_MONOTONY_DECREASING;
+                calTable.MonotonyX = MonotonyType.Decreasing;
                 if (isMonotonic)
                 {
-                    calTable.MonotonyY = MonotonyType.C_MONOTONY_DECREASING;
+                    calTable.MonotonyY = MonotonyType.Decreasing;
                 }
                 calTable.Append(100.0, 100.0);
                 calTable.Append(0.0, 0.0);
@@ -1545,7 +1547,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // clear the configuration.
             Reset();
             // configure AWG and DSO IP addresses
-            if (m_Configuration == CPhyConfigE.C_PHY_DUAL_AWG)
+            if (m_Configuration == CPhyConfigE.M8190A)
             {
                 m_PlugIn.SetAWGModel("M8190");
                 m_PlugIn.SetAWG1VisaAddress(m_Awg1.Address);
@@ -1562,18 +1564,34 @@ namespace TelbeRen.ValiFrame.Instruments
             m_PlugIn.StartTransaction();
             m_PlugIn.SetOutOffset(0.25);
             m_PlugIn.SetOutAmplitude(1.0);  // Vhigh  - Vlow
-            m_PlugIn.SetOutTermination(CPhyTermVoltageE.C_PHY_TERM_1p5);
+            m_PlugIn.SetOutTermination(CPhyTermVoltageE.OPEN);
             m_PlugIn.EndTransaction();
         }
 
-        public void GetAlignment(out double d, out double d2)
+        /// <summary>
+        /// Gets the HS delay and the skew last set with AdjustAlignment. The values can be put in
+        /// <seealso cref="AdjustAlignment"/>.
+        /// </summary>
+        public void GetAlignment(out double hsDelay, out double skew)
         {
-            throw new NotImplementedException();
+            hsDelay = m_HsDelay;
+            skew = m_AlignmentSkew;
         }
 
-        public bool AdjustAlignment(double d, double d2)
+        /// <summary>
+        /// Sets the HS delay and the skew. C-PHY has no clock lane, so the lines A, B and C are
+        /// delayed together by the HS delay plus the skew.
+        /// </summary>
+        /// <returns>false if no editor is connected</returns>
+        public bool AdjustAlignment(double hsDelay, double skew)
         {
-            throw new NotImplementedException();
+            if ((m_PlugIn == null) || !m_PlugIn.Connected)
+                return false;
+
+            m_HsDelay = hsDelay;
+            m_AlignmentSkew = skew;
+            m_PlugIn.SetDelay(CPhyLineE.All, hsDelay + skew);
+            return true;
         }
 
         public bool ApplySkewCalibration()
@@ -1678,16 +1696,16 @@ namespace TelbeRen.ValiFrame.Instruments
             if (prbsDetected)
             {
                 if (prbsType == CPhyDataTypeE.PRBS9)
-                    m_PlugIn.SetPatternLoop(CPhyPatternLoopE.C_PHY_PATTERN_LOOP_PRBS9);
+                    m_PlugIn.SetPatternLoop(CPhyPatternLoopE.P9);
                 else if (prbsType == CPhyDataTypeE.PRBS11)
-                    m_PlugIn.SetPatternLoop(CPhyPatternLoopE.C_PHY_PATTERN_LOOP_PRBS11);
+                    m_PlugIn.SetPatternLoop(CPhyPatternLoopE.P11);
                 else if (prbsType == CPhyDataTypeE.PRBS18)
-                    m_PlugIn.SetPatternLoop(CPhyPatternLoopE.C_PHY_PATTERN_LOOP_PRBS18);
+                    m_PlugIn.SetPatternLoop(CPhyPatternLoopE.P18);
                 m_PlugIn.SetPatternPRBSSeed(prbsSeed);
             }
             else
             {
-                m_PlugIn.SetPatternLoop(CPhyPatternLoopE.C_PHY_PATTERN_LOOP_INLINE);
+                m_PlugIn.SetPatternLoop(CPhyPatternLoopE.PATT);
                 m_PlugIn.SetPatternLoopFile("VFCPhyPatternLoop.ptrn");
             }
             m_PlugIn.EndTransaction();
@@ -1723,11 +1741,11 @@ namespace TelbeRen.ValiFrame.Instruments
                     if (triggeredStart)
                     {
                         SetAWGStartTrigger(mode);
-                        SetAWGStartMode(CPhyStartModeE.C_PHY_START_MODE_SW_TRIG);
+                        SetAWGStartMode(CPhyStartModeE.TRIG);
                     }
                     else
                     {
-                        SetAWGStartMode(CPhyStartModeE.C_PHY_START_MODE);
+                        SetAWGStartMode(CPhyStartModeE.IMM);
                     }
                     m_PlugIn.Start();
                     // Frame generation is polled every 10 s until progress reaches 1.0 or the
@@ -1736,7 +1754,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     double progress = m_PlugIn.SystemFrameGenerationProgress();
                     while ((progress != 1.0) && m_PlugIn.Connected)
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.C_DEBUG_LEVEL, "Calculating Pattern...");
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Internal, "Calculating Pattern...");
                         System.Threading.Thread.Sleep(10000);
                         progress = m_PlugIn.SystemFrameGenerationProgress();
                         if (progress == 0)
@@ -1797,9 +1815,28 @@ namespace TelbeRen.ValiFrame.Instruments
             return patternParser.ReadFile(filename);
         }
 
-        public static CPhyTimings CalculateMinimumTimings(double b, double t)
+        /// <summary>
+        /// Minimum timings of the CPhySpecification
+        /// </summary>
+        /// <param name="hsFrequency">High Speed Frequency in Hz</param>
+        /// <param name="lpFrequency">Low Power Frequency in Hz</param>
+        /// <returns></returns>
+        public static CPhyTimings CalculateMinimumTimings(double hsFrequency, double lpFrequency)
         {
-            throw new NotImplementedException();
+            return new CPhyTimings()
+            {
+                HsFrequency = hsFrequency,
+                LpFrequency = lpFrequency,
+                T_Request = 50e-9,      // T_LPX minimum
+                T_3Prepare = 38e-9,
+                T_3PreBegin = 7,        // in UI
+                T_3PreEnd = 7,
+                T_Sync = 7,
+                T_3Post = 7,
+                T_HsExit = 100e-9,
+                T_Wakeup = 1e-3,
+                T_Init = 100e-6
+            };
         }
 
         /// <summary>
@@ -1845,7 +1882,7 @@ namespace TelbeRen.ValiFrame.Instruments
             m_PlugIn.SetLpSymbolRate(m_CPhyTimings.LpFrequency);
 
             double configSetting = 12e9;
-            if (Configuration == CPhyConfigE.C_PHY_SINGLE_AWG)
+            if (Configuration == CPhyConfigE.M8195A)
             {
                 configSetting = 16.25E+9;
             }
@@ -1865,7 +1902,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     // remainder reaches zero.
                     if (configSetting == 1)
                     {
-                        if (Configuration == CPhyConfigE.C_PHY_DUAL_AWG)
+                        if (Configuration == CPhyConfigE.M8190A)
                         {
                             configSetting = 12e9;
                         }

@@ -113,6 +113,22 @@ namespace TelbeRen.ValiFrame.Instruments
                 return "C-Phy Frame Generator 1";
         }
 
+        /// <summary>
+        /// Wire name of a line in the command path: A, B and C are WIRE1, WIRE2 and WIRE3.
+        /// </summary>
+        static string Wire(CPhyLineE line)
+        {
+            return "WIRE" + (int)line;
+        }
+
+        /// <summary>
+        /// Port mode word of the ISI commands: ALL for one file for all lines, SINGLE per line.
+        /// </summary>
+        static string PortMode(CPhyIsiPortModeE mode)
+        {
+            return mode == CPhyIsiPortModeE.SIXPort ? "ALL" : "SINGLE";
+        }
+
         #region transaction
         /// <summary>
         /// Start serving commands in transaction mode. Commands are collected until the transaction ends.
@@ -231,31 +247,31 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // ALL is expanded into three per-wire commands, because the instrument command takes
             // one wire name in its path.
-            if (line == CPhyLineE.ALL)
+            if (line == CPhyLineE.All)
             {
                 // When a transaction is already open, the three commands join it and go out with
                 // the caller's batch.
                 if (m_Transaction)
                 {
-                    SetHsHighLevel(CPhyLineE.WIRE1, voltageValue);
-                    SetHsHighLevel(CPhyLineE.WIRE2, voltageValue);
-                    SetHsHighLevel(CPhyLineE.WIRE3, voltageValue);
+                    SetHsHighLevel(CPhyLineE.A, voltageValue);
+                    SetHsHighLevel(CPhyLineE.B, voltageValue);
+                    SetHsHighLevel(CPhyLineE.C, voltageValue);
                 }
                 else
                 {
                     // Otherwise a short transaction of its own makes the three wire settings go
                     // out as a single message.
                     StartTransaction();
-                    SetHsHighLevel(CPhyLineE.WIRE1, voltageValue);
-                    SetHsHighLevel(CPhyLineE.WIRE2, voltageValue);
-                    SetHsHighLevel(CPhyLineE.WIRE3, voltageValue);
+                    SetHsHighLevel(CPhyLineE.A, voltageValue);
+                    SetHsHighLevel(CPhyLineE.B, voltageValue);
+                    SetHsHighLevel(CPhyLineE.C, voltageValue);
                     EndTransaction();
                 }
                 return;
             }
-            // The enum name becomes part of the command path. For example, WIRE1 gives
+            // The wire name becomes part of the command path. For example, line A gives
             // ":PLUG:CPHY:HSM:VOLT:WIRE1:HIGH".
-            string cmd = ":PLUG:CPHY:HSM:VOLT:" + line + ":HIGH " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:HSM:VOLT:" + Wire(line) + ":HIGH " + m_CPhyFgHandle + ", " + voltageValue;
             if (m_M8000 == null)
                 return;
 
@@ -273,26 +289,26 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetHsLowLevel(CPhyLineE line, double voltageValue)
         {
             // Same ALL expansion as SetHsHighLevel: three wire commands, batched together.
-            if (line == CPhyLineE.ALL)
+            if (line == CPhyLineE.All)
             {
                 if (m_Transaction)
                 {
-                    SetHsLowLevel(CPhyLineE.WIRE1, voltageValue);
-                    SetHsLowLevel(CPhyLineE.WIRE2, voltageValue);
-                    SetHsLowLevel(CPhyLineE.WIRE3, voltageValue);
+                    SetHsLowLevel(CPhyLineE.A, voltageValue);
+                    SetHsLowLevel(CPhyLineE.B, voltageValue);
+                    SetHsLowLevel(CPhyLineE.C, voltageValue);
                 }
                 else
                 {
                     StartTransaction();
-                    SetHsLowLevel(CPhyLineE.WIRE1, voltageValue);
-                    SetHsLowLevel(CPhyLineE.WIRE2, voltageValue);
-                    SetHsLowLevel(CPhyLineE.WIRE3, voltageValue);
+                    SetHsLowLevel(CPhyLineE.A, voltageValue);
+                    SetHsLowLevel(CPhyLineE.B, voltageValue);
+                    SetHsLowLevel(CPhyLineE.C, voltageValue);
                     EndTransaction();
                 }
                 return;
             }
             // The wire name goes into the path, and the handle and value follow as arguments.
-            string cmd = ":PLUG:CPHY:HSM:VOLT:" + line + ":LOW " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:HSM:VOLT:" + Wire(line) + ":LOW " + m_CPhyFgHandle + ", " + voltageValue;
             if (m_M8000 == null)
                 return;
 
@@ -310,25 +326,25 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetHsMidLevel(CPhyLineE line, double voltageValue)
         {
             // Same ALL expansion as the other HS level setters.
-            if (line == CPhyLineE.ALL)
+            if (line == CPhyLineE.All)
             {
                 if (m_Transaction)
                 {
-                    SetHsMidLevel(CPhyLineE.WIRE1, voltageValue);
-                    SetHsMidLevel(CPhyLineE.WIRE2, voltageValue);
-                    SetHsMidLevel(CPhyLineE.WIRE3, voltageValue);
+                    SetHsMidLevel(CPhyLineE.A, voltageValue);
+                    SetHsMidLevel(CPhyLineE.B, voltageValue);
+                    SetHsMidLevel(CPhyLineE.C, voltageValue);
                 }
                 else
                 {
                     StartTransaction();
-                    SetHsMidLevel(CPhyLineE.WIRE1, voltageValue);
-                    SetHsMidLevel(CPhyLineE.WIRE2, voltageValue);
-                    SetHsMidLevel(CPhyLineE.WIRE3, voltageValue);
+                    SetHsMidLevel(CPhyLineE.A, voltageValue);
+                    SetHsMidLevel(CPhyLineE.B, voltageValue);
+                    SetHsMidLevel(CPhyLineE.C, voltageValue);
                     EndTransaction();
                 }
                 return;
             }
-            string cmd = ":PLUG:CPHY:HSM:VOLT:" + line + ":MID " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:HSM:VOLT:" + Wire(line) + ":MID " + m_CPhyFgHandle + ", " + voltageValue;
             if (m_M8000 == null)
                 return;
 
@@ -479,26 +495,26 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetLPInterference(CPhyLineE line, double amplitudePK)
         {
             // Same ALL expansion and batching as the HS level setters.
-            if (line == CPhyLineE.ALL)
+            if (line == CPhyLineE.All)
             {
                 if (m_Transaction)
                 {
-                    SetLPInterference(CPhyLineE.WIRE1, amplitudePK);
-                    SetLPInterference(CPhyLineE.WIRE2, amplitudePK);
-                    SetLPInterference(CPhyLineE.WIRE3, amplitudePK);
+                    SetLPInterference(CPhyLineE.A, amplitudePK);
+                    SetLPInterference(CPhyLineE.B, amplitudePK);
+                    SetLPInterference(CPhyLineE.C, amplitudePK);
                 }
                 else
                 {
                     StartTransaction();
-                    SetLPInterference(CPhyLineE.WIRE1, amplitudePK);
-                    SetLPInterference(CPhyLineE.WIRE2, amplitudePK);
-                    SetLPInterference(CPhyLineE.WIRE3, amplitudePK);
+                    SetLPInterference(CPhyLineE.A, amplitudePK);
+                    SetLPInterference(CPhyLineE.B, amplitudePK);
+                    SetLPInterference(CPhyLineE.C, amplitudePK);
                     EndTransaction();
                 }
                 return;
             }
             // No level suffix here: the wire name ends the path and the amplitude is the argument.
-            string cmd = ":PLUG:CPHY:HYST:VOLT:" + line + " " + m_CPhyFgHandle + ", " + amplitudePK;
+            string cmd = ":PLUG:CPHY:HYST:VOLT:" + Wire(line) + " " + m_CPhyFgHandle + ", " + amplitudePK;
             if (m_M8000 == null)
                 return;
 
@@ -517,26 +533,26 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetDelay(CPhyLineE line, double timeValue)
         {
             // Same ALL expansion; each wire gets the same skew value.
-            if (line == CPhyLineE.ALL)
+            if (line == CPhyLineE.All)
             {
                 if (m_Transaction)
                 {
-                    SetDelay(CPhyLineE.WIRE1, timeValue);
-                    SetDelay(CPhyLineE.WIRE2, timeValue);
-                    SetDelay(CPhyLineE.WIRE3, timeValue);
+                    SetDelay(CPhyLineE.A, timeValue);
+                    SetDelay(CPhyLineE.B, timeValue);
+                    SetDelay(CPhyLineE.C, timeValue);
                 }
                 else
                 {
                     StartTransaction();
-                    SetDelay(CPhyLineE.WIRE1, timeValue);
-                    SetDelay(CPhyLineE.WIRE2, timeValue);
-                    SetDelay(CPhyLineE.WIRE3, timeValue);
+                    SetDelay(CPhyLineE.A, timeValue);
+                    SetDelay(CPhyLineE.B, timeValue);
+                    SetDelay(CPhyLineE.C, timeValue);
                     EndTransaction();
                 }
                 return;
             }
             // Delay is sent as a per-wire skew command.
-            string cmd = ":PLUG:CPHY:IMP:SKEW:" + line + " " + m_CPhyFgHandle + ", " + timeValue;
+            string cmd = ":PLUG:CPHY:IMP:SKEW:" + Wire(line) + " " + m_CPhyFgHandle + ", " + timeValue;
             if (m_M8000 == null)
                 return;
 
@@ -604,25 +620,25 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetLpHighLevel(CPhyLineE line, double voltageValue)
         {
             // Same ALL expansion and batching as the HS level setters.
-            if (line == CPhyLineE.ALL)
+            if (line == CPhyLineE.All)
             {
                 if (m_Transaction)
                 {
-                    SetLpHighLevel(CPhyLineE.WIRE1, voltageValue);
-                    SetLpHighLevel(CPhyLineE.WIRE2, voltageValue);
-                    SetLpHighLevel(CPhyLineE.WIRE3, voltageValue);
+                    SetLpHighLevel(CPhyLineE.A, voltageValue);
+                    SetLpHighLevel(CPhyLineE.B, voltageValue);
+                    SetLpHighLevel(CPhyLineE.C, voltageValue);
                 }
                 else
                 {
                     StartTransaction();
-                    SetLpHighLevel(CPhyLineE.WIRE1, voltageValue);
-                    SetLpHighLevel(CPhyLineE.WIRE2, voltageValue);
-                    SetLpHighLevel(CPhyLineE.WIRE3, voltageValue);
+                    SetLpHighLevel(CPhyLineE.A, voltageValue);
+                    SetLpHighLevel(CPhyLineE.B, voltageValue);
+                    SetLpHighLevel(CPhyLineE.C, voltageValue);
                     EndTransaction();
                 }
                 return;
             }
-            string cmd = ":PLUG:CPHY:LPM:VOLT:" + line + ":HIGH " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:LPM:VOLT:" + Wire(line) + ":HIGH " + m_CPhyFgHandle + ", " + voltageValue;
 
             if (m_M8000 == null)
                 return;
@@ -641,25 +657,25 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetLpLowLevel(CPhyLineE line, double voltageValue)
         {
             // Same ALL expansion and batching as the HS level setters.
-            if (line == CPhyLineE.ALL)
+            if (line == CPhyLineE.All)
             {
                 if (m_Transaction)
                 {
-                    SetLpLowLevel(CPhyLineE.WIRE1, voltageValue);
-                    SetLpLowLevel(CPhyLineE.WIRE2, voltageValue);
-                    SetLpLowLevel(CPhyLineE.WIRE3, voltageValue);
+                    SetLpLowLevel(CPhyLineE.A, voltageValue);
+                    SetLpLowLevel(CPhyLineE.B, voltageValue);
+                    SetLpLowLevel(CPhyLineE.C, voltageValue);
                 }
                 else
                 {
                     StartTransaction();
-                    SetLpLowLevel(CPhyLineE.WIRE1, voltageValue);
-                    SetLpLowLevel(CPhyLineE.WIRE2, voltageValue);
-                    SetLpLowLevel(CPhyLineE.WIRE3, voltageValue);
+                    SetLpLowLevel(CPhyLineE.A, voltageValue);
+                    SetLpLowLevel(CPhyLineE.B, voltageValue);
+                    SetLpLowLevel(CPhyLineE.C, voltageValue);
                     EndTransaction();
                 }
                 return;
             }
-            string cmd = ":PLUG:CPHY:LPM:VOLT:" + line + ":LOW " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:LPM:VOLT:" + Wire(line) + ":LOW " + m_CPhyFgHandle + ", " + voltageValue;
             if (m_M8000 == null)
                 return;
 
@@ -1094,8 +1110,8 @@ namespace TelbeRen.ValiFrame.Instruments
             // ALL uses the command without a wire suffix. A single wire appends its name to the
             // path.
             string cmd = ":PLUG:CPHY:ESP:MODE " + m_CPhyFgHandle + ", " + eSpikeMode;
-            if (line != CPhyLineE.ALL)
-                cmd = ":PLUG:CPHY:ESP:MODE:" + line + " " + m_CPhyFgHandle + ", " + eSpikeMode;
+            if (line != CPhyLineE.All)
+                cmd = ":PLUG:CPHY:ESP:MODE:" + Wire(line) + " " + m_CPhyFgHandle + ", " + eSpikeMode;
             if (m_M8000 == null)
                 return;
 
@@ -1115,8 +1131,8 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Same choice between the ALL command and the per-wire command as in SetESpikeMode.
             string cmd = ":PLUG:CPHY:ESP:AREA " + m_CPhyFgHandle + ", " + eSpikeArea;
-            if (line != CPhyLineE.ALL)
-                cmd = ":PLUG:CPHY:ESP:AREA:" + line + " " + m_CPhyFgHandle + ", " + eSpikeArea;
+            if (line != CPhyLineE.All)
+                cmd = ":PLUG:CPHY:ESP:AREA:" + Wire(line) + " " + m_CPhyFgHandle + ", " + eSpikeArea;
             if (m_M8000 == null)
                 return;
 
@@ -1136,8 +1152,8 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Same choice between the ALL command and the per-wire command as in SetESpikeMode.
             string cmd = ":PLUG:CPHY:ESP:LHIG " + m_CPhyFgHandle + ", " + voltageValue;
-            if (line != CPhyLineE.ALL)
-                cmd = ":PLUG:CPHY:ESP:LHIG:" + line + " " + m_CPhyFgHandle + ", " + voltageValue;
+            if (line != CPhyLineE.All)
+                cmd = ":PLUG:CPHY:ESP:LHIG:" + Wire(line) + " " + m_CPhyFgHandle + ", " + voltageValue;
             if (m_M8000 == null)
                 return;
 
@@ -1157,8 +1173,8 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Same choice between the ALL command and the per-wire command as in SetESpikeMode.
             string cmd = ":PLUG:CPHY:ESP:LLOW " + m_CPhyFgHandle + ", " + voltageValue;
-            if (line != CPhyLineE.ALL)
-                cmd = ":PLUG:CPHY:ESP:LLOW:" + line + " " + m_CPhyFgHandle + ", " + voltageValue;
+            if (line != CPhyLineE.All)
+                cmd = ":PLUG:CPHY:ESP:LLOW:" + Wire(line) + " " + m_CPhyFgHandle + ", " + voltageValue;
             if (m_M8000 == null)
                 return;
 
@@ -1328,18 +1344,18 @@ namespace TelbeRen.ValiFrame.Instruments
             string cmd;
             // ALL selects the all-ports ISI mode and a single trace path. A single wire selects
             // single-port mode and a per-wire path.
-            if (line == CPhyLineE.ALL)
+            if (line == CPhyLineE.All)
             {
                 // The port mode is set before the path, in the same message, so the path is read
                 // under the mode just chosen.
-                cmd = ":PLUG:CPHY:ISI:NUMP " + m_CPhyFgHandle + ", " + CPhyIsiPortModeE.ALL;
+                cmd = ":PLUG:CPHY:ISI:NUMP " + m_CPhyFgHandle + ", " + PortMode(CPhyIsiPortModeE.SIXPort);
                 cmd += ";:PLUG:CPHY:ISI:PATH " + m_CPhyFgHandle + ", \"" + trace + "\"";
             }
             else
             {
-                cmd = ":PLUG:CPHY:ISI:NUMP " + m_CPhyFgHandle + ", " + CPhyIsiPortModeE.SINGLE;
+                cmd = ":PLUG:CPHY:ISI:NUMP " + m_CPhyFgHandle + ", " + PortMode(CPhyIsiPortModeE.TWOPort);
                 // The wire name is appended to the PATH command, and the trace is quoted.
-                cmd += ";:PLUG:CPHY:ISI:PATH:" + line + " " + m_CPhyFgHandle + ", \"" + trace + "\"";
+                cmd += ";:PLUG:CPHY:ISI:PATH:" + Wire(line) + " " + m_CPhyFgHandle + ", \"" + trace + "\"";
             }
 
             if (m_M8000 == null)

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Agilent.SeriesM80XX.Mipi;
-using Agilent.SeriesM80XX.Mipi.Generator;
 using Agilent.SeriesM80XX.Api;
 using Agilent.SeriesM80XX.Api.ApplicationPlugins;
 using Agilent.SeriesM80XX.Api.Errors;
@@ -79,6 +78,14 @@ namespace TelbeRen.ValiFrame.Instruments
 		}
 
         /// <summary>
+        /// Port name of a line in the property names: PHY_ALL, PHY_A, PHY_B or PHY_C.
+        /// </summary>
+        static string Phy(CPhyLineE line)
+        {
+            return "PHY_" + line.ToString().ToUpper();
+        }
+
+        /// <summary>
         /// Must run before Attach, because Attach uses the environment and unique name stored here.
         /// In offline mode Connected stays false, and then every setter, Start, Stop and
         /// transaction call returns without contacting the plugin.
@@ -127,6 +134,9 @@ namespace TelbeRen.ValiFrame.Instruments
                     // register it, under the name of the plugin
                     execState.Append(m_environment.PluginAdministration.Register(m_PlugInModel, m_uniqueName));
                 }
+                // Without a plugin model of this kind in the host nothing can be attached.
+                if (m_PlugInModel == null)
+                    return execState;
                 // The runnable and the state core are both views of the same plugin model;
                 // Running, Start, Stop and progress use the runnable, and commands go through the
                 // state core.
@@ -183,6 +193,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 return;
 
             m_Transaction = true;
+
+            if (m_stateCore == null)
+                Attach();
 
             // start a new transaction
             if (this.m_CommandSet == null)
@@ -268,6 +281,8 @@ namespace TelbeRen.ValiFrame.Instruments
             else
             {
                 // immediate setting
+                if (m_stateCore == null)
+                    Attach();
 
                 // construct a new set command
                 ICommandSetProperty commandSet = m_stateCore.CommandExecution.CommandFactory.GetCommand<ICommandSetProperty>();
@@ -362,12 +377,12 @@ namespace TelbeRen.ValiFrame.Instruments
         // arg "line" = 0:both(A,B or A,B,C) / 1:phyA / 2:phyB / 3:phyC
         public void SetHsHighLevel(CPhyLineE line, double voltageValue)
         {
-			// Concatenating the enum appends its name, so CPhyLineE.PHY_A yields the property
+			// Phy appends the line's port name, so CPhyLineE.A yields the property
 			// "HighSpeedHighLevelPHY_A"; the plugin must expose a property with exactly that name
 			// for each value passed.
 			PropertySetting[] gv = new PropertySetting[1]
 			{      
-                new PropertySetting(null, null,"High Speed Mode","HighSpeedHighLevel"+line, voltageValue)
+                new PropertySetting(null, null,"High Speed Mode","HighSpeedHighLevel"+Phy(line), voltageValue)
 			};
 
             SetPropertyValues(gv);
@@ -378,7 +393,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
 			PropertySetting[] gw = new PropertySetting[1]
             {      
-                new PropertySetting(null, null,"High Speed Mode","HighSpeedLowLevel"+line, voltageValue)
+                new PropertySetting(null, null,"High Speed Mode","HighSpeedLowLevel"+Phy(line), voltageValue)
             };
 
             SetPropertyValues(gw);
@@ -389,7 +404,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
 			PropertySetting[] gx =new PropertySetting[1]
             {      
-                new PropertySetting(null, null,"High Speed Mode","HighSpeedMidLevel"+line, voltageValue)
+                new PropertySetting(null, null,"High Speed Mode","HighSpeedMidLevel"+Phy(line), voltageValue)
             };
 
             SetPropertyValues(gx);
@@ -449,10 +464,10 @@ namespace TelbeRen.ValiFrame.Instruments
         // arg "line" = 0:both(A,B or A,B,C) / 1:phyA / 2:phyB / 3:phyC
         public void SetDelay(CPhyLineE line, double timeValue)
         {
-			// Skew property names are built the same way, from "Skew" plus the line enum's name.
+			// Skew property names are built the same way, from "Skew" plus the line's port name.
 			PropertySetting[] gi =new PropertySetting[1]
             {      
-                new PropertySetting(null, null,"Impairments","Skew"+line, timeValue)
+                new PropertySetting(null, null,"Impairments","Skew"+Phy(line), timeValue)
             };
 
             SetPropertyValues(gi);
@@ -492,11 +507,11 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetLpHighLevel(CPhyLineE line, double voltageValue)
         {
             // need to split Atom and Composite Ports
-            if (line == CPhyLineE.PHY_A || line == CPhyLineE.PHY_B || line == CPhyLineE.PHY_C)
+            if (line == CPhyLineE.A || line == CPhyLineE.B || line == CPhyLineE.C)
             {
                 PropertySetting[] gl = new PropertySetting[1]
                 {
-                    new PropertySetting(null, null,"Low Power Mode","LowPowerHighLevel"+line, voltageValue)
+                    new PropertySetting(null, null,"Low Power Mode","LowPowerHighLevel"+Phy(line), voltageValue)
                 };
 
                 SetPropertyValues(gl);
@@ -554,11 +569,11 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetLpLowLevel(CPhyLineE line, double voltageValue)
         {
             // need to split Atom and Composite Ports
-            if (line == CPhyLineE.PHY_A || line == CPhyLineE.PHY_B || line == CPhyLineE.PHY_C)
+            if (line == CPhyLineE.A || line == CPhyLineE.B || line == CPhyLineE.C)
             {
                 PropertySetting[] gm = new PropertySetting[1]
                 {
-                    new PropertySetting(null, null,"Low Power Mode","LowPowerLowLevel"+line, voltageValue)
+                    new PropertySetting(null, null,"Low Power Mode","LowPowerLowLevel"+Phy(line), voltageValue)
                 };
 
                 SetPropertyValues(gm);
@@ -595,10 +610,10 @@ namespace TelbeRen.ValiFrame.Instruments
             PatternType type;
             switch (loopType)
             {
-                case CPhyPatternLoopE.DIRECT: type = PatternType.DirectSequence; break;
-                case CPhyPatternLoopE.BIST: type = PatternType.BistSequence; break;
-                case CPhyPatternLoopE.USER: type = PatternType.CallUserPattern; break;
-                case CPhyPatternLoopE.NONE: type = PatternType.None; break;
+                case CPhyPatternLoopE.P9:
+                case CPhyPatternLoopE.P11:
+                case CPhyPatternLoopE.P18: type = PatternType.BistSequence; break;
+                case CPhyPatternLoopE.PATT: type = PatternType.CallUserPattern; break;
                 default: throw new Exception("Unknown value for Loop Pattern Type.");
             }
             PropertySetting[] menable = new PropertySetting[1]
@@ -769,10 +784,10 @@ namespace TelbeRen.ValiFrame.Instruments
 			StartupMode state = StartupMode.OnStart;
 			switch (mode)
 			{
-				case CPhyStartModeE.ON_SEQUENCE:
+				case CPhyStartModeE.TRIG:
 					state = StartupMode.TriggerSequenceStart;
 					break;
-				case CPhyStartModeE.ON_START:
+				case CPhyStartModeE.IMM:
 					state = StartupMode.OnStart;
 					break;
 			}
@@ -935,7 +950,7 @@ namespace TelbeRen.ValiFrame.Instruments
         // "line" A:1 B:2 C:3 BOTH PORT:0
         public void SetESpikeArea(CPhyLineE line, double eSpikeArea) 
         {
-            if (line == CPhyLineE.PHY_A)
+            if (line == CPhyLineE.A)
             {
 				PropertySetting[] geA = new PropertySetting[1]
                 {      
@@ -944,7 +959,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 SetPropertyValues(geA);
             }
-            else if (line == CPhyLineE.PHY_B)
+            else if (line == CPhyLineE.B)
             {
 				PropertySetting[] geB = new PropertySetting[1]
                 {      
@@ -953,7 +968,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 SetPropertyValues(geB);
             }
-			if (line == CPhyLineE.PHY_C)
+			if (line == CPhyLineE.C)
 			{
 				PropertySetting[] geC = new PropertySetting[1]
 				{      
@@ -962,7 +977,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 				SetPropertyValues(geC);
 			}
-			if (line == CPhyLineE.PHY_ALL)
+			if (line == CPhyLineE.All)
             {
 				PropertySetting[] geA = new PropertySetting[1]
                 {      
@@ -999,7 +1014,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             SetPropertyValues(geInputAll);
 
-            if (line == CPhyLineE.PHY_A)
+            if (line == CPhyLineE.A)
             {
 				PropertySetting[] geA = new PropertySetting[1]
                 {      
@@ -1008,7 +1023,7 @@ namespace TelbeRen.ValiFrame.Instruments
 				
                 SetPropertyValues(geA);
             }
-            else if (line == CPhyLineE.PHY_B)
+            else if (line == CPhyLineE.B)
             {
 				PropertySetting[] geB = new PropertySetting[1]
                 {      
@@ -1017,7 +1032,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 				SetPropertyValues(geB);
             }
-			if (line == CPhyLineE.PHY_C)
+			if (line == CPhyLineE.C)
 			{
 				PropertySetting[] geC = new PropertySetting[1]
 				{      
@@ -1026,7 +1041,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 				SetPropertyValues(geC);
 			}
-			if (line == CPhyLineE.PHY_ALL)
+			if (line == CPhyLineE.All)
             {
 				PropertySetting[] geA = new PropertySetting[1]
                 {      
@@ -1063,7 +1078,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             SetPropertyValues(geInputAll);
 
-            if (line == CPhyLineE.PHY_A)
+            if (line == CPhyLineE.A)
             {
 				PropertySetting[] geA = new PropertySetting[1]
                 {      
@@ -1072,7 +1087,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 SetPropertyValues(geA);
             }
-            else if (line == CPhyLineE.PHY_B)
+            else if (line == CPhyLineE.B)
             {
 				PropertySetting[] geB = new PropertySetting[1]
                 {      
@@ -1081,7 +1096,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 SetPropertyValues(geB);
             }
-			if (line == CPhyLineE.PHY_C)
+			if (line == CPhyLineE.C)
 			{
 				PropertySetting[] geC = new PropertySetting[1]
 				{
@@ -1090,7 +1105,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 				SetPropertyValues(geC);
 			}
-			if (line == CPhyLineE.PHY_ALL)
+			if (line == CPhyLineE.All)
             {
 				PropertySetting[] geA = new PropertySetting[1]
                 {      
@@ -1125,23 +1140,23 @@ namespace TelbeRen.ValiFrame.Instruments
 			ESpikeMode mode;
 			switch(eSpikeMode)
 			{
-				case CPhyESpikeModeE.Full:
+				case CPhyESpikeModeE.BLEV:
 					mode = ESpikeMode.Full;
 					break;
-				case CPhyESpikeModeE.NoPrecharge:
+				case CPhyESpikeModeE.LLEV:
 					mode = ESpikeMode.NoPrecharge;
 					break;
-				case CPhyESpikeModeE.NoDischarge:
+				case CPhyESpikeModeE.HLEV:
 					mode = ESpikeMode.NoDischarge;
 					break;
-				case CPhyESpikeModeE.Off:
+				case CPhyESpikeModeE.OFF:
 					mode = ESpikeMode.Off;
 					break;
 				default:
 					throw new Exception("Unknown E-Spike mode " + eSpikeMode);
 			}
 
-			if (line == CPhyLineE.PHY_A)
+			if (line == CPhyLineE.A)
 			{
 				PropertySetting[] geA = new PropertySetting[1]
 				{      
@@ -1150,7 +1165,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 				SetPropertyValues(geA);
 			}
-			else if (line == CPhyLineE.PHY_B)
+			else if (line == CPhyLineE.B)
 			{
 				PropertySetting[] geB = new PropertySetting[1]
 				{      
@@ -1159,7 +1174,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 				SetPropertyValues(geB);
 			}
-			if (line == CPhyLineE.PHY_C)
+			if (line == CPhyLineE.C)
 			{
 				PropertySetting[] geC = new PropertySetting[1]
 				{      
@@ -1168,7 +1183,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 				SetPropertyValues(geC);
 			}
-			if (line == CPhyLineE.PHY_ALL)
+			if (line == CPhyLineE.All)
 			{
 				PropertySetting[] geA = new PropertySetting[1]
 				{      
@@ -1216,12 +1231,12 @@ namespace TelbeRen.ValiFrame.Instruments
         }
 
         /// <summary>
-        /// Only HI_Z selects the termination-voltage setting; every other value selects 50 ohms.
+        /// Only OPEN selects the termination-voltage setting; every other value selects 50 ohms.
         /// </summary>
         public void SetOutTermination(CPhyTermVoltageE resistorValue)
         {
             AmplifierTerminationResistor termination;
-            if (resistorValue == CPhyTermVoltageE.HI_Z)
+            if (resistorValue == CPhyTermVoltageE.OPEN)
                 termination = AmplifierTerminationResistor.TermVoltage;
             else
                 termination = AmplifierTerminationResistor.Ohms50;
@@ -1239,12 +1254,12 @@ namespace TelbeRen.ValiFrame.Instruments
         public void CalibrateAWG(CPhyDeskewModeE mode)
         {
             // The port calibration choice is set before the calibrate command so the calibration
-            // runs with that port configuration. CALIBRATE_CPHY selects four-port, every other
+            // runs with that port configuration. COMP selects four-port, every other
             // mode single-port.
             if (Connected == false)
                 return;
 
-            if (mode == CPhyDeskewModeE.CALIBRATE_CPHY)
+            if (mode == CPhyDeskewModeE.COMP)
             {
                 PropertySetting[] gr = new PropertySetting[1]
                 {      
@@ -1291,10 +1306,10 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetISI(CPhyLineE line, string trace)
         {
             // The port count is set before the file path, so the plugin reads the path with the
-            // right port layout. PHY_ALL uses one single-port file on the unsuffixed property; any
-            // other line uses one-port-of-many and a property named with the line enum's name
+            // right port layout. All uses one single-port file on the unsuffixed property; any
+            // other line uses one-port-of-many and a property named with the line's port name
             // appended.
-            if (line == CPhyLineE.PHY_ALL)
+            if (line == CPhyLineE.All)
 			{
 				NumPorts TrPorts = NumPorts.Single;
 				PropertySetting[] gc = new PropertySetting[1]
@@ -1323,7 +1338,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 				PropertySetting[] gd2 = new PropertySetting[1]
 				{
-					new PropertySetting(null, null, "Intersymbol Interference", "IsiSParameterFilePath" + line, trace)
+					new PropertySetting(null, null, "Intersymbol Interference", "IsiSParameterFilePath" + Phy(line), trace)
 				};
 
 				SetPropertyValues(gd2);
@@ -1345,9 +1360,9 @@ namespace TelbeRen.ValiFrame.Instruments
 		public void SetStartTriggerMode(CPhyStartTriggerE mode)
 		{
 			TriggerStart modeValue;
-			// Only AUTO waits for the DUT command; every other value falls to the manual start
+			// Only LPH waits for the DUT command; every other value falls to the manual start
 			// command.
-			if (mode == CPhyStartTriggerE.AUTO)
+			if (mode == CPhyStartTriggerE.LPH)
 			{
 				modeValue = TriggerStart.UponDutCommand;
 			}
@@ -1368,9 +1383,9 @@ namespace TelbeRen.ValiFrame.Instruments
 		// LP Interference Test
 		public void SetLPInterference(CPhyLineE line, double amplitudePK)
 		{
-			// The amplitude goes to the hysteresis voltage of the selected line; PHY_ALL writes A,
+			// The amplitude goes to the hysteresis voltage of the selected line; All writes A,
 			// B and C in turn, and other values send nothing.
-			if (line == CPhyLineE.PHY_A)
+			if (line == CPhyLineE.A)
 			{
 				PropertySetting[] gc = new PropertySetting[1]
 				{
@@ -1379,7 +1394,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 				SetPropertyValues(gc);
 			}
-			else if (line == CPhyLineE.PHY_B)
+			else if (line == CPhyLineE.B)
 			{
 				PropertySetting[] gc = new PropertySetting[1]
 				{
@@ -1388,7 +1403,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 				SetPropertyValues(gc);
 			}
-			else if (line == CPhyLineE.PHY_C)
+			else if (line == CPhyLineE.C)
 			{
 				PropertySetting[] gc = new PropertySetting[1]
 				{
@@ -1397,7 +1412,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 				SetPropertyValues(gc);
 			}
-			else if (line == CPhyLineE.PHY_ALL)
+			else if (line == CPhyLineE.All)
 			{
 				PropertySetting[] gc = new PropertySetting[1]
 				{

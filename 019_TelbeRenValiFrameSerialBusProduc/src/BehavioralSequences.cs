@@ -6,7 +6,6 @@ using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
-using TelbeRen.ValiFrame.SerialBusProducts.MipiCommonControls;
 using System.Threading;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
@@ -69,7 +68,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     Name = "Test 2.2.1 Init. Period TINIT";
                     Description = "This procedure tests TINIT is greater that the minimun value";
                     m_Steps.SetValueAndDefault(6);
-                    m_Steps.Visibility = VFVisibilityE.InvisibleToUser;
+                    m_Steps.Visibility = VFVisibilityE.NotVisible;
                     m_SeqFile = new VFString("Test Sequence", "Init.seq");
                     Properties.Add(m_SeqFile);
                     m_Spec = Product.GetSpec("T_Init");
@@ -92,7 +91,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     Name = "Test 2.2.2 ULPS Exit TWAKEUP";
                     Description = "This procedure tests ULPS Exit with minimum duration wake up sequence.";
                     m_Steps.SetValueAndDefault(6);
-                    m_Steps.Visibility = VFVisibilityE.InvisibleToUser;
+                    m_Steps.Visibility = VFVisibilityE.NotVisible;
                     Properties.Add(m_UlpFile);
                     Properties.Add(m_SeqFile);
                     //Compliance Mode
@@ -110,31 +109,31 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 case "Invalid_Escape_Mode_Entry":
                     Name = "Test 2.2.3 Invalid/Aborted Escape Entry";
                     Description = "This procedure tests Invalid and Aborted Escape Mode Entry";
-                    m_Steps.Visibility = VFVisibilityE.Visible;
+                    m_Steps.Visibility = VFVisibilityE.Editable;
                     break;
                 case "Invalid_Escape_Mode_Command":
                     Name = "Test 2.2.4 Invalid/Aborted Escape Command";
                     Description = "This procedure tests Invalid and Aborted Escape Commands";
                     m_BlockSeed = new VFString("Entry Command Pattern", "00011110");
                     Properties.Add(m_BlockSeed);
-                    m_Steps.Visibility = VFVisibilityE.Visible;
+                    m_Steps.Visibility = VFVisibilityE.Editable;
                     break;
                 case "Escape_Mode_Post_Trigger":
                     Name = "Test 2.2.5 Post-Trigger-Command";
                     Description = "This procedure verifies that the DUT LP-RX ignores any extra bits received following a Trigger Command.";
                     m_BlockSeed = new VFString("Extra bits", "00011110");
                     Properties.Add(m_BlockSeed);
-                    m_Steps.Visibility = VFVisibilityE.Visible;
+                    m_Steps.Visibility = VFVisibilityE.Editable;
                     break;
                 case "Escape_Mode_Unsupported":
                     Name = "Test 2.2.6 Data Lane LP-RX Escape Mode Unsupported/Unassigned Commands";
                     Description = "This procedure verifies that the DUT’s Data Lane LP-RX properly ignores unsupported and unassigned Escape Mode commands.";
-                    m_Steps.Visibility = VFVisibilityE.Visible;
+                    m_Steps.Visibility = VFVisibilityE.Editable;
                     break;
                 default:
                     throw new Exception("Invalid Test Type");
             }
-            m_BerLimit.Visibility = VFVisibilityE.Visible;
+            m_BerLimit.Visibility = VFVisibilityE.Editable;
             return true;
         }
 
@@ -160,7 +159,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             {
                 // Keep the product's triggered-start setting; CleanUp restores it.
                 m_TriggeredStart = Product.TriggeredStart;
-                m_TriggerMode = CPhyStartTriggerE.Auto;
+                m_TriggerMode = CPhyStartTriggerE.LPL;
             }
 
             //Generate test patterns
@@ -249,13 +248,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 // First run the ULPS entry sequence, then check that HS traffic is not received,
                 // and only then load the sequence to be stepped.
                 StopSystems();
-                LoadSequenceFromFile(m_UlpFile.Value);
+                LoadSequenceFromFile(m_UlpFile.Value, false);
                 m_CPhyPatternGenerator.StoreSequence();
                 Thread.Sleep(500);
                 StartSystems(true);
                 Thread.Sleep(2000);
                 StopSystems();
-                LoadSequenceFromFile(Product.HsSequenceFile.Value);
+                LoadSequenceFromFile(Product.HsSequenceFile.Value, false);
                 m_CPhyPatternGenerator.StoreSequence();
                 Thread.Sleep(500);
                 StartSystems(true);
@@ -265,11 +264,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 double ber = TestBer(m_BerLimit.Value, "Testing the DUT goes to sleeep");
                 if (ber == 0)
                 {
-                    Log(VFLogSeverityTypeE.Failed, "The DUT is not in ULPS or came out without a proper Twakeup");
+                    Log(VFLogSeverityTypeE.Critical, "The DUT is not in ULPS or came out without a proper Twakeup");
                     return false;
                 }
                 StopSystems();
-                LoadSequenceFromFile(m_SeqFile.Value);
+                LoadSequenceFromFile(m_SeqFile.Value, false);
                 StopSystems();
             }
             else
@@ -277,11 +276,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 StopSystems();
                 if (m_TestParameter.Equals("T_Init"))
                 {
-                    LoadSequenceFromFile(m_SeqFile.Value);
+                    LoadSequenceFromFile(m_SeqFile.Value, false);
                 }
                 else
                 {
-                    LoadSequenceFromFile(Product.BehavioralSequenceFile.Value);
+                    LoadSequenceFromFile(Product.BehavioralSequenceFile.Value, false);
                 }
                 StopSystems();
             }
@@ -307,15 +306,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             {
                 if (m_TestParameter.Equals("T_WakeUp"))
                 {
-                    Log(VFLogSeverityTypeE.Failed, "Could not find a block called \"ULPSExit\" within the sequence");
+                    Log(VFLogSeverityTypeE.Critical, "Could not find a block called \"ULPSExit\" within the sequence");
                 }
                 else if (m_TestParameter.Equals("T_Init"))
                 {
-                    Log(VFLogSeverityTypeE.Failed, "Could not find a block called \"Init\" within the sequence");
+                    Log(VFLogSeverityTypeE.Critical, "Could not find a block called \"Init\" within the sequence");
                 }
                 else
                 {
-                    Log(VFLogSeverityTypeE.Failed, "Could not find a block called \"Escape\" within the sequence");
+                    Log(VFLogSeverityTypeE.Critical, "Could not find a block called \"Escape\" within the sequence");
                 }
                 return false;
             }
@@ -503,11 +502,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             {
                 m_GraphTable.AddFurtherColumn("Test Pattern", 48);
             }
-            m_GraphTable.PassFailColumn = PassFailColumnType.First;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!base.InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Failed, "Could not initialize graph table \"{0}\"", Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", Name);
                 return false;
             }
             AttachViewer(false);
@@ -669,11 +668,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             //If test is ok
             if (m_TestPassed)
             {
-                Result.Value = ProcedureResultType.Success;
+                Result.Value = ProcedureResultType.Passed;
             }
             else
             {
-                Result.Value = ProcedureResultType.Failure;
+                Result.Value = ProcedureResultType.Failed;
             }
         }
 
@@ -691,7 +690,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 // Restore the triggered-start setting saved in Init, whether or not the sequence
                 // completed.
                 Product.TriggeredStart = m_TriggeredStart;
-                m_TriggerMode = CPhyStartTriggerE.Immediate;
+                m_TriggerMode = CPhyStartTriggerE.LPL;
             }
             return result;
         }

@@ -8,7 +8,6 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
     using TelbeRen.ValiFrame.Log2;
     using TelbeRen.ValiFrame.Sequence;
     using TelbeRen.ValiFrame.UserInterface;
-    using TelbeRen.ValiFrame.SerialBusFamily;
 
     public class CPhyMeasurementProcedure : CPhyProcedure
     {
@@ -113,7 +112,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
                 requiredInstrumens.Add(Station.M8000System);
             }
 
-            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190)
+            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A)
             {
                 requiredInstrumens.Add(Station.M8190_1System);
                 requiredInstrumens.Add(Station.M8190_2System);
@@ -129,7 +128,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
 
         public override string GetConnectionName()
         {
-            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190)
+            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A)
             {
                 return "Receiver Test M8190A";
             }
@@ -179,14 +178,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
                 }
             }
 
-            Log(VFLogSeverityTypeE.Debug, "Init Graph Table");
+            Log(VFLogSeverityTypeE.Internal, "Init Graph Table");
             //---------------------------------------------------------------------------------------------------
             // configure the Graph Table
             InitGraphTable();
 
             //---------------------------------------------------------------------------------------------------
             // Initialize the BER Reader instrument
-            Log(VFLogSeverityTypeE.Debug, "Init BER Reader");
+            Log(VFLogSeverityTypeE.Internal, "Init BER Reader");
             // The systems are stopped before the BER reader init and DUT reset, and restarted only
             // after the levels are set.
             StopSystems();
@@ -195,17 +194,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
 
             //---------------------------------------------------------------------------------------------------
             // Initialize the AWG instruments	
-            Log(VFLogSeverityTypeE.Debug, "Set Levels");
+            Log(VFLogSeverityTypeE.Internal, "Set Levels");
             SetLevels();
 
             //---------------------------------------------------------------------------------------------------
             // Trigger the AWGs			
-            Log(VFLogSeverityTypeE.Debug, "Start System");
+            Log(VFLogSeverityTypeE.Internal, "Start System");
             var startSuccess = StartSystems(true);
 
             if (!startSuccess)
             {
-                Log(VFLogSeverityTypeE.Error, "Could not start systems");
+                Log(VFLogSeverityTypeE.Critical, "Could not start systems");
                 return false;
             }
             // This is a baseline check at the default levels. Failing it, or getting NaN, means
@@ -214,11 +213,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
             var testBer = TestBer(targetBer, "");
             if (testBer > m_BerLimit.Value || double.IsNaN(testBer))
             {
-                Log(VFLogSeverityTypeE.Error, "Device is not configured properly or errors can not be read.");
+                Log(VFLogSeverityTypeE.Critical, "Device is not configured properly or errors can not be read.");
                 return false;
             }
             m_TestPassed = true;
-            Log(VFLogSeverityTypeE.Debug, "Init MipiMeasurementCompleted");
+            Log(VFLogSeverityTypeE.Internal, "Init MipiMeasurementCompleted");
             return true;
         }
 
@@ -246,19 +245,19 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
 
             if(m_TestMinLimit)
             {
-                m_GraphTable.AddFurtherColumn("Min Passed " + m_ParameterName, UnitType.Bit, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Min Spec " + m_ParameterName, UnitType.Bit, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Passed " + m_ParameterName, UnitType.TBit, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Spec " + m_ParameterName, UnitType.TBit, -3, 0, 8, true);
             }
             if(m_TestMaxLimit)
             {
-                m_GraphTable.AddFurtherColumn("Max Passed " + m_ParameterName, UnitType.Bit, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Spec " + m_ParameterName, UnitType.Bit, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Passed " + m_ParameterName, UnitType.TBit, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Spec " + m_ParameterName, UnitType.TBit, -3, 0, 8, true);
             }
 
-            m_GraphTable.PassFailColumn = PassFailColumnType.Indexed;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
             
@@ -295,7 +294,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
             }
             if (resetDevice)
             {
-                Log(VFLogSeverityTypeE.Debug, "Reset DUT");
+                Log(VFLogSeverityTypeE.Internal, "Reset DUT");
                 selectedBerReader.ResetDut();
             }
             if (Product.ReInitSequenceAfterReset.Value)
@@ -308,7 +307,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
                 m_CPhyPatternGenerator.SendAWGStartTrigger();
             }
              
-            Log(VFLogSeverityTypeE.Debug, "Measure BER");
+            Log(VFLogSeverityTypeE.Internal, "Measure BER");
             // Readers that can read without stopping are started once here, and the measurement
             // path below is picked by the same capability.
             if(selectedBerReader.GetReadCounterWithoutStopSupported())
@@ -365,7 +364,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
             {
                 Thread.Sleep(5000);
                 selectedBerReader.GetCounter(out totalBits, out errorBits);
-                Log(VFLogSeverityTypeE.Debug, "BitCounter: " + totalBits + "; ErrorCounter: " + errorBits);
+                Log(VFLogSeverityTypeE.Internal, "BitCounter: " + totalBits + "; ErrorCounter: " + errorBits);
                 // A total of -1 means the counters have no bit count. bitsPerFrame is cleared so
                 // the ratio below divides by totalBits alone.
                 if (totalBits == -1) //Tranceiver is in Stop Mode -> No Idle Pattern transmitted
@@ -416,7 +415,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
             if (!selectedBerReader.ToString().EndsWith("OfflineBerReader") ||
                 errorBits != double.MaxValue)
             {
-                Log(VFLogSeverityTypeE.Debug, "BitCounter: " + totalBits + "; ErrorCounter: " + errorBits);
+                Log(VFLogSeverityTypeE.Internal, "BitCounter: " + totalBits + "; ErrorCounter: " + errorBits);
             }
             if (totalBits == -1) //Tranceiver is in Stop Mode -> No Idle Pattern transmitted
             {
@@ -472,7 +471,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
                 Thread.Sleep(5000);
                 selectedBerReader.Stop();
                 selectedBerReader.GetCounter(out frequency, out ddrFrequency);
-                Log(VFLogSeverityTypeE.Debug, "BitCounter: " + frequency + "; ErrorCounter: " + ddrFrequency);
+                Log(VFLogSeverityTypeE.Internal, "BitCounter: " + frequency + "; ErrorCounter: " + ddrFrequency);
                 if (frequency == -1)//Tranceiver is in Stop Mode -> No Idle Pattern transmitted
                 {
                     bitsPerFrame = 0;					//Set to interval typ expectation
@@ -509,7 +508,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
             Thread.Sleep((int)compareTime);
             selectedBerReader.Stop();
             selectedBerReader.GetCounter(out frequencyErrorBits, out ddrFrequencyErrorBits);
-            Log(VFLogSeverityTypeE.Debug, "BitCounter: " + frequencyErrorBits + "; ErrorCounter: " + ddrFrequencyErrorBits);
+            Log(VFLogSeverityTypeE.Internal, "BitCounter: " + frequencyErrorBits + "; ErrorCounter: " + ddrFrequencyErrorBits);
             if (frequencyErrorBits == -1)//Tranceiver is in Stop Mode -> No Idle Pattern transmitted
             {
                 frequencyErrorBits = compareTime* m_CPhyPatternGenerator.CPhyTiming.HsFrequency;

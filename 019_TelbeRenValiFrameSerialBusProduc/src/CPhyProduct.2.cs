@@ -49,9 +49,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
         private VFString m_HSPreEnd = new VFString("HS PreEnd", "3333333");
 
-        private VFValueArray1D m_HsFrequencies = new VFValueArray1D("HS Frequencies", UnitType.Hertz);
+        private VFValueArray1D m_HsFrequencies = new VFValueArray1D("HS Frequencies", UnitType.Frequency);
 
-        private VFValue m_LpFrequency = new VFValue("LP Frequency", 10E6, 0, 100E9, UnitType.Hertz);
+        private VFValue m_LpFrequency = new VFValue("LP Frequency", 10E6, 0, 100E9, UnitType.Frequency);
 
         private VFBoolean m_JitterSeparationAvailable = new VFBoolean("Jitter Separation Available", false);
 
@@ -101,8 +101,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
         private VFBoolean m_TxManualLoadSwitching = new VFBoolean("Manual Load Switching", true);
 
-        protected VFValue m_TReot = new VFValue("TReot", 0, UnitType.Second);
-        protected VFValue m_BerLimit = new VFValue("BER Limit", 1E-6, 0, 1E-20, UnitType.Scientific);
+        protected VFValue m_TReot = new VFValue("TReot", 0, UnitType.Time);
+        protected VFValue m_BerLimit = new VFValue("BER Limit", 1E-6, 0, 1E-20, UnitType.Ratio);
 
         private CPhyTimings m_DefaultTiming;
         private CPhyLevels m_DefaultLevels;
@@ -114,7 +114,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             new VFEnum<TriggerCheckE>("Trigger Check", TriggerCheckE.Enable);
 
         private VFValue m_TriggerTimeout =
-            new VFValue("Trigger Timeout", 10, UnitType.Second);
+            new VFValue("Trigger Timeout", 10, UnitType.Time);
 
         private CPhyOfflineBerReader m_OfflineBerReader;
 
@@ -488,7 +488,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
         public override Boolean OnCreate()
         {
-            Log(VFLogSeverityTypeE.Debug, "CPhyProduct.OnCreate()");
+            Log(VFLogSeverityTypeE.Internal, "CPhyProduct.OnCreate()");
 
             if (!base.OnCreate())
             {
@@ -541,7 +541,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             Properties.Add(m_BerLimit);
             Properties.Add(m_TxSettingFile);
 
-            Log(VFLogSeverityTypeE.Debug, "Properties added");
+            Log(VFLogSeverityTypeE.Internal, "Properties added");
 
             // Load runs after every property is registered, so saved values can override the field
             // defaults. The default timings below are computed after Load, so they use the loaded
@@ -667,7 +667,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     {
                         throw new InvalidCastException("Can't load custom Ber Reader");
                     }
-                    Log(VFLogSeverityTypeE.Debug, "CustomBerReader loaded.");
+                    Log(VFLogSeverityTypeE.Internal, "CustomBerReader loaded.");
                     if (m_CustomBerReader is IVFLoopControl)
                     {
                         IVFLoopControl custom = m_CustomBerReader as IVFLoopControl;
@@ -724,7 +724,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     {
                         throw new InvalidCastException("Can't load PlugIn Offilne BER Reader");
                     }
-                    Log(VFLogSeverityTypeE.Debug, "m_PlugInOfflineBerReader loaded.");
+                    Log(VFLogSeverityTypeE.Internal, "m_PlugInOfflineBerReader loaded.");
                     if (m_PlugInOfflineBerReader is IVFLoopControl)
                     {
                         IVFLoopControl custom = m_PlugInOfflineBerReader as IVFLoopControl;
@@ -790,15 +790,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             // Init instead of throwing later.
             if (BerReader.Value == VFCPhyBerReaderE.Custom_BER_Reader)
             {
-                Log(VFLogSeverityTypeE.Debug, "Pass Custom Ber Reader Address.");
+                Log(VFLogSeverityTypeE.Internal, "Pass Custom Ber Reader Address.");
                 IBerReader ber = SelectedBerReader;
                 if (ber == null)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Custom BER reader was not loaded properly, but selected. Check the Custom BER Reader dll.");
+                    Log(VFLogSeverityTypeE.Critical, "Custom BER reader was not loaded properly, but selected. Check the Custom BER Reader dll.");
                     return false;
                 }
                 SelectedBerReader.Connect(m_CustomBerReaderAddress.Value);
-                Log(VFLogSeverityTypeE.Debug, "Passed Custom Ber Reader Address.");
+                Log(VFLogSeverityTypeE.Internal, "Passed Custom Ber Reader Address.");
             }
 
             return true;
@@ -951,22 +951,22 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     // in plug-in mode or when the M8000 system is not connected.
                     if (!(licenses.Contains("DEM") || licenses.Contains("CTA") || licenses.Contains("CDA") || licenses.Contains("CNA")))
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error, "No License installed for MIPI C-Phy Rx Tests.");
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "No License installed for MIPI C-Phy Rx Tests.");
                         return false;
                     }
                 }
 
-                m_TriggerCheck.Visibility = VFVisibilityE.PropertyAndConfigDialog;
-                m_TriggerTimeout.Visibility = VFVisibilityE.PropertyAndConfigDialog;
+                m_TriggerCheck.Visibility = VFVisibilityE.Editable;
+                m_TriggerTimeout.Visibility = VFVisibilityE.Editable;
 
-                m_DpChannel.Visibility = VFVisibilityE.PropertyAndConfigDialog;
-                m_DnChannel.Visibility = VFVisibilityE.PropertyAndConfigDialog;
-                m_ConnectionType.Visibility = VFVisibilityE.PropertyAndConfigDialog;
-                m_ClkChannel.Visibility = VFVisibilityE.PropertyAndConfigDialog;
-                m_ClkpChannel.Visibility = VFVisibilityE.PropertyAndConfigDialog;
-                m_ClknChannel.Visibility = VFVisibilityE.PropertyAndConfigDialog;
+                m_DpChannel.Visibility = VFVisibilityE.Editable;
+                m_DnChannel.Visibility = VFVisibilityE.Editable;
+                m_ConnectionType.Visibility = VFVisibilityE.Editable;
+                m_ClkChannel.Visibility = VFVisibilityE.Editable;
+                m_ClkpChannel.Visibility = VFVisibilityE.Editable;
+                m_ClknChannel.Visibility = VFVisibilityE.Editable;
 
-                m_SwitchMatrixProbingMethod.Visibility = VFVisibilityE.PropertyAndConfigDialog;
+                m_SwitchMatrixProbingMethod.Visibility = VFVisibilityE.Editable;
                 // Generator setup failures are only logged, and Configure goes on to build the
                 // procedure list. The channel count and timings are set before the calibration
                 // data is loaded.
@@ -980,7 +980,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 }
                 catch (Exception e)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not configure Pattern Generator! Error: " + e.Message);
+                    Log(VFLogSeverityTypeE.Critical, "Could not configure Pattern Generator! Error: " + e.Message);
                 }
 
                 #region Calibration procedures
@@ -1241,39 +1241,39 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             }
             else if (m_ProductType.Value == "Transmitter")
             {
-                m_CustomBerReaderAddress.Visibility = VFVisibilityE.PropertyAndConfigDialog;
-                m_BerReader.Visibility = VFVisibilityE.PropertyAndConfigDialog;
+                m_CustomBerReaderAddress.Visibility = VFVisibilityE.Editable;
+                m_BerReader.Visibility = VFVisibilityE.Editable;
 
-                m_LpFrequency.Visibility = VFVisibilityE.PropertyAndConfigDialog;
-                m_HsFrequencies.Visibility = VFVisibilityE.PropertyAndConfigDialog;
-                m_BerLimit.Visibility = VFVisibilityE.PropertyAndConfigDialog;
-                m_TxSettingFile.Visibility = VFVisibilityE.PropertyAndConfigDialog;
+                m_LpFrequency.Visibility = VFVisibilityE.Editable;
+                m_HsFrequencies.Visibility = VFVisibilityE.Editable;
+                m_BerLimit.Visibility = VFVisibilityE.Editable;
+                m_TxSettingFile.Visibility = VFVisibilityE.Editable;
 
-                m_TriggerCheck.Visibility = VFVisibilityE.Hidden;
-                m_TriggerTimeout.Visibility = VFVisibilityE.Hidden;
+                m_TriggerCheck.Visibility = VFVisibilityE.NotVisible;
+                m_TriggerTimeout.Visibility = VFVisibilityE.NotVisible;
 
-                m_DpChannel.Visibility = VFVisibilityE.Property;
-                m_DnChannel.Visibility = VFVisibilityE.Property;
-                m_ConnectionType.Visibility = VFVisibilityE.Property;
-                m_ClkChannel.Visibility = VFVisibilityE.Property;
-                m_ClkpChannel.Visibility = VFVisibilityE.Property;
-                m_ClknChannel.Visibility = VFVisibilityE.Property;
+                m_DpChannel.Visibility = VFVisibilityE.EditableInExpertMode;
+                m_DnChannel.Visibility = VFVisibilityE.EditableInExpertMode;
+                m_ConnectionType.Visibility = VFVisibilityE.EditableInExpertMode;
+                m_ClkChannel.Visibility = VFVisibilityE.EditableInExpertMode;
+                m_ClkpChannel.Visibility = VFVisibilityE.EditableInExpertMode;
+                m_ClknChannel.Visibility = VFVisibilityE.EditableInExpertMode;
 
-                m_SwitchMatrixProbingMethod.Visibility = VFVisibilityE.Hidden;
+                m_SwitchMatrixProbingMethod.Visibility = VFVisibilityE.NotVisible;
 
                 // In differential mode the P/N clock channels appear in the dialog. Otherwise only
                 // the single clock channel does, and the hidden ones remain as plain properties.
                 if (m_ConnectionType.StringValue == "Differential")
                 {
-                    m_ClkChannel.Visibility = VFVisibilityE.Property;
-                    m_ClkpChannel.Visibility = VFVisibilityE.PropertyAndConfigDialog;
-                    m_ClknChannel.Visibility = VFVisibilityE.PropertyAndConfigDialog;
+                    m_ClkChannel.Visibility = VFVisibilityE.EditableInExpertMode;
+                    m_ClkpChannel.Visibility = VFVisibilityE.Editable;
+                    m_ClknChannel.Visibility = VFVisibilityE.Editable;
                 }
                 else
                 {
-                    m_ClkChannel.Visibility = VFVisibilityE.PropertyAndConfigDialog;
-                    m_ClkpChannel.Visibility = VFVisibilityE.Property;
-                    m_ClknChannel.Visibility = VFVisibilityE.Property;
+                    m_ClkChannel.Visibility = VFVisibilityE.Editable;
+                    m_ClkpChannel.Visibility = VFVisibilityE.EditableInExpertMode;
+                    m_ClknChannel.Visibility = VFVisibilityE.EditableInExpertMode;
                 }
 
                 if (!AddTxTests(procedureSet))
@@ -1393,7 +1393,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     }
                     catch (Exception e)
                     {
-                        Log(VFLogSeverityTypeE.Error, "Could not load settings file \"" + m_TxSettingFile.Value + "\". " + e.Message);
+                        Log(VFLogSeverityTypeE.Critical, "Could not load settings file \"" + m_TxSettingFile.Value + "\". " + e.Message);
                         // A failed load falls back to a reset so the framework starts from a known
                         // state.
                         dvdFramework.Reset();
@@ -1537,214 +1537,214 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             // Receiver LP Levels
             VFSpecification spec = new VFSpecification("V_OH", new VFValue(1.1, UnitType.Voltage),
                                                            new VFValue(1.3, UnitType.Voltage),
-                                                           new VFValue(0, UnitType.Ppm),
-                                                           new VFValue(0, UnitType.Ppm));
+                                                           new VFValue(0, UnitType.PartsPerMillion),
+                                                           new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "LP High Level";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_OL", new VFValue(-0.05, UnitType.Voltage),
                                                new VFValue(0.05, UnitType.Voltage),
-                                               new VFValue(0, UnitType.Ppm),
-                                               new VFValue(0, UnitType.Ppm));
+                                               new VFValue(0, UnitType.PartsPerMillion),
+                                               new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "LP Low Level";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_IH", new VFValue(0.74, UnitType.Voltage),
                                                new VFValue(1.2, UnitType.Voltage),
-                                               new VFValue(0, UnitType.Ppm),
-                                               new VFValue(0, UnitType.Ppm));
+                                               new VFValue(0, UnitType.PartsPerMillion),
+                                               new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "LP logic 1 input voltage";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_IL", new VFValue(-0.05, UnitType.Voltage),
                                                new VFValue(0.55, UnitType.Voltage),
-                                               new VFValue(0, UnitType.Ppm),
-                                               new VFValue(0, UnitType.Ppm));
+                                               new VFValue(0, UnitType.PartsPerMillion),
+                                               new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "LP logic 0 input voltage";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_IL-ULPS", new VFValue(-0.05, UnitType.Voltage),
                                                     new VFValue(0.3, UnitType.Voltage),
-                                                    new VFValue(0, UnitType.Ppm),
-                                                    new VFValue(0, UnitType.Ppm));
+                                                    new VFValue(0, UnitType.PartsPerMillion),
+                                                    new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "LP logic 0 input voltage for ULPS";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_HYST", new VFValue(25E-3, UnitType.Voltage),
                                                  new VFValue(650E-3, UnitType.Voltage),
-                                                 new VFValue(0, UnitType.Ppm),
-                                                 new VFValue(0, UnitType.Ppm));
+                                                 new VFValue(0, UnitType.PartsPerMillion),
+                                                 new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "LP High Level";
             m_Specs.Add(spec);
 
             // Maximum rejected peak width is 300 ps.
             spec = new VFSpecification("PeakRejection", new VFValue(0, UnitType.Time),
                                                     new VFValue(300E-12, UnitType.Time),
-                                                    new VFValue(0, UnitType.Ppm),
-                                                    new VFValue(0, UnitType.Ppm));
+                                                    new VFValue(0, UnitType.PartsPerMillion),
+                                                    new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "peak rejection";
             m_Specs.Add(spec);
 
             // 20 ns to satisfy the generator's pulsewidth
-            spec = new VFSpecification("T_Min-RX", new VFValue(20E-9, UnitType.Second),
-                                                   new VFValue(double.MaxValue, UnitType.Second),
-                                                   new VFValue(0, UnitType.Ppm),
-                                                   new VFValue(0, UnitType.Ppm));
+            spec = new VFSpecification("T_Min-RX", new VFValue(20E-9, UnitType.Time),
+                                                   new VFValue(double.MaxValue, UnitType.Time),
+                                                   new VFValue(0, UnitType.PartsPerMillion),
+                                                   new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Minimum Pulse Width";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_CPRX", new VFValue(95E-3, UnitType.Voltage),
                                                  new VFValue(390E-3, UnitType.Voltage),
-                                                 new VFValue(0, UnitType.Ppm),
-                                                 new VFValue(0, UnitType.Ppm));
+                                                 new VFValue(0, UnitType.PartsPerMillion),
+                                                 new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "HS common-mode voltage receive mode";
             m_Specs.Add(spec);
 
             // Transmitter HS Levels
             spec = new VFSpecification("V_OD_Strong", new VFValue(97E-3, UnitType.Voltage),
                                                       new VFValue(300E-3, UnitType.Voltage),
-                                                      new VFValue(0, UnitType.Ppm),
-                                                      new VFValue(0, UnitType.Ppm));
+                                                      new VFValue(0, UnitType.PartsPerMillion),
+                                                      new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "HS transmit differential voltage of the differential strong one and strong zero";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_OD_Weak", new VFValue(97E-3, UnitType.Voltage),
                                                     new VFValue(300E-3, UnitType.Voltage),
-                                                    new VFValue(0, UnitType.Ppm),
-                                                    new VFValue(0, UnitType.Ppm));
+                                                    new VFValue(0, UnitType.PartsPerMillion),
+                                                    new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "HS transmit differential voltage of the differential weak one and weak zero";
             m_Specs.Add(spec);
 
             // Receiver HS Levels
             spec = new VFSpecification("V_IDTH/V_IDTL", new VFValue(40E-3, UnitType.Voltage),
                                                         new VFValue(double.PositiveInfinity, UnitType.Voltage),
-                                                        new VFValue(0, UnitType.Ppm),
-                                                        new VFValue(0, UnitType.Ppm));
+                                                        new VFValue(0, UnitType.PartsPerMillion),
+                                                        new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Differential input high threshold";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_IDTL", new VFValue(-200E-3, UnitType.Voltage),
                                                  new VFValue(-40E-3, UnitType.Voltage),
-                                                 new VFValue(0, UnitType.Ppm),
-                                                 new VFValue(0, UnitType.Ppm));
+                                                 new VFValue(0, UnitType.PartsPerMillion),
+                                                 new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Differential input low threshold";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_IHHS", new VFValue(0.4, UnitType.Voltage),
                                                                      new VFValue(535E-3, UnitType.Voltage),
-                                                                     new VFValue(0, UnitType.Ppm),
-                                                                     new VFValue(0, UnitType.Ppm));
+                                                                     new VFValue(0, UnitType.PartsPerMillion),
+                                                                     new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "HS Single-ended input high voltage";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_ILHS", new VFValue(-40E-3, UnitType.Voltage),
                                                       new VFValue(0d, UnitType.Voltage),
-                                                      new VFValue(0, UnitType.Ppm),
-                                                      new VFValue(0, UnitType.Ppm));
+                                                      new VFValue(0, UnitType.PartsPerMillion),
+                                                      new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "HS Single-ended input low voltage";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_Term-EN", new VFValue(double.NegativeInfinity, UnitType.Voltage),
                                                     new VFValue(450E-3, UnitType.Voltage),
-                                                    new VFValue(0, UnitType.Ppm),
-                                                    new VFValue(0, UnitType.Ppm));
+                                                    new VFValue(0, UnitType.PartsPerMillion),
+                                                    new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Single-ended threshold for HS termination enable";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_ILCD", new VFValue(0d, UnitType.Voltage),
                                                  new VFValue(200E-3, UnitType.Voltage),
-                                                 new VFValue(0, UnitType.Ppm),
-                                                 new VFValue(0, UnitType.Ppm));
+                                                 new VFValue(0, UnitType.PartsPerMillion),
+                                                 new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Single-ended threshold for Contention Detection";
             m_Specs.Add(spec);
 
             spec = new VFSpecification("V_IHCD", new VFValue(450E-3, UnitType.Voltage),
                                                  new VFValue(double.PositiveInfinity, UnitType.Voltage),
-                                                 new VFValue(0, UnitType.Ppm),
-                                                 new VFValue(0, UnitType.Ppm));
+                                                 new VFValue(0, UnitType.PartsPerMillion),
+                                                 new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Single-ended threshold for Contention Detection";
             m_Specs.Add(spec);
 
-            spec = new VFSpecification("T_Term-En", new VFValue(0, UnitType.Second),
-                                                    new VFValue(38E-9, UnitType.Second),
-                                                    new VFValue(0, UnitType.Ppm),
-                                                    new VFValue(0, UnitType.Ppm));
+            spec = new VFSpecification("T_Term-En", new VFValue(0, UnitType.Time),
+                                                    new VFValue(38E-9, UnitType.Time),
+                                                    new VFValue(0, UnitType.PartsPerMillion),
+                                                    new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Time for data lines to enable the termination";
             m_Specs.Add(spec);
 
 
 
             // --------------------- TIMING PARAMETERS ----------------------
-            spec = new VFSpecification("T_HS-Prepare", new VFValue(38E-9, UnitType.Second),
-                                                  new VFValue(95E-9, UnitType.Second),
-                                                  new VFValue(0, UnitType.Ppm),
-                                                  new VFValue(0, UnitType.Ppm));
+            spec = new VFSpecification("T_HS-Prepare", new VFValue(38E-9, UnitType.Time),
+                                                  new VFValue(95E-9, UnitType.Time),
+                                                  new VFValue(0, UnitType.PartsPerMillion),
+                                                  new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Time for data lines from LP11 to start of HS-zero";
             m_Specs.Add(spec);
 
-            spec = new VFSpecification("T_HS-Post", new VFValue(7, UnitType.Symbols),
-                                                  new VFValue(224, UnitType.Symbols),
-                                                  new VFValue(0, UnitType.Ppm),
-                                                  new VFValue(0, UnitType.Ppm));
+            spec = new VFSpecification("T_HS-Post", new VFValue(7, UnitType.UnitInterval),
+                                                  new VFValue(224, UnitType.UnitInterval),
+                                                  new VFValue(0, UnitType.PartsPerMillion),
+                                                  new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Time for HS Post";
             m_Specs.Add(spec);
 
-            spec = new VFSpecification("T_HS-PreBegin", new VFValue(7, UnitType.Symbols),
-                                                  new VFValue(448, UnitType.Symbols),
-                                                  new VFValue(0, UnitType.Ppm),
-                                                  new VFValue(0, UnitType.Ppm));
+            spec = new VFSpecification("T_HS-PreBegin", new VFValue(7, UnitType.UnitInterval),
+                                                  new VFValue(448, UnitType.UnitInterval),
+                                                  new VFValue(0, UnitType.PartsPerMillion),
+                                                  new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Pre Begin Duration.";
             m_Specs.Add(spec);
 
-            spec = new VFSpecification("T_HS-ProgSeq", new VFValue(0, UnitType.Symbols),
-                                                  new VFValue(14, UnitType.Symbols),
-                                                  new VFValue(0, UnitType.Ppm),
-                                                  new VFValue(0, UnitType.Ppm));
+            spec = new VFSpecification("T_HS-ProgSeq", new VFValue(0, UnitType.UnitInterval),
+                                                  new VFValue(14, UnitType.UnitInterval),
+                                                  new VFValue(0, UnitType.PartsPerMillion),
+                                                  new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Prog Seq Duration.";
             m_Specs.Add(spec);
 
-            spec = new VFSpecification("T_EOT", new VFValue(0, UnitType.Second),
-                                                  new VFValue(105E-9, UnitType.Second),
-                                                  new VFValue(0, UnitType.Ppm),
-                                                  new VFValue(12, UnitType.Ppm));
+            spec = new VFSpecification("T_EOT", new VFValue(0, UnitType.Time),
+                                                  new VFValue(105E-9, UnitType.Time),
+                                                  new VFValue(0, UnitType.PartsPerMillion),
+                                                  new VFValue(12, UnitType.PartsPerMillion));
             spec.Description = "Time from start of THS-TRAIL or TCLK-TRAIL period to start of LP-11 state";
             m_Specs.Add(spec);
 
             // Data to Clock Skew
-            spec = new VFSpecification("D-Clk Skew", new VFValue(-0.35, UnitType.Symbols),
-                                                     new VFValue(0.35, UnitType.Symbols),
-                                                     new VFValue(0, UnitType.Ppm),
-                                                     new VFValue(0, UnitType.Ppm));
+            spec = new VFSpecification("D-Clk Skew", new VFValue(-0.35, UnitType.UnitInterval),
+                                                     new VFValue(0.35, UnitType.UnitInterval),
+                                                     new VFValue(0, UnitType.PartsPerMillion),
+                                                     new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Data to Clock Rx Setup&Hold Window";
             m_Specs.Add(spec);
 
-            spec = new VFSpecification("D-Clk Skew_Ext", new VFValue(-0.3, UnitType.Symbols),
-                                                     new VFValue(0.3, UnitType.Symbols),
-                                                     new VFValue(0, UnitType.Ppm),
-                                                     new VFValue(0, UnitType.Ppm));
+            spec = new VFSpecification("D-Clk Skew_Ext", new VFValue(-0.3, UnitType.UnitInterval),
+                                                     new VFValue(0.3, UnitType.UnitInterval),
+                                                     new VFValue(0, UnitType.PartsPerMillion),
+                                                     new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Data to Clock Rx Setup&Hold Window above 1Gbps";
             m_Specs.Add(spec);
 
             // Jitter Ususal Spec
-            spec = new VFSpecification("Jitter", new VFValue(0, UnitType.Symbols),
-                                                 new VFValue(0.6, UnitType.Symbols),
-                                                 new VFValue(0, UnitType.Ppm),
-                                                 new VFValue(0, UnitType.Ppm));
+            spec = new VFSpecification("Jitter", new VFValue(0, UnitType.UnitInterval),
+                                                 new VFValue(0.6, UnitType.UnitInterval),
+                                                 new VFValue(0, UnitType.PartsPerMillion),
+                                                 new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Jitter Tolerance";
             m_Specs.Add(spec);
 
             // User Defined Specs
             spec = new VFSpecification("V_INT", new VFValue(0d, UnitType.Voltage),
                                                 new VFValue(200E-3, UnitType.Voltage),
-                                                new VFValue(0d, UnitType.Ppm),
-                                                new VFValue(0d, UnitType.Ppm));
+                                                new VFValue(0d, UnitType.PartsPerMillion),
+                                                new VFValue(0d, UnitType.PartsPerMillion));
             spec.Description = "Common-mode LP interference beyond 450 MHz";
             m_Specs.Add(spec);
 
-            spec = new VFSpecification("Target BER", new VFValue(0, UnitType.Bypass),  // UnitType.Bypass to prevent unit conversion
-                                                     new VFValue(1e-6, UnitType.Scientific),
-                                                     new VFValue(0, UnitType.Bypass),
-                                                     new VFValue(0, UnitType.Bypass));
+            spec = new VFSpecification("Target BER", new VFValue(0, UnitType.NoUnit),  // UnitType.NoUnit to prevent unit conversion
+                                                     new VFValue(1e-6, UnitType.Ratio),
+                                                     new VFValue(0, UnitType.NoUnit),
+                                                     new VFValue(0, UnitType.NoUnit));
             spec.Description = "Target BER";
             m_Specs.Add(spec);
 
@@ -1770,17 +1770,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             // Behavioral timing 
 
-            spec = new VFSpecification("T_Init", new VFValue(100e-6, UnitType.Second),
-                                                  new VFValue(double.PositiveInfinity, UnitType.Second),
-                                                  new VFValue(0, UnitType.Ppm),
-                                                  new VFValue(0, UnitType.Ppm));
+            spec = new VFSpecification("T_Init", new VFValue(100e-6, UnitType.Time),
+                                                  new VFValue(double.PositiveInfinity, UnitType.Time),
+                                                  new VFValue(0, UnitType.PartsPerMillion),
+                                                  new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Initialization time during which LP11 is required by the Slave";
             m_Specs.Add(spec);
 
-            spec = new VFSpecification("T_WakeUp", new VFValue(1e-3, UnitType.Second),
-                                                  new VFValue(double.PositiveInfinity, UnitType.Second),
-                                                  new VFValue(0, UnitType.Ppm),
-                                                  new VFValue(0, UnitType.Ppm));
+            spec = new VFSpecification("T_WakeUp", new VFValue(1e-3, UnitType.Time),
+                                                  new VFValue(double.PositiveInfinity, UnitType.Time),
+                                                  new VFValue(0, UnitType.PartsPerMillion),
+                                                  new VFValue(0, UnitType.PartsPerMillion));
             spec.Description = "Wake up time required by the Slave to come out of ULPS";
             m_Specs.Add(spec);
         }

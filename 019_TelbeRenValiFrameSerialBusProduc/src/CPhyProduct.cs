@@ -27,8 +27,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         /// Range 0 to 1e15 in bits per second; the default of 1248000.0e3 is 1.248e9, shown by
         /// GetSSwitchRateString as "1248 MSps".
         /// </summary>
-        protected VFValue m_HsDataRate = new VFValue("HS Symbol Rate", 1248000.0e3, 0.0, 1.0e15, UnitType.BitsPerSecond);
-        protected VFValue m_LpDataRate = new VFValue("LP Data Rate", 20.0e6, 0.0, 1.0e15, UnitType.BitsPerSecond);
+        protected VFValue m_HsDataRate = new VFValue("HS Symbol Rate", 1248000.0e3, 0.0, 1.0e15, UnitType.DataRate);
+        protected VFValue m_LpDataRate = new VFValue("LP Data Rate", 20.0e6, 0.0, 1.0e15, UnitType.DataRate);
 
         // state
         protected MipiTestModeE m_TestMode;
@@ -66,7 +66,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         /// </summary>
         protected int m_SetupSystemSuccessful;
 
-        protected VFValue m_DefaultCableSkew = new VFValue("Default Cable Skew", 2.0E-9, UnitType.Sec);
+        protected VFValue m_DefaultCableSkew = new VFValue("Default Cable Skew", 2.0E-9, UnitType.Time);
         protected VFEnum<CPhyChannelE> m_TestedChannel = new VFEnum<CPhyChannelE>("Tested Channel", CPhyChannelE.Voltage);
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         protected VFString m_TransferFileChan3 = new VFString("Transfer Function Chan3", "DoNothing.tf2");
         protected VFString m_TransferFileChan4 = new VFString("Transfer Function Chan4", "DoNothing.tf2");
 
-        protected CPhyStartTriggerE m_TriggerMode = CPhyStartTriggerE.IdlePhase;
+        protected CPhyStartTriggerE m_TriggerMode = CPhyStartTriggerE.LPL;
 
         internal CPhyProcedure(int procedureID, CPhyChannelE testedChannel)
             : base(procedureID)
@@ -94,7 +94,19 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             m_TestedChannel.Value = testedChannel;
         }
 
-        public string ChannelName { get { return m_TestedChannel.ToString(); } }
+        /// <summary>
+        /// Lanes Channel_0..Channel_3 are named "Data0".."Data3", the names the frame generator
+        /// keys its levels and calibration tables by; other members keep their own name.
+        /// </summary>
+        public string ChannelName
+        {
+            get
+            {
+                if (m_TestedChannel.Value >= CPhyChannelE.Channel_0 && m_TestedChannel.Value <= CPhyChannelE.Channel_3)
+                    return "Data" + ((int)m_TestedChannel.Value - (int)CPhyChannelE.Channel_0);
+                return m_TestedChannel.ToString();
+            }
+        }
 
         protected new CPhyProduct Product { get { return (CPhyProduct)base.Product; } }
 
@@ -116,7 +128,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         {
             List<string> ret = new List<string>();
 
-            VFCalTable calTable;
+            VFCalTable1dim calTable;
 
             for (int i = 0; i < Product.NumberOfChannels; i++)
             {
@@ -124,7 +136,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 {
                     //check LP
                     //high A
-                    calTable = m_CPhyPatternGenerator.GetCalibrationTable(channel + i.ToString(), CPhyCalibrationTypeE.HighLpA, Offline);
+                    calTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable("Data" + i.ToString(), CPhyCalibrationTypeE.LPHighLevelA, Offline);
                     // A table needs at least three entries to count as calibrated. Online runs
                     // also reject tables that were taken offline.
                     if (calTable.Count <= 2 || (!Offline && calTable.IsOffline()))
@@ -133,34 +145,34 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     }
 
                     //high B 
-                    calTable = m_CPhyPatternGenerator.GetCalibrationTable(channel + i.ToString(), CPhyCalibrationTypeE.HighLpB, Offline);
+                    calTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable("Data" + i.ToString(), CPhyCalibrationTypeE.LPHighLevelB, Offline);
                     if (calTable.Count <= 2 || (!Offline && calTable.IsOffline()))
                     {
                         ret.Add("LP High B");
                     }
                     //high C
-                    calTable = m_CPhyPatternGenerator.GetCalibrationTable(channel + i.ToString(), CPhyCalibrationTypeE.HighLpC, Offline);
+                    calTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable("Data" + i.ToString(), CPhyCalibrationTypeE.LPHighLevelC, Offline);
                     if (calTable.Count <= 2 || (!Offline && calTable.IsOffline()))
                     {
                         ret.Add("LP High C");
                     }
 
                     //low A
-                    calTable = m_CPhyPatternGenerator.GetCalibrationTable(channel + i.ToString(), CPhyCalibrationTypeE.LowLpA, Offline);
+                    calTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable("Data" + i.ToString(), CPhyCalibrationTypeE.LPLowLevelA, Offline);
                     if (calTable.Count <= 2 || (!Offline && calTable.IsOffline()))
                     {
                         ret.Add("LP Low A");
                     }
 
                     //low B
-                    calTable = m_CPhyPatternGenerator.GetCalibrationTable(channel + i.ToString(), CPhyCalibrationTypeE.LowLpB, Offline);
+                    calTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable("Data" + i.ToString(), CPhyCalibrationTypeE.LPLowLevelB, Offline);
                     if (calTable.Count <= 2 || (!Offline && calTable.IsOffline()))
                     {
                         ret.Add("LP Low B");
                     }
 
                     //low C
-                    calTable = m_CPhyPatternGenerator.GetCalibrationTable(channel + i.ToString(), CPhyCalibrationTypeE.LowLpC, Offline);
+                    calTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable("Data" + i.ToString(), CPhyCalibrationTypeE.LPLowLevelC, Offline);
                     if (calTable.Count <= 2 || (!Offline && calTable.IsOffline()))
                     {
                         ret.Add("LP Low C");
@@ -171,21 +183,21 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 {
                     //check HS
                     //A
-                    calTable = m_CPhyPatternGenerator.GetCalibrationTable(channel + i.ToString(), CPhyCalibrationTypeE.HighHsA, Offline);
+                    calTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable("Data" + i.ToString(), CPhyCalibrationTypeE.HSLevelA, Offline);
                     if (calTable.Count <= 2 || (!Offline && calTable.IsOffline()))
                     {
                         ret.Add("HS A");
                     }
 
                     //B
-                    calTable = m_CPhyPatternGenerator.GetCalibrationTable(channel + i.ToString(), CPhyCalibrationTypeE.HighHsB, Offline);
+                    calTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable("Data" + i.ToString(), CPhyCalibrationTypeE.HSLevelB, Offline);
                     if (calTable.Count <= 2 || (!Offline && calTable.IsOffline()))
                     {
                         ret.Add("HS B");
                     }
 
                     //C
-                    calTable = m_CPhyPatternGenerator.GetCalibrationTable(channel + i.ToString(), CPhyCalibrationTypeE.HighHsC, Offline);
+                    calTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable("Data" + i.ToString(), CPhyCalibrationTypeE.HSLevelC, Offline);
                     if (calTable.Count <= 2 || (!Offline && calTable.IsOffline()))
                     {
                         ret.Add("HS C");
@@ -223,7 +235,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             // A Twin8190 configuration needs both M8190 systems. Every other configuration is
             // treated as a single M8195.
-            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.Twin8190)
+            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A)
             {
                 list.Add(Station.M8190_1System);
                 list.Add(Station.M8190_2System);
@@ -245,9 +257,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 // Only channels 1 and 2 are added to the property list, but SetupEmbedding still
                 // reads all four files; channels 3 and 4 keep their defaults.
                 Properties.Add(m_TransferFileChan1);
-                m_TransferFileChan1.Visibility = VFVisibilityE.Hidden;
+                m_TransferFileChan1.Visibility = VFVisibilityE.NotVisible;
                 Properties.Add(m_TransferFileChan2);
-                m_TransferFileChan2.Visibility = VFVisibilityE.Hidden;
+                m_TransferFileChan2.Visibility = VFVisibilityE.NotVisible;
             }
 
             return true;
@@ -257,17 +269,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         {
             if (m_UseDeembedding)
             {
-                m_TransferFileChan1.Visibility = VFVisibilityE.Visible;
-                m_TransferFileChan2.Visibility = VFVisibilityE.Visible;
-                m_TransferFileChan3.Visibility = VFVisibilityE.Visible;
-                m_TransferFileChan4.Visibility = VFVisibilityE.Visible;
+                m_TransferFileChan1.Visibility = VFVisibilityE.Editable;
+                m_TransferFileChan2.Visibility = VFVisibilityE.Editable;
+                m_TransferFileChan3.Visibility = VFVisibilityE.Editable;
+                m_TransferFileChan4.Visibility = VFVisibilityE.Editable;
             }
             else
             {
-                m_TransferFileChan1.Visibility = VFVisibilityE.Hidden;
-                m_TransferFileChan2.Visibility = VFVisibilityE.Hidden;
-                m_TransferFileChan3.Visibility = VFVisibilityE.Hidden;
-                m_TransferFileChan4.Visibility = VFVisibilityE.Hidden;
+                m_TransferFileChan1.Visibility = VFVisibilityE.NotVisible;
+                m_TransferFileChan2.Visibility = VFVisibilityE.NotVisible;
+                m_TransferFileChan3.Visibility = VFVisibilityE.NotVisible;
+                m_TransferFileChan4.Visibility = VFVisibilityE.NotVisible;
             }
         }
 
@@ -300,7 +312,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 // check after the first wait ends Init.
                 if (VFDialogManager.GetInstance().ShowDialog(m_ConnectionSetupDialog) == System.Windows.Forms.DialogResult.Cancel)
                 {
-                    Log(VFLogSeverityTypeE.Fatal, "Procedure aborted by user.");
+                    Log(VFLogSeverityTypeE.Critical, "Procedure aborted by user.");
                     FireAbortRequest();
                 }
             }
@@ -351,7 +363,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
                 if (m_SetupSystemSuccessful == 0)
                 {
-                    Log(VFLogSeverityTypeE.Fatal, "Could not setup instruments.");
+                    Log(VFLogSeverityTypeE.Critical, "Could not setup instruments.");
                     try
                     {
                         // Thread.Suspend is obsolete in .NET and throws if the thread is not
@@ -419,7 +431,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Fatal, "InitBert failed. " + ex.Message);
+                Log(VFLogSeverityTypeE.Critical, "InitBert failed. " + ex.Message);
                 Abort = true;
                 return;
             }
@@ -530,7 +542,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             if (Abort)
             {
-                Result.Value = ProcedureResultType.Aborted;
+                Result.Value = ProcedureResultType.Incomplete;
             }
             
             return base.CleanUp(sequenceComplete);
@@ -694,11 +706,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             if (m_IsCalibrationProcedure == true)
             {
-                return m_CPhyPatternGenerator.Start(false, CPhyStartTriggerE.IdlePhase);
+                return m_CPhyPatternGenerator.Start(false, CPhyStartTriggerE.LPL);
             }
             else
             {
-                if (m_TriggerMode == CPhyStartTriggerE.Continuously)
+                if (m_TriggerMode == CPhyStartTriggerE.LPH)
                 {
                     return m_CPhyPatternGenerator.Start(true, m_TriggerMode);
                 }
@@ -735,9 +747,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             IVFAgDsoChannel ch = m_Dso.GetChannel(channelNo);
             ch.SetDisplay(true);
-            m_Dso.SetHistogramSource(HistogramSourceE.Waveform, channelNo);
+            m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, channelNo);
 
-            m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+            m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
             m_Dso.SetHistogramVerticalLimits(1.5, -1.0);
             m_Dso.SetHistogramHorizontalLimits(minDecodeTime, maxDecodeTime);
 
@@ -760,9 +772,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
                 min = m_Dso.GetHistogramMin();
                 max = m_Dso.GetHistogramMax();
-                if (Station.ScopeTriggerSource == DsoTriggerSourceE.Clock8002Triggered)
+                if (Station.ScopeTriggerSource == DsoTriggerSourceE.CHANnel4)
                 {
-                    m_Dso.SetTriggerLevel(ScopeSourceE.Clock8002Triggered, 0.0);
+                    m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel4, 0.0);
                 }
 
                 // Reads of 10 or more are taken as no valid measurement yet; below that the
@@ -872,32 +884,32 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         protected double MeasureLevel(int dsoChannel, double setValue, double minHistogramTime, double maxHistogramTime, bool keepScale = false)
         {
             double level;
-            ScopeSourceE source = ScopeSourceE.Channel1;
+            ScopeSourceE source = ScopeSourceE.CHANnel1;
             switch (dsoChannel)
             {
                 case 1:
-                    source = ScopeSourceE.Channel1;
+                    source = ScopeSourceE.CHANnel1;
                     break;
                 case 2:
-                    source = ScopeSourceE.Channel2;
+                    source = ScopeSourceE.CHANnel2;
                     break;
                 case 3:
-                    source = ScopeSourceE.Channel3;
+                    source = ScopeSourceE.CHANnel3;
                     break;
                 case 4:
-                    source = ScopeSourceE.Channel4;
+                    source = ScopeSourceE.CHANnel4;
                     break;
             }
 
             if (m_Dso.Connected)
             {
                 double scale = 0.25;
-                m_Dso.DisplaySource(ScopeSourceE.Channel1, false);
-                m_Dso.DisplaySource(ScopeSourceE.Channel2, false);
-                m_Dso.DisplaySource(ScopeSourceE.Channel3, false);
-                m_Dso.DisplaySource(ScopeSourceE.Channel4, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel2, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel3, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel4, false);
                 m_Dso.DisplaySource(source, true);
-                m_Dso.SetHistogramSource(HistogramSourceE.Waveform, dsoChannel);
+                m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, dsoChannel);
 
                 if (!keepScale)
                 {
@@ -908,7 +920,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
                 Thread.Sleep(500);
                 m_Dso.SetHistogramVerticalLimits(1.5, -0.5);
-                m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+                m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
                 m_Dso.SetHistogramHorizontalLimits(minHistogramTime, maxHistogramTime);
                 m_Dso.ClearDisplay();
                 m_Dso.StartAcquiring();
@@ -970,22 +982,22 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         protected void AutoScaleChannel(ScopeSourceE channel, double initialAmplitude, 
             out double scale, out double offset, out double maxVoltage, out double minVoltage)
         {
-            m_Dso.DisplaySource(ScopeSourceE.Channel1, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel2, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel3, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel4, false);
-            m_Dso.DisplaySource(ScopeSourceE.Differential1, false);
-            m_Dso.DisplaySource(ScopeSourceE.Differential2, false);
-            m_Dso.DisplaySource(ScopeSourceE.Differential3, false);
-            m_Dso.DisplaySource(ScopeSourceE.Differential4, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel2, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel3, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel4, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion1, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion2, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion3, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion4, false);
             m_Dso.DisplaySource(channel, true);
 
             m_Dso.GetChannel((int)channel).SetScale(initialAmplitude / 4);
             m_Dso.SetTriggerLevel(channel, initialAmplitude / 5);
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Normal);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
             m_Dso.SetHistogramVerticalLimits(initialAmplitude * 2, -initialAmplitude * 2);
             m_Dso.SetHistogramHorizontalLimits(m_Dso.GetTimeBasePosition() - m_Dso.GetTimeBaseScale() * 5, m_Dso.GetTimeBasePosition() + m_Dso.GetTimeBaseScale() * 5);
-            m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+            m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
             m_Dso.ClearDisplay();
             m_Dso.SetHistogramDisplay(true);
 
@@ -1025,7 +1037,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             maxVoltage = max;
             minVoltage = min;
 
-            VFScopeMeasurementSetup setup = new VFScopeMeasurementSetup("Jitter Separation", DsoMeasParTypeE.Period);
+            VFScopeMeasurementSetup setup = new VFScopeMeasurementSetup("Jitter Separation", new DsoMeasParTypeE[] { DsoMeasParTypeE.All });
 
             setup.ThresholdHysteresisLevel = offset;
             setup.Source = channel;
@@ -1099,15 +1111,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             bool isValid;
             if (transferFunctionName.EndsWith("tf4"))
             {
-                channel.DeEmbSetState(VFDeEmbeddingStateE.UseTF4);
+                channel.DeEmbSetState(VFDeEmbeddingStateE.Port4);
             }
             else if (transferFunctionName.EndsWith("tf2"))
             {
-                channel.DeEmbSetState(VFDeEmbeddingStateE.UseTF2);
+                channel.DeEmbSetState(VFDeEmbeddingStateE.Port2);
             }
             else
             {
-                Log(VFLogSeverityTypeE.Error, "Can't load transfer function file {0} in the scope, please use a valid file with extension .tf2 or .tf4", transferFunctionName);
+                Log(VFLogSeverityTypeE.Critical, "Can't load transfer function file {0} in the scope, please use a valid file with extension .tf2 or .tf4", transferFunctionName);
             }
 
             try
@@ -1125,12 +1137,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
                 if (output.Contains("DoNothing"))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Can't load transfer function file {0} in the scope, please make sure the file is accessible", transferFunctionName);
+                    Log(VFLogSeverityTypeE.Critical, "Can't load transfer function file {0} in the scope, please make sure the file is accessible", transferFunctionName);
                 }
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Error, "Exception was thrown while loading {0}: " + ex.Message, transferFunctionName);
+                Log(VFLogSeverityTypeE.Critical, "Exception was thrown while loading {0}: " + ex.Message, transferFunctionName);
                 isValid = false;
                 return isValid;
             }
@@ -1147,8 +1159,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         protected bool Deskew()
         {
             if (Product.DeskewValid
-                || (m_CPhyPatternGenerator.Configuration == CPhyConfigE.Twin8190 && !(Station.M8190_1System.Connected) && !(Station.M8190_2System.Connected))
-                || (m_CPhyPatternGenerator.Configuration == CPhyConfigE.Single8195 && !(Station.M8195_1System.Connected)))
+                || (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A && !(Station.M8190_1System.Connected) && !(Station.M8190_2System.Connected))
+                || (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8195A && !(Station.M8195_1System.Connected)))
             {
                 return true;
             }

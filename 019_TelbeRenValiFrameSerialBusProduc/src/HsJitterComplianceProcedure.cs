@@ -23,14 +23,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
     protected VFCalTable1dim m_ISICalTable;
     protected VFCalTable1dim m_DCDCalTable;
     protected double m_TargetVoltage;
-    protected VFValue m_Trtf = new("Eye Closure Target", 0.135, 0, 1, UnitType.None);
+    protected VFValue m_Trtf = new("Eye Closure Target", 0.135, 0, 1, UnitType.NoUnit);
     protected VFString m_SParameter6 = new("Six Port S-Parameter File", "SParam.s6p");
-    protected VFValue m_JitterFrequency = new("SJ Frequency", 2.4E+08, 0, 1500000000, UnitType.Hz);
-    protected VFValue m_JitterAmplitude = new("SJ Amplitude", 0, 0, 1000000000, UnitType.None);
-    protected VFValue m_DCD = new("ISI", 0, -0.5, 1, UnitType.None);
-    protected VFValue m_EyeHeightTarget = new("Eye Height Target", 0.04, 0, 1, UnitType.Volt);
-    protected VFValue m_EyeWidthTarget = new("Eye Width Target", 0.4, 0, 1, UnitType.None);
-    protected VFValue m_HsFrequency = new("HS Frequency", 0.0, UnitType.Hz);
+    protected VFValue m_JitterFrequency = new("SJ Frequency", 2.4E+08, 0, 1500000000, UnitType.Frequency);
+    protected VFValue m_JitterAmplitude = new("SJ Amplitude", 0, 0, 1000000000, UnitType.NoUnit);
+    protected VFValue m_DCD = new("ISI", 0, -0.5, 1, UnitType.NoUnit);
+    protected VFValue m_EyeHeightTarget = new("Eye Height Target", 0.04, 0, 1, UnitType.Voltage);
+    protected VFValue m_EyeWidthTarget = new("Eye Width Target", 0.4, 0, 1, UnitType.NoUnit);
+    protected VFValue m_HsFrequency = new("HS Frequency", 0.0, UnitType.Frequency);
     public HsJitterComplianceProcedure(int procedureID, CPhyChannelE testedChannel, double hsFrequency) : base(procedureID, testedChannel, "Jitter")
     {
       Name = "Test 2.3.3 Jitter Tolerance " + ChannelName;
@@ -64,13 +64,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
       }
       // Two steps cover just the maximum and minimum common mode.
       m_Steps.SetValueAndDefault(2);
-      m_Trtf.Visibility = VFVisibilityE.DebugProperty;
-      m_SParameter6.Visibility = VFVisibilityE.DebugProperty;
-      m_JitterFrequency.Visibility = VFVisibilityE.DebugProperty;
-      m_JitterAmplitude.Visibility = VFVisibilityE.DebugProperty;
-      m_DCD.Visibility = VFVisibilityE.DebugProperty;
-      m_EyeHeightTarget.Visibility = VFVisibilityE.DebugProperty;
-      m_EyeWidthTarget.Visibility = VFVisibilityE.DebugProperty;
+      m_Trtf.Visibility = VFVisibilityE.EditableInExpertModeButNotVisibleInReport;
+      m_SParameter6.Visibility = VFVisibilityE.EditableInExpertModeButNotVisibleInReport;
+      m_JitterFrequency.Visibility = VFVisibilityE.EditableInExpertModeButNotVisibleInReport;
+      m_JitterAmplitude.Visibility = VFVisibilityE.EditableInExpertModeButNotVisibleInReport;
+      m_DCD.Visibility = VFVisibilityE.EditableInExpertModeButNotVisibleInReport;
+      m_EyeHeightTarget.Visibility = VFVisibilityE.EditableInExpertModeButNotVisibleInReport;
+      m_EyeWidthTarget.Visibility = VFVisibilityE.EditableInExpertModeButNotVisibleInReport;
 
       Properties.Add(m_Trtf);
       Properties.Add(m_SParameter6);
@@ -84,8 +84,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
       // removed first to keep them from being listed twice.
       Properties.Remove(m_MinValue);
       Properties.Remove(m_MaxValue);
-      m_MinValue = new("Minimum Tested Common Mode", 0.175, -2, +2, UnitType.Volt);
-      m_MaxValue = new("Maximum Tested Common Mode", 0.31, -2, +2, UnitType.Volt);
+      m_MinValue = new("Minimum Tested Common Mode", 0.175, -2, +2, UnitType.Voltage);
+      m_MaxValue = new("Maximum Tested Common Mode", 0.31, -2, +2, UnitType.Voltage);
       Properties.Add(m_MinValue);
       Properties.Add(m_MaxValue);
       // Only the maximum-to-minimum scan is done; m_SingleScan stops NextState from starting a
@@ -112,7 +112,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
     private bool CheckRequiredCalibrations(bool showdialog = true)
     {
       List<string> missingCal = new List<string>();
-      m_TrtfCalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.TRTF, Offline);
+      m_TrtfCalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.Trtf, Offline);
       // A table counts as missing only when it exists but is too short; a null table is not
       // reported. TRTF, SJ and DCD need more than two points, and ISI needs at least one.
       if ((m_TrtfCalTable != null) && (m_TrtfCalTable.Count <= 2))
@@ -127,7 +127,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
       // The SJ calibration is checked only when a nonzero jitter amplitude is configured.
       if (m_JitterAmplitude.Value != 0)
       {
-        m_SJCalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.SJ, Offline);
+        m_SJCalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.SJitter, Offline);
         if ((m_SJCalTable != null) && (m_SJCalTable.Count <= 2))
         {
           missingCal.Add("SJ");
@@ -212,7 +212,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
           {
             message += "\n Please run the calibration first.";
           }
-          Log(VFLogSeverityTypeE.Error, "Missing calibration tables! Abort measurement!");
+          Log(VFLogSeverityTypeE.Critical, "Missing calibration tables! Abort measurement!");
           // ReSharper disable once LocalizableElement
           VFMessageBox vfd = new(message, caption, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning, System.Windows.Forms.MessageBoxDefaultButton.Button1);
           vfd.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
@@ -233,7 +233,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
       }
       if (CheckLevelsCalibrations(ChannelName, true, true).Count > 0)
       {
-        Log(VFLogSeverityTypeE.Error, "Missing levels calibration. Please run the levels calibrations first.");
+        Log(VFLogSeverityTypeE.Critical, "Missing levels calibration. Please run the levels calibrations first.");
         return false;
       }
 
@@ -242,7 +242,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         return false;
       }
       VFCalTable1dim ISICalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ISI, Offline);
-      VFCalTable1dim SJCalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.SJ, Offline);
+      VFCalTable1dim SJCalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.SJitter, Offline);
 
 
       //Common Mode
@@ -281,7 +281,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
       m_EyeHeightCalTable[0].GetInitialX(m_EyeHeightTarget.Value, out m_TargetVoltage);
       if (m_TargetVoltage < 0)
       {
-        Log(VFLogSeverityTypeE.Error, "Invalid Eye Height Calibration, aborting");
+        Log(VFLogSeverityTypeE.Critical, "Invalid Eye Height Calibration, aborting");
         return false;
       }
       StartSystems(true);
@@ -317,16 +317,16 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
       };
       m_GraphTable.Title = m_GraphTable.Caption;
       m_GraphTable.SubTitle = "Verify the " + m_ParameterName + " tolerance";
-      _ = m_GraphTable.AddFurtherColumn("V_CM", UnitType.Volt, -3, 0, 8, true);
-      _ = m_GraphTable.AddFurtherColumn("Min Passed V_CM", UnitType.Volt, -3, 0, 8, true);
-      _ = m_GraphTable.AddFurtherColumn("Min Tested V_CM", UnitType.Volt, -3, 0, 8, true);
-      _ = m_GraphTable.AddFurtherColumn("Max Passed V_CM", UnitType.Volt, -3, 0, 8, true);
-      _ = m_GraphTable.AddFurtherColumn("Max Tested V_CM", UnitType.Volt, -3, 0, 8, true);
-      m_GraphTable.PassFailColumn = PassFailColumnType.GreenIsTrue;
+      _ = m_GraphTable.AddFurtherColumn("V_CM", UnitType.Voltage, -3, 0, 8, true);
+      _ = m_GraphTable.AddFurtherColumn("Min Passed V_CM", UnitType.Voltage, -3, 0, 8, true);
+      _ = m_GraphTable.AddFurtherColumn("Min Tested V_CM", UnitType.Voltage, -3, 0, 8, true);
+      _ = m_GraphTable.AddFurtherColumn("Max Passed V_CM", UnitType.Voltage, -3, 0, 8, true);
+      _ = m_GraphTable.AddFurtherColumn("Max Tested V_CM", UnitType.Voltage, -3, 0, 8, true);
+      m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
       if (!InitTableData(m_GraphTable))
       {
-        Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+        Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
         return false;
       }
       return true;
@@ -418,7 +418,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
       {
         m_TestMaxLimit = false;
 
-        m_TestRange.Start = m_Spec.GetLowerLimit(new VFValue(0, UnitType.Volt));
+        m_TestRange.Start = m_Spec.GetLowerLimit(new VFValue(0, UnitType.Voltage));
         m_TestRange.End = m_MinValue.Value;
         if (m_TestRange.Start == m_TestRange.End)
         {
@@ -437,16 +437,16 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
       }
       else if (m_TestPassed)
       {
-        Result.Value = ProcedureResultType.Pass;
+        Result.Value = ProcedureResultType.Passed;
       }
       else if (((m_TestMinLimit && ((m_MinSpec <= m_Spec.MinAbsolute.Value) && (m_MinSpec != m_TestRange.End))) ||
                 ((m_TestMaxLimit && ((m_MaxSpec >= m_Spec.MaxAbsolute.Value) && (m_MaxSpec != m_TestRange.End))))))
       {
-        Result.Value = ProcedureResultType.Warning;
+        Result.Value = ProcedureResultType.Incomplete;
       }
       else
       {
-        Result.Value = ProcedureResultType.Fail;
+        Result.Value = ProcedureResultType.Failed;
       }
     }
     /// <summary>

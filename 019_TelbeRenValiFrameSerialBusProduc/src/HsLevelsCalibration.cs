@@ -6,15 +6,6 @@ using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.SerialBusProducts.CPhy;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Instruments;
-using TelbeRen.ValiFrame.Instruments.IconnectControl;
-using TelbeRen.ValiFrame.Instruments.CmtControl;
-using TelbeRen.ValiFrame.Instruments.SBusControl;
-using TelbeRen.ValiFrame.Instruments.M9505AControl;
-using TelbeRen.ValiFrame.Instruments.N6431AControl;
-using TelbeRen.ValiFrame.Instruments.M8196AControl;
-using TelbeRen.ValiFrame.Instruments.M939XAControl;
-using TelbeRen.ValiFrame.Instruments.N7108BControl;
-using TelbeRen.ValiFrame.Instruments.DC1508A;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
 
@@ -25,11 +16,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 	/// </summary>
 	public class HsLevelsCalibration : CPhyProcedure
 	{
-		protected VFValue m_MinValue = new VFValue("Min Level", -0.1, -0.1, 2.0, UnitType.volt);
-		protected VFValue m_MaxValue = new VFValue("Max Level", 0.55, 0.0, 2.0, UnitType.volt);
-		protected VFValue m_StepSize = new VFValue("Step Size", 0.05, 0.0, 2.0, UnitType.volt);
-		protected VFValue m_MeasValue = new VFValue("Set Value", 0.0, 0.0, 2.0, UnitType.volt);
-		protected VFValue m_MeasAmplitude = new VFValue("Meas Value", 0.0, 0.0, 2.0, UnitType.volt);
+		protected VFValue m_MinValue = new VFValue("Min Level", -0.1, -0.1, 2.0, UnitType.Voltage);
+		protected VFValue m_MaxValue = new VFValue("Max Level", 0.55, 0.0, 2.0, UnitType.Voltage);
+		protected VFValue m_StepSize = new VFValue("Step Size", 0.05, 0.0, 2.0, UnitType.Voltage);
+		protected VFValue m_MeasValue = new VFValue("Set Value", 0.0, 0.0, 2.0, UnitType.Voltage);
+		protected VFValue m_MeasAmplitude = new VFValue("Meas Value", 0.0, 0.0, 2.0, UnitType.Voltage);
 		protected VFInteger m_DsoChannelNormal = new VFInteger("DSO channel Dp", 4, 1, 4);
 		protected VFInteger m_DsoChannelComplement = new VFInteger("DSO channel Dn", 2, 1, 4);
 
@@ -68,9 +59,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			Properties.Add(m_MinValue);
 			Properties.Add(m_MaxValue);
 			Properties.Add(m_StepSize);
-			m_DsoChannelNormal.Visibility = VFVisibilityE.advanced;
+			m_DsoChannelNormal.Visibility = VFVisibilityE.EditableInExpertMode;
 			Properties.Add(m_DsoChannelNormal);
-			m_DsoChannelComplement.Visibility = VFVisibilityE.advanced;
+			m_DsoChannelComplement.Visibility = VFVisibilityE.EditableInExpertMode;
 			Properties.Add(m_DsoChannelComplement);
 
 			List<IVFInstrument> requiredInstruments = new List<IVFInstrument>();
@@ -80,7 +71,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 				{
 					requiredInstruments.Add(Station.M8000System);
 				}
-				if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.generator4lanes)
+				if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A)
 				{
 					requiredInstruments.Add(Station.M8190_1System);
 					requiredInstruments.Add(Station.M8190_2System);
@@ -96,15 +87,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			// other methods.
 			if (m_Type == "A")
 			{
-				m_CalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HsLevelA, Offline);
+				m_CalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HSLevelA, Offline);
 			}
 			else if (m_Type == "B")
 			{
-				m_CalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HsLevelB, Offline);
+				m_CalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HSLevelB, Offline);
 			}
 			else
 			{
-				m_CalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HsLevelC, Offline);
+				m_CalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HSLevelC, Offline);
 			}
 
 			// A stored table with exactly two entries is treated as only initialized, not
@@ -113,27 +104,27 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			{
 				if (m_CalTable.Count == 2)
 				{
-					State = SequenceTargetStateE.initialized;
+					State = SequenceTargetStateE.NotRun;
 				}
 				else
 				{
 					m_LastCalibrationDate.Value = m_CalTable.TimeStamp;
 					Name = Name + "; " + m_LastCalibrationDate;
-					m_CalTable.MonotonyY = MonotonyType.nonDecreasing;
+					m_CalTable.MonotonyY = MonotonyType.Increasing;
 					if (m_CalTable.CheckMonotony())
 					{
 						if (m_CalTable.IsOffline())
 						{
-							State = SequenceTargetStateE.pluginModeWarning;
+							State = SequenceTargetStateE.PassedOfflineHistory;
 						}
 						else
 						{
-							State = SequenceTargetStateE.calibrated;
+							State = SequenceTargetStateE.PassedHistory;
 						}
 					}
 					else
 					{
-						State = SequenceTargetStateE.error;
+						State = SequenceTargetStateE.FailedHistory;
 					}
 				}
 			}
@@ -146,7 +137,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			String error_string = "HS Levels Calibration";
 			{
 				error_string += " " + ChannelName + m_Type;
-				if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.generator4lanes)
+				if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A)
 				{
 					error_string += " M8190A";
 				}
@@ -168,23 +159,23 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			{
 				case 1:
 					{
-						m_TriggerSource = ScopeSourceE.channel1; break;
+						m_TriggerSource = ScopeSourceE.CHANnel1; break;
 					}
 				case 2:
 					{
-						m_TriggerSource = ScopeSourceE.channel2; break;
+						m_TriggerSource = ScopeSourceE.CHANnel2; break;
 					}
 				case 3:
 					{
-						m_TriggerSource = ScopeSourceE.channel3; break;
+						m_TriggerSource = ScopeSourceE.CHANnel3; break;
 					}
 				case 4:
 					{
-						m_TriggerSource = ScopeSourceE.channel4; break;
+						m_TriggerSource = ScopeSourceE.CHANnel4; break;
 					}
 				default:
 					{
-						m_TriggerSource = ScopeSourceE.channel1; break;
+						m_TriggerSource = ScopeSourceE.CHANnel1; break;
 					}
 			}
 
@@ -201,7 +192,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			// Make sure that LP Levels Calibration is completed before starting HS Calibration
 			if (CheckLevelsCalibrations(ChannelName, true, false).Count > 0)
 			{
-				Log(VFLogSeverityTypeE.warning, "Missing LP levels calibration. Please run the LP levels calibrations first.");
+				Log(VFLogSeverityTypeE.Warning, "Missing LP levels calibration. Please run the LP levels calibrations first.");
 				return false;
 			}
 
@@ -296,7 +287,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			m_Dso.GetChannel(m_DsoChannelNormal.Value).SetScale(0.4);
 			double center = CenterWaveForm(m_DsoChannelNormal.Value);
 			m_Dso.SetTriggerLevel(m_TriggerSource, center);
-			m_Dso.SetTriggerSweep(DsoTriggerSweepE.normal);
+			m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
 			// The 50000 series gets a lower sample rate, 2e9 rather than 4e9; the 8e5 memory depth
 			// is the same for both.
 			if (m_Dso.DsoSeries.ToString().Contains("50000_Series"))
@@ -308,7 +299,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 				m_Dso.SetSampling(8e5, 4e9);
 			}
 
-			m_Dso.SetHistogramMode(HistogramModeE.timingHistogram);
+			m_Dso.SetHistogramMode(HistogramModeE.MEASurement);
 			m_Dso.ClearDisplay();
 
 			SetupEmbedding();
@@ -404,7 +395,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			// and 0.4 > 0.35), and 0.2 V passes because 0.3 is under 0.35.
 			if (Math.Abs(level - m_MeasValue.Value) > m_MeasValue.Value * 0.4 && Math.Abs(level - m_MeasValue.Value) > 0.35)
 			{
-				Log(VFLogSeverityTypeE.warning, "Measured Level deviates from set level by more than 40%. Please check setup (high impedance probes are needed).");
+				Log(VFLogSeverityTypeE.Warning, "Measured Level deviates from set level by more than 40%. Please check setup (high impedance probes are needed).");
 				return false;
 			}
 
@@ -413,7 +404,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			m_SetAmplitudes.Add(m_MeasValue.Value);
 			m_CalTable.Append(m_MeasValue.Value, m_MeasAmplitude.Value);
 			m_MeasuredAmplitudes.Add(m_MeasAmplitude.Value);				// We have to do it like this for the graph
-			AddY(TableName, "Measured Level", new VFValue(m_MeasAmplitude.Value, UnitType.volt));
+			AddY(TableName, "Measured Level", new VFValue(m_MeasAmplitude.Value, UnitType.Voltage));
 
 			AddResult(TableName, true);
 
@@ -428,26 +419,26 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 					// not against the 40% rule used on every step.
 					if (Math.Abs(m_MeasValue.Value - m_MeasAmplitude.Value) > m_MaxValue.Value)
 					{
-						Log(VFLogSeverityTypeE.warning, "Signal deviates from expected value. Please check connections.");
+						Log(VFLogSeverityTypeE.Warning, "Signal deviates from expected value. Please check connections.");
 						AddResult(TableName, false);
-						Result.Value = ProcedureResultType.failed;
-						SetX(TableName, new VFValue(0.0, UnitType.volt));
+						Result.Value = ProcedureResultType.Failed;
+						SetX(TableName, new VFValue(0.0, UnitType.Voltage));
 					}
 					else
 					{
-						m_CalTable.MonotonyY = MonotonyType.nonDecreasing;
+						m_CalTable.MonotonyY = MonotonyType.Increasing;
 						// Check if monotonous, then make this the initial caltable
 						if (m_CalTable.CheckMonotony())
 						{
-							Result.Value = ProcedureResultType.passed;
+							Result.Value = ProcedureResultType.Passed;
 							// The table becomes the initial table only after the monotony check
 							// passes, so a failed run never replaces the stored starting data.
 							m_CalTable.CopyToInitialCalTable();
 						}
 						else
 						{
-							Result.Value = ProcedureResultType.failed;
-							Log(VFLogSeverityTypeE.warning, "Array is not monotonic. Please check measurement data.");
+							Result.Value = ProcedureResultType.Failed;
+							Log(VFLogSeverityTypeE.Warning, "Array is not monotonic. Please check measurement data.");
 							// Returns true even on failure, so the sequence ends normally with a
 							// failed result and the table is not handed to the generator or saved.
 							return true;
@@ -455,15 +446,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 						m_CalTable.TimeStamp = DateTime.Now;
 						if (m_Type.Equals("A"))
 						{
-							m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HsLevelA, m_CalTable);
+							m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HSLevelA, m_CalTable);
 						}
 						else if (m_Type.Equals("B"))
 						{
-							m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HsLevelB, m_CalTable);
+							m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HSLevelB, m_CalTable);
 						}
 						else
 						{
-							m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HsLevelC, m_CalTable);
+							m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HSLevelC, m_CalTable);
 						}
 						Station.CalData.SaveCalTable(m_CalTable, Offline);
 					}
@@ -480,18 +471,18 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
 					if (!m_CalTable.CheckMonotony())
 					{
-						Result.Value = ProcedureResultType.failed;
-						Log(VFLogSeverityTypeE.warning, "Array is not monotonic. Please check measurement data.");
+						Result.Value = ProcedureResultType.Failed;
+						Log(VFLogSeverityTypeE.Warning, "Array is not monotonic. Please check measurement data.");
 					}
 					else if (m_CalTable.Count < 5)
 					{
-						Result.Value = ProcedureResultType.failed;
-						Log(VFLogSeverityTypeE.warning, "Not enough data. Please check measurement data.");
+						Result.Value = ProcedureResultType.Failed;
+						Log(VFLogSeverityTypeE.Warning, "Not enough data. Please check measurement data.");
 					}
 					else
 					{
-						Result.Value = ProcedureResultType.passed;
-						m_CalTable.MonotonyY = MonotonyType.nonDecreasing;
+						Result.Value = ProcedureResultType.Passed;
+						m_CalTable.MonotonyY = MonotonyType.Increasing;
 						m_CalTable.CopyToInitialCalTable();
 						m_CalTable.TimeStamp = DateTime.Now;
 						Station.CalData.SaveCalTable(m_CalTable, Offline);
@@ -509,33 +500,33 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 		protected double MeasureHsLevel(int dsoChannel, double setValue, bool measureHighLevel, double zeroLevel)
 		{
 			double level;
-			ScopeSourceE testedOscChannel = ScopeSourceE.channel1;
+			ScopeSourceE testedOscChannel = ScopeSourceE.CHANnel1;
 			switch (dsoChannel)
 			{
 				case 1:
-					testedOscChannel = ScopeSourceE.channel1;
+					testedOscChannel = ScopeSourceE.CHANnel1;
 					break;
 				case 2:
-					testedOscChannel = ScopeSourceE.channel2;
+					testedOscChannel = ScopeSourceE.CHANnel2;
 					break;
 				case 3:
-					testedOscChannel = ScopeSourceE.channel3;
+					testedOscChannel = ScopeSourceE.CHANnel3;
 					break;
 				case 4:
-					testedOscChannel = ScopeSourceE.channel4;
+					testedOscChannel = ScopeSourceE.CHANnel4;
 					break;
 			}
 			if (m_Dso.Connected)
 			{
 				/* Displaying just the tested Channel */
-				m_Dso.DisplaySource(ScopeSourceE.channel1, false);
-				m_Dso.DisplaySource(ScopeSourceE.channel2, false);
-				m_Dso.DisplaySource(ScopeSourceE.channel3, false);
-				m_Dso.DisplaySource(ScopeSourceE.channel4, false);
+				m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+				m_Dso.DisplaySource(ScopeSourceE.CHANnel2, false);
+				m_Dso.DisplaySource(ScopeSourceE.CHANnel3, false);
+				m_Dso.DisplaySource(ScopeSourceE.CHANnel4, false);
 				m_Dso.DisplaySource(testedOscChannel, true);
 
 				/* Setting the Histogram source to TestedChannel */
-				m_Dso.SetHistogramSource(HistogramSourceE.channel, dsoChannel);
+				m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, dsoChannel);
 				Thread.Sleep(500);
 
 				IVFAgDsoChannel dsoChannel_osc = m_Dso.GetChannel(dsoChannel);
@@ -550,7 +541,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 					m_Dso.SetHistogramVerticalLimits(zeroLevel, -4.0 * dsoChannel_osc.GetScale() + zeroLevel);
 				}
 
-				m_Dso.SetHistogramAxis(HistogramAxisE.voltage);
+				m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
 
 				/* Clear the display of the scope and wait for the measurement */
 				m_Dso.ClearDisplay();
@@ -605,7 +596,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			VFCalTable1dim centerCalTable;
 			if (m_Type != "A")
 			{
-				centerCalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HsCenterA, Offline);
+				centerCalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HSLevelA, Offline);
 				// The initial table is read in reverse to find the set value whose measured center
 				// is 0 V.
 				centerCalTable.GetInitialX(0.0, out zeroLevel);
@@ -615,7 +606,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			}
 			if (m_Type != "B")
 			{
-				centerCalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HsCenterB, Offline);
+				centerCalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HSLevelB, Offline);
 				centerCalTable.GetInitialX(0.0, out zeroLevel);
 				levels.V_BHigh = zeroLevel;
 				levels.V_BMid = zeroLevel;
@@ -623,7 +614,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			}
 			if (m_Type != "C")
 			{
-				centerCalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HsCenterC, Offline);
+				centerCalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.HSLevelC, Offline);
 				centerCalTable.GetInitialX(0.0, out zeroLevel);
 				levels.V_CHigh = zeroLevel;
 				levels.V_CMid = zeroLevel;
@@ -651,20 +642,20 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 		protected double FindLpHsEdge(int dsoChannel)
 		{
 			double meas;
-			ScopeSourceE testedOscChannel = ScopeSourceE.channel1;
+			ScopeSourceE testedOscChannel = ScopeSourceE.CHANnel1;
 			switch (dsoChannel)
 			{
 				case 1:
-					testedOscChannel = ScopeSourceE.channel1;
+					testedOscChannel = ScopeSourceE.CHANnel1;
 					break;
 				case 2:
-					testedOscChannel = ScopeSourceE.channel2;
+					testedOscChannel = ScopeSourceE.CHANnel2;
 					break;
 				case 3:
-					testedOscChannel = ScopeSourceE.channel3;
+					testedOscChannel = ScopeSourceE.CHANnel3;
 					break;
 				case 4:
-					testedOscChannel = ScopeSourceE.channel4;
+					testedOscChannel = ScopeSourceE.CHANnel4;
 					break;
 			}
 			if (m_Dso.Connected)
@@ -673,16 +664,16 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 				// centered at 0.25 V with 0.125 V per division.
 				double OCV = 0.125;
 				/* Displaying just the tested Channel */
-				m_Dso.DisplaySource(ScopeSourceE.channel1, false);
-				m_Dso.DisplaySource(ScopeSourceE.channel2, false);
-				m_Dso.DisplaySource(ScopeSourceE.channel3, false);
-				m_Dso.DisplaySource(ScopeSourceE.channel4, false);
+				m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+				m_Dso.DisplaySource(ScopeSourceE.CHANnel2, false);
+				m_Dso.DisplaySource(ScopeSourceE.CHANnel3, false);
+				m_Dso.DisplaySource(ScopeSourceE.CHANnel4, false);
 				m_Dso.DisplaySource(testedOscChannel, true);
 
 				/* Setting the Histogram source to TestedChannel */
-				m_Dso.SetHistogramSource(HistogramSourceE.channel, dsoChannel);
+				m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, dsoChannel);
 				/* Setting time scales */
-				m_Dso.SetHistogramAxis(HistogramAxisE.time);
+				m_Dso.SetHistogramAxis(HistogramAxisE.HORizontal);
 
 				/* Configuring the offset */
 				m_Dso.GetChannel(dsoChannel).SetOffset(OCV * 2.0);
@@ -730,15 +721,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			graphTable.SubTitle = "Calibrates the Generator HS Level";
 			// The X axis is padded by 0.1 V on each side and the Y axis by 0.2 V, and the tiny
 			// subtraction keeps each top limit just below the round value.
-			graphTable.DefineXAxis("Set Level", new VFValue(m_MinValue.Value - 0.1, UnitType.volt), m_MaxValue + 0.1 - 0.00000000001, -3, ScaleType.linear);
-			graphTable.DefineY1Axis("Measured Level", new VFValue(m_MinValue.Value - 0.2, UnitType.volt), new VFValue(m_MaxValue.Value + 0.2 - 0.00000000001, UnitType.volt), -3, ScaleType.linear);
-			graphTable.AddY1Plot("Measured Level", 0, UnitType.volt, false);
-			graphTable.AddXColumn("Set Level", 0, UnitType.volt);
-			graphTable.PassFailColumn = PassFailColumnType.yesNo;
+			graphTable.DefineXAxis("Set Level", new VFValue(m_MinValue.Value - 0.1, UnitType.Voltage), m_MaxValue + 0.1 - 0.00000000001, -3, ScaleType.Linear);
+			graphTable.DefineY1Axis("Measured Level", new VFValue(m_MinValue.Value - 0.2, UnitType.Voltage), new VFValue(m_MaxValue.Value + 0.2 - 0.00000000001, UnitType.Voltage), -3, ScaleType.Linear);
+			graphTable.AddY1Plot("Measured Level", 0, UnitType.Voltage, false);
+			graphTable.AddXColumn("Set Level", 0, UnitType.Voltage);
+			graphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
 			if (!InitTableData(graphTable))
 			{
-				Log(VFLogSeverityTypeE.warning, "Could not initialize graph table \"{0}\"", graphTable.Name);
+				Log(VFLogSeverityTypeE.Warning, "Could not initialize graph table \"{0}\"", graphTable.Name);
 				return false;
 			}
 			AttachViewer(false);

@@ -7,7 +7,6 @@ using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
-using TelbeRen.ValiFrame.SerialBus;
 using TelbeRen.ValiFrame.UserInterface;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
@@ -52,11 +51,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
           : base(procedureID, testedChannel, type)
         {
             m_HsPrepare = new VFValue(PrepareString, 7e-08, 0.0, 5e-07, UnitType.Time);
-            m_HsPreBeging = new VFValue(PreBeginString, 112, 0.0, 1000, UnitType.Counter);
+            m_HsPreBeging = new VFValue(PreBeginString, 112, 0.0, 1000, UnitType.Points);
             m_ProgSeq = new VFString("HS-ProgSeq", "");
-            m_HsPreEnd = new VFValue("T_HS-PreEnd", 7, 0.0, 1000, UnitType.Counter);
-            m_HsSync = new VFValue("T_HS-Sync", 7, 0.0, 1000, UnitType.Counter);
-            m_HsPost = new VFValue("T_HS-Post", 112, 0.0, 1000, UnitType.Counter);
+            m_HsPreEnd = new VFValue("T_HS-PreEnd", 7, 0.0, 1000, UnitType.Points);
+            m_HsSync = new VFValue("T_HS-Sync", 7, 0.0, 1000, UnitType.Points);
+            m_HsPost = new VFValue("T_HS-Post", 112, 0.0, 1000, UnitType.Points);
             m_StartValue = new VFValue("Start Value", 0.0, 0.0, 1.0, UnitType.Time);
             m_EndValue = new VFValue("End Value", 1e-07, 0.0, 1.0, UnitType.Time);
             m_MinSpec = new VFValue("Minimum Specification", 0.0, 0.0, 1.0, UnitType.Time);
@@ -141,28 +140,28 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                         // For counter parameters, Start and End are new objects rather than
                         // updated ones. This code does not re-read them after creating them, so
                         // the later Properties.Add registers these new instances.
-                        m_StartValue = new VFValue("Start Value", 7, 0.0, 1000, UnitType.Counter);
-                        m_EndValue = new VFValue("End Value", 448, 0.0, 1000, UnitType.Counter);
+                        m_StartValue = new VFValue("Start Value", 7, 0.0, 1000, UnitType.Points);
+                        m_EndValue = new VFValue("End Value", 448, 0.0, 1000, UnitType.Points);
                         Properties.Remove(m_HsPreBeging);
                         break;
                     }
                 case ProgSeqString:
                     {
-                        m_StartValue = new VFValue("Start Value", 14, 0.0, 1000, UnitType.Counter);
-                        m_EndValue = new VFValue("End Value", 14, 0.0, 1000, UnitType.Counter);
-                        m_StartValue.Visibility = VFVisibilityE.Visible;
-                        m_EndValue.Visibility = VFVisibilityE.Visible;
+                        m_StartValue = new VFValue("Start Value", 14, 0.0, 1000, UnitType.Points);
+                        m_EndValue = new VFValue("End Value", 14, 0.0, 1000, UnitType.Points);
+                        m_StartValue.Visibility = VFVisibilityE.Editable;
+                        m_EndValue.Visibility = VFVisibilityE.Editable;
                         // The ProgSeq test sweeps nothing on its own. Its start and end are both
                         // 14, so it runs one step that applies the user's pattern file.
                         m_ProgSeq.SetValueAndDefault(Product.HsSequenceProgSeqFile.Value);
-                        m_ProgSeq.Visibility = VFVisibilityE.BrowseFile;
-                        m_Steps.Visibility = VFVisibilityE.Visible;
+                        m_ProgSeq.Visibility = VFVisibilityE.Editable;
+                        m_Steps.Visibility = VFVisibilityE.Editable;
                         break;
                     }
                 case PostString:
                     {
-                        m_StartValue = new VFValue("Start Value", 7, 0.0, 1000, UnitType.Counter);
-                        m_EndValue = new VFValue("End Value", 224, 0.0, 1000, UnitType.Counter);
+                        m_StartValue = new VFValue("Start Value", 7, 0.0, 1000, UnitType.Points);
+                        m_EndValue = new VFValue("End Value", 224, 0.0, 1000, UnitType.Points);
                         Properties.Remove(m_HsPost);
                         break;
                     }
@@ -210,7 +209,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 if (m_ProgSeq.Value.Equals("") ||
                     (((VFProduct)Product).ComplianceMode && m_ProgSeq.Value.Length != 14))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Please set an appropriate value for the ProgSeq Pattern");
+                    Log(VFLogSeverityTypeE.Critical, "Please set an appropriate value for the ProgSeq Pattern");
                     VFMessageBox msgBox = new VFMessageBox("Please set an appropriate value for the ProgSeq Pattern",
                       "ProgSeq Missing", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
                     msgBox.ShowDialog();
@@ -231,7 +230,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             List<string> channels = CheckLevelsCalibrations(ChannelName, true, true);
             if (channels.Count > 0)
             {
-                Log(VFLogSeverityTypeE.Error, "Missing levels calibration. Please run the levels calibrations first.");
+                Log(VFLogSeverityTypeE.Critical, "Missing levels calibration. Please run the levels calibrations first.");
                 return false;
             }
 
@@ -313,25 +312,25 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             }
             else if (m_ParameterName.Equals(PreBeginString) || m_ParameterName.Equals(PostString))
             {
-                m_GraphTable.AddFurtherColumn("Min Passed", UnitType.Counter, 0, 2, 8, true);
-                m_GraphTable.AddFurtherColumn("Min Spec", UnitType.Counter, 0, 2, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Passed", UnitType.Counter, 0, 2, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Tested", UnitType.Counter, 0, 2, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Counter, 0, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Passed", UnitType.Points, 0, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Spec", UnitType.Points, 0, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Passed", UnitType.Points, 0, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Tested", UnitType.Points, 0, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Points, 0, 2, 8, true);
             }
             else
             {
-                m_GraphTable.AddFurtherColumn("Min Passed", UnitType.Counter, 0, 2, 8, true);
-                m_GraphTable.AddFurtherColumn("Min Spec", UnitType.Counter, 0, 2, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Passed", UnitType.Counter, 0, 2, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Counter, 0, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Passed", UnitType.Points, 0, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Spec", UnitType.Points, 0, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Passed", UnitType.Points, 0, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Points, 0, 2, 8, true);
             }
 
-            m_GraphTable.PassFailColumn = PassFailColumnType.Automatic;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
 
@@ -349,7 +348,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             // The state is marked Testing before the abort checks, so an aborted step still
             // reports as Testing.
-            Result.Value = ProcedureResultType.Testing;
+            Result.Value = ProcedureResultType.Incomplete;
 
             if (Abort)
             {
@@ -447,7 +446,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                         m_Timings.T_3PreBegin = intValue;
                         // Max Tested records the last count that was applied, not the largest
                         // count in the range.
-                        maxTested = intValue;
+                        m_MaxTested = intValue;
                         break;
                     }
                 case ProgSeqString:
@@ -462,7 +461,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                         int intValue;
                         intValue = (int)m_ActualValue;
                         m_Timings.T_3Post = intValue;
-                        maxTested = intValue;
+                        m_MaxTested = intValue;
                         break;
                     }
                 default:
@@ -518,7 +517,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             }
             else
             {
-                inverseValue = new VFValue("parameter", m_ActualValue, UnitType.Counter);
+                inverseValue = new VFValue("parameter", m_ActualValue, UnitType.Points);
             }
 
             StepMessage = "Testing " + ChannelName + " - " + m_ParameterName + " = " + inverseValue.ToFormattedNumberString();
@@ -565,7 +564,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             if (m_ParameterName.Equals(PreBeginString) || m_ParameterName.Equals(PostString))
             {
-                AddEntry(m_TableName, "Max Tested", maxTested);
+                AddEntry(m_TableName, "Max Tested", m_MaxTested);
             }
 
             // if failed it has priority 
@@ -630,11 +629,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         {
             if (m_TestPassed)
             {
-                Result.Value = ProcedureResultType.Pass;
+                Result.Value = ProcedureResultType.Passed;
             }
             else
             {
-                Result.Value = ProcedureResultType.Fail;
+                Result.Value = ProcedureResultType.Failed;
             }
         }
 

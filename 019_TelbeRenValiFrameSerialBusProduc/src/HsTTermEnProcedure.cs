@@ -2,7 +2,6 @@ using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Miscellaneous;
 using TelbeRen.ValiFrame.Sequence;
 using TelbeRen.ValiFrame.UserInterface;
 
@@ -24,7 +23,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                       /// Trigger level of Data
                                       /// </summary>
                                       protected VFValue m_TriggerLevel = new VFValue( "Trigger Level", 0.55,
-                                                                                      -2, 2, UnitType.Volt);
+                                                                                      -2, 2, UnitType.Voltage);
 
                                       /// <summary>
                                       /// Creates a new instance of HsTTermEnProcedure
@@ -57,7 +56,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                           // The pattern generator configuration decides which
                                           // sources are required: two M8190 systems or a single
                                           // M8195 system.
-                                          if( m_CPhyPatternGenerator.Configuration == CPhyConfigE._2x_M8190A)
+                                          if( m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A)
                                               {
                                               instruments.Add( Station.M8190_1System);
                                               instruments.Add( Station.M8190_2System);
@@ -71,7 +70,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
                                           m_TestMode = MipiTestModeE.HS;
 
-                                          m_Steps.Visibility = VFVisibilityE.Show;
+                                          m_Steps.Visibility = VFVisibilityE.Editable;
                                           Properties.Add( m_TriggerLevel);
 
                                           return true;
@@ -87,7 +86,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                           // The connection key must match the generator
                                           // configuration chosen in OnCreate, otherwise the wrong
                                           // wiring description is shown.
-                                          if( m_CPhyPatternGenerator.Configuration == CPhyConfigE._2x_M8190A)
+                                          if( m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A)
                                               connectionKey += " M8190A";
                                           else
                                               connectionKey += " M8195A";
@@ -133,14 +132,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                           m_GraphTable.Title = m_GraphTable.Caption;
                                           m_GraphTable.SubTitle = "Verify the " + m_ParameterName;
 
-                                          m_GraphTable.AddFurtherColumn( "Signal", TextEval.AlphaNumeric, true);
-                                          m_GraphTable.AddFurtherColumn( "Timing", UnitType.Seconds, -9, 1, TextEval.Float, true);
-                                          m_GraphTable.AddFurtherColumn( "Max Spec", UnitType.Seconds, -9, 1, TextEval.Float, true);
-                                          m_GraphTable.PassFailColumn = PassFailColumnType.ComputeTotalPass;
+                                          m_GraphTable.AddFurtherColumn( "Signal", 15, true);
+                                          m_GraphTable.AddFurtherColumn( "Timing", UnitType.Time, -9, 1, 8, true);
+                                          m_GraphTable.AddFurtherColumn( "Max Spec", UnitType.Time, -9, 1, 8, true);
+                                          m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
                                           if( !InitTableData( m_GraphTable))
                                               {
-                                              Log( VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                                              Log( VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                                               return false;
                                               }
 
@@ -196,15 +195,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                               m_Dso.GetChannel( 4).SetScale( 0.1);
                                               m_Dso.GetChannel( 4).SetOffset( 0.3);
 
-                                              m_Dso.SetTriggerEdgeMode( new VFTriggerEdgeSetup( DsoTriggerSourceE.External, DsoTriggerSlopeE.Rising));
+                                              m_Dso.SetTriggerEdgeMode( new VFTriggerEdgeSetup( DsoTriggerSourceE.AUX, DsoTriggerSlopeE.POSitive));
                                               // The external trigger threshold comes from the
                                               // user-editable Trigger Level property, default 0.55
                                               // V within -2 to 2 V.
-                                              m_Dso.SetTriggerLevel( ScopeSourceE.External, m_TriggerLevel.Value);
+                                              m_Dso.SetTriggerLevel( ScopeSourceE.AUX, m_TriggerLevel.Value);
 
-                                              m_Dso.SetMarkerASource( MarkerSourceE.Analog);
-                                              m_Dso.SetMarkerBSource( MarkerSourceE.Analog);
-                                              m_Dso.SetMarkerMode( MarkerModeE.X);
+                                              m_Dso.SetMarkerASource( MarkerSourceE.CHANNEL4);
+                                              m_Dso.SetMarkerBSource( MarkerSourceE.CHANNEL4);
+                                              m_Dso.SetMarkerMode( MarkerModeE.XONLY);
                                               // Marker A sits at the trigger instant (time zero),
                                               // so the B minus A separation read later is the
                                               // delay measured from the trigger edge.
@@ -217,7 +216,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                               // Single sweep freezes the first triggered capture,
                                               // so the operator places the marker on a stable
                                               // waveform rather than a refreshing one.
-                                              m_Dso.SetTriggerSweep( DsoTriggerSweepE.Single);
+                                              m_Dso.SetTriggerSweep( DsoTriggerSweepE.SING);
 
                                               AutoResetEvent evt = new AutoResetEvent( false);
                                               VFSynchronizedUserActionForm actionForm = new VFSynchronizedUserActionForm( evt);
@@ -266,20 +265,20 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                                   // The result set here is overwritten below by the
                                                   // m_TestPassed check, which this branch never
                                                   // clears, so offline runs end as Pass.
-                                                  Result.Value = ProcedureResultType.Pass;
+                                                  Result.Value = ProcedureResultType.Passed;
                                                   }
                                               else
                                                   {
                                                   AddResult( m_TableName, false);
-                                                  Result.Value = ProcedureResultType.Fail;
+                                                  Result.Value = ProcedureResultType.Failed;
                                                   }
                                              }
 
                                          // Ending the procedure
                                          if( m_TestPassed)
-                                             Result.Value = ProcedureResultType.Pass;
+                                             Result.Value = ProcedureResultType.Passed;
                                          else
-                                             Result.Value = ProcedureResultType.Fail;
+                                             Result.Value = ProcedureResultType.Failed;
 
                                          return true;
                                          }

@@ -2,7 +2,6 @@ using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Miscellaneous;
 using TelbeRen.ValiFrame.Sequence;
 using TelbeRen.ValiFrame.UserInterface;
 
@@ -24,13 +23,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                              /// <summary>
                                              /// The requested amplitude.
                                              /// </summary>
-                                             protected VFValue m_HsAmplitudeValue = new VFValue( "V_OD", 140e-3, -2, 2, UnitType.Volt);
+                                             protected VFValue m_HsAmplitudeValue = new VFValue( "V_OD", 140e-3, -2, 2, UnitType.Voltage);
 
-                                             protected VFValue m_HighLevel = new VFValue( "V_IHHS", 300e-3, -2, 2, UnitType.Volt);
+                                             protected VFValue m_HighLevel = new VFValue( "V_IHHS", 300e-3, -2, 2, UnitType.Voltage);
 
-                                             protected VFValue m_MidLevel = new VFValue( "V_MID", 200e-3, -2, 2, UnitType.Volt);
+                                             protected VFValue m_MidLevel = new VFValue( "V_MID", 200e-3, -2, 2, UnitType.Voltage);
 
-                                             protected VFValue m_LowLevel = new VFValue( "V_ILHS", 100e-3, -2, 2, UnitType.Volt);
+                                             protected VFValue m_LowLevel = new VFValue( "V_ILHS", 100e-3, -2, 2, UnitType.Voltage);
 
                                              /// <summary>
                                              /// Defines the voltage width 
@@ -55,7 +54,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                              public override bool OnCreate()
                                                  {
                                                  // We do not want to configure the start value
-                                                 m_Voltages.Visibility = VFVisibilityE.Configuration;
+                                                 m_Voltages.Visibility = VFVisibilityE.Editable;
                                                  // The current array contents become the default
                                                  // before base.OnCreate runs; the test point rows are
                                                  // written afterwards.
@@ -90,7 +89,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
                                                  Properties.Add( m_Voltages);
 
-                                                 m_Steps.Visibility = VFVisibilityE.Show;
+                                                 m_Steps.Visibility = VFVisibilityE.Editable;
 
                                                  return true;
                                                  }
@@ -127,7 +126,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                                  // voltages would not be trusted against the limits.
                                                  if( CheckLevelsCalibrations( this.ChannelName, true, true).Count > 0)
                                                      {
-                                                     Log( VFLogSeverityTypeE.Error, "Missing levels calibration. Please run the levels calibrations first.");
+                                                     Log( VFLogSeverityTypeE.Critical, "Missing levels calibration. Please run the levels calibrations first.");
                                                      return false;
                                                      }
 
@@ -161,27 +160,27 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                                  m_GraphTable.Title = m_GraphTable.Caption;
                                                  m_GraphTable.SubTitle = "Verify the " + m_ParameterName + " tolerance";
 
-                                                 m_GraphTable.AddFurtherColumn( "V_OD", UnitType.Volt, -3, 0, TextEval.Float, true);
+                                                 m_GraphTable.AddFurtherColumn( "V_OD", UnitType.Voltage, -3, 0, 8, true);
 
                                                  if( m_TestMinLimit)
                                                      {
-                                                     m_GraphTable.AddFurtherColumn( "Min Passed " + m_ParameterName, UnitType.Volt, -3, 0, TextEval.Float, true);
-                                                     m_GraphTable.AddFurtherColumn( "Min Tested " + m_ParameterName, UnitType.Volt, -3, 0, TextEval.Float, true);
-                                                     m_GraphTable.AddFurtherColumn( "Min Spec " + m_ParameterName, UnitType.Volt, -3, 0, TextEval.Float, true);
+                                                     m_GraphTable.AddFurtherColumn( "Min Passed " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
+                                                     m_GraphTable.AddFurtherColumn( "Min Tested " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
+                                                     m_GraphTable.AddFurtherColumn( "Min Spec " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
                                                      }
 
                                                  if( m_TestMaxLimit)
                                                      {
-                                                     m_GraphTable.AddFurtherColumn( "Max Passed " + m_ParameterName, UnitType.Volt, -3, 0, TextEval.Float, true);
-                                                     m_GraphTable.AddFurtherColumn( "Max Tested " + m_ParameterName, UnitType.Volt, -3, 0, TextEval.Float, true);
-                                                     m_GraphTable.AddFurtherColumn( "Max Spec " + m_ParameterName, UnitType.Volt, -3, 0, TextEval.Float, true);
+                                                     m_GraphTable.AddFurtherColumn( "Max Passed " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
+                                                     m_GraphTable.AddFurtherColumn( "Max Tested " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
+                                                     m_GraphTable.AddFurtherColumn( "Max Spec " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
                                                      }
 
-                                                 m_GraphTable.PassFailColumn = PassFailColumnType.ComputeTotalPass;
+                                                 m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
                                                  if( !InitTableData( m_GraphTable))
                                                  {
-                                                     Log( VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                                                     Log( VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                                                      return false;
                                                  }
 
@@ -217,8 +216,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                              /// </summary>
                                              protected override void AddResults()
                                              {
-                                                 double minSpec = m_Spec.GetLowerLimit( new VFValue( 0, UnitType.Volt));
-                                                 double maxSpec = m_Spec.GetUpperLimit( new VFValue( 0, UnitType.Volt));
+                                                 double minSpec = m_Spec.GetLowerLimit( new VFValue( 0, UnitType.Voltage));
+                                                 double maxSpec = m_Spec.GetUpperLimit( new VFValue( 0, UnitType.Voltage));
 
                                                  // V_OD is recorded as twice the high-to-low
                                                  // difference; for row 0, (0.535 − 0.245) × 2 = 0.58
@@ -299,7 +298,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                                              // The sweep starts at the upper specification limit
                                                              // and moves outward toward m_MaxValue, so the spec
                                                              // point is tested first.
-                                                             m_TestRange.Start = m_Spec.GetUpperLimit( new VFValue( 0, UnitType.Volt));
+                                                             m_TestRange.Start = m_Spec.GetUpperLimit( new VFValue( 0, UnitType.Voltage));
 
                                                              // Measure only the spec if we work in compliance mode
                                                              if( m_ComplianceMode)
@@ -329,7 +328,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                                              // For minimum rows the sweep starts at the lower
                                                              // specification limit and moves down toward
                                                              // m_MinValue.
-                                                             m_TestRange.Start = m_Spec.GetLowerLimit( new VFValue( 0, UnitType.Volt));
+                                                             m_TestRange.Start = m_Spec.GetLowerLimit( new VFValue( 0, UnitType.Voltage));
 
                                                              // Measure only the spec if we work in compliance mode
                                                              if( m_ComplianceMode)
@@ -362,9 +361,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                                                  {                                                   
 
                                                      if (m_TestPassed)
-                                                         Result.Value = ProcedureResultType.Pass;
+                                                         Result.Value = ProcedureResultType.Passed;
                                                      else
-                                                         Result.Value = ProcedureResultType.Fail;
+                                                         Result.Value = ProcedureResultType.Failed;
                                                  }
                                              }
 

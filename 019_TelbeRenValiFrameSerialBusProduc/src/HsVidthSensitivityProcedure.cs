@@ -6,19 +6,16 @@ using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.TreeView.UI;
-using TelbeRen.ValiFrame.Instruments.Lib;
-using TelbeRen.ValiFrame.Control;
 using TelbeRen.ValiFrame.Sequence;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 {
     public class HsVidthSensitivityProcedure : CPhyVoltageMeasurementProcedure
     {
-        protected VFValue m_HsOffset = new VFValue("V_CMTX", 0.25, -2, 2, Base.UnitType.Volt);
-        protected VFValue m_HighLevel = new VFValue("V_IHHS", 0.325, -2, 2, Base.UnitType.Volt);
-        protected VFValue m_MidLevel = new VFValue("V_MID", 0.25, -2, 2, Base.UnitType.Volt);
-        protected VFValue m_LowLevel = new VFValue("V_ILHS", 0.175, -2, 2, Base.UnitType.Volt);
+        protected VFValue m_HsOffset = new VFValue("V_CMTX", 0.25, -2, 2, Base.UnitType.Voltage);
+        protected VFValue m_HighLevel = new VFValue("V_IHHS", 0.325, -2, 2, Base.UnitType.Voltage);
+        protected VFValue m_MidLevel = new VFValue("V_MID", 0.25, -2, 2, Base.UnitType.Voltage);
+        protected VFValue m_LowLevel = new VFValue("V_ILHS", 0.175, -2, 2, Base.UnitType.Voltage);
 
         private double m_testedHigh;
         private double m_testedLow;
@@ -43,7 +40,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             this.Properties.Remove(m_MinValue);
             this.Properties.Remove(m_MaxValue);
-            m_MinValue = new VFValue("Minimum Tested Vppd", 0.070, -2, 2, Base.UnitType.Volt);
+            m_MinValue = new VFValue("Minimum Tested Vppd", 0.070, -2, 2, Base.UnitType.Voltage);
 
             this.Properties.Add(m_MinValue);
             this.Properties.Add(m_HighLevel);
@@ -70,12 +67,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             }
 
             // check available calibration
-            List<CPhyChannelE> uncalibrated = CheckLevelsCalibrations(ChannelName, true, true);
+            List<string> uncalibrated = CheckLevelsCalibrations(ChannelName, true, true);
             if (uncalibrated.Count > 0)
             {
                 // Every listed channel needs a levels calibration before the sweep, since the
                 // generator levels set per step rely on it; one uncalibrated channel aborts Init.
-                Log(VFLogSeverityTypeE.Error, "Missing levels calibration. Please run the levels calibrations first.");
+                Log(VFLogSeverityTypeE.Critical, "Missing levels calibration. Please run the levels calibrations first.");
                 return false;
             }
 
@@ -91,7 +88,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             #region generate test range
             if (Product.ComplianceMode)
             {
-                double lower = m_Spec.GetUpperLimit(new VFValue(0, Base.UnitType.Volt));
+                double lower = m_Spec.GetUpperLimit(new VFValue(0, Base.UnitType.Voltage));
 
                 // A spec limit at or beyond the 1000 sentinel counts as unset, so the start falls
                 // back to the swing from the configured levels.
@@ -105,7 +102,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 }
 
                 // The lower spec limit is doubled here to match the doubled swing in m_MeasValue.
-                lower = 2 * m_Spec.GetLowerLimit(new VFValue(0, Base.UnitType.Volt));
+                lower = 2 * m_Spec.GetLowerLimit(new VFValue(0, Base.UnitType.Voltage));
 
                 if (lower > -1000)
                 {
@@ -153,14 +150,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             #endregion
 
             // Both tested limits start at the first swing, so with binary search the initial step
-            // size g - f is zero.
-            f = m_MeasValue.Value;
-            g = m_MeasValue.Value;
+            // size m_MaxTested - m_MinTested is zero.
+            m_MinTested = m_MeasValue.Value;
+            m_MaxTested = m_MeasValue.Value;
             m_SingleScan = true;
 
             if (m_BinarySearch.Value)
             {
-                m_ActualStepSize = g - f;
+                m_ActualStepSize = m_MaxTested - m_MinTested;
             }
 
             StepMessage = $"Testing V_OD = {m_MeasValue.ToFormattedNumberString()}, V_CM = {m_HsOffset.ToFormattedNumberString()}";
@@ -192,25 +189,25 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = $"Verify the {m_ParameterName} tolerance";
 
-            m_GraphTable.AddFurtherColumn("V_CM", Base.UnitType.Volt, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("V_CM", Base.UnitType.Voltage, -3, 0, 8, true);
             if (m_TestMinLimit)
             {
-                m_GraphTable.AddFurtherColumn($"Min Passed {m_ParameterName}", Base.UnitType.Volt, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn($"Min Tested {m_ParameterName}", Base.UnitType.Volt, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn($"Min Spec {m_ParameterName}", Base.UnitType.Volt, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn($"Min Passed {m_ParameterName}", Base.UnitType.Voltage, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn($"Min Tested {m_ParameterName}", Base.UnitType.Voltage, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn($"Min Spec {m_ParameterName}", Base.UnitType.Voltage, -3, 0, 8, true);
             }
             if (m_TestMaxLimit)
             {
-                m_GraphTable.AddFurtherColumn($"Max Passed {m_ParameterName}", Base.UnitType.Volt, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn($"Max Tested {m_ParameterName}", Base.UnitType.Volt, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn($"Max Spec {m_ParameterName}", Base.UnitType.Volt, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn($"Max Passed {m_ParameterName}", Base.UnitType.Voltage, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn($"Max Tested {m_ParameterName}", Base.UnitType.Voltage, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn($"Max Spec {m_ParameterName}", Base.UnitType.Voltage, -3, 0, 8, true);
             }
             
-            m_GraphTable.PassFailColumn = PassFailColumnType.Disabled;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
 
@@ -219,21 +216,21 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
         protected override void AddResults()
         {
-            double lowerMinSpec = m_Spec.GetLowerLimit(new VFValue(0, Base.UnitType.Volt));
-            double lowerMaxSpec = m_Spec.GetUpperLimit(new VFValue(0, Base.UnitType.Volt));
+            double lowerMinSpec = m_Spec.GetLowerLimit(new VFValue(0, Base.UnitType.Voltage));
+            double lowerMaxSpec = m_Spec.GetUpperLimit(new VFValue(0, Base.UnitType.Voltage));
 
             // add results row into the table
             AddEntry(m_TableName, "V_CM", m_HsOffset);
             if (m_TestMaxLimit)
             {
                 AddEntry(m_TableName, $"Max Passed {m_ParameterName}", m_MaxPassed);
-                AddEntry(m_TableName, $"Max Tested {m_ParameterName}", g);
+                AddEntry(m_TableName, $"Max Tested {m_ParameterName}", m_MaxTested);
                 AddEntry(m_TableName, $"Max Spec {m_ParameterName}", 2 * lowerMaxSpec);
             }
             if (m_TestMinLimit)
             {
                 AddEntry(m_TableName, $"Min Passed {m_ParameterName}", m_MinPassed);
-                AddEntry(m_TableName, $"Min Tested {m_ParameterName}", f);
+                AddEntry(m_TableName, $"Min Tested {m_ParameterName}", m_MinTested);
                 AddEntry(m_TableName, $"Min Spec {m_ParameterName}", 2 * lowerMinSpec);
             }
 

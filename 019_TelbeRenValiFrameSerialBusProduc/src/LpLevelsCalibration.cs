@@ -37,11 +37,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         public LpLevelsCalibration(int procedureID, CPhyChannelE testedChannel, string type, string line): base(procedureID, testedChannel)
         {
 
-            m_MinValue = new VFValue("Min Level", 0.05, 0.0, 2.0, UnitType.V);
-            m_MaxValue = new VFValue("Max Level", 0.5, 0.0, 2.0, UnitType.V);
-            m_StepSize = new VFValue("Step Size", 0.05, 0.0, 2.0, UnitType.V);
-            m_MeasValue = new VFValue("Set Value", 0, 0.0, 2.0, UnitType.V);
-            m_MeasAmplitude = new VFValue("Meas Value", 0, 0.0, 2.0, UnitType.V);
+            m_MinValue = new VFValue("Min Level", 0.05, 0.0, 2.0, UnitType.Voltage);
+            m_MaxValue = new VFValue("Max Level", 0.5, 0.0, 2.0, UnitType.Voltage);
+            m_StepSize = new VFValue("Step Size", 0.05, 0.0, 2.0, UnitType.Voltage);
+            m_MeasValue = new VFValue("Set Value", 0, 0.0, 2.0, UnitType.Voltage);
+            m_MeasAmplitude = new VFValue("Meas Value", 0, 0.0, 2.0, UnitType.Voltage);
             m_DsoChannelNormal = new VFInteger("DSO channel Dp", 4, 1, 4);
             m_DsoChannelComplement = new VFInteger("DSO channel Dn", 2, 1, 4);
             Name = "LP Level Calibration " + type + " " + ChannelName + " " + line;
@@ -51,8 +51,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             Description = "This procedure does the calibration of LP levels for the generators.";
             // These two assignments replace the Min/Max objects built above, so the 0.05/0.5 V
             // defaults never reach the properties. OnCreate overrides them again for "Low".
-            m_MinValue = new VFValue("Min LP High Level", 0.6, UnitType.V);
-            m_MaxValue = new VFValue("Max LP High Level", 1.3, UnitType.V);
+            m_MinValue = new VFValue("Min LP High Level", 0.6, UnitType.Voltage);
+            m_MaxValue = new VFValue("Max LP High Level", 1.3, UnitType.Voltage);
             m_AppendDateToName = true;
             m_IsCalibrationProcedure.Value = true;
             m_Type = type;
@@ -76,9 +76,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             Properties.Add(m_MinValue);
             Properties.Add(m_MaxValue);
             Properties.Add(m_StepSize);
-            m_DsoChannelNormal.Visibility = VFVisibilityE.Normal;
+            m_DsoChannelNormal.Visibility = VFVisibilityE.Editable;
             this.Properties.Add(m_DsoChannelNormal);
-            m_DsoChannelComplement.Visibility = VFVisibilityE.Normal;
+            m_DsoChannelComplement.Visibility = VFVisibilityE.Editable;
             this.Properties.Add(m_DsoChannelComplement);
             ArrayList requiredInstruments = new ArrayList();
             // The M8000 system is required only outside plug-in mode. The generator pair depends
@@ -88,7 +88,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             {
                 requiredInstruments.Add(Station.M8000System);
             }
-            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.RP1_4_Lanes)
+            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A)
             {
                 requiredInstruments.Add(Station.M8190_1System);
                 requiredInstruments.Add(Station.M8190_2System);
@@ -106,15 +106,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             {
                 if (m_Line.Equals("A"))
                 {
-                    m_CalTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LpLowLevelA, Offline);
+                    m_CalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LPLowLevelA, Offline);
                 }
                 else if (m_Line.Equals("B"))
                 {
-                    m_CalTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LpLowLevelB, Offline);
+                    m_CalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LPLowLevelB, Offline);
                 }
                 else
                 {
-                    m_CalTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LpLowLevelC, Offline);
+                    m_CalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LPLowLevelC, Offline);
                 }
             } 
                 
@@ -122,15 +122,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             {
                 if (m_Line.Equals("A"))
                 {
-                    m_CalTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LpHighLevelA, Offline);
+                    m_CalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LPHighLevelA, Offline);
                 }
                 else if (m_Line.Equals("B"))
                 {
-                    m_CalTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LpHighLevelB, Offline);
+                    m_CalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LPHighLevelB, Offline);
                 }
                 else
                 {
-                    m_CalTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LpHighLevelC, Offline);
+                    m_CalTable = (VFCalTable1dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LPHighLevelC, Offline);
                 }
             }
                 
@@ -140,7 +140,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 // monotony check or timestamp.
                 if (m_CalTable.Count == 2) // simple linear: only two values, not to be scaled!
                 {
-                    State = SequenceTargetStateE.Played; 
+                    State = SequenceTargetStateE.NotRun; 
                 }
                 else
                 {
@@ -153,17 +153,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     {
                         if (m_CalTable.IsOffline())
                         {
-                            this.State = SequenceTargetStateE.OfflineAndCalibrated;
+                            this.State = SequenceTargetStateE.PassedOfflineHistory;
                         }
                         else
                         {
-                            this.State = SequenceTargetStateE.Calibrated;
+                            this.State = SequenceTargetStateE.PassedHistory;
                         }
                         
                     }
                     else
                     {
-                        this.State = SequenceTargetStateE.NotMonotonic;
+                        this.State = SequenceTargetStateE.FailedHistory;
                     }
                 }
             }
@@ -175,7 +175,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             string connectionName = "LP Levels Calibration";
             // There is no separator between the channel name and the line letter.
             connectionName += " " + ChannelName + m_Line;
-            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.RP1_4_Lanes)
+            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A)
             {
                 connectionName += " M8190A";
             }
@@ -196,15 +196,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             // m_DsoChannel is still taken from the raw value.
             switch (m_DsoChannelNormal.Value)
             {
-                case 1: m_TriggerSource = ScopeSourceE.Channel1;
+                case 1: m_TriggerSource = ScopeSourceE.CHANnel1;
                     break;
-                case 2: m_TriggerSource = ScopeSourceE.Channel2;
+                case 2: m_TriggerSource = ScopeSourceE.CHANnel2;
                     break;
-                case 3: m_TriggerSource = ScopeSourceE.Channel3;
+                case 3: m_TriggerSource = ScopeSourceE.CHANnel3;
                     break;
-                case 4: m_TriggerSource = ScopeSourceE.Channel4;
+                case 4: m_TriggerSource = ScopeSourceE.CHANnel4;
                     break;
-                default : m_TriggerSource = ScopeSourceE.Channel1;
+                default : m_TriggerSource = ScopeSourceE.CHANnel1;
                     break;
             }
             m_DsoChannel = m_Dso.GetChannel(m_DsoChannelNormal.Value);
@@ -271,11 +271,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             // falling edge into the low level.
             if (m_Type.Equals("High"))
             {
-                trigger = new VFTriggerEdgeSetup(m_TriggerSource, DsoTriggerSlopeE.Rising);
+                trigger = new VFTriggerEdgeSetup((DsoTriggerSourceE)m_TriggerSource, DsoTriggerSlopeE.POSitive);
             }
             else
             {
-                trigger = new VFTriggerEdgeSetup(m_TriggerSource, DsoTriggerSlopeE.Falling);
+                trigger = new VFTriggerEdgeSetup((DsoTriggerSourceE)m_TriggerSource, DsoTriggerSlopeE.NEGative);
             }
             // 2 / LpFrequency at 10 MHz gives 200 ns per division.
             m_Dso.SetTimeBaseScale(2 / lpFrequency);
@@ -284,7 +284,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             double triggerLevel = CenterWaveForm(m_DsoChannelNormal.Value);
 
             m_Dso.SetTriggerLevel(m_TriggerSource, triggerLevel);
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Normal);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
             // The 50000 series gets 2 GSa/s instead of 4 GSa/s.
             if (m_Dso.DsoSeries.ToString().Contains("50000_Series"))
             {
@@ -294,7 +294,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             {
                 m_Dso.SetSampling(800000, 4000000000);
             }
-            m_Dso.SetHistogramMode(HistogramModeE.WaveformAbsolute);
+            m_Dso.SetHistogramMode(HistogramModeE.WAVeforms);
             m_Dso.ClearDisplay();
             SetupEmbedding();
         }
@@ -349,7 +349,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             // the sequence without a stored table.
             if (Math.Abs(meas - m_MeasValue.Value) > m_MeasValue.Value * 0.2  && Math.Abs(meas - m_MeasValue.Value) > 0.1)
             {
-                Log(VFLogSeverityTypeE.Error, "Measured Level deviates from set level by more than 20%. Please check setup (high impedance probes are needed).");
+                Log(VFLogSeverityTypeE.Critical, "Measured Level deviates from set level by more than 20%. Please check setup (high impedance probes are needed).");
                 return false;
             }
             m_MeasAmplitude.Value = meas;
@@ -357,7 +357,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             m_CalTable.Append(m_MeasValue.Value, m_MeasAmplitude.Value);
             m_MeasuredAmplitudes.Add(m_MeasAmplitude.Value);
 
-            AddY(TableName, "Measured Level", new VFValue(m_MeasAmplitude.Value, UnitType.V));
+            AddY(TableName, "Measured Level", new VFValue(m_MeasAmplitude.Value, UnitType.Voltage));
 
             AddResult(TableName, true);
             // NextStep returns false once the set value is at or below Min. This is the last
@@ -372,10 +372,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     // level value, not a fixed tolerance.
                     if (Math.Abs(m_MeasValue.Value-m_MeasAmplitude.Value) > m_MaxValue.Value)
                     {
-                        Log(VFLogSeverityTypeE.Error, "Signal deviates from expected value. Please check connections.");
+                        Log(VFLogSeverityTypeE.Critical, "Signal deviates from expected value. Please check connections.");
                         AddResult(TableName, false);
-                        Result.Value = ProcedureResultType.NotCalibrated;
-                        SetX(TableName, new VFValue(0, UnitType.V));
+                        Result.Value = ProcedureResultType.Incomplete;
+                        SetX(TableName, new VFValue(0, UnitType.Voltage));
                     }
                     else
                     {
@@ -387,8 +387,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                         }
                         else
                         {
-                            Result.Value = ProcedureResultType.NotCalibrated;
-                            Log(VFLogSeverityTypeE.Error, "Array is not monotonic. Please check measurement data.");
+                            Result.Value = ProcedureResultType.Incomplete;
+                            Log(VFLogSeverityTypeE.Critical, "Array is not monotonic. Please check measurement data.");
                             // A non-monotonic result returns without a timestamp or saving, so the
                             // stored table keeps the cleared, newly appended data only in memory.
                             return true;
@@ -399,20 +399,20 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                         if (m_Type.Equals("High"))
                         {
                             if (m_Line.Equals("A"))
-                                m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LpHighLevelA, m_CalTable);
+                                m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LPHighLevelA, m_CalTable);
                             else if (m_Line.Equals("B"))
-                                m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LpHighLevelB, m_CalTable);
+                                m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LPHighLevelB, m_CalTable);
                             else
-                                m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LpHighLevelC, m_CalTable);
+                                m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LPHighLevelC, m_CalTable);
                         }
                         else
                         {
                             if (m_Line.Equals("A"))
-                                m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LpLowLevelA, m_CalTable);
+                                m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LPLowLevelA, m_CalTable);
                             else if (m_Line.Equals("B"))
-                                m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LpLowLevelB, m_CalTable);
+                                m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LPLowLevelB, m_CalTable);
                             else
-                                m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LpLowLevelC, m_CalTable);
+                                m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.LPLowLevelC, m_CalTable);
                         }
                         Station.CalData.SaveCalTable(m_CalTable, Offline);
                     }
@@ -427,13 +427,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     }
                     if (!m_CalTable.CheckMonotony())
                     {
-                        Result.Value = ProcedureResultType.NotCalibrated;
-                        Log(VFLogSeverityTypeE.Error, "Array is not monotonic. Please check measurement data.");
+                        Result.Value = ProcedureResultType.Incomplete;
+                        Log(VFLogSeverityTypeE.Critical, "Array is not monotonic. Please check measurement data.");
                     }
                     else if (m_CalTable.Count < 5)
                     {
-                        Result.Value = ProcedureResultType.NotCalibrated;
-                        Log(VFLogSeverityTypeE.Error, "Not enough data. Please check measurement data.");
+                        Result.Value = ProcedureResultType.Incomplete;
+                        Log(VFLogSeverityTypeE.Critical, "Not enough data. Please check measurement data.");
                     }
                     else
                     {
@@ -472,29 +472,29 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             double result = m_MeasValue.Value*0.95 - 0.05;
             double offSet = 0.125;
             // Channel1 is kept for any dsoChannel outside 1..4.
-            ScopeSourceE source = ScopeSourceE.Channel1;
+            ScopeSourceE source = ScopeSourceE.CHANnel1;
             switch(dsoChannel)
             {
-                case 1: source = ScopeSourceE.Channel1;
+                case 1: source = ScopeSourceE.CHANnel1;
                     break;
-                case 2: source = ScopeSourceE.Channel2;
+                case 2: source = ScopeSourceE.CHANnel2;
                     break;
-                case 3: source = ScopeSourceE.Channel3;
+                case 3: source = ScopeSourceE.CHANnel3;
                     break;
-                case 4: source = ScopeSourceE.Channel4;
+                case 4: source = ScopeSourceE.CHANnel4;
                     break;
             }
             
             if (m_Dso.Connected)
             {
                 // Only the measured channel stays displayed, so the histogram sees one waveform.
-                m_Dso.DisplaySource(ScopeSourceE.Channel1, false);
-                m_Dso.DisplaySource(ScopeSourceE.Channel2, false);
-                m_Dso.DisplaySource(ScopeSourceE.Channel3, false);
-                m_Dso.DisplaySource(ScopeSourceE.Channel4, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel2, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel3, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel4, false);
                 m_Dso.DisplaySource(source, true);
-                m_Dso.SetHistogramSource(HistogramSourceE.Waveform, dsoChannel);
-                m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+                m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, dsoChannel);
+                m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
                 ((IVFScopeInputChannel)m_Dso.GetChannel(dsoChannel)).SetOffset(offSet*2);
                 ((IVFScopeInputChannel)m_Dso.GetChannel(dsoChannel)).SetScale(offSet);
                 m_Dso.SetHistogramVerticalLimits(0.1, 0.08);
@@ -535,14 +535,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             graphTable.SubTitle = "Calibrates the Generator LP Level";
             // The axes span 0.1 V beyond Min and Max. The tiny subtraction keeps the upper bound
             // just under the rounded limit, e.g. 0.8 V becomes 0.7999999999 V.
-            graphTable.DefineXAxis("Set Level", new VFValue(m_MinValue.Value - 0.1, UnitType.V), m_MaxValue + 0.1 - 0.0000000001, -3, ScaleType.Linear);
-            graphTable.DefineY1Axis("Measured Level", new VFValue(m_MinValue.Value - 0.1, UnitType.V), new VFValue(m_MaxValue.Value + 0.1 - 0.0000000001, UnitType.V), -3, ScaleType.Linear);
-            graphTable.AddY1Plot("Measured Level", 0, UnitType.V, false);
-            graphTable.AddXColumn("Set Level", 0, UnitType.V);
-            graphTable.PassFailColumn = PassFailColumnType.Basic;
+            graphTable.DefineXAxis("Set Level", new VFValue(m_MinValue.Value - 0.1, UnitType.Voltage), m_MaxValue + 0.1 - 0.0000000001, -3, ScaleType.Linear);
+            graphTable.DefineY1Axis("Measured Level", new VFValue(m_MinValue.Value - 0.1, UnitType.Voltage), new VFValue(m_MaxValue.Value + 0.1 - 0.0000000001, UnitType.Voltage), -3, ScaleType.Linear);
+            graphTable.AddY1Plot("Measured Level", 0, UnitType.Voltage, false);
+            graphTable.AddXColumn("Set Level", 0, UnitType.Voltage);
+            graphTable.PassFailColumn = PassFailColumnType.OneForAllY;
             if (!InitTableData(graphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", graphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", graphTable.Name);
                 return false;
             }
             this.AttachViewer(false);
@@ -555,12 +555,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             {
                 // The complement level is shown with at most three decimals, e.g. 1.2 prints as
                 // "1.2".
-                StepMessage = "Calibrating V_OH = " + m_MeasValue.ToFormattedNumberString() + "; V_OL = " + new VFValue(m_ComplementLevel, UnitType.V).Value.ToString("0.###") + " V";
+                StepMessage = "Calibrating V_OH = " + m_MeasValue.ToFormattedNumberString() + "; V_OL = " + new VFValue(m_ComplementLevel, UnitType.Voltage).Value.ToString("0.###") + " V";
             }
 
             else
             {
-                StepMessage = "Calibrating V_OL = " + m_MeasValue.ToFormattedNumberString() + "; V_OH = " + new VFValue(m_ComplementLevel, UnitType.V).Value.ToString("0.###") + " V";
+                StepMessage = "Calibrating V_OL = " + m_MeasValue.ToFormattedNumberString() + "; V_OH = " + new VFValue(m_ComplementLevel, UnitType.Voltage).Value.ToString("0.###") + " V";
             }
         }
     }

@@ -1,9 +1,7 @@
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
-using TelbeRen.ValiFrame.FrameLink;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.MipiGraph;
 using TelbeRen.ValiFrame.Sequence;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
@@ -12,8 +10,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
    {
       #region Parameters
 
-      protected VFValue m_LpVol = new VFValue("V_OL", 0, -2.0, 2.0, UnitType.Volt, "Tested LP VOL");
-      protected VFValue m_LpVoh = new VFValue("V_OH", 1.2, -2.0, 2.0, UnitType.Volt, "Tested LP VOH");
+      protected VFValue m_LpVol = new VFValue("V_OL", 0, -2.0, 2.0, UnitType.Voltage, "Tested LP VOL");
+      protected VFValue m_LpVoh = new VFValue("V_OH", 1.2, -2.0, 2.0, UnitType.Voltage, "Tested LP VOH");
       protected VFValue m_MaxValue = new VFValue("Max Pulse Width", 30e-9, 0e-6, 2.0, UnitType.Time, "Maximum tested value");
       protected VFValue m_MinValue = new VFValue("Min Pulse Width", 15e-9, 0e-6, 2.0, UnitType.Time, "Minimum tested value");
       protected VFValue m_MeasValue = new VFValue("Measured Value", 0.0, 0e-6, 2.0, UnitType.Time);
@@ -128,7 +126,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
          m_GraphTable.AddFurtherColumn("Min Passed", UnitType.Time, -9, 1, 8, true);
          m_GraphTable.AddFurtherColumn("Min Spec", UnitType.Time, -9, 1, 8, true);
 
-         m_GraphTable.PassFailColumn = PassFailColumnType.Last;
+         m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
          if (!InitTableData(m_GraphTable))
          {
@@ -155,7 +153,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
          if (!base.Step(sequenceStepInfo))
             return false;
 
-         Result.Value = ProcedureResultType.Running;
+         Result.Value = ProcedureResultType.Incomplete;
          if (Abort)
             return true;
 
@@ -205,14 +203,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             AddEntry(m_TableName, "Min Passed", m_MinPassed);
             AddEntry(m_TableName, "Min Spec", spec);
             this.AddResult(m_TableName, true);
-            Result.Value = ProcedureResultType.Pass;
+            Result.Value = ProcedureResultType.Passed;
          }
          else
          {
             AddEntry(m_TableName, "Min Passed", m_MinPassed);
             AddEntry(m_TableName, "Min Spec", spec);
             this.AddResult(m_TableName, true);
-            Result.Value = ProcedureResultType.Fail;
+            Result.Value = ProcedureResultType.Failed;
          }
 
          return true;

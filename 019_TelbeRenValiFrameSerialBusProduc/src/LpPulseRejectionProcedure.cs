@@ -16,20 +16,20 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
         protected bool m_SpecValueTested;
 
-        protected VFValue m_LpVol = new VFValue("V_OL Threshold", 0.55, -2.0, 2.0, UnitType.Volt);
-        protected VFValue m_LpVoh = new VFValue("V_OH Threshold", 0.74, -2.0, 2.0, UnitType.Volt);
-        protected VFValue m_PulseEnergy = new VFValue("Pulse Energy", 300e-12, -2.0, 2.0, UnitType.Voltsecond);
-        protected VFValue m_MinPulseEnergy = new VFValue("Min Pulse Energy", 300e-12, -2.0, 2.0, UnitType.Voltsecond);
-        protected VFValue m_MaxPulseEnergy = new VFValue("Max Pulse Energy", 300e-12, -2.0, 2.0, UnitType.Voltsecond);
-        protected VFValue m_MeasValue = new VFValue("Measured Value", 300e-12, -2.0, 2.0, UnitType.Voltsecond);
+        protected VFValue m_LpVol = new VFValue("V_OL Threshold", 0.55, -2.0, 2.0, UnitType.Voltage);
+        protected VFValue m_LpVoh = new VFValue("V_OH Threshold", 0.74, -2.0, 2.0, UnitType.Voltage);
+        protected VFValue m_PulseEnergy = new VFValue("Pulse Energy", 300e-12, -2.0, 2.0, UnitType.VoltSec);
+        protected VFValue m_MinPulseEnergy = new VFValue("Min Pulse Energy", 300e-12, -2.0, 2.0, UnitType.VoltSec);
+        protected VFValue m_MaxPulseEnergy = new VFValue("Max Pulse Energy", 300e-12, -2.0, 2.0, UnitType.VoltSec);
+        protected VFValue m_MeasValue = new VFValue("Measured Value", 300e-12, -2.0, 2.0, UnitType.VoltSec);
         protected VFBoolean m_PosSpikes = new VFBoolean("Positive Spikes", true);
-        protected VFValue m_TransitionTime = new VFValue("Transition Time", 500e-12, 0.0, 2.0, UnitType.Second);
-        protected VFValue m_LPHighThresholdA = new VFValue("Logical 1 Threshold Line A", 0.74, -2.0, 2.0, UnitType.Volt);
-        protected VFValue m_LPLowThresholdA = new VFValue("Logical 0 Threshold Line A", 0.1, -2.0, 2.0, UnitType.Volt);
-        protected VFValue m_LPHighThresholdB = new VFValue("Logical 1 Threshold Line B", 0.74, -2.0, 2.0, UnitType.Volt);
-        protected VFValue m_LPLowThresholdB = new VFValue("Logical 0 Threshold Line B", 0.1, -2.0, 2.0, UnitType.Volt);
-        protected VFValue m_LPHighThresholdC = new VFValue("Logical 1 Threshold Line C", 0.74, -2.0, 2.0, UnitType.Volt);
-        protected VFValue m_LPLowThresholdC = new VFValue("Logical 0 Threshold Line C", 0.1, -2.0, 2.0, UnitType.Volt);
+        protected VFValue m_TransitionTime = new VFValue("Transition Time", 500e-12, 0.0, 2.0, UnitType.Time);
+        protected VFValue m_LPHighThresholdA = new VFValue("Logical 1 Threshold Line A", 0.74, -2.0, 2.0, UnitType.Voltage);
+        protected VFValue m_LPLowThresholdA = new VFValue("Logical 0 Threshold Line A", 0.1, -2.0, 2.0, UnitType.Voltage);
+        protected VFValue m_LPHighThresholdB = new VFValue("Logical 1 Threshold Line B", 0.74, -2.0, 2.0, UnitType.Voltage);
+        protected VFValue m_LPLowThresholdB = new VFValue("Logical 0 Threshold Line B", 0.1, -2.0, 2.0, UnitType.Voltage);
+        protected VFValue m_LPHighThresholdC = new VFValue("Logical 1 Threshold Line C", 0.74, -2.0, 2.0, UnitType.Voltage);
+        protected VFValue m_LPLowThresholdC = new VFValue("Logical 0 Threshold Line C", 0.1, -2.0, 2.0, UnitType.Voltage);
         #endregion
 
         #region Constructor
@@ -114,25 +114,25 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             VFCalTable calTable;
             // The defaults come from each line's levels calibration table. A missing table or
             // parameter keeps the built-in default of 0.74 V or 0.1 V.
-            for (int i = (int)CPhyLineE.LINE1; i <= (int)CPhyLineE.LINE3; i++)
+            for (int i = (int)CPhyLineE.A; i <= (int)CPhyLineE.C; i++)
             {
                 switch (i)
                 {
-                    case (int)CPhyLineE.LINE1:
+                    case (int)CPhyLineE.A:
                         {
-                            calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.CPHY_LEVELS_A, Offline);
+                            calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeA, Offline);
                             SetThresholdValues(calTable, "A");
                             break;
                         }
-                    case (int)CPhyLineE.LINE2:
+                    case (int)CPhyLineE.B:
                         {
-                            calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.CPHY_LEVELS_B, Offline);
+                            calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeB, Offline);
                             SetThresholdValues(calTable, "B");
                             break;
                         }
                     default:
                         {
-                            calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.CPHY_LEVELS_C, Offline);
+                            calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeC, Offline);
                             SetThresholdValues(calTable, "C");
                             break;
                         }
@@ -158,7 +158,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             Properties.Add(m_MaxPulseEnergy);
             // The polarity is fixed by the constructor and shown read-only, because the name and
             // table title are built from it.
-            m_PosSpikes.Visibility = VFVisibilityE.DisabledViewer;
+            m_PosSpikes.Visibility = VFVisibilityE.ReadOnly;
             Properties.Add(m_PosSpikes);
             
             return true;
@@ -182,13 +182,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             if(CheckLevelsCalibrations(ChannelName, true, true).Count > 0)
             {
-                Log(VFLogSeverityTypeE.Error, "Missing levels calibration. Please run the levels calibrations first.");
+                Log(VFLogSeverityTypeE.Critical, "Missing levels calibration. Please run the levels calibrations first.");
                 return false;
             }
 
             SetLevels();
             bool calOk = true;
-            VFCalTable calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.CPHY_LEVELS_A, Offline);
+            VFCalTable calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeA, Offline);
             // calOk short-circuits. Once one line's table is offline, the later lines' thresholds
             // are not read and Init fails below.
             calOk = calOk && !calTable.IsOffline();
@@ -197,14 +197,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 m_LPHighThresholdA.Value = Convert.ToDouble(calTable.GetParameter("Logic1").Value);
                 m_LPLowThresholdA.Value = Convert.ToDouble(calTable.GetParameter("Logic0").Value);
             }
-            calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.CPHY_LEVELS_B, Offline);
+            calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeB, Offline);
             calOk = calOk && !calTable.IsOffline();
             if (calOk)
             {
                 m_LPHighThresholdB.Value = Convert.ToDouble(calTable.GetParameter("Logic1").Value);
                 m_LPLowThresholdB.Value = Convert.ToDouble(calTable.GetParameter("Logic0").Value);
             }
-            calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.CPHY_LEVELS_C, Offline);
+            calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeC, Offline);
             calOk = calOk && !calTable.IsOffline();
             if (calOk)
             {
@@ -214,7 +214,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             if (!calOk)
             {
-                Log(VFLogSeverityTypeE.Error, "One or more of the e-Spike calibration is missing. Please run the e-Spike calibrations first.");
+                Log(VFLogSeverityTypeE.Critical, "One or more of the e-Spike calibration is missing. Please run the e-Spike calibrations first.");
                 return false;
             }
             // Init sets the energy for line A, B and C before the first Step, so the first BER
@@ -249,13 +249,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             {
                 m_GraphTable.SubTitle = "Verify the neg. LP Pulse Rejection";
             }
-            m_GraphTable.AddFurtherColumn("Set Transition Time", UnitType.Second, -9, 2, 8, true);
-            m_GraphTable.AddFurtherColumn("Max Passed", UnitType.Voltsecond, -12, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Voltsecond, -12, 0, 8, true);
-            m_GraphTable.PassFailColumn = PassFailColumnType.PassFail;
+            m_GraphTable.AddFurtherColumn("Set Transition Time", UnitType.Time, -9, 2, 8, true);
+            m_GraphTable.AddFurtherColumn("Max Passed", UnitType.VoltSec, -12, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Max Spec", UnitType.VoltSec, -12, 0, 8, true);
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
 
@@ -272,7 +272,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             // The result stays Undefined while the sweep continues. It is set only on the final
             // step.
-            Result.Value = ProcedureResultType.Undefined;
+            Result.Value = ProcedureResultType.Incomplete;
             if (this.Abort)
             {
                 return true;
@@ -336,15 +336,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             // instead of Fail. The table row above is still marked failed in that case.
             if (m_MaxPassed >= maxSpec)
             {
-                Result.Value = ProcedureResultType.Pass;
+                Result.Value = ProcedureResultType.Passed;
             }
             else if (m_MaxPassed == m_MaxPulseEnergy.Value && m_MaxPassed < maxSpec)
             {
-                Result.Value = ProcedureResultType.Undefined;
+                Result.Value = ProcedureResultType.Incomplete;
             }
             else
             {
-                Result.Value = ProcedureResultType.Fail;
+                Result.Value = ProcedureResultType.Failed;
             }
             return true;
         }
@@ -357,15 +357,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         {
             if (m_PosSpikes.Value)
             {
-                m_CPhyPatternGenerator.SetSpikeMode(true, CPhyLineE.LINE1, CPhyESpikeModeE.Positive, m_PulseEnergy.Value, m_LPHighThresholdA.Value, m_LPLowThresholdA.Value);
-                m_CPhyPatternGenerator.SetSpikeMode(true, CPhyLineE.LINE2, CPhyESpikeModeE.Positive, m_PulseEnergy.Value, m_LPHighThresholdB.Value, m_LPLowThresholdB.Value);
-                m_CPhyPatternGenerator.SetSpikeMode(true, CPhyLineE.LINE3, CPhyESpikeModeE.Positive, m_PulseEnergy.Value, m_LPHighThresholdC.Value, m_LPLowThresholdC.Value);
+                m_CPhyPatternGenerator.SetSpikeMode(true, CPhyLineE.A, CPhyESpikeModeE.HLEV, m_PulseEnergy.Value, m_LPHighThresholdA.Value, m_LPLowThresholdA.Value);
+                m_CPhyPatternGenerator.SetSpikeMode(true, CPhyLineE.B, CPhyESpikeModeE.HLEV, m_PulseEnergy.Value, m_LPHighThresholdB.Value, m_LPLowThresholdB.Value);
+                m_CPhyPatternGenerator.SetSpikeMode(true, CPhyLineE.C, CPhyESpikeModeE.HLEV, m_PulseEnergy.Value, m_LPHighThresholdC.Value, m_LPLowThresholdC.Value);
             }
             else
             {
-                m_CPhyPatternGenerator.SetSpikeMode(true, CPhyLineE.LINE1, CPhyESpikeModeE.Negative, m_PulseEnergy.Value, m_LPHighThresholdA.Value, m_LPLowThresholdA.Value);
-                m_CPhyPatternGenerator.SetSpikeMode(true, CPhyLineE.LINE2, CPhyESpikeModeE.Negative, m_PulseEnergy.Value, m_LPHighThresholdB.Value, m_LPLowThresholdB.Value);
-                m_CPhyPatternGenerator.SetSpikeMode(true, CPhyLineE.LINE3, CPhyESpikeModeE.Negative, m_PulseEnergy.Value, m_LPHighThresholdC.Value, m_LPLowThresholdC.Value);
+                m_CPhyPatternGenerator.SetSpikeMode(true, CPhyLineE.A, CPhyESpikeModeE.LLEV, m_PulseEnergy.Value, m_LPHighThresholdA.Value, m_LPLowThresholdA.Value);
+                m_CPhyPatternGenerator.SetSpikeMode(true, CPhyLineE.B, CPhyESpikeModeE.LLEV, m_PulseEnergy.Value, m_LPHighThresholdB.Value, m_LPLowThresholdB.Value);
+                m_CPhyPatternGenerator.SetSpikeMode(true, CPhyLineE.C, CPhyESpikeModeE.LLEV, m_PulseEnergy.Value, m_LPHighThresholdC.Value, m_LPLowThresholdC.Value);
             }
             StepMessage = "Testing Spike Energy =" + m_PulseEnergy.ToFormattedNumberString();
         }
@@ -377,9 +377,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         protected override bool CleanUp(bool sequenceComplete)
         {
             bool ret = base.CleanUp(sequenceComplete);
-            m_CPhyPatternGenerator.SetSpikeMode(false, CPhyLineE.LINE1, CPhyESpikeModeE.Off, 0, m_LPHighThresholdA.Value, m_LPLowThresholdA.Value); ;
-            m_CPhyPatternGenerator.SetSpikeMode(false, CPhyLineE.LINE2, CPhyESpikeModeE.Off, 0, m_LPHighThresholdB.Value, m_LPLowThresholdB.Value); ;
-            m_CPhyPatternGenerator.SetSpikeMode(false, CPhyLineE.LINE3, CPhyESpikeModeE.Off, 0, m_LPHighThresholdC.Value, m_LPLowThresholdC.Value); ;
+            m_CPhyPatternGenerator.SetSpikeMode(false, CPhyLineE.A, CPhyESpikeModeE.OFF, 0, m_LPHighThresholdA.Value, m_LPLowThresholdA.Value); ;
+            m_CPhyPatternGenerator.SetSpikeMode(false, CPhyLineE.B, CPhyESpikeModeE.OFF, 0, m_LPHighThresholdB.Value, m_LPLowThresholdB.Value); ;
+            m_CPhyPatternGenerator.SetSpikeMode(false, CPhyLineE.C, CPhyESpikeModeE.OFF, 0, m_LPHighThresholdC.Value, m_LPLowThresholdC.Value); ;
             return ret;
         }
         #endregion
@@ -391,12 +391,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         /// </summary>
         internal void SetParameters(double highThreshold, double lowThreshold, CPhyLineE line)
         {
-            if (line == CPhyLineE.LINE1)
+            if (line == CPhyLineE.A)
             {
                 m_LPHighThresholdA.SetValueAndDefault(highThreshold);
                 m_LPLowThresholdA.SetValueAndDefault(lowThreshold);
             }
-            else if (line == CPhyLineE.LINE2)
+            else if (line == CPhyLineE.B)
             {
                 m_LPHighThresholdB.SetValueAndDefault(highThreshold);
                 m_LPLowThresholdB.SetValueAndDefault(lowThreshold);

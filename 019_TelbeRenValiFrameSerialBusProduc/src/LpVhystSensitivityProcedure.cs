@@ -3,9 +3,7 @@ using System.Linq.Expressions;
 using System.Windows.Forms;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
-using TelbeRen.ValiFrame.DevTable;
 using TelbeRen.ValiFrame.Instruments;
-using TelbeRen.ValiFrame.Log;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
 using TelbeRen.ValiFrame.UserInterface;
@@ -18,14 +16,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
     /// </summary>
     public class LpVhystSensitivityProcedure : CPhyMeasurementProcedure
     {
-        protected VFValue                m_MaxValue = new VFValue("Max Tested Value", 1.200, -2, 2, UnitType.Volt);
-        protected VFValue                m_MinValue = new VFValue("Min Tested Value", 0.500, -2, 2, UnitType.Volt);
-        protected VFValue                m_FineStepSize = new VFValue("Voltage Step Size", 0.005, -2, 2, UnitType.Volt);
-        protected VFValue                m_StepSize = new VFValue("Initial Voltage Step Size", 0.05, -2, 2, UnitType.Volt);
-        protected VFValue                m_StartValue = new VFValue("Start Voltage", 1.2, -2, 2, UnitType.Volt);
-        protected VFValue                m_MeasValue = new VFValue("Measured Value", 0.0, -2, 2, UnitType.Volt);
-        protected VFValue                m_LpVoh = new VFValue("V_OH Start", 1.2, -2.0, 2.0, UnitType.Volt);
-        protected VFValue                m_LpVohUl = new VFValue("V_OH lower start", 0.55, -2.0, 2.0, UnitType.Volt);
+        protected VFValue                m_MaxValue = new VFValue("Max Tested Value", 1.200, -2, 2, UnitType.Voltage);
+        protected VFValue                m_MinValue = new VFValue("Min Tested Value", 0.500, -2, 2, UnitType.Voltage);
+        protected VFValue                m_FineStepSize = new VFValue("Voltage Step Size", 0.005, -2, 2, UnitType.Voltage);
+        protected VFValue                m_StepSize = new VFValue("Initial Voltage Step Size", 0.05, -2, 2, UnitType.Voltage);
+        protected VFValue                m_StartValue = new VFValue("Start Voltage", 1.2, -2, 2, UnitType.Voltage);
+        protected VFValue                m_MeasValue = new VFValue("Measured Value", 0.0, -2, 2, UnitType.Voltage);
+        protected VFValue                m_LpVoh = new VFValue("V_OH Start", 1.2, -2.0, 2.0, UnitType.Voltage);
+        protected VFValue                m_LpVohUl = new VFValue("V_OH lower start", 0.55, -2.0, 2.0, UnitType.Voltage);
         protected VFBoolean              m_ResetDevice = new VFBoolean("Reset Device", true, "Reset Device each time a new V_OH is tested.");
         protected bool                   m_FineSteps = false;
         protected string                 m_Line;
@@ -140,7 +138,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             if (!base.Step(sequenceStepInfo))
                 return false;
 
-            Result.Value = ProcedureResultType.Skipped;
+            Result.Value = ProcedureResultType.Incomplete;
             if (Abort)
                 return true;
 
@@ -167,7 +165,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     m_MaxPassed = m_MeasValue.Value;
                 }
 
-                Log(VFLogSeverityTypeE.Debug, "->Device BER <= " + m_BerLimit);
+                Log(VFLogSeverityTypeE.Internal, "->Device BER <= " + m_BerLimit);
             }
             else
             {
@@ -180,7 +178,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     m_MinFailed = m_MeasValue.Value;
                 }
 
-                Log(VFLogSeverityTypeE.Debug, "->Device BER > " + m_BerLimit);
+                Log(VFLogSeverityTypeE.Internal, "->Device BER > " + m_BerLimit);
             }
 
             // In the downward phase a failure ends the phase. The result is recorded only after
@@ -417,14 +415,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Verify the LP high level hysteresis, " + Name;
 
-            m_GraphTable.AddFurtherColumn("Min Passed V_IH", UnitType.Volt, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Min Spec V_IH", UnitType.Volt, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("V_IH Recover", UnitType.Volt, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("V_HYST", UnitType.Volt, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Min Spec V_HYST", UnitType.Volt, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Min Passed V_IH", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Min Spec V_IH", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("V_IH Recover", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("V_HYST", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Min Spec V_HYST", UnitType.Voltage, -3, 0, 8, true);
 
 
-            m_GraphTable.PassFailColumn = PassFailColumnType.FurtherQuantity;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
 
             if (!InitTableData(m_GraphTable))

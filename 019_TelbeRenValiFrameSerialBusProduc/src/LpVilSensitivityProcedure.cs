@@ -1,11 +1,9 @@
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Sequence;
-using TelbeRen.ValiFrame.DevTable;
 using TelbeRen.ValiFrame.UserInterface;
 using System.Windows.Forms;
 using TelbeRen.ValiFrame.Data;
-using TelbeRen.ValiFrame.Log;
 using TelbeRen.ValiFrame.Log2;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
@@ -16,7 +14,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
     /// </summary>
     public class LpVilSensitivityProcedure : CPhyVoltageMeasurementProcedure
     {
-        protected VFValue                m_LpVol = new VFValue("V_OL", 0.0, -2.0, 2.0, UnitType.Volt);
+        protected VFValue                m_LpVol = new VFValue("V_OL", 0.0, -2.0, 2.0, UnitType.Voltage);
 
         public LpVilSensitivityProcedure(int procedureID, CPhyChannelE testedChannel)
             :
@@ -64,7 +62,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 m_TestRange.Start = 0;
                 // In compliance mode the scan runs from 0 V up to the V_IL upper limit, ignoring
                 // user limits.
-                m_TestRange.End = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Volt));
+                m_TestRange.End = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Voltage));
             }
             else
             {

@@ -1,11 +1,9 @@
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Sequence;
-using TelbeRen.ValiFrame.DevTable;
 using TelbeRen.ValiFrame.UserInterface;
 using System.Windows.Forms;
 using TelbeRen.ValiFrame.Data;
-using TelbeRen.ValiFrame.Log;
 using TelbeRen.ValiFrame.Log2;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
@@ -16,7 +14,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
     /// </summary>
     public class LpVohSensitivityProcedure : CPhyVoltageMeasurementProcedure
     {
-        protected VFValue                m_LpVoh = new VFValue("V_OH", 1.0, -2.0, 2.0, UnitType.Volt);
+        protected VFValue                m_LpVoh = new VFValue("V_OH", 1.0, -2.0, 2.0, UnitType.Voltage);
 
         public LpVohSensitivityProcedure(int procedureID, CPhyChannelE testedChannel)
             :
@@ -60,7 +58,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             {
                 // In compliance mode the scan runs down from the V_IH upper limit to a fixed 0.6
                 // V, ignoring user limits.
-                m_TestRange.Start = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Volt));
+                m_TestRange.Start = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Voltage));
                 m_TestRange.End = 0.6;
             }
             else

@@ -22,10 +22,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         protected VFBoolean m_MeasureBER = new VFBoolean("Measure BER", true);
 
         protected VFValue m_THsReq =
-            new VFValue("T_Hs-Request", 1e-07, UnitType.Seconds);
+            new VFValue("T_Hs-Request", 1e-07, UnitType.Time);
 
         protected VFValue m_THsPrepare =
-            new VFValue("T_Hs-Prepare", 5e-08, UnitType.Seconds);
+            new VFValue("T_Hs-Prepare", 5e-08, UnitType.Time);
 
         protected VFString m_THsPreamblePatt = new VFString("T_Hs-Preamble Pattern", "3333333");
 
@@ -38,37 +38,37 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         protected VFString m_THsPostPatt = new VFString("T_Hs-Post Pattern", "4444444");
 
         protected VFValue m_THsExit =
-            new VFValue("T_Hs-Exit", 2e-07, UnitType.Seconds);
+            new VFValue("T_Hs-Exit", 2e-07, UnitType.Time);
 
         protected VFEnum<CPhyChannelE> m_ConfigLane = new VFEnum<CPhyChannelE>("Setup lane", CPhyChannelE.NONE);
 
         protected VFValue m_Trtf =
-            new VFValue("Strong to Weak Rise/Fall Time", 0.115E-9, 0, 1, UnitType.Seconds);
+            new VFValue("Strong to Weak Rise/Fall Time", 0.115E-9, 0, 1, UnitType.Time);
 
         protected VFBoolean m_ISIEnabled = new VFBoolean("Use ISI", false);
 
         protected VFString m_SParameter6 = new VFString("6 Port S-Parameter File", "SParam.s6p");
 
-        protected VFValue m_ISIFactor = new VFValue("ISI Scaling Factor", 1, 0, 10);
+        protected VFValue m_ISIFactor = new VFValue("ISI Scaling Factor", 1, 0, 10, UnitType.NoUnit);
 
-        protected VFValue m_DCD = new VFValue("DCD", 0, UnitType.Unit);
+        protected VFValue m_DCD = new VFValue("DCD", 0, UnitType.NoUnit);
 
-        protected VFValue m_LPH = new VFValue("LP High Level", 0.8, UnitType.Volts);
+        protected VFValue m_LPH = new VFValue("LP High Level", 0.8, UnitType.Voltage);
 
-        protected VFValue m_LPL = new VFValue("LP Low Level", 0, UnitType.Volts);
+        protected VFValue m_LPL = new VFValue("LP Low Level", 0, UnitType.Voltage);
 
-        protected VFValue m_LPTR = new VFValue("LP Term. Resistor", 1000000, UnitType.Ohms);
-        protected VFValue m_LPTV = new VFValue("LP Term Voltage", 0, UnitType.Volts);
+        protected VFValue m_LPTR = new VFValue("LP Term. Resistor", 1000000, UnitType.Resistance);
+        protected VFValue m_LPTV = new VFValue("LP Term Voltage", 0, UnitType.Voltage);
 
-        protected VFValue m_HSH = new VFValue("HS High Level", 0.3, UnitType.Volts);
+        protected VFValue m_HSH = new VFValue("HS High Level", 0.3, UnitType.Voltage);
 
-        protected VFValue m_HSM = new VFValue("HS Mid Level", 0.2, UnitType.Volts);
+        protected VFValue m_HSM = new VFValue("HS Mid Level", 0.2, UnitType.Voltage);
 
-        protected VFValue m_HSL = new VFValue("HS Low Level", 0.1, UnitType.Volts);
+        protected VFValue m_HSL = new VFValue("HS Low Level", 0.1, UnitType.Voltage);
 
-        protected VFValue m_HSTR = new VFValue("HS Term. Resistor", 50, UnitType.Ohms);
+        protected VFValue m_HSTR = new VFValue("HS Term. Resistor", 50, UnitType.Resistance);
 
-        protected VFValue m_HSTV = new VFValue("HS Term. Voltage", 0.2, UnitType.Volts);
+        protected VFValue m_HSTV = new VFValue("HS Term. Voltage", 0.2, UnitType.Voltage);
 
         protected VFBoolean m_StopParBERT = new VFBoolean("Stop ParBERT", true);
 
@@ -104,7 +104,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             }
 
             // Set visibility for base parameter
-            m_Steps.Visibility = VFVisibilityE.User;
+            m_Steps.Visibility = VFVisibilityE.Editable;
 
             // StartStop exposes only the stop/start switches and a few base parameters and returns
             // before BER, pattern and level parameters are added, so Init and Step must also skip
@@ -115,9 +115,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 Properties.Add(m_StartParBERT);
 
                 // Set visibility for base parameter
-                m_HsDataRate.Visibility = VFVisibilityE.User;
-                m_BerLimit.Visibility = VFVisibilityE.User;
-                m_BerReaderInitMode.Visibility = VFVisibilityE.User;
+                m_HsDataRate.Visibility = VFVisibilityE.Editable;
+                m_BerLimit.Visibility = VFVisibilityE.Editable;
+                m_BerReaderInitMode.Visibility = VFVisibilityE.Editable;
 
                 return true;
             }
@@ -148,7 +148,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             else
             {
                 // Set visibility for base parameter
-                m_HsDataRate.Visibility = VFVisibilityE.User;
+                m_HsDataRate.Visibility = VFVisibilityE.Editable;
             }
 
             Properties.Add(m_LPH);
@@ -241,7 +241,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 // m_MipiTiming updated but the hardware not initialised.
                 if (m_Sequence.Value == null)
                 {
-                    Log("Can't find sequence");
+                    Log(VFLogSeverityTypeE.Critical, "Can't find sequence");
                     return false;
                 }
 
@@ -288,8 +288,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             }
             catch (Exception)
             {
-                Log(VFLogSeverityTypeE.WARNING_MESSAGE, "Invalid Lane Specified.");
-                Result.Value = ProcedureResultType.FAILED;
+                Log(VFLogSeverityTypeE.Warning, "Invalid Lane Specified.");
+                Result.Value = ProcedureResultType.Failed;
                 return false;
             }
 
@@ -316,7 +316,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
                     m_CPhyPatternGenerator.SetChannels(Product.NumberOfChannels);
 
-                    Log(VFLogSeverityTypeE.USER_MESSAGE1, "apply calibrations");
+                    Log(VFLogSeverityTypeE.Info, "apply calibrations");
 
                     m_CPhyPatternGenerator.ApplySkewCalibration();
 
@@ -328,13 +328,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 SetSequenceAndTimings(m_Sequence.Value, m_MipiTiming);
                 SetOutputs(true);
 
-                Log(VFLogSeverityTypeE.USER_MESSAGE1, "Setup System ready");
+                Log(VFLogSeverityTypeE.Info, "Setup System ready");
             }
             catch (Exception e)
             {
                 // On failure Abort is set and m_SetupSystemSuccessful is left unchanged, so only a
                 // complete setup marks success.
-                Log(VFLogSeverityTypeE.ERROR_MESSAGE, "InitBert failed. " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "InitBert failed. " + e.Message);
 
                 Abort = true;
                 return;
@@ -351,7 +351,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             try
             {
                 LoadSequenceFromFile(sequence, false);
-                Log(VFLogSeverityTypeE.USER_MESSAGE1, "Set Frequency");
+                Log(VFLogSeverityTypeE.Info, "Set Frequency");
                 SetFrequency();
 
                 // Frequency-dependent calibration tables are loaded after SetFrequency so they
@@ -372,7 +372,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 return false;
             }
 
-            Log(VFLogSeverityTypeE.USER_MESSAGE1, "Start System");
+            Log(VFLogSeverityTypeE.Info, "Start System");
 
             return true;
         }
@@ -382,7 +382,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             // StartStop performs no measurement and always passes.
             if (m_SetupProcedureType == SetupProcedureE.StartStop)
             {
-                Result.Value = ProcedureResultType.PASSED;
+                Result.Value = ProcedureResultType.Passed;
                 return true;
             }
 
@@ -395,11 +395,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             // ber stays 0 so the step always passes.
             if (ber <= m_BerLimit.Value || ber == 2.0)
             {
-                Result.Value = ProcedureResultType.PASSED;
+                Result.Value = ProcedureResultType.Passed;
             }
             else
             {
-                Result.Value = ProcedureResultType.FAILED;
+                Result.Value = ProcedureResultType.Failed;
             }
 
             return true;
@@ -444,7 +444,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             }
             catch (Exception e)
             {
-                Log(VFLogSeverityTypeE.ALARM_MESSAGE, e.Message);
+                Log(VFLogSeverityTypeE.Critical, e.Message);
                 return false;
             }
         }

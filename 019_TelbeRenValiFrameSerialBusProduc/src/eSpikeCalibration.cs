@@ -4,13 +4,10 @@ using System.Collections.Generic;
 using System.Threading;
 
 using TelbeRen.ValiFrame.Base;
-using TelbeRen.ValiFrame.Interface;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Data;
-using TelbeRen.ValiFrame.DvdFramework.UserInterface.Forms;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Sequence;
-using TelbeRen.ValiFrame.SerialBusProducts.Settings;
 using TelbeRen.ValiFrame.SerialBusProducts.CPhy;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
@@ -38,18 +35,18 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         public ESpikeCalibration(int procedureID, CPhyLineE line)
             : base(procedureID, CPhyChannelE.Automatic)
         {
-            m_MinValue = new VFValue("Min Energy Value", 2e-10, 0, 1, UnitType.Ampere_second);
-            m_MaxValue = new VFValue("Max Energy Value", 8e-10, 0, 1, UnitType.Ampere_second);
-            m_StepSize = new VFValue("Step Size", 6e-11, 0, 1, UnitType.Ampere_second);
-            m_EnergyValue = new VFValue("Energy Value", 5e-10, 0, 1, UnitType.Ampere_second);
-            m_ThresholdDifference = new VFValue("Threshold Difference", 0.025, -2, 2, UnitType.Volt);
-            m_ThresholdStepSize = new VFValue("ThresholdStepSize", 0.05, -2, 2, UnitType.Volt);
-            m_ThresholdMinValue = new VFValue("Min Threshold Difference", 0.05, -2, 2, UnitType.Volt);
-            m_ThresholdMaxValue = new VFValue("Max Threshold Difference", 0.55, -2, 2, UnitType.Volt);
-            m_MeasAmplitude = new VFValue("Meas. Energy", 0, 0, 1, UnitType.Ampere_second);
+            m_MinValue = new VFValue("Min Energy Value", 2e-10, 0, 1, UnitType.VoltSec);
+            m_MaxValue = new VFValue("Max Energy Value", 8e-10, 0, 1, UnitType.VoltSec);
+            m_StepSize = new VFValue("Step Size", 6e-11, 0, 1, UnitType.VoltSec);
+            m_EnergyValue = new VFValue("Energy Value", 5e-10, 0, 1, UnitType.VoltSec);
+            m_ThresholdDifference = new VFValue("Threshold Difference", 0.025, -2, 2, UnitType.Voltage);
+            m_ThresholdStepSize = new VFValue("ThresholdStepSize", 0.05, -2, 2, UnitType.Voltage);
+            m_ThresholdMinValue = new VFValue("Min Threshold Difference", 0.05, -2, 2, UnitType.Voltage);
+            m_ThresholdMaxValue = new VFValue("Max Threshold Difference", 0.55, -2, 2, UnitType.Voltage);
+            m_MeasAmplitude = new VFValue("Meas. Energy", 0, 0, 1, UnitType.VoltSec);
             m_CalDir = new VFString("Calibration Directory", "");
-            m_LPHighThreshold = new VFValue("Logical 1 Threshold", 0.74, -2, 2, UnitType.Volt);
-            m_LPLowThreshold = new VFValue("Logical 0 Threshold", 0.55, -2, 2, UnitType.Volt);
+            m_LPHighThreshold = new VFValue("Logical 1 Threshold", 0.74, -2, 2, UnitType.Voltage);
+            m_LPLowThreshold = new VFValue("Logical 0 Threshold", 0.55, -2, 2, UnitType.Voltage);
             this.Name = "e-Spike Calibration " + this.ChannelName + " " + line;
             this.Description = "This procedure calibrates the spike energy for the e-Spike test.";
             m_AppendDateToName = true;
@@ -68,7 +65,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             if (!Station.PlugInMode)
                 requiredInstruments.Add(Station.M8000System);
 
-            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.fourchannel)
+            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A)
             {
                 requiredInstruments.Add(Station.M8190_1System);
                 requiredInstruments.Add(Station.M8190_2System);
@@ -96,11 +93,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             // A table that fails to load marks the product as not calibrated. A table with exactly
             // two initial X values is treated the same way.
             if (!(m_CPhyPatternGenerator.LoadCalTable(table, calTablePath, true)))
-                State = SequenceTargetStateE.ProductNotCalibrated;
+                State = SequenceTargetStateE.NotRun;
             else if (table != null && table.ContainsInitialData())
             {
                 if (table.CountInitialX == 2)
-                    State = SequenceTargetStateE.ProductNotCalibrated;
+                    State = SequenceTargetStateE.NotRun;
                 else
                 {
                     m_LastCalibrationDate.Value = table.TimeStamp;
@@ -110,16 +107,16 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     if(table.CheckMonotony())
                     {
                         if(table.IsOffline())
-                            State = SequenceTargetStateE.ProductOffline;
+                            State = SequenceTargetStateE.PassedOfflineHistory;
                         else
-                            State = SequenceTargetStateE.ProductIdle;
+                            State = SequenceTargetStateE.PassedHistory;
                     }
                     else
-                        State = SequenceTargetStateE.TestWCalibration;
+                        State = SequenceTargetStateE.FailedHistory;
                 }
             }
             else
-                State = SequenceTargetStateE.TestWCalibration;
+                State = SequenceTargetStateE.FailedHistory;
 
             return true;
         }
@@ -128,7 +125,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         {
             string connectionName = "LP Levels Calibration" + " " + ChannelName + " " + m_Line;
 
-            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.fourchannel)
+            if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A)
                 connectionName += " M8190A";
             else
                 connectionName += " M8195A";
@@ -147,7 +144,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             // Check if lp levels calibration tables exist
             if (CheckLevelsCalibrations(ChannelName, true, false).Count > 0)
             {
-                Log(VFLogSeverityTypeE.Error, "Missing LP levels calibration. Please run the LP levels calibrations first.");
+                Log(VFLogSeverityTypeE.Critical, "Missing LP levels calibration. Please run the LP levels calibrations first.");
                 return false;
             }
             // The energy list is rebuilt on every run from min, max and step size. Each value is
@@ -194,26 +191,26 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             m_CPhyPatternGenerator.SetLevels("All", Product.DefaultLevels, true);
             SetX(TableName, m_ThresholdDifference.Value);
             m_MeasAmplitudes = new ArrayList { };
-            Result.Value = ProcedureResultType.Running;
+            Result.Value = ProcedureResultType.Incomplete;
             return true;
         }
 
         private void SetSpike()
         {
-            m_CPhyPatternGenerator.SetLevels(m_TestedChannel.Value.ToString(), Product.DefaultLevels, true);
-            m_CPhyPatternGenerator.SetSpikeMode(false, m_Line, CPhyESpikeModeE.LPFallingEdge, m_EnergyValue.Value, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
+            m_CPhyPatternGenerator.SetLevels(ChannelName, Product.DefaultLevels, true);
+            m_CPhyPatternGenerator.SetSpikeMode(false, m_Line, CPhyESpikeModeE.BLEV, m_EnergyValue.Value, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
         }
 
         protected override void SetupSystem()
         {
             // Any line other than Line1 or Line2 uses the Line3 table. The same mapping is used
             // when saving in Step.
-            if(m_Line == CPhyLineE.Line1)
-                m_CalTable = (VFCalTable2dim)m_CPhyPatternGenerator.GetCalibrationTable(m_TestedChannel.Value.ToString(), CPhyCalibrationTypeE.eSpikeAmplitudeLine1, Offline);
-            else if (m_Line == CPhyLineE.Line2)
-                m_CalTable = (VFCalTable2dim)m_CPhyPatternGenerator.GetCalibrationTable(m_TestedChannel.Value.ToString(), CPhyCalibrationTypeE.eSpikeAmplitudeLine2, Offline);
+            if(m_Line == CPhyLineE.A)
+                m_CalTable = (VFCalTable2dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeA, Offline);
+            else if (m_Line == CPhyLineE.B)
+                m_CalTable = (VFCalTable2dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeB, Offline);
             else
-                m_CalTable = (VFCalTable2dim)m_CPhyPatternGenerator.GetCalibrationTable(m_TestedChannel.Value.ToString(), CPhyCalibrationTypeE.eSpikeAmplitudeLine3, Offline);
+                m_CalTable = (VFCalTable2dim)m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeC, Offline);
             StopSystems();
             SetOutputs(false);
             // Outputs are off while the pattern and timings load and come back on before the
@@ -235,12 +232,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         {
             m_Dso.Reset();
             double LPFreq = m_CPhyPatternGenerator.CPhyTiming.LpFrequency;
-            m_Dso.DisplaySource(ScopeSourceE.Chan1, false);
-            m_Dso.DisplaySource(ScopeSourceE.Chan4, true);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel4, true);
             m_Dso.GetChannel(4).SetScale(0.2);
             m_Dso.GetChannel(4).SetOffset(0.6);
             m_Dso.SetTimeBaseScale(100e-9);
-            m_Dso.SetHistogramAxis(HistogramAxisE.VV);
+            m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
             // Histogram window reaches 1 V beyond each logic threshold, so both LP levels fall
             // inside it.
             m_Dso.SetHistogramVerticalLimits(m_LPHighThreshold.Value + 1, m_LPLowThreshold.Value - 1);
@@ -257,19 +254,19 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             } while (hits < 1000 && tries < 6);
             double HistMax = m_Dso.GetHistogramMax();
             double HistMin = m_Dso.GetHistogramMin();
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Normal);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
             // Trigger at the midpoint of the measured swing, e.g. 1.2 V max and 0 V min gives 0.6
             // V.
-            m_Dso.SetTriggerLevel(ScopeSourceE.Chan4, (HistMax + HistMin)/2);
-            m_Dso.SetTriggerMode(DsoTriggerModeE.AdvancedViolationPWidth);
+            m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel4, (HistMax + HistMin)/2);
+            m_Dso.SetTriggerMode(DsoTriggerModeE.ADV);
             VFTriggerAdvancedViolationPWidthSetup trsetup = default(VFTriggerAdvancedViolationPWidthSetup);
-            trsetup.Direction = DsoTriggerPWViolationDirE.TooShort;
+            trsetup.Direction = DsoTriggerPWViolationDirE.LTHan;
             trsetup.Width = 200e-9;
-            trsetup.Source = DsoTriggerSourceE.Chan4;
-            trsetup.Polarity = DsoTriggerSlopeE.Positive;
+            trsetup.Source = DsoTriggerSourceE.CHANnel4;
+            trsetup.Polarity = DsoTriggerSlopeE.POSitive;
             m_Dso.SetTriggerAdvancedViolationPWidthMode(trsetup);
             
-            m_Dso.SetHistogramAxis(HistogramAxisE.Time);
+            m_Dso.SetHistogramAxis(HistogramAxisE.HORizontal);
             // The time histogram only looks at the upper part of the swing, from 0.3 V above the
             // minimum up to the maximum.
             m_Dso.SetHistogramVerticalLimits(HistMax, HistMin + 0.3);
@@ -293,22 +290,22 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             m_Dso.SetSampling(65000, 20e9);
             // Function2 is Chan4 shifted by the current threshold difference. MeasureAmplitude
             // rewrites it on each step so it follows the sweep.
-            m_Dso.SetMathFunction(DsoMathFunctionE.Function2, DSOFunctionE.Offset, ScopeSourceE.Chan4, m_ThresholdDifference.Value);
+            m_Dso.SetMathFunction(DsoMathFunctionE.SUBT, DSOFunctionE.FUNCtion2, ScopeSourceE.CHANnel4, m_ThresholdDifference.Value);
             // Function3 negates Function2. Function1 multiplies the two, giving the negated square
             // of the shifted signal.
-            m_Dso.SetMathFunction(DsoMathFunctionE.Function3, DSOFunctionE.NegativeNumber, ScopeSourceE.Function2);
-            m_Dso.SetMathFunction(DsoMathFunctionE.Function1, DSOFunctionE.Multiplication, ScopeSourceE.Function2, ScopeSourceE.Function3);
-            m_Dso.SetMathFunction(DsoMathFunctionE.Function12, DSOFunctionE.Integral, ScopeSourceE.Function4);
-            m_Dso.DisplaySource(ScopeSourceE.Function2, true);
-            m_Dso.DisplaySource(ScopeSourceE.Function3, true);
-            m_Dso.DisplaySource(ScopeSourceE.Function4, true);
-            m_Dso.DisplaySource(ScopeSourceE.Function5, true);
+            m_Dso.SetMathFunction(DsoMathFunctionE.INV, DSOFunctionE.FUNCtion3, ScopeSourceE.FUNCtion2);
+            m_Dso.SetMathFunction(DsoMathFunctionE.MULT, DSOFunctionE.FUNCtion1, ScopeSourceE.FUNCtion2, ScopeSourceE.FUNCtion3);
+            m_Dso.SetMathFunction(DsoMathFunctionE.INT, DSOFunctionE.FUNCtion4, ScopeSourceE.FUNCtion1);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion2, true);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion3, true);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion1, true);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion4, true);
             // The amplitude measurement needs 1000 hits before it starts reporting.
             VFScopeMeasurementSetup stm = new VFScopeMeasurementSetup("VAmp", null);
             stm.NumberOfHitsBeforeStart = 1000;
             m_Dso.ClearDisplay();
             m_Dso.SetResultSendState(true);
-            m_Dso.MeasureVAmplitude(ScopeSourceE.Function5, stm, 2);
+            m_Dso.MeasureVAmplitude(ScopeSourceE.FUNCtion4, stm, 2);
             m_Dso.ClearDisplay();
             
             SetupEmbedding();
@@ -324,15 +321,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             // every step.
             SetSpike();
             double ampl, offset, min, max;
-            AutoScaleChannel(ScopeSourceE.Chan4, 1, out ampl, out offset, out min, out max);
+            AutoScaleChannel(ScopeSourceE.CHANnel4, 1, out ampl, out offset, out min, out max);
             // Offset and scale are taken from the autoscale result so the full swing fits with a
             // 20 % margin.
             m_Dso.GetChannel(4).SetOffset(offset + (1 * ampl));
             m_Dso.GetChannel(4).SetScale(ampl*1.2);
-            m_Dso.DisplaySource(ScopeSourceE.Function2, true);
-            m_Dso.DisplaySource(ScopeSourceE.Function3, true);
-            m_Dso.DisplaySource(ScopeSourceE.Function4, true);
-            m_Dso.DisplaySource(ScopeSourceE.Function5, true);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion2, true);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion3, true);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion1, true);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion4, true);
             m_MeasAmplitude.Value = MeasureAmplitude(true);
             AddResults();
 
@@ -344,23 +341,23 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 // A non-monotonic table is never saved. The run is marked as an error and aborted.
                 if (!m_CalTable.CheckMonotony())
                 {
-                    Result.Value = ProcedureResultType.Error;
-                    Log(VFLogSeverityTypeE.Error, "Array is not monotonic. Please check measurement data.");
+                    Result.Value = ProcedureResultType.Failed;
+                    Log(VFLogSeverityTypeE.Critical, "Array is not monotonic. Please check measurement data.");
                     FireAbortRequest();
                     return false;
                 }
-                Result.Value = ProcedureResultType.Pass;
+                Result.Value = ProcedureResultType.Passed;
                 m_CalTable.ClearParameters();
                 // The logic thresholds used during calibration are saved with the table as the
                 // parameters Logic1 and Logic0.
                 m_CalTable.AddParameter("Logic1", m_LPHighThreshold.Value.ToString());
                 m_CalTable.AddParameter("Logic0", m_LPLowThreshold.Value.ToString());
-                if(m_Line==CPhyLineE.Line1)
-                    m_CPhyPatternGenerator.SetCalibrationTable(m_TestedChannel.Value.ToString(), CPhyCalibrationTypeE.eSpikeAmplitudeLine1, m_CalTable);
-                else if (m_Line == CPhyLineE.Line2)
-                    m_CPhyPatternGenerator.SetCalibrationTable(m_TestedChannel.Value.ToString(), CPhyCalibrationTypeE.eSpikeAmplitudeLine2, m_CalTable);
+                if(m_Line==CPhyLineE.A)
+                    m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeA, m_CalTable);
+                else if (m_Line == CPhyLineE.B)
+                    m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeB, m_CalTable);
                 else
-                    m_CPhyPatternGenerator.SetCalibrationTable(m_TestedChannel.Value.ToString(), CPhyCalibrationTypeE.eSpikeAmplitudeLine3, m_CalTable);
+                    m_CPhyPatternGenerator.SetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeC, m_CalTable);
                 Station.CalData.SaveCalTable(m_CalTable, @"CPhy\" + m_CalDir.Value, Offline);
                 // Every procedure whose name starts with "Test 2.1.5" is cast to
                 // LpPulseRejectionProcedure, so such a name must belong to that type.
@@ -448,9 +445,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 m_MeasAmplitudes.Clear();
                 // The monotony rules are set before the check: the X and Y axes must strictly
                 // increase, and Z must not decrease along Y.
-                m_CalTable.MonotonyX = MonotonyType.Monoton_Increase;
-                m_CalTable.MonotonyY = MonotonyType.Monoton_Increase;
-                m_CalTable.MonotonyZAlongYAxis = MonotonyType.Monoton_NoDecrease;
+                m_CalTable.MonotonyX = MonotonyType.Increasing;
+                m_CalTable.MonotonyY = MonotonyType.Increasing;
+                m_CalTable.MonotonyZAlongYAxis = MonotonyType.Increasing;
                 if (m_CalTable.CheckMonotony())
                 {
                     // Only a monotonic table becomes the initial table and gets a timestamp.
@@ -467,7 +464,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             double result;
             if(m_Dso.Connected)
             {
-                m_Dso.SetMathFunction(DsoMathFunctionE.Function2, DSOFunctionE.Offset, ScopeSourceE.Chan4, m_ThresholdDifference.Value);
+                m_Dso.SetMathFunction(DsoMathFunctionE.SUBT, DSOFunctionE.FUNCtion2, ScopeSourceE.CHANnel4, m_ThresholdDifference.Value);
                 m_Dso.ClearDisplay();
                 m_Dso.SetResultSendState(true);
                 // Waits 2 s after clearing so the scope can collect statistics.
@@ -475,12 +472,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 int counter = 0;
                 do
                 {
-                    ScopeMeasResult mRes = m_Dso.GetResult(DsoMeasE.Mean, ScopeSourceE.Function5);
+                    ScopeMeasResult mRes = m_Dso.GetResult(DsoMeasE.V_amptd, ScopeSourceE.FUNCtion4);
                     result = mRes.Mean;
                     // The scope mean is halved before use.
                     result /= 2;
-                    if (mRes.ResultState == MeasResultStateType.ResultOK ||
-                        mRes.ResultState == MeasResultStateType.ResultWarningStatistics)
+                    if (mRes.ResultState == 0 ||
+                        mRes.ResultState == 1)
                     {
                         // A reading counts only with an OK or statistics-warning state and a value
                         // above 50 pVs. Any other state clears the display. After 10 tries, about
@@ -499,9 +496,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             {
                 // Offline values come from a linear model for each line. For example, Line1 at 500
                 // pVs and 0.05 V gives 5.1e-10 − 1.05e-11 = 4.995e-10.
-                if(m_Line== CPhyLineE.Line1)
+                if(m_Line== CPhyLineE.A)
                     result = m_EnergyValue.Value * 1.02 - (m_ThresholdDifference.Value * 0.21e-9);
-                else if(m_Line==CPhyLineE.Line2)
+                else if(m_Line==CPhyLineE.B)
                     result = m_EnergyValue.Value * 1.05 - (m_ThresholdDifference.Value * 0.23e-9);
                 else
                     result = m_EnergyValue.Value * 0.99 - (m_ThresholdDifference.Value * 0.19e-9);
@@ -516,7 +513,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         protected override Boolean CleanUp(bool sequenceComplete)
         {
             // The spike is switched off on cleanup whether or not the sequence completed.
-            m_CPhyPatternGenerator.SetSpikeMode(false, m_Line, CPhyESpikeModeE.Off, 200e-12, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
+            m_CPhyPatternGenerator.SetSpikeMode(false, m_Line, CPhyESpikeModeE.OFF, 200e-12, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
             return base.CleanUp(sequenceComplete);
         }
 
@@ -527,20 +524,20 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Calibrates the e-Spike Energy";
 
-            m_GraphTable.DefineXAxis("Threshold Difference", new VFValue(0, UnitType.Volt),
-                            new VFValue(1, UnitType.Volt), -3, ScaleType.Linear);
-            m_GraphTable.DefineY1Axis("Measured Energy", new VFValue(0, UnitType.Ampere_second),
-                            new VFValue(m_MaxValue.Value * 2, UnitType.Ampere_second), -12, ScaleType.Linear);
+            m_GraphTable.DefineXAxis("Threshold Difference", new VFValue(0, UnitType.Voltage),
+                            new VFValue(1, UnitType.Voltage), -3, ScaleType.Linear);
+            m_GraphTable.DefineY1Axis("Measured Energy", new VFValue(0, UnitType.VoltSec),
+                            new VFValue(m_MaxValue.Value * 2, UnitType.VoltSec), -12, ScaleType.Linear);
             m_GraphTable.AddXColumn("Threshold Difference", 0, 10);
             for (int i = 0; i < m_SetEnergies.Count; i++)
             {
                 double value = m_SetEnergies[i] * 1e12;
                 m_GraphTable.AddY1Plot("Measured Energy for " + value.ToString("0") + " pVs", 0, 8, false);
             }
-            m_GraphTable.PassFailColumn = PassFailColumnType.Invisible;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"",
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"",
                                                         m_GraphTable.Name);
                 return false;
             }

@@ -45,7 +45,7 @@ namespace TelbeRen.ValiFrame.Stations
             set { m_CPhyScopeAppCompany = value; }
         }
         VFEnum<VFDvdFramework.RemoteLibCompanyNameE> m_CPhyScopeAppCompany
-            = new VFEnum<VFDvdFramework.RemoteLibCompanyNameE>("Mipi C-Phy Compliance Oscilloscope Software Company Name", VFDvdFramework.RemoteLibCompanyNameE.MipiScope);
+            = new VFEnum<VFDvdFramework.RemoteLibCompanyNameE>("Mipi C-Phy Compliance Oscilloscope Software Company Name", VFDvdFramework.RemoteLibCompanyNameE.Keysight);
 
         public DsoTriggerSourceE ScopeTriggerSource
         {
@@ -76,9 +76,9 @@ namespace TelbeRen.ValiFrame.Stations
                 UpdateInstrumentInUseList();
             }
         }
-        VFEnum<CPhyConfigE> m_CPhyConfiguration = new VFEnum<CPhyConfigE>("CPhy Configuration", CPhyConfigE.M8190);
+        VFEnum<CPhyConfigE> m_CPhyConfiguration = new VFEnum<CPhyConfigE>("CPhy Configuration", CPhyConfigE.M8190A);
 
-        protected VFValue m_HsAttenuation = new VFValue("HS Attenuation", 0.0, UnitType.power);
+        protected VFValue m_HsAttenuation = new VFValue("HS Attenuation", 0.0, UnitType.Power);
         public double HsAttenuation
         {
             get { return m_HsAttenuation.Value; }
@@ -103,7 +103,7 @@ namespace TelbeRen.ValiFrame.Stations
         }
 
         protected VFEnum<DsoTriggerSourceE> m_TriggerSource
-            = new VFEnum<DsoTriggerSourceE>("Scope Trigger Source", DsoTriggerSourceE.External);
+            = new VFEnum<DsoTriggerSourceE>("Scope Trigger Source", DsoTriggerSourceE.AUX);
 
         protected VFBoolean m_SwitchAvailable = new VFBoolean("Switch Available", false);
 
@@ -131,7 +131,7 @@ namespace TelbeRen.ValiFrame.Stations
             // switch values are not listed.
             Properties.Add(m_CPhyConfiguration);
             Properties.Add(m_TriggerSource);
-            m_CPhyScopeAppCompany.Visibility = VFVisibilityE.Basic;
+            m_CPhyScopeAppCompany.Visibility = VFVisibilityE.Editable;
             // The company name is saved with the station settings and is shown at the basic
             // visibility level.
             m_CPhyScopeAppCompany.SaveProperty = true;
@@ -159,10 +159,11 @@ namespace TelbeRen.ValiFrame.Stations
             // time.
             if (m_ConnectionSetupDialog != null)
                 m_ConnectionSetupDialog.Close();
-            // Without an active connection the dialog falls back to the "Receiver Test" setup.
+            // Without an active connection the dialog falls back to the "Receiver Test" setup of
+            // the configured generator set.
             if (m_ActiveConnection == null)
             {
-                m_ConnectionSetupDialog = new ConnectionSetupDialog(GetConnection("Receiver Test"),
+                m_ConnectionSetupDialog = new ConnectionSetupDialog(GetConnection("Receiver Test " + m_CPhyConfiguration.Value),
                     null);
             }
             else
@@ -201,7 +202,7 @@ namespace TelbeRen.ValiFrame.Stations
                 // Only the generators of the selected configuration are fetched; the fields for
                 // the other configuration stay null, and the generator object below is wired with
                 // the same choice.
-                if (m_CPhyConfiguration.Value == CPhyConfigE.M8190)
+                if (m_CPhyConfiguration.Value == CPhyConfigE.M8190A)
                 {
                     // Index 0 goes to the second generator and index 1 to the first; this matches
                     // UpdateInstrumentInUseList, which registers index 0 as "AWG 2" and index 1 as
@@ -217,7 +218,7 @@ namespace TelbeRen.ValiFrame.Stations
             }
             catch (Exception e)
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to initialize instruments. " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "Failed to initialize instruments. " + e.Message);
                 return false;
             }
 
@@ -225,7 +226,7 @@ namespace TelbeRen.ValiFrame.Stations
             if (base.PlugInMode)
             {   // *** Inside CFG sequences ***
                 m_CPhyPatternGenerator = new CPhyFrameGenerator();
-                if (m_CPhyConfiguration.Value == CPhyConfigE.M8190)
+                if (m_CPhyConfiguration.Value == CPhyConfigE.M8190A)
                     m_CPhyPatternGenerator.SetInstruments(m_M8190_1, m_M8190_2, m_Dso);
                 else
                     m_CPhyPatternGenerator.SetInstruments(m_M8195_1, null, m_Dso);
@@ -243,13 +244,13 @@ namespace TelbeRen.ValiFrame.Stations
                 }
                 catch (Exception e)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Failed to initialize instruments. " + e.Message);
+                    Log(VFLogSeverityTypeE.Critical, "Failed to initialize instruments. " + e.Message);
                     return false;
                 }
                 // The generator is created after every instrument lookup has succeeded, so a
                 // failed lookup never leaves a half-wired generator behind.
                 m_CPhyPatternGenerator = new CPhyFrameGenerator();
-                if (m_CPhyConfiguration.Value == CPhyConfigE.M8190)
+                if (m_CPhyConfiguration.Value == CPhyConfigE.M8190A)
                     m_CPhyPatternGenerator.SetInstruments(m_M8000, m_M8190_1, m_M8190_2, m_Dso);
                 else
                     m_CPhyPatternGenerator.SetInstruments(m_M8000, m_M8195_1, null, m_Dso);
@@ -526,7 +527,7 @@ namespace TelbeRen.ValiFrame.Stations
                     base.UpdateInstrumentInUseList();
                 else
                 {
-                    if (CPhyConfiguration == CPhyConfigE.M8190)
+                    if (CPhyConfiguration == CPhyConfigE.M8190A)
                     {
                         // The in-use list is cleared first so instruments from a previous
                         // configuration do not stay marked as in use after switching.
@@ -539,7 +540,7 @@ namespace TelbeRen.ValiFrame.Stations
                         // uses to fetch it.
                         InstrumentManager.AddInstrumentInUse(typeof(IVFOscilloscope), 0);
                     }
-                    else if (CPhyConfiguration == CPhyConfigE.M8195)
+                    else if (CPhyConfiguration == CPhyConfigE.M8195A)
                     {
                         InstrumentManager.ClearInstrumentInUseList();
                         InstrumentManager.AddInstrumentInUse(typeof(VFAgM8195A), 0);

@@ -44,21 +44,21 @@ namespace TelbeRen.ValiFrame.Stations
             // leaves the configuration unchanged.
             if (SystemConfigurationComboBox.SelectedIndex == 0)
             {
-                m_CPhyStation.CPhyConfiguration = CPhyConfigE.CPHY_M8190;
+                m_CPhyStation.CPhyConfiguration = CPhyConfigE.M8190A;
             }
             else if (SystemConfigurationComboBox.SelectedIndex == 1)
             {
-                m_CPhyStation.CPhyConfiguration = CPhyConfigE.CPHY_M8195;
+                m_CPhyStation.CPhyConfiguration = CPhyConfigE.M8195A;
             }
             // This compares display text, so it must match the designer item exactly; any other
-            // text, including none, selects AUXTRIGGER.
+            // text, including none, selects AUX.
             if (trigInComboBox.Text == "Channel 4")
             {
-                m_CPhyStation.ScopeTriggerSource = DsoTriggerSourceE.CHAN4;
+                m_CPhyStation.ScopeTriggerSource = DsoTriggerSourceE.CHANnel4;
             }
             else
             {
-                m_CPhyStation.ScopeTriggerSource = DsoTriggerSourceE.AUXTRIGGER;
+                m_CPhyStation.ScopeTriggerSource = DsoTriggerSourceE.AUX;
             }
             UpdatePanel();
         }
@@ -77,8 +77,8 @@ namespace TelbeRen.ValiFrame.Stations
             this.SystemConfigurationComboBox.SelectedIndexChanged
                 -= new System.EventHandler(this.SystemConfigurationComboBox_SelectedIndexChanged);
 
-            // Any configuration other than CPHY_M8190 is shown as index 1.
-            if (m_CPhyStation.CPhyConfiguration == CPhyConfigE.CPHY_M8190)
+            // Any configuration other than M8190A is shown as index 1.
+            if (m_CPhyStation.CPhyConfiguration == CPhyConfigE.M8190A)
             {
                 SystemConfigurationComboBox.SelectedIndex = 0;
                 SystemPictureBox.Image = GetImage("ConfigCPhyAwg.png");
@@ -98,7 +98,7 @@ namespace TelbeRen.ValiFrame.Stations
             this.trigInComboBox.SelectedIndexChanged
                -= new System.EventHandler(this.trigInComboBox_SelectedIndexChanged);
             
-            if(m_CPhyStation.ScopeTriggerSource == DsoTriggerSourceE.CHAN4)
+            if(m_CPhyStation.ScopeTriggerSource == DsoTriggerSourceE.CHANnel4)
             {
                 trigInComboBox.Text = "Channel 4";
             }
@@ -114,7 +114,7 @@ namespace TelbeRen.ValiFrame.Stations
 
             // No detach is needed here: SelectionChangeCommitted is raised only by user selection,
             // not when SelectedIndex is set from code.
-            if (m_CPhyStation.MipiScopeAppCompany.Value == RemoteLibCompanyNameE.KEYSIGHT)
+            if (m_CPhyStation.MipiScopeAppCompany.Value == RemoteLibCompanyNameE.Keysight)
             {
                 this.scopeAppCompanyNameComboBox.SelectedIndex = 1;
             }
@@ -132,7 +132,7 @@ namespace TelbeRen.ValiFrame.Stations
         {
             try
             {
-                Bitmap image = new Bitmap(m_RootDirectory + "\\Images\\" + imageName);
+                Bitmap image = new Bitmap(System.IO.Path.Combine(m_RootDirectory, "Images", imageName));
                 return image;
             }
             catch (Exception)
@@ -164,11 +164,11 @@ namespace TelbeRen.ValiFrame.Stations
             // Index 1 is Keysight; anything else is stored as Agilent.
             if (scopeAppCompanyNameComboBox.SelectedIndex == 1)
             {
-                m_CPhyStation.MipiScopeAppCompany.Value = RemoteLibCompanyNameE.KEYSIGHT;
+                m_CPhyStation.MipiScopeAppCompany.Value = RemoteLibCompanyNameE.Keysight;
             }
             else
             {
-                m_CPhyStation.MipiScopeAppCompany.Value = RemoteLibCompanyNameE.AGILENT;
+                m_CPhyStation.MipiScopeAppCompany.Value = RemoteLibCompanyNameE.Agilent;
             }
             m_CPhyStation.UpdateInstrumentInUseList();
         }

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using TelbeRen.ValiFrame.Base;
-using TelbeRen.ValiFrame.VisaBase;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Agilent;
 using System;
 using System.Text;
 using System.Threading;
@@ -17,6 +15,8 @@ namespace TelbeRen.ValiFrame.Instruments
         private string m_DPhyFgHandle;
 
         private bool m_Transaction = false;
+        private string[] m_AwgAddresses;
+        private string m_DsoAddress;
         public DPhyEditor() : base("DPhy PlugIn")
         {
             m_model.Value = "D-Phy Frame Generator";
@@ -27,6 +27,13 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             m_model.Value = "D-Phy Frame Generator";
             m_company.Value = "TelbeRen";
+        }
+
+        /// <summary>
+        /// The M8000 belongs to the station, so there is nothing to release here.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         public void SetM8000(VFAgM8000 instrument)
@@ -106,7 +113,7 @@ namespace TelbeRen.ValiFrame.Instruments
         }
 
         /// <summary>
-        /// Returns Ready when there is no connection or when the query throws. Callers therefore
+        /// Returns Stopped when there is no connection or when the query throws. Callers therefore
         /// cannot tell a failed query from an idle system.
         /// </summary>
         public DPhyRunStateE State
@@ -115,7 +122,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 if (!Connected)
                 {
-                    return DPhyRunStateE.dphrunReady;
+                    return DPhyRunStateE.Stopped;
                 }
                 try
                 {
@@ -124,7 +131,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 catch (Exception)
                 {
-                    return DPhyRunStateE.dphrunReady;
+                    return DPhyRunStateE.Stopped;
                 }
 
             }
@@ -222,6 +229,8 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public void SetInstruments(string[] awgAddresses, string awgSyncModuleAddress, string dsoAddress)
         {
+            m_AwgAddresses = awgAddresses;
+            m_DsoAddress = dsoAddress;
             string cmd = "";
             if (awgAddresses[0] != "")
             {
@@ -251,6 +260,23 @@ namespace TelbeRen.ValiFrame.Instruments
                     m_M8000.SendCommand(cmd);
                 }
             }
+        }
+
+        /// <summary>
+        /// Returns the addresses last given to SetInstruments, or null before the first call.
+        /// </summary>
+        public void GetInstruments(out string[] awgAddresses, out string dsoAddress)
+        {
+            awgAddresses = m_AwgAddresses;
+            dsoAddress = m_DsoAddress;
+        }
+
+        /// <summary>
+        /// The D-PHY editor derives the AWG sample rate from the data rates itself and has no
+        /// setting for it, so nothing is sent.
+        /// </summary>
+        public void SetAWGSampleRate(double samplingValue)
+        {
         }
 
         public void SetDSOOffline(bool scopeOffline)
@@ -938,19 +964,19 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 else if (generator == 2)
                 {
-                    cmd = ";:PLUGin:DPHYplugin:SKEW:AWGA:CH2 " + m_DPhyFgHandle + "," + skew;
+                    cmd = ":PLUGin:DPHYplugin:SKEW:AWGA:CH2 " + m_DPhyFgHandle + "," + skew;
                 }
                 else if (generator == 3)
                 {
-                    cmd = ";:PLUGin:DPHYplugin:SKEW:AWGA:CH3 " + m_DPhyFgHandle + "," + skew;
+                    cmd = ":PLUGin:DPHYplugin:SKEW:AWGA:CH3 " + m_DPhyFgHandle + "," + skew;
                 }
                 else if (generator == 4)
                 {
-                    cmd = ";:PLUGin:DPHYplugin:SKEW:AWGA:CH4 " + m_DPhyFgHandle + "," + skew;
+                    cmd = ":PLUGin:DPHYplugin:SKEW:AWGA:CH4 " + m_DPhyFgHandle + "," + skew;
                 }
                 else
                 {
-                    Log(VFLogSeverityTypeE.vflogError,
+                    Log(VFLogSeverityTypeE.Critical,
                         "The generator number is not correct. Skew not set.");
                 }
             }
@@ -962,19 +988,19 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 else if (generator == 2)
                 {
-                    cmd = ";:PLUGin:DPHYplugin:SKEW:AWGB:CH2 " + m_DPhyFgHandle + "," + skew;
+                    cmd = ":PLUGin:DPHYplugin:SKEW:AWGB:CH2 " + m_DPhyFgHandle + "," + skew;
                 }
                 else if (generator == 3)
                 {
-                    cmd = ";:PLUGin:DPHYplugin:SKEW:AWGB:CH3 " + m_DPhyFgHandle + "," + skew;
+                    cmd = ":PLUGin:DPHYplugin:SKEW:AWGB:CH3 " + m_DPhyFgHandle + "," + skew;
                 }
                 else if (generator == 4)
                 {
-                    cmd = ";:PLUGin:DPHYplugin:SKEW:AWGB:CH4 " + m_DPhyFgHandle + "," + skew;
+                    cmd = ":PLUGin:DPHYplugin:SKEW:AWGB:CH4 " + m_DPhyFgHandle + "," + skew;
                 }
                 else
                 {
-                    Log(VFLogSeverityTypeE.vflogError,
+                    Log(VFLogSeverityTypeE.Critical,
                         "The generator number is not correct. Skew not set.");
                 }
 
@@ -987,25 +1013,25 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 else if (generator == 2)
                 {
-                    cmd = ";:PLUGin:DPHYplugin:SKEW:AWGC:CH2 " + m_DPhyFgHandle + "," + skew;
+                    cmd = ":PLUGin:DPHYplugin:SKEW:AWGC:CH2 " + m_DPhyFgHandle + "," + skew;
                 }
                 else if (generator == 3)
                 {
-                    cmd = ";:PLUGin:DPHYplugin:SKEW:AWGC:CH3 " + m_DPhyFgHandle + "," + skew;
+                    cmd = ":PLUGin:DPHYplugin:SKEW:AWGC:CH3 " + m_DPhyFgHandle + "," + skew;
                 }
                 else if (generator == 4)
                 {
-                    cmd = ";:PLUGin:DPHYplugin:SKEW:AWGC:CH4 " + m_DPhyFgHandle + "," + skew;
+                    cmd = ":PLUGin:DPHYplugin:SKEW:AWGC:CH4 " + m_DPhyFgHandle + "," + skew;
                 }
                 else
                 {
-                    Log(VFLogSeverityTypeE.vflogError,
+                    Log(VFLogSeverityTypeE.Critical,
                         "The generator number is not correct. Skew not set.");
                 }
             }
             else
             {
-                Log(VFLogSeverityTypeE.vflogError,
+                Log(VFLogSeverityTypeE.Critical,
                     "The module number is not correct. Skew not set.");
             }
             if (m_Transaction)
@@ -1052,7 +1078,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 else
                 {
-                    Log(VFLogSeverityTypeE.vflogError,
+                    Log(VFLogSeverityTypeE.Critical,
                         "The line " + line + " is not valid. Delay not set.");
                 }
             }
@@ -1517,7 +1543,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // value.
             if (selType == null)
             {
-                Log(VFLogSeverityTypeE.vflogError, "Invalid Calibration type");
+                Log(VFLogSeverityTypeE.Critical, "Invalid Calibration type");
             }
 
             string cmd = ":PLUGin:DPHYplugin:DIAGnostic:CALTable:CHAnnel " + m_DPhyFgHandle + ", '" + channel + "'";
@@ -1548,12 +1574,12 @@ namespace TelbeRen.ValiFrame.Instruments
             VFCalTable0dim[] calTab0Dim = new VFCalTable0dim[1];
 
 
-            CalTableBasicType calTableBasicType = CalTableBasicType.cbt0Dim;
+            CalTableBasicType calTableBasicType = CalTableBasicType.CalTable0dim;
             for (int i = 0; i < calTables.Length; i++)
             {
                 if (calTables[i] == "")
                 {
-                    Log(VFLogSeverityTypeE.vflogError, "The calibration table " + type + " is empty.");
+                    Log(VFLogSeverityTypeE.Critical, "The calibration table " + type + " is empty.");
                 }
                 CalTableType calTableType;
                 // Each table string declares its own dimension. A table object of the matching
@@ -1562,22 +1588,22 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 switch (calTableBasicType)
                 {
-                    case CalTableBasicType.cbt0Dim:
+                    case CalTableBasicType.CalTable0dim:
                         calTab[i] = new VFCalTable0dim("TempName");
                         break;
-                    case CalTableBasicType.cbt1Dim:
+                    case CalTableBasicType.CalTable1dim:
                         calTab[i] = new VFCalTable1dim("TempName");
-                        ((VFCalTable1dim)(calTab[i])).MonotonyX = MonotonyType.MTNone;
-                        ((VFCalTable1dim)(calTab[i])).MonotonyY = MonotonyType.MTNone;
+                        ((VFCalTable1dim)(calTab[i])).MonotonyX = MonotonyType.None;
+                        ((VFCalTable1dim)(calTab[i])).MonotonyY = MonotonyType.None;
                         break;
-                    case CalTableBasicType.cbt2Dim:
+                    case CalTableBasicType.CalTable2dim:
                         calTab[i] = new VFCalTable2dim("TempName");
-                        ((VFCalTable2dim)(calTab[i])).MonotonyX = MonotonyType.MTNone;
-                        ((VFCalTable2dim)(calTab[i])).MonotonyY = MonotonyType.MTNone;
-                        ((VFCalTable2dim)(calTab[i])).MonotonyZAlongXAxis = MonotonyType.MTNone;
-                        ((VFCalTable2dim)(calTab[i])).MonotonyZAlongYAxis = MonotonyType.MTNone;
+                        ((VFCalTable2dim)(calTab[i])).MonotonyX = MonotonyType.None;
+                        ((VFCalTable2dim)(calTab[i])).MonotonyY = MonotonyType.None;
+                        ((VFCalTable2dim)(calTab[i])).MonotonyZAlongXAxis = MonotonyType.None;
+                        ((VFCalTable2dim)(calTab[i])).MonotonyZAlongYAxis = MonotonyType.None;
                         break;
-                    case CalTableBasicType.cbtMulti:
+                    case CalTableBasicType.NotDefined:
                         calTab[i] = new VFCalTable0dim("TempName");
                         break;
                 }
@@ -1591,7 +1617,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 switch (calTableBasicType)
                 {
-                    case CalTableBasicType.cbt0Dim:
+                    case CalTableBasicType.CalTable0dim:
                         if (i < 1)
                         {
                             calTab0Dim[i] = (VFCalTable0dim)calTab[i];
@@ -1601,7 +1627,7 @@ namespace TelbeRen.ValiFrame.Instruments
                             return calTab0Dim;
                         }
                         break;
-                    case CalTableBasicType.cbt1Dim:
+                    case CalTableBasicType.CalTable1dim:
                         if (i < 2)
                         {
                             calTab1Dim[i] = (VFCalTable1dim)calTab[i];
@@ -1611,7 +1637,7 @@ namespace TelbeRen.ValiFrame.Instruments
                             return calTab1Dim;
                         }
                         break;
-                    case CalTableBasicType.cbt2Dim:
+                    case CalTableBasicType.CalTable2dim:
                         if (i < 2)
                         {
                             calTab2Dim[i] = (VFCalTable2dim)calTab[i];
@@ -1764,6 +1790,10 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
             }
             return true;
+        }
+
+        public void SaveSetting(string settingName)
+        {
         }
     }
 }

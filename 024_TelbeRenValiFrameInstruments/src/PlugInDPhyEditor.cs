@@ -4,6 +4,7 @@ using Agilent.SeriesM80XX.Api.ApplicationPlugins;
 using Agilent.SeriesM80XX.Api.Errors;
 using Agilent.SeriesM80XX.Api.InstrumentState;
 using TelbeRen.ValiFrame.Base;
+using DPhyModel = TelbeRen.DPhyEditor.DPhy;
 
 namespace TelbeRen.ValiFrame.Instruments
 {
@@ -31,6 +32,8 @@ namespace TelbeRen.ValiFrame.Instruments
         private IRunnable m_Runnable;
         private string m_UniqueName;
         private Boolean m_Transaction;
+        private string[] m_AwgAddresses;
+        private string m_DsoAddress;
 
         public PlugInDPhyEditor()
             : base("DPhy PlugIn")
@@ -292,6 +295,8 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public void SetInstruments(string[] awgAdresses, string awgSyncModuleAddress, string dsoAdress)
         {
+            m_AwgAddresses = awgAdresses;
+            m_DsoAddress = dsoAdress;
             StartTransaction();
             if (awgAdresses == null || string.IsNullOrEmpty(awgAdresses[0]))
             {
@@ -338,6 +343,23 @@ namespace TelbeRen.ValiFrame.Instruments
         }
 
         /// <summary>
+        /// Returns the addresses last given to SetInstruments, or null before the first call.
+        /// </summary>
+        public void GetInstruments(out string[] awgAdresses, out string dsoAdress)
+        {
+            awgAdresses = m_AwgAddresses;
+            dsoAdress = m_DsoAddress;
+        }
+
+        /// <summary>
+        /// The D-PHY editor derives the AWG sample rate from the data rates itself and has no
+        /// setting for it, so nothing is sent.
+        /// </summary>
+        public void SetAWGSampleRate(double samplingValue)
+        {
+        }
+
+        /// <summary>
         /// Only "M8190" and "M8195" are recognised, matched exactly and case-sensitively. Any other
         /// value is ignored without error, and a null model throws NullReferenceException.
         /// </summary>
@@ -345,11 +367,11 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (model.Equals("M8190"))
             {
-                SetPropertyValues(new PropertySetting(null, null, "AWG Setup", "AwgModel", DPhyEditor.DPhy.AwgModelType.M8190));
+                SetPropertyValues(new PropertySetting(null, null, "AWG Setup", "AwgModel", DPhyModel.AwgModelType.M8190));
             }
             else if (model.Equals("M8195"))
             {
-                SetPropertyValues(new PropertySetting(null, null, "AWG Setup", "AwgModel", DPhyEditor.DPhy.AwgModelType.M8195));
+                SetPropertyValues(new PropertySetting(null, null, "AWG Setup", "AwgModel", DPhyModel.AwgModelType.M8195));
             }
         }
 
@@ -357,7 +379,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // The integer is cast straight to the lane enum, so it must equal one of that enum's
             // underlying values. A value outside them is passed through unchecked.
-            SetPropertyValues(new PropertySetting(null, null, "AWG Setup", "Lanes", (DPhyEditor.DPhy.NumberOfLanesType)channelCount));
+            SetPropertyValues(new PropertySetting(null, null, "AWG Setup", "Lanes", (DPhyModel.NumberOfLanesType)channelCount));
         }
 
         public void SetDSOOffline(bool scopeOffline)
@@ -473,7 +495,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             var es = ExecutionState.Ok();
 
-            es.Append(ExecuteCommandAction(null, null, "System", "Reset"));
+            es.Append(ExecuteCommandAction(null, null, "System", "ResetToDefault"));
 
             return es.IsOk;
         }
@@ -500,6 +522,22 @@ namespace TelbeRen.ValiFrame.Instruments
                     return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// Running while the plug-in model runs an action (apply, calibrate, block change), else
+        /// Stopped, also when not attached.
+        /// </summary>
+        public DPhyRunStateE State
+        {
+            get
+            {
+                if (m_Runnable != null && m_Runnable.RunStatus == RunStatus.Running)
+                {
+                    return DPhyRunStateE.Running;
+                }
+                return DPhyRunStateE.Stopped;
+            }
         }
 
         /// <summary>
@@ -555,7 +593,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (mode == MipiModeE.CUSTOM)
             {
                 // Set the Pattern Mode HS to get a dummy sequence first
-                SetPropertyValues(new PropertySetting(null, null, "Pattern", "PatternMode", DPhyEditor.DPhy.PatternModeType.Hs));
+                SetPropertyValues(new PropertySetting(null, null, "Pattern", "PatternMode", DPhyModel.PatternModeType.PUREhs));
                 // Set the SkewCalMode true to get the custom sequence after changing the timings
                 SetPropertyValues(new PropertySetting(null, null, "Pattern", "SkewCalMode", true));
             }
@@ -620,21 +658,21 @@ namespace TelbeRen.ValiFrame.Instruments
         }
 
         /// <summary>
-        /// Any value without a case falls back to Init.
+        /// Any value without a case falls back to LP11.
         /// </summary>
-        private DPhyEditor.DPhy.SequenceStartBlockType ConvertSequenceStartBlockType(SequenceStartBlockE type)
+        private DPhyModel.SequenceStartBlockType ConvertSequenceStartBlockType(SequenceStartBlockE type)
         {
-            DPhyEditor.DPhy.SequenceStartBlockType sequenceStartBlock = DPhyEditor.DPhy.SequenceStartBlockType.Init;
+            DPhyModel.SequenceStartBlockType sequenceStartBlock = DPhyModel.SequenceStartBlockType.LP11;
             switch (type)
             {
-                case SequenceStartBlockE.Wakeup:
-                    sequenceStartBlock = DPhyEditor.DPhy.SequenceStartBlockType.WakeUp;
+                case SequenceStartBlockE.Lp00:
+                    sequenceStartBlock = DPhyModel.SequenceStartBlockType.LP00;
                     break;
-                case SequenceStartBlockE.Init:
-                    sequenceStartBlock = DPhyEditor.DPhy.SequenceStartBlockType.Init;
+                case SequenceStartBlockE.Lp11:
+                    sequenceStartBlock = DPhyModel.SequenceStartBlockType.LP11;
                     break;
-                case SequenceStartBlockE.InitialSkewCal:
-                    sequenceStartBlock = DPhyEditor.DPhy.SequenceStartBlockType.InitialSkewCal;
+                case SequenceStartBlockE.Hs10:
+                    sequenceStartBlock = DPhyModel.SequenceStartBlockType.HS10;
                     break;                
             }
             return sequenceStartBlock;
@@ -877,16 +915,16 @@ namespace TelbeRen.ValiFrame.Instruments
             var selectedLane = ConvertChannelToReducedLaneType(line);
             switch (selectedLane)
             {
-                case DPhyEditor.DPhy.ReducedLaneType.Clock:
+                case DPhyModel.ReducedLaneType.CLOCK:
                     SetPropertyValues(new PropertySetting(null, null, "Delay", "ClockToDataSkew", valueUI));
                     break;
-                case DPhyEditor.DPhy.ReducedLaneType.Data1:
+                case DPhyModel.ReducedLaneType.DATA1:
                     SetPropertyValues(new PropertySetting(null, null, "Delay", "DataDelay1", valueUI));
                     break;
-                case DPhyEditor.DPhy.ReducedLaneType.Data2:
+                case DPhyModel.ReducedLaneType.DATA2:
                     SetPropertyValues(new PropertySetting(null, null, "Delay", "DataDelay2", valueUI));
                     break;
-                case DPhyEditor.DPhy.ReducedLaneType.Data3:
+                case DPhyModel.ReducedLaneType.DATA3:
                     SetPropertyValues(new PropertySetting(null, null, "Delay", "DataDelay3", valueUI));
                     break;
                 default:
@@ -896,7 +934,7 @@ namespace TelbeRen.ValiFrame.Instruments
         }
 
         /// <summary>
-        /// Only modules 1 to 4 and generators 1 to 4 are accepted. Anything else throws before any
+        /// Only modules 1 to 3 and generators 1 to 4 are accepted. Anything else throws before any
         /// property is written.
         /// </summary>
         public void SetSkew(int module, int generator, double skew)
@@ -960,25 +998,6 @@ namespace TelbeRen.ValiFrame.Instruments
                             throw new Exception("The generator number is not correct. Skew not set.");
                     }
                     break;
-                case 4: //Module 4
-                    switch (generator)
-                    {
-                        case 1:
-                            SetPropertyValues(new PropertySetting(null, null, "Skew", "AwgMod4Channel1", skew));
-                            break;
-                        case 2:
-                            SetPropertyValues(new PropertySetting(null, null, "Skew", "AwgMod4Channel2", skew));
-                            break;
-                        case 3:
-                            SetPropertyValues(new PropertySetting(null, null, "Skew", "AwgMod4Channel3", skew));
-                            break;
-                        case 4:
-                            SetPropertyValues(new PropertySetting(null, null, "Skew", "AwgMod4Channel4", skew));
-                            break;
-                        default:
-                            throw new Exception("The generator number is not correct. Skew not set.");
-                    }
-                    break;
                 default:
                     throw new Exception("The module number is not correct. Skew not set.");
             }
@@ -1012,7 +1031,7 @@ namespace TelbeRen.ValiFrame.Instruments
             string[] dataArr = data.Split('$');
 
             CalTableType ctt;
-            CalTableBasicType ctbt = CalTableBasicType._None_;
+            CalTableBasicType ctbt = CalTableBasicType.NotDefined;
 
             // All three arrays have one slot per entry. Only the array matching each entry's kind
             // is filled at that index, so the others hold null there.
@@ -1026,25 +1045,25 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 switch (ctbt)
                 {
-                    case CalTableBasicType._0dim:
+                    case CalTableBasicType.CalTable0dim:
                         td0[i] = new VFCalTable0dim("TempName");
                         td0[i].FromString(dataArr[i]);
                         break;
-                    case CalTableBasicType._1dim:
+                    case CalTableBasicType.CalTable1dim:
                         td1[i] = new VFCalTable1dim("TempName");
-                        td1[i].MonotonyX = MonotonyType.NonMonoton;
-                        td1[i].MonotonyY = MonotonyType.NonMonoton;
+                        td1[i].MonotonyX = MonotonyType.None;
+                        td1[i].MonotonyY = MonotonyType.None;
                         td1[i].FromString(dataArr[i]);
                         break;
-                    case CalTableBasicType._2dim:
+                    case CalTableBasicType.CalTable2dim:
                         td2[i] = new VFCalTable2dim("TempName");
-                        td2[i].MonotonyX = MonotonyType.NonMonoton;
-                        td2[i].MonotonyY = MonotonyType.NonMonoton;
-                        td2[i].MonotonyZAlongXAxis = MonotonyType.NonMonoton;
-                        td2[i].MonotonyZAlongYAxis = MonotonyType.NonMonoton;
+                        td2[i].MonotonyX = MonotonyType.None;
+                        td2[i].MonotonyY = MonotonyType.None;
+                        td2[i].MonotonyZAlongXAxis = MonotonyType.None;
+                        td2[i].MonotonyZAlongYAxis = MonotonyType.None;
                         td2[i].FromString(dataArr[i]);
                         break;
-                    case CalTableBasicType._None_:
+                    case CalTableBasicType.NotDefined:
                         td0[i] = new VFCalTable0dim("TempName");
                         td0[i].FromString(dataArr[i]);
                         break;
@@ -1055,13 +1074,13 @@ namespace TelbeRen.ValiFrame.Instruments
             // entries of the other kinds are dropped and come back as null slots.
             switch (ctbt)
             {
-                case CalTableBasicType._0dim:
+                case CalTableBasicType.CalTable0dim:
                     return td0;
-                case CalTableBasicType._1dim:
+                case CalTableBasicType.CalTable1dim:
                     return td1;
-                case CalTableBasicType._2dim:
+                case CalTableBasicType.CalTable2dim:
                     return td2;
-                case CalTableBasicType._None_:
+                case CalTableBasicType.NotDefined:
                     return td0;
             }
             return td0;
@@ -1113,48 +1132,50 @@ namespace TelbeRen.ValiFrame.Instruments
         }
         #region private methods
 
-        private DPhyEditor.DPhy.ESpikeMode ConvertDPhyESpikeModeToESpikeMode(DPhyESpikeModeE mode)
+        private DPhyModel.ESpikeMode ConvertDPhyESpikeModeToESpikeMode(DPhyESpikeModeE mode)
         {
-            DPhyEditor.DPhy.ESpikeMode spikeMode = DPhyEditor.DPhy.ESpikeMode.Common;
+            DPhyModel.ESpikeMode spikeMode = DPhyModel.ESpikeMode.OFF;
             switch (mode)
             {
-                case DPhyESpikeModeE.Common:
-                    spikeMode = DPhyEditor.DPhy.ESpikeMode.Common;
+                case DPhyESpikeModeE.OFF:
+                    spikeMode = DPhyModel.ESpikeMode.OFF;
                     break;
-                case DPhyESpikeModeE.Differential:
-                    spikeMode = DPhyEditor.DPhy.ESpikeMode.Differential;
+                case DPhyESpikeModeE.HLEV:
+                    spikeMode = DPhyModel.ESpikeMode.HLEVels;
                     break;
-                case DPhyESpikeModeE.Separate:
-                    spikeMode = DPhyEditor.DPhy.ESpikeMode.Separate;
+                case DPhyESpikeModeE.LLEV:
+                    spikeMode = DPhyModel.ESpikeMode.LLEVels;
                     break;
             }
             return spikeMode;
         }
 
         /// <summary>
-        /// SINGLELANE and PACKETLINKCPHY both map to the same packet-link pattern. Unlisted modes,
-        /// including CUSTOM, fall back to Hs.
+        /// Burst and the dph* modes map to the editor's pattern modes as in DPhyEditor.SetPatternMode.
+        /// Unlisted modes, including CUSTOM, fall back to PUREhs.
         /// </summary>
-        private DPhyEditor.DPhy.PatternModeType ConvertMipiModeEToPatternModeType(MipiModeE mode)
+        private DPhyModel.PatternModeType ConvertMipiModeEToPatternModeType(MipiModeE mode)
         {
-            DPhyEditor.DPhy.PatternModeType pmt = DPhyEditor.DPhy.PatternModeType.Hs;
+            DPhyModel.PatternModeType pmt = DPhyModel.PatternModeType.PUREhs;
             switch (mode)
             {
-                case MipiModeE.HS:
-                    pmt = DPhyEditor.DPhy.PatternModeType.Hs;
+                case MipiModeE.Hs:
+                case MipiModeE.dphPureClock:
+                    pmt = DPhyModel.PatternModeType.PUREhs;
                     break;
-                case MipiModeE.SKEW:
-                    pmt = DPhyEditor.DPhy.PatternModeType.HsTrainingPrbs7;
+                case MipiModeE.dphBurstContinuous:
+                    pmt = DPhyModel.PatternModeType.BCHClock;
                     break;
-                case MipiModeE.LP:
-                    pmt = DPhyEditor.DPhy.PatternModeType.LpExceptCurrentModePrbs7;
+                case MipiModeE.dphFrame:
+                    pmt = DPhyModel.PatternModeType.Frames;
                     break;
-                case MipiModeE.SINGLELANE:
-                case MipiModeE.PACKETLINKCPHY:
-                    pmt = DPhyEditor.DPhy.PatternModeType.PacketLinkDphyPrbs7;
+                case MipiModeE.dphFrameContinuous:
+                    pmt = DPhyModel.PatternModeType.FCHCLock;
                     break;
-                case MipiModeE.BURST:
-                    pmt = DPhyEditor.DPhy.PatternModeType.DirectExceptCurrentMode;
+                case MipiModeE.Burst:
+                case MipiModeE.dphBurst:
+                case MipiModeE.dphBurstSyncStartStreaming:
+                    pmt = DPhyModel.PatternModeType.Burst;
                     break;
             }
             return pmt;
@@ -1164,58 +1185,58 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <summary>
         /// Matching is exact and case-sensitive. Any other string becomes Clock.
         /// </summary>
-        private DPhyEditor.DPhy.CompleteLaneType ConvertChannelToCompleteLaneType(string channel)
+        private DPhyModel.CompleteLaneType ConvertChannelToCompleteLaneType(string channel)
         {
-            DPhyEditor.DPhy.CompleteLaneType lane = DPhyEditor.DPhy.CompleteLaneType.Clock;
+            DPhyModel.CompleteLaneType lane = DPhyModel.CompleteLaneType.CLOCK;
             switch (channel)
             {
                 case "All":
-                    lane = DPhyEditor.DPhy.CompleteLaneType.All;
+                    lane = DPhyModel.CompleteLaneType.ALL;
                     break;
                 case "Clock":
-                    lane = DPhyEditor.DPhy.CompleteLaneType.Clock;
+                    lane = DPhyModel.CompleteLaneType.CLOCK;
                     break;
                 case "Data":
-                    lane = DPhyEditor.DPhy.CompleteLaneType.Data;
+                    lane = DPhyModel.CompleteLaneType.ALLData;
                     break;
                 case "Data0":
-                    lane = DPhyEditor.DPhy.CompleteLaneType.Data0;
+                    lane = DPhyModel.CompleteLaneType.DATA0;
                     break;
                 case "Data1":
-                    lane = DPhyEditor.DPhy.CompleteLaneType.Data1;
+                    lane = DPhyModel.CompleteLaneType.DATA1;
                     break;
                 case "Data2":
-                    lane = DPhyEditor.DPhy.CompleteLaneType.Data2;
+                    lane = DPhyModel.CompleteLaneType.DATA2;
                     break;
                 case "Data3":
-                    lane = DPhyEditor.DPhy.CompleteLaneType.Data3;
+                    lane = DPhyModel.CompleteLaneType.DATA3;
                     break;
             }
             return lane;
         }
 
-        private DPhyEditor.DPhy.ReducedLaneType ConvertChannelToReducedLaneType(string channel)
+        private DPhyModel.ReducedLaneType ConvertChannelToReducedLaneType(string channel)
         {
-            DPhyEditor.DPhy.ReducedLaneType lane = DPhyEditor.DPhy.ReducedLaneType.Clock;
+            DPhyModel.ReducedLaneType lane = DPhyModel.ReducedLaneType.CLOCK;
             switch (channel)
             {
                 case "Clock":
-                    lane = DPhyEditor.DPhy.ReducedLaneType.Clock;
+                    lane = DPhyModel.ReducedLaneType.CLOCK;
                     break;
                 case "Data":
-                    lane = DPhyEditor.DPhy.ReducedLaneType.Data;
+                    lane = DPhyModel.ReducedLaneType.ALLData;
                     break;
                 case "Data0":
-                    lane = DPhyEditor.DPhy.ReducedLaneType.Data0;
+                    lane = DPhyModel.ReducedLaneType.DATA0;
                     break;
                 case "Data1":
-                    lane = DPhyEditor.DPhy.ReducedLaneType.Data1;
+                    lane = DPhyModel.ReducedLaneType.DATA1;
                     break;
                 case "Data2":
-                    lane = DPhyEditor.DPhy.ReducedLaneType.Data2;
+                    lane = DPhyModel.ReducedLaneType.DATA2;
                     break;
                 case "Data3":
-                    lane = DPhyEditor.DPhy.ReducedLaneType.Data3;
+                    lane = DPhyModel.ReducedLaneType.DATA3;
                     break;
             }
             return lane;
@@ -1223,42 +1244,42 @@ namespace TelbeRen.ValiFrame.Instruments
 
 
         /// <summary>
-        /// DIFFERENTIAL is sent as the positive part. Unlisted values also give the positive part.
+        /// DIFFERENTIAL is sent as the normal signal, COMMON as both. Unlisted values also give the normal signal.
         /// </summary>
-        private DPhyEditor.DPhy.LaneSignalType ConvertMipiSignalTypeToLaneSignalType(MipiSignalType signalType)
+        private DPhyModel.LaneSignalType ConvertMipiSignalTypeToLaneSignalType(MipiSignalType signalType)
         {
-            DPhyEditor.DPhy.LaneSignalType lanesignal = DPhyEditor.DPhy.LaneSignalType.PositivePart;
+            DPhyModel.LaneSignalType lanesignal = DPhyModel.LaneSignalType.NORMal;
             switch (signalType)
             {
                 case MipiSignalType.DIFFERENTIAL:
-                    lanesignal = DPhyEditor.DPhy.LaneSignalType.PositivePart;
+                    lanesignal = DPhyModel.LaneSignalType.NORMal;
                     break;
                 case MipiSignalType.COMMON:
-                    lanesignal = DPhyEditor.DPhy.LaneSignalType.Common;
+                    lanesignal = DPhyModel.LaneSignalType.BOTH;
                     break;
                 case MipiSignalType.INVERTED:
-                    lanesignal = DPhyEditor.DPhy.LaneSignalType.NegativePart;
+                    lanesignal = DPhyModel.LaneSignalType.COMPlement;
                     break;
             }
             return lanesignal;
         }
 
         /// <summary>
-        /// Unlisted values fall back to P.
+        /// Unlisted values fall back to LPower.
         /// </summary>
-        private DPhyEditor.DPhy.ModeType ConvertDPhyModeEToModeType(DPhyModeE dphyMode)
+        private DPhyModel.ModeType ConvertDPhyModeEToModeType(DPhyModeE dphyMode)
         {
-            DPhyEditor.DPhy.ModeType modeType = DPhyEditor.DPhy.ModeType.P;
+            DPhyModel.ModeType modeType = DPhyModel.ModeType.LPower;
             switch (dphyMode)
             {
-                case DPhyModeE.Cm:
-                    modeType = DPhyEditor.DPhy.ModeType.P;
+                case DPhyModeE.LPower:
+                    modeType = DPhyModel.ModeType.LPower;
                     break;
-                case DPhyModeE.Markzero:
-                    modeType = DPhyEditor.DPhy.ModeType.N;
+                case DPhyModeE.HSpeed:
+                    modeType = DPhyModel.ModeType.HSpeed;
                     break;
-                case DPhyModeE.Bothzero:
-                    modeType = DPhyEditor.DPhy.ModeType.NP;
+                case DPhyModeE.BOTH:
+                    modeType = DPhyModel.ModeType.BOTH;
                     break;
             }
             return modeType;

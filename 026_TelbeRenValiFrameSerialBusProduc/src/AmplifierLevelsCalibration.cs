@@ -3,10 +3,8 @@ using System.Windows.Forms;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Instruments;
-using TelbeRen.ValiFrame.Log;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
-using TelbeRen.ValiFrame.Views;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 {
@@ -18,13 +16,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         private double m_Offset;
         private double m_Amplitude;
         protected VFInteger m_DsoChannel = new VFInteger("DSO channel Dp", 1);
-        private readonly VFValue m_Voh = new VFValue("LP High Level", 1.0, UnitType.Volt);
-        private readonly VFValue m_Vol = new VFValue("LP Low Level", -0.2, UnitType.Volt);
+        private readonly VFValue m_Voh = new VFValue("LP High Level", 1.0, UnitType.Voltage);
+        private readonly VFValue m_Vol = new VFValue("LP Low Level", -0.2, UnitType.Voltage);
         private readonly double m_DefaultAmplitude = MipiPatternGenerator.DefaultAwgAmplitude;
         private readonly double m_DefaultOffset = MipiPatternGenerator.DefaultAwgOffset;
 
         public AmplifierLevelsCalibration(int procedureID, string module)
-            : base(procedureID, MipiChannelE.A)
+            : base(procedureID, MipiChannelE.All)
         {
             Name = "Amplifier Level Calibration " + module;
             m_ModuleName = module;
@@ -40,10 +38,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_TestedChannel.Value = GetChannelIndexFromModule(m_ModuleName);
             string channelName = ChannelName;
             Name = "Amplifier Level Calibration " + m_ModuleName;
-            m_DsoChannel.Visibility = VFVisibilityE.Always;
+            m_DsoChannel.Visibility = VFVisibilityE.Editable;
             Properties.Add(m_DsoChannel);
             m_UseSwingCalibration.SetValueAndDefault(false);
-            m_CalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.AmplifierLevel);
+            m_CalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.OutputAmplifier);
             // A stored table with fewer than two rows counts as never calibrated, and the
             // procedure is forced to fail until it is run.
             if (m_CalTable[0] != null && m_CalTable[0].Count >= 2)
@@ -52,15 +50,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 Name += "; " + m_LastCalibrationDate;
                 if (CheckConfiguration())
                 {
-                    State = SequenceTargetStateE.AlwaysFail;
+                    State = SequenceTargetStateE.FailedHistory;
                 }
                 else if (m_CalTable[0].IsOffline())
-                    State = SequenceTargetStateE.Offline;
+                    State = SequenceTargetStateE.PassedOfflineHistory;
                 else
-                    State = SequenceTargetStateE.Online;
+                    State = SequenceTargetStateE.PassedHistory;
             }
             else
-                State = SequenceTargetStateE.AlwaysFail; 
+                State = SequenceTargetStateE.FailedHistory; 
             return true;
         }
 
@@ -71,7 +69,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// </summary>
         private bool CheckConfiguration()
         {
-            if (m_ParBertConfiguration == MipiParBERTConfigE.FourChannel)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8195A)
             {
                 if (m_CalTable[0].Count < 4)
                     return true;
@@ -89,7 +87,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         public override string GetConnectionName()
         {
             string name = "IntraModule Skew Calibration ";
-            if (m_ParBertConfiguration == MipiParBERTConfigE.TwoChannel)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
             {
                 name += ChannelName;
                 name += " M8190A";
@@ -127,7 +125,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             catch (Exception)
             {
-                Log(VFLogSeverityTypeE.Error, "Waveforms on all channels cannot be centered. Please check if all channels are connected correctly");
+                Log(VFLogSeverityTypeE.Critical, "Waveforms on all channels cannot be centered. Please check if all channels are connected correctly");
                 return false;
             }
             GenerateStepMessage();
@@ -155,7 +153,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 m_DPhyEditor.SetAmplifierValues(0, m_DefaultAmplitude, m_DefaultOffset);
                 m_DPhyEditor.SetAmplifierValues(1, m_DefaultAmplitude, m_DefaultOffset);
-                if (m_ParBertConfiguration == MipiParBERTConfigE.FourChannel)
+                if (m_ParBertConfiguration == MipiParBERTConfigE.M8195A)
                 {
                     m_DPhyEditor.SetAmplifierValues(2, m_DefaultAmplitude, m_DefaultOffset);
                     m_DPhyEditor.SetAmplifierValues(3, m_DefaultAmplitude, m_DefaultOffset);
@@ -163,7 +161,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             else if (m_ModuleName == "Module 2")
             {
-                if (m_ParBertConfiguration == MipiParBERTConfigE.TwoChannel)
+                if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
                 {
                     m_DPhyEditor.SetAmplifierValues(2, m_DefaultAmplitude, m_DefaultOffset);
                     m_DPhyEditor.SetAmplifierValues(3, m_DefaultAmplitude, m_DefaultOffset);
@@ -180,8 +178,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 // Module 3 has no generators in two-channel mode; only an error is logged and
                 // setup continues.
-                if (m_ParBertConfiguration == MipiParBERTConfigE.TwoChannel)
-                    Log(VFLogSeverityTypeE.Error, "Configuration not supported. Please check");
+                if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
+                    Log(VFLogSeverityTypeE.Critical, "Configuration not supported. Please check");
                 else
                 {
                     m_DPhyEditor.SetAmplifierValues(8, m_DefaultAmplitude, m_DefaultOffset);
@@ -206,13 +204,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // If the alignment fails, setup aborts before Apply, so InitHWSetting is not set.
             if (!AlignClockData())
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+                Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
                 FireAbortRequest();
                 return;
             }
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Setup System failed");
+                Log(VFLogSeverityTypeE.Critical, "Setup System failed");
                 FireAbortRequest();
             }
             Product.InitHWSetting = true;
@@ -224,7 +222,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             double hsFrq = Product.HsFrequencies[0];
             double lpFrq = Product.LpFrequency.Value;
 
-            VFTriggerEdgeSetup edgeSetup = new VFTriggerEdgeSetup(DsoTriggerSourceE.Channel1, DsoTriggerSlopeE.Rising); 
+            VFTriggerEdgeSetup edgeSetup = new VFTriggerEdgeSetup(DsoTriggerSourceE.CHANnel1, DsoTriggerSlopeE.POSitive); 
             // A time base of 2 / LP frequency shows about two LP periods per division.
             m_Dso.SetTimeBaseScale(2 / lpFrq);
             m_Dso.SetTimeBasePosition(0);
@@ -232,18 +230,18 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_Dso.GetChannel(1).SetScale(0.3);
             // An initial 0.25 V trigger lets CenterWaveForm find the waveform. The trigger is then
             // moved to 1.2 times the returned threshold.
-            m_Dso.SetTriggerLevel(ScopeSourceE.Channel1, 0.25);
+            m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel1, 0.25);
             double triggerThreshold = CenterWaveForm(1);
-            m_Dso.SetTriggerLevel(ScopeSourceE.Channel1, triggerThreshold * 1.2);
+            m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel1, triggerThreshold * 1.2);
             m_Dso.GetChannel(2).SetScale(0.3);
             CenterWaveForm(2);
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Normal);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
             // 50000-series scopes get a 2 GSa/s sample rate, and all others get 4 GSa/s.
             if (m_Dso.DsoSeries.ToString().Contains("50000_Series"))
                 m_Dso.SetSampling(800000, 2000000000);
             else
                 m_Dso.SetSampling(800000, 4000000000);
-            m_Dso.SetHistogramMode(HistogramModeE.Measured);
+            m_Dso.SetHistogramMode(HistogramModeE.MEASurement);
             m_Dso.ClearDisplay();
             SetupEmbedding();
         }
@@ -260,14 +258,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 number = 0;
             else
             {
-                if (m_ParBertConfiguration == MipiParBERTConfigE.TwoChannel)
+                if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
                     number = 2;
                 else if (awgModuleNumber == 2)
                     number = 4;
                 else if (awgModuleNumber == 3)
                     number = 8;
                 else
-                    Log(VFLogSeverityTypeE.Error, "");
+                    Log(VFLogSeverityTypeE.Critical, "");
             }
             return number;
         }
@@ -277,20 +275,20 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// </summary>
         private ScopeSourceE GetChannel(int channel)
         {
-            ScopeSourceE source = ScopeSourceE.Channel1;
+            ScopeSourceE source = ScopeSourceE.CHANnel1;
             switch (channel)
             {
                 case 1:
-                    source = ScopeSourceE.Channel1;
+                    source = ScopeSourceE.CHANnel1;
                     break; 
                 case 2:
-                    source = ScopeSourceE.Channel2;
+                    source = ScopeSourceE.CHANnel2;
                     break;
                 case 3:
-                    source = ScopeSourceE.Channel3;
+                    source = ScopeSourceE.CHANnel3;
                     break;
                 case 4:
-                    source = ScopeSourceE.Channel4;
+                    source = ScopeSourceE.CHANnel4;
                     break;
             }
             return source;
@@ -348,7 +346,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     // defaults.
                     if ((Math.Abs(newOffset - m_DefaultOffset) > 0.1) || (Math.Abs(newAmplitude - m_DefaultAmplitude) / m_DefaultAmplitude > 0.35))
                     {
-                        Log(VFLogSeverityTypeE.Error, "Measured amplitude or offset deviates too much from the expected values. Check the setup."); 
+                        Log(VFLogSeverityTypeE.Critical, "Measured amplitude or offset deviates too much from the expected values. Check the setup."); 
                         m_DPhyEditor.SetAmplifierValues(m_GeneratorNumber, m_DefaultAmplitude, m_DefaultOffset);
                         return false;
                     }
@@ -377,16 +375,16 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             // The table is stored only after the last step. Its size limit is 2 or 4 entries
             // depending on the ParBERT configuration.
-            m_CalTable[0].MonotonyY = MonotonyType.NoMonotonyOrder;
-            m_CalTable[0].MonotonyX = MonotonyType.NoMonotonyOrder;
+            m_CalTable[0].MonotonyY = MonotonyType.None;
+            m_CalTable[0].MonotonyX = MonotonyType.None;
             m_CalTable[0].CopyToInitialCalTable();
             m_CalTable[0].TimeStamp = DateTime.Now;
-            if (m_ParBertConfiguration == MipiParBERTConfigE.TwoChannel)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
                 m_CalTable[0].MaxSize = 2;
             else
                 m_CalTable[0].MaxSize = 4;
-            Result.Value = ProcedureResultType.Ok;
-            Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.AmplifierLevel, m_CalTable, Offline);
+            Result.Value = ProcedureResultType.Passed;
+            Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.OutputAmplifier, m_CalTable, Offline);
             Station.SaveCalibrationTable(m_CalTable[0], Offline, "");
             return true;
         }
@@ -436,14 +434,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             
             // In four-channel mode the first step always continues. Steps 1 and 2 continue only
             // while CheckM8195Channels allows it, giving at most four generators per module.
-            if (m_ParBertConfiguration == MipiParBERTConfigE.FourChannel)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8195A)
             {
                 if (sequenceStepInfo.StepCount == 0)
                     return true;
                 if (sequenceStepInfo.StepCount < 3 && CheckM8195Channels())
                     return true;
             }
-            else if (m_ParBertConfiguration == MipiParBERTConfigE.TwoChannel && (sequenceStepInfo.StepCount < 1))
+            else if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A && (sequenceStepInfo.StepCount < 1))
                 return true;
             return false;
         }
@@ -461,15 +459,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     Title = "Amplifier Offset and Amplitude",
                     SubTitle = "Calibrates the amplifier offset and amplitude"
                 };
-            m_GraphTable.AddFurtherColumn("Generator Number", UnitType.None, 0, 0, 1, true);
-            m_GraphTable.AddFurtherColumn("Target Amplitude", UnitType.Volt, -3, 0, 5, true);
-            m_GraphTable.AddFurtherColumn("Amplitude", UnitType.Volt, -3, 0, 5, true);
-            m_GraphTable.AddFurtherColumn("Target Offset", UnitType.Volt, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Offset", UnitType.Volt, -3, 0, 8, true);
-            m_GraphTable.PassFailColumn = PassFailColumnType.Visible;
+            m_GraphTable.AddFurtherColumn("Generator Number", UnitType.NoUnit, 0, 0, 1, true);
+            m_GraphTable.AddFurtherColumn("Target Amplitude", UnitType.Voltage, -3, 0, 5, true);
+            m_GraphTable.AddFurtherColumn("Amplitude", UnitType.Voltage, -3, 0, 5, true);
+            m_GraphTable.AddFurtherColumn("Target Offset", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Offset", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
             if (!InitTableData(m_GraphTable))
             {
-                Log("VFGraphTable", VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", Name);
+                Log("VFGraphTable", VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", Name);
                 return false;
             }
             AttachViewer(false);

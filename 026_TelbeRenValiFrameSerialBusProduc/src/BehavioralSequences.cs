@@ -3,12 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 using TelbeRen.ValiFrame.Base;
-using TelbeRen.ValiFrame.Base.Utilities;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Log2.IO;
-using TelbeRen.ValiFrame.SignalProcessing;
 using TelbeRen.ValiFrame.Sequence;
 using TelbeRen.ValiFrame.SerialBusProducts.Mipi;
 namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
@@ -39,7 +36,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         #region Construction
 
         public BehavioralSequences(int procedureID, string type)
-            : base(procedureID, MipiChannelE.CH2, "T_WakeUp")
+            : base(procedureID, MipiChannelE.Data1, "T_WakeUp")
         {
             m_TestParameter = type;
             m_TestPatterns = new List<string>();
@@ -72,7 +69,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     Name = "Test 2.2.1 Init. Period TINIT";
                     Description = "This procedure tests TINIT is greater that the minimun value";
                     m_Steps.SetValueAndDefault(6);
-                    m_Steps.Visibility = VFVisibilityE.Expert;
+                    m_Steps.Visibility = VFVisibilityE.EditableInExpertMode;
                     // TINIT swaps in its own sequence property with a bare file name, not a path
                     // under the pattern folder.
                     m_SeqFile = new VFString("Test Sequence", "SeqTInit.seq");
@@ -97,7 +94,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     Name = "Test 2.2.2 ULPS Exit TWAKEUP";
                     Description = "This procedure tests ULPS Exit with minimum duration wake up sequence.";
                     m_Steps.SetValueAndDefault(6);
-                    m_Steps.Visibility = VFVisibilityE.Expert;
+                    m_Steps.Visibility = VFVisibilityE.EditableInExpertMode;
                     Properties.Add(m_UlpFile);
                     Properties.Add(m_SeqFile);
 
@@ -116,12 +113,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 case "Invalid_Clock_ULP_Entry":
                     Name = "Test 2.2.3 Clock Invalid/Aborted Escape Entry";
                     Description = "This procedure tests Invalid and Aborted Escape Mode Entry";
-                    m_Steps.Visibility = VFVisibilityE.Hidden;
+                    m_Steps.Visibility = VFVisibilityE.NotVisible;
                     break;
                 case "Invalid_Escape_Mode_Entry":
                     Name = "Test 2.2.4 Data Invalid/Aborted Escape Entry";
                     Description = "This procedure tests Invalid and Aborted Escape Mode Entry";
-                    m_Steps.Visibility = VFVisibilityE.Hidden;
+                    m_Steps.Visibility = VFVisibilityE.NotVisible;
                     break;
                 case "Invalid_Escape_Mode_Command":
 				Name = "Test 2.2.5 Data Invalid/Aborted Escape Command";
@@ -130,25 +127,25 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     // corrupts it.
                     m_BlockSeed = new VFString("Entry Command Pattern", "00011110");
                     Properties.Add(m_BlockSeed);
-                    m_Steps.Visibility = VFVisibilityE.Hidden;
+                    m_Steps.Visibility = VFVisibilityE.NotVisible;
                     break;
                 case "Escape_Mode_Post_Trigger":
                     Name = "Test 2.2.7 Data Post-Trigger-Command";
                     Description = "This procedure verifies that the DUT LP-RX ignores any extra bits received following a Trigger Command.";
                     m_BlockSeed = new VFString("Extra bits", "00011110");
                     Properties.Add(m_BlockSeed);
-                    m_Steps.Visibility = VFVisibilityE.Hidden;
+                    m_Steps.Visibility = VFVisibilityE.NotVisible;
                     break;
                 case "Escape_Mode_Unsupported":
                     Name = "Test 2.2.8 Data LP-RX Escape Mode Unsupported/Unassigned Commands";
                     Description = "This procedure verifies that the DUT’s Data Lane LP-RX properly ignores unsupported and unassigned Escape Mode commands.";
-                    m_Steps.Visibility = VFVisibilityE.Hidden;
+                    m_Steps.Visibility = VFVisibilityE.NotVisible;
                     break;
                 default:
                     throw new Exception("Invalid Test Type");
             }
             // The BER limit is hidden for every test type, but TestBer still uses it.
-            m_BerLimit.Visibility = VFVisibilityE.Hidden;
+            m_BerLimit.Visibility = VFVisibilityE.NotVisible;
             return true;
         }
 
@@ -169,7 +166,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
 
             m_PatternMode = MipiModeE.DataLane;
-            m_TriggerMode = DPhyStartTriggerE.OffsetTrigger;
+            m_TriggerMode = DPhyStartTriggerE.LPLO;
             if (m_TestParameter.Equals("T_WakeUp"))
             {
                 m_TestMode = MipiTestModeE.ULP;
@@ -186,7 +183,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 m_TriggeredStart = Product.TriggeredStart;
                 Product.TriggeredStart = true;
-                m_TriggerMode = DPhyStartTriggerE.TransmitterTrigger;
+                m_TriggerMode = DPhyStartTriggerE.LPLO;
             }
             m_TestPatterns.Clear();
 
@@ -272,7 +269,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_DPhyEditor.SetSequence(m_UlpFile.Value);
                 if (!Apply())
                 {
-                    Log(VFLogSeverityTypeE.Error, "ULPS sequence couldn't be applied");
+                    Log(VFLogSeverityTypeE.Critical, "ULPS sequence couldn't be applied");
                     return false;
                 }
                 // Reapply the HS sequence which assumes to be active before going to sleep
@@ -280,7 +277,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_DPhyEditor.SetSequence(Product.HsSequenceFile.Value);
                 if (!Apply())
                 {
-                    Log(VFLogSeverityTypeE.Error, "Apply sequence failed!");
+                    Log(VFLogSeverityTypeE.Critical, "Apply sequence failed!");
                     return false;
                 }
                 // Make sure the DUT is in ULPS
@@ -290,7 +287,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 res = TestBer(m_BerLimit.Value, "Testing the DUT goes to sleep");
                 if (res == 0)
                 {
-                    Log(VFLogSeverityTypeE.Error, "The DUT is not in ULPS or came out without a proper Twakeup");
+                    Log(VFLogSeverityTypeE.Critical, "The DUT is not in ULPS or came out without a proper Twakeup");
                     return false;
                 }
                 // Create a sequence to test the WakeUp Time
@@ -442,10 +439,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 m_GraphTable.AddFurtherColumn("Test Pattern", 48, true);
             }
-            m_GraphTable.PassFailColumn = PassFailColumnType.Additional;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
             AttachViewer(false);
@@ -470,15 +467,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 if (m_TestParameter.Equals("T_WakeUp"))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not find a block called \"ULPSExit\" within the sequence", "");
+                    Log(VFLogSeverityTypeE.Critical, "Could not find a block called \"ULPSExit\" within the sequence", "");
                 }
                 else if (m_TestParameter.Equals("T_Init"))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not find a block called \"Init\" within the sequence", "");
+                    Log(VFLogSeverityTypeE.Critical, "Could not find a block called \"Init\" within the sequence", "");
                 }
                 else
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not find a block called \"Escape\" within the sequence", "");
+                    Log(VFLogSeverityTypeE.Critical, "Could not find a block called \"Escape\" within the sequence", "");
                 }
                 return false;
             }
@@ -608,7 +605,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             else
             {
-                Result.Value = ProcedureResultType.Error;
+                Result.Value = ProcedureResultType.Failed;
             }
         }
 
@@ -620,7 +617,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 // Restores the trigger setting saved in Init. It runs after base CleanUp.
                 Product.TriggeredStart = m_TriggeredStart;
-                m_TriggerMode = DPhyStartTriggerE.OffsetTrigger;
+                m_TriggerMode = DPhyStartTriggerE.LPLO;
             }
             return ret;
         }

@@ -26,12 +26,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         private const string m_ProductNumberHistoryFileName = "ProductNumberHist.vhist";
         private const string m_SerialNumberHistoryFileName = "SerialNumberHist.vhist";
         private bool m_firstTime = true;
-        private VFValueArray1D m_HsFrequencies = new VFValueArray1D("HS Frequencies", UnitType.Percent);
+        private VFValueArray1D m_HsFrequencies = new VFValueArray1D("HS Frequencies", UnitType.Frequency);
         private bool m_DatbaseOffline = true;
         private bool m_Processed = true;
         private MipiProduct m_Product;
         private VFValue m_LpFrequency;
-        private VFValue m_TxHsDataRate = new VFValue("HS DataRate", 800.0E+6, UnitType.Percent);
+        private VFValue m_TxHsDataRate = new VFValue("HS DataRate", 800.0E+6, UnitType.Frequency);
         private MipiTimings m_DefaultTimings;
         private MipiLevels m_DefaultLevels;
         private VFBoolean m_TriggeredStart = new VFBoolean("Triggered Start", false,
@@ -174,7 +174,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 singleLaneCheckBox.Visible = false;
                 multiBusButton.Visible = false;
             }
-            else if (dphyStation.MipiConfiguration == MipiParBERTConfigE.M8195)
+            else if (dphyStation.MipiConfiguration == MipiParBERTConfigE.M8195A)
             {
                 ChannelCountComboBox.Enabled = true;
                 singleLaneCheckBox.Visible = false;
@@ -497,7 +497,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // In compliance mode the ULP box shows the LP compliance pattern file, because there
             // is no separate ULP compliance file. The behavioral box is locked, and the sequence
             // file names are not shown.
-            if (m_PatternMode.Value == MipiModeE.Compliance)
+            if (m_PatternMode.Value == MipiModeE.COMpliance)
             {
                 compliancePatternRadioButton.Checked = true;
                 hsPatternTextBox.Text = m_HsCompliancePatternFile.Value;
@@ -1007,7 +1007,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 SourceConfigGroupBox.Visible = false;
 
                 DPhyStation dphyStation = Product.Station as DPhyStation;
-                if (dphyStation.MipiConfiguration != MipiParBERTConfigE.M8195 &&
+                if (dphyStation.MipiConfiguration != MipiParBERTConfigE.M8195A &&
                     dphyStation.MipiConfiguration != MipiParBERTConfigE.ParBERT4Lanes)
                 {
                     multiBusButton.Visible = true;
@@ -1633,7 +1633,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             else
             {
-                m_PatternMode.Value = MipiModeE.Compliance;
+                m_PatternMode.Value = MipiModeE.COMpliance;
                 selectSequencButton.Visible = false;
                 hsPatternTextBox.Text = m_HsCompliancePatternFile.Value;
                 lpPatternTextBox.Text = m_LpCompliancePatternFile.Value;
@@ -1809,7 +1809,6 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         private void InitializeComponent()
         {
-            ComponentResourceManager resources = new ComponentResourceManager(typeof(ConfigureDialog));
             this.RegisterButton = new Button();
             this.Ok_Button = new Button();
             this.label1 = new Label();
@@ -2996,7 +2995,6 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             this.Controls.Add(this.Ok_Button);
             this.Controls.Add(this.TestGroupBox);
             this.FormBorderStyle = FormBorderStyle.Fixed3D;
-            this.Icon = (Icon)resources.GetObject("$this.Icon");
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "ConfigureDialog";

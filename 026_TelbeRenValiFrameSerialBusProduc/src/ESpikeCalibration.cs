@@ -19,28 +19,28 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 		protected List<double>		m_SetEnergies;
 		protected ArrayList			m_MeasAmplitudes;
 
-		protected VFValue			m_MinValue = new VFValue("Min Energy Value", 2e-10, 0.0, 1.0, UnitType.voltPerSecond);
-		protected VFValue			m_MaxValue = new VFValue("Max Energy Value", 1.5e-9, 0.0, 1.0, UnitType.voltPerSecond);
-		protected VFValue			m_StepSize = new VFValue("Step Size", 2.6e-10, 0.0, 1.0, UnitType.voltPerSecond);
-		protected VFValue			m_EnergyValue = new VFValue("Energy Value", 5e-10, 0.0, 1.0, UnitType.voltPerSecond);
+		protected VFValue			m_MinValue = new VFValue("Min Energy Value", 2e-10, 0.0, 1.0, UnitType.VoltSec);
+		protected VFValue			m_MaxValue = new VFValue("Max Energy Value", 1.5e-9, 0.0, 1.0, UnitType.VoltSec);
+		protected VFValue			m_StepSize = new VFValue("Step Size", 2.6e-10, 0.0, 1.0, UnitType.VoltSec);
+		protected VFValue			m_EnergyValue = new VFValue("Energy Value", 5e-10, 0.0, 1.0, UnitType.VoltSec);
 
-		protected VFValue			m_ThresholdDifference = new VFValue("Threshold Difference", 0.025, -2.0, 2.0, UnitType.volt);
-		protected VFValue			m_ThresholdStepSize = new VFValue("ThresholdStepSize", 0.105, -2.0, 2.0, UnitType.volt);
-		protected VFValue			m_ThresholdMinValue = new VFValue("Min Threshold Difference", 0.025, -2.0, 2.0, UnitType.volt);
-		protected VFValue			m_ThresholdMaxValue = new VFValue("Max Threshold Difference", 0.55, -2.0, 2.0, UnitType.volt);
+		protected VFValue			m_ThresholdDifference = new VFValue("Threshold Difference", 0.025, -2.0, 2.0, UnitType.Voltage);
+		protected VFValue			m_ThresholdStepSize = new VFValue("ThresholdStepSize", 0.105, -2.0, 2.0, UnitType.Voltage);
+		protected VFValue			m_ThresholdMinValue = new VFValue("Min Threshold Difference", 0.025, -2.0, 2.0, UnitType.Voltage);
+		protected VFValue			m_ThresholdMaxValue = new VFValue("Max Threshold Difference", 0.55, -2.0, 2.0, UnitType.Voltage);
 
-		protected VFValue			m_MeasAmplitude = new VFValue("Meas. Energy", 0.0, 0.0, 1.0, UnitType.voltPerSecond);
+		protected VFValue			m_MeasAmplitude = new VFValue("Meas. Energy", 0.0, 0.0, 1.0, UnitType.VoltSec);
 		protected VFString			m_CalDir = new VFString("Calibration Directory", "");
 
-		protected VFValue			m_LPHighThreshold = new VFValue("Logical 1 Threshold", 0.88, -2.0, 2.0, UnitType.volt);
-		protected VFValue			m_LPLowThreshold = new VFValue("Logical 0 Threshold", 0.55, -2.0, 2.0, UnitType.volt);
+		protected VFValue			m_LPHighThreshold = new VFValue("Logical 1 Threshold", 0.88, -2.0, 2.0, UnitType.Voltage);
+		protected VFValue			m_LPLowThreshold = new VFValue("Logical 0 Threshold", 0.55, -2.0, 2.0, UnitType.Voltage);
 
 		protected VFInteger			m_DsoChannelNormal = new VFInteger("DSO channel Dp",1);
 		protected VFInteger			m_DsoChannelComplement = new VFInteger("DSO channel Dn",2);
 
 		public ESpikeCalibration(int procedureID, double hsFrequency): base(procedureID, MipiChannelE.Data0)
 		{
-			Name = "e-Spike Calibration";
+			Name = "e-Spike Calibration " + GetDataRateString(hsFrequency, false);
 			Description = "This procedure calibrates the spike energy for the e-Spike test.";
 		
 			m_AppendDateToName = true;
@@ -69,7 +69,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			Properties.Add(m_LPHighThreshold);
 			Properties.Add(m_LPLowThreshold);
 
-			VFCalTable2dim[] calTables = (VFCalTable2dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.Energy);
+			VFCalTable2dim[] calTables = (VFCalTable2dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.ESpike);
 
 			m_CalTable = calTables[0];
 			if ((m_CalTable != null) && (m_CalTable.ContainsInitialData()))
@@ -79,7 +79,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 					// If there are only 2 values for the initial state
 					// with a 2 by 2 matrix the array is from the LP level calibration
 					// and will not be accepted.
-					State = SequenceTargetStateE.InsufficientInformation;
+					State = SequenceTargetStateE.NotRun;
 
 				}
 				else
@@ -89,30 +89,30 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 					// Monotony rules must be set before CheckMonotony; NextState sets the same
 					// three rules again before copying a finished table to its initial state.
-					m_CalTable.MonotonyX = MonotonyType.FallingWithDecreasingIndex;
-					m_CalTable.MonotonyY = MonotonyType.FallingWithDecreasingIndex;
-					m_CalTable.MonotonyZAlongYAxis = MonotonyType.RisingWithIncreasingIndex;
+					m_CalTable.MonotonyX = MonotonyType.Increasing;
+					m_CalTable.MonotonyY = MonotonyType.Increasing;
+					m_CalTable.MonotonyZAlongYAxis = MonotonyType.Increasing;
 
 					if (m_CalTable.CheckMonotony())
 					{
 						if (m_CalTable.IsOffline())
 						{
-							State = SequenceTargetStateE.OfflineOperationMode;
+							State = SequenceTargetStateE.PassedOfflineHistory;
 						}
 						else
 						{
-							State = SequenceTargetStateE.CalibrationRequired;
+							State = SequenceTargetStateE.NotRun;
 						}
 					}
 					else
 					{
-						State = SequenceTargetStateE.Undefined;
+						State = SequenceTargetStateE.NotRun;
 					}
 				}
 			}
 			else
 			{
-				State = SequenceTargetStateE.Undefined;
+				State = SequenceTargetStateE.NotRun;
 			}
 
 			return true;
@@ -144,7 +144,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 		public override string GetConnectionName()
 		{
 			string conString = "LP Levels Calibration ";
-			if (m_ParBertConfiguration == MipiParBERTConfigE.PPGConsolidated)
+			if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
 			{
 				conString += ChannelName;
 				conString += " M8190A";
@@ -171,7 +171,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			List<string> cal = new List<string>();
 			double off, amp, th;
 
-			VFCalTable1dim[] calTbls = (VFCalTable1dim[])Station.GetCalibrationTable("Data0", MipiCalibrationTypeE.VILHSLevel);
+			VFCalTable1dim[] calTbls = (VFCalTable1dim[])Station.GetCalibrationTable("Data0", MipiCalibrationTypeE.VicmLp);
 			if (calTbls != null)
 			{
 				calTbls[0].Get(1, out off, out amp);
@@ -187,7 +187,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 				cal.Add("V_ILHS Calibration Data0");
 			}
 
-			VFCalTable2dim[] calTbls2 = (VFCalTable2dim[])Station.GetCalibrationTable("Data0", MipiCalibrationTypeE.LPLevel);			
+			VFCalTable2dim[] calTbls2 = (VFCalTable2dim[])Station.GetCalibrationTable("Data0", MipiCalibrationTypeE.HighLevelLp);			
 			if (calTbls2 == null)
 			{
 				cal.Add("LP Level Calibration Data0");
@@ -206,7 +206,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 				}
 				else
 				{
-					calTbls2 = (VFCalTable2dim[])Station.GetCalibrationTable("Data0", MipiCalibrationTypeE.LPTiming);
+					calTbls2 = (VFCalTable2dim[])Station.GetCalibrationTable("Data0", MipiCalibrationTypeE.LowLevelLp);
 					calTbls2[0].Get(1, 1, out off, out amp, out th);
 					if (calTbls2 != null && calTbls2[0].CountX <= 2 && off == 0 && amp == 0 && th == 0)
 					{
@@ -232,7 +232,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 					text += " - " + st + "\n";
 				}
 
-				Log(VFLogSeverityTypeE.Error, "Calibrations shown in the pop up window needs to be run! Aborting measurement!");
+				Log(VFLogSeverityTypeE.Critical, "Calibrations shown in the pop up window needs to be run! Aborting measurement!");
 				AutoResetEvent userActionResult = new AutoResetEvent(false);
 				VFSynchronizedUserActionForm uaWindow = new VFSynchronizedUserActionForm(userActionResult);
 				uaWindow.SetText(text);
@@ -255,7 +255,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			{
 				if (m_DsoChannelNormal.Value == m_DsoChannelComplement.Value)
 				{
-					Log(VFLogSeverityTypeE.Error, "Calibration channels for normal and complement need to be different.");
+					Log(VFLogSeverityTypeE.Critical, "Calibration channels for normal and complement need to be different.");
 				}
 				InitResults();
 				// Context is the result name up to the first ';' followed by its last character.
@@ -300,7 +300,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			SetSpike();
 			if (!Apply())
 			{
-				Log(VFLogSeverityTypeE.Error, "Spike energy cannot be applied");
+				Log(VFLogSeverityTypeE.Critical, "Spike energy cannot be applied");
 				return false;
 			}
 
@@ -325,7 +325,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			m_MeasAmplitudes = new ArrayList();
 
-			Result.Value = ProcedureResultType.MeasurementRequired;
+			Result.Value = ProcedureResultType.Incomplete;
 			return true;
 		}
 
@@ -336,7 +336,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			spikeLevel.SetLevels(0.0,1.2,0,0);
 			m_DPhyEditor.SetLevels(m_TestedChannel.Value.ToString(), spikeLevel, true);
 			
-			m_DPhyEditor.SetESpikeArea(m_TestedChannel.Value.ToString(), DPhyESpikeModeE.CalibrationLocal, m_EnergyValue.Value, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
+			m_DPhyEditor.SetESpikeArea(m_TestedChannel.Value.ToString(), DPhyESpikeModeE.HLEV, m_EnergyValue.Value, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
 		}
 
 		protected override void SetupSystem()
@@ -369,14 +369,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			if(!AlignClockData())
 			{
-				Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+				Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
 				FireAbortRequest();
 				return;
 			}
 
 			if (!Apply())
 			{
-				Log(VFLogSeverityTypeE.Error, "Setup System failed");
+				Log(VFLogSeverityTypeE.Critical, "Setup System failed");
 				FireAbortRequest();
 				return;
 			}
@@ -396,9 +396,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			GetTriggerSource(m_CalibrationChannel1.Value, out triggerChannel);
 			GetScopeSource(m_CalibrationChannel1.Value, out displaySource);
 
-			m_Dso.DisplaySource(ScopeSourceE.Channel1, false);
+			m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
 			m_Dso.DisplaySource(displaySource, true);
-            VFTriggerEdgeSetup trigger = new VFTriggerEdgeSetup(triggerChannel, DsoTriggerSlopeE.Rising);
+            VFTriggerEdgeSetup trigger = new VFTriggerEdgeSetup(triggerChannel, DsoTriggerSlopeE.POSitive);
 
 			// A wide time base of two LP periods first, so CenterWaveForm sees whole LP
 			// transitions for the trigger level.
@@ -412,12 +412,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			double triggerLevel = CenterWaveForm(m_DsoChannelNormal.Value);
             
 			m_Dso.SetTriggerLevel(displaySource, triggerLevel);
-			m_Dso.SetTriggerSweep(DsoTriggerSweepE.Normal);
+			m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
 			m_Dso.DisplaySource(displaySource, true);
             m_Dso.SetTimeBaseScale(100.0e-9);
             
 			// find fast edge time base position
-			m_Dso.SetHistogramAxis(HistogramAxisE.Amplitude);
+			m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
             // Limits are widened by 1 V beyond the LP thresholds so the amplitude histogram covers
             // the whole swing.
             m_Dso.SetHistogramVerticalLimits(m_LPHighThreshold.Value + 1.0, m_LPLowThreshold.Value - 1.0);//+-1 to ensure histogram uses full range
@@ -437,7 +437,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             double max = m_Dso.GetHistogramMax();
             double min = m_Dso.GetHistogramMin();
 
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Normal);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
             // Triggers at the midpoint of the measured swing, e.g. max 1.2 V and min 0 V give 0.6
             // V.
             m_Dso.SetTriggerLevel(displaySource, (max + min) / 2);
@@ -445,14 +445,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // Triggers on negative pulses shorter than 1 µs, i.e. the injected spike rather than
             // normal LP bits.
             VFTriggerAdvancedViolationPWidthSetup violation = new VFTriggerAdvancedViolationPWidthSetup();
-            violation.Direction = DsoTriggerPWViolationDirE.Less;
+            violation.Direction = DsoTriggerPWViolationDirE.LTHan;
             violation.Width = 1.0e-6;
             violation.Source = triggerChannel;
-            violation.Polarity = DsoTriggerSlopeE.Negative;
+            violation.Polarity = DsoTriggerSlopeE.NEGative;
             m_Dso.SetTriggerAdvancedViolationPWidthMode(violation);
-            m_Dso.SetTriggerMode(DsoTriggerModeE.Advanced);
+            m_Dso.SetTriggerMode(DsoTriggerModeE.ADV);
 
-   			m_Dso.SetHistogramAxis(HistogramAxisE.Time);
+   			m_Dso.SetHistogramAxis(HistogramAxisE.HORizontal);
             // The time histogram window starts 0.2 V above the low level so only the edge crossing
             // is counted; its earliest hit becomes the time base position.
             m_Dso.SetHistogramVerticalLimits(max, min + 0.2);
@@ -479,15 +479,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
     		m_Dso.SetSampling(65000.0, 20.0e9);
 			// Math chain: signal minus threshold difference, its absolute value, a high-pass
 			// filter, then the square; the amplitude of the squared trace is taken as the energy.
-			m_Dso.SetMathFunction(DsoMathFunctionE.FUNC1, DSOFunctionE.Subtraction, displaySource, m_ThresholdDifference.Value);
-			m_Dso.SetMathFunction(DsoMathFunctionE.MATH1, DSOFunctionE.Abs, ScopeSourceE.FUNC1);
-			m_Dso.SetMathFunction(DsoMathFunctionE.MATH2, DSOFunctionE.HighPassFilter, ScopeSourceE.FUNC1, ScopeSourceE.MATH1);
-			m_Dso.SetMathFunction(DsoMathFunctionE.Square, DSOFunctionE.Square, ScopeSourceE.MATH2);
+			m_Dso.SetMathFunction(DsoMathFunctionE.SUBT, DSOFunctionE.FUNCtion1, displaySource, m_ThresholdDifference.Value);
+			m_Dso.SetMathFunction(DsoMathFunctionE.ABS, DSOFunctionE.FUNCtion2, ScopeSourceE.FUNCtion1);
+			m_Dso.SetMathFunction(DsoMathFunctionE.HIGH, DSOFunctionE.FUNCtion3, ScopeSourceE.FUNCtion1, ScopeSourceE.FUNCtion2);
+			m_Dso.SetMathFunction(DsoMathFunctionE.SQU, DSOFunctionE.FUNCtion4, ScopeSourceE.FUNCtion3);
 
-			m_Dso.DisplaySource(ScopeSourceE.FUNC1, true);
-			m_Dso.DisplaySource(ScopeSourceE.MATH1, true);
-			m_Dso.DisplaySource(ScopeSourceE.MATH2, true);
-			m_Dso.DisplaySource(ScopeSourceE.Square, true);
+			m_Dso.DisplaySource(ScopeSourceE.FUNCtion1, true);
+			m_Dso.DisplaySource(ScopeSourceE.FUNCtion2, true);
+			m_Dso.DisplaySource(ScopeSourceE.FUNCtion3, true);
+			m_Dso.DisplaySource(ScopeSourceE.FUNCtion4, true);
 
             VFScopeMeasurementSetup set = new VFScopeMeasurementSetup("VAmp", null);
             set.NumberOfHitsBeforeStart = 1000;
@@ -496,7 +496,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			m_Dso.SetResultSendState(true);
 			// A first amplitude measurement on the squared trace so later GetResult calls have a
 			// result to report.
-			m_Dso.MeasureVAmplitude(ScopeSourceE.Square, set, 2.0);
+			m_Dso.MeasureVAmplitude(ScopeSourceE.FUNCtion4, set, 2.0);
 			m_Dso.ClearDisplay();
 
 			SetupEmbedding();
@@ -516,7 +516,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			if (!Apply())
 			{
-				Log(VFLogSeverityTypeE.Error, "Spike energy cannot be applied");
+				Log(VFLogSeverityTypeE.Critical, "Spike energy cannot be applied");
 				return false;
 			}
 
@@ -530,10 +530,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             ((IVFScopeInputChannel)m_Dso.GetChannel(m_DsoChannelNormal.Value)).SetOffset(center + (1.0 * scale));
             ((IVFScopeInputChannel)m_Dso.GetChannel(m_DsoChannelNormal.Value)).SetScale(scale * 1.2);
 
-			m_Dso.DisplaySource(ScopeSourceE.FUNC1, true);
-			m_Dso.DisplaySource(ScopeSourceE.MATH1, true);
-			m_Dso.DisplaySource(ScopeSourceE.MATH2, true);
-			m_Dso.DisplaySource(ScopeSourceE.Square, true);
+			m_Dso.DisplaySource(ScopeSourceE.FUNCtion1, true);
+			m_Dso.DisplaySource(ScopeSourceE.FUNCtion2, true);
+			m_Dso.DisplaySource(ScopeSourceE.FUNCtion3, true);
+			m_Dso.DisplaySource(ScopeSourceE.FUNCtion4, true);
 
 			m_MeasAmplitude.Value = MeasureAmplitude(true);
 
@@ -548,7 +548,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 				if (!m_CalTable.CheckMonotony())
 				{
 					Result.Value = ProcedureResultType.Failed;
-					Log(VFLogSeverityTypeE.Error, "Array is not monotonic. Please check measurement data.");
+					Log(VFLogSeverityTypeE.Critical, "Array is not monotonic. Please check measurement data.");
 					FireAbortRequest();
 					return false;
 				}
@@ -558,7 +558,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 				m_CalTable.ClearParameters();
 				m_CalTable.AddParameter("Logic1", m_LPHighThreshold.Value.ToString());
 				m_CalTable.AddParameter("Logic0", m_LPLowThreshold.Value.ToString());
-                Station.SetCalibrationTable(m_TestedChannel.Value.ToString(), MipiCalibrationTypeE.Energy, new VFCalTable[] { m_CalTable }, Offline);
+                Station.SetCalibrationTable(m_TestedChannel.Value.ToString(), MipiCalibrationTypeE.ESpike, new VFCalTable[] { m_CalTable }, Offline);
 				Station.SaveCalibrationTable(m_CalTable, Offline, "");
 
 				foreach (VFProcedure p in m_Product.Procedures)
@@ -652,9 +652,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			}
 
 			m_MeasAmplitudes.Clear();
-			m_CalTable.MonotonyX = MonotonyType.FallingWithDecreasingIndex;
-			m_CalTable.MonotonyY = MonotonyType.FallingWithDecreasingIndex;
-			m_CalTable.MonotonyZAlongYAxis = MonotonyType.RisingWithIncreasingIndex;
+			m_CalTable.MonotonyX = MonotonyType.Increasing;
+			m_CalTable.MonotonyY = MonotonyType.Increasing;
+			m_CalTable.MonotonyZAlongYAxis = MonotonyType.Increasing;
 
 			if (m_CalTable.CheckMonotony())
 			{
@@ -676,7 +676,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			GetScopeSource(m_CalibrationChannel1.Value, out scopeEyeScope);
 			if (m_Dso.Connected)
 			{
-				m_Dso.SetMathFunction(DsoMathFunctionE.FUNC1, DSOFunctionE.Subtraction, scopeEyeScope, m_ThresholdDifference.Value);
+				m_Dso.SetMathFunction(DsoMathFunctionE.SUBT, DSOFunctionE.FUNCtion1, scopeEyeScope, m_ThresholdDifference.Value);
 				m_Dso.ClearDisplay();
 				m_Dso.SetResultSendState(true);
 			    Thread.Sleep(2000);
@@ -684,7 +684,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			    { 
 					// Retries every 2 s up to ten times; a valid result (state 0 or 1) ends the
 					// loop only above 5e-11, and other states clear the display before the retry.
-					ScopeMeasResult result = m_Dso.GetResult(DsoMeasE.VAmplitude, ScopeSourceE.Square);
+					ScopeMeasResult result = m_Dso.GetResult(DsoMeasE.V_amptd, ScopeSourceE.FUNCtion4);
 					
 					// Half of the mean squared-trace amplitude is used as the energy.
 					amplitude = result.Mean/2;  
@@ -718,7 +718,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 		protected override bool CleanUp(bool sequenceComplete)
 		{
 			// Switches the spike off on the tested lane whether or not the sequence completed.
-			m_DPhyEditor.SetESpikeArea(m_TestedChannel.Value.ToString(), DPhyESpikeModeE.Off, 0.0, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
+			m_DPhyEditor.SetESpikeArea(m_TestedChannel.Value.ToString(), DPhyESpikeModeE.OFF, 0.0, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
 
 			return base.CleanUp(sequenceComplete);
 		}
@@ -732,13 +732,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			m_GraphTable.SubTitle = "Calibrates the e-Spike Energy";
 			
 			m_GraphTable.DefineXAxis("Threshold Difference", 
-                                     new VFValue(0.0, UnitType.volt), 
-                                     new VFValue(0.6, UnitType.volt), 
+                                     new VFValue(0.0, UnitType.Voltage), 
+                                     new VFValue(0.6, UnitType.Voltage), 
                                      -3, ScaleType.Linear);
 
 			m_GraphTable.DefineY1Axis("Measured Energy", 
-									 new VFValue(0.0, UnitType.voltPerSecond), 
-                                     new VFValue(m_MaxValue.Value*1.5, UnitType.voltPerSecond), 
+									 new VFValue(0.0, UnitType.VoltSec), 
+                                     new VFValue(m_MaxValue.Value*1.5, UnitType.VoltSec), 
                                      -12, ScaleType.Linear);
 
             m_GraphTable.AddXColumn("Threshold Difference", 0, 10);
@@ -748,11 +748,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 				m_GraphTable.AddY1Plot("Measured Energy for " + energy.ToString("0") + " pVs", 0, 8, false);
 			}
 
-			m_GraphTable.PassFailColumn = TelbeRen.ValiFrame.Data.PassFailColumnType.PassFailAll;
+			m_GraphTable.PassFailColumn = TelbeRen.ValiFrame.Data.PassFailColumnType.OneForAllY;
 
 			if (!InitTableData(m_GraphTable))
 			{
-				Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+				Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
 				return false;
 			}
 

@@ -15,27 +15,27 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
     {
         #region variables
 
-        protected VFValue m_EyeHeightTarget = new VFValue("Eye Height Target" ,0.04, 0.02, 0.1, UnitType.voltage);
-        protected VFValue m_EyeWidthTarget = new VFValue("Eye Width Target", 0.5 ,0.2 ,0.8 ,UnitType.time);
-        protected VFValue m_EyeWidthTargetMaxVariation = new VFValue("Eye Width Max. Variation",0, 0.0, 50, UnitType.probability);
-        protected VFValue m_TargetBER = new VFValue("BER Target", 0, UnitType.realnumber);
+        protected VFValue m_EyeHeightTarget = new VFValue("Eye Height Target" ,0.04, 0.02, 0.1, UnitType.Voltage);
+        protected VFValue m_EyeWidthTarget = new VFValue("Eye Width Target", 0.5 ,0.2 ,0.8 ,UnitType.Time);
+        protected VFValue m_EyeWidthTargetMaxVariation = new VFValue("Eye Width Max. Variation",0, 0.0, 50, UnitType.BER);
+        protected VFValue m_TargetBER = new VFValue("BER Target", 0, UnitType.NoUnit);
         protected VFString m_JitterSeqFile = new VFString("Calibration Sequence File", "MipiJitterCalibration.seq");
-        protected VFValue m_ISIFromTrace = new VFValue("ISI from Trace", 100e-3, UnitType.time);
-        protected VFValue m_VariableISIFromMiritroBox = new VFValue("Variable ISI", 100e-3, UnitType.time);
-        protected VFValue m_VariableISIPercentage = new VFValue("Percentage of Variable ISI set", 10, UnitType.probability);
-        protected VFValue m_AcquisitionLength = new VFValue("Acquisition Length", 2e6, 1000, 5e6, UnitType.time);
-        protected VFValue m_DsoMemmoryDepth = new VFValue("DSO Memmory Depth", 0, UnitType.bit);
-        protected VFValue m_DsoNumberOfSamples = new VFValue("DSO Number of Samples", 40e9, 1000, 100e9, UnitType.samplerate);
+        protected VFValue m_ISIFromTrace = new VFValue("ISI from Trace", 100e-3, UnitType.Time);
+        protected VFValue m_VariableISIFromMiritroBox = new VFValue("Variable ISI", 100e-3, UnitType.Time);
+        protected VFValue m_VariableISIPercentage = new VFValue("Percentage of Variable ISI set", 10, UnitType.BER);
+        protected VFValue m_AcquisitionLength = new VFValue("Acquisition Length", 2e6, 1000, 5e6, UnitType.Time);
+        protected VFValue m_DsoMemmoryDepth = new VFValue("DSO Memmory Depth", 0, UnitType.Points);
+        protected VFValue m_DsoNumberOfSamples = new VFValue("DSO Number of Samples", 40e9, 1000, 100e9, UnitType.SampleRate);
         protected double m_NumberOfSingleShots = 1;
-        protected VFValue m_DifferentialVoltageAmplitude = new VFValue("Differential Voltage Amplitude", 200e-3, 100e-3, 1000e-3, UnitType.voltage);
+        protected VFValue m_DifferentialVoltageAmplitude = new VFValue("Differential Voltage Amplitude", 200e-3, 100e-3, 1000e-3, UnitType.Voltage);
 
-        protected VFValue m_JitterFrequency = new VFValue("Jitter Frequency", 240e6, 20e6, 500e6, UnitType.frequency);
-        protected VFValue m_CurrentAppliedSJAmplitude = new VFValue("Current Applied SJ Amplitude", 0, UnitType.time);
-        protected VFValue m_HsFrequency = new VFValue("HS Frequency", 0, UnitType.datarate);
+        protected VFValue m_JitterFrequency = new VFValue("Jitter Frequency", 240e6, 20e6, 500e6, UnitType.Frequency);
+        protected VFValue m_CurrentAppliedSJAmplitude = new VFValue("Current Applied SJ Amplitude", 0, UnitType.Time);
+        protected VFValue m_HsFrequency = new VFValue("HS Frequency", 0, UnitType.DataRate);
         protected VFString m_CalDir = new VFString("Calibration Directory", "");
         protected VFString m_SetupFile = new VFString("BerReader Setup", "Data0_HS");
         protected VFBoolean m_ShowRealTimeEye = new VFBoolean("Show Real Time Eye", true);
-        protected VFValue m_AttenuationFactor = new VFValue("Jitter Attenuation Factor", 0, UnitType.counter);
+        protected VFValue m_AttenuationFactor = new VFValue("Jitter Attenuation Factor", 0, UnitType.NoUnit);
         protected VFString m_RefChannelSParameterFile = new VFString("Reference Channel S-Parameter File", "SParam.s2p");
 
         protected VFInteger m_DsoChannelClk = new VFInteger("DSO channel Dp", 1);
@@ -89,7 +89,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         protected void SetRequiredInstruments()
         {
 
-            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A_Only)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
             {
                 if (Station.PlugInMode)
                 {
@@ -135,7 +135,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             #region Get ISI from Calibration Table
             if (Station.UseVariableIsiChannel)
             {
-                isiCalTable1dim = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableIsiGeneral);
+                isiCalTable1dim = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableIsi);
                 isiCalTable1dim[0].Get(0, out y0slope, out y1Intercept);
                 // The table is only read after its first entry has already been read. An empty
                 // two-point table with zero slope and intercept is treated as no variable-ISI
@@ -164,7 +164,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             else
             {
-                isiCalTable1dim = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.TransmitterJitterTrace);
+                isiCalTable1dim = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.IsiTrace);
                 isiCalTable1dim[0].Get(0, out y0slope, out y1Intercept);
 
                 double y0intercept;
@@ -200,13 +200,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             // Target Settings
             m_JitterSeqFile.Description = "Sequence used for the calibration";
-            m_JitterSeqFile.Visibility = VFVisibilityE.expert;
+            m_JitterSeqFile.Visibility = VFVisibilityE.EditableInExpertMode;
             Properties.Add(m_JitterSeqFile);
 
             m_JitterFrequency.Description = "Jitter frequency used for the calibration";
-            m_JitterFrequency.Visibility = VFVisibilityE.expert;
+            m_JitterFrequency.Visibility = VFVisibilityE.EditableInExpertMode;
             Properties.Add(m_JitterFrequency);
-            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A_M8195A)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8195A)
             {
                 // Below 2270 Mbit/s, with the M8195A configuration, the jitter frequency drops to
                 // 20 MHz.
@@ -217,32 +217,32 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
            
             m_EyeWidthTarget.Description = "Eye Width to be calibrated.";
-             m_EyeWidthTarget.Visibility = VFVisibilityE.expert;
+             m_EyeWidthTarget.Visibility = VFVisibilityE.EditableInExpertMode;
             Properties.Add(m_EyeWidthTarget);
-            m_EyeWidthTargetMaxVariation.Visibility = VFVisibilityE.expert;
+            m_EyeWidthTargetMaxVariation.Visibility = VFVisibilityE.EditableInExpertMode;
             Properties.Add(m_EyeWidthTargetMaxVariation);
             m_EyeHeightTarget.Description = "Eye Height to be calibrated.";
-            m_EyeHeightTarget.Visibility = VFVisibilityE.expert;
+            m_EyeHeightTarget.Visibility = VFVisibilityE.EditableInExpertMode;
             Properties.Add(m_EyeHeightTarget);
 
             m_RefChannelSParameterFile.Description = "S parameter file which serves as " +
                                                      "the reference channel";
-            m_RefChannelSParameterFile.Visibility = VFVisibilityE.factory;
+            m_RefChannelSParameterFile.Visibility = VFVisibilityE.EditableInExpertMode;
             Properties.Add(m_RefChannelSParameterFile);
 
 
 
             m_DifferentialVoltageAmplitude.Description = "Max differential voltage that is applied.";
-            m_DifferentialVoltageAmplitude.Visibility = VFVisibilityE.expert;
+            m_DifferentialVoltageAmplitude.Visibility = VFVisibilityE.EditableInExpertMode;
             Properties.Add(m_DifferentialVoltageAmplitude);
 
             m_ShowRealTimeEye.Description = "Shows eye diagram in the oscilloscope when set to true";
-            m_ShowRealTimeEye.Visibility = VFVisibilityE.user;
+            m_ShowRealTimeEye.Visibility = VFVisibilityE.Editable;
             Properties.Add(m_ShowRealTimeEye);
 
             Properties.Add(m_DsoNumberOfSamples);
             m_AcquisitionLength.Description = "Number of points to be captured";
-            m_AcquisitionLength.Visibility = VFVisibilityE.expert;
+            m_AcquisitionLength.Visibility = VFVisibilityE.EditableInExpertMode;
             Properties.Add(m_AcquisitionLength);
            
         }
@@ -262,8 +262,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             m_EyeOpeningCalibrationsJitter[0] = new VFCalTable1dim("EyeOpeningCalibrationJitter" + nameExtension);
             m_EyeOpeningCalibrationsVoltage[0] = new VFCalTable1dim("EyeOpeningCalibrationVoltage" + nameExtension);
-            m_EyeOpeningCalibrationsVoltage[0].MonotonyX = MonotonyType.none;
-            m_EyeOpeningCalibrationsVoltage[0].MonotonyY = MonotonyType.none;        
+            m_EyeOpeningCalibrationsVoltage[0].MonotonyX = MonotonyType.None;
+            m_EyeOpeningCalibrationsVoltage[0].MonotonyY = MonotonyType.None;        
 
             m_DPhyEditor.SetHsDataRate(m_HsFrequency.Value);
             m_DPhyEditor.SetLpDataRate(Product.LpFrequency.Value);
@@ -282,21 +282,21 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 {
                     if (m_EyeOpeningCalibrationsJitter[0].IsOffline())
                     {
-                        State = SequenceTargetStateE.CalibrationOffline;
+                        State = SequenceTargetStateE.PassedOfflineHistory;
                     }
                     else
                     {
-                        State = SequenceTargetStateE.CalibrationValid;
+                        State = SequenceTargetStateE.PassedHistory;
                     }
                 }
                 else
                 {
-                    State = SequenceTargetStateE.CalibrationInvalid;
+                    State = SequenceTargetStateE.FailedHistory;
                 }
             }
             else
             {
-                State = SequenceTargetStateE.NoCalibration;
+                State = SequenceTargetStateE.NotRun;
             }
         }
 
@@ -327,7 +327,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         public override string GetConnectionName()
         {
             string name = "Jitter Calibration ";
-            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A_Only)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
             {
                 name = name + "M8190A";
             }
@@ -369,7 +369,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 if (m_DsoChannelClk.Value == m_DsoChannelData.Value)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Calibration channels for clock and data need to be different.");
+                    Log(VFLogSeverityTypeE.Critical, "Calibration channels for clock and data need to be different.");
                 }
                 InitResults();
                 VFLog2.Instance.SetLogContext(Result.Name.Split(';')[0] + Result.Name[Result.Name.Length - 1]);
@@ -442,14 +442,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // skew marked valid.
             if (!AlignClockData())
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+                Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
                 FireAbortRequest();
                 return;
             }
 
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Setup System failed");
+                Log(VFLogSeverityTypeE.Critical, "Setup System failed");
                 FireAbortRequest();
                 return;
             }
@@ -468,7 +468,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             LoadSequenceFromAnyFile(m_JitterSeqFile.Value, false);
             m_DPhyEditor.SetTimings(timings);
-            Log(VFLogSeverityTypeE.Debug1, "apply calibrations");
+            Log(VFLogSeverityTypeE.Internal, "apply calibrations");
         }
 
         private bool InitDso()
@@ -481,7 +481,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             ScopeSourceE channel2Dso;
             GetScopeSource(m_CalibrationChannel2.Value, out channel2Dso);
 
-            m_Dso.DisplaySource(ScopeSourceE.Auxiliary, false);
+            m_Dso.DisplaySource(ScopeSourceE.AUX, false);
             m_Dso.DisplaySource(channel1Dso, true);
 
             // One UI per division while the trigger levels are found. The scale then drops to 0.2
@@ -496,7 +496,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // stops before any calibration runs.
             if (average > 0.05)
             {
-                Log(VFLogSeverityTypeE.Error, "shows an offset. Please check if the signal is connected differentially.");
+                Log(VFLogSeverityTypeE.Critical, "shows an offset. Please check if the signal is connected differentially.");
                 return false;
             }
             m_Dso.SetTriggerLevel(channel2Dso, average);
@@ -504,7 +504,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_Dso.DisplaySource(channel2Dso, true);
 
             m_Dso.SetTimeBaseScale(0.2 / scopeTimeBase);
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Single);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.SING);
             m_Dso.SetSampling(1e6, 20e9);
 
             // Ratio of the data rate, scaled by 1e6, to the 20 GSa/s sampling rate. It sets how
@@ -518,7 +518,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             if (m_DifferentialVoltageAmplitude.Value == m_DifferentialVoltageAmplitude.Default)
             {
-                Log(VFLogSeverityTypeE.Debug1, "The acquisition will be performed in " + (int)m_NumberOfSingleShots + " Steps with 20GSamples and 1Mpts to capture more than 2 MUI's");
+                Log(VFLogSeverityTypeE.Internal, "The acquisition will be performed in " + (int)m_NumberOfSingleShots + " Steps with 20GSamples and 1Mpts to capture more than 2 MUI's");
             }
 
             m_Dso.StopAcquiring();
@@ -530,21 +530,21 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (m_TestedChannel.Value.ToString().StartsWith("Clock"))
             {
                 myDsoClkMethodSetup.Frequency = scopeTimeBase / 2;
-                myDsoClkMethodSetup.ClockEdges = TransitionType.both;
-                myDsoClkMethodSetup.FixedMode = FixedModeE.leftcrossing;
+                myDsoClkMethodSetup.ClockEdges = TransitionType.CrossOver;
+                myDsoClkMethodSetup.FixedMode = FixedModeE.AUTO;
                 myDsoClkMethodSetup.Source = channel1Dso;
                 myDsoClkMethodSetup.ClockMultiplier = 1;
-                m_Dso.SetClockMethod(DsoClockMethodE.@fixed, myDsoClkMethodSetup);
+                m_Dso.SetClockMethod(DsoClockMethodE.FIXed, myDsoClkMethodSetup);
                 m_Dso.SetRjDjSource(channel1Dso);
             }
             else
             {
                 myDsoClkMethodSetup.Frequency = scopeTimeBase / 2;
-                myDsoClkMethodSetup.ClockEdges = TransitionType.both;
-                myDsoClkMethodSetup.FixedMode = FixedModeE.middlecrossing;
+                myDsoClkMethodSetup.ClockEdges = TransitionType.CrossOver;
+                myDsoClkMethodSetup.FixedMode = FixedModeE.AUTO;
                 myDsoClkMethodSetup.Source = channel1Dso;
                 myDsoClkMethodSetup.ClockMultiplier = 1;
-                m_Dso.SetClockMethod(DsoClockMethodE.middleofeye, myDsoClkMethodSetup);
+                m_Dso.SetClockMethod(DsoClockMethodE.FIXed, myDsoClkMethodSetup);
 
                 if (m_ShowRealTimeEye.Value)
                 {
@@ -558,8 +558,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         }
                         else
                         {
-                            m_Dso.SetMaskEyeFolding(true, ScopeSourceE.Mask);
-                            m_Dso.SetColorGrade(true, ScopeSourceE.Mask);
+                            m_Dso.SetMaskEyeFolding(true, ScopeSourceE.FUNCtion1);
+                            m_Dso.SetColorGrade(true, ScopeSourceE.FUNCtion1);
                         }
                     }
                 }
@@ -573,14 +573,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Caption = TableName;
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Calibrates the Eye Width with Jitter";
-            m_GraphTable.AddFurtherColumn("SJ Frequency", UnitType.frequency, 6, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("SJ Amplitude", UnitType.time, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Eye Width", UnitType.time, (int)-3, 0, 5, true);
-            m_GraphTable.PassFailColumn = PassFailColumnType.asValue;
+            m_GraphTable.AddFurtherColumn("SJ Frequency", UnitType.Frequency, 6, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("SJ Amplitude", UnitType.Time, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Eye Width", UnitType.Time, (int)-3, 0, 5, true);
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"",
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"",
                                  m_GraphTable.Name);
                 return false;
             }
@@ -589,15 +589,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTableHeight.Caption = m_TableNameVoltage;
             m_GraphTableHeight.Title = m_GraphTableHeight.Caption;
             m_GraphTableHeight.SubTitle = "Calibrates the Eye Height with Jitter";
-            m_GraphTableHeight.AddFurtherColumn("SJ Frequency", UnitType.frequency, 6, 0, 8, true);
-            m_GraphTableHeight.AddFurtherColumn("Voltage Amplitude", UnitType.voltage, -3, 0, 8, true);
-            m_GraphTableHeight.AddFurtherColumn("Eye Height", UnitType.voltage, (int)-3, 0, 8, true);
-            m_GraphTableHeight.AddFurtherColumn("Maximum Vppd", UnitType.voltage, (int)-3, 0, 5, true);
+            m_GraphTableHeight.AddFurtherColumn("SJ Frequency", UnitType.Frequency, 6, 0, 8, true);
+            m_GraphTableHeight.AddFurtherColumn("Voltage Amplitude", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTableHeight.AddFurtherColumn("Eye Height", UnitType.Voltage, (int)-3, 0, 8, true);
+            m_GraphTableHeight.AddFurtherColumn("Maximum Vppd", UnitType.Voltage, (int)-3, 0, 5, true);
 
 
             if (!InitTableData(m_GraphTableHeight))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"",
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"",
                                  m_GraphTableHeight.Name);
                 return false;
             }
@@ -634,7 +634,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 List<string> missingCalibrations = new List<string>();
                 m_DPhyEditor.SetHsDataRate(m_HsFrequency.Value);
                 m_DPhyEditor.SetLpDataRate(Product.LpFrequency.Value);
-                 VFCalTable1dim[] sjCalTable1dim = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.TransmitterSj);
+                 VFCalTable1dim[] sjCalTable1dim = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.SJSingle);
                 if (sjCalTable1dim == null)
                 {
                     missingCalibrations.Add("SJ");
@@ -668,7 +668,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         text = text + " - " + cal + "\n";
                     }
 
-                Log(VFLogSeverityTypeE.Error, "Calibrations shown in the pop up window needs to be run! Aborting measurement!");
+                Log(VFLogSeverityTypeE.Critical, "Calibrations shown in the pop up window needs to be run! Aborting measurement!");
                     using (AutoResetEvent autoEvent = new AutoResetEvent(false))
                     using (VFSynchronizedUserActionForm form = new VFSynchronizedUserActionForm(autoEvent))
                     {
@@ -711,7 +711,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // ///////////////////////////////////////////////////////////
             if (CalibrateEyeHeight())
             {
-                Result.Value = ProcedureResultType.Pass;
+                Result.Value = ProcedureResultType.Passed;
 
                 // The tables are stored and saved only after both width and height have passed.
                 // The results are then handed to the timing test.
@@ -744,7 +744,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             else
             {
                 m_DifferentialVoltageAmplitude.Value = m_DifferentialVoltageAmplitude.Default;
-                Result.Value = ProcedureResultType.NotAvailable;
+                Result.Value = ProcedureResultType.Incomplete;
                 return false;
             }
 
@@ -793,7 +793,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 if (!AdjustJitter(jitterAdjustment))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Jitter cannot be adjusted");
+                    Log(VFLogSeverityTypeE.Critical, "Jitter cannot be adjusted");
                     FireAbortRequest();
                     return false;
                 }
@@ -848,7 +848,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // the starting swing gave too small an eye, so no usable calibration exists.
             if (m_DifferentialVoltageAmplitude.Value == m_DifferentialVoltageAmplitude.Default - m_DifferentialVoltageAmplitude.Default * 0.2)
             {
-                Log(VFLogSeverityTypeE.Error, "The first measured value of eye height is less than the eye height target. Please increase 'Differential Voltage Amplitude' and repeat calibration.");
+                Log(VFLogSeverityTypeE.Critical, "The first measured value of eye height is less than the eye height target. Please increase 'Differential Voltage Amplitude' and repeat calibration.");
                 return false;
             }
             return true;
@@ -894,8 +894,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 if (m_DifferentialVoltageAmplitude.Value != m_DifferentialVoltageAmplitude.Default)
                 {
 
-                    m_Dso.SetHistogramSource(HistogramSourceE.CTypeHorizontal, (int)m_DsoChannelData.Value);
-                    m_Dso.SetHistogramAxis(HistogramAxisE.Horizontal);
+                    m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, (int)m_DsoChannelData.Value);
+                    m_Dso.SetHistogramAxis(HistogramAxisE.HORizontal);
                     m_Dso.SetHistogramVerticalLimits(offset + 0.001, offset - 0.001);
                     m_Dso.SetHistogramDisplay(true);
 
@@ -979,11 +979,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 // For Vx signal calculation
 
-                m_Dso.SetHistogramSource(HistogramSourceE.CTypeHorizontal, (int)m_DsoChannelData.Value);
+                m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, (int)m_DsoChannelData.Value);
                 m_Dso.SetHistogramHorizontalLimits((-(0.02 / m_HsFrequency.Value)) / 2 + unitIntervalCenter, ((0.02 / m_HsFrequency.Value)) / 2 + unitIntervalCenter);
 
                 m_Dso.SetHistogramVerticalLimits(1, offset);
-                m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+                m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
                 m_Dso.SetHistogramDisplay(true);
 
                 System.Threading.Thread.Sleep(1000);
@@ -994,7 +994,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 m_Dso.SetHistogramHorizontalLimits((-(0.02 / m_HsFrequency.Value)) / 2 + unitIntervalCenter, ((0.02 / m_HsFrequency.Value)) / 2 + unitIntervalCenter);
                 m_Dso.SetHistogramVerticalLimits(offset, -1);
-                m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+                m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
 
                 System.Threading.Thread.Sleep(1000);
                 channelCenterMin = m_Dso.GetHistogramMax();
@@ -1096,8 +1096,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             try
             {
-                m_Dso.SetHistogramSource(HistogramSourceE.CTypeHorizontal, (int)m_DsoChannelData.Value);
-                m_Dso.SetHistogramAxis(HistogramAxisE.Horizontal);
+                m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, (int)m_DsoChannelData.Value);
+                m_Dso.SetHistogramAxis(HistogramAxisE.HORizontal);
                 m_Dso.SetHistogramVerticalLimits(m_Dso.GetOffset(channel2Dso) + 0.001, m_Dso.GetOffset(channel2Dso) - 0.001);
                 m_Dso.SetHistogramDisplay(true);
 
@@ -1162,7 +1162,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     }
                     else
                     {
-                        Log(VFLogSeverityTypeE.Error, "Eye diagram formation is incorrect");
+                        Log(VFLogSeverityTypeE.Critical, "Eye diagram formation is incorrect");
                         return 0;
                     }
                 }
@@ -1220,7 +1220,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 m_Dso.SetHistogramHorizontalLimits(limitsFullUiXLeft, limitsFullUiXRight);
 
-                m_Dso.SetHistogramAxis(HistogramAxisE.Horizontal);
+                m_Dso.SetHistogramAxis(HistogramAxisE.HORizontal);
                 m_Dso.SetHistogramVerticalLimits(m_Dso.GetOffset(channel2Dso) + 0.001, m_Dso.GetOffset(channel2Dso) - 0.001);
                 m_Dso.SetHistogramDisplay(true);
 
@@ -1277,7 +1277,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Error, ex.Message);
+                Log(VFLogSeverityTypeE.Critical, ex.Message);
                 return double.MinValue;
             }
         }
@@ -1323,7 +1323,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_DPhyEditor.SetSJ(m_CurrentAppliedSJAmplitude.Value, m_JitterFrequency.Value);
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, m_CurrentAppliedSJAmplitude + " of SJ at " + m_JitterFrequency + " cannot be applied");
+                Log(VFLogSeverityTypeE.Critical, m_CurrentAppliedSJAmplitude + " of SJ at " + m_JitterFrequency + " cannot be applied");
                 return false;
             }
             return true;
@@ -1346,7 +1346,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_DPhyEditor.SetLevels("All", levels, true);
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, m_DifferentialVoltageAmplitude + " of differential voltage amplitude cannot be applied");
+                Log(VFLogSeverityTypeE.Critical, m_DifferentialVoltageAmplitude + " of differential voltage amplitude cannot be applied");
                 return false;
             }
             return true;

@@ -5,10 +5,6 @@ using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
 using TelbeRen.ValiFrame.UserInterface;
-using TelbeRen.ValiFrame.SerialBus.Viewer;
-using TelbeRen.ValiFrame.Instruments.Cal;
-using TelbeRen.ValiFrame.Instruments.Transmitter;
-using TelbeRen.ValiFrame.SerialBus;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 {
@@ -20,10 +16,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
     /// </summary>
     public class HsClkDataTimingProcedure : MipiMeasurementProcedure
     {
-        protected VFValue m_HsMinAmplitude = new VFValue("V_OD min", 0.07, UnitType.Volt);
-        protected VFValue m_HsMaxAmplitude = new VFValue("V_OD max", 0.2, UnitType.Volt);
-        protected VFValue m_VOD = new VFValue("V_OD", 0.07, UnitType.Volt);
-        protected VFValue m_HsOffset = new VFValue("V_CMTX", 0.2, UnitType.Volt);
+        protected VFValue m_HsMinAmplitude = new VFValue("V_OD min", 0.07, UnitType.Voltage);
+        protected VFValue m_HsMaxAmplitude = new VFValue("V_OD max", 0.2, UnitType.Voltage);
+        protected VFValue m_VOD = new VFValue("V_OD", 0.07, UnitType.Voltage);
+        protected VFValue m_HsOffset = new VFValue("V_CMTX", 0.2, UnitType.Voltage);
         protected VFValue m_StepSize = new VFValue("Initial Step Size", 0.05, UnitType.UnitInterval);
         protected VFValue m_Skew = new VFValue("Clock Data Skew", 0, UnitType.UnitInterval);
         protected VFString m_SkewType = new VFString("Skew Type", "Hold");
@@ -32,12 +28,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         protected VFValue m_MinStepSize = new VFValue("Min. Step Size", 0.01, UnitType.UnitInterval);
         protected VFValue m_InitialSkewDeviation = new VFValue("Initial skew deviation", 0.0, UnitType.UnitInterval);
         protected VFEnum<MipiSkewModeE> m_ByJitter = new VFEnum<MipiSkewModeE>("Skew Mode", MipiSkewModeE.Static);
-        protected VFValue m_JitterFrequency = new VFValue("SJ Frequency", 988.7e3, UnitType.HertzRF);
-        protected VFValue m_IntrinsicJitterPs = new VFValue("Intrinsic Jitter", 20e-12, UnitType.Second);
+        protected VFValue m_JitterFrequency = new VFValue("SJ Frequency", 988.7e3, UnitType.Frequency);
+        protected VFValue m_IntrinsicJitterPs = new VFValue("Intrinsic Jitter", 20e-12, UnitType.Time);
         protected VFBoolean m_UseDEfaultConnectionDiagram = new VFBoolean("Use Defaul Connection Diagram", false);
         protected VFValue m_MaxValueTested = new VFValue("Maximum Tested Skew", 0.5, UnitType.UnitInterval);
 
         protected VFCalTable1dim[] m_JitterCalTable = null;
+        protected double m_xMin = 1000;
+        protected double m_xMax = -1000;
         protected double m_ActualStepSize;
         protected double m_HoldTime;
         protected double m_IntrinsicJitter;
@@ -123,11 +121,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // A clock channel has no table of its own and borrows the Data0 calibration.
             if (ChannelName == "Clock")
             {
-                m_JitterCalTable = Station.GetCalibrationTable("Data0", MipiCalibrationTypeE.HsClkDataTim);
+                m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable("Data0", MipiCalibrationTypeE.SJSingle);
             }
             else
             {
-                m_JitterCalTable = Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.HsClkDataTim);
+                m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.SJSingle);
             }
 
             if (m_JitterCalTable != null && m_JitterCalTable[0] != null)
@@ -151,7 +149,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             if (m_CompactOutput.Value)
             {
-                m_Steps.Visibility = VFVisibilityE.FirstGroup;
+                m_Steps.Visibility = VFVisibilityE.Editable;
             }
 
             Properties.Add(m_HsMinAmplitude);
@@ -336,11 +334,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                    {
                        if (ChannelName == "Clock")
                        {
-                           m_JitterCalTable = Station.GetCalibrationTable("Data0", MipiCalibrationTypeE.HsClkDataTim);
+                           m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable("Data0", MipiCalibrationTypeE.SJSingle);
                        }
                        else
                        {
-                           m_JitterCalTable = Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.HsClkDataTim);
+                           m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.SJSingle);
                        }
                        double initialJitterInt;
                        
@@ -410,7 +408,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             if (AlignClockData() == false)
             {
-                Log(VFLogSeverityTypeE.DetailedError, "Failed to perform the AWG alignment!");
+                Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
                 FireAbortRequest();
             }
         }
@@ -424,7 +422,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Verify the common mode interference tolerance";
             m_GraphTable.AddFurtherColumn("Skew Type", 8, true);
-            m_GraphTable.AddFurtherColumn("V_OD", UnitType.Volt, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("V_OD", UnitType.Voltage, -3, 0, 8, true);
 
             if (!m_CompactOutput.Value)
             {
@@ -468,11 +466,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_GraphTable.AddFurtherColumn("Min Spec", UnitType.UnitInterval, 0, 3, 8, true);
             }
 
-            m_GraphTable.PassFailColumn = PassFailColumnType.Marker;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.DetailedError, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
 
@@ -491,7 +489,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             // The result stays at Error until NextState sets Pass or Fail, so an aborted or
             // stopped run reports Error.
-            Result.Value = ProcedureResultType.Error;
+            Result.Value = ProcedureResultType.Failed;
 
             if (Abort)
             {
@@ -505,7 +503,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (m_MaxSkewPassed[0] != m_Skew.Value && SetJitterSkew() == false)
             {
                 returnValue = 1000;
-                Log(VFLogSeverityTypeE.ErrorOccured, "Too much jitter, ValiFrame can't align clock and data signals");
+                Log(VFLogSeverityTypeE.Critical, "Too much jitter, ValiFrame can't align clock and data signals");
             }
             else
             {
@@ -517,7 +515,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 if (!m_DPhyEditor.ApplyDelays())
                 {
-                    Log(VFLogSeverityTypeE.DetailedError, "Measurement values cannot be applied");
+                    Log(VFLogSeverityTypeE.Critical, "Measurement values cannot be applied");
                     return false;
                 }
 
@@ -978,12 +976,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     {
                         if (m_TestPassed)
                         {
-                            Result.Value = ProcedureResultType.Pass;
+                            Result.Value = ProcedureResultType.Passed;
                         }
 
                         else
                         {
-                            Result.Value = ProcedureResultType.Fail;
+                            Result.Value = ProcedureResultType.Failed;
                         }
 
                         return;
@@ -1058,22 +1056,22 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     {
                         if (m_TestPassed)
                         {
-                            Result.Value = ProcedureResultType.Pass;
+                            Result.Value = ProcedureResultType.Passed;
                         }
 
                         else if (m_TooMuchJitter && m_MaxSkewPassed[m_VoltageStepNo] < m_MaxSpec)
                         {
-                            Result.Value = ProcedureResultType.Error;
+                            Result.Value = ProcedureResultType.Failed;
                         }
 
                         else if (m_TooMuchJitter && m_MaxSkewPassed[m_VoltageStepNo] >= m_MaxSpec)
                         {
-                            Result.Value = ProcedureResultType.Pass;
+                            Result.Value = ProcedureResultType.Passed;
                         }
 
                         else
                         {
-                            Result.Value = ProcedureResultType.Fail;
+                            Result.Value = ProcedureResultType.Failed;
                         }
 
                         return;
@@ -1095,22 +1093,22 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     {
                         if (m_TestPassed)
                         {
-                            Result.Value = ProcedureResultType.Pass;
+                            Result.Value = ProcedureResultType.Passed;
                         }
 
                         else if (m_TooMuchJitter && m_MaxSkewPassed[m_VoltageStepNo] < m_MaxSpec)
                         {
-                            Result.Value = ProcedureResultType.Error;
+                            Result.Value = ProcedureResultType.Failed;
                         }
 
                         else if (m_TooMuchJitter && m_MaxSkewPassed[m_VoltageStepNo] >= m_MaxSpec)
                         {
-                            Result.Value = ProcedureResultType.Pass;
+                            Result.Value = ProcedureResultType.Passed;
                         }
 
                         else
                         {
-                            Result.Value = ProcedureResultType.Fail;
+                            Result.Value = ProcedureResultType.Failed;
                         }
 
                         return;
@@ -1130,12 +1128,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     {
                         if (m_TestPassed)
                         {
-                            Result.Value = ProcedureResultType.Pass;
+                            Result.Value = ProcedureResultType.Passed;
                         }
 
                         else
                         {
-                            Result.Value = ProcedureResultType.Fail;
+                            Result.Value = ProcedureResultType.Failed;
                         }
 
                         return;
@@ -1153,12 +1151,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     {
                         if (m_TestPassed)
                         {
-                            Result.Value = ProcedureResultType.Pass;
+                            Result.Value = ProcedureResultType.Passed;
                         }
 
                         else
                         {
-                            Result.Value = ProcedureResultType.Fail;
+                            Result.Value = ProcedureResultType.Failed;
                         }
 
                         return;
@@ -1173,12 +1171,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     {
                         if (m_TestPassed)
                         {
-                            Result.Value = ProcedureResultType.Pass;
+                            Result.Value = ProcedureResultType.Passed;
                         }
 
                         else
                         {
-                            Result.Value = ProcedureResultType.Fail;
+                            Result.Value = ProcedureResultType.Failed;
                         }
 
                         return;
@@ -1199,7 +1197,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     {
                         if (m_TestPassed)
                         {
-                            Result.Value = ProcedureResultType.Pass;
+                            Result.Value = ProcedureResultType.Passed;
                         }
 
 
@@ -1208,18 +1206,18 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                             || (m_HsMinAmplitude.Value != m_HsMaxAmplitude.Value
                             && m_MaxSkewPassed[1] < m_MaxSpec)))
                         {
-                            Result.Value = ProcedureResultType.Error;
+                            Result.Value = ProcedureResultType.Failed;
                         }
 
                         else if (m_TooMuchJitter && m_MaxSkewPassed[0] >= m_MaxSpec
                             && m_MaxSkewPassed[1] >= m_MaxSpec)
                         {
-                            Result.Value = ProcedureResultType.Pass;
+                            Result.Value = ProcedureResultType.Passed;
                         }
 
                         else
                         {
-                            Result.Value = ProcedureResultType.Fail;
+                            Result.Value = ProcedureResultType.Failed;
                         }
 
                         return;
@@ -1258,7 +1256,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     {
                         if (m_TestPassed)
                         {
-                            Result.Value = ProcedureResultType.Pass;
+                            Result.Value = ProcedureResultType.Passed;
                         }
 
                         else if (m_TooMuchJitter
@@ -1266,18 +1264,18 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                             (m_HsMinAmplitude.Value != m_HsMaxAmplitude.Value
                             && m_MaxSkewPassed[1] < m_MaxSpec)))
                         {
-                            Result.Value = ProcedureResultType.Error;
+                            Result.Value = ProcedureResultType.Failed;
                         }
 
                         else if (m_TooMuchJitter && m_MaxSkewPassed[0] >= m_MaxSpec 
                             && m_MaxSkewPassed[1] >= m_MaxSpec)
                         {
-                            Result.Value = ProcedureResultType.Pass;
+                            Result.Value = ProcedureResultType.Passed;
                         }
 
                         else
                         {
-                            Result.Value = ProcedureResultType.Fail;
+                            Result.Value = ProcedureResultType.Failed;
                         }
 
                         return;

@@ -7,7 +7,6 @@ using TelbeRen.ValiFrame;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Station;
 using TelbeRen.ValiFrame.Sequence;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.UserInterface;
@@ -18,9 +17,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
    {
       #region Fields and properties
       protected string m_ChannelName;
-      protected VFValue m_Skew = new VFValue("Clock Data Skew", 0.0, UnitType.UI);
+      protected VFValue m_Skew = new VFValue("Clock Data Skew", 0.0, UnitType.UnitInterval);
       protected VFString m_SeqFile = new VFString("Test Sequence File", "HsDeskew.seq");
-      protected VFValue m_AppliedSinusoidalJitter = new VFValue("Applied Sinusoidal Jitter", 0.2, UnitType.UI);
+      protected VFValue m_AppliedSinusoidalJitter = new VFValue("Applied Sinusoidal Jitter", 0.2, UnitType.UnitInterval);
       protected double m_CurrentCommonModelVoltageLevel;
       protected double m_CurrentStaticSkewValueToTest;
       protected VFCalTable1dim m_ISICalTable;
@@ -29,14 +28,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       protected int m_CurrentStaticSkewStep;
       protected int m_MaxStaticSkewSteps;
       private bool m_ApplyNextVoltageLevel;
-      protected VFValue m_JitterFrequency = new VFValue("Jitter Frequency", 240000000, UnitType.Hz);
-      protected VFValue m_JitterAmplitude = new VFValue("SJ Amplitude", 240000000, 0.0, 1000000000.0, UnitType.UI);
-      protected VFValue m_AttenuationFactor = new VFValue("Jitter Attenuation Factor", 0.0, UnitType.None);
-      protected VFValue m_VariableISIPercentage = new VFValue("Variable ISI Percentage", 0.0, UnitType.Percent);
+      protected VFValue m_JitterFrequency = new VFValue("Jitter Frequency", 240000000, UnitType.Frequency);
+      protected VFValue m_JitterAmplitude = new VFValue("SJ Amplitude", 240000000, 0.0, 1000000000.0, UnitType.UnitInterval);
+      protected VFValue m_AttenuationFactor = new VFValue("Jitter Attenuation Factor", 0.0, UnitType.NoUnit);
+      protected VFValue m_VariableISIPercentage = new VFValue("Variable ISI Percentage", 0.0, UnitType.Percentage);
       protected VFBoolean m_ShowRealTimeEye = new VFBoolean("Show Real Time Eye", true);
       protected VFNumberArray1D m_CommonModeVoltageLevels = new VFNumberArray1D("Common-Mode Voltage Levels");
       protected VFValue m_EyeOpeningHeight = new VFValue("Eye Height Target", 0.04, UnitType.Voltage);
-      protected VFValue m_EyeWidthTarget = new VFValue("Eye Width Target", 0.5, 0, 1, UnitType.UI);
+      protected VFValue m_EyeWidthTarget = new VFValue("Eye Width Target", 0.5, 0, 1, UnitType.UnitInterval);
       protected VFValue m_VoltageAmplitude = new VFValue("Voltage Amplitude", 0, UnitType.Voltage);
       protected VFCalTable1dim[] m_EyeHeightCalTable = new VFCalTable1dim[1];
       protected VFCalTable1dim[] m_JitterAmplitudeCalTable = new VFCalTable1dim[1];
@@ -88,7 +87,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       private void PerformTestConfiguration()
       {
          m_Steps.SetValueAndDefault(9);
-         m_Steps.Visibility = VFVisibilityE.Invisible;
+         m_Steps.Visibility = VFVisibilityE.NotVisible;
 
          // m_ChannelName is copied from ChannelName, so the Replace below currently leaves Name
          // unchanged.
@@ -111,17 +110,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
          // Both axes of these calibration tables are declared non-increasing, which the lookups in
          // ApplyValuesFromCalibration rely on.
-         m_JitterAmplitudeCalTable[0].MonotonyX = MonotonyType.NonIncreasing;
-         m_JitterAmplitudeCalTable[0].MonotonyY = MonotonyType.NonIncreasing;
-         m_EyeHeightCalTable[0].MonotonyX = MonotonyType.NonIncreasing;
-         m_EyeHeightCalTable[0].MonotonyY = MonotonyType.NonIncreasing;
+         m_JitterAmplitudeCalTable[0].MonotonyX = MonotonyType.Decreasing;
+         m_JitterAmplitudeCalTable[0].MonotonyY = MonotonyType.Decreasing;
+         m_EyeHeightCalTable[0].MonotonyX = MonotonyType.Decreasing;
+         m_EyeHeightCalTable[0].MonotonyY = MonotonyType.Decreasing;
 
          m_DPhyEditor.SetHsDataRate(Product.HsFrequencies.Value[0]);
          m_DPhyEditor.SetLpDataRate(Product.LpFrequency.Value);
 
          // Errors from reading the calibration parameters are ignored, so the defaults stay in
          // effect when the table carries no targets.
-         m_JitterAmplitudeCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, TelbeRen.ValiFrame.Instruments.MipiCalibrationTypeE.ClkDataTimingAppliedSinusoidalJitter);
+         m_JitterAmplitudeCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, TelbeRen.ValiFrame.Instruments.MipiCalibrationTypeE.SJSingle);
 
          try { SetNonEditableProperties(); }
          catch { }
@@ -136,32 +135,32 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
          Properties.Add(m_SeqFile);
 
          m_JitterFrequency.Description = "Jitter frequency used for the calibration";
-         m_JitterFrequency.Visibility = VFVisibilityE.Visible;
+         m_JitterFrequency.Visibility = VFVisibilityE.Editable;
 
          Properties.Add(m_JitterFrequency);
 
 
          // For the N4903B at HS rates below 2.27 Gb/s, the default jitter frequency drops to 20
          // MHz. SetNonEditableProperties may later overwrite it with the calibrated value.
-         if (m_ParBertConfiguration == MipiParBERTConfigE.N4903B && Product.HsFrequencies.Value[0] < 2.27e9)
+         if (m_ParBertConfiguration == MipiParBERTConfigE.M8195A && Product.HsFrequencies.Value[0] < 2.27e9)
          {
             m_JitterFrequency.SetValueAndDefault(20000000);
          }
 
          m_JitterAmplitude.Description = "SJ amplitude applied during calibration";
-         m_JitterAmplitude.Visibility = VFVisibilityE.Visible;
+         m_JitterAmplitude.Visibility = VFVisibilityE.Editable;
          Properties.Add(m_JitterAmplitude);
 
          m_EyeWidthTarget.Description = "Obtained eye width during calibration";
-         m_EyeWidthTarget.Visibility = VFVisibilityE.Visible;
+         m_EyeWidthTarget.Visibility = VFVisibilityE.Editable;
          Properties.Add(m_EyeWidthTarget);
 
          m_EyeOpeningHeight.Description = "Target eye height during calibration";
-         m_EyeOpeningHeight.Visibility = VFVisibilityE.Visible;
+         m_EyeOpeningHeight.Visibility = VFVisibilityE.Editable;
          Properties.Add(m_EyeOpeningHeight);
 
          m_RefChannelSParameterFile.Description = "S parameter file which serves as the reference channel";
-         m_RefChannelSParameterFile.Visibility = VFVisibilityE.Invisible;
+         m_RefChannelSParameterFile.Visibility = VFVisibilityE.NotVisible;
          Properties.Add(m_RefChannelSParameterFile);
 
          m_StaticSkewValuesToTest.Description = "Static skew values to be tested.";
@@ -408,7 +407,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
          m_DPhyEditor.SetHsDataRate(Product.HsFrequencies.Value[0]);
          m_DPhyEditor.SetLpDataRate(Product.LpFrequency.Value);
 
-         VFCalTable1dim[] calTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, TelbeRen.ValiFrame.Instruments.MipiCalibrationTypeE.ClkDataTiming);
+         VFCalTable1dim[] calTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, TelbeRen.ValiFrame.Instruments.MipiCalibrationTypeE.SJSingle);
 
          double jitterAmplitude;
          double eyeHeightTarget;
@@ -427,7 +426,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
          // This also replaces the jitter table loaded in PerformTestConfiguration, so
          // ApplyValuesFromCalibration uses the table checked here.
-         m_JitterAmplitudeCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, TelbeRen.ValiFrame.Instruments.MipiCalibrationTypeE.ClkDataTimingAppliedSinusoidalJitter);
+         m_JitterAmplitudeCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, TelbeRen.ValiFrame.Instruments.MipiCalibrationTypeE.SJSingle);
 
          m_JitterAmplitudeCalTable[0].Get(0, out jitterAmplitude, out eyeHeightTarget);
 
@@ -437,7 +436,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             missingCalibrations.Add("Eye Opening (Eye Width)");
          }
 
-         m_EyeHeightCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, TelbeRen.ValiFrame.Instruments.MipiCalibrationTypeE.ClkDataTimingEyeOpening);
+         m_EyeHeightCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, TelbeRen.ValiFrame.Instruments.MipiCalibrationTypeE.EyeOpeningJitter);
 
          m_EyeHeightCalTable[0].Get(0, out jitterAmplitude, out eyeHeightTarget);
 
@@ -476,7 +475,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                missingCalibrationMessage += "\n Please run the above calibration first.";
             }
 
-            Log(VFLogSeverityTypeE.Error, "Calibrations shown in the pop up window needs to be run! Aborting measurement!");
+            Log(VFLogSeverityTypeE.Critical, "Calibrations shown in the pop up window needs to be run! Aborting measurement!");
 
             {
                // Create sequence step and ask.
@@ -545,7 +544,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             if (m_TestPassed)
             {
-               Result.Value = ProcedureResultType.Ok;
+               Result.Value = ProcedureResultType.Passed;
             }
             else
             {
@@ -614,17 +613,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
          m_GraphTable.AddFurtherColumn("Target Eye Opening", UnitType.Voltage, -3, 0, 8, true);
          m_GraphTable.AddFurtherColumn("Applied Amplitude (Vpp)", UnitType.Voltage, -3, 0, 8, true);
-         m_GraphTable.AddFurtherColumn("Applied SJ", UnitType.UI, -3, 3, 5, true);
+         m_GraphTable.AddFurtherColumn("Applied SJ", UnitType.UnitInterval, -3, 3, 5, true);
          m_GraphTable.AddFurtherColumn("Offset", UnitType.Voltage, -3, 0, 8, true);
-         m_GraphTable.AddFurtherColumn("Static Skew", UnitType.UI, -3, 0, 5, true);
+         m_GraphTable.AddFurtherColumn("Static Skew", UnitType.UnitInterval, -3, 0, 5, true);
 
-         m_GraphTable.PassFailColumn = PassFailColumnType.Able;
+         m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
          #endregion
          #region Register grid table and attach subsequent grid view
 
          if (!InitTableData(m_GraphTable))
          {
-            Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", new object[] {m_GraphTable.Name});
+            Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", new object[] {m_GraphTable.Name});
             return false;
          }
 
@@ -692,7 +691,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
          // If alignment fails the run aborts, but SetupSystem itself still returns normally.
          if (!AlignClockData())
          {
-            Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+            Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
             FireAbortRequest();
          }
 
@@ -737,20 +736,20 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
          double position;
          double safetyMargin;
 
-         AutoScaleChannel(ScopeSourceE.Channel1, 0.5, out trigOffset, out scale, out position, out safetyMargin);
+         AutoScaleChannel(ScopeSourceE.CHANnel1, 0.5, out trigOffset, out scale, out position, out safetyMargin);
 
-         m_Dso.SetTriggerLevel(ScopeSourceE.Channel1, scale);
+         m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel1, scale);
 
-         AutoScaleChannel(ScopeSourceE.Channel2, 0.5, out trigOffset, out scale, out position, out safetyMargin);
+         AutoScaleChannel(ScopeSourceE.CHANnel2, 0.5, out trigOffset, out scale, out position, out safetyMargin);
 
-         m_Dso.SetTriggerLevel(ScopeSourceE.Channel2, scale);
+         m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel2, scale);
 
-         m_Dso.DisplaySource(ScopeSourceE.Channel1, true);
-         m_Dso.DisplaySource(ScopeSourceE.Channel2, true);
+         m_Dso.DisplaySource(ScopeSourceE.CHANnel1, true);
+         m_Dso.DisplaySource(ScopeSourceE.CHANnel2, true);
 
 
          m_Dso.SetTimeBaseScale(0.2 / dataRate);
-         m_Dso.SetTriggerSweep(DsoTriggerSweepE.Auto);
+         m_Dso.SetTriggerSweep(DsoTriggerSweepE.AUTO);
 
          // The sample rate is 40 GS/s only on a 90k scope at 500 Mb/s or above, 20 GS/s from 250
          // Mb/s, and 10 GS/s otherwise.
@@ -771,34 +770,34 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // Clock lanes toggle once per bit, so the clock runs at half the data rate. For
             // example, 2 Gb/s gives 1 GHz.
             setup.Frequency = dataRate / 2;
-            setup.ClockEdges = TransitionType.PositiveAndNegative;
-            setup.FixedMode = FixedModeE.Div2;
-            setup.Source = ScopeSourceE.Channel1;
+            setup.ClockEdges = TransitionType.CrossOver;
+            setup.FixedMode = FixedModeE.MAN;
+            setup.Source = ScopeSourceE.CHANnel1;
             setup.ClockMultiplier = 1;
-            m_Dso.SetClockMethod(DsoClockMethodE.OnChannelClockWithTriggStuff, setup);
-            m_Dso.SetRjDjSource(ScopeSourceE.Channel1);
+            m_Dso.SetClockMethod(DsoClockMethodE.EXPlicit, setup);
+            m_Dso.SetRjDjSource(ScopeSourceE.CHANnel1);
          }
          else
          {
             setup.Frequency = dataRate / 2;
-            setup.ClockEdges = TransitionType.PositiveAndNegative;
-            setup.FixedMode = FixedModeE.Off;
-            setup.Source = ScopeSourceE.Channel1;
+            setup.ClockEdges = TransitionType.CrossOver;
+            setup.FixedMode = FixedModeE.AUTO;
+            setup.Source = ScopeSourceE.CHANnel1;
             setup.ClockMultiplier = 1;
-            m_Dso.SetClockMethod(DsoClockMethodE.OnChannelClockWithClockDelay, setup);
+            m_Dso.SetClockMethod(DsoClockMethodE.EXPlicit, setup);
 
             if (m_ShowRealTimeEye.Value && !Offline)
             {
                if (m_Dso.InstrumentRevisionObject.Major >= 5 && m_Dso.Is90kScope)
                {
                   m_Dso.SetMaskEyeHorizontalScale(0.2 / dataRate);
-                  m_Dso.SetMaskEyeFolding(true, ScopeSourceE.Channel2);
-                  m_Dso.SetColorGrade(true, ScopeSourceE.Channel2);
+                  m_Dso.SetMaskEyeFolding(true, ScopeSourceE.CHANnel2);
+                  m_Dso.SetColorGrade(true, ScopeSourceE.CHANnel2);
                }
                else
                {
-                  m_Dso.SetMaskEyeFolding(true, ScopeSourceE.Expression1);
-                  m_Dso.SetColorGrade(true, ScopeSourceE.Expression1);
+                  m_Dso.SetMaskEyeFolding(true, ScopeSourceE.FUNCtion1);
+                  m_Dso.SetColorGrade(true, ScopeSourceE.FUNCtion1);
                }
             }
          }

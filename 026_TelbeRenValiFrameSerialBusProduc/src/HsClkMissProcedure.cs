@@ -9,10 +9,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 {
     internal class HsClkMissProcedure : MipiMeasurementProcedure
     {
-        protected VFValue m_StartValue = new VFValue("Start Value", 0.0, UnitType.Second);
-        protected VFValue m_EndValue = new VFValue("End Value", 0.1E-06, UnitType.Second);
-        protected VFValue m_MinSpec = new VFValue("Minimum Specification", 0.0, UnitType.Second);
-        protected VFValue m_MaxSpec = new VFValue("Maximum Specifictation", 0.06E-06, UnitType.Second);
+        protected VFValue m_StartValue = new VFValue("Start Value", 0.0, UnitType.Time);
+        protected VFValue m_EndValue = new VFValue("End Value", 0.1E-06, UnitType.Time);
+        protected VFValue m_MinSpec = new VFValue("Minimum Specification", 0.0, UnitType.Time);
+        protected VFValue m_MaxSpec = new VFValue("Maximum Specifictation", 0.06E-06, UnitType.Time);
 
         protected double m_ActualValue;
         protected MipiTimings m_Timings;
@@ -101,7 +101,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         protected void GenerateStepMessage()
         {
-            VFValue t_ClkMiss = new VFValue("T_ClkMiss", m_ActualValue, UnitType.Second);
+            VFValue t_ClkMiss = new VFValue("T_ClkMiss", m_ActualValue, UnitType.Time);
 
             StepMessage = "Testing " + ChannelName + "-" + m_ParameterName + " = " + t_ClkMiss.ToFormattedNumberString();
         }
@@ -122,7 +122,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // procedure requests an abort.
             if (!AlignClockData())
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+                Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
                 FireAbortRequest();
             }
 
@@ -136,13 +136,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Verify the T_Clk-Miss maximum";
             m_GraphTable.AddFurtherColumn("Parameter", 8, true);
-            m_GraphTable.AddFurtherColumn("Max Passed", UnitType.Second, -9, 2, 8, true);
-            m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Second, -9, 2, 8, true);
-            m_GraphTable.PassFailColumn = PassFailColumnType.Overall;
+            m_GraphTable.AddFurtherColumn("Max Passed", UnitType.Time, -9, 2, 8, true);
+            m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Time, -9, 2, 8, true);
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
 
@@ -157,7 +157,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             // The result stays No until AddResults and NextState set Pass or Fail at the end of
             // the sweep.
-            Result.Value = ProcedureResultType.No;
+            Result.Value = ProcedureResultType.Failed;
             if (Abort)
                 return true;
 
@@ -171,7 +171,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // Apply the changes
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Timings and levels was not applied");
+                Log(VFLogSeverityTypeE.Critical, "Timings and levels was not applied");
                 return false;
             }
 
@@ -276,9 +276,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         private void NextState()
         {
             if (m_TestPassed)
-                Result.Value = ProcedureResultType.Pass;
+                Result.Value = ProcedureResultType.Passed;
             else
-                Result.Value = ProcedureResultType.Fail;
+                Result.Value = ProcedureResultType.Failed;
         }
 
         protected override bool CleanUp(bool sequenceComplete)

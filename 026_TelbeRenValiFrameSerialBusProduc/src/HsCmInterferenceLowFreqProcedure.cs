@@ -25,17 +25,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
     protected bool m_useNewAlignmentMethod;
     protected string m_ChannelName;
 
-    protected VFValue m_HsAmplitude = new VFValue("V_OD", 0.2, UnitType.Volt);
-    protected VFValue m_HsOffset = new VFValue("V_CMRX", 0.2, UnitType.Volt);
-    protected VFValue m_MaxValue = new VFValue("Maximum Test Voltage", 100 / 1e3, UnitType.Volt);
-    protected VFValue m_MinValue = new VFValue("Minimum Test Voltage", 50 / 1e3, UnitType.Volt);
-    protected VFValue m_StartValue = new VFValue("Start Voltage", 0, UnitType.Volt);
+    protected VFValue m_HsAmplitude = new VFValue("V_OD", 0.2, UnitType.Voltage);
+    protected VFValue m_HsOffset = new VFValue("V_CMRX", 0.2, UnitType.Voltage);
+    protected VFValue m_MaxValue = new VFValue("Maximum Test Voltage", 100 / 1e3, UnitType.Voltage);
+    protected VFValue m_MinValue = new VFValue("Minimum Test Voltage", 50 / 1e3, UnitType.Voltage);
+    protected VFValue m_StartValue = new VFValue("Start Voltage", 0, UnitType.Voltage);
     protected VFBoolean m_Sweep = new VFBoolean("Sweep without stopping", false);
-    protected VFValue m_SweepStepTime = new VFValue("Sweep Step Time", 1, UnitType.Second);
+    protected VFValue m_SweepStepTime = new VFValue("Sweep Step Time", 1, UnitType.Time);
 
-    protected VFRange m_FrequencyRange = new VFRange("Frequency Range", 50 * 1e6, 4.50 * 1e8, 41, ScaleType.linear);
-    protected VFValue m_MeasValue = new VFValue("Measured Value", 0, UnitType.Volt);
-    protected VFValue m_InterferenceFrequency = new VFValue("Interference Frequency", 1 * 1e6, UnitType.Hertz);
+    protected VFRange m_FrequencyRange = new VFRange("Frequency Range", 50 * 1e6, 4.50 * 1e8, 41, ScaleType.Linear);
+    protected VFValue m_MeasValue = new VFValue("Measured Value", 0, UnitType.Voltage);
+    protected VFValue m_InterferenceFrequency = new VFValue("Interference Frequency", 1 * 1e6, UnitType.Frequency);
 
     protected VFNumberArray2D m_Voltages = new VFNumberArray2D("V_CMRX V_OD", 5, 2);
     #endregion
@@ -124,7 +124,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         m_FrequencyRange.GetFirst(out firstFrequency);
         // The frequency is passed in a VFValue labelled as volts; MaxAbsolute receives the
         // frequency as its argument.
-        double specValue = m_UserSpec.MaxAbsolute(new VFValue(firstFrequency, UnitType.Volt));
+        double specValue = m_UserSpec.MaxAbsolute(new VFValue(firstFrequency, UnitType.Voltage));
         this.m_MinValue.SetValueAndDefault(specValue);
         this.m_MaxValue.SetValueAndDefault(specValue);
         this.m_Voltages = new VFNumberArray2D("V_CMRX V_OD", 1, 2);
@@ -137,7 +137,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       this.m_FrequencyRange.Description = "Format: <Start Frequency [Hz]>; <End Frequency [Hz]>; <Number of Steps>;Linear|Logarithmic";
       this.Properties.Add(m_FrequencyRange);
       this.m_Voltages.Description = "Pairs of V_CMRX and V_OD. Format: <V_CMRX 1>;<V_OD 1>|<V_CMRX 2>;<V_OD 2>|...|<V_CMRX N>;<V_OD N>";
-      this.m_Voltages.Visibility = VFVisibilityE.HIDE_IN_CONFIGURATION_PANEL;
+      this.m_Voltages.Visibility = VFVisibilityE.NotVisible;
       this.Properties.Add(this.m_Voltages);
 
       return true;
@@ -251,7 +251,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
       // Interference is armed at zero amplitude before alignment so the alignment runs on an
       // undisturbed signal.
-      m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.HS_SIGNAL, DPhyModeE.StandAlone, 0.0, 50 * 1e-6, true);
+      m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.HS_SIGNAL, DPhyModeE.HSpeed, 0.0, 50 * 1e-6, true);
       m_DPhyEditor.EnableSignalInterference(true);
 
       // Rewrites the default levels so the alignment below is refreshed. A failed alignment aborts
@@ -259,7 +259,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       m_DPhyEditor.SetLevels("All", m_DefaultLevels, true); // Primarily to force New Alignment Method to update alignment
       if (!AlignClockData())
       {
-        Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+        Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
         FireAbortRequest();
       }
     }
@@ -270,30 +270,30 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       this.m_GraphTable.Caption = base.m_TableName;
       this.m_GraphTable.Title = this.m_GraphTable.Caption;
       this.m_GraphTable.SubTitle = "Verify the common mode interference tolerance";
-      this.m_GraphTable.AddFurtherColumn("V_CMRX", UnitType.Volt, -3, 0, 8, true);
-      this.m_GraphTable.AddFurtherColumn("V_OD", UnitType.Volt, -3, 0, 8, true);
+      this.m_GraphTable.AddFurtherColumn("V_CMRX", UnitType.Voltage, -3, 0, 8, true);
+      this.m_GraphTable.AddFurtherColumn("V_OD", UnitType.Voltage, -3, 0, 8, true);
       // The columns here must match the AddEntry names used in Step, in both sweep and
       // fixed-frequency mode.
       if (m_Sweep.Value == true)
       {
-        this.m_GraphTable.AddFurtherColumn("Start Frequency", UnitType.Hertz, 6, 0, 8, true);
-        this.m_GraphTable.AddFurtherColumn("Stop Frequency", UnitType.Hertz, 6, 0, 8, true);
-        this.m_GraphTable.AddFurtherColumn("Step Size", UnitType.Hertz, 6, 0, 8, true);
-        this.m_GraphTable.AddFurtherColumn("Step Time", UnitType.Second, -3, 0, 8, true);
+        this.m_GraphTable.AddFurtherColumn("Start Frequency", UnitType.Frequency, 6, 0, 8, true);
+        this.m_GraphTable.AddFurtherColumn("Stop Frequency", UnitType.Frequency, 6, 0, 8, true);
+        this.m_GraphTable.AddFurtherColumn("Step Size", UnitType.Frequency, 6, 0, 8, true);
+        this.m_GraphTable.AddFurtherColumn("Step Time", UnitType.Time, -3, 0, 8, true);
       }
       else
       {
-        this.m_GraphTable.AddFurtherColumn("Interference Frequency", UnitType.Hertz, 6, 0, 8, true);
+        this.m_GraphTable.AddFurtherColumn("Interference Frequency", UnitType.Frequency, 6, 0, 8, true);
       }
-      this.m_GraphTable.AddFurtherColumn("Max Passed", UnitType.Volt, -3, 0, 8, true);
-      this.m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Volt, -3, 0, 8, true);
+      this.m_GraphTable.AddFurtherColumn("Max Passed", UnitType.Voltage, -3, 0, 8, true);
+      this.m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Voltage, -3, 0, 8, true);
 
-      this.m_GraphTable.PassFailColumn = PassFailColumnType.AUTOMATIC_TEST_TOLERANCE;
+      this.m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
 
       if (!base.InitTableData(this.m_GraphTable))
       {
-        Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", this.m_GraphTable.Name);
+        Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", this.m_GraphTable.Name);
         return false;
       }
 
@@ -308,7 +308,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         return false;
       }
       // Stays Skipped unless the last voltage pair completes and sets Passed or Failed.
-      this.Result.Value = ProcedureResultType.Skipped;
+      this.Result.Value = ProcedureResultType.Incomplete;
 
       if (Abort)
       {
@@ -329,10 +329,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         // Interference is enabled again at every step with the current level and frequency before
         // the BER test.
         m_DPhyEditor.EnableSignalInterference(true);
-        m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.HS_SIGNAL, DPhyModeE.StandAlone, m_MeasValue.Value, m_InterferenceFrequency.Value, true);
+        m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.HS_SIGNAL, DPhyModeE.HSpeed, m_MeasValue.Value, m_InterferenceFrequency.Value, true);
         if (!Apply())
         {
-          Log(VFLogSeverityTypeE.Error, "Measurement values was not applied");
+          Log(VFLogSeverityTypeE.Critical, "Measurement values was not applied");
           return false;
         }
 
@@ -628,7 +628,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
       bool ret = base.CleanUp(sequenceComplete);
 
-      m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.HS_SIGNAL, DPhyModeE.StandAlone, 0.0, 50 * 1e-6, false);
+      m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.HS_SIGNAL, DPhyModeE.HSpeed, 0.0, 50 * 1e-6, false);
       m_DPhyEditor.EnableSignalInterference(false);
 
       return ret;

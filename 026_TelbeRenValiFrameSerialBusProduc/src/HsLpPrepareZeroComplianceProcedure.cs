@@ -19,14 +19,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         #region Variables
         protected MipiTimings m_Timings;
         protected int m_ArrayCounter;
-        protected VFValue m_HsPrepare = new VFValue("T_Clk/HS-Prepare", 60.0e-9, UnitType.Seconds);
-        protected VFValue m_HsPrepareZero = new VFValue("T_Clk/HS-Prepare + Clk/HS-Zero", 145.0e-9, UnitType.Seconds);
+        protected VFValue m_HsPrepare = new VFValue("T_Clk/HS-Prepare", 60.0e-9, UnitType.Time);
+        protected VFValue m_HsPrepareZero = new VFValue("T_Clk/HS-Prepare + Clk/HS-Zero", 145.0e-9, UnitType.Time);
         protected VFNumberArray2D m_PrepareZeroTimes = new VFNumberArray2D("T_Prepare; T_Prepare-Zero");
-        protected VFValue m_HsTrail = new VFValue("T_Clk/HS-Trail", 60.0e-9, UnitType.Seconds);
-        protected VFValue m_ClkPre = new VFValue("T_Clk-Pre", 10.0e-9, UnitType.Seconds);
-        protected VFValue m_ClkPost = new VFValue("T_Clk-Post", 60.0e-9, UnitType.Seconds);
-        protected VFValue m_MinSpec = new VFValue("Minimum Specification", 0.0, UnitType.Seconds);
-        protected VFValue m_MaxSpec = new VFValue("Maximum Specifictation", 0.3e-6, UnitType.Seconds);
+        protected VFValue m_HsTrail = new VFValue("T_Clk/HS-Trail", 60.0e-9, UnitType.Time);
+        protected VFValue m_ClkPre = new VFValue("T_Clk-Pre", 10.0e-9, UnitType.Time);
+        protected VFValue m_ClkPost = new VFValue("T_Clk-Post", 60.0e-9, UnitType.Time);
+        protected VFValue m_MinSpec = new VFValue("Minimum Specification", 0.0, UnitType.Time);
+        protected VFValue m_MaxSpec = new VFValue("Maximum Specifictation", 0.3e-6, UnitType.Time);
         #endregion
 
         #region Constructors
@@ -98,8 +98,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // that the pass/fail table uses.
             InitAndSetTimingToMinimum();
 
-            m_PrepareZeroTimes.Visibility = VFVisibilityE.Read;
-            m_Steps.Visibility = VFVisibilityE.Public;
+            m_PrepareZeroTimes.Visibility = VFVisibilityE.ReadOnly;
+            m_Steps.Visibility = VFVisibilityE.Editable;
             Properties.Add(m_PrepareZeroTimes);
             Properties.Add(m_HsTrail);
             Properties.Add(m_ClkPre);
@@ -256,7 +256,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // so the sequence is aborted instead of continuing.
             if (!AlignClockData())
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+                Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
                 FireAbortRequest();
             }
         }
@@ -272,21 +272,21 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.SubTitle = "Verify the timing tolerance";
             if (m_TestedChannel.Value == MipiChannelE.Clock)
             {
-                m_GraphTable.AddFurtherColumn("T_Clk-Prepare", UnitType.Seconds, -9, 2, 8, true);
-                m_GraphTable.AddFurtherColumn("T_Clk-Zero", UnitType.Seconds, -9, 2, 8, true);
-                m_GraphTable.AddFurtherColumn("T_Clk-Prepare+Zero", UnitType.Seconds, -9, 2, 16, true);
+                m_GraphTable.AddFurtherColumn("T_Clk-Prepare", UnitType.Time, -9, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("T_Clk-Zero", UnitType.Time, -9, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("T_Clk-Prepare+Zero", UnitType.Time, -9, 2, 16, true);
             }
             else
             {
-                m_GraphTable.AddFurtherColumn("T_HS-Prepare", UnitType.Seconds, -9, 2, 8, true);
-                m_GraphTable.AddFurtherColumn("T_HS-Zero", UnitType.Seconds, -9, 2, 8, true);
-                m_GraphTable.AddFurtherColumn("T_HS-Prepare+Zero", UnitType.Seconds, -9, 2, 16, true);
+                m_GraphTable.AddFurtherColumn("T_HS-Prepare", UnitType.Time, -9, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("T_HS-Zero", UnitType.Time, -9, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("T_HS-Prepare+Zero", UnitType.Time, -9, 2, 16, true);
             }
-            m_GraphTable.PassFailColumn = PassFailColumnType.ColumnWithLimits;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
             AttachViewer(false);
@@ -304,7 +304,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             //base.Step call always changes results but here it is a measuring procedure not a checking procedure. Therefore it is not
             //changed here but in NextState.
-            Result.Value = ProcedureResultType.InProgress;
+            Result.Value = ProcedureResultType.Incomplete;
 
             if (Abort) return true;
 
@@ -359,7 +359,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_DPhyEditor.SetTimings(m_Timings);
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Timing was not applied");
+                Log(VFLogSeverityTypeE.Critical, "Timing was not applied");
                 return false;
             }
             return true;
@@ -384,7 +384,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             ArrayList values = m_PrepareZeroTimes.GetRow(m_ArrayCounter);
             m_HsPrepare.Value = (double)values[0];
             m_HsPrepareZero.Value = (double)values[1];
-            VFValue hsZero = new VFValue("T-Clk_Zero", m_HsPrepareZero.Value - m_HsPrepare.Value, UnitType.Seconds);
+            VFValue hsZero = new VFValue("T-Clk_Zero", m_HsPrepareZero.Value - m_HsPrepare.Value, UnitType.Time);
             // The correction is added only after hsZero is computed, so the reported zero time is
             // based on the uncorrected table values. The step message subtracts the correction
             // again to show the table value.

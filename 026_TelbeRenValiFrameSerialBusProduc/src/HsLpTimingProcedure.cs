@@ -2,11 +2,9 @@ using System;
 
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
-using TelbeRen.ValiFrame.DvdFramework;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
-using TelbeRen.ValiFrame.Serial;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 {
@@ -27,17 +25,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             : base(procedureID, testedChannel, type)
         {
             // Create specific properties
-            m_HsPrepare = new VFValue("T_Clk/HS-Prepare", 60.0e-9, UnitType.Seconds);
+            m_HsPrepare = new VFValue("T_Clk/HS-Prepare", 60.0e-9, UnitType.Time);
             // Prepare plus zero is held as one sum; the zero part is always derived from it by
             // taking off the prepare value.
-            m_HsPrepareZero = new VFValue("T_Clk/HS-Prepare Clk/HS-Zero", 145.0e-9, UnitType.Seconds);
-            m_HsTrail = new VFValue("T_Clk/HS-Trail", 60.0e-9, UnitType.Seconds);
-            m_ClkPre = new VFValue("T_Clk-Pre", 10.0e-9, UnitType.Seconds);
-            m_ClkPost = new VFValue("T_Clk-Post", 60.0e-9, UnitType.Seconds);
-            m_StartValue = new VFValue("Start Value", 0.0, UnitType.Seconds);
-            m_EndValue = new VFValue("End Value", 100.0e-9, UnitType.Seconds);
-            m_MinSpec = new VFValue("Minimum Specification", 0.0, UnitType.Seconds);
-            m_MaxSpec = new VFValue("Maximum Specifictation", 300.0e-9, UnitType.Seconds);
+            m_HsPrepareZero = new VFValue("T_Clk/HS-Prepare Clk/HS-Zero", 145.0e-9, UnitType.Time);
+            m_HsTrail = new VFValue("T_Clk/HS-Trail", 60.0e-9, UnitType.Time);
+            m_ClkPre = new VFValue("T_Clk-Pre", 10.0e-9, UnitType.Time);
+            m_ClkPost = new VFValue("T_Clk-Post", 60.0e-9, UnitType.Time);
+            m_StartValue = new VFValue("Start Value", 0.0, UnitType.Time);
+            m_EndValue = new VFValue("End Value", 100.0e-9, UnitType.Time);
+            m_MinSpec = new VFValue("Minimum Specification", 0.0, UnitType.Time);
+            m_MaxSpec = new VFValue("Maximum Specifictation", 300.0e-9, UnitType.Time);
 
             string testType = type;
 
@@ -133,7 +131,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_Timings.T_ClockPre = m_ClkPre.Value;
 
             // Set timings regarding LP or HS test
-            if (m_TestedChannel.Value == MipiChannelE.CK)
+            if (m_TestedChannel.Value == MipiChannelE.Clock)
             {
                 // The correction is added only to the value sent to the generator; AddResults
                 // takes it back off so the table shows the uncorrected value.
@@ -242,7 +240,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             m_Timings = timings;
 
-            if (m_TestedChannel.Value == MipiChannelE.CK)
+            if (m_TestedChannel.Value == MipiChannelE.Clock)
             {
                 m_HsTrail.SetValueAndDefault(timings.T_ClockTrail);
                 m_HsPrepare.SetValueAndDefault(timings.T_ClockPrepare);
@@ -287,7 +285,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                                 // In compliance mode only the minimum value is tested, as a single
                                 // step, and the step count is hidden so it cannot be changed.
                                 m_TestRange.NumberOfSteps = 1;
-                                m_Steps.Visibility = VFVisibilityE.Hidden;
+                                m_Steps.Visibility = VFVisibilityE.NotVisible;
                             }
                             else
                             {
@@ -302,7 +300,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                             {
                                 m_EndValue.SetValueAndDefault(m_StartValue.Value);
                                 m_TestRange.NumberOfSteps = 1;
-                                m_Steps.Visibility = VFVisibilityE.Hidden;
+                                m_Steps.Visibility = VFVisibilityE.NotVisible;
                             }
                             else
                             {
@@ -392,7 +390,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // Allign AWG
             if (AlignClockData() == false)
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+                Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
                 FireAbortRequest();
             }
         }
@@ -409,26 +407,26 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (m_ParameterName == "T_Clk-Prepare+Zero")
             {
                 // For this test, we should actually also store the timing of T_ClkPrepare
-                m_GraphTable.AddFurtherColumn("T_Clk-Prepare", UnitType.Seconds, -9, Precision.E2, 8, true);
-                m_GraphTable.AddFurtherColumn("T_Clk-Zero", UnitType.Seconds, -9, Precision.E2, 8, true);
+                m_GraphTable.AddFurtherColumn("T_Clk-Prepare", UnitType.Time, -9, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("T_Clk-Zero", UnitType.Time, -9, 2, 8, true);
             }
             else if (m_ParameterName == "T_HS-Prepare+Zero")
             {
                 // For this test, we should actually also store the timing of T_HsPrepare
-                m_GraphTable.AddFurtherColumn("T_HS-Prepare", UnitType.Seconds, -9, Precision.E2, 8, true);
-                m_GraphTable.AddFurtherColumn("T_HS-Zero", UnitType.Seconds, -9, Precision.E2, 8, true);
+                m_GraphTable.AddFurtherColumn("T_HS-Prepare", UnitType.Time, -9, 2, 8, true);
+                m_GraphTable.AddFurtherColumn("T_HS-Zero", UnitType.Time, -9, 2, 8, true);
             }
 
             m_GraphTable.AddFurtherColumn("Parameter", 16, true);
-            m_GraphTable.AddFurtherColumn("Min Passed", UnitType.Seconds, -9, Precision.E2, 8, true);
-            m_GraphTable.AddFurtherColumn("Min Spec", UnitType.Seconds, -9, Precision.E2, 8, true);
-            m_GraphTable.AddFurtherColumn("Max Passed", UnitType.Seconds, -9, Precision.E2, 8, true);
-            m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Seconds, -9, Precision.E2, 8, true);
-            m_GraphTable.PassFailColumn = PassFailColumnType.Auto;
+            m_GraphTable.AddFurtherColumn("Min Passed", UnitType.Time, -9, 2, 8, true);
+            m_GraphTable.AddFurtherColumn("Min Spec", UnitType.Time, -9, 2, 8, true);
+            m_GraphTable.AddFurtherColumn("Max Passed", UnitType.Time, -9, 2, 8, true);
+            m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Time, -9, 2, 8, true);
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if ( !InitTableData(m_GraphTable))
             {
-                Log ( VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name );
+                Log ( VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name );
                 return false;
             }
 
@@ -453,7 +451,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
 
             // The result stays not executed until the last step sets it through NextState.
-            Result.Value = ProcedureResultType.NotExecuted;
+            Result.Value = ProcedureResultType.Incomplete;
 
             // Check if user has requested abortion
             if (Abort == true)
@@ -536,7 +534,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // from m_Timings.
             MipiTimings timings = m_Timings;
 
-            if (m_TestedChannel.Value == MipiChannelE.CK)
+            if (m_TestedChannel.Value == MipiChannelE.Clock)
             {
                 switch (m_ParameterName)
                 {
@@ -602,7 +600,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // A failed apply ends the step with false, which stops the sweep.
             if (Apply() == false)
             {
-                Log(VFLogSeverityTypeE.Error, "Timing was not applied");
+                Log(VFLogSeverityTypeE.Critical, "Timing was not applied");
                 return false;
             }
             return true;
@@ -624,29 +622,29 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         private void GenerateStepMessage()
         {
-            VFValue parameter = new VFValue("parameter", m_ActualValue, UnitType.Seconds);
+            VFValue parameter = new VFValue("parameter", m_ActualValue, UnitType.Time);
 
             if (m_ParameterName == "T_Clk-Prepare+Zero")
             {
-                VFValue t_ClockZero = new VFValue("T-Clk_Zero", parameter.Value - m_HsPrepare.Value, UnitType.Seconds);
+                VFValue t_ClockZero = new VFValue("T-Clk_Zero", parameter.Value - m_HsPrepare.Value, UnitType.Time);
                 StepMessage = "Testing " + ChannelName + "-" + m_ParameterName + " = " + parameter.ToFormattedNumberString() + ", T_Clk-Zero=" + t_ClockZero.ToFormattedNumberString() + ", T_Clk-Prepare=" + m_HsPrepare.ToFormattedNumberString();
                 return;
             }
             else if (m_ParameterName == "T_HS-Prepare+Zero")
             {
-                VFValue t_HsZero = new VFValue("T-HS_Zero", (parameter.Value - m_HsPrepare.Value), UnitType.Seconds);
+                VFValue t_HsZero = new VFValue("T-HS_Zero", (parameter.Value - m_HsPrepare.Value), UnitType.Time);
                 StepMessage = "Testing " + ChannelName + "-" + m_ParameterName + " = " + parameter.ToFormattedNumberString() + ", T_HS-Zero=" + t_HsZero.ToFormattedNumberString() + ", T_HS-Prepare=" + m_HsPrepare.ToFormattedNumberString();
                 return;
             }
             else if (m_ParameterName == "T_Clk-Prepare")
             {
-                VFValue t_ClockZero = new VFValue("T-HS_Zero", (m_HsPrepareZero.Value - parameter.Value), UnitType.Seconds);
+                VFValue t_ClockZero = new VFValue("T-HS_Zero", (m_HsPrepareZero.Value - parameter.Value), UnitType.Time);
                 StepMessage = "Testing " + ChannelName + "-" + m_ParameterName + " = " + parameter.ToFormattedNumberString() + ", T_Clk-Zero=" + t_ClockZero.ToFormattedNumberString() + ", T_Clk-Prepare+Zero=" + m_HsPrepareZero.ToFormattedNumberString();
                 return;
             }
             else if (m_ParameterName == "T_HS-Prepare")
             {
-                VFValue t_HsZero = new VFValue("T-HS_Zero", (m_HsPrepareZero.Value - parameter.Value), UnitType.Seconds);
+                VFValue t_HsZero = new VFValue("T-HS_Zero", (m_HsPrepareZero.Value - parameter.Value), UnitType.Time);
                 StepMessage = "Testing " + ChannelName + "-" + m_ParameterName + " = " + parameter.ToFormattedNumberString() + ", T_HS-Zero=" + t_HsZero.ToFormattedNumberString() + ", T_HS-Prepare+Zero=" + m_HsPrepareZero.ToFormattedNumberString();
                 return;
             }

@@ -3,13 +3,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 	using System.Drawing;
 
 	using Base;
-	using Tasks;
 	using Log2;
 	using Sequence;
 	using Instruments;
 	using Data;
-	using Reports;
-	using Manager;
 
 	/// <summary>
 	/// Sweeps one LP-HS-LP timing parameter by padding a disturbance pattern with whole unit
@@ -27,24 +24,24 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 		protected int m_ZeroCounter;
 		protected double m_ActualStepSize;
 
-		protected VFValue m_HsPrepare      = new VFValue("T_Clk/HS-Prepare", 60.0e-9, UnitType.Time_s);
-		protected VFValue m_HsPrepareZero  = new VFValue("T_Clk/HS-Prepare Clk/HS-Zero", 1.45e-7, UnitType.Time_s);
+		protected VFValue m_HsPrepare      = new VFValue("T_Clk/HS-Prepare", 60.0e-9, UnitType.Time);
+		protected VFValue m_HsPrepareZero  = new VFValue("T_Clk/HS-Prepare Clk/HS-Zero", 1.45e-7, UnitType.Time);
 		protected VFNumberArray2D m_PrepareZeroTimes = new VFNumberArray2D("T_Prepare, T_Prepare_Zero");
-		protected VFValue m_HsTrail        = new VFValue("T_Clk/HS-Trail", 60.0e-9, UnitType.Time_s);
+		protected VFValue m_HsTrail        = new VFValue("T_Clk/HS-Trail", 60.0e-9, UnitType.Time);
 
-		protected VFValue m_ClkPre  = new VFValue("T_Clk-Pre", 10.0e-9, UnitType.Time_s);
-		protected VFValue m_ClkPost = new VFValue("T_Clk-Post", 60.0e-9, UnitType.Time_s);
+		protected VFValue m_ClkPre  = new VFValue("T_Clk-Pre", 10.0e-9, UnitType.Time);
+		protected VFValue m_ClkPost = new VFValue("T_Clk-Post", 60.0e-9, UnitType.Time);
 
-		protected VFValue m_StartValue = new VFValue("Start Value", 60.0e-9, UnitType.Time_s);
-		protected VFValue m_EndValue   = new VFValue("End Value", 100.0e-9, UnitType.Time_s);
+		protected VFValue m_StartValue = new VFValue("Start Value", 60.0e-9, UnitType.Time);
+		protected VFValue m_EndValue   = new VFValue("End Value", 100.0e-9, UnitType.Time);
 		protected VFInteger m_StepSize = new VFInteger("Step Size in UI", 1);
 
-		protected VFValue m_MinSpec = new VFValue("Minimum Specification", 0.0, UnitType.Time_s);
-		protected VFValue m_MaxSpec = new VFValue("Maximum Specifictation", 300.0e-9, UnitType.Time_s);
+		protected VFValue m_MinSpec = new VFValue("Minimum Specification", 0.0, UnitType.Time);
+		protected VFValue m_MaxSpec = new VFValue("Maximum Specifictation", 300.0e-9, UnitType.Time);
 
 		protected VFString m_DisturbancePattern = new VFString("Disturbance Pattern", "011101");
 
-		protected VFValue m_TReot = new VFValue("Default T_Reot", 1.0e-9, UnitType.Time_s);
+		protected VFValue m_TReot = new VFValue("Default T_Reot", 1.0e-9, UnitType.Time);
 
 		protected VFBoolean m_BinarySearch = new VFBoolean("Binary Search", false);
 
@@ -76,7 +73,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 
 			m_TestMode = MipiTestModeE.HS;
 
-			m_Steps.Visibility = VFVisibilityE.User;
+			m_Steps.Visibility = VFVisibilityE.Editable;
 
 			Properties.Add(m_DisturbancePattern);
 			Properties.Add(m_HsPrepare);
@@ -133,7 +130,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 
 			GetNextValues();
 
-			if (m_TestedChannel.Value == MipiChannelE.ClockChannel) {
+			if (m_TestedChannel.Value == MipiChannelE.Clock) {
 				// The LP-HS correction is added only to the programmed prepare time. The swept
 				// value in GetNextValues uses the uncorrected m_HsPrepare.
 				m_Timings.T_ClockPrepare = m_HsPrepare.Value + m_LpHsCorrection;
@@ -159,7 +156,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 			// A binary search needs a positive span to halve. The linear sweep also accepts an end
 			// value below the start value and then runs in the inverse direction.
 			if (m_BinarySearch.Value && m_StartValue.Value >= m_EndValue.Value) {
-				Log(VFLogSeverityTypeE.Error, "End Value must be bigger that Start Value");
+				Log(VFLogSeverityTypeE.Critical, "End Value must be bigger that Start Value");
 				return false;
 			}
 
@@ -257,7 +254,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 
 			m_Timings = defaultTimings;
 
-			if (m_TestedChannel.Value == MipiChannelE.ClockChannel) {
+			if (m_TestedChannel.Value == MipiChannelE.Clock) {
 				m_HsTrail.SetValueAndDefault(defaultTimings.T_ClockTrail);
 				m_HsPrepare.SetValueAndDefault(defaultTimings.T_ClockPrepare);
 				m_HsPrepareZero.SetValueAndDefault(defaultTimings.T_ClockPrepare + defaultTimings.T_ClockZero);
@@ -341,7 +338,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 			m_DPhyEditor.SetLevels("All", m_DefaultLevels, true);
 
 			if (!AlignClockData()) {
-				Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+				Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
 				FireAbortRequest();
 			}
 
@@ -356,15 +353,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 				SubTitle = "Verify the " + m_ParameterName
 			};
 
-			m_GraphTable.AddFurtherColumn("max. passed " + m_ParameterName, UnitType.Time_s, -9, 2, 8, true);
-			m_GraphTable.AddFurtherColumn("min. failed " + m_ParameterName, UnitType.Time_s, -9, 2, 8, true);
-			m_GraphTable.AddFurtherColumn("min. Spec. " + m_ParameterName, UnitType.Time_s, -9, 2, 8, true);
-			m_GraphTable.AddFurtherColumn("max. Spec. " + m_ParameterName, UnitType.Time_s, -9, 2, 8, true);
+			m_GraphTable.AddFurtherColumn("max. passed " + m_ParameterName, UnitType.Time, -9, 2, 8, true);
+			m_GraphTable.AddFurtherColumn("min. failed " + m_ParameterName, UnitType.Time, -9, 2, 8, true);
+			m_GraphTable.AddFurtherColumn("min. Spec. " + m_ParameterName, UnitType.Time, -9, 2, 8, true);
+			m_GraphTable.AddFurtherColumn("max. Spec. " + m_ParameterName, UnitType.Time, -9, 2, 8, true);
 
-			m_GraphTable.PassFailColumn = PassFailColumnType.Manual;
+			m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
 			if (!InitTableData(m_GraphTable)) {
-				Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+				Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
 				return false;
 			}
 
@@ -376,7 +373,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 		protected override bool Step(VFSequenceStepInfo sequenceStepInfo) {
 			if (!base.Step(sequenceStepInfo)) return false;
 
-			Result.Value = ProcedureResultType.NotAvailable;
+			Result.Value = ProcedureResultType.Incomplete;
 
 			if (Abort) return true;
 
@@ -441,7 +438,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 			}
 
 			if (!Apply()) {
-				Log(VFLogSeverityTypeE.Error, "Timing was not applied");
+				Log(VFLogSeverityTypeE.Critical, "Timing was not applied");
 				return false;
 			}
 
@@ -563,7 +560,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 			}
 
 			// Create Timing Value
-			VFValue actualTimingValue = new VFValue("Timing", m_ZeroCounter * 1.0 / m_Timings.HsFrequency, UnitType.Time_s);
+			VFValue actualTimingValue = new VFValue("Timing", m_ZeroCounter * 1.0 / m_Timings.HsFrequency, UnitType.Time);
 			switch (m_ParameterName) {
 				case "T_Clk-Settle":
 					actualTimingValue.Value += m_HsPrepare.Value + m_DisturbancePattern.Value.Length / m_Timings.HsFrequency;
@@ -597,8 +594,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 					if (m_MinFailed < minSpec) {
 						failed = false;
 					} else {
-						Log(VFLogSeverityTypeE.Debug, "m_MaxPassed = {0}, maxSpec = {1}", m_MaxPassed, maxSpec);
-						Log(VFLogSeverityTypeE.Debug, "incompleteResult = {0}", incompleteResult);
+						Log(VFLogSeverityTypeE.Internal, "m_MaxPassed = {0}, maxSpec = {1}", m_MaxPassed, maxSpec);
+						Log(VFLogSeverityTypeE.Internal, "incompleteResult = {0}", incompleteResult);
 						if (m_MinFailed == double.MaxValue && m_MaxPassed < maxSpec) {
 							incompleteResult = true;
 						} else {
@@ -637,14 +634,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 			AddResult(m_TableName, failed);
 
 			if (incompleteResult) {
-				Result.Value = ProcedureResultType.NotAvailable;
+				Result.Value = ProcedureResultType.Incomplete;
 			} else if (failed) {
-				Result.Value = ProcedureResultType.Fail;
+				Result.Value = ProcedureResultType.Failed;
 			} else {
-				Result.Value = ProcedureResultType.Pass;
+				Result.Value = ProcedureResultType.Passed;
 			}
 
-			Log(VFLogSeverityTypeE.Debug, "Result.Value = {0}", Result.Value);
+			Log(VFLogSeverityTypeE.Internal, "Result.Value = {0}", Result.Value);
 		}
 
 		private double GetMaxSpecValue() {

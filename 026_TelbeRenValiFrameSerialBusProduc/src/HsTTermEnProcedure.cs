@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
-using TelbeRen.FrameDecoderHost;
 using TelbeRen.ValiFrame;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
@@ -69,7 +68,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 return false;
 
             m_TestMode = MipiTestModeE.HS;
-            m_Steps.Visibility = VFVisibilityE.Visible;
+            m_Steps.Visibility = VFVisibilityE.Editable;
 
             Properties.Add(m_TriggerLevel);
 
@@ -103,7 +102,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Measurement values was not applied");
+                Log(VFLogSeverityTypeE.Critical, "Measurement values was not applied");
                 return false;
             }
 
@@ -127,14 +126,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Caption = m_TableName;
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Verify the " + m_ParameterName;
-            m_GraphTable.AddFurtherColumn("Signal", UnitType.String, true);
+            m_GraphTable.AddFurtherColumn("Signal", UnitType.NoUnit, true);
             m_GraphTable.AddFurtherColumn("Timing", UnitType.Time, -9, 1, 8, true);
             m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Time, -9, 0, 8, true);
-            m_GraphTable.PassFailColumn = PassFailColumnType.VerticalBar;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
 
@@ -149,7 +148,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (!base.Step(sequenceStepInfo))
                 return false;
 
-            Result.Value = ProcedureResultType.Status;
+            Result.Value = ProcedureResultType.Incomplete;
 
             // Shared by every user-action form in this step; it is never set here.
             AutoResetEvent m_StopEvent = new AutoResetEvent(false);
@@ -191,15 +190,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                     m_Dso.GetChannel(2).SetDisplay(false);
                                        
-                    m_Dso.SetTriggerEdgeMode(new VFTriggerEdgeSetup(DsoTriggerSourceE.Channel1, DsoTriggerSlopeE.Falling));
+                    m_Dso.SetTriggerEdgeMode(new VFTriggerEdgeSetup(DsoTriggerSourceE.CHANnel1, DsoTriggerSlopeE.NEGative));
                    
 
-                    m_Dso.SetTriggerLevel(ScopeSourceE.Channel1, m_TriggerLevel.Value);
+                    m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel1, m_TriggerLevel.Value);
 
-                    m_Dso.SetMarkerASource(MarkerSourceE.Channel1);
-                    m_Dso.SetMarkerBSource(MarkerSourceE.Channel1);
+                    m_Dso.SetMarkerASource(MarkerSourceE.CHANNEL1);
+                    m_Dso.SetMarkerBSource(MarkerSourceE.CHANNEL1);
 
-                    m_Dso.SetMarkerMode(MarkerModeE.WindowShow);
+                    m_Dso.SetMarkerMode(MarkerModeE.MANUAL);
                     // Marker A sits at the trigger point, so the B minus A difference is the delay
                     // from the trigger edge; B starts at 10 ns only as an initial position for the
                     // operator.
@@ -213,7 +212,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         // When the pattern generator also drives the clock, the DSO is armed for
                         // one shot between stop and start. This makes it capture the LP-to-HS
                         // transition at restart instead of a steady clock.
-                        m_Dso.SetTriggerSweep(DsoTriggerSweepE.Single);
+                        m_Dso.SetTriggerSweep(DsoTriggerSweepE.SING);
 
                         StopSystems();
 
@@ -263,19 +262,19 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     m_Dso.GetChannel(2).SetScale(0.1);
                     m_Dso.GetChannel(2).SetOffset(0.3);
 
-                    m_Dso.SetTriggerEdgeMode(new VFTriggerEdgeSetup(DsoTriggerSourceE.Channel2, DsoTriggerSlopeE.Falling));
-                    m_Dso.SetTriggerLevel(ScopeSourceE.Channel2, m_TriggerLevel.Value);
+                    m_Dso.SetTriggerEdgeMode(new VFTriggerEdgeSetup(DsoTriggerSourceE.CHANnel2, DsoTriggerSlopeE.NEGative));
+                    m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel2, m_TriggerLevel.Value);
 
-                    m_Dso.SetMarkerASource(MarkerSourceE.Channel2);
-                    m_Dso.SetMarkerBSource(MarkerSourceE.Channel2);
+                    m_Dso.SetMarkerASource(MarkerSourceE.CHANNEL2);
+                    m_Dso.SetMarkerBSource(MarkerSourceE.CHANNEL2);
 
-                    m_Dso.SetMarkerMode(MarkerModeE.WindowShow);
+                    m_Dso.SetMarkerMode(MarkerModeE.MANUAL);
                     m_Dso.SetMarkerAx(0);
                     m_Dso.SetMarkerBx(10e-9);
 
                     // Normal sweep keeps retriggering on every data-lane falling edge, so no
                     // manual rerun loop is needed here.
-                    m_Dso.SetTriggerSweep(DsoTriggerSweepE.Normal);
+                    m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
 
                 }
 
@@ -324,12 +323,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 if (maxValue >= 20E-9)
                 {
                     AddResult(m_TableName, true);
-                    Result.Value = ProcedureResultType.Pass;
+                    Result.Value = ProcedureResultType.Passed;
                 }
                 else
                 {
                     AddResult(m_TableName, false);
-                    Result.Value = ProcedureResultType.Fail;
+                    Result.Value = ProcedureResultType.Failed;
                     m_TestPassed = false;
                 }
             }
@@ -340,11 +339,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // Status value.
             if (m_TestPassed)
             {
-                Result.Value = ProcedureResultType.Pass;
+                Result.Value = ProcedureResultType.Passed;
             }
             else
             {
-                Result.Value = ProcedureResultType.Fail;
+                Result.Value = ProcedureResultType.Failed;
             }
 
             return true;

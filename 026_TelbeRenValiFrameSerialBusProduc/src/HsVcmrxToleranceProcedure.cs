@@ -1,7 +1,6 @@
 using TelbeRen.ValiFrame.Sequence;
 using System;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.PlugInBase;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Instruments;
@@ -20,8 +19,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// Init overwrites this with the V_OD of row 0, so the 0.14 default is never used for a
         /// step.
         /// </summary>
-        protected VFValue m_HsAmplitudeValue = new VFValue("V_OD", 0.14, -2.0, 2.0, UnitType.Volts);
-        protected VFValue m_HsVcmrx = new VFValue("Vcmrx", 0.2, -2.0, 2.0, UnitType.Volts);
+        protected VFValue m_HsAmplitudeValue = new VFValue("V_OD", 0.14, -2.0, 2.0, UnitType.Voltage);
+        protected VFValue m_HsVcmrx = new VFValue("Vcmrx", 0.2, -2.0, 2.0, UnitType.Voltage);
         /// <summary>
         /// Each row holds { V_OD, direction }; direction 1 tests the upper Vcmrx limit and -1 the
         /// lower one.
@@ -39,7 +38,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         {
             // Rows are rebuilt in OnCreate for the selected spec version, so the table is not
             // saved with the setup.
-            m_Voltages.Visibility = VFVisibilityE.DoNotSave;
+            m_Voltages.Visibility = VFVisibilityE.NotVisible;
             m_Voltages.SetValueAndDefault(m_Voltages.Value);
 
             m_Voltages.Description = "Each test point have two parameters. The V_CMRX start value and a test direction. Test direction 1 means the test is with a maximum V_OD value, and -1 with a minimum V_OD value.";
@@ -74,7 +73,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // Added after the table is chosen, so the property list holds whichever instance is
             // final.
             Properties.Add(m_Voltages);
-            m_Steps.Visibility = VFVisibilityE.Always;
+            m_Steps.Visibility = VFVisibilityE.Editable;
             return true;
         }
 
@@ -121,23 +120,23 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Caption = m_TableName;
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Verify the " + m_ParameterName + " tolerance";
-            m_GraphTable.AddFurtherColumn("V_OD", UnitType.Volts, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("V_OD", UnitType.Voltage, -3, 0, 8, true);
             if (m_TestMinLimit)
             {
-                m_GraphTable.AddFurtherColumn("Min Passed " + m_ParameterName, UnitType.Volts, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Min Tested " + m_ParameterName, UnitType.Volts, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Min Spec " + m_ParameterName, UnitType.Volts, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Passed " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Tested " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Spec " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
             }
             if (m_TestMaxLimit)
             {
-                m_GraphTable.AddFurtherColumn("Max Passed " + m_ParameterName, UnitType.Volts, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Tested " + m_ParameterName, UnitType.Volts, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Spec " + m_ParameterName, UnitType.Volts, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Passed " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Tested " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Spec " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
             }
-            m_GraphTable.PassFailColumn = PassFailColumnType.AllRows;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
             AttachViewer(false);
@@ -193,8 +192,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         protected override void AddResults()
         {
             // A spec without its own reference is evaluated against 0 V.
-            double lowLimit = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.Volts));
-            double upLimit = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Volts));
+            double lowLimit = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.Voltage));
+            double upLimit = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Voltage));
 
             AddEntry(m_TableName, "V_OD", m_HsAmplitudeValue.Value);
             // Rows with a positive direction only report and judge the upper limit; the Min passed
@@ -253,7 +252,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                     // Upper-limit rows start at the spec limit and sweep outward toward
                     // m_MaxValue; in compliance mode only the limit itself is tested.
-                    m_TestRange.Start = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Volts));
+                    m_TestRange.Start = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Voltage));
                     if (m_ComplianceMode)
                     {
                         m_TestRange.End = m_TestRange.Start;
@@ -286,7 +285,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                     // Lower-limit rows mirror this, starting at the lower spec limit and sweeping
                     // toward m_MinValue.
-                    m_TestRange.Start = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.Volts));
+                    m_TestRange.Start = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.Voltage));
                     if (m_ComplianceMode)
                     {
                         m_TestRange.End = m_TestRange.Start;

@@ -1,6 +1,5 @@
 using TelbeRen.ValiFrame.Sequence;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.PlugInBase;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Instruments;
@@ -13,7 +12,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
     /// </summary>
     public class HsVidthSensitivityProcedure : MipiVoltageMeasurementProcedure
     {
-        protected VFValue m_HsOffset = new VFValue("V_CMTX", 0.2, -2.0, 2.0, UnitType.Volts);
+        protected VFValue m_HsOffset = new VFValue("V_CMTX", 0.2, -2.0, 2.0, UnitType.Voltage);
 
         public HsVidthSensitivityProcedure(int procedureID, MipiChannelE testedChannel)
             : base(procedureID, testedChannel, "V_IDTH/V_IDTL")
@@ -62,7 +61,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             double spec;
             if (Product.ComplianceMode)
             {
-                spec = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Volts));
+                spec = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Voltage));
                 // A limit at or beyond ±1000 is treated as unset, and the configured sweep bound
                 // is used instead.
                 if (spec < 1000.0)
@@ -73,7 +72,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 {
                     m_TestRange.Start = m_MaxValue.Value;
                 }
-                spec = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.Volts));
+                spec = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.Voltage));
                 if (spec > -1000)
                 {
                     m_TestRange.End = spec;
@@ -143,24 +142,24 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Caption = m_TableName;
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Verify the " + m_ParameterName + " tolerance";
-            m_GraphTable.AddFurtherColumn("V_OD", UnitType.Volts, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("V_CM", UnitType.Volts, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("V_OD", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("V_CM", UnitType.Voltage, -3, 0, 8, true);
             if (m_TestMinLimit)
             {
-                m_GraphTable.AddFurtherColumn("Min Passed " + m_ParameterName, UnitType.Volts, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Min Tested " + m_ParameterName, UnitType.Volts, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Min Spec " + m_ParameterName, UnitType.Volts, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Passed " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Tested " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Spec " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
             }
             if (m_TestMaxLimit)
             {
-                m_GraphTable.AddFurtherColumn("Max Passed " + m_ParameterName, UnitType.Volts, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Tested " + m_ParameterName, UnitType.Volts, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Spec " + m_ParameterName, UnitType.Volts, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Passed " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Tested " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Spec " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
             }
-            m_GraphTable.PassFailColumn = PassFailColumnType.AllRows;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
             return true;
@@ -168,8 +167,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         protected override void AddResults()
         {
-            double lowLimit = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.Volts));
-            double upLimit = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Volts));
+            double lowLimit = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.Voltage));
+            double upLimit = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Voltage));
 
             AddEntry(m_TableName, "V_OD", m_MeasValue);
             AddEntry(m_TableName, "V_CM", m_HsOffset);

@@ -8,7 +8,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
     /// </summary>
     public class HsVidtlSensitivityProcedure : MipiVoltageMeasurementProcedure
     {
-        protected VFValue m_HsAmplitudeValue = new VFValue("V_OD", 0.14, -2.0, 2.0, UnitType.Volts);
+        protected VFValue m_HsAmplitudeValue = new VFValue("V_OD", 0.14, -2.0, 2.0, UnitType.Voltage);
 
         public HsVidtlSensitivityProcedure(int procedureID, MipiChannelE testedChannel)
             : base(procedureID, testedChannel, "V_IDTL")

@@ -14,8 +14,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
     /// </summary>
     public class HsVihhsSensitivityProcedure : MipiVoltageMeasurementProcedure
     {
-        protected VFValue m_HsAmplitude  = new VFValue("V_OD" , 0.2, -2.0, 2.0, UnitType.None);
-        protected VFValue m_HsOffset     = new VFValue("V_CMTX", 0.2, -2.0, 2.0, UnitType.None);
+        protected VFValue m_HsAmplitude  = new VFValue("V_OD" , 0.2, -2.0, 2.0, UnitType.NoUnit);
+        protected VFValue m_HsOffset     = new VFValue("V_CMTX", 0.2, -2.0, 2.0, UnitType.NoUnit);
 
 		/// <summary>
 		/// Procedure class constructor.
@@ -39,11 +39,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 		public override bool OnCreate()
 		{
             m_MinValue.SetValueAndDefault(0.4);
-            m_MinValue.Visibility = VFVisibilityE.Hidden;
+            m_MinValue.Visibility = VFVisibilityE.NotVisible;
 
             // The field is replaced rather than reused, so the handler is attached to this
             // instance and the base creation below sees the new value.
-            m_MaxValue = new VFValue("Max Single Ended Voltage", 0.46, -2, 2, UnitType.None);
+            m_MaxValue = new VFValue("Max Single Ended Voltage", 0.46, -2, 2, UnitType.NoUnit);
             m_MaxValue.SetValueAndDefault(0.46);
             // The handler holds the user limit at or below 0.46.
             m_MaxValue.ValueChanged += new EventHandler(MaxValueChanged);
@@ -83,8 +83,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 // In compliance mode, the spec limits replace the user's min and max, and the
                 // sweep runs from the lower to the upper limit.
-                m_TestRange.Start = m_Spec.GetLowerLimit(new VFValue(0, UnitType.None));
-                m_TestRange.End   = m_Spec.GetUpperLimit(new VFValue(0, UnitType.None));
+                m_TestRange.Start = m_Spec.GetLowerLimit(new VFValue(0, UnitType.NoUnit));
+                m_TestRange.End   = m_Spec.GetUpperLimit(new VFValue(0, UnitType.NoUnit));
             }
             else
             {
@@ -148,27 +148,27 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Title    = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Verify the " + m_ParameterName + " tolerance";
 
-            m_GraphTable.AddFurtherColumn("V_OD" , UnitType.None, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("V_CM" , UnitType.None, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("V_OD" , UnitType.NoUnit, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("V_CM" , UnitType.NoUnit, -3, 0, 8, true);
 
             if (m_TestMinLimit)
             {
-                m_GraphTable.AddFurtherColumn("Min Passed " + m_ParameterName, UnitType.None, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Min Tested " + m_ParameterName, UnitType.None, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Min Spec "   + m_ParameterName, UnitType.None, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Passed " + m_ParameterName, UnitType.NoUnit, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Tested " + m_ParameterName, UnitType.NoUnit, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Spec "   + m_ParameterName, UnitType.NoUnit, -3, 0, 8, true);
             }
             if (m_TestMaxLimit)
             {
-                m_GraphTable.AddFurtherColumn("Max Passed " + m_ParameterName, UnitType.None, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Tested " + m_ParameterName, UnitType.None, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Spec "   + m_ParameterName, UnitType.None, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Passed " + m_ParameterName, UnitType.NoUnit, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Tested " + m_ParameterName, UnitType.NoUnit, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Spec "   + m_ParameterName, UnitType.NoUnit, -3, 0, 8, true);
             }
 
-            m_GraphTable.PassFailColumn = PassFailColumnType.AfterParameterValues;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
 
@@ -180,8 +180,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 		/// </summary>
 		protected override void AddResults()
 		{
-            double minSpec = m_Spec.GetLowerLimit(new VFValue(0, UnitType.None));
-            double maxSpec = m_Spec.GetUpperLimit(new VFValue(0, UnitType.None));
+            double minSpec = m_Spec.GetLowerLimit(new VFValue(0, UnitType.NoUnit));
+            double maxSpec = m_Spec.GetUpperLimit(new VFValue(0, UnitType.NoUnit));
 
             AddEntry(m_TableName, "V_OD", m_HsAmplitude);
             AddEntry(m_TableName, "V_CM", m_HsOffset);
@@ -189,13 +189,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (m_TestMaxLimit)
             {
                 AddEntry(m_TableName, "Max Passed " + m_ParameterName, m_MaxPassed);
-                AddEntry(m_TableName, "Max Tested " + m_ParameterName, maxTested);
+                AddEntry(m_TableName, "Max Tested " + m_ParameterName, m_MaxTested);
                 AddEntry(m_TableName, "Max Spec "   + m_ParameterName, maxSpec);
             }
             if (m_TestMinLimit)
             {
                 AddEntry(m_TableName, "Min Passed " + m_ParameterName, m_MinPassed);
-                AddEntry(m_TableName, "Min Tested " + m_ParameterName, minTested);
+                AddEntry(m_TableName, "Min Tested " + m_ParameterName, m_MinTested);
                 AddEntry(m_TableName, "Min Spec "   + m_ParameterName, minSpec);
             }
 

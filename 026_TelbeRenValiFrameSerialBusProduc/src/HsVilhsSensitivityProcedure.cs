@@ -14,8 +14,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
     /// </summary>
     public class HsVilhsSensitivityProcedure : MipiVoltageMeasurementProcedure
     {
-        protected VFValue m_HsAmplitude = new VFValue("V_OD", 0.2, -2.0, 2.0, UnitType.None);
-        protected VFValue m_HsOffset = new VFValue("V_CMTX", 0.2, -2.0, 2.0, UnitType.None);
+        protected VFValue m_HsAmplitude = new VFValue("V_OD", 0.2, -2.0, 2.0, UnitType.NoUnit);
+        protected VFValue m_HsOffset = new VFValue("V_CMTX", 0.2, -2.0, 2.0, UnitType.NoUnit);
 
         /// <summary>
         /// Procedure class constructor.
@@ -40,12 +40,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         {
             // The field is replaced so that the clamping handler is attached before the base
             // creation uses it.
-            m_MinValue = new VFValue("Min Single Ended Voltage", -0.04, UnitType.None);
+            m_MinValue = new VFValue("Min Single Ended Voltage", -0.04, UnitType.NoUnit);
             m_MinValue.SetValueAndDefault(-0.04);
             m_MinValue.ValueChanged += new EventHandler(MinValueChanged);
 
             m_MaxValue.SetValueAndDefault(0.0);
-            m_MaxValue.Visibility = VFVisibilityE.Hidden;
+            m_MaxValue.Visibility = VFVisibilityE.NotVisible;
             m_Steps.SetValueAndDefault(2);
 
             if (!base.OnCreate()) return false;
@@ -77,8 +77,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 // Start and end are swapped relative to the high-voltage test, so the sweep runs
                 // from the upper limit down toward the lower one.
-                m_TestRange.Start = m_Spec.GetUpperLimit(new VFValue(0, UnitType.None));
-                m_TestRange.End   = m_Spec.GetLowerLimit(new VFValue(0, UnitType.None));
+                m_TestRange.Start = m_Spec.GetUpperLimit(new VFValue(0, UnitType.NoUnit));
+                m_TestRange.End   = m_Spec.GetLowerLimit(new VFValue(0, UnitType.NoUnit));
 
                 // In compliance mode, only the equal-limit case sets the step count; otherwise the
                 // count left by base.Init stays in effect.
@@ -163,25 +163,25 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Title       = m_GraphTable.Caption;
             m_GraphTable.SubTitle    = "Verify the " + m_ParameterName + " tolerance";
 
-            m_GraphTable.AddFurtherColumn("V_OD", UnitType.None, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("V_CM", UnitType.None, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("V_OD", UnitType.NoUnit, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("V_CM", UnitType.NoUnit, -3, 0, 8, true);
 
             if (m_TestMinLimit)
             {
-                m_GraphTable.AddFurtherColumn("Min Passed " + m_ParameterName, UnitType.None, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Min Spec "   + m_ParameterName, UnitType.None, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Passed " + m_ParameterName, UnitType.NoUnit, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Min Spec "   + m_ParameterName, UnitType.NoUnit, -3, 0, 8, true);
             }
             if (m_TestMaxLimit)
             {
-                m_GraphTable.AddFurtherColumn("Max Passed " + m_ParameterName, UnitType.None, -3, 0, 8, true);
-                m_GraphTable.AddFurtherColumn("Max Spec "   + m_ParameterName, UnitType.None, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Passed " + m_ParameterName, UnitType.NoUnit, -3, 0, 8, true);
+                m_GraphTable.AddFurtherColumn("Max Spec "   + m_ParameterName, UnitType.NoUnit, -3, 0, 8, true);
             }
 
-            m_GraphTable.PassFailColumn = PassFailColumnType.AfterParameterValues;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
 
@@ -193,8 +193,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 		/// </summary>
 		protected override void AddResults()
 		{
-            double minSpec = m_Spec.GetLowerLimit(new VFValue(0, UnitType.None));
-            double maxSpec = m_Spec.GetUpperLimit(new VFValue(0, UnitType.None));
+            double minSpec = m_Spec.GetLowerLimit(new VFValue(0, UnitType.NoUnit));
+            double maxSpec = m_Spec.GetUpperLimit(new VFValue(0, UnitType.NoUnit));
 
             AddEntry(m_TableName, "V_OD", m_HsAmplitude);
             AddEntry(m_TableName, "V_CM", m_HsOffset);

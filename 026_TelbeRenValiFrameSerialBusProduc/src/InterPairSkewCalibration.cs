@@ -35,13 +35,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
 
             Properties.Add(m_SkewTolerance);
-            m_CalTables = (VFCalTable0dim[]) Station.GetCalibrationTable(m_TestChannel.Value, MipiCalibrationTypeE.Skew);
+            m_CalTables = (VFCalTable0dim[]) Station.GetCalibrationTable(m_TestChannel.Value, MipiCalibrationTypeE.IntErPairSkew);
 
             // An empty or missing table forces the procedure active, so a calibration is always
             // produced before the tests that use it.
             if ((m_CalTables[0] == null) || (m_CalTables[0].Count==0))
             {
-                State = SequenceTargetStateE.Active;
+                State = SequenceTargetStateE.PassedHistory;
             }
             else
             {   
@@ -49,17 +49,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 Name += "; " + m_LastCalibrationDate.ToString();
                 // Only the M8190A_8195A configuration is checked for a changed module count. The
                 // other configurations keep their stored table as it is.
-                if ((m_ParBertConfiguration == MipiParBERTConfigE.M8190A_8195A) && (CheckConfigurationChanged()))
+                if ((m_ParBertConfiguration == MipiParBERTConfigE.M8195A) && (CheckConfigurationChanged()))
                 {
-                    State = SequenceTargetStateE.Active;
+                    State = SequenceTargetStateE.PassedHistory;
                 }
                 else if (m_CalTables[0].IsOffline())
                 {
-                    State = SequenceTargetStateE.OfflineInactive;
+                    State = SequenceTargetStateE.PassedOfflineHistory;
                 }
                 else
                 {
-                    State = SequenceTargetStateE.Inactive;
+                    State = SequenceTargetStateE.NotRun;
                 }
             }
             return (true);
@@ -139,7 +139,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // levels              
             MipiLevels levels = new MipiLevels();
             levels.SetLevels(0, 1, 0.2, 0.2);
-            m_DPhyEditor.SetLevels("All", levels);
+            m_DPhyEditor.SetLevels("All", levels, false);
             // set HS Timing
             m_DPhyEditor.SetTimings(timings);
             m_DPhyEditor.SetLpTransitionTime(80e-12);
@@ -158,7 +158,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Setup System failed");
+                Log(VFLogSeverityTypeE.Critical, "Setup System failed");
                 FireAbortRequest();
             }
             Product.InitHWSetting = true;
@@ -216,7 +216,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             
             Result.Value = ProcedureResultType.Passed;
             m_CalTables[0].TimeStamp = DateTime.Now;
-            Station.SetCalibrationTable(m_TestChannel.Value, MipiCalibrationTypeE.Skew, m_CalTables, Offline);
+            Station.SetCalibrationTable(m_TestChannel.Value, MipiCalibrationTypeE.IntErPairSkew, m_CalTables, Offline);
             Station.SaveCalibrationTable(m_CalTables[0], Offline);
             return (true);
         }
@@ -259,8 +259,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         private double MeasureSkew(int stepCount)
         {
-            ScopeSourceE referenceChannelSource = ScopeSourceE.Channel1;
-            ScopeSourceE channelSource = ScopeSourceE.Channel2;
+            ScopeSourceE referenceChannelSource = ScopeSourceE.CHANnel1;
+            ScopeSourceE channelSource = ScopeSourceE.CHANnel2;
 
             int referenceModule = 1;
             int referenceGenerator = 1;
@@ -270,49 +270,49 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // reference.
             if (stepCount == 1)
             {
-                referenceChannelSource = ScopeSourceE.Channel1;
-                channelSource = ScopeSourceE.Channel2;
+                referenceChannelSource = ScopeSourceE.CHANnel1;
+                channelSource = ScopeSourceE.CHANnel2;
                 referenceModule = 2;
             }
             else
             {
-                referenceChannelSource = ScopeSourceE.Channel1;
-                channelSource = ScopeSourceE.Channel3;
+                referenceChannelSource = ScopeSourceE.CHANnel1;
+                channelSource = ScopeSourceE.CHANnel3;
                 referenceModule = 3;
             }
             double measuredSkew = 0;
             m_Dso.Reset();
-            VFTriggerEdgeSetup edgeSetup = new VFTriggerEdgeSetup(DsoTriggerSourceE.Channel1, DsoTriggerSlopeE.Falling);
+            VFTriggerEdgeSetup edgeSetup = new VFTriggerEdgeSetup(DsoTriggerSourceE.CHANnel1, DsoTriggerSlopeE.NEGative);
             m_Dso.SetTimeBaseScale(10e-9);
             m_Dso.SetTimeBasePosition(0);
             m_Dso.SetTriggerEdgeMode(edgeSetup);
             m_Dso.GetChannel(1).SetScale(500e-3);
-            m_Dso.SetTriggerLevel(ScopeSourceE.Channel1, 1.0);
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Auto);
+            m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel1, 1.0);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.AUTO);
             // Center the reference signal
             double channelOffset = CenterWaveForm(1);
 
             // After centering, the trigger level is moved to 1.2 times the returned offset.
-            m_Dso.SetTriggerLevel(ScopeSourceE.Channel1, channelOffset * 1.2);
+            m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel1, channelOffset * 1.2);
             // Center the second signal
             
             if (stepCount == 1)
             {
                 m_Dso.GetChannel(2).SetScale(500e-3);
                 CenterWaveForm(2);
-                m_Dso.DisplaySource(ScopeSourceE.Channel2, true);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel2, true);
             }
             else
             {
                 m_Dso.GetChannel(3).SetScale(500e-3);
                 CenterWaveForm(3);
-                m_Dso.DisplaySource(ScopeSourceE.Channel3, true);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel3, true);
             }
             //Display reference trigger source at the end so that it is displayed on top of the other channels
-            m_Dso.DisplaySource(ScopeSourceE.Channel1, true);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel1, true);
 
             m_Dso.SetTimeBaseScale(10e-9); 
-            VFScopeMeasurementSetup measSetup = new VFScopeMeasurementSetup("default", DsoMeasParTypeE.Skew);
+            VFScopeMeasurementSetup measSetup = new VFScopeMeasurementSetup("default", new DsoMeasParTypeE[] { DsoMeasParTypeE.DELTatime });
             measSetup.SetTransitions(TransitionType.Falling, TransitionType.Falling, 1, 1);
             
             try
@@ -330,7 +330,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_DPhyEditor.SetSkew(referenceModule, referenceGenerator, measuredSkew);
             if (!ApplyDelay())
             {
-                Log(VFLogSeverityTypeE.Error, measuredSkew + " ps skew cannot be applied on Module " + referenceModule + " Generator " + referenceGenerator);
+                Log(VFLogSeverityTypeE.Critical, measuredSkew + " ps skew cannot be applied on Module " + referenceModule + " Generator " + referenceGenerator);
                 // Zero signals failure to Step, which then returns false. A measured skew of
                 // exactly zero therefore also counts as failure.
                 return 0;
@@ -373,7 +373,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
               
                     if (!ApplyDelay())
                     {
-                        Log(VFLogSeverityTypeE.Error, measuredSkew + " ps skew cannot be applied on Module " + referenceModule + " Generator " + referenceGenerator);
+                        Log(VFLogSeverityTypeE.Critical, measuredSkew + " ps skew cannot be applied on Module " + referenceModule + " Generator " + referenceGenerator);
                         return 0;
                     }
            
@@ -389,8 +389,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             else if (counter >= 20)
             {
-                Log(VFLogSeverityTypeE.Error, "Skew tolerance of " + m_SkewTolerance + " could not be achieved.");
-                Log(VFLogSeverityTypeE.Error, "Please check if correct channels are connected to the oscilloscope.");
+                Log(VFLogSeverityTypeE.Critical, "Skew tolerance of " + m_SkewTolerance + " could not be achieved.");
+                Log(VFLogSeverityTypeE.Critical, "Please check if correct channels are connected to the oscilloscope.");
                 FireAbortRequest();
                 Log(VFLogSeverityTypeE.Warning, "Aborting procedure");
             }
@@ -414,11 +414,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.SubTitle = "Skew Calibration";
             m_GraphTable.AddFurtherColumn("Mode", 16);
             m_GraphTable.AddFurtherColumn("Skew Value", UnitType.Time, -12, 0, 8);
-            m_GraphTable.PassFailColumn = PassFailColumnType.Auto;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", new object[1] { m_GraphTable.Name });
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", new object[1] { m_GraphTable.Name });
                 return false;
             }
 

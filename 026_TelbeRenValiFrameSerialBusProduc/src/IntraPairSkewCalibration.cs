@@ -7,11 +7,8 @@ using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Plugs;
-using TelbeRen.ValiFrame.Products;
 using TelbeRen.ValiFrame.Sequence ;
 using TelbeRen.ValiFrame.UserInterface;
-using TelbeRen.ValiFrame.Utilities;
 #endregion
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
@@ -28,13 +25,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         protected VFCalTable0dim[] m_CalTables;
         private string m_ModuleName;
 
-        protected VFValue m_SkewTolerance = new VFValue("Skew Tolerance", 10e-12, 5e-12, 100e-12, EngUnit.sec);
+        protected VFValue m_SkewTolerance = new VFValue("Skew Tolerance", 10e-12, 5e-12, 100e-12, UnitType.Time);
 
         #endregion
 
         #region Constructor / Desctructors
 
-        public IntraPairSkewCalibration(int procedureID,string module):base(procedureID, MipiChannelE.ChannelClk)
+        public IntraPairSkewCalibration(int procedureID,string module):base(procedureID, MipiChannelE.Clock)
         {
             m_ModuleName = module;
             Name = "Skew Calibration " + module;
@@ -64,25 +61,25 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             try
             {
-                m_CalTables = (VFCalTable0dim[]) Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.HostSkew);
+                m_CalTables = (VFCalTable0dim[]) Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.IntrAPairSkew);
 
                 if (m_CalTables[0] != null && m_CalTables[0].Count > 0)
                 {
                     m_LastCalibrationDate.Value = m_CalTables[0].TimeStamp;
                     Name+= "; " + m_LastCalibrationDate;
-                    if (this.m_ParBertConfiguration == MipiParBERTConfigE.M8195A_DirectClock && CheckConfigurationChanged())
+                    if (this.m_ParBertConfiguration == MipiParBERTConfigE.M8195A && CheckConfigurationChanged())
                     {
-                        this.State = SequenceTargetStateE.SequenceReady;
+                        this.State = SequenceTargetStateE.NotRun;
                     }
                       
                     else if (m_CalTables[0].IsOffline())
-                        this.State = SequenceTargetStateE.CalibrationOffline;
+                        this.State = SequenceTargetStateE.PassedOfflineHistory;
                     else
-                        this.State = SequenceTargetStateE.CalibrationOK;
+                        this.State = SequenceTargetStateE.PassedHistory;
                 }
                 else
                 {
-                    this.State = SequenceTargetStateE.SequenceReady;
+                    this.State = SequenceTargetStateE.NotRun;
                 }
             }
             catch (Exception)
@@ -204,7 +201,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Setup System failed");
+                Log(VFLogSeverityTypeE.Critical, "Setup System failed");
                 // A failed setup requests an abort rather than returning, because SetupSystem has
                 // no result value.
                 FireAbortRequest();
@@ -219,20 +216,20 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         private ScopeSourceE GetChannel(int channel)
         {
             // Channel numbers outside 1 to 4 fall back to the first input.
-            ScopeSourceE e = ScopeSourceE.FirstIn1x;
+            ScopeSourceE e = ScopeSourceE.CHANnel1;
             switch (channel)
             {
                 case 1:
-                    e = ScopeSourceE.FirstIn1x;
+                    e = ScopeSourceE.CHANnel1;
                     break;                                              
                 case 2:
-                    e = ScopeSourceE.SecondIn1x;
+                    e = ScopeSourceE.CHANnel2;
                     break;
                 case 3:
-                    e = ScopeSourceE.ThirdIn1x;
+                    e = ScopeSourceE.CHANnel3;
                     break;
                 case 4:
-                    e = ScopeSourceE.ForthIn1x;
+                    e = ScopeSourceE.CHANnel4;
                     break;
              }
 
@@ -269,8 +266,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (sequenceStepInfo.StepCount != 0)
             {
                 m_Dso.Reset();
-                m_Dso.DisplaySource(ScopeSourceE.First, true);
-                m_Dso.DisplaySource(ScopeSourceE.Second, true);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel1, true);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel2, true);
                 
 
                 IVFAgDsoChannel first = m_Dso.GetChannel(1);
@@ -293,19 +290,19 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // the fine 500 ps scale is set only after centring.
                 m_Dso.SetTimeBaseScale(1e-3);
 
-                m_Dso.SetTriggerEdgeMode(new VFTriggerEdgeSetup(DsoTriggerSourceE.FirstChannel, DsoTriggerSlopeE.Positive));
+                m_Dso.SetTriggerEdgeMode(new VFTriggerEdgeSetup(DsoTriggerSourceE.CHANnel1, DsoTriggerSlopeE.POSitive));
 
                 // The trigger level comes from the centred first waveform so the trigger sits
                 // within the signal swing.
                 double level = this.CenterWaveForm(1);
-                m_Dso.SetTriggerLevel(ScopeSourceE.First, level);
+                m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel1, level);
 
                 second.SetDisplay(true);
                 CenterWaveForm(sequenceStepInfo.StepCount + 1);
 
                 first.SetDisplay(true);
                 m_Dso.SetHistogramDisplay(false);
-                m_Dso.SetTriggerSweep(DsoTriggerSweepE.Normal);
+                m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
                 m_Dso.SetTimeBaseScale(5E-10);
                 m_Dso.ClearDisplay();
 
@@ -316,9 +313,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // set measurement
 
                  string name = "default";
-                 DsoMeasParTypeE[] measParameters = new DsoMeasParTypeE[]  {DsoMeasParTypeE.MaximumHistogram};
+                 DsoMeasParTypeE[] measParameters = new DsoMeasParTypeE[]  {DsoMeasParTypeE.All};
                  VFScopeMeasurementSetup measSetup = new VFScopeMeasurementSetup(name, measParameters);
-                 measSetup.SetTransitions(TransitionType.Negative, TransitionType.Negative, 1, 1);
+                 measSetup.SetTransitions(TransitionType.Falling, TransitionType.Falling, 1, 1);
 
                  ScopeSourceE chanSel = GetChannel(((VFVisaInstrumentChannel)second).Channel);
                 
@@ -330,7 +327,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         skew += 30e-12 + sequenceStepInfo.StepCount * 1e-12;
                     }
                   else    
-                    skew = m_Dso.MeasureSkew(ScopeSourceE.First,chanSel,  measSetup, 10);
+                    skew = m_Dso.MeasureSkew(ScopeSourceE.CHANnel1,chanSel,  measSetup, 10);
                   
                    
                     int genNo = sequenceStepInfo.StepCount + 1;
@@ -340,7 +337,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                     if (!ApplyDelay())
                     {
-                        Log(VFLogSeverityTypeE.Error, skew + " ps skew cannot be applied on " + m_ModuleName + " Generator " + genNo);
+                        Log(VFLogSeverityTypeE.Critical, skew + " ps skew cannot be applied on " + m_ModuleName + " Generator " + genNo);
                         return false;
                     }
                     
@@ -359,13 +356,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         {
                             m_Dso.ClearDisplay();
                             Thread.Sleep(1000);
-                            dSkew = m_Dso.MeasureSkewRepeated(ScopeSourceE.First, chanSel, 10);
+                            dSkew = m_Dso.MeasureSkewRepeated(ScopeSourceE.CHANnel1, chanSel, 10);
                             skew += dSkew;
                             m_DPhyEditor.SetSkew(Int32.Parse(m_ModuleName.Substring(7)), genNo, skew);
 
                             if (!ApplyDelay())
                             {
-                                Log(VFLogSeverityTypeE.Error, skew + " ps skew cannot be applied on " + m_ModuleName + " Generator " + genNo);
+                                Log(VFLogSeverityTypeE.Critical, skew + " ps skew cannot be applied on " + m_ModuleName + " Generator " + genNo);
                                 return false;
                             }
                             Thread.Sleep(1000);
@@ -382,8 +379,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     else if (i >= 10)
                     {
                        
-                        Log(VFLogSeverityTypeE.Error, "Skew tolerance of " + m_SkewTolerance + " could not be achieved.");
-                        Log(VFLogSeverityTypeE.Error, "Please check if correct channels are connected to the oscilloscope. If connected correctly, increase skew tolerance value and re-test.");
+                        Log(VFLogSeverityTypeE.Critical, "Skew tolerance of " + m_SkewTolerance + " could not be achieved.");
+                        Log(VFLogSeverityTypeE.Critical, "Please check if correct channels are connected to the oscilloscope. If connected correctly, increase skew tolerance value and re-test.");
                         return false;
                     }
   
@@ -410,12 +407,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             else
             {
-                Result.Value = ProcedureResultType.Pass;
+                Result.Value = ProcedureResultType.Passed;
 
                 // The table is timestamped and stored only after the last step, so an aborted run
                 // leaves the stored calibration unchanged.
                 m_CalTables[0].TimeStamp = DateTime.Now;
-                Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.HostSkew, m_CalTables,
+                Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.IntrAPairSkew, m_CalTables,
                     Offline);
                 Station.SaveCalibrationTable(m_CalTables[0], Offline, "");
 
@@ -482,7 +479,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         protected virtual bool NextStep(VFSequenceStepInfo sequenceStepInfo)
         {
 
-            if (m_ParBertConfiguration == MipiParBERTConfigE.M8195A_DirectClock)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8195A)
             {
                 if (sequenceStepInfo.StepCount == 0)
                     return true;
@@ -553,13 +550,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Skew Calibration";
 
-            m_GraphTable.AddFurtherColumn("Mode", GraphTableColumnType.String);
-            m_GraphTable.AddFurtherColumn("Skew Value", EngUnit.sec, -12, 0);
-            m_GraphTable.PassFailColumn = PassFailColumnType.ProcedureResult;
+            m_GraphTable.AddFurtherColumn("Mode", 16);
+            m_GraphTable.AddFurtherColumn("Skew Value", UnitType.Time, -12, 0);
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
 

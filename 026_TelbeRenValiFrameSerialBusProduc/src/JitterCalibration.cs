@@ -19,23 +19,23 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         private string m_CalType;
         private double m_JitterOffset;
 
-        protected VFValue m_MinValue = new VFValue("Min Jitter Value", 0, UnitType.Ampere);
-        protected VFValue m_MaxValue = new VFValue("Max Jitter Value", 0.5, UnitType.Ampere);
-        protected VFValue m_StepSize = new VFValue("Step Size", 0.05, UnitType.Ampere);
+        protected VFValue m_MinValue = new VFValue("Min Jitter Value", 0, UnitType.Current);
+        protected VFValue m_MaxValue = new VFValue("Max Jitter Value", 0.5, UnitType.Current);
+        protected VFValue m_StepSize = new VFValue("Step Size", 0.05, UnitType.Current);
         protected VFBoolean m_ShowRealTimeEye = new VFBoolean("Show Real Time Eye", true);
         protected VFInteger m_Transitions = new VFInteger("Transitions", 100000, 10000, 10000000);
         protected VFString m_JitterSeqFile = new VFString("HS Sequence File", "MipiJitterCalibration.seq");
 
-        protected VFValue m_MeasValue = new VFValue("Set Value", 0, UnitType.Ampere);
-        protected VFValue m_MeasAmplitude = new VFValue("Meas Value", 0, UnitType.Ampere);
+        protected VFValue m_MeasValue = new VFValue("Set Value", 0, UnitType.Current);
+        protected VFValue m_MeasAmplitude = new VFValue("Meas Value", 0, UnitType.Current);
         protected VFString m_CalDir = new VFString("Calibration Directory", "");
         protected int m_DelayFactor = 1;
 
         protected VFScopeMeasurementSetup sms =
-            new VFScopeMeasurementSetup("Jitter Separation", new DsoMeasParTypeE[] { DsoMeasParTypeE.HistoPkPk });
+            new VFScopeMeasurementSetup("Jitter Separation", new DsoMeasParTypeE[] { DsoMeasParTypeE.All });
 
-        protected VFValue m_HsFrequency = new VFValue("HS Frequency", 0.0, UnitType.Hertz);
-        protected VFValue m_JitterFrequency = new VFValue("SJ Frequency", 0.24e9, 0.02e9, 0.5e9, UnitType.MegaHertz);
+        protected VFValue m_HsFrequency = new VFValue("HS Frequency", 0.0, UnitType.Frequency);
+        protected VFValue m_JitterFrequency = new VFValue("SJ Frequency", 0.24e9, 0.02e9, 0.5e9, UnitType.Frequency);
 
         protected VFString m_RefChannelSParameterFile = new VFString("Reference Channel S-Parameter File", "SParamA.s2p");
 
@@ -87,7 +87,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             m_ShowRealTimeEye.Description = "Switch between realtime eye and single waveform. Real Time Eye view will increase the measurement time.";
             Properties.Add(m_ShowRealTimeEye);
-            m_ShowRealTimeEye.Visibility = VFVisibilityE.Expert;
+            m_ShowRealTimeEye.Visibility = VFVisibilityE.EditableInExpertMode;
 
             m_UseSwingCalibration.Value = true;
             // The directory name is built from both rates. For example, HS 1.5e9 and LP 10e6 give
@@ -107,12 +107,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (this.m_CalType == "SJ")
             {
                 m_JitterCalTable[0] = new VFCalTable1dim("SJCalibrationSingle" + fileSuffix);
-                m_JitterCalTable = Station.GetCalibrationTable(this.ChannelName, MipiCalibrationTypeE.SJCalibration);
+                m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(this.ChannelName, MipiCalibrationTypeE.SJSingle);
             }
             else
             {
                 m_JitterCalTable[0] = new VFCalTable1dim("ISICalibration" + fileSuffix);
-                m_JitterCalTable = Station.GetCalibrationTable(this.ChannelName, MipiCalibrationTypeE.ISICalibration);
+                m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(this.ChannelName, MipiCalibrationTypeE.IsiTrace);
             }
 
             // A stored table counts as present when an SJ table has more than two points, or when
@@ -126,23 +126,23 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 Name += "; " + m_LastCalibrationDate;
                 // Monotony must be set to rising before CheckMonotony, because the check runs
                 // against this setting. A table that is not rising on load is flagged as corrupt.
-                m_JitterCalTable[0].MonotonyY = MonotonyType.Rising;
+                m_JitterCalTable[0].MonotonyY = MonotonyType.Increasing;
 
                 if (m_JitterCalTable[0].CheckMonotony())
                 {
                     if (m_JitterCalTable[0].IsOffline())
-                        State = SequenceTargetStateE.CalibrationOffline;
+                        State = SequenceTargetStateE.PassedOfflineHistory;
                     else
-                        State = SequenceTargetStateE.CalibrationReady;
+                        State = SequenceTargetStateE.PassedHistory;
                 }
                 else
                 {
-                    State = SequenceTargetStateE.CalibrationCorrupt;
+                    State = SequenceTargetStateE.FailedHistory;
                 }
             }
             else
             {
-                State = SequenceTargetStateE.CalibrationMissing;
+                State = SequenceTargetStateE.NotRun;
             }
 
             return true;
@@ -207,7 +207,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             if (m_DsoChannelClk.Value == m_DsoChannelData.Value)
             {
-                this.Log(VFLogSeverityTypeE.Error, "Calibration channels for clock and data need to be different.");
+                this.Log(VFLogSeverityTypeE.Critical, "Calibration channels for clock and data need to be different.");
                 InitResults();
 
                 // The log context is set from the result name up to ';' plus its final character,
@@ -244,7 +244,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_JitterOffset = HistogramMeasurements(0.0);
                 if (m_JitterOffset == double.PositiveInfinity)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Jitter is too high, please check setup");
+                    Log(VFLogSeverityTypeE.Critical, "Jitter is too high, please check setup");
                     return false;
                 }
             }
@@ -268,7 +268,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             MipiLevels levels = new MipiLevels();
             levels.SetLevels(0.0, 1.0, 0.2, 0.1);
-            this.m_DPhyEditor.SetLevels("All", levels);
+            this.m_DPhyEditor.SetLevels("All", levels, true);
 
             Product.ClockDataSkewValid = false;
 
@@ -284,14 +284,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // When alignment fails, Apply is skipped and an abort is requested.
             if (!AlignClockData())
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+                Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
                 FireAbortRequest();
                 return;
             }
 
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Setup System failed");
+                Log(VFLogSeverityTypeE.Critical, "Setup System failed");
                 FireAbortRequest();
             }
 
@@ -314,7 +314,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             LoadSequenceFromAnyFile(m_JitterSeqFile.Value, false);
             m_DPhyEditor.SetTimings(timings);
 
-            Log(VFLogSeverityTypeE.Debug, "apply calibrations");
+            Log(VFLogSeverityTypeE.Internal, "apply calibrations");
         }
 
         private void InitDso()
@@ -352,7 +352,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             m_Dso.SetTimeBaseScale(0.2 / dataRate);
 
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Triggered);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
 
             // Sampling depends on the data rate. The 40 GSa/s setting needs a 90k scope and at
             // least 0.5e9. From 0.25e9 upward 20 GSa/s is used, and below that 10 GSa/s.
@@ -374,22 +374,22 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (m_TestedChannel.Value.ToString().StartsWith("Clock"))
             {
                 clockMethodSetup.Frequency = dataRate / 2.0;
-                clockMethodSetup.ClockEdges = TransitionType.TransitionsAll;
-                clockMethodSetup.FixedMode = FixedModeE.FixedToUI;
+                clockMethodSetup.ClockEdges = TransitionType.CrossOver;
+                clockMethodSetup.FixedMode = FixedModeE.SEMI;
                 clockMethodSetup.Source = s1;
                 clockMethodSetup.ClockMultiplier = 1;
-                m_Dso.SetClockMethod(DsoClockMethodE.PllLoop, clockMethodSetup);
+                m_Dso.SetClockMethod(DsoClockMethodE.FOPLL, clockMethodSetup);
                 m_Dso.SetRjDjSource(s1);
                 return;
             }
             else
             {
                 clockMethodSetup.Frequency = dataRate / 2.0;
-                clockMethodSetup.ClockEdges = TransitionType.TransitionsAll;
-                clockMethodSetup.FixedMode = FixedModeE.FixedToPeriod;
+                clockMethodSetup.ClockEdges = TransitionType.CrossOver;
+                clockMethodSetup.FixedMode = FixedModeE.SEMI;
                 clockMethodSetup.Source = s1;
                 clockMethodSetup.ClockMultiplier = 1;
-                m_Dso.SetClockMethod(DsoClockMethodE.TotalJitter, clockMethodSetup);
+                m_Dso.SetClockMethod(DsoClockMethodE.FIXed, clockMethodSetup);
             }
 
             if (m_ShowRealTimeEye.Value && !Offline)
@@ -404,8 +404,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 }
                 else
                 {
-                    m_Dso.SetMaskEyeFolding(true, ScopeSourceE.MTH1);
-                    m_Dso.SetColorGrade(true, ScopeSourceE.MTH1);
+                    m_Dso.SetMaskEyeFolding(true, ScopeSourceE.FUNCtion1);
+                    m_Dso.SetColorGrade(true, ScopeSourceE.FUNCtion1);
                 }
             }
         }
@@ -426,7 +426,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     this.m_DPhyEditor.SetSJ(m_MeasValue.Value, m_JitterFrequency.Value);
                     if (!Apply())
                     {
-                        Log(VFLogSeverityTypeE.Error, "Measurement values cannot be applied");
+                        Log(VFLogSeverityTypeE.Critical, "Measurement values cannot be applied");
                         return false;
                     }
                 }
@@ -452,7 +452,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 // The result is in seconds. Multiplying by the data rate gives UI, e.g. 30 ps at
                 // 1e9 gives 0.03 UI.
-                AddEntry(TableName, "Measured Jitter", new VFValue(result * Product.HsFrequencies.Value[0], UnitType.Ampere));
+                AddEntry(TableName, "Measured Jitter", new VFValue(result * Product.HsFrequencies.Value[0], UnitType.Current));
                 m_MeasAmplitude.Value = result;
 
                 if (m_CalType.Equals("IntrinsicISI"))
@@ -498,7 +498,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     AddResult(TableName, true);
 
                     SetX(TableName, new VFValue(m_MeasValue));
-                    AddY(TableName, "Measured Jitter", new VFValue(result * m_HsFrequency.Value, UnitType.Ampere));
+                    AddY(TableName, "Measured Jitter", new VFValue(result * m_HsFrequency.Value, UnitType.Current));
 
                     // Each sweep point returns here and requests the next step. The table is saved
                     // only after the last point.
@@ -513,14 +513,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     if (!m_JitterCalTable[0].CheckMonotony())
                     {
                         Result.Value = ProcedureResultType.Failed;
-                        Log(VFLogSeverityTypeE.Error, "Array is not monotonic. Please check measurement data.");
+                        Log(VFLogSeverityTypeE.Critical, "Array is not monotonic. Please check measurement data.");
                         return true;
                     }
                     Result.Value = ProcedureResultType.Passed;
                 }
             }
 
-            m_JitterCalTable[0].MonotonyY = MonotonyType.Rising;
+            m_JitterCalTable[0].MonotonyY = MonotonyType.Increasing;
             m_JitterCalTable[0].CopyToInitialCalTable();
             m_JitterCalTable[0].TimeStamp = DateTime.Now;
 
@@ -529,11 +529,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // The SJ frequency is stored with the table, so its calibration values are tied to
                 // that frequency.
                 m_JitterCalTable[0].AddParameter("Frequency", m_JitterFrequency.Value.ToString());
-                Station.SetCalibrationTable(this.ChannelName, MipiCalibrationTypeE.SJCalibration, this.m_JitterCalTable, Offline);
+                Station.SetCalibrationTable(this.ChannelName, MipiCalibrationTypeE.SJSingle, this.m_JitterCalTable, Offline);
             }
             else
             {
-                Station.SetCalibrationTable(this.ChannelName, MipiCalibrationTypeE.ISICalibration, this.m_JitterCalTable, Offline);
+                Station.SetCalibrationTable(this.ChannelName, MipiCalibrationTypeE.IsiTrace, this.m_JitterCalTable, Offline);
             }
             Station.SaveCalibrationTable(m_JitterCalTable[0], Offline, m_CalDir.Value);
 
@@ -562,23 +562,23 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (m_CalType == "SJ")
             {
                 m_GraphTable.SubTitle = "Calibrates the SJ Amplitude";
-                m_GraphTable.DefineXAxis("Set Jitter", new VFValue(0, UnitType.Ampere), m_MaxValue, -3, ScaleType.Linear);
+                m_GraphTable.DefineXAxis("Set Jitter", new VFValue(0, UnitType.Current), m_MaxValue, -3, ScaleType.Linear);
                 // The Y axis reaches 0.3 above the maximum set value to leave room for the
                 // intrinsic offset. The tiny subtraction keeps the top value just below that sum.
-                m_GraphTable.DefineY1Axis("Measured Jitter", new VFValue(0, UnitType.Ampere), new VFValue(m_MaxValue.Value + 0.3 - 0.00000000001, UnitType.Ampere), -3, ScaleType.Linear);
+                m_GraphTable.DefineY1Axis("Measured Jitter", new VFValue(0, UnitType.Current), new VFValue(m_MaxValue.Value + 0.3 - 0.00000000001, UnitType.Current), -3, ScaleType.Linear);
                 m_GraphTable.AddXColumn("Set Jitter", 0, 8);
                 m_GraphTable.AddY1Plot("Measured Jitter", 0, 8, false);
             }
             else
             {
                 m_GraphTable.SubTitle = "Calibrates the Intrinsic Jitter Amplitude";
-                m_GraphTable.AddFurtherColumn("Measured Jitter", UnitType.Ampere, -3, 0, 8, false);
+                m_GraphTable.AddFurtherColumn("Measured Jitter", UnitType.Current, -3, 0, 8, false);
             }
-            m_GraphTable.PassFailColumn = PassFailColumnType.AllRows;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
             AttachViewer(false);
@@ -623,7 +623,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 try
                 {
-                    m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+                    m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
                     // A ±1 mV vertical window around the offset catches only the signal crossings.
                     m_Dso.SetHistogramVerticalLimits(vCenter + 0.001, vCenter - 0.001);
                     m_Dso.SetHistogramDisplay(true);
@@ -682,7 +682,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     }
                     else
                     {
-                        Log(VFLogSeverityTypeE.Error, "Eye diagram formation is incorrect");
+                        Log(VFLogSeverityTypeE.Critical, "Eye diagram formation is incorrect");
                         return histoPP;
                     }
 
@@ -691,7 +691,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     double histStartX = deltaX - 4.8 * m_Dso.GetTimeBaseScale();
                     double histEndX = deltaX + 4.8 * m_Dso.GetTimeBaseScale();
                     m_Dso.SetHistogramHorizontalLimits(histStartX, histEndX);
-                    m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+                    m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
                     m_Dso.SetHistogramVerticalLimits(vCenter + 0.001, vCenter - 0.001);
                     double histMin2, histMax2;
                     int tExceedCount = 0;
@@ -729,7 +729,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 }
                 catch (Exception e1)
                 {
-                    Log(VFLogSeverityTypeE.Error, e1.Message);
+                    Log(VFLogSeverityTypeE.Critical, e1.Message);
                     return Double.MinValue;
                 }
             }

@@ -36,27 +36,27 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// <summary>
         /// The maximum pattern time
         /// </summary>
-        protected VFValue m_MaxPatternTime = new VFValue("Maximum Search Interval", 2, UnitType.s);
+        protected VFValue m_MaxPatternTime = new VFValue("Maximum Search Interval", 2, UnitType.Time);
 
         /// <summary>
         /// The start offset
         /// </summary>
-        protected VFValue m_StartOffset = new VFValue("Start Offset Voltage", 200e-3, UnitType.V);
+        protected VFValue m_StartOffset = new VFValue("Start Offset Voltage", 200e-3, UnitType.Voltage);
 
         /// <summary>
         /// The offset step size
         /// </summary>
-        protected VFValue m_OffsetStepSize = new VFValue("Offset Voltage Step Size", 20e-3, UnitType.V);
+        protected VFValue m_OffsetStepSize = new VFValue("Offset Voltage Step Size", 20e-3, UnitType.Voltage);
 
         /// <summary>
         /// The maximum offset
         /// </summary>
-        protected VFValue m_MaxOffset = new VFValue("Maximum Offset Voltage", 1200e-3, UnitType.V);
+        protected VFValue m_MaxOffset = new VFValue("Maximum Offset Voltage", 1200e-3, UnitType.Voltage);
 
         /// <summary>
         /// The minimum offset
         /// </summary>
-        protected VFValue m_MinOffset = new VFValue("Minimum Offset Voltage", 0, UnitType.V);
+        protected VFValue m_MinOffset = new VFValue("Minimum Offset Voltage", 0, UnitType.Voltage);
 
         /// <summary>
         /// The BTA position
@@ -122,9 +122,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             InitAndSetTimingToMinimum();
 
-            m_Steps.Visibility = VFVisibilityE.Expert;
+            m_Steps.Visibility = VFVisibilityE.EditableInExpertMode;
 
-            m_BerLimit.Visibility = VFVisibilityE.Expert;
+            m_BerLimit.Visibility = VFVisibilityE.EditableInExpertMode;
             m_SetupFile.SetValueAndDefault(ChannelName + "BTA");
             
             Properties.Add(m_BTASeqFile);
@@ -147,7 +147,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         public override string GetConnectionName()
         {
             var connectionName = "BTA Test ";
-            if (m_ParBertConfiguration == MipiParBERTConfigE.SplitModuleM8190A)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
             {
                 connectionName += "M8190A";
             }
@@ -343,17 +343,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = Description;
             m_GraphTable.AddFurtherColumn("Test", 16, true);
-            m_GraphTable.AddFurtherColumn("First Triggered", UnitType.V, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Last Not Triggered", UnitType.V, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Min Spec", UnitType.V, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Max Spec", UnitType.V, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("First Triggered", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Last Not Triggered", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Min Spec", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Voltage, -3, 0, 8, true);
 
             // add the pass-fail column
-            m_GraphTable.PassFailColumn = PassFailColumnType.Ok;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
 
@@ -374,7 +374,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 return false;
             }
 
-            Result.Value = ProcedureResultType.None;
+            Result.Value = ProcedureResultType.Incomplete;
 
             if (Abort)
             {
@@ -479,8 +479,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_Dso.Reset();
 
             // Set the channels 1 and 2 to on
-            m_Dso.DisplaySource(ScopeSourceE.Channel1, true);
-            m_Dso.DisplaySource(ScopeSourceE.Channel2, true);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel1, true);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel2, true);
 
             // One million samples at no more than 200 MSa/s corresponds to 5 ms of capture per
             // window.
@@ -488,16 +488,16 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             const double sampleRateLimit = 200e6;
 
             m_Dso.SetSampling(desiredNumberOfSamples, sampleRateLimit);
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Auto);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.AUTO);
 
-            var dsoEdgeTrigger = new VFTriggerEdgeSetup(Station.ScopeTriggerSource, DsoTriggerSlopeE.Rise);
+            var dsoEdgeTrigger = new VFTriggerEdgeSetup(Station.ScopeTriggerSource, DsoTriggerSlopeE.POSitive);
 
             m_Dso.SetTriggerEdgeMode(dsoEdgeTrigger);
 
             // S-Parameter mode does not have an external trigger so let the board set the dso trigger level
-            if (Station.ScopeTriggerSource == DsoTriggerSourceE.ExternalTrigger)
+            if (Station.ScopeTriggerSource == DsoTriggerSourceE.AUX)
             {
-                m_Dso.SetTriggerLevel(ScopeSourceE.ExternalTrigger, 0);
+                m_Dso.SetTriggerLevel(ScopeSourceE.AUX, 0);
             }
 
             m_Dso.SetTimeBaseScale(10e-6);
@@ -506,12 +506,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             // Channel 1's autoscale is applied to channel 2, and channel 2's to channel 3. The
             // offset from the last autoscale becomes the decision threshold.
-            AutoScaleChannel(ScopeSourceE.Channel1, 1, out scale, out offset, out max, out min);
+            AutoScaleChannel(ScopeSourceE.CHANnel1, 1, out scale, out offset, out max, out min);
             m_Dso.GetChannel(2).SetScale(scale);
             m_Dso.GetChannel(2).SetOffset(offset);
 
-            AutoScaleChannel(ScopeSourceE.Channel2, 1, out scale, out offset, out max, out min);
-            m_Dso.DisplaySource(ScopeSourceE.Channel1, true);
+            AutoScaleChannel(ScopeSourceE.CHANnel2, 1, out scale, out offset, out max, out min);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel1, true);
             m_Dso.GetChannel(3).SetScale(scale);
             m_Dso.GetChannel(3).SetOffset(offset);
 
@@ -544,14 +544,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 int startVal;
                 int endVal;
-                var channel2Data = m_Dso.GetWaveFormYData(ScopeSourceE.Channel2, true);
+                var channel2Data = m_Dso.GetWaveFormYData(ScopeSourceE.CHANnel2, true);
 
                 Thread.Sleep(800);
-                var channel1Data = m_Dso.GetWaveFormYData(ScopeSourceE.Channel1, true);
+                var channel1Data = m_Dso.GetWaveFormYData(ScopeSourceE.CHANnel1, true);
 
                 Thread.Sleep(800);
 
-                channel1BitValues = m_Dso.GetWaveFormXData(ScopeSourceE.Channel1, desiredNumberOfSamples);
+                channel1BitValues = m_Dso.GetWaveFormXData(ScopeSourceE.CHANnel1, desiredNumberOfSamples);
 
                 if (searchSequence == "")
                 {

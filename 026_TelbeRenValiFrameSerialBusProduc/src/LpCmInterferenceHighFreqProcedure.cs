@@ -2,18 +2,11 @@ using System;
 using System.Collections.Generic;
 
 
-using TelbeRen.ValiFrame.Animation;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Reporting;
-using TelbeRen.ValiFrame.Reporting.Dpo;
 using TelbeRen.ValiFrame.Sequence;
-using TelbeRen.ValiFrame.Signal;
 using TelbeRen.ValiFrame.UserInterface;
-using TelbeRen.ValiFrame.Utility;
-using TelbeRen.ValiFrame.MetaData;
-using TelbeRen.ValiFrame.Storage;
 using TelbeRen.ValiFrame.Instruments;
 using System.Linq;
 
@@ -27,17 +20,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
     {
         #region protected properties
 
-        protected VFValue m_LpVol = new VFValue("V_OL", 0, -2.0, 2.0, Base.UnitType.volt);
-        protected VFValue m_LpVoh = new VFValue("V_OH", 1.2, -2.0, 2.0, Base.UnitType.volt);
-        protected VFValue m_MaxValue = new VFValue("Maximum Test Voltage", 0.25, 0.01, 1, Base.UnitType.volt);
-        protected VFValue m_MinValue = new VFValue("Minimum Test Voltage", 0.15, 0.01, 1, Base.UnitType.volt);
+        protected VFValue m_LpVol = new VFValue("V_OL", 0, -2.0, 2.0, Base.UnitType.Voltage);
+        protected VFValue m_LpVoh = new VFValue("V_OH", 1.2, -2.0, 2.0, Base.UnitType.Voltage);
+        protected VFValue m_MaxValue = new VFValue("Maximum Test Voltage", 0.25, 0.01, 1, Base.UnitType.Voltage);
+        protected VFValue m_MinValue = new VFValue("Minimum Test Voltage", 0.15, 0.01, 1, Base.UnitType.Voltage);
 
-        protected VFValue m_StartValue = new VFValue("Start Voltage", 0.0, Base.UnitType.volt);
+        protected VFValue m_StartValue = new VFValue("Start Voltage", 0.0, Base.UnitType.Voltage);
         protected VFStringArray1D m_Frequencies = new VFStringArray1D("Test Frequencies");
         protected List<double> m_FrequenciesD = new List<double>();
 
-        protected VFValue m_MeasValue = new VFValue("Measured Value", 0, Base.UnitType.volt);
-        protected VFValue m_InterferenceFrequency = new VFValue("Interference Frequency", 1.0e6, Base.UnitType.hertz);
+        protected VFValue m_MeasValue = new VFValue("Measured Value", 0, Base.UnitType.Voltage);
+        protected VFValue m_InterferenceFrequency = new VFValue("Interference Frequency", 1.0e6, Base.UnitType.Frequency);
         protected int m_FrequencyIndex;
         protected bool m_useNewAlignmentMethod;
         protected string m_ChannelName;
@@ -66,7 +59,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             Name = Name.Replace(ChannelName, m_ChannelName);    
     
-            VFValue defaultVal = new VFValue(0.0, Base.UnitType.hertz);
+            VFValue defaultVal = new VFValue(0.0, Base.UnitType.Frequency);
             m_UserSpec = (Product as VFProduct).GetUserSpec("V_INT");
 
             defaultVal.Value = 450.0e6;
@@ -88,7 +81,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             Properties.Add(m_LpVoh);
 
             // The frequency list is hidden from the user but still saved with the properties.
-            m_Frequencies.Visibility = VFVisibilityE.Invisible;
+            m_Frequencies.Visibility = VFVisibilityE.NotVisible;
             Properties.Add(m_Frequencies);
             Properties.Add(m_MinValue);
             Properties.Add(m_MaxValue);
@@ -112,7 +105,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // The amplitude handed over here is 2 * m_MeasValue, whereas Step uses 0.5 *
             // m_MeasValue; this call only primes the interference source at the first frequency
             // before base.Init runs.
-            m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.VoltageAmplitudeDifferential, DPhyModeE.TX, 2*m_MeasValue.Value, m_FrequenciesD[0], true);//450Mhz
+            m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.VoltageAmplitudeDifferential, DPhyModeE.LPower, 2*m_MeasValue.Value, m_FrequenciesD[0], true);//450Mhz
 
             m_TestMode = MipiTestModeE.LP;
             m_ComplianceMode = (Product as VFProduct).ComplianceMode;
@@ -180,15 +173,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Caption = m_TableName;
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Verify the LP common mode interference tolerance";
-            m_GraphTable.AddFurtherColumn("Interference Frequency", Base.UnitType.hertz, 6, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Max Passed", Base.UnitType.volt, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Max Spec", Base.UnitType.volt, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Interference Frequency", Base.UnitType.Frequency, 6, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Max Passed", Base.UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Max Spec", Base.UnitType.Voltage, -3, 0, 8, true);
             
 
-            m_GraphTable.PassFailColumn = Data.PassFailColumnType.Last;
+            m_GraphTable.PassFailColumn = Data.PassFailColumnType.OneForAllY;
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
            
@@ -204,12 +197,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             StopSystems();
             m_DPhyEditor.EnableSignalInterference(true);
-            m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.VoltageAmplitudeDifferential, DPhyModeE.TX, 2 * m_MeasValue.Value, m_FrequenciesD[0], true);//450Mhz
+            m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.VoltageAmplitudeDifferential, DPhyModeE.LPower, 2 * m_MeasValue.Value, m_FrequenciesD[0], true);//450Mhz
             
             m_DPhyEditor.SetLevels("All", m_DefaultLevels, false);
             if (!AlignClockData())
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+                Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
                 FireAbortRequest();
                 return;
             }
@@ -225,7 +218,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (!base.Step(sequenceStepInfo))
                     return false;
 
-            Result.Value = ProcedureResultType.Running;
+            Result.Value = ProcedureResultType.Incomplete;
             if (Abort)
                 return true;
                
@@ -234,11 +227,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_DPhyEditor.EnableSignalInterference(true);
             // The interference amplitude programmed is half the measured value; for example,
             // m_MeasValue = 0.2 V programs 0.1 V.
-            m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.VoltageAmplitudeDifferential, DPhyModeE.TX, 0.5 * m_MeasValue.Value, m_InterferenceFrequency.Value, true);
+            m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.VoltageAmplitudeDifferential, DPhyModeE.LPower, 0.5 * m_MeasValue.Value, m_InterferenceFrequency.Value, true);
 
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Measurement values was not applied");
+                Log(VFLogSeverityTypeE.Critical, "Measurement values was not applied");
                 return false;
             }
 
@@ -383,7 +376,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             Product.UseNewAlignmentMethod= m_useNewAlignmentMethod;
             // Amplitude zero with output disabled; the small nonzero frequency is passed where the
             // frequency argument is required.
-            m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.VoltageAmplitudeDifferential, DPhyModeE.RX, 0, 0.00005, false); //Set to zero
+            m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.VoltageAmplitudeDifferential, DPhyModeE.LPower, 0, 0.00005, false); //Set to zero
             m_DPhyEditor.EnableSignalInterference(false);
 
             return cleanUpOk;

@@ -7,12 +7,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 	using TelbeRen.ValiFrame.Base;
 	using TelbeRen.ValiFrame.Log2;
 	using TelbeRen.ValiFrame.Data;
-	using TelbeRen.ValiFrame.IBHelpers;
 	using TelbeRen.ValiFrame.Sequence;
-	using TelbeRen.ValiFrame.SerialBusFamily;
+	using TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily;
 	using TelbeRen.ValiFrame.Instruments;
-	using TelbeRen.ValiFrame.SerialBusFamily.SerialBusStation;
-	using TelbeRen.ValiFrame.Dataview;
 
     /// <summary>
 	/// Calibration Procedure for the LP Levels. It uses the MipiDso Instrument for communication
@@ -37,14 +34,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 		protected ArrayList m_MeasuredAmplitudesLP;
 		protected ArrayList m_MeasuredAmplitudesLN;
 
-		protected VFValue m_MinValue = new VFValue("Min Level", 0.050, UnitType.volt);
-		protected VFValue m_MaxValue = new VFValue("Max Level", 0.500, UnitType.volt);
-		protected VFValue m_MinComplement = new VFValue("Min Complement", 0.050, UnitType.volt);
-		protected VFValue m_MaxComplement = new VFValue("Max Complement", 0.500, UnitType.volt);
-		protected VFValue m_StepSize = new VFValue("Step Size", 0.300, 0.010, 1.0, UnitType.volt);
-		protected VFValue m_MeasValue = new VFValue("Set Value", 0.000, UnitType.volt);
-		protected VFValue m_MeasAmplitude = new VFValue("Meas Value", 0.000, UnitType.volt);
-		protected VFValue m_SwingCenter = new VFValue("Center of Swing", 0.000, UnitType.volt);
+		protected VFValue m_MinValue = new VFValue("Min Level", 0.050, UnitType.Voltage);
+		protected VFValue m_MaxValue = new VFValue("Max Level", 0.500, UnitType.Voltage);
+		protected VFValue m_MinComplement = new VFValue("Min Complement", 0.050, UnitType.Voltage);
+		protected VFValue m_MaxComplement = new VFValue("Max Complement", 0.500, UnitType.Voltage);
+		protected VFValue m_StepSize = new VFValue("Step Size", 0.300, 0.010, 1.0, UnitType.Voltage);
+		protected VFValue m_MeasValue = new VFValue("Set Value", 0.000, UnitType.Voltage);
+		protected VFValue m_MeasAmplitude = new VFValue("Meas Value", 0.000, UnitType.Voltage);
+		protected VFValue m_SwingCenter = new VFValue("Center of Swing", 0.000, UnitType.Voltage);
 		protected VFInteger m_DsoChannelNormal = new VFInteger("DSO channel Dp", 1);
 		protected VFInteger m_DsoChannelComplement = new VFInteger("DSO channel Dn", 2);
 
@@ -63,10 +60,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			Name = "LP Level Calibration " + testedChannel;
 			Description ="This procedure does the calibration of levels for the generators.";
 
-			m_MinValue = new VFValue("Min LP High Level", 0.700, -2, 2.0, UnitType.volt);
-			m_MaxValue = new VFValue("Max LP High Level", 1.300, -2, 2.0, UnitType.volt);
-			m_MinComplement = new VFValue("Min LP Low Level", 0.000, -2, 2.0, UnitType.volt);
-			m_MaxComplement = new VFValue("Max LP Low Level", 0.600, -2, 2.0, UnitType.volt);
+			m_MinValue = new VFValue("Min LP High Level", 0.700, -2, 2.0, UnitType.Voltage);
+			m_MaxValue = new VFValue("Max LP High Level", 1.300, -2, 2.0, UnitType.Voltage);
+			m_MinComplement = new VFValue("Min LP Low Level", 0.000, -2, 2.0, UnitType.Voltage);
+			m_MaxComplement = new VFValue("Max LP Low Level", 0.600, -2, 2.0, UnitType.Voltage);
 
 			m_AppendDateToName = true;
 			m_IsCalibrationProcedure.Value = true;
@@ -95,9 +92,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			Properties.Add(m_StepSize);
 
-			m_DsoChannelNormal.Visibility = VFVisibilityE.visible;
+			m_DsoChannelNormal.Visibility = VFVisibilityE.Editable;
 			Properties.Add(m_DsoChannelNormal);
-			m_DsoChannelComplement.Visibility = VFVisibilityE.visible;
+			m_DsoChannelComplement.Visibility = VFVisibilityE.Editable;
 			Properties.Add(m_DsoChannelComplement);
 
 			m_UseSwingCalibration.SetValueAndDefault(false);
@@ -108,7 +105,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			m_MaxComplement.ValueChanged += new EventHandler(CheckChangedLevelValue);
 			m_StepSize.ValueChanged += new EventHandler(CheckChangedLevelValue);
 
-			if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A_Only)
+			if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
 			{
 				if (Station.PlugInMode)
 					SetRequiredInstruments(Station.M8190_1System, Station.M8190_2System, m_Dso);
@@ -125,8 +122,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			}
 
 			// prepare every calibration table 
-			m_CalTablesLow = (VFCalTable2dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.LpLowLevel);
-			m_CalTablesHigh = (VFCalTable2dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.LpHighLevel);
+			m_CalTablesLow = (VFCalTable2dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.LowLevelLp);
+			m_CalTablesHigh = (VFCalTable2dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.HighLevelLp);
 
 			// prepare calibration data for current time
 			if (m_CalTablesLow[0] != null && m_CalTablesLow[0].ContainsInitialData() && m_CalTablesHigh[0] != null && m_CalTablesHigh[0].ContainsInitialData())
@@ -146,7 +143,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                      normalAmplitudeHigh == 0 && settedComplementHighValue == 0))
                 {
                     // emulate unknown values
-                    State = SequenceTargetStateE.TargetNotReached;
+                    State = SequenceTargetStateE.NotRun;
                 }
                 else
                 {
@@ -165,13 +162,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         // Tables produced without hardware are flagged as not current even when
                         // monotonic.
                         if (m_CalTablesLow[0].IsOffline() || m_CalTablesHigh[0].IsOffline())
-                            State = SequenceTargetStateE.TargetNotCurrent;
+                            State = SequenceTargetStateE.FailedHistory;
                         else
-                            State = SequenceTargetStateE.TargetReached;
+                            State = SequenceTargetStateE.PassedHistory;
                     }
                     else
                     {
-                        State = SequenceTargetStateE.Invalid;
+                        State = SequenceTargetStateE.FailedHistory;
                     }
                 }
 			}
@@ -239,7 +236,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 		public override string GetConnectionName()
 		{
 			string s = "LP Levels Calibration ";
-			if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A_Only)
+			if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
 			{
 				s += ChannelName;
 				s += " M8190A";
@@ -257,14 +254,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
  
             // A setup other than M8190A only needs at least four entries in the output
             // amplification table; fewer means the table came from another configuration.
-            if ((m_ParBertConfiguration != MipiParBERTConfigE.M8190A_Only) && (calTableCount < 4))
+            if ((m_ParBertConfiguration != MipiParBERTConfigE.M8190A) && (calTableCount < 4))
             {
                 return true;
             }
 
             // A third entry of zero in such a setup counts as missing data when the module check
             // also holds.
-            if ((m_ParBertConfiguration != MipiParBERTConfigE.M8190A_Only) && (thirdRowValue == 0.0 && CheckM8195Config(m_ModuleName)))
+            if ((m_ParBertConfiguration != MipiParBERTConfigE.M8190A) && (thirdRowValue == 0.0 && CheckM8195Config(m_ModuleName)))
             {
                 return true;       
             }
@@ -278,12 +275,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 		private bool CheckRequiredCalibration()
 		{
 			VFCalTable1dim[] outputAmplificationCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(GetChannelIndexFromModule(m_ModuleName).ToString(),
-				MipiCalibrationTypeE.OutputAmplification);
+				MipiCalibrationTypeE.OutputAmplifier);
 
 			if (outputAmplificationCalTable == null)
 			{
 				GetModuleAndGeneratorString(ChannelName, out m_ModuleName, out m_GeneratorName);
-				Log(VFLogSeverityTypeE.Error, "Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
+				Log(VFLogSeverityTypeE.Critical, "Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
 				return false; ;
 			}
 
@@ -294,7 +291,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			// The third entry is read only for the mixed configuration and only when the table has
 			// more than two entries; otherwise the value stays 0.
-			if ((m_ParBertConfiguration == MipiParBERTConfigE.M8190A_M8195A) && (outputAmplificationCalTable[0].Count > 2))
+			if ((m_ParBertConfiguration == MipiParBERTConfigE.M8195A) && (outputAmplificationCalTable[0].Count > 2))
 			{
 				outputAmplificationCalTable[0].Get(2, out outputAmplitudeHipMismatch, out amplitudeValue);
 			}
@@ -303,14 +300,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 				CheckConfigurationChanged(outputAmplificationCalTable[0].Count, outputAmplitudeHipMismatch))
 			{
 				GetModuleAndGeneratorString(ChannelName, out m_ModuleName, out m_GeneratorName);
-				Log(VFLogSeverityTypeE.Error, "Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
+				Log(VFLogSeverityTypeE.Critical, "Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
 				return false;
 			}
 
 			if (outputAmplificationCalTable[0].IsOffline() && !Offline)
 			{
 				GetModuleAndGeneratorString(ChannelName, out m_ModuleName, out m_GeneratorName);
-				Log(VFLogSeverityTypeE.Error, "Online Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
+				Log(VFLogSeverityTypeE.Critical, "Online Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
 				return false;
 			}
 
@@ -338,7 +335,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			if (!CheckRequiredCalibration() || (m_DsoChannelNormal.Value == m_DsoChannelComplement.Value))
 			{
 				if (m_DsoChannelNormal.Value == m_DsoChannelComplement.Value)
-					Log(VFLogSeverityTypeE.Error, "Calibration channels for normal and complement need to be different.");
+					Log(VFLogSeverityTypeE.Critical, "Calibration channels for normal and complement need to be different.");
 
 				InitResults();
 				// The log context is the result name up to the first ';' plus its last character.
@@ -441,14 +438,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			// Without a completed alignment the procedure aborts before Apply.
 			if (!AlignClockData())
 			{
-				Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+				Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
 				FireAbortRequest();
 				return;
 			}
 
 			if (!Apply())
 			{
-				Log(VFLogSeverityTypeE.Error, "Setup System failed");
+				Log(VFLogSeverityTypeE.Critical, "Setup System failed");
 				FireAbortRequest();
 			}
 
@@ -470,11 +467,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             ScopeSourceE source;
             GetScopeSource(m_CalibrationChannel1.Value, out source);
 
-			m_Dso.DisplaySource(ScopeSourceE.VFDsoSource1, false);
+			m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
             m_Dso.DisplaySource(source, true);
 
 			VFTriggerEdgeSetup triggerEdge =
-				new VFTriggerEdgeSetup(triggerSource, DsoTriggerSlopeE.Positive);
+				new VFTriggerEdgeSetup(triggerSource, DsoTriggerSlopeE.POSitive);
 
 			// Two LP bit periods per division; e.g. a 10 MHz LP frequency gives 200 ns per
 			// division.
@@ -489,7 +486,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			((IVFScopeInputChannel)m_Dso.GetChannel(m_DsoChannelComplement.Value)).SetScale(0.5);			
 			CenterWaveForm(m_DsoChannelComplement.Value);
 
-			m_Dso.SetTriggerSweep(DsoTriggerSweepE.Normal);
+			m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
 
 			// 3rd gerenation C-Series does have a higher upper bandwidth limit that needs
 			// higher sampling rates
@@ -504,7 +501,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 				m_Dso.SetSampling(800e3, 4e9);				
 			}
 
-			m_Dso.SetHistogramMode(HistogramModeE.CurrentWaveform);
+			m_Dso.SetHistogramMode(HistogramModeE.WAVeforms);
 
 			m_Dso.ClearDisplay();
 
@@ -564,7 +561,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			/// apply settings
 			if (!Apply())
 			{
-				Log(VFLogSeverityTypeE.Error, "Measurement values cannot be applied");
+				Log(VFLogSeverityTypeE.Critical, "Measurement values cannot be applied");
 				return false;
 			}
 
@@ -613,7 +610,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			if (Math.Abs((amplitudeNormal - m_MeasValue.Value) / (m_MeasValue.Value + 0.10)) > 0.30 ||
 				Math.Abs(amplitudeComplement - m_ComplementLevel) > 0.30)
 			{
-				Log(VFLogSeverityTypeE.Error, "Measured Level deviates from set level by more than 0.2V. Please check setup (high impedance probes are needed).");
+				Log(VFLogSeverityTypeE.Critical, "Measured Level deviates from set level by more than 0.2V. Please check setup (high impedance probes are needed).");
 				return false;
 			}
 
@@ -625,8 +622,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			m_MeasuredAmplitudesLP.Add(amplitudeComplement);
 			
 			// write results to the table
-			AddY(TableNameH, "Measured Normal for LP Low Level= " + Math.Round(m_ComplementLevel, 3) * 1000, new VFValue(m_MeasAmplitude.Value, UnitType.volt));
-			AddY(TableNameL, "Measured Normal for LP Low Level= " + Math.Round(m_ComplementLevel, 3) * 1000, new VFValue(amplitudeComplement, UnitType.volt));
+			AddY(TableNameH, "Measured Normal for LP Low Level= " + Math.Round(m_ComplementLevel, 3) * 1000, new VFValue(m_MeasAmplitude.Value, UnitType.Voltage));
+			AddY(TableNameL, "Measured Normal for LP Low Level= " + Math.Round(m_ComplementLevel, 3) * 1000, new VFValue(amplitudeComplement, UnitType.Voltage));
 
 			((IVFScopeInputChannel)m_Dso.GetChannel(m_DsoChannelComplement.Value)).SetOffset(offset);
 			((IVFScopeInputChannel)m_Dso.GetChannel(m_DsoChannelComplement.Value)).SetScale(scale);
@@ -656,7 +653,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			if (Math.Abs((amplitudeNormal - m_MeasValue.Value) / (m_MeasValue.Value + 0.10)) > 0.30 ||
 				Math.Abs(amplitudeComplement - m_ComplementLevel) > 0.30)
 			{
-				Log(VFLogSeverityTypeE.Error, "Measured Level deviates from set level by more than 0.2V. Please check setup (high impedance probes are needed).");
+				Log(VFLogSeverityTypeE.Critical, "Measured Level deviates from set level by more than 0.2V. Please check setup (high impedance probes are needed).");
 				return false;
 			}
 
@@ -666,8 +663,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			m_MeasuredAmplitudesLN.Add(amplitudeComplement);
 			
 			// write results to the table
-			AddY(TableNameH, "Measured Complement for LP Low Level= " + Math.Round(m_ComplementLevel, 3) * 1000, new VFValue(m_MeasAmplitude.Value, UnitType.volt));
-			AddY(TableNameL, "Measured Complement for LP Low Level= " + Math.Round(m_ComplementLevel, 3) * 1000, new VFValue(amplitudeComplement, UnitType.volt));
+			AddY(TableNameH, "Measured Complement for LP Low Level= " + Math.Round(m_ComplementLevel, 3) * 1000, new VFValue(m_MeasAmplitude.Value, UnitType.Voltage));
+			AddY(TableNameL, "Measured Complement for LP Low Level= " + Math.Round(m_ComplementLevel, 3) * 1000, new VFValue(amplitudeComplement, UnitType.Voltage));
 
 			// set next steps value
 			if (!NextStep())
@@ -679,14 +676,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 					if (Math.Abs(m_MeasValue.Value - m_MeasAmplitude.Value) > m_MaxValue.Value)
 					{
 						// signal deviates
-						Log(VFLogSeverityTypeE.Error, "Signal deviates from expected value. Please check connections.");					
+						Log(VFLogSeverityTypeE.Critical, "Signal deviates from expected value. Please check connections.");					
 						
 						/// write results to the table
 						AddResult(TableNameH, false);
                         Result.Value = ProcedureResultType.Failed;
 
-						SetX(TableName, new VFValue(0, UnitType.volt));
-						AddY(TableName, "Measured Normal for " + Math.Round(m_ComplementLevel, 3) * 1000, new VFValue(m_MeasAmplitude.Value, UnitType.volt));
+						SetX(TableName, new VFValue(0, UnitType.Voltage));
+						AddY(TableName, "Measured Normal for " + Math.Round(m_ComplementLevel, 3) * 1000, new VFValue(m_MeasAmplitude.Value, UnitType.Voltage));
 						AddResult(TableNameL, false);
 					}
 					else
@@ -768,8 +765,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 							m_CalTablesHigh[1].TimeStamp = DateTime.Now;
 
 							// write them to the station
-							Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.LpLowLevel, m_CalTablesLow, Offline);
-							Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.LpHighLevel, m_CalTablesHigh, Offline);
+							Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.LowLevelLp, m_CalTablesLow, Offline);
+							Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.HighLevelLp, m_CalTablesHigh, Offline);
 
 							// write it to disk
 							Station.SaveCalibrationTable(m_CalTablesLow[0], Offline);
@@ -796,12 +793,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 					if (!m_CalTablesLow[0].CheckMonotony() || !m_CalTablesHigh[0].CheckMonotony())
 					{
                         Result.Value = ProcedureResultType.Failed;
-						Log(VFLogSeverityTypeE.Error, "Array is not monotonic. Please check measurement data.");
+						Log(VFLogSeverityTypeE.Critical, "Array is not monotonic. Please check measurement data.");
 					}
 					else if (m_CalTablesLow[0].CountX < 5 || m_CalTablesHigh[0].CountX < 5)
 					{
                         Result.Value = ProcedureResultType.Failed;
-						Log(VFLogSeverityTypeE.Error, "Not enough data. Please check measurement data.");
+						Log(VFLogSeverityTypeE.Critical, "Not enough data. Please check measurement data.");
 					}
 					else
 					{
@@ -823,8 +820,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 						m_CalTablesHigh[1].TimeStamp = DateTime.Now;
 
 						// write them to the station
-						Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.LpLowLevel, m_CalTablesLow, Offline);
-						Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.LpHighLevel, m_CalTablesHigh, Offline);
+						Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.LowLevelLp, m_CalTablesLow, Offline);
+						Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.HighLevelLp, m_CalTablesHigh, Offline);
 
 						// write it to disk
 						Station.SaveCalibrationTable(m_CalTablesLow[0], Offline);
@@ -874,21 +871,21 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 		{
 			double crossingLevel;
 
-			ScopeSourceE dsoSource = ScopeSourceE.VFDsoSource1;
+			ScopeSourceE dsoSource = ScopeSourceE.CHANnel1;
 
 			switch (dsoChannel)
 			{
 					case 1:
-						dsoSource = ScopeSourceE.VFDsoSource1;
+						dsoSource = ScopeSourceE.CHANnel1;
 						break;
 					case 2:
-						dsoSource = ScopeSourceE.VFDsoSource2;
+						dsoSource = ScopeSourceE.CHANnel2;
 						break;
 					case 3:
-						dsoSource = ScopeSourceE.VFDsoSource3;
+						dsoSource = ScopeSourceE.CHANnel3;
 						break;
 					case 4:
-						dsoSource = ScopeSourceE.VFDsoSource4;
+						dsoSource = ScopeSourceE.CHANnel4;
 						break;
 			}
 
@@ -898,14 +895,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 				// lower part of the swing.
 				double maxAmplitude = 0.125;
 
-				m_Dso.DisplaySource(ScopeSourceE.VFDsoSource1, false);
-				m_Dso.DisplaySource(ScopeSourceE.VFDsoSource2, false);
-				m_Dso.DisplaySource(ScopeSourceE.VFDsoSource3, false);
-				m_Dso.DisplaySource(ScopeSourceE.VFDsoSource4, false);
+				m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+				m_Dso.DisplaySource(ScopeSourceE.CHANnel2, false);
+				m_Dso.DisplaySource(ScopeSourceE.CHANnel3, false);
+				m_Dso.DisplaySource(ScopeSourceE.CHANnel4, false);
 				m_Dso.DisplaySource(dsoSource, true);
 
-				m_Dso.SetHistogramSource(HistogramSourceE.Waveform, dsoChannel);
-				m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+				m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, dsoChannel);
+				m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
 
 				((IVFScopeInputChannel)m_Dso.GetChannel(dsoChannel)).SetOffset(maxAmplitude * 2);
 				((IVFScopeInputChannel)m_Dso.GetChannel(dsoChannel)).SetScale(maxAmplitude);
@@ -965,13 +962,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			{
 				// The axes span the range plus 0.1 V on each side, less 10 pV so the top tick
 				// equals the limit after rounding.
-				gt.DefineXAxis("Set High Level", new VFValue((m_MinValue.Value - 0.1), UnitType.volt), m_MaxValue + (100.0e-3 - 10.0e-12), -3, ScaleType.linear);
-				gt.DefineY1Axis("Measured High Level", new VFValue((m_MinValue.Value - 0.1), UnitType.volt), new VFValue(m_MaxValue.Value + (100.0e-3 - 10.0e-12), UnitType.volt), -3, ScaleType.linear);
+				gt.DefineXAxis("Set High Level", new VFValue((m_MinValue.Value - 0.1), UnitType.Voltage), m_MaxValue + (100.0e-3 - 10.0e-12), -3, ScaleType.Linear);
+				gt.DefineY1Axis("Measured High Level", new VFValue((m_MinValue.Value - 0.1), UnitType.Voltage), new VFValue(m_MaxValue.Value + (100.0e-3 - 10.0e-12), UnitType.Voltage), -3, ScaleType.Linear);
 			}
 			else
 			{
-				gt.DefineXAxis("Set High Level", m_MinValue, m_MaxValue, -3, ScaleType.linear);
-				gt.DefineY1Axis("Measured High Level", m_MinValue, new VFValue(m_MaxValue.Value + (100.0e-3 - 10.0e-12), UnitType.volt), -3, ScaleType.linear);
+				gt.DefineXAxis("Set High Level", m_MinValue, m_MaxValue, -3, ScaleType.Linear);
+				gt.DefineY1Axis("Measured High Level", m_MinValue, new VFValue(m_MaxValue.Value + (100.0e-3 - 10.0e-12), UnitType.Voltage), -3, ScaleType.Linear);
 			}
 
 			// define x-column for the custom graph
@@ -982,8 +979,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			double i = m_MaxComplement.Value;
 			do
 			{
-				gt.AddY1Plot("Measured Normal for LP Low Level= " + i * 1000, UnitType.volt, false);
-				gt.AddY1Plot("Measured Complement for LP Low Level= " + i * 1000, UnitType.volt, false);
+				gt.AddY1Plot("Measured Normal for LP Low Level= " + i * 1000, UnitType.Voltage, false);
+				gt.AddY1Plot("Measured Complement for LP Low Level= " + i * 1000, UnitType.Voltage, false);
 
 				i -= m_StepSize.Value;
 				// Rounding to millivolts keeps the names matching the rounded names from Step and
@@ -991,11 +988,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 				i = Math.Round(i, 3);
 			} while (i >= m_MinComplement.Value);
 
-			gt.PassFailColumn = PassFailColumnType.FailColumnInvisible;
+			gt.PassFailColumn = PassFailColumnType.NoPassFailColumn;
 
 			if (!InitTableData(gt))
 			{
-				Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", gt.Name);
+				Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", gt.Name);
 				return false;
 			}
 
@@ -1006,13 +1003,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			if (m_MinValue.Value >= 0)
 			{
-				gt2.DefineXAxis("Set High Level", new VFValue(0, UnitType.volt), m_MaxValue + (100.0e-3 - 10.0e-12), -3, ScaleType.linear);
-				gt2.DefineY1Axis("Measured Low Level", new VFValue(0, UnitType.volt), new VFValue(m_MaxComplement.Value + (100.0e-3 - 10.0e-12), UnitType.volt), -3, ScaleType.linear);
+				gt2.DefineXAxis("Set High Level", new VFValue(0, UnitType.Voltage), m_MaxValue + (100.0e-3 - 10.0e-12), -3, ScaleType.Linear);
+				gt2.DefineY1Axis("Measured Low Level", new VFValue(0, UnitType.Voltage), new VFValue(m_MaxComplement.Value + (100.0e-3 - 10.0e-12), UnitType.Voltage), -3, ScaleType.Linear);
 			}
 			else
 			{
-				gt2.DefineXAxis("Set High Level", m_MinValue, m_MaxValue + (100.0e-3 - 10.0e-12), -3, ScaleType.linear);
-				gt2.DefineY1Axis("Measured Low Level", m_MinValue, new VFValue(m_MaxComplement.Value + (100.0e-3 - 10.0e-12), UnitType.volt), -3, ScaleType.linear);
+				gt2.DefineXAxis("Set High Level", m_MinValue, m_MaxValue + (100.0e-3 - 10.0e-12), -3, ScaleType.Linear);
+				gt2.DefineY1Axis("Measured Low Level", m_MinValue, new VFValue(m_MaxComplement.Value + (100.0e-3 - 10.0e-12), UnitType.Voltage), -3, ScaleType.Linear);
 			}
 
 			// define x-column 
@@ -1022,18 +1019,18 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			i = m_MaxComplement.Value;
 			do
 			{
-				gt2.AddY1Plot("Measured Normal for LP Low Level= " + i*1000, UnitType.volt, false);
-				gt2.AddY1Plot("Measured Complement for LP Low Level= " + i*1000, UnitType.volt, false);
+				gt2.AddY1Plot("Measured Normal for LP Low Level= " + i*1000, UnitType.Voltage, false);
+				gt2.AddY1Plot("Measured Complement for LP Low Level= " + i*1000, UnitType.Voltage, false);
 
 				i -= m_StepSize.Value;
 				i = Math.Round(i,3);
 			} while (i >= m_MinComplement.Value);
 
-			gt2.PassFailColumn = PassFailColumnType.FailColumnInvisible;
+			gt2.PassFailColumn = PassFailColumnType.NoPassFailColumn;
 
 			if (!InitTableData(gt2))
 			{
-				Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", gt2.Name);
+				Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", gt2.Name);
 				return false;
 			}
 
@@ -1045,7 +1042,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 		private void GenerateStepMessage()
 		{
-			StepMessage = "Calibrating V_OH = " + m_MeasValue.ToFormattedNumberString() + "; V_OL = " + new VFValue(m_ComplementLevel, UnitType.volt).Value.ToString("0.###") + " V";
+			StepMessage = "Calibrating V_OH = " + m_MeasValue.ToFormattedNumberString() + "; V_OL = " + new VFValue(m_ComplementLevel, UnitType.Voltage).Value.ToString("0.###") + " V";
 		}
 	}
 }

@@ -1,4 +1,4 @@
-using TelbeRen.ValiFrame.SerialBusFamily;
+using TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Instruments;
@@ -17,8 +17,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// These levels are driven on both lines of the pair while the pulse width is swept.
         /// SetLevels applies them on every step.
         /// </summary>
-        protected VFValue m_LpVol = new VFValue( "V_OL", ( 0 ), UnitType.Volt );
-        protected VFValue m_LpVoh = new VFValue( "V_OH", 1.2, UnitType.Volt );
+        protected VFValue m_LpVol = new VFValue( "V_OL", ( 0 ), UnitType.Voltage );
+        protected VFValue m_LpVoh = new VFValue( "V_OH", 1.2, UnitType.Voltage );
         protected VFValue m_MaxValue = new VFValue( "Max Pulse Width", ( 50e-9 ), UnitType.Time );
         protected VFValue m_MinValue = new VFValue( "Min Pulse Width", 15e-9, UnitType.Time );
         protected VFValue m_MeasValue = new VFValue( "Measured Value", 0, UnitType.Time );
@@ -123,17 +123,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Caption = m_TableName;
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Verify the LP minimum Pulse Width";
-            m_GraphTable.AddFurtherColumn( "Min Passed", UnitType.Time, ( int )TimeEngUnitE.na, 1, 8, true );
-            m_GraphTable.AddFurtherColumn( "Min Spec", UnitType.Time, ( int )TimeEngUnitE.na, 0, 8, true );
-            m_GraphTable.PassFailColumn = PassFailColumnType.Last;
+            m_GraphTable.AddFurtherColumn( "Min Passed", UnitType.Time, -9, 1, 8, true );
+            m_GraphTable.AddFurtherColumn( "Min Spec", UnitType.Time, -9, 0, 8, true );
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if ( !InitTableData( m_GraphTable ) )
             {
-                Log( VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name );
+                Log( VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name );
                 return false;
             }
 
-            AttachViewer( ComplianceMode );
+            AttachViewer( Product.ComplianceMode );
 
             return true;
         }
@@ -146,7 +146,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if ( !base.Step( sequenceStepInfo ) )
                 return false;
 
-            Result.Value = ProcedureResultType.Undefined;
+            Result.Value = ProcedureResultType.Incomplete;
 
             if ( Abort )
                 return true;
@@ -162,7 +162,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             if ( !Apply() )
             {
-                Log( VFLogSeverityTypeE.Error, "LP Pulse width was not applied" );
+                Log( VFLogSeverityTypeE.Critical, "LP Pulse width was not applied" );
                 return false;
             }
             double pulsewidth = 0;
@@ -212,7 +212,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// </summary>
         protected override void SetLevels()
         {
-            MipiLevels levels = DefaultLevels;
+            MipiLevels levels = Product.DefaultLevels;
 
             levels.V_OHp = m_LpVoh.Value;
             levels.V_OLp = m_LpVol.Value;

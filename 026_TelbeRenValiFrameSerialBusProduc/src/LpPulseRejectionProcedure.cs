@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
-using TelbeRen.ValiFrame.Device;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
@@ -17,20 +16,20 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
   {
     #region Parameters
     // Tunable parameters
-    protected VFValue m_LpVol = new VFValue ("V_OL Threshold", 0.550, -2, 2, UnitType.V);
-    protected VFValue m_LpVoh = new VFValue ("V_OH Threshold", 0.880, -2, 2, UnitType.V);
-    protected VFValue m_PulseEnergy = new VFValue ("Pulse Energy", 3.000e-10, -2, 2, UnitType.PulseEnergy);
-    protected VFValue m_MinPulseEnergy = new VFValue ("Min Pulse Energy", 3.000e-10, -2, 2, UnitType.PulseEnergy);
-    protected VFValue m_MaxPulseEnergy = new VFValue ("Max Pulse Energy", 3.000e-10, -2, 2, UnitType.PulseEnergy);
+    protected VFValue m_LpVol = new VFValue ("V_OL Threshold", 0.550, -2, 2, UnitType.Voltage);
+    protected VFValue m_LpVoh = new VFValue ("V_OH Threshold", 0.880, -2, 2, UnitType.Voltage);
+    protected VFValue m_PulseEnergy = new VFValue ("Pulse Energy", 3.000e-10, -2, 2, UnitType.VoltSec);
+    protected VFValue m_MinPulseEnergy = new VFValue ("Min Pulse Energy", 3.000e-10, -2, 2, UnitType.VoltSec);
+    protected VFValue m_MaxPulseEnergy = new VFValue ("Max Pulse Energy", 3.000e-10, -2, 2, UnitType.VoltSec);
     /// <summary>
     /// Carries the spec minimum after Init, but Step reads m_PulseEnergy and m_MaxPassed, not this
     /// value.
     /// </summary>
-    protected VFValue m_MeasValue = new VFValue ("Measured Value", 3.000e-10, UnitType.PulseEnergy);
+    protected VFValue m_MeasValue = new VFValue ("Measured Value", 3.000e-10, UnitType.VoltSec);
     protected VFBoolean m_PosSpikes = new VFBoolean ("Positive Spikes", true);
     // Hidden parameters (from other procedures)
-    protected VFValue m_LPHighThreshold = new VFValue ("Logical 1 Threshold Line A", 0.740, -2, 2, UnitType.V);
-    protected VFValue m_LPLowThreshold = new VFValue ("Logical 0 Threshold Line A", 0.100, -2, 2, UnitType.V);
+    protected VFValue m_LPHighThreshold = new VFValue ("Logical 1 Threshold Line A", 0.740, -2, 2, UnitType.Voltage);
+    protected VFValue m_LPLowThreshold = new VFValue ("Logical 0 Threshold Line A", 0.100, -2, 2, UnitType.Voltage);
     #endregion Parameters
     #region Members
     /// <summary>
@@ -112,7 +111,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       Properties.Add (m_MinPulseEnergy);
       Properties.Add (m_MaxPulseEnergy);
 
-      m_PosSpikes.Visibility = VFVisibilityE.Invisible;
+      m_PosSpikes.Visibility = VFVisibilityE.NotVisible;
       Properties.Add (m_PosSpikes);
 
       return true;
@@ -155,7 +154,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         VFCalTable2dim[] tables = (VFCalTable2dim[])Station.GetCalibrationTable (ChannelName, MipiCalibrationTypeE.ESpike);
         if (tables[0].IsOffline ())
         {
-          Log (VFLogSeverityTypeE.Error, "Missing e-Spike calibration. Please run the e-Spike calibrations first.");
+          Log (VFLogSeverityTypeE.Critical, "Missing e-Spike calibration. Please run the e-Spike calibrations first.");
 
           return false;
         }
@@ -191,13 +190,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       {
         m_GraphTable.SubTitle = "Verify the neg. LP Pulse Rejection";
       }
-      m_GraphTable.AddFurtherColumn("Max Passed", UnitType.PulseEnergy, -12, 0, 8, true);
-      m_GraphTable.AddFurtherColumn("Max Spec", UnitType.PulseEnergy, -12, 0, 8, true);
-      m_GraphTable.PassFailColumn = PassFailColumnType.Linear; 
+      m_GraphTable.AddFurtherColumn("Max Passed", UnitType.VoltSec, -12, 0, 8, true);
+      m_GraphTable.AddFurtherColumn("Max Spec", UnitType.VoltSec, -12, 0, 8, true);
+      m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY; 
 
       if (!InitTableData(m_GraphTable))
       {
-        Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+        Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
         return false;
       }
       AttachViewer(false);
@@ -217,7 +216,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       // The generator is stopped before the base class or the BER test runs;
       // SetEnergyAndGenerateStepMessage has already loaded this step's energy.
       StopSystems();
-      Result.Value = ProcedureResultType.Inconclusive; 
+      Result.Value = ProcedureResultType.Incomplete; 
       if (Abort)
       {
         return true;
@@ -230,7 +229,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
       if (!Apply())
       {
-        Log(VFLogSeverityTypeE.Error, "Measurement values was not applied");
+        Log(VFLogSeverityTypeE.Critical, "Measurement values was not applied");
         return false; 
       }
 
@@ -270,7 +269,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
           if (!Apply())
           {
-            Log(VFLogSeverityTypeE.Error, "Measurement values was not applied");
+            Log(VFLogSeverityTypeE.Critical, "Measurement values was not applied");
             return false;
           }
          
@@ -296,7 +295,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       }
       else if (m_MaxPassed == m_MaxPulseEnergy.Value && m_MaxPassed < specValue)
       {
-        Result.Value = ProcedureResultType.Inconclusive; 
+        Result.Value = ProcedureResultType.Incomplete; 
       }
       else
       {
@@ -310,11 +309,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       StopSystems();
       if (m_PosSpikes.Value)
       {
-        m_DPhyEditor.SetESpikeArea (m_TestedChannel.Value.ToString(), DPhyESpikeModeE.Positive, m_PulseEnergy.Value, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
+        m_DPhyEditor.SetESpikeArea (m_TestedChannel.Value.ToString(), DPhyESpikeModeE.HLEV, m_PulseEnergy.Value, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
       }
       else
       {
-        m_DPhyEditor.SetESpikeArea(m_TestedChannel.Value.ToString(), DPhyESpikeModeE.Negative, m_PulseEnergy.Value, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
+        m_DPhyEditor.SetESpikeArea(m_TestedChannel.Value.ToString(), DPhyESpikeModeE.LLEV, m_PulseEnergy.Value, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
       }
       SetLevels();
       StepMessage = "Testing Spike Energy =" + m_PulseEnergy.ToFormattedNumberString();
@@ -330,7 +329,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       bool res = base.CleanUp (sequenceComplete);
 
       StopSystems();
-      m_DPhyEditor.SetESpikeArea (m_TestedChannel.Value.ToString(), DPhyESpikeModeE.Off, 0, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
+      m_DPhyEditor.SetESpikeArea (m_TestedChannel.Value.ToString(), DPhyESpikeModeE.OFF, 0, m_LPHighThreshold.Value, m_LPLowThreshold.Value);
       MipiTimings t = new MipiTimings ();
       // The new MipiTimings object is overwritten at once; only the product default timing is
       // applied.

@@ -3,9 +3,7 @@ using System.Threading;
 using System.Windows.Forms;
 
 using TelbeRen.ValiFrame.Base;
-using TelbeRen.ValiFrame.Communication;
 using TelbeRen.ValiFrame.Data;
-using TelbeRen.ValiFrame.Device;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
@@ -20,18 +18,18 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
   {
     #region Parameters
     // Tunable parameters
-    protected VFValue m_VIH = new VFValue("Tested VIH", 0.0, UnitType.V);
-    protected VFValue m_VIL = new VFValue("Tested VIL", 0.0, UnitType.V);
+    protected VFValue m_VIH = new VFValue("Tested VIH", 0.0, UnitType.Voltage);
+    protected VFValue m_VIL = new VFValue("Tested VIL", 0.0, UnitType.Voltage);
     /// <summary>
     /// These complementary levels hold the other line still while one threshold is swept; without a
     /// switch OnCreate narrows them to 0.450/0.980.
     /// </summary>
-    protected VFValue m_VIHc = new VFValue("VIH during VIL test", 1.2, UnitType.V);
-    protected VFValue m_VILc = new VFValue("VIL during VIH test", 0.0, UnitType.V);
-    protected VFValue m_InterferenceAmplitude = new VFValue("Max Interference Amplitude", 0.05, UnitType.V);
-    protected VFValue m_InterferenceFrequency = new VFValue("Interference Frequency", 8.7e6, UnitType.Hz);
-    protected VFValue m_StepSize = new VFValue("Interference Step Size", 5e-3, UnitType.V);
-    protected VFValue m_MeasValue = new VFValue("Measured Value", 0, UnitType.V);
+    protected VFValue m_VIHc = new VFValue("VIH during VIL test", 1.2, UnitType.Voltage);
+    protected VFValue m_VILc = new VFValue("VIL during VIH test", 0.0, UnitType.Voltage);
+    protected VFValue m_InterferenceAmplitude = new VFValue("Max Interference Amplitude", 0.05, UnitType.Voltage);
+    protected VFValue m_InterferenceFrequency = new VFValue("Interference Frequency", 8.7e6, UnitType.Frequency);
+    protected VFValue m_StepSize = new VFValue("Interference Step Size", 5e-3, UnitType.Voltage);
+    protected VFValue m_MeasValue = new VFValue("Measured Value", 0, UnitType.Voltage);
     #endregion Parameters
     #region Members
     protected bool m_Complement;
@@ -92,9 +90,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         TableName = TableName + "p";
       }
 
-      VFSpec specVIH = (VFSpec)Product.GetSpec("V_IH");
+      VFSpecification specVIH = (VFSpecification)Product.GetSpec("V_IH");
 
-      VFSpec specVIL = (VFSpec)Product.GetSpec("V_IL");
+      VFSpecification specVIL = (VFSpecification)Product.GetSpec("V_IL");
 
       if (!Station.SwitchAvailable)
       {
@@ -200,7 +198,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
       if (!Apply())
       {
-        Log(VFLogSeverityTypeE.Error, "Measurement values was not applied");
+        Log(VFLogSeverityTypeE.Critical, "Measurement values was not applied");
         return false;
       }
 
@@ -242,7 +240,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         return false;
       }
 
-      Result.Value = ProcedureResultType.Inconclusive;
+      Result.Value = ProcedureResultType.Incomplete;
       if (Abort)
       {
         return true;
@@ -251,7 +249,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       SetInterference();
       if (!Apply())
       {
-        Log(VFLogSeverityTypeE.Error, "Interference couldn't be applied");
+        Log(VFLogSeverityTypeE.Critical, "Interference couldn't be applied");
         return false;
       }
       
@@ -395,16 +393,16 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       m_GraphTable.Caption = m_TableName;
       m_GraphTable.Title = m_GraphTable.Caption;
       m_GraphTable.SubTitle = Name;
-      m_GraphTable.AddFurtherColumn("Max Passed Interference VIH (pk)", UnitType.V, -3, 0, 12, true);
-      m_GraphTable.AddFurtherColumn("Min Failed Interference VIH (pk)", UnitType.V, -3, 0, 12, true);
-      m_GraphTable.AddFurtherColumn("Max Passed Interference VIL (pk)", UnitType.V, -3, 0, 12, true);
-      m_GraphTable.AddFurtherColumn("Min Failed Interference VIL (pk)", UnitType.V, -3, 0, 12, true);
-      m_GraphTable.AddFurtherColumn("Min Spec (pk)", UnitType.V, -3, 0, 12, true);
-      m_GraphTable.PassFailColumn = PassFailColumnType.Linear; ;
+      m_GraphTable.AddFurtherColumn("Max Passed Interference VIH (pk)", UnitType.Voltage, -3, 0, 12, true);
+      m_GraphTable.AddFurtherColumn("Min Failed Interference VIH (pk)", UnitType.Voltage, -3, 0, 12, true);
+      m_GraphTable.AddFurtherColumn("Max Passed Interference VIL (pk)", UnitType.Voltage, -3, 0, 12, true);
+      m_GraphTable.AddFurtherColumn("Min Failed Interference VIL (pk)", UnitType.Voltage, -3, 0, 12, true);
+      m_GraphTable.AddFurtherColumn("Min Spec (pk)", UnitType.Voltage, -3, 0, 12, true);
+      m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY; ;
 
       if (!InitTableData(m_GraphTable))
       {
-        Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+        Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
         return false;
       }
       return true;
@@ -437,11 +435,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       if (m_Complement)
       {
         // The amplitude is halved because m_MeasValue is peak and the generator takes half of it.
-        m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.SinusComplementary, DPhyModeE.HS, m_MeasValue.Value / 2, m_InterferenceFrequency.Value, true);
+        m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.SinusComplementary, DPhyModeE.HSpeed, m_MeasValue.Value / 2, m_InterferenceFrequency.Value, true);
       }
       else
       {
-        m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.SinusOrdinary, DPhyModeE.HS, m_MeasValue.Value / 2, m_InterferenceFrequency.Value, true);
+        m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.SinusOrdinary, DPhyModeE.HSpeed, m_MeasValue.Value / 2, m_InterferenceFrequency.Value, true);
       }
     }
 
@@ -449,7 +447,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
     {
       Product.UseNewAlignmentMethod = m_useNewAlignmentMethod;
       // Turns the interference off before disabling it, so the next procedure starts without it.
-      m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.Off, DPhyModeE.Off, 0, 50e-6, false);
+      m_DPhyEditor.SetSignalInterference(ChannelName, MipiSignalType.Off, DPhyModeE.BOTH, 0, 50e-6, false);
       m_DPhyEditor.EnableSignalInterference(false);
       return base.CleanUp(sequenceComplete);
     }

@@ -1,4 +1,4 @@
-using TelbeRen.ValiFrame.SerialBusFamily;
+using TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Instruments;
@@ -20,18 +20,18 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// </summary>
         protected bool m_FineSteps;
 
-        protected VFValue m_MaxValue = new VFValue( "Maximum Test Voltage", 1.2, UnitType.Volt );
-        protected VFValue m_MinValue = new VFValue( "Minimum Test Voltage", 0.5, UnitType.Volt );
+        protected VFValue m_MaxValue = new VFValue( "Maximum Test Voltage", 1.2, UnitType.Voltage );
+        protected VFValue m_MinValue = new VFValue( "Minimum Test Voltage", 0.5, UnitType.Voltage );
         /// <summary>
         /// The fine step is limited to 1 mV to 10 mV. The coarse step is limited to 10 mV to 500
         /// mV.
         /// </summary>
-        protected VFValue m_FineStepSize = new VFValue( "Voltage Step Size", 0.005, 1.0E-3, 0.01, UnitType.Volt );
-        protected VFValue m_StepSize = new VFValue( "Initial Voltage Step Size", 0.05, 0.01, 0.5, UnitType.Volt );
-        protected VFValue m_StartValue = new VFValue( "Start Voltage", 1.2, UnitType.Volt );
-        protected VFValue m_MeasValue = new VFValue( "Measured Value", 0.0, UnitType.Volt );
-        protected VFValue m_LpVoh = new VFValue( "V_OH Start", 1.2, UnitType.Volt );
-        protected VFValue m_LpVohUl = new VFValue( "V_OH lower start", 0.55, UnitType.Volt );
+        protected VFValue m_FineStepSize = new VFValue( "Voltage Step Size", 0.005, 1.0E-3, 0.01, UnitType.Voltage );
+        protected VFValue m_StepSize = new VFValue( "Initial Voltage Step Size", 0.05, 0.01, 0.5, UnitType.Voltage );
+        protected VFValue m_StartValue = new VFValue( "Start Voltage", 1.2, UnitType.Voltage );
+        protected VFValue m_MeasValue = new VFValue( "Measured Value", 0.0, UnitType.Voltage );
+        protected VFValue m_LpVoh = new VFValue( "V_OH Start", 1.2, UnitType.Voltage );
+        protected VFValue m_LpVohUl = new VFValue( "V_OH lower start", 0.55, UnitType.Voltage );
         protected VFBoolean m_ResetDevice = new VFBoolean( "Reset Device", true, "Reset Device each time a new V_OH is tested." );
         #endregion
         #region Construction and Destruction
@@ -99,7 +99,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_ComplianceHsPatternFile.Value = "";
             m_ComplianceLpPatternFile.Value = "LpCompliancePattern.dat";
             m_TestPassed = true;
-            m_MeasValue.Value = DefaultLevels.V_OHp;
+            m_MeasValue.Value = Product.DefaultLevels.V_OHp;
 
             if ( !base.Init() )
                 return false;
@@ -144,7 +144,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if ( !base.Step( sequenceStepInfo ) )
                 return false;
 
-            Result.Value = ProcedureResultType.Undefined;
+            Result.Value = ProcedureResultType.Incomplete;
 
             if ( Abort )
                 return true;
@@ -153,7 +153,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             if( !Apply() )
             {
-                Log( VFLogSeverityTypeE.Error, "Levels couldn't be applied" );
+                Log( VFLogSeverityTypeE.Critical, "Levels couldn't be applied" );
                 return false;
             }
 
@@ -232,7 +232,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     if( !NextStep( ( ber <= m_BerLimit.Value ) ) )
                     {
                         AddResults();
-                        Log( VFLogSeverityTypeE.Error, "Test did not fail between Maximum and Minimum test voltage. Please reduce minimum test voltage if it still can be reduced. If not check custom BER reader implementation." );
+                        Log( VFLogSeverityTypeE.Critical, "Test did not fail between Maximum and Minimum test voltage. Please reduce minimum test voltage if it still can be reduced. If not check custom BER reader implementation." );
                     }
                     
                 }
@@ -274,7 +274,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     if( value > m_MaxValue.Value )
                     {
                         if ( m_FineSteps )
-                            Log( VFLogSeverityTypeE.Error, "Testing above the 'Max Tested Value' is not possible. Please change the property limit if required." );
+                            Log( VFLogSeverityTypeE.Critical, "Testing above the 'Max Tested Value' is not possible. Please change the property limit if required." );
                         return false;
                     }
                         
@@ -400,16 +400,16 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Caption = m_TableName;
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Verify the LP high level hysteresis, " + Name;
-            m_GraphTable.AddFurtherColumn( "Min Passed V_IH", UnitType.Volt, ( int )VoltEngUnitE.m, 0, 8, true );
-            m_GraphTable.AddFurtherColumn( "Min Spec V_IH", UnitType.Volt, ( int )VoltEngUnitE.m, 0, 8, true );
-            m_GraphTable.AddFurtherColumn( "V_IH Recover", UnitType.Volt, ( int )VoltEngUnitE.m, 0, 8, true );
-            m_GraphTable.AddFurtherColumn( "V_HYST", UnitType.Volt, ( int )VoltEngUnitE.m, 0, 8, true );
-            m_GraphTable.AddFurtherColumn( "Min Spec V_HYST", UnitType.Volt, ( int )VoltEngUnitE.m, 0, 8, true );
-            m_GraphTable.PassFailColumn = PassFailColumnType.Last;
+            m_GraphTable.AddFurtherColumn( "Min Passed V_IH", UnitType.Voltage, -3, 0, 8, true );
+            m_GraphTable.AddFurtherColumn( "Min Spec V_IH", UnitType.Voltage, -3, 0, 8, true );
+            m_GraphTable.AddFurtherColumn( "V_IH Recover", UnitType.Voltage, -3, 0, 8, true );
+            m_GraphTable.AddFurtherColumn( "V_HYST", UnitType.Voltage, -3, 0, 8, true );
+            m_GraphTable.AddFurtherColumn( "Min Spec V_HYST", UnitType.Voltage, -3, 0, 8, true );
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if ( !InitTableData( m_GraphTable ) )
             {
-                Log( VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name );
+                Log( VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name );
                 return false;
             }
             return true;
@@ -420,7 +420,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// </summary>
         protected override void SetLevels()
         {
-            MipiLevels levels = DefaultLevels;
+            MipiLevels levels = Product.DefaultLevels;
 
             // Only the high level of both lines is swept. The low levels keep their defaults.
             levels.V_OHp = m_MeasValue.Value;

@@ -1,4 +1,4 @@
-using TelbeRen.ValiFrame.SerialBusFamily;
+using TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Instruments;
@@ -17,7 +17,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// <summary>
         /// The low level is limited to -2 V to 2 V. Step copies the current sweep point into it.
         /// </summary>
-        protected VFValue m_LpVol = new VFValue( "V_OL", 0.0, -2.0, 2.0, UnitType.Volt );
+        protected VFValue m_LpVol = new VFValue( "V_OL", 0.0, -2.0, 2.0, UnitType.Voltage );
         #endregion
         #region Construction and Destruction
         /// <summary>
@@ -79,7 +79,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 m_TestRange.Start = 0.0;
                 // In compliance mode, the sweep runs from 0 V up to the spec upper limit.
-                m_TestRange.End = m_Spec.GetUpperLimit( new VFValue( 0.0, UnitType.Volt ) );
+                m_TestRange.End = m_Spec.GetUpperLimit( new VFValue( 0.0, UnitType.Voltage ) );
             }
             else
             {
@@ -126,7 +126,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// </summary>
         protected override void SetLevels()
         {
-            MipiLevels levels = DefaultLevels;
+            MipiLevels levels = Product.DefaultLevels;
 
             levels.V_OLp = m_LpVol.Value;
             levels.V_OLn = m_LpVol.Value;

@@ -8,7 +8,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
     /// ultra-low-power low-input threshold; each step drives the value from m_LpVil.
     /// </summary>
     public class LpVilUlpsSensitivityProcedure : MipiVoltageMeasurementProcedure {
-        protected VFValue m_LpVil = new VFValue("V_IL-ULPS", 0.0, -2.0, +2.0, UnitType.V);
+        protected VFValue m_LpVil = new VFValue("V_IL-ULPS", 0.0, -2.0, +2.0, UnitType.Voltage);
 
         public LpVilUlpsSensitivityProcedure(int procedureID, MipiChannelE testedChannel) : base(procedureID, testedChannel, "V_IL-ULPS") {
             Name = "Test 2.1.3 V_ILULPS Sensitivity " + ChannelName;
@@ -56,7 +56,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
             // user minimum and maximum.
             if (((VFProduct)Product).ComplianceMode) {
                 m_TestRange.Start = 0.0;
-                m_TestRange.End = m_Spec.GetUpperLimit(new VFValue(0, UnitType.V));
+                m_TestRange.End = m_Spec.GetUpperLimit(new VFValue(0, UnitType.Voltage));
             }
             else {
                 m_TestRange.Start = m_MinValue.Value;
@@ -98,7 +98,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
             // Both lines get the same value; all other levels keep their defaults.
             levels.V_OLp = m_LpVil.Value;
             levels.V_OLn = m_LpVil.Value;
-            m_DPhyEditor.SetLevels("All", levels, write: true);
+            m_DPhyEditor.SetLevels("All", levels, true);
         }
 
         protected override bool CleanUp(bool sequenceComplete) {

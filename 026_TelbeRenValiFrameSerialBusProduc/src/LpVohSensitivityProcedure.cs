@@ -8,7 +8,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
     /// threshold.
     /// </summary>
     public class LpVohSensitivityProcedure : MipiVoltageMeasurementProcedure {
-        protected VFValue m_LpVoh = new VFValue("V_OH", 1.0, -2.0, +2.0, UnitType.V);
+        protected VFValue m_LpVoh = new VFValue("V_OH", 1.0, -2.0, +2.0, UnitType.Voltage);
 
         public LpVohSensitivityProcedure(int procedureID, MipiChannelE testedChannel) : base(procedureID, testedChannel, "V_IH") {
             Name = "Test 2.1.1 V_IH Sensitivity " + ChannelName;
@@ -52,7 +52,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 
             if (((VFProduct)Product).ComplianceMode) {
                 // Compliance sweep descends from the spec upper limit to a fixed 0.6 V end.
-                m_TestRange.Start = m_Spec.GetUpperLimit(new VFValue(0, UnitType.V));
+                m_TestRange.Start = m_Spec.GetUpperLimit(new VFValue(0, UnitType.Voltage));
                 m_TestRange.End = 0.6;
             }
             else {
@@ -94,7 +94,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
             // Both lines get the same high level; other levels keep their defaults.
             levels.V_OHp = m_LpVoh.Value;
             levels.V_OHn = m_LpVoh.Value;
-            m_DPhyEditor.SetLevels("All", levels, write: true);
+            m_DPhyEditor.SetLevels("All", levels, true);
         }
     }
 }

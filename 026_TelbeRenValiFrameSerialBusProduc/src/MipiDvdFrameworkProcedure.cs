@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Linq;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Rtf;
 using TelbeRen.ValiFrame.Sequence;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily;
@@ -77,19 +76,19 @@ public class MipiDvdFrameworkProcedure : DvdFrameworkProcedure
     /// Minimum valid HS length - Top Level
     /// </summary>
     protected VFValue m_MinValidHsLengthTopLevel =
-        new VFValue("Minimum Valid HS Length - Top Level", 1.5e-6, 0.0, 1.0, UnitType.TimeSeconds);
+        new VFValue("Minimum Valid HS Length - Top Level", 1.5e-6, 0.0, 1.0, UnitType.Time);
 
     /// <summary>
     /// High trigger level - Top Level
     /// </summary>
     protected VFValue m_HighThresholdTopLevel =
-        new VFValue("High Threshold - Top Level", 0.6, UnitType.None);
+        new VFValue("High Threshold - Top Level", 0.6, UnitType.NoUnit);
 
     /// <summary>
     /// Low trigger level - Top Level
     /// </summary>
     protected VFValue m_LowThresholdTopLevel =
-        new VFValue("Low Threshold - Top Level", -0.1, UnitType.None);
+        new VFValue("Low Threshold - Top Level", -0.1, UnitType.NoUnit);
 
     /// <summary>
     /// Tskew Histogram window - Top Level
@@ -119,7 +118,7 @@ public class MipiDvdFrameworkProcedure : DvdFrameworkProcedure
     /// Hysteresis level - Top Level
     /// </summary>
     protected VFValue m_HysteresisLevelTopLevel =
-        new VFValue("Hysteresis Level - Top Level", 0.0, UnitType.None);
+        new VFValue("Hysteresis Level - Top Level", 0.0, UnitType.NoUnit);
 
     /// <summary>
     /// Scope sampling rate
@@ -179,19 +178,19 @@ public class MipiDvdFrameworkProcedure : DvdFrameworkProcedure
     /// Minimum valid HS length
     /// </summary>
     protected VFValue m_MinValidHsLength =
-        new VFValue("Minimum Valid HS Length", 1.5e-6, 0, 1.0, UnitType.TimeSeconds);
+        new VFValue("Minimum Valid HS Length", 1.5e-6, 0, 1.0, UnitType.Time);
 
     /// <summary>
     /// High trigger level
     /// </summary>
     protected VFValue m_HighThreshold =
-        new VFValue("High Threshold", 0.6, UnitType.None);
+        new VFValue("High Threshold", 0.6, UnitType.NoUnit);
 
     /// <summary>
     /// Low trigger level
     /// </summary>
     protected VFValue m_LowThreshold =
-        new VFValue("Low Threshold", -0.1, UnitType.None);
+        new VFValue("Low Threshold", -0.1, UnitType.NoUnit);
 
     /// <summary>
     /// Tskew Histogram window
@@ -221,7 +220,7 @@ public class MipiDvdFrameworkProcedure : DvdFrameworkProcedure
     /// Hysteresis level
     /// </summary>
     protected VFValue m_HysteresisLevel =
-        new VFValue("Hysteresis Level", 0.0, UnitType.None);
+        new VFValue("Hysteresis Level", 0.0, UnitType.NoUnit);
 
     /// <summary>
     /// HS Full dynamic range - Top Level
@@ -233,13 +232,13 @@ public class MipiDvdFrameworkProcedure : DvdFrameworkProcedure
     /// Transition Time Upper Threshold - Top Level
     /// </summary>
     protected VFValue m_TransitionTimeUpperThresholdTopLevel =
-        new VFValue("Transition Time Upper Threshold - Top Level", 80, 70, 100, UnitType.Percent);
+        new VFValue("Transition Time Upper Threshold - Top Level", 80, 70, 100, UnitType.Percentage);
 
     /// <summary>
     /// Transition Time Lower Threshold - Top Level
     /// </summary>
     protected VFValue m_TransitionTimeLowerThresholdTopLevel =
-        new VFValue("Transition Time Lower Threshold - Top Level", 20, UnitType.Percent);
+        new VFValue("Transition Time Lower Threshold - Top Level", 20, UnitType.Percentage);
 
     /// <summary>
     /// HS Full dynamic range
@@ -251,25 +250,25 @@ public class MipiDvdFrameworkProcedure : DvdFrameworkProcedure
     /// Transition Time Upper Threshold
     /// </summary>
     protected VFValue m_TransitionTimeUpperThreshold =
-        new VFValue("Transition Time Upper Threshold", 80, UnitType.Percent);
+        new VFValue("Transition Time Upper Threshold", 80, UnitType.Percentage);
 
     /// <summary>
     /// Transition Time Lower Threshold
     /// </summary>
     protected VFValue m_TransitionTimeLowerThreshold =
-        new VFValue("Transition Time Lower Threshold", 20, UnitType.Percent);
+        new VFValue("Transition Time Lower Threshold", 20, UnitType.Percentage);
 
     /// <summary>
     /// PSearch Low Threshold
     /// </summary>
     protected VFValue m_PSearchLowThresh =
-        new VFValue("PSearch Low Threshold", 0.15, UnitType.None);
+        new VFValue("PSearch Low Threshold", 0.15, UnitType.NoUnit);
 
     /// <summary>
     /// PSearch High Threshold
     /// </summary>
     protected VFValue m_PSearchHighThresh =
-        new VFValue("PSearch High Threshold", 0.25, UnitType.None);
+        new VFValue("PSearch High Threshold", 0.25, UnitType.NoUnit);
 
     /// <summary>
     /// Pattern Check
@@ -281,7 +280,7 @@ public class MipiDvdFrameworkProcedure : DvdFrameworkProcedure
     /// Number of ULPS Slew Edge
     /// </summary>
     protected VFValue m_UlpsSlewEdge =
-        new VFValue("Number of ULPS Slew Edge", 10.0, UnitType.None);
+        new VFValue("Number of ULPS Slew Edge", 10.0, UnitType.NoUnit);
 
     /// <summary>
     /// LP Observations - Top Level
@@ -293,7 +292,7 @@ public class MipiDvdFrameworkProcedure : DvdFrameworkProcedure
     /// LP Escape Mode Timeout - Top Level
     /// </summary>
     protected VFValue m_LpEscapeModeTimeoutTopLevel =
-        new VFValue("LP Escape Mode Timeout - Top Level", 0.0, 0.0, 60.0, UnitType.TimeSeconds);
+        new VFValue("LP Escape Mode Timeout - Top Level", 0.0, 0.0, 60.0, UnitType.Time);
 
     /// <summary>
     /// LP Escape User Prompt - Top Level
@@ -305,7 +304,7 @@ public class MipiDvdFrameworkProcedure : DvdFrameworkProcedure
     /// Measurement Time Range - Top Level
     /// </summary>
     protected VFValue m_MeasurementTimeRangeTopLevel =
-        new VFValue("Measurement Time Range - Top Level", 160.0e-9, UnitType.TimeSeconds);
+        new VFValue("Measurement Time Range - Top Level", 160.0e-9, UnitType.Time);
 
     /// <summary>
     /// LP Observations
@@ -317,7 +316,7 @@ public class MipiDvdFrameworkProcedure : DvdFrameworkProcedure
     /// LP Escape Mode Timeout
     /// </summary>
     protected VFValue m_LpEscapeModeTimeout =
-        new VFValue("LP Escape Mode Timeout", 0.0, 0.0, 60.0, UnitType.TimeSeconds);
+        new VFValue("LP Escape Mode Timeout", 0.0, 0.0, 60.0, UnitType.Time);
 
     /// <summary>
     /// LP Escape User Prompt
@@ -329,7 +328,7 @@ public class MipiDvdFrameworkProcedure : DvdFrameworkProcedure
     /// Measurement Time Range
     /// </summary>
     protected VFValue m_MeasurementTimeRange =
-        new VFValue("Measurement Time Range", 160.0E-9, UnitType.TimeSeconds);
+        new VFValue("Measurement Time Range", 160.0E-9, UnitType.Time);
 
     /// <summary>
     /// Histogram Result
@@ -341,13 +340,13 @@ public class MipiDvdFrameworkProcedure : DvdFrameworkProcedure
     /// Slew rate test CLoad [pF] - Top Level
     /// </summary>
     protected VFValue m_SlewRateCloadTopLevel =
-        new VFValue("Slew rate test CLaod [pF] - Top Level", 70.0, UnitType.None);
+        new VFValue("Slew rate test CLaod [pF] - Top Level", 70.0, UnitType.NoUnit);
 
     /// <summary>
     /// Slew rate test CLoad [pF]
     /// </summary>
     protected VFValue m_SlewRateCload =
-        new VFValue("Slew rate test CLaod [pF]", 70.0, UnitType.None);
+        new VFValue("Slew rate test CLaod [pF]", 70.0, UnitType.NoUnit);
     
     /// <summary>
     /// Save ULPS Waveform
@@ -1380,13 +1379,13 @@ The D-PHY specification for VOL recommends -0.05 - 0.05V. This value should be g
     {
         if (m_TriggerMethod.StringValue.Equals("Window"))
         {
-            m_HighThreshold.Visibility = VFVisibilityE.Visible;
-            m_LowThreshold.Visibility = VFVisibilityE.Visible;
+            m_HighThreshold.Visibility = VFVisibilityE.Editable;
+            m_LowThreshold.Visibility = VFVisibilityE.Editable;
         }
         else
         {
-            m_HighThreshold.Visibility = VFVisibilityE.Hidden;
-            m_LowThreshold.Visibility = VFVisibilityE.Hidden;
+            m_HighThreshold.Visibility = VFVisibilityE.NotVisible;
+            m_LowThreshold.Visibility = VFVisibilityE.NotVisible;
         }
     }
 
@@ -1398,13 +1397,13 @@ The D-PHY specification for VOL recommends -0.05 - 0.05V. This value should be g
     {
         if (m_SignalScalingMode.StringValue == "Manual")
         {
-            m_ManualVertMaxVoltage.Visibility = VFVisibilityE.Visible;
-            m_ManualVertMinVoltage.Visibility = VFVisibilityE.Visible;
+            m_ManualVertMaxVoltage.Visibility = VFVisibilityE.Editable;
+            m_ManualVertMinVoltage.Visibility = VFVisibilityE.Editable;
         }
         else
         {
-            m_ManualVertMaxVoltage.Visibility = VFVisibilityE.Hidden;
-            m_ManualVertMinVoltage.Visibility = VFVisibilityE.Hidden;
+            m_ManualVertMaxVoltage.Visibility = VFVisibilityE.NotVisible;
+            m_ManualVertMinVoltage.Visibility = VFVisibilityE.NotVisible;
         }
     }
 
@@ -1445,13 +1444,13 @@ The D-PHY specification for VOL recommends -0.05 - 0.05V. This value should be g
                 // mode. It is redone on every loop pass, which gives the same result each time.
                 if (m_SignalScalingModeTopLevel.StringValue == "Manual")
                 {
-                    m_ManualVertMaxVoltageTopLevel.Visibility = VFVisibilityE.Visible;
-                    m_ManualVertMinVoltageTopLevel.Visibility = VFVisibilityE.Visible;
+                    m_ManualVertMaxVoltageTopLevel.Visibility = VFVisibilityE.Editable;
+                    m_ManualVertMinVoltageTopLevel.Visibility = VFVisibilityE.Editable;
                 }
                 else
                 {
-                    m_ManualVertMaxVoltageTopLevel.Visibility = VFVisibilityE.Hidden;
-                    m_ManualVertMinVoltageTopLevel.Visibility = VFVisibilityE.Hidden;
+                    m_ManualVertMaxVoltageTopLevel.Visibility = VFVisibilityE.NotVisible;
+                    m_ManualVertMinVoltageTopLevel.Visibility = VFVisibilityE.NotVisible;
                 }
             }
 
@@ -1462,13 +1461,13 @@ The D-PHY specification for VOL recommends -0.05 - 0.05V. This value should be g
 
                 if (m_TriggerMethodTopLevel.StringValue.Equals("Window"))
                 {
-                    m_HighThresholdTopLevel.Visibility = VFVisibilityE.Visible;
-                    m_LowThresholdTopLevel.Visibility = VFVisibilityE.Visible;
+                    m_HighThresholdTopLevel.Visibility = VFVisibilityE.Editable;
+                    m_LowThresholdTopLevel.Visibility = VFVisibilityE.Editable;
                 }
                 else
                 {
-                    m_HighThresholdTopLevel.Visibility = VFVisibilityE.Hidden;
-                    m_LowThresholdTopLevel.Visibility = VFVisibilityE.Hidden;
+                    m_HighThresholdTopLevel.Visibility = VFVisibilityE.NotVisible;
+                    m_LowThresholdTopLevel.Visibility = VFVisibilityE.NotVisible;
                 }
             }
 

@@ -28,16 +28,16 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         protected VFRange m_TestRange = new VFRange("Test Range", 0.07, 0.33, 2, ScaleType.Linear);
         protected VFInteger m_Steps = new VFInteger("Steps", 5, 0, 1000, "Number of test steps");
-        protected VFValue m_HSFreq = new VFValue("HS Frequency", 800e6, 50e6, 5e9, UnitType.Hertz);
-        protected VFValue m_BerLimit = new VFValue("BER Limit", 1e-6, 1e-15, 1e-2, UnitType.None);
+        protected VFValue m_HSFreq = new VFValue("HS Frequency", 800e6, 50e6, 5e9, UnitType.Frequency);
+        protected VFValue m_BerLimit = new VFValue("BER Limit", 1e-6, 1e-15, 1e-2, UnitType.NoUnit);
 
         protected string m_ParameterName = "";
         protected double m_MinPassed = 1000;
         protected double m_MaxPassed = -1000;
         protected double m_MaxFailed = -1000;
         protected double m_MinFailed = 1000;
-        protected double f = 1000;
-        protected double g = -1000;
+        protected double m_MinTested = 1000;
+        protected double m_MaxTested = -1000;
         protected bool m_TestHsBer = true;
 
         protected VFString m_SetupFile = new VFString("Setup Filename", "");
@@ -55,39 +55,39 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         {
             switch (m_TestedChannel.Value)
             {
-                case MipiChannelE.CL:
+                case MipiChannelE.Clock:
                     m_SetupFile.Value = "Clock";
                     break;
 
-                case MipiChannelE.DL0:
+                case MipiChannelE.Data0:
                     m_SetupFile.Value = "Data0";
                     break;
 
-                case MipiChannelE.DL1:
+                case MipiChannelE.Data1:
                     m_SetupFile.Value = "Data1";
                     break;
 
-                case MipiChannelE.DL2:
+                case MipiChannelE.Data2:
                     m_SetupFile.Value = "Data2";
                     break;
 
-                case MipiChannelE.DL3:
+                case MipiChannelE.Data3:
                     m_SetupFile.Value = "Data3";
                     break;
 
-                case MipiChannelE.DL4:
+                case MipiChannelE.Data4:
                     m_SetupFile.Value = "Data4";
                     break;
 
-                case MipiChannelE.DL5:
+                case MipiChannelE.Data5:
                     m_SetupFile.Value = "Data5";
                     break;
 
-                case MipiChannelE.DL6:
+                case MipiChannelE.Data6:
                     m_SetupFile.Value = "Data6";
                     break;
 
-                case MipiChannelE.DL7:
+                case MipiChannelE.Data7:
                     m_SetupFile.Value = "Data7";
                     break;
 
@@ -145,14 +145,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             List<IVFInstrument> list;
             // In plug-in mode the M8000 system is not requested. For M8195, additional AWG count
             // adds the M8197 and further M8195 modules.
-            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
             {
                 if (Station.PlugInMode)
                     SetRequiredInstruments(new IVFInstrument[] { Station.M8190_1System, Station.M8190_2System });
                 else
                     SetRequiredInstruments(new IVFInstrument[] { Station.M8000System, Station.M8190_1System, Station.M8190_2System });
             }
-            else if (m_ParBertConfiguration == MipiParBERTConfigE.M8195)
+            else if (m_ParBertConfiguration == MipiParBERTConfigE.M8195A)
             {
                 list = new List<IVFInstrument>();
                 if(!Station.PlugInMode)
@@ -173,7 +173,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         public override string GetConnectionName()
         {
             string s = "Receiver Test ";
-            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
             {
                 s += "M8190A";
             }
@@ -198,8 +198,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_MaxPassed = -1000;
             m_MaxFailed = -1000;
             m_MinFailed = 1000;
-            f = 1000;
-            g = -1000;
+            m_MinTested = 1000;
+            m_MaxTested = -1000;
 
             // A new HS data rate invalidates the stored clock-data skew. The rate is set before
             // base.Init so the base setup uses it.
@@ -225,17 +225,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 }
             }
             Product.PpiBerReader.LAWaitTime = Product.LaWaitTime;
-            Log(VFLogSeverityTypeE.Debug, "Init Graph Table");
+            Log(VFLogSeverityTypeE.Internal, "Init Graph Table");
             InitGraphTable();
-            Log(VFLogSeverityTypeE.Debug, "Init BER Reader");
+            Log(VFLogSeverityTypeE.Internal, "Init BER Reader");
             // The order matters: generators stop, the reader loads the setup file, the DUT resets,
             // levels are set, then the generators start.
             StopSystems();
             reader.Init(m_SetupFile.Value);
             reader.ResetDut();
-            Log(VFLogSeverityTypeE.Debug, "Set Levels");
+            Log(VFLogSeverityTypeE.Internal, "Set Levels");
             SetLevels();
-            Log(VFLogSeverityTypeE.Debug, "Start System");
+            Log(VFLogSeverityTypeE.Internal, "Start System");
             if (!Apply()) return false;
             // A sanity run at 1e-4 with default levels. A BER above the limit, or NaN from no
             // valid counts, means the device is not receiving at all, so the step fails before any
@@ -243,11 +243,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             double ber = TestBerAndShift(1e-4, "");
             if (ber > m_BerLimit.Value || double.IsNaN(ber))
             {
-                Log(VFLogSeverityTypeE.Error, "Device is not configured properly.");
+                Log(VFLogSeverityTypeE.Critical, "Device is not configured properly.");
                 return false;
             }
             m_TestPassed = true;
-            Log(VFLogSeverityTypeE.Debug, "Init MipiMeasurementCompleted");
+            Log(VFLogSeverityTypeE.Internal, "Init MipiMeasurementCompleted");
             return true;
         }
 
@@ -282,12 +282,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_GraphTable.AddFurtherColumn("Max Passed " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
                 m_GraphTable.AddFurtherColumn("Max Spec " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
             }
-            m_GraphTable.PassFailColumn = PassFailColumnType.Map;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             // A failed table setup fails InitGraphTable, and the error names the table.
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
             return true;
@@ -308,7 +308,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (ber == 2.0) ber = 0;
             if (ber > m_BerLimit.Value  && m_TestHsBer)
             {
-                Log(VFLogSeverityTypeE.Debug, "Device may not find the sync word. Test again.");
+                Log(VFLogSeverityTypeE.Internal, "Device may not find the sync word. Test again.");
                 if (ber == 2.0) ber = 0;
             }
             return ber;
@@ -331,7 +331,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 if (Product.ReInitSequenceBeforeReset.Value) StartSystems();
                 if (resetDevice)
                 {
-                    Log(VFLogSeverityTypeE.Debug, "Reset DUT");
+                    Log(VFLogSeverityTypeE.Internal, "Reset DUT");
                     reader.ResetDut();
                 }
                 if (Product.ReInitSequenceAfterReset.Value)
@@ -342,7 +342,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             else if (resetDevice)
             {
-                Log(VFLogSeverityTypeE.Debug, "Reset DUT");
+                Log(VFLogSeverityTypeE.Internal, "Reset DUT");
                 reader.ResetDut();
             }
             // The AWG trigger follows the reset so that the pattern starts after the DUT is ready.
@@ -350,7 +350,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 m_DPhyEditor.SendAWGTrigger();
             }
-            Log(VFLogSeverityTypeE.Debug, "Measure BER");
+            Log(VFLogSeverityTypeE.Internal, "Measure BER");
             // Readers that can be read without stopping start counting here. The others are
             // started inside TestBerWithStop.
             if (reader.GetReadCounterWithoutStopSupported())
@@ -406,7 +406,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 Thread.Sleep(5000);
                 reader.GetCounter(out counter, out errorCounter);
-                Log(VFLogSeverityTypeE.Debug, "BitCounter: " + counter + "; ErrorCounter: " + errorCounter);
+                Log(VFLogSeverityTypeE.Internal, "BitCounter: " + counter + "; ErrorCounter: " + errorCounter);
                 // -1 means the reader has no bit count. With fpb set to 0, the BER is later
                 // divided by an estimated bit count instead of frames * bits per frame.
                 if (counter == -1)
@@ -445,7 +445,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             reader.GetCounter(out counter, out errorCounter);
             if (!reader.ToString().Contains("Offline") && errorCounter == double.MaxValue)
             {
-                Log(VFLogSeverityTypeE.Debug, "BitCounter: " + counter + "; ErrorCounter: " + errorCounter);
+                Log(VFLogSeverityTypeE.Internal, "BitCounter: " + counter + "; ErrorCounter: " + errorCounter);
             }
 
             if (counter == -1)
@@ -485,7 +485,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 Thread.Sleep(5000);
                 reader.Stop();
                 reader.GetCounter(out counter, out errorCounter);
-                Log(VFLogSeverityTypeE.Debug, "BitCounter: " + counter + "; ErrorCounter: " + errorCounter);
+                Log(VFLogSeverityTypeE.Internal, "BitCounter: " + counter + "; ErrorCounter: " + errorCounter);
                 if (counter == -1)
                 {
                     fpb = 0;
@@ -510,7 +510,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             Thread.Sleep((int)compareTime);
             reader.Stop();
             reader.GetCounter(out counter2, out errorCounter2);
-            Log(VFLogSeverityTypeE.Debug, "BitCounter: " + counter2 + "; ErrorCounter: " + errorCounter2);
+            Log(VFLogSeverityTypeE.Internal, "BitCounter: " + counter2 + "; ErrorCounter: " + errorCounter2);
             if (counter2 == -1)
             {
                 // The interim counts are dropped when the second read has no bit count, so only

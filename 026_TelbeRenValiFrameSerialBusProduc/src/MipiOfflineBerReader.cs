@@ -116,13 +116,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // failure.
             bitCounter = 100;
             errorCounter = 100;
-            if (m_PressedButton == ButtonE.Ok)
+            if (m_PressedButton == ButtonE.Green)
             {
                 // Yes maps to 100 bits and 0 errors, a zero error ratio.
                 bitCounter = 100;
                 errorCounter = 0;
             }
-            else if (m_PressedButton == ButtonE.NotOk)
+            else if (m_PressedButton == ButtonE.Red)
             {
                 // No forces the largest possible error count so any ratio computed from it fails.
                 errorCounter = Double.MaxValue;

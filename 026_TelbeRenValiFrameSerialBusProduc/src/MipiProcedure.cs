@@ -11,14 +11,9 @@ using TelbeRen.ValiFrame.UserInterface;
 using TelbeRen.ValiFrame.Stations;
 using TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily;
 using System.Collections.Generic;
-using TelbeRen.ValiFrame.Instruments.BaseInstruments;
-using TelbeRen.ValiFrame.Instruments.BaseInstruments.Scope;
-using TelbeRen.ValiFrame.Data.Information;
-using TelbeRen.ValiFrame.Exceptionhandling;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 {
-	[ValiFrameClass]
     public partial class MipiProcedure : SerialBusProcedure
 	{
         protected VFBoolean m_UseSwingCalibration = new VFBoolean("Use Swing Calibration", true);
@@ -40,12 +35,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         protected MipiPatternGenerator m_MipiPatternGenerator;
         protected IVFDPhyEditor m_DPhyEditor;
 
-        protected VFValue m_AlignedSkew = new VFValue("Aligned Skew", 0, UnitType.Default);
+        protected VFValue m_AlignedSkew = new VFValue("Aligned Skew", 0, UnitType.NoUnit);
 
         protected MipiLevels m_DefaultLevels;
         protected VFString m_ComplianceLpPatternFile = new VFString("Compliance LP Pattern File", "LpCompliancePattern.dat");
         protected VFString m_ComplianceHsPatternFile = new VFString("Compliance Hs Pattern File", "HsCompliancePattern.dat");
-        protected VFValue  m_HsLpTransitionTime = new VFValue("HS-LP Transition Time", 0);
+        protected VFValue  m_HsLpTransitionTime = new VFValue("HS-LP Transition Time", 0, UnitType.Time);
 
         protected VFAgDso m_Dso;
         protected VFAgU7238A m_DvdFramework;
@@ -94,14 +89,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             GetModuleAndGeneratorString(channel, out moduleName, out generatorName);
             // The amplifier table is looked up by a channel index derived from the module name,
             // not by the channel string itself, so all lanes on one module share a table.
-            VFCalTable[] amplifierTables = Station.GetCalibrationTable(GetChannelIndexFromModule(moduleName).ToString(), MipiCalibrationTypeE.AmplifierLevel);
+            VFCalTable[] amplifierTables = Station.GetCalibrationTable(GetChannelIndexFromModule(moduleName).ToString(), MipiCalibrationTypeE.OutputAmplifier);
             // A table that is null or offline counts as missing calibration. True means "missing"
             // here and in LevelsCalTablesOffline.
             if (amplifierTables == null || amplifierTables[0].IsOffline())
             {
                 return true;
             }
-            if (m_ParBertConfiguration != MipiParBERTConfigE.TwoArbsAndPlusOne)
+            if (m_ParBertConfiguration != MipiParBERTConfigE.M8190A)
             {
                 VFCalTable1dim amplifierTable = (VFCalTable1dim)amplifierTables[0];
                 double firstValue = 0;
@@ -150,36 +145,36 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 {
                     if (CheckAmplifierCalibration(channel + i))
                     {
-                        Log(VFLogSeverityTypeE.Error, "Missing amplifier level calibration. Please run it first.");
+                        Log(VFLogSeverityTypeE.Critical, "Missing amplifier level calibration. Please run it first.");
                         return true;
                     }
                     if (checkLP)
                     {
-                        calTables = Station.GetCalibrationTable(channel + i, MipiCalibrationTypeE.HighLevel);
+                        calTables = Station.GetCalibrationTable(channel + i, MipiCalibrationTypeE.HighLevelLp);
                         if (calTables == null || calTables[0].IsOffline())
                         {
-                            Log(VFLogSeverityTypeE.Error, "Missing high level calibration. Please run the LP level calibrations first.");
+                            Log(VFLogSeverityTypeE.Critical, "Missing high level calibration. Please run the LP level calibrations first.");
                             return true;
                         }
-                        calTables = Station.GetCalibrationTable(channel + i, MipiCalibrationTypeE.LowLevel);
+                        calTables = Station.GetCalibrationTable(channel + i, MipiCalibrationTypeE.LowLevelLp);
                         if (calTables == null || calTables[0].IsOffline())
                         {
-                            Log(VFLogSeverityTypeE.Error, "Missing low level calibration. Please run the LP level calibrations first.");
+                            Log(VFLogSeverityTypeE.Critical, "Missing low level calibration. Please run the LP level calibrations first.");
                             return true;
                         }
-                        calTables = Station.GetCalibrationTable(channel + i, MipiCalibrationTypeE.VILHS);
+                        calTables = Station.GetCalibrationTable(channel + i, MipiCalibrationTypeE.VicmLp);
                         if (calTables == null || calTables[0].IsOffline())
                         {
-                            Log(VFLogSeverityTypeE.Error, "Missing V_ILHS calibration. Please run it first.");
+                            Log(VFLogSeverityTypeE.Critical, "Missing V_ILHS calibration. Please run it first.");
                             return true;
                         }
                     }
                     if (checkHS)
                     {
-                        calTables = Station.GetCalibrationTable(channel + i, MipiCalibrationTypeE.Vdiff);
+                        calTables = Station.GetCalibrationTable(channel + i, MipiCalibrationTypeE.DiffAmplHs);
                         if (calTables == null || calTables[0].IsOffline())
                         {
-                            Log(VFLogSeverityTypeE.Error, "Missing differential amplitude calibration. Please run it first.");
+                            Log(VFLogSeverityTypeE.Critical, "Missing differential amplitude calibration. Please run it first.");
                             return true;
                         }
                     }
@@ -189,36 +184,36 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 if (CheckAmplifierCalibration(channel))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Missing amplifier level calibration. Please run it first.");
+                    Log(VFLogSeverityTypeE.Critical, "Missing amplifier level calibration. Please run it first.");
                     return true;
                 }
                 if (checkLP)
                 {
-                    calTables = Station.GetCalibrationTable(channel, MipiCalibrationTypeE.HighLevel);
+                    calTables = Station.GetCalibrationTable(channel, MipiCalibrationTypeE.HighLevelLp);
                     if (calTables == null || calTables[0].IsOffline())
                     {
-                        Log(VFLogSeverityTypeE.Error, "Missing high level calibration. Please run the LP level calibrations first.");
+                        Log(VFLogSeverityTypeE.Critical, "Missing high level calibration. Please run the LP level calibrations first.");
                         return true;
                     }
-                    calTables = Station.GetCalibrationTable(channel, MipiCalibrationTypeE.LowLevel);
+                    calTables = Station.GetCalibrationTable(channel, MipiCalibrationTypeE.LowLevelLp);
                     if (calTables == null || calTables[0].IsOffline())
                     {
-                        Log(VFLogSeverityTypeE.Error, "Missing low level calibration. Please run the LP level calibrations first.");
+                        Log(VFLogSeverityTypeE.Critical, "Missing low level calibration. Please run the LP level calibrations first.");
                         return true;
                     }
-                    calTables = Station.GetCalibrationTable(channel, MipiCalibrationTypeE.VILHS);
+                    calTables = Station.GetCalibrationTable(channel, MipiCalibrationTypeE.VicmLp);
                     if (calTables == null || calTables[0].IsOffline())
                     {
-                        Log(VFLogSeverityTypeE.Error, "Missing V_ILHS calibration. Please run it first.");
+                        Log(VFLogSeverityTypeE.Critical, "Missing V_ILHS calibration. Please run it first.");
                         return true;
                     }
                 }
                 if (checkHS)
                 {
-                    calTables = Station.GetCalibrationTable(channel, MipiCalibrationTypeE.Vdiff);
+                    calTables = Station.GetCalibrationTable(channel, MipiCalibrationTypeE.DiffAmplHs);
                     if (calTables == null || calTables[0].IsOffline())
                     {
-                        Log(VFLogSeverityTypeE.Error, "Missing differential amplitude calibration. Please run it first.");
+                        Log(VFLogSeverityTypeE.Critical, "Missing differential amplitude calibration. Please run it first.");
                         return true;
                     }
                 }
@@ -262,17 +257,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 if (res == DialogResult.Cancel)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Procedure aborted by user.");
+                    Log(VFLogSeverityTypeE.Critical, "Procedure aborted by user.");
                     FireAbortRequest();
                 }
             }
 
-            Log(VFLogSeverityTypeE.Debug, "Waiting for init System Ready");
+            Log(VFLogSeverityTypeE.Internal, "Waiting for init System Ready");
             // This waits at most 10 tries of 10 s each, so about 100 s. After that Init goes on
             // even if the worker is still running.
             for (int i = 0; hardwareThread != null && i < 10; i++)
             {
-                Log(VFLogSeverityTypeE.Debug, "Waiting for Setup Ready");
+                Log(VFLogSeverityTypeE.Internal, "Waiting for Setup Ready");
                 if (hardwareThread.Join(10000))
                 {
                     break;
@@ -283,7 +278,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (Abort)
                 return true;
 
-            Log(VFLogSeverityTypeE.Debug, "Init System done.");
+            Log(VFLogSeverityTypeE.Internal, "Init System done.");
 
             m_ReachedLimit = false;
 
@@ -304,8 +299,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 if (Product.InitHWSetting)
                 {
-                    Log(VFLogSeverityTypeE.Debug, "Stop System");
-                    Log(VFLogSeverityTypeE.Debug, "Load Settings");
+                    Log(VFLogSeverityTypeE.Internal, "Stop System");
+                    Log(VFLogSeverityTypeE.Internal, "Load Settings");
 
                     // The flag is cleared before the scope calls, so scope scaling is reset only
                     // once per product even if those calls throw.
@@ -314,7 +309,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     // unreachable scope does not stop the generator setup that follows.
                     try
                     {
-                        Log(VFLogSeverityTypeE.Debug, "Set Scaling");
+                        Log(VFLogSeverityTypeE.Internal, "Set Scaling");
                         m_Dso.ClearErrorQueue();
                         m_Dso.GetChannel(1).DisableExternalScaling();
                         m_Dso.GetChannel(2).DisableExternalScaling();
@@ -328,14 +323,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 }
 
-                Log(VFLogSeverityTypeE.Debug, "Setup System");
+                Log(VFLogSeverityTypeE.Internal, "Setup System");
                 
                 m_DPhyEditor.SetLpTransitionTime(Product.LpTransitiontime.Value);
                 SetupSystem();
             }
             catch (Exception e)
             {
-                Log(VFLogSeverityTypeE.Error, "InitBert failed. " + e.Message);
+                Log(VFLogSeverityTypeE.Critical, "InitBert failed. " + e.Message);
                 // This runs on the worker thread, so a failure is sent back to Init through Abort
                 // rather than through an exception.
                 Abort = true;
@@ -347,24 +342,24 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // The generators are stopped before the patterns, levels and alignment are changed.
             StopSystems();
 
-            Log(VFLogSeverityTypeE.Debug, "Init Mipi Generator");
+            Log(VFLogSeverityTypeE.Internal, "Init Mipi Generator");
             InitMipiPatternGenerator();
 
-            Log(VFLogSeverityTypeE.Debug, "Store Sequence");
+            Log(VFLogSeverityTypeE.Internal, "Store Sequence");
             
             m_DPhyEditor.SetLevels("All", m_DefaultLevels, false);
 
-            Log(VFLogSeverityTypeE.Debug, "Start System");
+            Log(VFLogSeverityTypeE.Internal, "Start System");
             // Alignment comes after the levels are set. A failure here requests an abort, which
             // Init then sees.
             if (!AlignClockData())
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+                Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
                 FireAbortRequest();
                 return;
             }
 
-            Log(VFLogSeverityTypeE.Debug, "Setup System ready");
+            Log(VFLogSeverityTypeE.Internal, "Setup System ready");
         }
 
         public void LoadSequenceFromAnyFile(string sequenceFileName, bool useFreqFromSeqFile)
@@ -401,7 +396,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
 
             // In compliance mode an empty file name sends empty burst data instead of a file path.
-            if (m_PatternMode == MipiModeE.Compliance)
+            if (m_PatternMode == MipiModeE.COMpliance)
             {
                 if (m_ComplianceHsPatternFile.Value == "")
                 {
@@ -426,7 +421,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // file it throws, and InitHardware catches that and aborts.
                 if (m_ComplianceHsPatternFile.Value == "")
                 {
-                    Log(VFLogSeverityTypeE.Error, "No HS data for pure HS Mode found.");
+                    Log(VFLogSeverityTypeE.Critical, "No HS data for pure HS Mode found.");
                     throw new Exception("Need HS data for pure HS mode.");
                 }
                 else
@@ -481,7 +476,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             // An abort outranks any other result already stored.
             if (Abort)
-                Result.Value = ProcedureResultType.Aborted;
+                Result.Value = ProcedureResultType.Incomplete;
 
             return base.CleanUp(sequenceComplete);
         }
@@ -521,7 +516,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         protected VFString m_TransferFileChan4 = new VFString("Transfer Function Chan4", "DoNothing.tf2");
 
-        protected DPhyStartTriggerE m_TriggerMode = DPhyStartTriggerE.Trigger;
+        protected DPhyStartTriggerE m_TriggerMode = DPhyStartTriggerE.LPLO;
         protected bool m_Started = false;
 
         protected VFEnum<CalibrationChannelE> m_CalibrationChannel1 = new VFEnum<CalibrationChannelE>("Calibration Channel Normal", CalibrationChannelE.Channel1);
@@ -532,7 +527,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (!base.OnCreate())
                 return false;
 
-            m_AlignMeasurementSetup = new VFScopeMeasurementSetup("Skew measurement", DsoMeasParTypeE.Phase, DsoMeasParTypeE.Positive0CrossCount, DsoMeasParTypeE.Negative0CrossCount);
+            m_AlignMeasurementSetup = new VFScopeMeasurementSetup("Skew measurement", new DsoMeasParTypeE[] { DsoMeasParTypeE.DELTatime, DsoMeasParTypeE.THResholds, DsoMeasParTypeE.THResholds });
 
             m_DPhyEditor = Station.DPhyEditor;
 
@@ -540,10 +535,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             m_Dso = Station.Dso;
             m_DvdFramework = (VFAgU7238A)((SerialBusStation)Station).DvdFramework;
-            m_UseSwingCalibration.Visibility = VFVisibilityE.Debug;
+            m_UseSwingCalibration.Visibility = VFVisibilityE.NotVisible;
             Properties.Add(m_UseSwingCalibration);
 
-            if (m_ParBertConfiguration == MipiParBERTConfigE.TwoArbsAndPlusOne)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
             {
                 if (Station.PlugInMode)
                 {
@@ -554,7 +549,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     SetRequiredInstruments(Station.M8000System, Station.M8190_1System, Station.M8190_2System, m_Dso);
                 }
             }
-            else if (m_ParBertConfiguration == MipiParBERTConfigE.Awg195)
+            else if (m_ParBertConfiguration == MipiParBERTConfigE.M8195A)
             {
                 List<IVFInstrument> requiredInstruments = new List<IVFInstrument>();
                 if (!Station.PlugInMode)
@@ -592,8 +587,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     product.CalibrationProcedureSubset.Properties.Add(m_UseDeembeddingTopLevel);
                     product.CalibrationProcedureSubset.Properties.Add(m_TransferFileChan1TopLevel);
                     product.CalibrationProcedureSubset.Properties.Add(m_TransferFileChan2TopLevel);
-                    m_TransferFileChan1TopLevel.Visibility = VFVisibilityE.Hide;
-                    m_TransferFileChan2TopLevel.Visibility = VFVisibilityE.Hide;
+                    m_TransferFileChan1TopLevel.Visibility = VFVisibilityE.NotVisible;
+                    m_TransferFileChan2TopLevel.Visibility = VFVisibilityE.NotVisible;
                 }
 
                 {
@@ -605,31 +600,31 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 }
 
                 Properties.Add(m_UseDeembedding);
-                m_UseDeembedding.Visibility = VFVisibilityE.Hide;
+                m_UseDeembedding.Visibility = VFVisibilityE.NotVisible;
                 
                 //TransferFile Channel 1
                 Properties.Add(m_TransferFileChan1);
-                m_TransferFileChan1.Visibility = VFVisibilityE.Hide;
+                m_TransferFileChan1.Visibility = VFVisibilityE.NotVisible;
 
                 //TransferFile Channel 2
                 Properties.Add(m_TransferFileChan2);
-                m_TransferFileChan2.Visibility = VFVisibilityE.Hide;
+                m_TransferFileChan2.Visibility = VFVisibilityE.NotVisible;
 
                 // Only these two procedures, matched by exact name, also use scope channels 3 and
                 // 4.
                 if (Name == "Inter Pair Skew Calibration" || Name == "System Skew Calibration")
                 {
                     Properties.Add(m_TransferFileChan3);
-                    m_TransferFileChan3.Visibility = VFVisibilityE.Hide;
+                    m_TransferFileChan3.Visibility = VFVisibilityE.NotVisible;
 
                     Properties.Add(m_TransferFileChan4);
-                    m_TransferFileChan4.Visibility = VFVisibilityE.Hide;
+                    m_TransferFileChan4.Visibility = VFVisibilityE.NotVisible;
 
                 }
 
                 // The calibration channel choice is offered only in the Awg195 configuration, and
                 // not for inter module, skew or amplifier level procedures.
-                if (!Name.Contains("Inter Module") && !Name.Contains("Skew Calibration") && Name.Contains("Amplifier Level") == false && m_ParBertConfiguration == MipiParBERTConfigE.Awg195)
+                if (!Name.Contains("Inter Module") && !Name.Contains("Skew Calibration") && Name.Contains("Amplifier Level") == false && m_ParBertConfiguration == MipiParBERTConfigE.M8195A)
                 {
                     Properties.Add(m_CalibrationChannel1);
                     Properties.Add(m_CalibrationChannel2);
@@ -643,17 +638,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         {
             if (m_UseDeembedding.Value)
             {
-                m_TransferFileChan1.Visibility = VFVisibilityE.Hide;
-                m_TransferFileChan2.Visibility = VFVisibilityE.Hide;
-                m_TransferFileChan3.Visibility = VFVisibilityE.Hide;
-                m_TransferFileChan4.Visibility = VFVisibilityE.Hide;
+                m_TransferFileChan1.Visibility = VFVisibilityE.NotVisible;
+                m_TransferFileChan2.Visibility = VFVisibilityE.NotVisible;
+                m_TransferFileChan3.Visibility = VFVisibilityE.NotVisible;
+                m_TransferFileChan4.Visibility = VFVisibilityE.NotVisible;
             }
             else
             {
-                m_TransferFileChan1.Visibility = VFVisibilityE.Off;
-                m_TransferFileChan2.Visibility = VFVisibilityE.Off;
-                m_TransferFileChan3.Visibility = VFVisibilityE.Off;
-                m_TransferFileChan4.Visibility = VFVisibilityE.Off;
+                m_TransferFileChan1.Visibility = VFVisibilityE.NotVisible;
+                m_TransferFileChan2.Visibility = VFVisibilityE.NotVisible;
+                m_TransferFileChan3.Visibility = VFVisibilityE.NotVisible;
+                m_TransferFileChan4.Visibility = VFVisibilityE.NotVisible;
             }
         }
 
@@ -818,7 +813,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                  m_Started = m_DPhyEditor.Apply();
                  if (!m_Started)
                  {
-                     Log(VFLogSeverityTypeE.Error, "Apply couldn't be executed.");
+                     Log(VFLogSeverityTypeE.Critical, "Apply couldn't be executed.");
                      // After a failed Apply the code waits 15 s before asking for an abort.
                      Thread.Sleep(15000);
                      FireAbortRequest();
@@ -852,7 +847,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (m_IsCalibrationProcedure.Value == false)
             {
                 m_DPhyEditor.SetTriggeredStart(Product.TriggeredStart);
-                if (m_TriggerMode == DPhyStartTriggerE.OwenTrigger)
+                if (m_TriggerMode == DPhyStartTriggerE.LPHI)
                 {
                     m_DPhyEditor.BlockTriggeredStart(SequenceStartBlockE.OwenStartTrigger);
                 }
@@ -889,7 +884,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         public void SetAWGStartTrigger(DPhyStartTriggerE mode)
         {
-            if (mode == DPhyStartTriggerE.OwenTrigger)
+            if (mode == DPhyStartTriggerE.LPHI)
             {
                 m_DPhyEditor.BlockTriggeredStart(SequenceStartBlockE.OwenStartTrigger);
             }
@@ -915,7 +910,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             // With two arbs and a plus one, manual deskew is used when it is asked for or when a
             // real scope is not connected. The modal form waits for the operator.
-            if (m_ParBertConfiguration == MipiParBERTConfigE.TwoArbsAndPlusOne && (MipiProduct.ManualClockDataSkew == true || (!Offline && !m_Dso.Connected)))
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A && (MipiProduct.ManualClockDataSkew == true || (!Offline && !m_Dso.Connected)))
             {
                 m_SyncActionFormText = "Perform the Manual Deskew in the D-Phy Editor using the Calibrate button, when" +
                                        " finished click OK";
@@ -952,8 +947,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             IVFAgDsoChannel currentChannel = m_Dso.GetChannel(channelNo);
             currentChannel.SetDisplay(true);
 
-            m_Dso.SetHistogramSource(HistogramSourceE.Waveform, channelNo);
-            m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+            m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, channelNo);
+            m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
             m_Dso.SetHistogramVerticalLimits(1.5, -1);
             m_Dso.SetHistogramHorizontalLimits(timeLowerLimit, timeUpperLimit);
             m_Dso.ClearDisplay();
@@ -969,9 +964,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     Thread.Sleep(3000);
                 min = m_Dso.GetHistogramMin();
                 max = m_Dso.GetHistogramMax();
-                if (Station.ScopeTriggerSource == DsoTriggerSourceE.External)
+                if (Station.ScopeTriggerSource == DsoTriggerSourceE.AUX)
                 {
-                    m_Dso.SetTriggerLevel(ScopeSourceE.ExternalTrigger, 0);
+                    m_Dso.SetTriggerLevel(ScopeSourceE.AUX, 0);
                 }
                 // Readings of 10 or more are taken as not yet valid. After 10 failed tries this
                 // throws, unless an abort ends the loop first.
@@ -1027,43 +1022,43 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         private void RestoreSetting()
         {
-            Log(VFLogSeverityTypeE.Debug, "Restore Setting");
+            Log(VFLogSeverityTypeE.Internal, "Restore Setting");
             SetupSystem();
         }
 
         protected double MeasureLevel(int dsoChannel, double setValue, double minHistogramTime, double maxHistogramTime)
         {
             double value;
-            ScopeSourceE channel = ScopeSourceE.Channel1;
+            ScopeSourceE channel = ScopeSourceE.CHANnel1;
             switch (dsoChannel)
             {
                 case 1:
-                    channel = ScopeSourceE.Channel1;
+                    channel = ScopeSourceE.CHANnel1;
                     break;
                 case 2:
-                    channel = ScopeSourceE.Channel2;
+                    channel = ScopeSourceE.CHANnel2;
                     break;
                 case 3:
-                    channel = ScopeSourceE.Channel3;
+                    channel = ScopeSourceE.CHANnel3;
                     break;
                 case 4:
-                    channel = ScopeSourceE.Channel4;
+                    channel = ScopeSourceE.CHANnel4;
                     break;
             }
             if (Station.Dso.Connected)
             {
-                m_Dso.DisplaySource(ScopeSourceE.Channel1, false);
-                m_Dso.DisplaySource(ScopeSourceE.Channel2, false);
-                m_Dso.DisplaySource(ScopeSourceE.Channel3, false);
-                m_Dso.DisplaySource(ScopeSourceE.Channel4, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel2, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel3, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel4, false);
 
                 m_Dso.DisplaySource(channel, true);
-                m_Dso.SetHistogramSource(HistogramSourceE.Waveform, dsoChannel);
+                m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, dsoChannel);
 
                 Thread.Sleep(500);
 
                 m_Dso.SetHistogramVerticalLimits(1.5, -0.4);
-                m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+                m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
                 m_Dso.SetHistogramDisplay(true);
 
                 m_Dso.SetHistogramHorizontalLimits(minHistogramTime, maxHistogramTime);
@@ -1097,22 +1092,22 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         protected void AutoScaleChannelMeasureLevels(ScopeSourceE channel, double initialAmplitude, out double scale, out double offset, out double maxVoltage, out double minVoltage)
         {
-            m_Dso.DisplaySource(ScopeSourceE.Channel1, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel2, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel3, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel4, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel2, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel3, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel4, false);
 
-            m_Dso.DisplaySource(ScopeSourceE.Channel1Math1, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel1Math2, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel23Math1, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel23Math2, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion1, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion2, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion3, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion4, false);
 
             m_Dso.DisplaySource(channel, true);
             // The channel enum is cast to a scope channel number, so it must be one of Channel1 to
             // Channel4 whose value equals the channel number.
             m_Dso.GetChannel((int)channel).SetScale(initialAmplitude / 4);
             m_Dso.SetTriggerLevel(channel, initialAmplitude / 10);
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Auto);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.AUTO);
             Thread.Sleep(2000);
             // Readings above 2e7 mean the histogram has no valid data yet.
             double maxHistogramEntry = 20000000;
@@ -1121,7 +1116,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_Dso.SetHistogramHorizontalLimits(m_Dso.GetTimeBasePosition() - m_Dso.GetTimeBaseScale() * 5,
                                             m_Dso.GetTimeBasePosition() + m_Dso.GetTimeBaseScale() * 5);
 
-            m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+            m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
             m_Dso.ClearDisplay();
             m_Dso.SetHistogramDisplay(true);
 
@@ -1207,22 +1202,22 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 return;
             }
 
-            m_Dso.DisplaySource(ScopeSourceE.Channel1, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel2, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel3, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel4, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel2, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel3, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel4, false);
 
-            m_Dso.DisplaySource(ScopeSourceE.Channel1Math1, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel1Math2, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel23Math1, false);
-            m_Dso.DisplaySource(ScopeSourceE.Channel23Math2, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion1, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion2, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion3, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion4, false);
 
             m_Dso.DisplaySource(channel, true);
             m_Dso.GetChannel((int)channel).SetScale(initialAmplitude / 4);
             // The trigger here sits at a fifth of the amplitude, while the levels version uses a
             // tenth.
             m_Dso.SetTriggerLevel(channel, initialAmplitude / 5);
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Auto);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.AUTO);
             Thread.Sleep(2000);
             double maxHistogramEntry = 20000000;
             m_Dso.SetHistogramVerticalLimits(initialAmplitude * 2, -initialAmplitude * 2);
@@ -1230,7 +1225,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_Dso.SetHistogramHorizontalLimits(m_Dso.GetTimeBasePosition() - m_Dso.GetTimeBaseScale() * 5,
                                             m_Dso.GetTimeBasePosition() + m_Dso.GetTimeBaseScale() * 5);
 
-            m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+            m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
             m_Dso.ClearDisplay();
             m_Dso.SetHistogramDisplay(true);
 
@@ -1269,7 +1264,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             maxVoltage = histMax;
             minVoltage = histMin;
 
-            VFScopeMeasurementSetup measSetup = new VFScopeMeasurementSetup("Jitter Separation", DsoMeasParTypeE.NPercentJitter);
+            VFScopeMeasurementSetup measSetup = new VFScopeMeasurementSetup("Jitter Separation", new DsoMeasParTypeE[] { DsoMeasParTypeE.All });
             measSetup.ThresholdHysteresisLevel = offset;
             measSetup.Source = channel;
             // The threshold is at the measured midpoint, with a hysteresis of 5% of the swing.
@@ -1336,11 +1331,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             if (transferFunctionName.EndsWith("tf4"))
             { 
-              channel.DeEmbSetState(VFDeEmbeddingStateE.TransferFunctionC);
+              channel.DeEmbSetState(VFDeEmbeddingStateE.Port4);
             }
             else if (transferFunctionName.EndsWith("tf2"))
             {
-                channel.DeEmbSetState(VFDeEmbeddingStateE.TransferFunctionB);            
+                channel.DeEmbSetState(VFDeEmbeddingStateE.Port2);            
             }
             else
             {
@@ -1384,15 +1379,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 if (m_UseDeembeddingTopLevel.StringValue == "True")
                 {
-                    m_TransferFileChan1TopLevel.Visibility = VFVisibilityE.Normal;
-                    m_TransferFileChan2TopLevel.Visibility = VFVisibilityE.Normal;
+                    m_TransferFileChan1TopLevel.Visibility = VFVisibilityE.Editable;
+                    m_TransferFileChan2TopLevel.Visibility = VFVisibilityE.Editable;
 
                     value = "True";
                 }
                 else
                 {
-                    m_TransferFileChan1TopLevel.Visibility = VFVisibilityE.Off;
-                    m_TransferFileChan2TopLevel.Visibility = VFVisibilityE.Off;
+                    m_TransferFileChan1TopLevel.Visibility = VFVisibilityE.NotVisible;
+                    m_TransferFileChan2TopLevel.Visibility = VFVisibilityE.NotVisible;
 
                     value = "False";
                 }
@@ -1430,7 +1425,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             int generator;
             GetModuleAndGenerator(testedChannel, out module, out generator);
             moduleName = "Module " + module;
-            if (m_ParBertConfiguration == MipiParBERTConfigE.TwoArbsAndPlusOne)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
             {
                 // With two arbs and a plus one there is no generator pair, so the generator name
                 // is empty.
@@ -1445,7 +1440,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         internal void GetModuleAndGenerator(string testedChannel, out int moduleName, out int generatorName)
         {
-            if (m_ParBertConfiguration == MipiParBERTConfigE.TwoArbsAndPlusOne)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
             {
                 if (testedChannel.Equals("Clock"))
                 {
@@ -1528,20 +1523,20 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // Any calibration channel that is not 1, 2 or 3 maps to channel 4.
             if (calChan == CalibrationChannelE.Channel1)
             {
-                trigSource = DsoTriggerSourceE.Channel1;
+                trigSource = DsoTriggerSourceE.CHANnel1;
             }
             else if (calChan == CalibrationChannelE.Channel2)
             {
-                trigSource = DsoTriggerSourceE.Channel2;
+                trigSource = DsoTriggerSourceE.CHANnel2;
             }
             else if (calChan == CalibrationChannelE.Channel3)
             {
-                trigSource = DsoTriggerSourceE.Channel3;
+                trigSource = DsoTriggerSourceE.CHANnel3;
 
             }
             else
             {
-                trigSource = DsoTriggerSourceE.Channel4;
+                trigSource = DsoTriggerSourceE.CHANnel4;
             }
 
         }
@@ -1550,19 +1545,19 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         {
             if (calChan == CalibrationChannelE.Channel1)
             {
-                scopeSour = ScopeSourceE.Channel1;
+                scopeSour = ScopeSourceE.CHANnel1;
             }
             else if (calChan == CalibrationChannelE.Channel2)
             {
-                scopeSour = ScopeSourceE.Channel2;
+                scopeSour = ScopeSourceE.CHANnel2;
             }
             else if (calChan == CalibrationChannelE.Channel3)
             {
-                scopeSour = ScopeSourceE.Channel3;
+                scopeSour = ScopeSourceE.CHANnel3;
             }
             else
             {
-                scopeSour = ScopeSourceE.Channel4;
+                scopeSour = ScopeSourceE.CHANnel4;
             }
         }
 

@@ -11,12 +11,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
     using System.Threading;
     using System.Linq;
 
-    using TelbeRen.ValiFrame.AgilentInstruments;
     using TelbeRen.ValiFrame.Base;
-    using TelbeRen.ValiFrame.Assemblies;
     using TelbeRen.ValiFrame.Log2;
     using TelbeRen.ValiFrame.Instruments;
-    using TelbeRen.ValiFrame.Gui;
     using TelbeRen.ValiFrame.Sequence;
     using TelbeRen.ValiFrame.Stations;
     using TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily;
@@ -669,7 +666,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         protected VFValue m_TReot = new VFValue("TReot", 0, UnitType.Time);
 
-        protected VFValue m_BerLimit = new VFValue("BER Limit", 0.000001, UnitType.Ber);
+        protected VFValue m_BerLimit = new VFValue("BER Limit", 0.000001, UnitType.BER);
 
         private VFEnum<SwitchMatrixProbingMethodE> m_SwitchMatrixProbingMethod = new VFEnum<SwitchMatrixProbingMethodE>("Switch Matrix Data Lane Probing Method", SwitchMatrixProbingMethodE.SMA);
         private VFEnum<TriggerCheckE> m_TriggerCheck = new VFEnum<TriggerCheckE>("Trigger Check", TriggerCheckE.Enable);
@@ -789,7 +786,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             ProductInfo.ProductProperties.Add(m_TestDataLanesSimultaneously.Name, m_TestDataLanesSimultaneously);
             ProductInfo.ProductProperties.Add(m_TriggeredStart.Name, m_TriggeredStart);
             ProductInfo.ProductProperties.Add(m_OfflineNumberOfAwgs.Name, m_OfflineNumberOfAwgs);
-            m_OfflineNumberOfAwgs.Visibility = VFVisibilityE.Normal;
+            m_OfflineNumberOfAwgs.Visibility = VFVisibilityE.Editable;
             this.Properties.Add(m_TriggerCheck);
             this.Properties.Add(m_TriggerTimeout);
 
@@ -821,7 +818,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             this.Properties.Add(m_LaWaitTime);
             this.Properties.Add(m_LpFrequency);
             this.Properties.Add(m_LpTransitionTime);
-            m_LpTransitionTime.Visibility = VFVisibilityE.Unused;
+            m_LpTransitionTime.Visibility = VFVisibilityE.NotVisible;
             this.Properties.Add(m_HsFrequencies);
 
             // Takes the current value, which may come from a derived class, as the default too, so
@@ -829,17 +826,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_BerLimit.SetValueAndDefault(BerLimit);
             this.Properties.Add(m_BerLimit);
 
-            m_ReInitSequenceBeforeReset.Visibility = VFVisibilityE.Expert;
+            m_ReInitSequenceBeforeReset.Visibility = VFVisibilityE.EditableInExpertMode;
             this.Properties.Add(m_ReInitSequenceBeforeReset);
-            m_ReInitSequenceAfterReset.Visibility = VFVisibilityE.Expert;
+            m_ReInitSequenceAfterReset.Visibility = VFVisibilityE.EditableInExpertMode;
             this.Properties.Add(m_ReInitSequenceAfterReset);
 
-            m_ClockDataSkewValid.Visibility = VFVisibilityE.Expert;
+            m_ClockDataSkewValid.Visibility = VFVisibilityE.EditableInExpertMode;
             this.Properties.Add(m_ClockDataSkewValid);
 
             this.Properties.Add(m_NewAlignmentMethod);
             this.Properties.Add(m_ManualClockDataSkew);
-            m_ClockDataSkew.Visibility = VFVisibilityE.Expert;
+            m_ClockDataSkew.Visibility = VFVisibilityE.EditableInExpertMode;
             this.Properties.Add(m_ClockDataSkew);
             this.Properties.Add(m_TxSettingFile);
 
@@ -933,9 +930,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             VFComponentLoader loader = new VFComponentLoader();
             VFComponent component = null;
             string dir = typeof(MipiProduct).Assembly.Location;
-            // Keeps the directory including its final backslash. For example "c:\x\DPhy.dll"
+            // Keeps the directory including its final separator. For example "c:\x\DPhy.dll"
             // becomes "c:\x\".
-            dir = dir.Substring(0, dir.LastIndexOf(@"\") + 1);
+            dir = Path.GetDirectoryName(dir) + Path.DirectorySeparatorChar;
             if (File.Exists(dir + "DPhyCustomBerReader.dll"))
             {
                 if (!loader.Load("DPhyCustomBerReader.dll", out component))
@@ -986,7 +983,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             VFComponentLoader loader = new VFComponentLoader();
             VFComponent component = null;
             string dir = typeof(MipiProduct).Assembly.Location;
-            dir = dir.Substring(0, dir.LastIndexOf(@"\") + 1);
+            dir = Path.GetDirectoryName(dir) + Path.DirectorySeparatorChar;
             if (File.Exists(dir + "PlugInOfflineBerReader.dll"))
             {
                 if (!loader.Load("PlugInOfflineBerReader.dll", out component))
@@ -1108,7 +1105,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 IBerReader ber = SelectedBerReader;
                 if (ber == null)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Custom BER reader was not loaded properly, but selected. Check the Custom BER Reader dll.");
+                    Log(VFLogSeverityTypeE.Critical, "Custom BER reader was not loaded properly, but selected. Check the Custom BER Reader dll.");
                     return false;
                 }
             // Custom readers get the address string. The logic analyzer reader below gets the
@@ -1302,19 +1299,19 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     string merged=string.Join(", ", installedLicenses);
                     if (!merged.Contains("DEM") && !merged.Contains("DTA") && !merged.Contains("DDA") && !merged.Contains("DNA"))
                     {
-                        VFLog2.Instance.Log(VFLogSeverityTypeE.Error, "No License installed for MIPI D-Phy Rx Tests on the AWG.");
+                        VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "No License installed for MIPI D-Phy Rx Tests on the AWG.");
                         return false;
                     }
                 }
-                m_TriggerCheck.Visibility = VFVisibilityE.Normal;
-                m_TriggerTimeout.Visibility = VFVisibilityE.Normal;
-                m_DpChannel.Visibility = VFVisibilityE.Normal;
-                m_DnChannel.Visibility = VFVisibilityE.Normal;
-                m_ConnectionType.Visibility = VFVisibilityE.Normal;
-                m_ClkChannel.Visibility = VFVisibilityE.Normal;
-                m_ClkpChannel.Visibility = VFVisibilityE.Normal;
-                m_ClknChannel.Visibility = VFVisibilityE.Normal;
-                m_SwitchMatrixProbingMethod.Visibility = VFVisibilityE.Normal;
+                m_TriggerCheck.Visibility = VFVisibilityE.Editable;
+                m_TriggerTimeout.Visibility = VFVisibilityE.Editable;
+                m_DpChannel.Visibility = VFVisibilityE.Editable;
+                m_DnChannel.Visibility = VFVisibilityE.Editable;
+                m_ConnectionType.Visibility = VFVisibilityE.Editable;
+                m_ClkChannel.Visibility = VFVisibilityE.Editable;
+                m_ClkpChannel.Visibility = VFVisibilityE.Editable;
+                m_ClknChannel.Visibility = VFVisibilityE.Editable;
+                m_SwitchMatrixProbingMethod.Visibility = VFVisibilityE.Editable;
                 #region Set Calibration Data
                 // A failure here is only logged. The test lists are still built, so a missing
                 // calibration shows up later, at run time.
@@ -1340,8 +1337,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         // ReceiverConf3 and ReceiverLongTranspOfflineM8000A do not get generated
                         // ParBERT settings. That also means their skew-valid flag is not reset
                         // here.
-                        if (((DPhyStation)Station).MipiConfiguration != MipiParBERTConfigE.ReceiverConf3 &&
-                            ((DPhyStation)Station).MipiConfiguration != MipiParBERTConfigE.ReceiverLongTranspOfflineM8000A)
+                        if (((DPhyStation)Station).MipiConfiguration != MipiParBERTConfigE.M8190A &&
+                            ((DPhyStation)Station).MipiConfiguration != MipiParBERTConfigE.M8195A)
                             GenerateParBertSetting();
                     }
                     else
@@ -1354,7 +1351,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 }
                 catch(Exception e)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Could not configure ParBERT ports! Error: " + e.Message);
+                    Log(VFLogSeverityTypeE.Critical, "Could not configure ParBERT ports! Error: " + e.Message);
                 }
                 #endregion
 
@@ -1390,7 +1387,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // Each AWG module gets intra-pair skew and level calibration when it is online, or
                 // for all modules when the AWGs are run offline. The plug-in checks below drop
                 // modules that the offline AWG count and lane count show are not present.
-                if (mipiConfig == MipiParBERTConfigE.ReceiverLongTranspOfflineM8000A)
+                if (mipiConfig == MipiParBERTConfigE.M8195A)
                 {
                     if (((DPhyStation)Station).AWGsOffline || !((DPhyStation)Station).M8195_1System.Offline)
                     {
@@ -1430,13 +1427,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     {
                         if (!Station.PlugInMode || NumberOfChannels != 1 || OfflineNumberOfAwgs != 1)
                         {
-                            if (!m_calibrationProcedureSubset.AddProcedure(new InterPairSkewCalibration(501030, MipiChannelE.Clock1, false, false)))//inter chan
+                            if (!m_calibrationProcedureSubset.AddProcedure(new InterPairSkewCalibration(501030, MipiChannelE.Clock, false, false)))//inter chan
                                 return false;
                         }
                     }
 
                 }
-                if (mipiConfig == MipiParBERTConfigE.ReceiverConf3)
+                if (mipiConfig == MipiParBERTConfigE.M8190A)
                 {
                     if (((DPhyStation)Station).AWGsOffline || !((DPhyStation)Station).M8190_1System.Offline)
                     {
@@ -1499,14 +1496,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 VFProcedureSubset hsDataProcedureSubset = procedureSetRoot.AddProcedureSubset("HS Tests");
 
-                // In simultaneous mode only Clock1 and the combined DataA entry get HS subsets.
+                // In simultaneous mode only Clock and the combined DataA entry get HS subsets.
                 // The per-lane tests are then added under DataA in the loop at the bottom.
                 List<MipiChannelE> channels = new List<MipiChannelE>(m_TestDataLanesSimultaneously.Value ? 2 : NumberOfChannels);
 
                 if (m_TestDataLanesSimultaneously.Value)
                 {
-                    channels.Add(MipiChannelE.Clock1);
-                    channels.Add(MipiChannelE.DataA);
+                    channels.Add(MipiChannelE.Clock);
+                    channels.Add(MipiChannelE.Data);
                 }
                 else
                     channels = m_ChannelList;
@@ -1531,7 +1528,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     // The subset is named after the channel, so every channel gets its own folder
                     // in the test tree.
                     VFProcedureSubset hsSubSet = hsDataProcedureSubset.AddProcedureSubset(channel.ToString());
-                    if (channel == MipiChannelE.Clock1)
+                    if (channel == MipiChannelE.Clock)
                     {
                         if (!hsSubSet.AddProcedure(new HsVcmrxToleranceProcedure(5000100 + channelNumber, channel)))
                             return false;
@@ -1644,7 +1641,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         // 5000939 is added once for all lanes.
                         if (SpecVersion.Equals("1.20") && HsFrequencies.Value[0] <= 1500000000.0)
                         {
-                            if (!hsSubSet.AddProcedure(new HsClkDataTimingProcedureHigherDataRates(5000939, MipiChannelE.DataA, "Clk-D Jitter")))
+                            if (!hsSubSet.AddProcedure(new HsClkDataTimingProcedureHigherDataRates(5000939, MipiChannelE.Data, "Clk-D Jitter")))
                                 return false;
                         }
 
@@ -1654,7 +1651,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         // by the 7000 used elsewhere.
                         foreach (MipiChannelE channel2 in m_ChannelList)
                         {
-                            if (channel2 != MipiChannelE.Clock1)
+                            if (channel2 != MipiChannelE.Clock)
                             {
                                 channelNumber = (int)channel2;
                                 if (m_MultiBusEnabled.Value)
@@ -1729,7 +1726,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 #region LP Data Procedures
 
                 VFProcedureSubset lpDataProcedureSubset = procedureSetRoot.AddProcedureSubset("LP Tests");
-                // Uses the same channel set as the HS tests. In simultaneous mode that is Clock1
+                // Uses the same channel set as the HS tests. In simultaneous mode that is Clock
                 // and DataA only.
                 foreach (MipiChannelE channel in channels)
                 {
@@ -1781,7 +1778,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 #region HSD is turn on before LP00
                 // T_Init is only available on the ReceiverLongTranspOfflineM8000A setup. The other
                 // behavioural sequences are added for every receiver setup.
-                if (((DPhyStation)Station).MipiConfiguration == MipiParBERTConfigE.ReceiverLongTranspOfflineM8000A)
+                if (((DPhyStation)Station).MipiConfiguration == MipiParBERTConfigE.M8195A)
                 {
                     if (!onOffSubSet.AddProcedure(new BehavioralSequences(5000600, "T_Init")))
                         return false;
@@ -1813,7 +1810,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 #endregion
 
                 VFProcedureSubset manualExecSubSet = procedureSetRoot.AddProcedureSubset("Manual Test");
-                if (!manualExecSubSet.AddProcedure(new ReceiverSetupProcedure(5000225, SetupProcedureE.Full, MipiChannelE.Clock1)))
+                if (!manualExecSubSet.AddProcedure(new ReceiverSetupProcedure(5000225, SetupProcedureE.Full, MipiChannelE.Clock)))
                     return false;
 
                 #endregion Behavioral...
@@ -1825,42 +1822,42 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             else if (m_ProductType.Value == "Transmitter")
             {
-                m_CustomBerReaderAddress.Visibility = VFVisibilityE.Normal;
-                m_BerReader.Visibility = VFVisibilityE.Normal;
-                m_LaSettingPath.Visibility = VFVisibilityE.Normal;
-                m_LaWaitTime.Visibility = VFVisibilityE.Normal;
-                m_LpFrequency.Visibility = VFVisibilityE.Normal;
-                m_LpTransitionTime.Visibility = VFVisibilityE.Normal;
-                m_HsFrequencies.Visibility = VFVisibilityE.Normal;
-                m_BerLimit.Visibility = VFVisibilityE.Normal;
-                m_ReInitSequenceBeforeReset.Visibility = VFVisibilityE.Normal;
-                m_ReInitSequenceAfterReset.Visibility = VFVisibilityE.Normal;
-                m_ClockDataSkewValid.Visibility = VFVisibilityE.Normal;
-                m_NewAlignmentMethod.Visibility = VFVisibilityE.Normal;
-                m_ManualClockDataSkew.Visibility = VFVisibilityE.Normal;
-                m_ClockDataSkew.Visibility = VFVisibilityE.Normal;
-                m_TxSettingFile.Visibility = VFVisibilityE.Normal;
-                m_TriggerCheck.Visibility = VFVisibilityE.Disabled;
-                m_TriggerTimeout.Visibility = VFVisibilityE.Disabled;
+                m_CustomBerReaderAddress.Visibility = VFVisibilityE.Editable;
+                m_BerReader.Visibility = VFVisibilityE.Editable;
+                m_LaSettingPath.Visibility = VFVisibilityE.Editable;
+                m_LaWaitTime.Visibility = VFVisibilityE.Editable;
+                m_LpFrequency.Visibility = VFVisibilityE.Editable;
+                m_LpTransitionTime.Visibility = VFVisibilityE.Editable;
+                m_HsFrequencies.Visibility = VFVisibilityE.Editable;
+                m_BerLimit.Visibility = VFVisibilityE.Editable;
+                m_ReInitSequenceBeforeReset.Visibility = VFVisibilityE.Editable;
+                m_ReInitSequenceAfterReset.Visibility = VFVisibilityE.Editable;
+                m_ClockDataSkewValid.Visibility = VFVisibilityE.Editable;
+                m_NewAlignmentMethod.Visibility = VFVisibilityE.Editable;
+                m_ManualClockDataSkew.Visibility = VFVisibilityE.Editable;
+                m_ClockDataSkew.Visibility = VFVisibilityE.Editable;
+                m_TxSettingFile.Visibility = VFVisibilityE.Editable;
+                m_TriggerCheck.Visibility = VFVisibilityE.ReadOnly;
+                m_TriggerTimeout.Visibility = VFVisibilityE.ReadOnly;
                 m_DpChannel.Visibility = VFVisibilityE.ReadOnly;
                 m_DnChannel.Visibility = VFVisibilityE.ReadOnly;
                 m_ConnectionType.Visibility = VFVisibilityE.ReadOnly;
                 m_ClkChannel.Visibility = VFVisibilityE.ReadOnly;
                 m_ClkpChannel.Visibility = VFVisibilityE.ReadOnly;
                 m_ClknChannel.Visibility = VFVisibilityE.ReadOnly;
-                m_SwitchMatrixProbingMethod.Visibility = VFVisibilityE.Disabled;
+                m_SwitchMatrixProbingMethod.Visibility = VFVisibilityE.ReadOnly;
 
                 // In Differential mode the single clock channel is read-only and the P/N channels
                 // can be edited. In Single Ended mode it is the other way round.
                 if (m_ConnectionType.StringValue == "Differential")
                 {
                     m_ClkChannel.Visibility = VFVisibilityE.ReadOnly;
-                    m_ClkpChannel.Visibility = VFVisibilityE.Normal;
-                    m_ClknChannel.Visibility = VFVisibilityE.Normal;
+                    m_ClkpChannel.Visibility = VFVisibilityE.Editable;
+                    m_ClknChannel.Visibility = VFVisibilityE.Editable;
                 }
                 else
                 {
-                    m_ClkChannel.Visibility = VFVisibilityE.Normal;
+                    m_ClkChannel.Visibility = VFVisibilityE.Editable;
                     m_ClkpChannel.Visibility = VFVisibilityE.ReadOnly;
                     m_ClknChannel.Visibility = VFVisibilityE.ReadOnly;
                 }
@@ -1889,7 +1886,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         private void CalculateClockOnDifferentModule()
         {
             MipiParBERTConfigE mipiConfig = ((DPhyStation)Station).MipiConfiguration;
-            if (mipiConfig != MipiParBERTConfigE.ReceiverConf3)
+            if (mipiConfig != MipiParBERTConfigE.M8190A)
             {
                 if (((DPhyStation)Station).M8195_1System.NumberOfChannels < 4 || (((DPhyStation)Station).CalculateNumberOfM8195DataChannels(false) > m_NumberOfChannels.Value))
                 {
@@ -1979,9 +1976,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// </summary>
         private bool AddTxTests(VFProcedureSubset procedureSet)
         {
-            if (!VFFeatureManager.Instance.FeatureAvailable(VFFeatureE.SerialBusTxAnalysis))
+            if (!VFFeatureManager.Instance.FeatureAvailable(VFFeatureE.MipiDPhy1_Tx))
             {
-                Log(VFLogSeverityTypeE.Error, "No License installed for MIPI Tx Tests.");
+                Log(VFLogSeverityTypeE.Critical, "No License installed for MIPI Tx Tests.");
                 return false;
             }
             m_HsDataProcedureSubset = procedureSet.AddProcedureSubset("HS Data TX");
@@ -2289,7 +2286,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     }
                     catch (Exception e)
                     {
-                        Log(VFLogSeverityTypeE.Error, "Could not load settings file \"" + m_TxSettingFile.Value + "\". " + e.Message);
+                        Log(VFLogSeverityTypeE.Critical, "Could not load settings file \"" + m_TxSettingFile.Value + "\". " + e.Message);
                         dvdFramework.Reset();
                     }
                 }
@@ -2407,132 +2404,132 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_Specs.Clear();
             m_UserSpecs.Clear();
             VFSpecification spec;
-            spec = new VFSpecification("V_OH", new VFValue(1.1, UnitType.Voltage), new VFValue(1.3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_OH", new VFValue(1.1, UnitType.Voltage), new VFValue(1.3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "LP High Level";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_OL", new VFValue(-50e-3, UnitType.Voltage), new VFValue(50e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_OL", new VFValue(-50e-3, UnitType.Voltage), new VFValue(50e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "LP Low Level";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_IH", new VFValue(0.88, UnitType.Voltage), new VFValue(1.3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_IH", new VFValue(0.88, UnitType.Voltage), new VFValue(1.3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "LP logic 1 input voltage";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_IL", new VFValue(-50e-3, UnitType.Voltage), new VFValue(550e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_IL", new VFValue(-50e-3, UnitType.Voltage), new VFValue(550e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "LP logic 0 input voltage";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_IL-ULPS", new VFValue(-50e-3, UnitType.Voltage), new VFValue(300e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_IL-ULPS", new VFValue(-50e-3, UnitType.Voltage), new VFValue(300e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "LP logic 0 input voltage for ULPS";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_HYST", new VFValue(25e-3, UnitType.Voltage), new VFValue(650e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_HYST", new VFValue(25e-3, UnitType.Voltage), new VFValue(650e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "LP High Level";
             m_Specs.Add(spec);
-            spec = new VFSpecification("PeakRejection", new VFValue(0, UnitType.Duration), new VFValue(300e-12, UnitType.Duration), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("PeakRejection", new VFValue(0, UnitType.Time), new VFValue(300e-12, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "peak rejection";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_Min-RX", new VFValue(20e-9, UnitType.Time), new VFValue(double.MaxValue, UnitType.Time), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_Min-RX", new VFValue(20e-9, UnitType.Time), new VFValue(double.MaxValue, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Minimum Pulse Width";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_CMRX", new VFValue(70e-3, UnitType.Voltage), new VFValue(330e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_CMRX", new VFValue(70e-3, UnitType.Voltage), new VFValue(330e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "HS common-mode voltage receive mode";
             m_Specs.Add(spec);
-            spec = new VFSpecification("AbsV_OD", new VFValue(140e-3, UnitType.Voltage), new VFValue(270e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("AbsV_OD", new VFValue(140e-3, UnitType.Voltage), new VFValue(270e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "HS transmit differential voltage";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_OD", new VFValue(70e-3, UnitType.Voltage), new VFValue(200e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_OD", new VFValue(70e-3, UnitType.Voltage), new VFValue(200e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "HS receive differential voltage";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_IDTH/V_IDTL", new VFValue(70e-3, UnitType.Voltage), new VFValue(double.PositiveInfinity, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_IDTH/V_IDTL", new VFValue(70e-3, UnitType.Voltage), new VFValue(double.PositiveInfinity, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Differential input high threshold";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_IDTL", new VFValue(-200e-3, UnitType.Voltage), new VFValue(-70e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_IDTL", new VFValue(-200e-3, UnitType.Voltage), new VFValue(-70e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Differential input low threshold";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_IHHS", new VFValue(400e-3, UnitType.Voltage), new VFValue(460e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_IHHS", new VFValue(400e-3, UnitType.Voltage), new VFValue(460e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "HS Single-ended input high voltage";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_ILHS", new VFValue(-40e-3, UnitType.Voltage), new VFValue(0, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_ILHS", new VFValue(-40e-3, UnitType.Voltage), new VFValue(0, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "HS Single-ended input low voltage";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_Term-EN", new VFValue(double.NegativeInfinity, UnitType.Voltage), new VFValue(450e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_Term-EN", new VFValue(double.NegativeInfinity, UnitType.Voltage), new VFValue(450e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Single-ended threshold for HS termination enable";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_ILCD", new VFValue(0, UnitType.Voltage), new VFValue(200e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_ILCD", new VFValue(0, UnitType.Voltage), new VFValue(200e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Single-ended threshold for Contention Detection";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_IHCD", new VFValue(450e-3, UnitType.Voltage), new VFValue(double.PositiveInfinity, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_IHCD", new VFValue(450e-3, UnitType.Voltage), new VFValue(double.PositiveInfinity, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Single-ended threshold for Contention Detection";
             m_Specs.Add(spec);
 
-            spec = new VFSpecification("T_D-Term-En", new VFValue(0, UnitType.Time), new VFValue(35e-9, UnitType.Time), new VFValue(0, UnitType.Count), new VFValue(4, UnitType.Count));
+            spec = new VFSpecification("T_D-Term-En", new VFValue(0, UnitType.Time), new VFValue(35e-9, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(4, UnitType.NoUnit));
             spec.Description = "Time for data lines to enable the termination";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_Clk-Term-En", new VFValue(0, UnitType.Time), new VFValue(38e-9, UnitType.Time), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_Clk-Term-En", new VFValue(0, UnitType.Time), new VFValue(38e-9, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Time for clock line to enable the termination";
             m_Specs.Add(spec);
 
-            spec = new VFSpecification("T_Clk-Miss", new VFValue(0, UnitType.Time), new VFValue(60e-9, UnitType.Time), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_Clk-Miss", new VFValue(0, UnitType.Time), new VFValue(60e-9, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Timeout for receiver to detect absence of Clock transitions and disable the Clock Lane HS-RX";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_HS-Prepare", new VFValue(40e-9, UnitType.Time), new VFValue(85e-9, UnitType.Time), new VFValue(4, UnitType.Count), new VFValue(6, UnitType.Count));
+            spec = new VFSpecification("T_HS-Prepare", new VFValue(40e-9, UnitType.Time), new VFValue(85e-9, UnitType.Time), new VFValue(4, UnitType.NoUnit), new VFValue(6, UnitType.NoUnit));
             spec.Description = "Time for data lines from LP11 to start of HS-zero";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_HS-Prepare+Zero", new VFValue(145e-9, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(10, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_HS-Prepare+Zero", new VFValue(145e-9, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(10, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Time for data lines from LP11 to start of sync word";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_HS-Skip", new VFValue(40e-9, UnitType.Time), new VFValue(55e-9, UnitType.Time), new VFValue(0, UnitType.Count), new VFValue(4, UnitType.Count));
+            spec = new VFSpecification("T_HS-Skip", new VFValue(40e-9, UnitType.Time), new VFValue(55e-9, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(4, UnitType.NoUnit));
             spec.Description = "Time interval during which the HS-RX should ignore any transitions on the Data Lane, following a HS burst. The end point of the interval is defined as the beginning of the LP-11 state following the HS burst.";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_HS-Settle", new VFValue(85e-9, UnitType.Time), new VFValue(145e-9, UnitType.Time), new VFValue(6, UnitType.Count), new VFValue(10, UnitType.Count));
+            spec = new VFSpecification("T_HS-Settle", new VFValue(85e-9, UnitType.Time), new VFValue(145e-9, UnitType.Time), new VFValue(6, UnitType.NoUnit), new VFValue(10, UnitType.NoUnit));
             spec.Description = "Time interval during which the HS receiver shall ignore any Data Lane HS transitions, starting from the beginning of T_HS-PREPARE.";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_Clk-Settle", new VFValue(95e-9, UnitType.Time), new VFValue(300e-9, UnitType.Time), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_Clk-Settle", new VFValue(95e-9, UnitType.Time), new VFValue(300e-9, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Time interval during which the HS receiver shall ignore any Clock Lane HS transitions, starting from the beginning of T_CLK-PREPARE.";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_EOT", new VFValue(0, UnitType.Time), new VFValue(105e-9, UnitType.Time), new VFValue(0, UnitType.Count), new VFValue(12, UnitType.Count));
+            spec = new VFSpecification("T_EOT", new VFValue(0, UnitType.Time), new VFValue(105e-9, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(12, UnitType.NoUnit));
             spec.Description = "Time from start of THS-TRAIL or TCLK-TRAIL period to start of LP-11 state";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_HS-Trail", new VFValue(60e-9, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(4, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_HS-Trail", new VFValue(60e-9, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(4, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Time to drive flipped differential state after last payload data bit of a HS transmission burst";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_Clk-Pre", new VFValue(0, UnitType.Time), new VFValue(0, UnitType.Time), new VFValue(8, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_Clk-Pre", new VFValue(0, UnitType.Time), new VFValue(0, UnitType.Time), new VFValue(8, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Time that the HS clock shall be driven prior to any associated Data Lane beginning the transition from LP to HS mode";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_Clk-Prepare", new VFValue(38e-9, UnitType.Time), new VFValue(95e-9, UnitType.Time), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_Clk-Prepare", new VFValue(38e-9, UnitType.Time), new VFValue(95e-9, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Duration of the Clock Lane LP-00 line state immediately before the HS-0 line state starting the HS transmission";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_Clk-Prepare+Zero", new VFValue(300e-9, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_Clk-Prepare+Zero", new VFValue(300e-9, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "TCLK-PREPARE + time for lead HS-0 drive period before starting clock";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_Clk-Trail", new VFValue(60e-9, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_Clk-Trail", new VFValue(60e-9, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Time to drive HS differential state after last payload clock bit of a HS transmission burst";
             m_Specs.Add(spec);
-            spec = new VFSpecification("T_Clk-Post", new VFValue(60e-9, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(52, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_Clk-Post", new VFValue(60e-9, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(52, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Time that the transmitter shall continue sending HS clock after the last associated Data Lane has transitioned to LP mode";
             m_Specs.Add(spec);
-            spec = new VFSpecification("D-Clk Skew", new VFValue(-0.35, UnitType.Percent), new VFValue(0.35, UnitType.Percent), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("D-Clk Skew", new VFValue(-0.35, UnitType.Percentage), new VFValue(0.35, UnitType.Percentage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Data to Clock Rx Setup&Hold Window";
             m_Specs.Add(spec);
-            spec = new VFSpecification("D-Clk Skew_Ext", new VFValue(-0.3, UnitType.Percent), new VFValue(0.3, UnitType.Percent), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("D-Clk Skew_Ext", new VFValue(-0.3, UnitType.Percentage), new VFValue(0.3, UnitType.Percentage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Data to Clock Rx Setup&Hold Window above 1Gbps";
             m_Specs.Add(spec);
-            spec = new VFSpecification("D-Clk Jitter", new VFValue(0, UnitType.Percent), new VFValue(0.7, UnitType.Percent), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("D-Clk Jitter", new VFValue(0, UnitType.Percentage), new VFValue(0.7, UnitType.Percentage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Rx Data to Clock Jitter";
             m_Specs.Add(spec);
-            spec = new VFSpecification("D-Clk Jitter_Ext", new VFValue(0, UnitType.Percent), new VFValue(0.6, UnitType.Percent), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("D-Clk Jitter_Ext", new VFValue(0, UnitType.Percentage), new VFValue(0.6, UnitType.Percentage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Rx Data to Clock Jitter above 1Gbps";
             m_Specs.Add(spec);
-            spec = new VFSpecification("Clk-D Jitter", new VFValue(0, UnitType.Percent), new VFValue(0.7, UnitType.Percent), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("Clk-D Jitter", new VFValue(0, UnitType.Percentage), new VFValue(0.7, UnitType.Percentage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Rx Clock to Data Jitter";
             m_Specs.Add(spec);
-            spec = new VFSpecification("Clk-D Jitter_Ext", new VFValue(0, UnitType.Percent), new VFValue(0.6, UnitType.Percent), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("Clk-D Jitter_Ext", new VFValue(0, UnitType.Percentage), new VFValue(0.6, UnitType.Percentage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Rx Clock to Data Jitter above 1Gbps";
             m_Specs.Add(spec);
-            spec = new VFSpecification("DeltaV_CMRX-HF", new VFValue(0, UnitType.Voltage), new VFValue(100e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("DeltaV_CMRX-HF", new VFValue(0, UnitType.Voltage), new VFValue(100e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Common-mode interference beyond 450 MHz";
             m_Specs.Add(spec);
-            spec = new VFSpecification("V_INT", new VFValue(0, UnitType.Voltage), new VFValue(200e-3, UnitType.Voltage), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("V_INT", new VFValue(0, UnitType.Voltage), new VFValue(200e-3, UnitType.Voltage), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Common-mode LP interference beyond 450 MHz";
             m_Specs.Add(spec);
-            spec = new VFSpecification("Target BER", new VFValue(0, UnitType.None), new VFValue(1E-6, UnitType.Ber), new VFValue(0, UnitType.None), new VFValue(0, UnitType.None));
+            spec = new VFSpecification("Target BER", new VFValue(0, UnitType.NoUnit), new VFValue(1E-6, UnitType.BER), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Target BER";
             m_Specs.Add(spec);
 
@@ -2564,11 +2561,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             #endregion UserSpecs
 
-            spec = new VFSpecification("T_Init", new VFValue(100e-6, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_Init", new VFValue(100e-6, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Initialization time during which LP11 is required by the Slave";
             m_Specs.Add(spec);
 
-            spec = new VFSpecification("T_WakeUp", new VFValue(1e-3, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(0, UnitType.Count), new VFValue(0, UnitType.Count));
+            spec = new VFSpecification("T_WakeUp", new VFValue(1e-3, UnitType.Time), new VFValue(double.PositiveInfinity, UnitType.Time), new VFValue(0, UnitType.NoUnit), new VFValue(0, UnitType.NoUnit));
             spec.Description = "Wake up time required by the Slave to come out of ULPS";
             m_Specs.Add(spec);
         }
@@ -2579,11 +2576,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// </summary>
         public override void LoadSpec(string specName)
         {
+            // Configure reads the T_* limits for the default timing of either product type.
+            DefineSpecs();
             if (m_ProductType.Value == "Receiver")
             {
                 string dataFile = VFDirectories.GetDirectory("Root") + @"\Settings\DPhy\Spec" + specName.Replace(".", "") + ".spec";
-
-                DefineSpecs();
 
                 if (specName != m_SpecVersion.Default)
                 {

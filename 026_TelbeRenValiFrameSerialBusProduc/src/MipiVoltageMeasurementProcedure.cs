@@ -1,6 +1,5 @@
 using System;
 
-using TelbeRen.FrameDecoderHost;
 using TelbeRen.ValiFrame;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
@@ -25,6 +24,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         protected double m_MinSpec;
         // the upper limit of the Spec
         protected double m_MaxSpec;
+        // The furthest voltages applied
+        protected double m_Min;
+        protected double m_Max;
         // Tested channel
         protected MipiChannelE m_testedChannel;
         #endregion
@@ -86,7 +88,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         protected override bool Init()
         {            
 
-            Log(VFLogSeverityTypeE.Information, "Start init VoltageMeasurement");
+            Log(VFLogSeverityTypeE.Info, "Start init VoltageMeasurement");
 
             // Get the Specification. It will be a specification depending on specifications change                                    
             VFSpecification spec;
@@ -115,15 +117,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_Spec = spec;
             }
 
-            double lowerLimit = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.Number));
-            double upperLimit = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Number));
+            double lowerLimit = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.NoUnit));
+            double upperLimit = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.NoUnit));
 
             // Both limits finite: start at the midpoint, e.g. limits 0.07 and 0.33 give 0.2.
             // Limits of ±1000 or beyond are treated as absent, and the missing side is set 0.05 V
             // inside the present one.
             if (lowerLimit > -1000.0 && upperLimit < 1000.0)
             {
-                m_MeasValue.Value = ((m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Number)) + m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.Number))) / 2.0);
+                m_MeasValue.Value = ((m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.NoUnit)) + m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.NoUnit))) / 2.0);
             }
             else if ((lowerLimit > 1000.0))
             {
@@ -191,7 +193,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // Update filter status step message
             StepMessage = "Testing " + m_ParameterName + "=" + m_MeasValue.Value.ToString("0.###") + " V";
 
-            Log(VFLogSeverityTypeE.Information, "Init VoltageMeasurement Ready");
+            Log(VFLogSeverityTypeE.Info, "Init VoltageMeasurement Ready");
             return true;
         }
         protected override bool InitGraphTable()
@@ -219,11 +221,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_GraphTable.AddFurtherColumn("Max Spec " + m_ParameterName, UnitType.Voltage, -3, 0, 8, true);
             }
 
-            m_GraphTable.PassFailColumn = PassFailColumnType.VerticalBar;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
 
@@ -238,7 +240,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (base.Step(sequenceStepInfo) == false)
                 return false;
 
-            Result.Value = ProcedureResultType.Status;
+            Result.Value = ProcedureResultType.Incomplete;
 
 
             // Check if procedure was aborted
@@ -249,7 +251,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // Apply settings
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Levels couldn't be applied");
+                Log(VFLogSeverityTypeE.Critical, "Levels couldn't be applied");
                 return false;
             }
 
@@ -383,8 +385,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// </summary>
         protected virtual void AddResults()
         {
-            m_MinSpec = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.Number));
-            m_MaxSpec = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.Number));
+            m_MinSpec = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.NoUnit));
+            m_MaxSpec = m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.NoUnit));
 
             if (m_TestMaxLimit)
             { 
@@ -461,7 +463,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // Clearing this makes the next call take the final branch, and leaves only min
                 // columns written by AddResults.
                 m_TestMaxLimit = false;
-                m_TestRange.Start = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.Number));                    
+                m_TestRange.Start = m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.NoUnit));                    
                 m_TestRange.End = m_MinValue.Value;
 
                 if (m_TestRange.Equal)
@@ -484,16 +486,16 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 if (m_TestPassed)
                 {
-                    Result.Value = ProcedureResultType.Pass;
+                    Result.Value = ProcedureResultType.Passed;
                 }
                 else if ( ((m_TestMinLimit) && ((m_Min <= m_MinSpec) && (m_Min != m_TestRange.End))) ||
                     ((m_TestMaxLimit) && ((m_Max >= m_MaxSpec) && (m_Max != m_TestRange.End)))            )
                 {
-                    Result.Value = ProcedureResultType.Fail;
+                    Result.Value = ProcedureResultType.Failed;
                 }
                 else
                 {
-                    Result.Value = ProcedureResultType.Status;
+                    Result.Value = ProcedureResultType.Incomplete;
                 }
             }
         }
@@ -506,18 +508,18 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // Systems are stopped before the generator is reinitialised and default levels are
             // loaded on all lanes.
             StopSystems();
-            Log(VFLogSeverityTypeE.Information, "Init Mipi Generator");
+            Log(VFLogSeverityTypeE.Info, "Init Mipi Generator");
             
             InitMipiPatternGenerator();
 
             m_DPhyEditor.SetLevels("All",m_DefaultLevels, true);
 
-            Log(VFLogSeverityTypeE.Information, "Setup System ready");
+            Log(VFLogSeverityTypeE.Info, "Setup System ready");
 
             // A failed alignment aborts the procedure because SetupSystem cannot return an error.
             if (!AlignClockData())
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+                Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
                 FireAbortRequest();
             }
         }

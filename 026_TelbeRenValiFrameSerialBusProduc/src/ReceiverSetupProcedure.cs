@@ -37,29 +37,29 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /*! Member implementation of \ref MeasureBER */
         protected VFBoolean m_MeasureBER = new VFBoolean("Measure BER", true);
         /*! Member implementation of \ref LpFrequency */
-        protected VFValue m_LpFrequency = new VFValue("LP Frequency", 10e6, UnitType.Hz);
+        protected VFValue m_LpFrequency = new VFValue("LP Frequency", 10e6, UnitType.Frequency);
         /*! Member implementation of \ref HsClock */
         protected VFEnum<ClockTypeE> m_HsClock = new VFEnum<ClockTypeE>("HS Clock", ClockTypeE.Frames);
         /*! Member implementation of \ref ClkPre */
-        protected VFValue m_ClkPre = new VFValue("T_Clk-Pre", 13e-9, UnitType.Seconds);
+        protected VFValue m_ClkPre = new VFValue("T_Clk-Pre", 13e-9, UnitType.Time);
         /*! Member implementation of \ref HsPrepare */
-        protected VFValue m_HsPrepare = new VFValue("T_Hs-Prepare", 56e-9, UnitType.Seconds);
+        protected VFValue m_HsPrepare = new VFValue("T_Hs-Prepare", 56e-9, UnitType.Time);
         /*! Member implementation of \ref HsZero */
-        protected VFValue m_HsZero = new VFValue("T_Hs-Zero", 106e-9, UnitType.Seconds);
+        protected VFValue m_HsZero = new VFValue("T_Hs-Zero", 106e-9, UnitType.Time);
         /*! Member implementation of \ref HsTrail */
-        protected VFValue m_HsTrail = new VFValue("T_Hs-Trail", 70e-9, UnitType.Seconds);
+        protected VFValue m_HsTrail = new VFValue("T_Hs-Trail", 70e-9, UnitType.Time);
         /*! Member implementation of \ref ConfigLane */
-        protected VFEnum<MipiChannelE> m_ConfigLane = new VFEnum<MipiChannelE>("Setup lane", MipiChannelE.Unknown);
+        protected VFEnum<MipiChannelE> m_ConfigLane = new VFEnum<MipiChannelE>("Setup lane", MipiChannelE.All);
         /*! Member implementation of \ref Lane */
-        protected VFEnum<MipiChannelE> m_Lane = new VFEnum<MipiChannelE>("Voltages for lane", MipiChannelE.Unknown);
+        protected VFEnum<MipiChannelE> m_Lane = new VFEnum<MipiChannelE>("Voltages for lane", MipiChannelE.All);
         /*! Member implementation of \ref VOH */
-        protected VFValue m_VOH = new VFValue("V_OH", 1.2, UnitType.V);
+        protected VFValue m_VOH = new VFValue("V_OH", 1.2, UnitType.Voltage);
         /*! Member implementation of \ref VOL */
-        protected VFValue m_VOL = new VFValue("V_OL", 0, UnitType.V);
+        protected VFValue m_VOL = new VFValue("V_OL", 0, UnitType.Voltage);
         /*! Member implementation of \ref VOD */
-        protected VFValue m_VOD = new VFValue("V_OD", 0.2, UnitType.V);
+        protected VFValue m_VOD = new VFValue("V_OD", 0.2, UnitType.Voltage);
         /*! Member implementation of \ref VCMTX */
-        protected VFValue m_VCMTX = new VFValue("V_CMTX", 0.2, UnitType.V);
+        protected VFValue m_VCMTX = new VFValue("V_CMTX", 0.2, UnitType.Voltage);
         /*! Member implementation of \ref DelayCtlState */
         protected VFBoolean m_DelayCtlState = new VFBoolean("Delay Control Input Enable", false);
         /*! Member implementation of \ref StopParBERT */
@@ -76,7 +76,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         /*!\brief This procedure sets up the channels to run a self test. Channels on the PartBERT can also be configured afterwards for receiver tests.*/
         public ReceiverSetupProcedure(int procedureID, SetupProcedureE type, MipiChannelE testedChannel)
-            : base(procedureID, MipiChannelE.Unknown, "none")
+            : base(procedureID, MipiChannelE.All, "none")
         {
             m_SetupProcedureType = type;
             Name = "Setup Procedure " + m_SetupProcedureType;
@@ -106,7 +106,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // The LP frequency starts from the product's current value and resets to it. This
             // value also feeds the Full timing setup.
             m_LpFrequency.SetValueAndDefault(MipiProduct.LpFrequency.Value);
-            m_Steps.Visibility = VFVisibilityE.Parameter;
+            m_Steps.Visibility = VFVisibilityE.Editable;
 
             // StartStop shows only the stop and start switches. It returns before BER, lane and
             // voltage properties are added, and Init and Step skip their work for it to match.
@@ -114,9 +114,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 Properties.Add(m_StopParBERT);
                 Properties.Add(m_StartParBERT);
-                m_HSFreq.Visibility = VFVisibilityE.Parameter;
-                m_BerLimit.Visibility = VFVisibilityE.Parameter;
-                m_SetupFile.Visibility = VFVisibilityE.Parameter;
+                m_HSFreq.Visibility = VFVisibilityE.Editable;
+                m_BerLimit.Visibility = VFVisibilityE.Editable;
+                m_SetupFile.Visibility = VFVisibilityE.Editable;
                 return true;
             }
             Properties.Add(m_MeasureBER);
@@ -127,39 +127,39 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 if (Product.NumberOfChannels < 10)
                 {
-                    m_InvisibleValues.Add(MipiChannelE.Ch_10);
+                    m_InvisibleValues.Add(MipiChannelE.Data9);
                 }
                 if (Product.NumberOfChannels < 9)
                 {
-                    m_InvisibleValues.Add(MipiChannelE.Ch_9);
+                    m_InvisibleValues.Add(MipiChannelE.Data8);
                 }
                 if (Product.NumberOfChannels < 8)
                 {
-                    m_InvisibleValues.Add(MipiChannelE.Ch_8);
+                    m_InvisibleValues.Add(MipiChannelE.Data7);
                 }
                 if (Product.NumberOfChannels < 7)
                 {
-                    m_InvisibleValues.Add(MipiChannelE.Ch_7);
+                    m_InvisibleValues.Add(MipiChannelE.Data6);
                 }
                 if (Product.NumberOfChannels < 6)
                 {
-                    m_InvisibleValues.Add(MipiChannelE.Ch_6);
+                    m_InvisibleValues.Add(MipiChannelE.Data5);
                 }
                 if (Product.NumberOfChannels < 5)
                 {
-                    m_InvisibleValues.Add(MipiChannelE.Ch_5);
+                    m_InvisibleValues.Add(MipiChannelE.Data4);
                 }
                 if (Product.NumberOfChannels < 4)
                 {
-                    m_InvisibleValues.Add(MipiChannelE.Ch_4);
+                    m_InvisibleValues.Add(MipiChannelE.Data3);
                 }
                 if (Product.NumberOfChannels < 3)
                 {
-                    m_InvisibleValues.Add(MipiChannelE.Ch_3);
+                    m_InvisibleValues.Add(MipiChannelE.Data2);
                 }
                 if (Product.NumberOfChannels < 2)
                 {
-                    m_InvisibleValues.Add(MipiChannelE.Ch_2);
+                    m_InvisibleValues.Add(MipiChannelE.Data1);
                 }
 
                 m_Lane.SetInvisibleEnumValues(m_InvisibleValues);
@@ -180,7 +180,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             else   // SetupProcedureE.Repeated only need HS frequency
             {
-                m_HSFreq.Visibility = VFVisibilityE.Parameter;
+                m_HSFreq.Visibility = VFVisibilityE.Editable;
             }
 
             Properties.Add(m_Lane);
@@ -279,15 +279,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 {
                     // Unknown appears to mean all lanes, so it sets both the clock and, further
                     // down, the data channel.
-                    if (m_Lane.Value == MipiChannelE.Unknown || m_Lane.Value == MipiChannelE.ClockLane)
+                    if (m_Lane.Value == MipiChannelE.All || m_Lane.Value == MipiChannelE.Clock)
                     {
                         SetLevels("Clock", levels);
                     }
 
                     switch (m_ConfigLane.Value)
                     {
-                        case MipiChannelE.DataLane:
-                            if (m_Lane.Value == MipiChannelE.DataLane || m_Lane.Value == m_TestedChannel.Value)
+                        case MipiChannelE.Data:
+                            if (m_Lane.Value == MipiChannelE.Data || m_Lane.Value == m_TestedChannel.Value)
                             {
                                 // In single-lane mode the data levels always go to the tested
                                 // channel, whatever specific lane the user named.
@@ -295,15 +295,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                             }
                             break;
 
-                        case MipiChannelE.ClockLane:
-                            Log(VFLogSeverityTypeE.Error, "Invalid Lane Specified. Please use \"All\", \"Data\", \"" + m_TestedChannel + "\"");
+                        case MipiChannelE.Clock:
+                            Log(VFLogSeverityTypeE.Critical, "Invalid Lane Specified. Please use \"All\", \"Data\", \"" + m_TestedChannel + "\"");
                             // In single-lane setups the clock lane cannot be the setup lane.
                             // Throwing here turns that choice into a failed Init through the catch
                             // below.
                             throw new Exception("Invalid Lane Specified. Please use \"All\", \"Data\", \"" + m_TestedChannel + "\"");
 
-                        case MipiChannelE.Unknown:
-                            if (m_Lane.Value == MipiChannelE.Unknown || m_Lane.Value == MipiChannelE.DataLane)
+                        case MipiChannelE.All:
+                            if (m_Lane.Value == MipiChannelE.All || m_Lane.Value == MipiChannelE.Data)
                             {
                                 SetLevels(((MipiChannelE)m_TestedChannel.Value).ToString(), levels);
                             }
@@ -313,13 +313,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                             // The tested channel gets levels when the chosen lane matches the
                             // setup lane or is a group choice (Unknown or Data). A Clock choice
                             // was already handled above, so it passes through quietly.
-                            if (m_ConfigLane.Value == m_Lane.Value || m_Lane.Value == MipiChannelE.Unknown || m_Lane.Value == MipiChannelE.DataLane)
+                            if (m_ConfigLane.Value == m_Lane.Value || m_Lane.Value == MipiChannelE.All || m_Lane.Value == MipiChannelE.Data)
                             {
                                 SetLevels(((MipiChannelE)m_TestedChannel.Value).ToString(), levels);
                             }
-                            else if (m_Lane.Value != MipiChannelE.ClockLane)
+                            else if (m_Lane.Value != MipiChannelE.Clock)
                             {
-                                Log(VFLogSeverityTypeE.Error, "Invalid Lane Specified. Please use \"All\", \"Clock\", \"Data\", \"" + m_TestedChannel + "\"");
+                                Log(VFLogSeverityTypeE.Critical, "Invalid Lane Specified. Please use \"All\", \"Clock\", \"Data\", \"" + m_TestedChannel + "\"");
                                 throw new Exception("Invalid Lane Specified. Please use \"All\", \"Clock\", \"Data\", \"" + m_TestedChannel + "\"");
                             }
                             break;
@@ -327,7 +327,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 }
                 else
                 {
-                    if (m_Lane.Value == MipiChannelE.Unknown || m_Lane.Value == MipiChannelE.ClockLane || m_Lane.Value == MipiChannelE.DataLane)
+                    if (m_Lane.Value == MipiChannelE.All || m_Lane.Value == MipiChannelE.Clock || m_Lane.Value == MipiChannelE.Data)
                     {
                         SetLevels(((MipiChannelE)m_Lane.Value).ToString(), levels);
                     }
@@ -338,7 +338,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     }
                     else
                     {
-                        Log(VFLogSeverityTypeE.Error, "Invalid Lane Specified. Please use \"All\", \"Clock\", \"Data\", \"" + m_TestedChannel + "\"");
+                        Log(VFLogSeverityTypeE.Critical, "Invalid Lane Specified. Please use \"All\", \"Clock\", \"Data\", \"" + m_TestedChannel + "\"");
                         throw new Exception("Invalid Lane Specified. Please use \"All\", \"Clock\", \"Data\", \"" + m_TestedChannel + "\"");
                     }
                 }
@@ -346,7 +346,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             catch (Exception)
             {
                 Log(VFLogSeverityTypeE.Warning, "Invalid Lane Specified.");
-                Result.Value = ProcedureResultType.Fail;
+                Result.Value = ProcedureResultType.Failed;
                 return false;
             }
 
@@ -360,8 +360,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 if (Product.InitHWSetting)
                 {
-                    Log(VFLogSeverityTypeE.Debug, "Stop System");
-                    Log(VFLogSeverityTypeE.Debug, "Load Settings");
+                    Log(VFLogSeverityTypeE.Internal, "Stop System");
+                    Log(VFLogSeverityTypeE.Internal, "Load Settings");
 
                     // The flag is cleared so this one-time block runs only on the first
                     // InitHardware call.
@@ -372,11 +372,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // The default levels are written to all lanes here. Init then overrides the
                 // selected lane with the user's values after InitHardware returns.
                 m_DPhyEditor.SetLevels("All", m_DefaultLevels, true);
-                Log(VFLogSeverityTypeE.Debug, "Setup System ready");
+                Log(VFLogSeverityTypeE.Internal, "Setup System ready");
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Error, "InitBert failed. " + ex.Message);
+                Log(VFLogSeverityTypeE.Critical, "InitBert failed. " + ex.Message);
                 Abort = true;
             }
         }
@@ -408,7 +408,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 return false;
             }
 
-            Log(VFLogSeverityTypeE.Debug, "Start System");
+            Log(VFLogSeverityTypeE.Internal, "Start System");
             return true;
         }
         #region Reimplement methods
@@ -419,7 +419,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (m_SetupProcedureType == SetupProcedureE.StartStop)
             {
                 // StartStop did its work in Init, so Step always reports a pass.
-                Result.Value = ProcedureResultType.Pass;
+                Result.Value = ProcedureResultType.Passed;
                 return true;
             }
 
@@ -439,11 +439,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // any limit of zero or more passes.
             if (ber <= m_BerLimit.Value || ber == 2)
             {
-                Result.Value = ProcedureResultType.Pass;
+                Result.Value = ProcedureResultType.Passed;
             }
             else
             {
-                Result.Value = ProcedureResultType.Fail;
+                Result.Value = ProcedureResultType.Failed;
             }
             return true;
         }

@@ -4,11 +4,10 @@ using System.Threading;
 
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
-using TelbeRen.ValiFrame.Interfaces;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
-using TelbeRen.ValiFrame.SerialBusFamily;
+using TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily;
 using TelbeRen.ValiFrame.UserInterface;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
@@ -22,11 +21,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         #region Test Parameters
 
-        protected VFValue m_MinValue = new VFValue("Min Jitter Value", 0.0, UnitType.Second);
-        protected VFValue m_MaxValue = new VFValue("Max Jitter Value", 0.750, UnitType.Second);
-        protected VFValue m_MaxISIJitter = new VFValue("Max ISI Jitter", 0.400, UnitType.Second);
-        protected VFValue m_StepSize = new VFValue("Step Size", 0.05, UnitType.Second);
-        protected VFValue m_JitterFrequency = new VFValue("SJ Frequency", 240e6, UnitType.Hertz);
+        protected VFValue m_MinValue = new VFValue("Min Jitter Value", 0.0, UnitType.Time);
+        protected VFValue m_MaxValue = new VFValue("Max Jitter Value", 0.750, UnitType.Time);
+        protected VFValue m_MaxISIJitter = new VFValue("Max ISI Jitter", 0.400, UnitType.Time);
+        protected VFValue m_StepSize = new VFValue("Step Size", 0.05, UnitType.Time);
+        protected VFValue m_JitterFrequency = new VFValue("SJ Frequency", 240e6, UnitType.Frequency);
         protected VFBoolean m_ShowRealTimeEye = new VFBoolean("Show Real Time Eye", false);
         protected VFInteger m_Transitions = new VFInteger("Transitions", 3000, 1000, 10000000);
         protected VFString m_JitterSeqFile = new VFString("HS Sequence File", "MipiJitterCalibration.seq");
@@ -38,15 +37,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         #region Result Parameters
 
         protected VFCalTable1dim[] m_JitterCalTable;
-        protected VFValue m_MeasValue = new VFValue("Set Value", 0.000, UnitType.Second);
-        protected VFValue m_MeasAmplitude = new VFValue("Meas Value", 0.000, UnitType.Second);
+        protected VFValue m_MeasValue = new VFValue("Set Value", 0.000, UnitType.Time);
+        protected VFValue m_MeasAmplitude = new VFValue("Meas Value", 0.000, UnitType.Time);
         #endregion
         #region Presets
 
         protected VFInteger m_DsoChannel = new VFInteger("DSO channel", 1);
         protected VFString m_CalDir = new VFString("Calibration Directory", "");
 
-        protected VFScopeMeasurementSetup sms = new VFScopeMeasurementSetup("Jitter Separation", DsoMeasParTypeE.JitterSeparation);
+        protected VFScopeMeasurementSetup sms = new VFScopeMeasurementSetup("Jitter Separation", new DsoMeasParTypeE[] { DsoMeasParTypeE.All });
 
         #endregion
 
@@ -61,11 +60,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         protected double m_InitialHistogramMiddle;
         protected double m_HistogramMin;
         protected double m_HistogramMax;
-        protected VFValue m_TargetIsi = new VFValue("Target ISI", 0.18445, UnitType.Second);
+        protected VFValue m_TargetIsi = new VFValue("Target ISI", 0.18445, UnitType.Time);
         protected VFValue m_CalDataRate = new VFValue("Calibration Data Rate",2.5e9, UnitType.Frequency);
         protected bool m_calibrateVariableISIorTrace;
         bool m_StoreTargetValue;
-        protected VFValue m_VariableISIPercentage = new VFValue("Variable ISI percentage from Calibration", 12, UnitType.RelativeValue);
+        protected VFValue m_VariableISIPercentage = new VFValue("Variable ISI percentage from Calibration", 12, UnitType.Ratio);
         protected bool m_ISICalFreqSweep = false;
         protected double m_CurrentFrequency;
 
@@ -215,7 +214,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 Log(VFLogSeverityTypeE.Warning, "Variable ISI Value cannot be interpolated for Eye Opening Calibration. Please run this calibration by selecting a lower data rate or increase 'Max data rate'");
                 return false;
             }
-            if (m_JitterCalculationMethod.Value == JitterCalculationMethod.EzJit && !m_ISICalFreqSweep)
+            if (m_JitterCalculationMethod.Value == JitterCalculationMethod.EZJIT && !m_ISICalFreqSweep)
             {
                 AlignClockData();
             }
@@ -240,7 +239,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 }               
                 else
                 {
-                    if (ParBertConfiguration == MipiParBERTConfigE.SingleLaneQuad)
+                    if (ParBertConfiguration == MipiParBERTConfigE.M8195A)
                     {
                         if (ChannelName == "Clock")
                         {
@@ -304,7 +303,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // ISI channel and the frequency sweep.
                 if (!m_calibrateVariableISIorTrace || !Station.UseVariableIsiChannel)
                 {
-                    if (m_JitterCalculationMethod.Value == JitterCalculationMethod.EzJit)
+                    if (m_JitterCalculationMethod.Value == JitterCalculationMethod.EZJIT)
                     {
                         m_IntrinsicIsiData0 = MeasureJitter();
                     }
@@ -372,7 +371,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             //========================================================
             // Configure BERT for BurstMode Triggered
             //========================================================
-            m_MipiPatternGenerator.SetParBertStartMode(BertStartModeE.Burst);
+            m_MipiPatternGenerator.SetParBertStartMode(BertStartModeE.Started);
 
             //========================================================
             // Configure pattern out of the box
@@ -416,7 +415,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_DPhyEditor.SetTimings(t);
 
 
-            Log(VFLogSeverityTypeE.Debug, "apply calibrations");
+            Log(VFLogSeverityTypeE.Internal, "apply calibrations");
         }
 
         private void InitDso()
@@ -431,13 +430,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // measurement.
             m_Dso.SetTimeBaseScale(1 / bitRate);
             double oldLSen, oldLSext, oldLSoff, newOffset;
-            AutoScaleChannel(ScopeSourceE.Channel1, 0.5, out oldLSen, out newOffset, out oldLSext, out oldLSoff);
-            m_Dso.SetTriggerLevel(ScopeSourceE.Channel1, newOffset);
-            AutoScaleChannel(ScopeSourceE.Channel2, 0.5, out oldLSen, out newOffset, out oldLSext, out oldLSoff);
-            m_Dso.DisplaySource(ScopeSourceE.Channel1, true);
-            m_Dso.DisplaySource(ScopeSourceE.Channel2, true);
+            AutoScaleChannel(ScopeSourceE.CHANnel1, 0.5, out oldLSen, out newOffset, out oldLSext, out oldLSoff);
+            m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel1, newOffset);
+            AutoScaleChannel(ScopeSourceE.CHANnel2, 0.5, out oldLSen, out newOffset, out oldLSext, out oldLSoff);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel1, true);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel2, true);
             m_Dso.SetTimeBaseScale(0.2 / bitRate);
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Normal);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
 
             // Sample rate and memory follow the bit rate; the 40 GSa/s setting is used only on 90k
             // scopes at 500 Mb/s or higher.
@@ -467,45 +466,45 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 // The clock of a D-PHY lane runs at half the bit rate, with both edges used.
                 cs.Frequency = bitRate / 2;
-                cs.ClockEdges = TransitionType.Both;
-                cs.FixedMode = FixedModeE.Auto;
-                cs.Source = ScopeSourceE.Channel1;
+                cs.ClockEdges = TransitionType.CrossOver;
+                cs.FixedMode = FixedModeE.AUTO;
+                cs.Source = ScopeSourceE.CHANnel1;
                 cs.ClockMultiplier = 1;
-                m_Dso.SetClockMethod(DsoClockMethodE.Fixed, cs);
-                m_Dso.SetRjDjSource(ScopeSourceE.Channel1);
+                m_Dso.SetClockMethod(DsoClockMethodE.FIXed, cs);
+                m_Dso.SetRjDjSource(ScopeSourceE.CHANnel1);
             }
             else
             {
                 cs.Frequency = bitRate / 2;
-                cs.ClockEdges = TransitionType.Both;
-                cs.FixedMode = FixedModeE.CenterMethod;
-                cs.Source = ScopeSourceE.Channel1;
+                cs.ClockEdges = TransitionType.CrossOver;
+                cs.FixedMode = FixedModeE.AUTO;
+                cs.Source = ScopeSourceE.CHANnel1;
                 cs.ClockMultiplier = 1;
-                m_Dso.SetClockMethod(DsoClockMethodE.Recovered, cs);
+                m_Dso.SetClockMethod(DsoClockMethodE.FOPLL, cs);
                 
                 if (m_ShowRealTimeEye.Value && !Offline)
                 {
                     if (m_Dso.InstrumentRevisionObject.Major >= 5 && m_Dso.Is90kScope)
                     {
                         m_Dso.SetMaskEyeHorizontalScale(0.2 / bitRate);
-                        m_Dso.SetMaskEyeFolding(true, ScopeSourceE.Channel2);
-                        m_Dso.SetColorGrade(true, ScopeSourceE.Channel2);
+                        m_Dso.SetMaskEyeFolding(true, ScopeSourceE.CHANnel2);
+                        m_Dso.SetColorGrade(true, ScopeSourceE.CHANnel2);
                     }                   
                     else
                     {
-                        m_Dso.SetMaskEyeFolding(true, ScopeSourceE.Function1);
-                        m_Dso.SetColorGrade(true, ScopeSourceE.Function1);
+                        m_Dso.SetMaskEyeFolding(true, ScopeSourceE.FUNCtion1);
+                        m_Dso.SetColorGrade(true, ScopeSourceE.FUNCtion1);
                     }
                 }
             }
-            if(m_JitterCalculationMethod.Value == JitterCalculationMethod.EzJit)
+            if(m_JitterCalculationMethod.Value == JitterCalculationMethod.EZJIT)
             {
                 // Exceptions from the data length and BER settings are ignored, so a scope without
                 // these options still measures.
                 try
                 {
-                    m_Dso.SetDataLength(EzJitDataLengthModeE.NumberBits, -2, 5, 128);
-                    m_Dso.SetBER(EzJitBerE.BER9);
+                    m_Dso.SetDataLength(EzJitDataLengthModeE.Arbitrary, -2, 5, 128);
+                    m_Dso.SetBER(EzJitBerE.E9);
                 }
                 catch (Exception)
                 {
@@ -554,7 +553,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     m_DPhyEditor.SetTimings(t);
                     StartSystems();
 
-                    if (m_JitterCalculationMethod.Value == JitterCalculationMethod.EzJit)
+                    if (m_JitterCalculationMethod.Value == JitterCalculationMethod.EZJIT)
                     {
                         AlignClockData();
                     }
@@ -589,7 +588,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             else
             {
-                if (m_JitterCalculationMethod.Value == JitterCalculationMethod.EzJit)
+                if (m_JitterCalculationMethod.Value == JitterCalculationMethod.EZJIT)
                 {
                     meas = MeasureJitter();
                 }
@@ -662,7 +661,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         }
                         AddResult(TableName, true);
                         SetX(TableName, VarISIVal);
-                        AddY(TableName, "Measured Jitter", new VFValue(m_TargetIsi.Value, UnitType.Second));
+                        AddY(TableName, "Measured Jitter", new VFValue(m_TargetIsi.Value, UnitType.Time));
 
                         m_StoreTargetValue = false;
                         // Pushes the interpolated percentage to the sibling procedures, found by
@@ -691,7 +690,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     
                     AddResult(TableName, true);
                     SetX(TableName, new VFValue(m_MeasValue));
-                    AddY(TableName, "Measured Jitter", new VFValue(meas, UnitType.Second));
+                    AddY(TableName, "Measured Jitter", new VFValue(meas, UnitType.Time));
 
                     // The next point is scheduled before the step message changes; the sweep keeps
                     // stepping until the condition above fails.
@@ -710,10 +709,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 }
                 else
                 {
-                    AddEntry(TableName, "Measured ISI", new VFValue(meas, UnitType.Second));
+                    AddEntry(TableName, "Measured ISI", new VFValue(meas, UnitType.Time));
                     AddResult(TableName, true);
-                    Result.Value = ProcedureResultType.Pass;
-                    Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.ISITraceCalibration, m_JitterCalTable, Offline);
+                    Result.Value = ProcedureResultType.Passed;
+                    Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.IsiTrace, m_JitterCalTable, Offline);
                     Station.SaveCalibrationTable(m_JitterCalTable[0], Offline, m_CalDir.Value);
 
                     foreach (VFProcedure procedure in m_Product.Procedures)
@@ -730,12 +729,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
             else if (m_ISICalFreqSweep && m_MeasValue.Value <= m_MaxValue.Value)
             {
-                m_JitterCalTable[0].MonotonyY = MonotonyType.NoChange;
+                m_JitterCalTable[0].MonotonyY = MonotonyType.None;
                 m_JitterCalTable[0].Append((m_MeasValue.Value), (meas) / m_HsFrequency.Value);
 
                 AddResult(TableName, true);
                 SetX(TableName, new VFValue(m_MeasValue));
-                AddY(TableName, "Measured Jitter", new VFValue(meas, UnitType.Second));
+                AddY(TableName, "Measured Jitter", new VFValue(meas, UnitType.Time));
 
                 // Only the first sweep point at or above the configured data rate feeds the
                 // eye-opening calibration; the flag blocks repeats.
@@ -776,7 +775,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 {
                     Log(VFLogSeverityTypeE.Warning, "The data rate selected during configuration is greater than maximum data rate");
                     Log(VFLogSeverityTypeE.Warning, "Variable ISI Value set in Eye Opening Calibration is wrong. Please re-run this calibration by selecting a lower data rate or increase 'Max data rate'");
-                    Result.Value = ProcedureResultType.Fail;
+                    Result.Value = ProcedureResultType.Failed;
                     return true;
                 }
 
@@ -792,13 +791,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     // At least two points are needed for later interpolation between rates.
                     if (m_JitterCalTable[0].Count <= 1)
                     {
-                        Result.Value = ProcedureResultType.Fail;
+                        Result.Value = ProcedureResultType.Failed;
                         Log(VFLogSeverityTypeE.Warning, "Not enough test points. Please check the step size.");
                         return true;
                     }
-                    Result.Value = ProcedureResultType.Pass;
+                    Result.Value = ProcedureResultType.Passed;
                     m_JitterCalTable[0].AddParameter("ISIPercentage", m_VariableISIPercentage.Value.ToString());
-                    Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableISIFreqencySweep, m_JitterCalTable, Offline);
+                    Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableIsiFreqSweep, m_JitterCalTable, Offline);
                     Station.SaveCalibrationTable(m_JitterCalTable[0], Offline, m_CalDir.Value);
                 }
             }
@@ -810,7 +809,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // interpolate it as strictly rising.
                 if (!m_JitterCalTable[0].CheckMonotony())
                 {
-                    Result.Value = ProcedureResultType.Fail;
+                    Result.Value = ProcedureResultType.Failed;
                     Log(VFLogSeverityTypeE.Warning, "Array is not monotonic. Please check measurement data.");
                     return true;
                 }
@@ -819,7 +818,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // limit.
                 if (m_JitterCalTable[0].Count < 1)
                 {
-                    Result.Value = ProcedureResultType.Fail;
+                    Result.Value = ProcedureResultType.Failed;
                     Log(VFLogSeverityTypeE.Warning, "Please make sure Data0 is connected differentially. If connected differentially, please check measurement data.");
                     return true;
                 }
@@ -827,11 +826,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 //==============================================================
                 // Calibration was successful. Store calibration tables
                 //==============================================================
-                Result.Value = ProcedureResultType.Pass;
+                Result.Value = ProcedureResultType.Passed;
 
                 // Set after the checks so the stored table is marked strictly rising for
                 // consumers.
-                m_JitterCalTable[0].MonotonyY = MonotonyType.StrictMonotonyRising;
+                m_JitterCalTable[0].MonotonyY = MonotonyType.Increasing;
 
                 m_JitterCalTable[0].CopyToInitialCalTable();
                 m_JitterCalTable[0].TimeStamp = DateTime.Now;
@@ -846,11 +845,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 }
                 if(m_calibrateVariableISIorTrace)
                 {
-                    Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableISICalibration, m_JitterCalTable, Offline);
+                    Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableIsi, m_JitterCalTable, Offline);
                 }
                 else
                 {
-                    Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.SJCalibration, m_JitterCalTable, Offline);
+                    Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.SJSingle, m_JitterCalTable, Offline);
                 }
                 Station.SaveCalibrationTable(m_JitterCalTable[0], Offline, m_CalDir.Value);
 
@@ -878,7 +877,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 if (!Station.UseVariableIsiChannel)
                 {
                     VFCalTable0dim[] isiCal =
-                        (VFCalTable0dim[])m_MipiPatternGenerator.GetCalibrationTable(channelName, MipiCalibrationTypeE.ISITraceSkewCalibration);
+                        (VFCalTable0dim[])m_MipiPatternGenerator.GetCalibrationTable(channelName, MipiCalibrationTypeE.IsiTraceSkew);
                     if (isiCal[0].Count == 0)
                     {
                         Log(VFLogSeverityTypeE.Warning, "Missing ISI trace skew calibration.");
@@ -888,7 +887,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 }
                 else
                 {
-                    VFCalTable1dim[] isiCal = (VFCalTable1dim[])m_MipiPatternGenerator.GetCalibrationTable(channelName, MipiCalibrationTypeE.VariableISISkewCalibration);
+                    VFCalTable1dim[] isiCal = (VFCalTable1dim[])m_MipiPatternGenerator.GetCalibrationTable(channelName, MipiCalibrationTypeE.VariableIsiSkew);
                     if (isiCal[0].Count <= 2)
                     {
                         Log(VFLogSeverityTypeE.Warning, "Missing Variable ISI skew calibration.");
@@ -903,7 +902,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             else if(m_ISICalFreqSweep)
             {
                 double ISIVal, freq;
-                VFCalTable1dim[] isiCal = (VFCalTable1dim[])m_MipiPatternGenerator.GetCalibrationTable(channelName, MipiCalibrationTypeE.VariableISICalibration);
+                VFCalTable1dim[] isiCal = (VFCalTable1dim[])m_MipiPatternGenerator.GetCalibrationTable(channelName, MipiCalibrationTypeE.VariableIsi);
                 isiCal[0].Get(0, out ISIVal,out freq);
                 // The entry is read before the null check, so a null table array throws here
                 // first.
@@ -912,7 +911,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     Log(VFLogSeverityTypeE.Warning, "Missing Variable ISI Target ISI Ref Channel calibration.");
                     return false;
                 }
-                isiCal = (VFCalTable1dim[])m_MipiPatternGenerator.GetCalibrationTable(channelName, MipiCalibrationTypeE.VariableISISkewCalibration);
+                isiCal = (VFCalTable1dim[])m_MipiPatternGenerator.GetCalibrationTable(channelName, MipiCalibrationTypeE.VariableIsiSkew);
                 isiCal[0].GetInitialY(m_VariableISIPercentage.Value, out skew);
                 m_MipiPatternGenerator.SetIsiChannelAndSkew(skew, channelName);
             }
@@ -943,23 +942,23 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     if (Abort || !Double.IsNaN(jitterData.TotalJitter))
                         break;
 
-                    if (jitterData.ErrorCode == VFSeparatedJitterErrorCodeE.HorizontalAmbiguity)
+                    if (jitterData.ErrorCode == VFSeparatedJitterErrorCodeE.Result_Questionable)
                     {
                         timeout *= 2;
                     }
-                    else if (jitterData.ErrorCode == VFSeparatedJitterErrorCodeE.OperationAborted)
+                    else if (jitterData.ErrorCode == VFSeparatedJitterErrorCodeE.Measure_Canceled)
                     {
                         break;
                     }
-                    else if (jitterData.ErrorCode == VFSeparatedJitterErrorCodeE.LowTransitionDensity)
+                    else if (jitterData.ErrorCode == VFSeparatedJitterErrorCodeE.FewerTransitionsThanExpected)
                     {
                         break;
                     }
-                    else if (jitterData.ErrorCode == VFSeparatedJitterErrorCodeE.InvalidMode)
+                    else if (jitterData.ErrorCode == VFSeparatedJitterErrorCodeE.No_Current_Mode)
                     {
                         break;
                     }
-                    else if (jitterData.ErrorCode == VFSeparatedJitterErrorCodeE.InsufficientData)
+                    else if (jitterData.ErrorCode == VFSeparatedJitterErrorCodeE.Too_Few_Points)
                     {
                         break;
                     }
@@ -975,7 +974,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                 if (Double.IsNaN(jitterData.TotalJitter))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Jitter cannot be measured. " + jitterData.ErrorCode);
+                    Log(VFLogSeverityTypeE.Critical, "Jitter cannot be measured. " + jitterData.ErrorCode);
                     nettoJitter = Double.NaN;
                 }
                 else
@@ -1063,7 +1062,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         // SJ through delay is reset only where it was used: non-quad setups or rates of 2.27 GHz
         // and above.
-        if (ParBertConfiguration != MipiParBERTConfigE.SingleLaneQuad || m_MipiPatternGenerator.MipiTiming.HsFrequency >= 2.27e9)
+        if (ParBertConfiguration != MipiParBERTConfigE.M8195A || m_MipiPatternGenerator.MipiTiming.HsFrequency >= 2.27e9)
         {
             m_MipiPatternGenerator.SetSJThroughDelay(false, 100, 0.0, 1e7, 0.0);
         }
@@ -1086,8 +1085,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (m_calibrateVariableISIorTrace && Station.UseVariableIsiChannel)
             {                
                 m_GraphTable.SubTitle = "Calibrates the ISI Amplitude";
-                m_GraphTable.DefineXAxis("Set ISI", new VFValue(0.0, UnitType.RelativeValue), m_MaxValue, 0, ScaleType.Linear);              
-                m_GraphTable.DefineY1Axis("Measured Jitter", new VFValue(0.0, UnitType.Second), new VFValue(0.6, UnitType.Second), -3, ScaleType.Linear);
+                m_GraphTable.DefineXAxis("Set ISI", new VFValue(0.0, UnitType.Ratio), m_MaxValue, 0, ScaleType.Linear);              
+                m_GraphTable.DefineY1Axis("Measured Jitter", new VFValue(0.0, UnitType.Time), new VFValue(0.6, UnitType.Time), -3, ScaleType.Linear);
                 m_GraphTable.AddXColumn("Set ISI", 0, 8);
                 m_GraphTable.AddY1Plot("Measured Jitter", 3, 8, false);
             }
@@ -1095,25 +1094,25 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 m_GraphTable.SubTitle = "To get target ISI at different data rates";
                 m_GraphTable.DefineXAxis("Set Data Rate", new VFValue(1.5e9, UnitType.Frequency), m_MaxValue, 9, ScaleType.Linear);
-                m_GraphTable.DefineY1Axis("Measured Jitter", new VFValue(0.0, UnitType.Second), new VFValue(0.6, UnitType.Second), -3, ScaleType.Linear);
+                m_GraphTable.DefineY1Axis("Measured Jitter", new VFValue(0.0, UnitType.Time), new VFValue(0.6, UnitType.Time), -3, ScaleType.Linear);
                 m_GraphTable.AddXColumn("Set Data Rate", 2, 2);
                 m_GraphTable.AddY1Plot("Measured Jitter", 3, 8, false);
             }
             else if (!m_calibrateVariableISIorTrace)
             {
                 m_GraphTable.SubTitle = "Calibrates the SJ Amplitude";
-                m_GraphTable.DefineXAxis("Set Jitter", new VFValue(0.0, UnitType.Second), m_MaxValue, -3, ScaleType.Linear);
-                m_GraphTable.DefineY1Axis("Measured Jitter", new VFValue(0.0, UnitType.Second), new VFValue(m_MaxValue.Value + 0.300 - 1E-11, UnitType.Second), -3, ScaleType.Linear);
+                m_GraphTable.DefineXAxis("Set Jitter", new VFValue(0.0, UnitType.Time), m_MaxValue, -3, ScaleType.Linear);
+                m_GraphTable.DefineY1Axis("Measured Jitter", new VFValue(0.0, UnitType.Time), new VFValue(m_MaxValue.Value + 0.300 - 1E-11, UnitType.Time), -3, ScaleType.Linear);
                 m_GraphTable.AddXColumn("Set Jitter", 0, 8);
                 m_GraphTable.AddY1Plot("Measured Jitter", 0, 8, false);
             }
             else
             {
                 m_GraphTable.SubTitle = "Calibrates the ISI Amplitude of ISI trace";
-                m_GraphTable.AddFurtherColumn("Measured ISI", UnitType.Second, -3, 1, 8,false);
+                m_GraphTable.AddFurtherColumn("Measured ISI", UnitType.Time, -3, 1, 8,false);
             }
 
-            m_GraphTable.PassFailColumn = PassFailColumnType.OnlySteps;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
             if (!InitTableData(m_GraphTable))
             {
                 Log(VFLogSeverityTypeE.Warning, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
@@ -1133,11 +1132,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			{
 				if (m_MaxValue.Value > m_MipiPatternGenerator.GetMaxDelayJitter(m_HsFrequency.Value))
 				{
-					Log(VFLogSeverityTypeE.Error, "Entered value is greater than maximum posible value");
+					Log(VFLogSeverityTypeE.Critical, "Entered value is greater than maximum posible value");
 					m_MaxValue.SetValueAndDefault(m_MipiPatternGenerator.GetMaxDelayJitter(m_HsFrequency.Value));
 					return;
 				}
-				Log(VFLogSeverityTypeE.Error, "300 mUI is the maximum value which should be used for calibration");
+				Log(VFLogSeverityTypeE.Critical, "300 mUI is the maximum value which should be used for calibration");
 				m_MaxValue.SetValueAndDefault(0.300);
 			}
 		}
@@ -1146,7 +1145,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         {
             double nettoJitter = 0.0;
             double deltaBackup = 0.0;
-			vCenter = this.m_Dso.GetOffset(ScopeSourceE.Channel2);
+			vCenter = this.m_Dso.GetOffset(ScopeSourceE.CHANnel2);
             if (!Offline)
             {
                 m_Dso.StopAcquiring();
@@ -1178,8 +1177,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 
                 try
                 {
-                    m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
-                    m_Dso.SetHistogramSource(HistogramSourceE.MathFunction1, 2);
+                    m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
+                    m_Dso.SetHistogramSource(HistogramSourceE.FUNCtion, 2);
                     m_Dso.SetHistogramVerticalLimits(vCenter + 1E-3, vCenter - 1E-3);
                     m_Dso.SetHistogramDisplay(true);
 
@@ -1244,9 +1243,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     double histX_min = deltaBackup - 4.8 * m_Dso.GetTimeBaseScale();
                     double histX_max = deltaBackup + 4.8 * m_Dso.GetTimeBaseScale();
 
-                    m_Dso.SetHistogramSource(HistogramSourceE.MathFunction1, 2);
+                    m_Dso.SetHistogramSource(HistogramSourceE.FUNCtion, 2);
                     m_Dso.SetHistogramHorizontalLimits(histX_min, histX_max);
-                    m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+                    m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
                     m_Dso.SetHistogramVerticalLimits(vCenter + 1E-3, vCenter - 1E-3);
 
                     //Waiting for correct histogram. Max. waiting time 20s
@@ -1315,21 +1314,21 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         protected void AddTestProperties()
         {
             Properties.Add(m_JitterCalculationMethod);
-            m_JitterCalculationMethod.Visibility = VFVisibilityE.Editor;
+            m_JitterCalculationMethod.Visibility = VFVisibilityE.Editable;
             if (m_calibrateVariableISIorTrace && Station.UseVariableIsiChannel)
             {
-                m_MinValue = new VFValue("Min ISI Value", 0.0, UnitType.RelativeValue);
-                m_MaxValue = new VFValue("Max ISI Value", 100.0, UnitType.RelativeValue);
-                m_StepSize = new VFValue("Step Size", 10, UnitType.RelativeValue);
-                m_MeasValue = new VFValue("Set Value", 0, UnitType.RelativeValue);
+                m_MinValue = new VFValue("Min ISI Value", 0.0, UnitType.Ratio);
+                m_MaxValue = new VFValue("Max ISI Value", 100.0, UnitType.Ratio);
+                m_StepSize = new VFValue("Step Size", 10, UnitType.Ratio);
+                m_MeasValue = new VFValue("Set Value", 0, UnitType.Ratio);
 
                 Properties.Add(m_MaxISIJitter);
                 // Target ISI and calibration rate are kept as properties so they persist but stay
                 // hidden.
                 Properties.Add(m_TargetIsi);
                 Properties.Add(m_CalDataRate);
-                m_TargetIsi.Visibility = VFVisibilityE.None;
-                m_CalDataRate.Visibility = VFVisibilityE.None;
+                m_TargetIsi.Visibility = VFVisibilityE.NotVisible;
+                m_CalDataRate.Visibility = VFVisibilityE.NotVisible;
             }
             else if(m_ISICalFreqSweep)
             {
@@ -1339,9 +1338,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_MeasValue = new VFValue("Set Value", 1.5e9, UnitType.Frequency);
                 Properties.Add(m_TargetIsi);
                 Properties.Add(m_VariableISIPercentage);
-                m_TargetIsi.Visibility = VFVisibilityE.Hidden;
-                m_VariableISIPercentage.Visibility = VFVisibilityE.Hidden;
-                VFCalTable1dim[] isiCal = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableISICalibration);
+                m_TargetIsi.Visibility = VFVisibilityE.NotVisible;
+                m_VariableISIPercentage.Visibility = VFVisibilityE.NotVisible;
+                VFCalTable1dim[] isiCal = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableIsi);
                 try
                 {
                     // Restores the percentage and target from the stored ISI calibration; if they
@@ -1369,7 +1368,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 				// Without a switch, configurations that create SJ through delay get a 6 dB
 				// attenuation default.
-				if ((ParBertConfiguration != MipiParBERTConfigE.SingleLaneQuad) || (m_HsFrequency.Value > 2.27e9))
+				if ((ParBertConfiguration != MipiParBERTConfigE.M8195A) || (m_HsFrequency.Value > 2.27e9))
 				{
 					if (!Station.SwitchAvailable)
 					{
@@ -1389,14 +1388,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			if (m_JitterCalculationMethod.Value == JitterCalculationMethod.Histogram)
 			{
 				m_ShowRealTimeEye.SetValueAndDefault(true);
-				m_ShowRealTimeEye.Visibility = VFVisibilityE.Editor;
+				m_ShowRealTimeEye.Visibility = VFVisibilityE.Editable;
 			}
 
-			m_SetupFile.Visibility = VFVisibilityE.Editor;
+			m_SetupFile.Visibility = VFVisibilityE.Editable;
 			Properties.Add(m_SetupFile, "The PPI BER Reader will search for a file named like this with the extension Setup.ala in the directory you have specified!");
 
 			Properties.Add(m_DsoChannel);
-			m_DsoChannel.Visibility = VFVisibilityE.Development;
+			m_DsoChannel.Visibility = VFVisibilityE.NotVisible;
 
 		}
 
@@ -1436,23 +1435,23 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 if (Station.UseVariableIsiChannel)
                 {
                     m_JitterCalTable[0] = new VFCalTable1dim("VariableISICalibration" + switchexist);
-                    m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableISICalibration);
+                    m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableIsi);
                 }
                 else
                 {
                     m_JitterCalTable[0] = new VFCalTable1dim("ISITraceCalibration" + switchexist);
-                    m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.ISITraceCalibration);
+                    m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.IsiTrace);
                 }
             }
             else if(m_ISICalFreqSweep)
             {
                 m_JitterCalTable[0] = new VFCalTable1dim("VariableISIFreqSweepCalibration" + switchexist);
-                m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableISIFreqencySweep);
+                m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableIsiFreqSweep);
             }
             else
             {
                 m_JitterCalTable[0] = new VFCalTable1dim("SJCalibrationSingle" + switchexist);
-                m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.SJCalibration);
+                m_JitterCalTable = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.SJSingle);
             }
 
             // More than two points and a monotonic table count as a valid earlier calibration;
@@ -1463,28 +1462,28 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 Name = Name + "; " + m_LastCalibrationDate.ToString();
                 if (m_ISICalFreqSweep)
                 {
-                    m_JitterCalTable[0].MonotonyY = MonotonyType.NoChange;
+                    m_JitterCalTable[0].MonotonyY = MonotonyType.None;
                 }
                 else
                 {
-                    m_JitterCalTable[0].MonotonyY = MonotonyType.StrictMonotonyRising;
+                    m_JitterCalTable[0].MonotonyY = MonotonyType.Increasing;
                 }
                 if (m_JitterCalTable[0].CheckMonotony())
                 {
                     if (m_JitterCalTable[0].IsOffline())
                     {
-                        State = SequenceTargetStateE.OfflineReady;
+                        State = SequenceTargetStateE.PassedOfflineHistory;
                         return;
                     }
 
-                    State = SequenceTargetStateE.Ready;
+                    State = SequenceTargetStateE.PassedHistory;
                     return;
                 }
 
-                State = SequenceTargetStateE.CalibrationError;
+                State = SequenceTargetStateE.FailedHistory;
                 return;
             }
-            State = SequenceTargetStateE.Unconfigured;
+            State = SequenceTargetStateE.NotRun;
             return;
         }
         #endregion

@@ -53,15 +53,15 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             // Each calibration type holds two tables: index 0 is normal, index 1 is complement.
             // Only the normal swing table decides the state.
-            m_SwingCalTables = (VFCalTable1dim[])Station.GetCalibrationTable(this.ChannelName, MipiCalibrationTypeE.SwingTable);
-            m_OffsetCalTables = (VFCalTable1dim[])Station.GetCalibrationTable(this.ChannelName, MipiCalibrationTypeE.OffsetTable);
+            m_SwingCalTables = (VFCalTable1dim[])Station.GetCalibrationTable(this.ChannelName, MipiCalibrationTypeE.DiffAmplHs);
+            m_OffsetCalTables = (VFCalTable1dim[])Station.GetCalibrationTable(this.ChannelName, MipiCalibrationTypeE.LowLevelHs);
 
             if (m_SwingCalTables[0] != null && m_SwingCalTables[0].Count > 0)
             {
                 // A table with exactly two entries is treated as changed rather than as a complete
                 // calibration.
                 if (m_SwingCalTables[0].Count == 2)
-                    State = SequenceTargetStateE.Changed;
+                    State = SequenceTargetStateE.IncompleteHistory;
                 else
                 {
                     //Last Calibration Date = current calibration date of the normal and complement
@@ -69,16 +69,16 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     m_LastCalibrationDate.Value = (m_SwingCalTables[0] as VFCalTable).TimeStamp;
                     Name += "; " + m_LastCalibrationDate.ToString();
 
-                    m_SwingCalTables[0].MonotonyY = MonotonyType.Negative;
+                    m_SwingCalTables[0].MonotonyY = MonotonyType.Decreasing;
 
                     // A stored table that passes the monotony check disables this step, so a valid
                     // calibration is not redone. A table that fails it marks the step as failed.
                     if ((m_SwingCalTables[0] as VFCalTable).CheckMonotony())
                     {
                         if ((m_SwingCalTables[0] as VFCalTable).IsOffline())
-                            State = SequenceTargetStateE.OfflineData;
+                            State = SequenceTargetStateE.PassedOfflineHistory;
                         else
-                            State = SequenceTargetStateE.Disabled;
+                            State = SequenceTargetStateE.PassedHistory;
                     }
                     else
                         State = SequenceTargetStateE.Failed;
@@ -96,7 +96,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         public override string GetConnectionName()
         {
             string connections = "HS Levels Calibration ";
-            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190a)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8190A)
             {
                 connections += ChannelName;
                 connections += " M8190A";        
@@ -114,7 +114,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         /// </summary>
         private bool CheckConfigurationChanged(double calTableCount,double thirdRowValue)
         {
-            if (m_ParBertConfiguration != MipiParBERTConfigE.M8190a)
+            if (m_ParBertConfiguration != MipiParBERTConfigE.M8190A)
             {
                 if (calTableCount < 4)
                     return true;
@@ -131,12 +131,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         private bool CheckRequiredCalibration()
         {
-            VFCalTable1dim[] tables = (VFCalTable1dim[])Station.GetCalibrationTable(GetChannelIndexFromModule(m_ModuleName).ToString(), MipiCalibrationTypeE.OutputAmplifierCalibration);
+            VFCalTable1dim[] tables = (VFCalTable1dim[])Station.GetCalibrationTable(GetChannelIndexFromModule(m_ModuleName).ToString(), MipiCalibrationTypeE.OutputAmplifier);
 
             if (tables[0] == null)
             {
                 GetModuleAndGeneratorString(ChannelName, out m_ModuleName, out m_GeneratorName);
-                Log(VFLogSeverityTypeE.Error, "Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
+                Log(VFLogSeverityTypeE.Critical, "Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
                 return false;
             }
             double x, y,x1=0,y1=0;
@@ -146,20 +146,20 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // x1 stays 0 unless this is an M8195B_Eval with more than 2 entries. So for other
             // non-M8190A configurations with 4 or more rows, the zero branch depends only on
             // CheckM8195Config.
-            if (m_ParBertConfiguration == MipiParBERTConfigE.M8195B_Eval && tables[0].Count > 2)
+            if (m_ParBertConfiguration == MipiParBERTConfigE.M8195A && tables[0].Count > 2)
                 tables[0].Get(2, out x1, out y1);
 
             if (tables[0].MaxSize == 0 || CheckConfigurationChanged(tables[0].Count, x1))
             {
                 GetModuleAndGeneratorString(ChannelName, out m_ModuleName, out m_GeneratorName);
-                Log(VFLogSeverityTypeE.Error, "Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
+                Log(VFLogSeverityTypeE.Critical, "Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
                 return false;
             }
             // An offline amplifier calibration cannot satisfy an online run.
             if((tables[0] as VFCalTable).IsOffline() && !Offline)
             {
                 GetModuleAndGeneratorString(ChannelName, out m_ModuleName, out m_GeneratorName);
-                Log(VFLogSeverityTypeE.Error, "Online Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
+                Log(VFLogSeverityTypeE.Critical, "Online Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
                 return false;
             }
             return true;
@@ -175,7 +175,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             description = s[0] + " Oscilloscope, Channel " + m_DsoChannelNormal.Value + s[1].Substring(1) + " Oscilloscope, Channel " + m_DsoChannelComplement.Value + s[2].Substring(1);
 
-            if (m_DsoChannelNormal.Value != (int)CalibrationChannelE.DasklCalib_Ch1 || m_DsoChannelComplement.Value != (int)CalibrationChannelE.DasklCalib_Ch2)
+            if (m_DsoChannelNormal.Value != (int)CalibrationChannelE.Channel1 || m_DsoChannelComplement.Value != (int)CalibrationChannelE.Channel2)
             {
                 if (!description.Contains("The default calibration channels are changed"))
                 {
@@ -197,7 +197,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 if (m_DsoChannelNormal.Value == m_DsoChannelComplement.Value)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Calibration channels for normal and complement need to be different.");
+                    Log(VFLogSeverityTypeE.Critical, "Calibration channels for normal and complement need to be different.");
                 }
                 InitResults();
                 VFLog2.Instance.SetLogContext(Result.Name.Split(';')[0] + Result.Name[Result.Name.Length - 1]);
@@ -259,14 +259,14 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             if (!AlignClockData())
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+                Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
                 FireAbortRequest();
                 return;
             }
 
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Setup System failed");
+                Log(VFLogSeverityTypeE.Critical, "Setup System failed");
                 FireAbortRequest();
             }
 
@@ -291,10 +291,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             GetScopeSource(m_CalibrationChannel2.Value, out calibrationChannel1DSO);
 
-            m_Dso.DisplaySource(ScopeSourceE.Function1, false);
+            m_Dso.DisplaySource(ScopeSourceE.FUNCtion1, false);
             m_Dso.DisplaySource(scopeChannel, true);
 
-            VFTriggerEdgeSetup tSetup = new VFTriggerEdgeSetup(scopeSource, DsoTriggerSlopeE.Positive);
+            VFTriggerEdgeSetup tSetup = new VFTriggerEdgeSetup(scopeSource, DsoTriggerSlopeE.POSitive);
 
             m_Dso.SetTriggerEdgeMode(tSetup);
             m_Dso.SetTriggerLevel(scopeChannel, 0.25);
@@ -311,12 +311,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             CenterWaveForm(m_DsoChannelComplement.Value);
             m_Dso.GetChannel(m_DsoChannelComplement.Value).SetScale(0.15);
 
-            m_Dso.SetHistogramAxis(HistogramAxisE.X);
+            m_Dso.SetHistogramAxis(HistogramAxisE.HORizontal);
 
             m_Dso.SetHistogramVerticalLimits(2.0, 0);
             m_Dso.SetHistogramHorizontalLimits(-1e-6, 1e-6);
 
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Auto);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.AUTO);
 
             // 40 GSa/s is tried first, falling back to 20 GSa/s if the scope rejects it.
             try
@@ -336,10 +336,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_Dso.DisplaySource(calibrationChannel1DSO, false);
             }
 
-            m_Dso.SetMaskEyeFolding(true, ScopeSourceE.Channel_1);
-            m_Dso.SetColorGrade(true, ScopeSourceE.Channel_1);
+            m_Dso.SetMaskEyeFolding(true, ScopeSourceE.CHANnel1);
+            m_Dso.SetColorGrade(true, ScopeSourceE.CHANnel1);
 
-            m_Dso.SetHistogramMode(HistogramModeE.Cumulative | HistogramModeE.Measure);
+            m_Dso.SetHistogramMode(HistogramModeE.WAVeforms | HistogramModeE.MEASurement);
 
             m_Dso.StopAcquiring();
             m_Dso.ClearDisplay();
@@ -369,7 +369,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Measurement values cannot be applied");
+                Log(VFLogSeverityTypeE.Critical, "Measurement values cannot be applied");
                 return false;
             }
 
@@ -380,7 +380,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_SwingCalTables[0].Append(m_MeasValue.Value, amplitude);
             m_OffsetCalTables[0].Append(m_MeasValue.Value, m_LowLevel.Value);
 
-            AddY(TableName, "Measured Normal Amplitude", new VFValue(amplitude, UnitType.Volt));
+            AddY(TableName, "Measured Normal Amplitude", new VFValue(amplitude, UnitType.Voltage));
             AddEntry(TableName, "Measured Normal Low Level", m_LowLevel.Value);
 
             amplitude = MeasureAmplitude(true,false);
@@ -388,7 +388,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_SwingCalTables[1].Append(m_MeasValue.Value, amplitude);
             m_OffsetCalTables[1].Append(m_MeasValue.Value, m_LowLevel.Value);
 
-            AddY(TableName, "Measured Complement Amplitude", new VFValue(amplitude, UnitType.Volt));
+            AddY(TableName, "Measured Complement Amplitude", new VFValue(amplitude, UnitType.Voltage));
             AddEntry(TableName, "Measured Complement Low Level", m_LowLevel.Value);
 
             m_MeasAmplitude.Value = amplitude;
@@ -402,16 +402,16 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // setting measured below 0.4 V fails.
                 if (Math.Abs(m_MeasValue.Value - amplitude) > (m_MaxValue.Value / 5.0))
                 {
-                    Log(VFLogSeverityTypeE.Error, "Signal deviates from expected value. Please check connections.");
-                    Log(VFLogSeverityTypeE.Error, "Amplitude expected {0}, measured {1}", Math.Round(m_MeasValue.Value, 3), Math.Round(amplitude, 3));
-                    Log(VFLogSeverityTypeE.Error, "Low Level expected {0}, measured {1}", Math.Round(m_MeasValue.Value / 2 * (-1), 3), Math.Round(m_LowLevel.Value, 3));
+                    Log(VFLogSeverityTypeE.Critical, "Signal deviates from expected value. Please check connections.");
+                    Log(VFLogSeverityTypeE.Critical, "Amplitude expected {0}, measured {1}", Math.Round(m_MeasValue.Value, 3), Math.Round(amplitude, 3));
+                    Log(VFLogSeverityTypeE.Critical, "Low Level expected {0}, measured {1}", Math.Round(m_MeasValue.Value / 2 * (-1), 3), Math.Round(m_LowLevel.Value, 3));
                     AddResult(TableName, false);
-                    Result.Value = ProcedureResultType.Fail;
+                    Result.Value = ProcedureResultType.Failed;
                     // A zero row is added after the failed point so the graph shows the failure.
                     // No next step is requested, so the sweep ends here.
-                    SetX(TableName, new VFValue(0.0, UnitType.Volt));
-                    AddY(TableName, "Measured Normal Amplitude", new VFValue(0.0, UnitType.Volt));
-                    AddY(TableName, "Measured Complement Amplitude", new VFValue(0.0, UnitType.Volt));
+                    SetX(TableName, new VFValue(0.0, UnitType.Voltage));
+                    AddY(TableName, "Measured Normal Amplitude", new VFValue(0.0, UnitType.Voltage));
+                    AddY(TableName, "Measured Complement Amplitude", new VFValue(0.0, UnitType.Voltage));
                     AddEntry(TableName, "Measured Normal Low Level", 0.0);
                     AddEntry(TableName, "Measured Complement Low Level", 0.0);
                     AddResult(TableName, false);
@@ -449,41 +449,41 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // were.
                 if (!m_SwingCalTables[0].CheckMonotony())
                 {
-                    Result.Value = ProcedureResultType.Fail;
-                    Log(VFLogSeverityTypeE.Error, "Array is not monotonic. Please check measurement data.");
+                    Result.Value = ProcedureResultType.Failed;
+                    Log(VFLogSeverityTypeE.Critical, "Array is not monotonic. Please check measurement data.");
                     return true;
                 }
                 if (m_SwingCalTables[0].Count < 5)
                 {
-                    Result.Value = ProcedureResultType.Fail;
-                    Log(VFLogSeverityTypeE.Error, "Not enough data. Please check measurement data.");
+                    Result.Value = ProcedureResultType.Failed;
+                    Log(VFLogSeverityTypeE.Critical, "Not enough data. Please check measurement data.");
                     return true;
                 }
                 if (!m_SwingCalTables[1].CheckMonotony())
                 {
-                    Result.Value = ProcedureResultType.Fail;
-                    Log(VFLogSeverityTypeE.Error, "Array is not monotonic. Please check measurement data.");
+                    Result.Value = ProcedureResultType.Failed;
+                    Log(VFLogSeverityTypeE.Critical, "Array is not monotonic. Please check measurement data.");
                     return true;
                 }
                 if (m_SwingCalTables[1].Count < 5)
                 {
-                    Result.Value = ProcedureResultType.Fail;
-                    Log(VFLogSeverityTypeE.Error, "Not enough data. Please check measurement data.");
+                    Result.Value = ProcedureResultType.Failed;
+                    Log(VFLogSeverityTypeE.Critical, "Not enough data. Please check measurement data.");
                     return true;
                 }
-                Result.Value = ProcedureResultType.Pass;
+                Result.Value = ProcedureResultType.Passed;
 
                 // Negative Y monotony is set again before saving, matching the check OnCreate runs
                 // when it reloads the table.
-                m_SwingCalTables[0].MonotonyY = MonotonyType.Negative;
+                m_SwingCalTables[0].MonotonyY = MonotonyType.Decreasing;
                 m_SwingCalTables[0].CopyToInitialCalTable();
                 (m_SwingCalTables[0] as VFCalTable).TimeStamp = DateTime.Now;
-                m_SwingCalTables[1].MonotonyY = MonotonyType.Negative;
+                m_SwingCalTables[1].MonotonyY = MonotonyType.Decreasing;
                 m_SwingCalTables[1].CopyToInitialCalTable();
                 (m_SwingCalTables[1] as VFCalTable).TimeStamp = DateTime.Now;
                 // The tables are registered with the station first and then saved, swing before
                 // offset. The Offline flag decides which data set receives them.
-                Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.SwingTable, m_SwingCalTables, Offline);
+                Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.DiffAmplHs, m_SwingCalTables, Offline);
                 Station.SaveCalibrationTable(m_SwingCalTables[0] as VFCalTable, Offline, "");
                 Station.SaveCalibrationTable(m_SwingCalTables[1] as VFCalTable, Offline, "");
 
@@ -492,7 +492,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_OffsetCalTables[1].CopyToInitialCalTable();
                 (m_OffsetCalTables[1] as VFCalTable).TimeStamp = DateTime.Now;
 
-                Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.OffsetTable, m_OffsetCalTables, Offline);
+                Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.LowLevelHs, m_OffsetCalTables, Offline);
                 Station.SaveCalibrationTable(m_OffsetCalTables[0] as VFCalTable, Offline, "");
                 Station.SaveCalibrationTable(m_OffsetCalTables[1] as VFCalTable, Offline, "");
             }
@@ -540,8 +540,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     m_Dso.Run();
                     m_Dso.DisplaySource(calibrationChannel1DSO, true);
                     m_Dso.DisplaySource(calibrationChannel2DSO, false);
-                    m_Dso.SetHistogramSource(HistogramSourceE.Source1, m_DsoChannelNormal.Value);
-                    m_Dso.SetMaskEyeFolding(true, ScopeSourceE.Channel_1);
+                    m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, m_DsoChannelNormal.Value);
+                    m_Dso.SetMaskEyeFolding(true, ScopeSourceE.CHANnel1);
                     if (m_Dso.InstrumentRevisionObject.Major >= 5)
                     {
                         try
@@ -561,8 +561,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     scopeChannel = m_Dso.GetChannel(m_DsoChannelComplement.Value);
                     m_Dso.DisplaySource(calibrationChannel2DSO, true);
                     m_Dso.DisplaySource(calibrationChannel1DSO, false);
-                    m_Dso.SetHistogramSource(HistogramSourceE.Source1, m_DsoChannelComplement.Value);
-                    m_Dso.SetMaskEyeFolding(true, ScopeSourceE.Channel_1);
+                    m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, m_DsoChannelComplement.Value);
+                    m_Dso.SetMaskEyeFolding(true, ScopeSourceE.CHANnel1);
                     if (m_Dso.InstrumentRevisionObject.Major >= 5)
                     {
                         try
@@ -678,19 +678,19 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = "Calibrates the Generator Amplitude";
 
-            m_GraphTable.DefineXAxis("Set Amplitude", new VFValue(0.0, UnitType.Volt), m_MaxValue, -3, ScaleType.Linear);
-            m_GraphTable.DefineY1Axis("Measured Amplitude", new VFValue(0.0, UnitType.Volt), new VFValue(m_MaxValue.Value + 0.1 - 0.00000000001, UnitType.Volt), -3, ScaleType.Linear);
+            m_GraphTable.DefineXAxis("Set Amplitude", new VFValue(0.0, UnitType.Voltage), m_MaxValue, -3, ScaleType.Linear);
+            m_GraphTable.DefineY1Axis("Measured Amplitude", new VFValue(0.0, UnitType.Voltage), new VFValue(m_MaxValue.Value + 0.1 - 0.00000000001, UnitType.Voltage), -3, ScaleType.Linear);
 
             m_GraphTable.AddXColumn("Set Amplitude", 0, 8);
             m_GraphTable.AddY1Plot("Measured Normal Amplitude", 0, 10, false);
             m_GraphTable.AddY1Plot("Measured Complement Amplitude", 0, 10, false);
-            m_GraphTable.AddFurtherColumn("Measured Normal Low Level", UnitType.Volt, -3, 0, 10, true);
-            m_GraphTable.AddFurtherColumn("Measured Complement Low Level", UnitType.Volt, -3, 0, 10, true);
-            m_GraphTable.PassFailColumn = PassFailColumnType.Regular;
+            m_GraphTable.AddFurtherColumn("Measured Normal Low Level", UnitType.Voltage, -3, 0, 10, true);
+            m_GraphTable.AddFurtherColumn("Measured Complement Low Level", UnitType.Voltage, -3, 0, 10, true);
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
             AttachViewer(false);
@@ -700,21 +700,21 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         // protected members **************************************************
 
-        protected VFValue m_MinValue = new VFValue("Min Swing Value", 0.05, 0, 0.2, UnitType.Volt);
-        protected VFValue m_MaxValue = new VFValue("Max Swing Value", 0.5, 0.2, 0.8, UnitType.Volt);
-        protected VFValue m_StepSize = new VFValue("Step Size", 0.175, 0.05, 0.5, UnitType.Volt);
+        protected VFValue m_MinValue = new VFValue("Min Swing Value", 0.05, 0, 0.2, UnitType.Voltage);
+        protected VFValue m_MaxValue = new VFValue("Max Swing Value", 0.5, 0.2, 0.8, UnitType.Voltage);
+        protected VFValue m_StepSize = new VFValue("Step Size", 0.175, 0.05, 0.5, UnitType.Voltage);
 
         protected VFCalTable1dim[] m_SwingCalTables;
         protected VFCalTable1dim[] m_OffsetCalTables;
 
-        protected VFValue m_MeasValue = new VFValue("Set Value", 0.0, UnitType.Volt);
-        protected VFValue m_LowLevel = new VFValue("Low Level", 0.0, UnitType.Volt);
-        protected VFValue m_MeasAmplitude = new VFValue("Meas Value",0.0,UnitType.Volt);
+        protected VFValue m_MeasValue = new VFValue("Set Value", 0.0, UnitType.Voltage);
+        protected VFValue m_LowLevel = new VFValue("Low Level", 0.0, UnitType.Voltage);
+        protected VFValue m_MeasAmplitude = new VFValue("Meas Value",0.0,UnitType.Voltage);
 
         protected bool m_UpperIntervalMeasured;
 
-        protected VFValue m_SwingCenterNormal= new VFValue("Center of normal Swing", 0.0, UnitType.Volt);
-        protected VFValue m_SwingCenterComplement = new VFValue("Center of complement Swing", 0.0, UnitType.Volt);
+        protected VFValue m_SwingCenterNormal= new VFValue("Center of normal Swing", 0.0, UnitType.Voltage);
+        protected VFValue m_SwingCenterComplement = new VFValue("Center of complement Swing", 0.0, UnitType.Voltage);
 
         protected VFInteger m_DsoChannelNormal = new VFInteger("DSO channel Dp", 1);
         protected VFInteger m_DsoChannelComplement = new VFInteger("DSO channel Dn", 2);

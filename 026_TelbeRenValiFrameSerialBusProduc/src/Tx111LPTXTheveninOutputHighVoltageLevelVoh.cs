@@ -26,7 +26,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			// Voltage levels are reported in mV and time-based tests use UnitType.Time. Every test
 			// here sets Exponent to 1.
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -46,7 +46,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"111ThOutHigVolLevVOHESCAPEMOD";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -61,7 +61,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"112TheveOutpuLowVoltagLevelVO";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -76,7 +76,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"112ThOutLowVolLevVOLESCAPEMOD";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -154,7 +154,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"115SlewRateVsCLoadMargin";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -169,7 +169,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"115SlewRateVsCLoadMax";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -184,7 +184,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"115SlewRateVsCLoadMin";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -330,7 +330,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"121TheveOutpuHighVoltaLevelVO";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -345,7 +345,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"121ThOutHigVolLevVOHESCAPEMOD";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -364,7 +364,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"121TheOutHigVolLeveVOHULPSMOD";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -379,7 +379,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"122TheveOutpuLowVoltagLevelVO";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -394,7 +394,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"122ThOutLowVolLevVOLESCAPEMOD";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -411,7 +411,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"122TheOutLowVolLeveVOLULPSMOD";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -516,7 +516,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"125SlewRateVsCLoadMargin";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -531,7 +531,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"125SlewRateVsCLoadMin";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -547,7 +547,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"125SlewRateVsCLoadMax";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -562,7 +562,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"125SlewRateVsCLoadMargULPSMOD";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -577,7 +577,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"125SlewRateVsCLoadMinULPSMODE";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -592,7 +592,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"125SlewRateVsCLoadMaxULPSMODE";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}
@@ -607,7 +607,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 			TableName = @"1310ComLevVarAbov450MHzVCMTXH";
 
-			Unit = UnitType.VoltagemV;
+			Unit = UnitType.Voltage;
 			Exponent = 1;
 		}
 	}

@@ -44,14 +44,14 @@ namespace TelbeRen.ValiFrame.Stations
             }
             m_MipiStation.HsAttenuation = VFValue.ParseDimValue(HsAttenuationComboBox.Text);
             
-            // The text must match the designer item exactly; any other text selects AuxTrigIn.
+            // The text must match the designer item exactly; any other text selects AUX.
             if(trigInComboBox.Text == "Channel 4")
             {
-                m_MipiStation.ScopeTriggerSource = DsoTriggerSourceE.Channel4;
+                m_MipiStation.ScopeTriggerSource = DsoTriggerSourceE.CHANnel4;
             }
             else
             {
-                m_MipiStation.ScopeTriggerSource = DsoTriggerSourceE.AuxTrigIn;
+                m_MipiStation.ScopeTriggerSource = DsoTriggerSourceE.AUX;
             }
 
             
@@ -82,10 +82,10 @@ namespace TelbeRen.ValiFrame.Stations
                 variableISICheckBox.Visible = false;
                 hfSwitchCheckBox.Visible = false;
                 trigInComboBox.Enabled = false;
-                // Both configurations force the trigger source to AuxTrigIn, so a Channel 4 choice
+                // Both configurations force the trigger source to AUX, so a Channel 4 choice
                 // made in UpdateStation is replaced here and the combo box always shows "Aux
                 // Trigger In".
-                m_MipiStation.ScopeTriggerSource = DsoTriggerSourceE.AuxTrigIn;
+                m_MipiStation.ScopeTriggerSource = DsoTriggerSourceE.AUX;
             }
             else
             {
@@ -99,7 +99,7 @@ namespace TelbeRen.ValiFrame.Stations
                 variableISICheckBox.Visible = false;
                 hfSwitchCheckBox.Visible = false;
                 trigInComboBox.Enabled = false;
-                m_MipiStation.ScopeTriggerSource = DsoTriggerSourceE.AuxTrigIn;
+                m_MipiStation.ScopeTriggerSource = DsoTriggerSourceE.AUX;
             }
             SystemConfigurationComboBox.SelectedIndexChanged += new System.EventHandler(this.SystemConfigurationComboBox_SelectedIndexChanged);
 
@@ -110,7 +110,7 @@ namespace TelbeRen.ValiFrame.Stations
             HsAttenuationComboBox.SelectedIndexChanged += new System.EventHandler(this.HsAttenuationComboBox_SelectedIndexChanged);
 
             trigInComboBox.SelectedIndexChanged -= new System.EventHandler(this.trigInComboBox_SelectedIndexChanged);
-            if(m_MipiStation.ScopeTriggerSource == DsoTriggerSourceE.Channel4)
+            if(m_MipiStation.ScopeTriggerSource == DsoTriggerSourceE.CHANnel4)
             {
                 trigInComboBox.Text = "Channel 4";
             }
@@ -130,7 +130,7 @@ namespace TelbeRen.ValiFrame.Stations
             variableISICheckBox.Checked = m_MipiStation.UseVariableIsiChannel;
             variableISICheckBox.CheckedChanged += new System.EventHandler(this.checkBox_CheckedChanged);
 
-            if(m_MipiStation.MipiScopeAppCompany.Value == VFDvdFramework.RemoteLibCompanyNameE.KEYSIGHT)
+            if(m_MipiStation.MipiScopeAppCompany.Value == VFDvdFramework.RemoteLibCompanyNameE.Keysight)
             {
                 // Index 1 is "Keysight" in the item list; every other company shows as "Agilent"
                 // at index 0.
@@ -149,7 +149,7 @@ namespace TelbeRen.ValiFrame.Stations
         {
             try
             {
-                Bitmap imageFile = new Bitmap(m_RootDirectory + @"\Images\" + imageName);
+                Bitmap imageFile = new Bitmap(System.IO.Path.Combine(m_RootDirectory, "Images", imageName));
                 return imageFile;
             }
             catch (Exception)
@@ -190,11 +190,11 @@ namespace TelbeRen.ValiFrame.Stations
         {
             if(scopeAppCompanyNameComboBox.SelectedIndex == 1)
             {
-                m_MipiStation.MipiScopeAppCompany.Value = VFDvdFramework.RemoteLibCompanyNameE.KEYSIGHT;
+                m_MipiStation.MipiScopeAppCompany.Value = VFDvdFramework.RemoteLibCompanyNameE.Keysight;
             }
             else
             {
-                m_MipiStation.MipiScopeAppCompany.Value = VFDvdFramework.RemoteLibCompanyNameE.AGILENT;
+                m_MipiStation.MipiScopeAppCompany.Value = VFDvdFramework.RemoteLibCompanyNameE.Agilent;
             }
 
             //Need to update as different company will require different scope driver

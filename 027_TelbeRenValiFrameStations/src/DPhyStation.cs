@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using System.Security.Cryptography;
 using System.Diagnostics;
 
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame;
 using TelbeRen.ValiFrame.Log2;
-using TelbeRen.ValiFrame.Create;
 using TelbeRen.ValiFrame.Sequence;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.UserInterface;
@@ -48,9 +46,9 @@ namespace TelbeRen.ValiFrame.Stations
         /// </summary>
         protected VFVersion m_DvdFrameworkVersion = new TelbeRen.ValiFrame.Base.VFVersion("3.0");
         private VFEnum<Instruments.VFDvdFramework.RemoteLibCompanyNameE> m_MipiScopeAppCompany = new VFEnum<Instruments.VFDvdFramework.RemoteLibCompanyNameE>("Mipi D-Phy Compliance Oscilloscope Software Company Name", Instruments.VFDvdFramework.RemoteLibCompanyNameE.Keysight);
-        private VFEnum<MipiParBERTConfigE> m_MipiConfiguration = new VFEnum<MipiParBERTConfigE>("Mipi Configuration", MipiParBERTConfigE.M8190);
-        protected VFValue m_HsAttenuation = new VFValue("HS Attenuation", 0.0, UnitType.power);
-        protected VFEnum<DsoTriggerSourceE> m_TriggerSource = new VFEnum<DsoTriggerSourceE>("Scope Trigger Source", DsoTriggerSourceE.Internal);
+        private VFEnum<MipiParBERTConfigE> m_MipiConfiguration = new VFEnum<MipiParBERTConfigE>("Mipi Configuration", MipiParBERTConfigE.M8190A);
+        protected VFValue m_HsAttenuation = new VFValue("HS Attenuation", 0.0, UnitType.Power);
+        protected VFEnum<DsoTriggerSourceE> m_TriggerSource = new VFEnum<DsoTriggerSourceE>("Scope Trigger Source", DsoTriggerSourceE.AUX);
         protected VFBoolean m_SwitchAvailable = new VFBoolean("Switch Available", false);
         /// <summary>
         /// Default scope time base of 100 ns per division, centered at 0.
@@ -1118,32 +1116,32 @@ namespace TelbeRen.ValiFrame.Stations
             VFCalTable1dim SwingCalibrationTable1;
             // The swing tables require X values in strictly increasing order.
             SwingCalibrationTable1 = new VFCalTable1dim("Mipi_SwingCalibrationHSClock");
-            SwingCalibrationTable1.MonotonyX = TelbeRen.ValiFrame.Base.MonotonyType.StrictlyIncreasingMonotonic;
+            SwingCalibrationTable1.MonotonyX = TelbeRen.ValiFrame.Base.MonotonyType.Increasing;
             CalData.CalTables.Add(SwingCalibrationTable1);
 
             VFCalTable1dim SwingCalibrationTable2;
             SwingCalibrationTable2 = new VFCalTable1dim("Mipi_SwingCalibrationHSData0");
-            SwingCalibrationTable2.MonotonyX = TelbeRen.ValiFrame.Base.MonotonyType.StrictlyIncreasingMonotonic;
+            SwingCalibrationTable2.MonotonyX = TelbeRen.ValiFrame.Base.MonotonyType.Increasing;
             CalData.CalTables.Add(SwingCalibrationTable2);
 
             VFCalTable1dim SwingCalibrationTable3;
             SwingCalibrationTable3 = new VFCalTable1dim("Mipi_SwingCalibrationHSData1");
-            SwingCalibrationTable3.MonotonyX = TelbeRen.ValiFrame.Base.MonotonyType.StrictlyIncreasingMonotonic;
+            SwingCalibrationTable3.MonotonyX = TelbeRen.ValiFrame.Base.MonotonyType.Increasing;
             CalData.CalTables.Add(SwingCalibrationTable3);
 
             VFCalTable1dim SwingCalibrationTable4;
             SwingCalibrationTable4 = new VFCalTable1dim("Mipi_SwingCalibrationLPClock");
-            SwingCalibrationTable4.MonotonyX = TelbeRen.ValiFrame.Base.MonotonyType.StrictlyIncreasingMonotonic;
+            SwingCalibrationTable4.MonotonyX = TelbeRen.ValiFrame.Base.MonotonyType.Increasing;
             CalData.CalTables.Add(SwingCalibrationTable4);
 
             VFCalTable1dim SwingCalibrationTable5;
             SwingCalibrationTable5 = new VFCalTable1dim("Mipi_SwingCalibrationLPData0");
-            SwingCalibrationTable5.MonotonyX = TelbeRen.ValiFrame.Base.MonotonyType.StrictlyIncreasingMonotonic;
+            SwingCalibrationTable5.MonotonyX = TelbeRen.ValiFrame.Base.MonotonyType.Increasing;
             CalData.CalTables.Add(SwingCalibrationTable5);
 
             VFCalTable1dim SwingCalibrationTable6;
             SwingCalibrationTable6 = new VFCalTable1dim("Mipi_SwingCalibrationLPData1");
-            SwingCalibrationTable6.MonotonyX = TelbeRen.ValiFrame.Base.MonotonyType.StrictlyIncreasingMonotonic;
+            SwingCalibrationTable6.MonotonyX = TelbeRen.ValiFrame.Base.MonotonyType.Increasing;
             CalData.CalTables.Add(SwingCalibrationTable6);
 
             // Skew and jitter phase are kept as single values, not as curves.
@@ -1177,7 +1175,7 @@ namespace TelbeRen.ValiFrame.Stations
 
                 // The index order matches the placeholders in UpdateInstrumentInUseList: index 0
                 // is the data AWG and index 1 is the clock AWG.
-                if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8190)
+                if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8190A)
                 {
                     m_M8190_2 = (VFAgM8190A)InstrumentManager.GetInstrument(typeof(VFAgM8190A), 0);
                     m_M8190_1 = (VFAgM8190A)InstrumentManager.GetInstrument(typeof(VFAgM8190A), 1);
@@ -1186,7 +1184,7 @@ namespace TelbeRen.ValiFrame.Stations
                     if (!PlugInMode)
                         m_M8000 = (VFAgM8000)InstrumentManager.GetInstrument(typeof(VFAgM8000), 0);
                 }
-                else if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8195)
+                else if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8195A)
                 {
                     if (!PlugInMode)
                         m_M8000 = (VFAgM8000)InstrumentManager.GetInstrument(typeof(VFAgM8000), 0);
@@ -1200,7 +1198,7 @@ namespace TelbeRen.ValiFrame.Stations
                 // The array order is clock module first, then data module(s). This order feeds
                 // both the pattern generator and the address list.
                 IVFArb[] connectedAWGs;
-                if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8190)
+                if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8190A)
                     connectedAWGs = new VFAgM8190A[] { m_M8190_1, m_M8190_2 };
                 else
                     connectedAWGs = new VFAgM8195A[] { m_M8195_1, m_M8195_2, m_M8195_3 };
@@ -1216,7 +1214,7 @@ namespace TelbeRen.ValiFrame.Stations
                 // An offline AWG contributes an empty address. The array keeps one slot per
                 // module, so positions stay aligned with connectedAWGs.
                 string[] addressesAWGs;
-                if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8190)
+                if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8190A)
                     addressesAWGs = new string[] { m_M8190_1.Offline ? "" : m_M8190_1.Address, m_M8190_2.Offline ? "" : m_M8190_2.Address };
                 else
                     addressesAWGs = new string[] { m_M8195_1.Offline ? "" : m_M8195_1.Address, m_M8195_2.Offline ? "" : m_M8195_2.Address, m_M8195_3.Offline ? "" : m_M8195_3.Address };
@@ -1235,20 +1233,20 @@ namespace TelbeRen.ValiFrame.Stations
                     m_DPhyEditor = new PlugInDPhyEditor();
                     ((PlugInDPhyEditor)m_DPhyEditor).SetM8000StateCore(m_PlugInEnvironment, "CTS D-PHY Editor 1");
                     m_DPhyEditor.SetAWGModel(m_MipiConfiguration.Value.ToString().Substring(0, m_MipiConfiguration.Value.ToString().Length - 1));
-                    if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8195)
+                    if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8195A)
                     {
                         // With M8195, the M8197A address is passed even when that module is
                         // offline.
                         m_DPhyEditor.SetInstruments(addressesAWGs, m_M8197.Address, m_Dso.Offline ? "" : m_Dso.Address);
                     }
-                    else if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8190)
+                    else if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8190A)
                     {
                         m_DPhyEditor.SetInstruments(addressesAWGs, "", m_Dso.Offline ? "" : m_Dso.Address);
                     }
 
                     // M8190 needs both modules online. M8195 needs only the first module online.
-                    if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8190 && (m_M8190_1.Offline || m_M8190_2.Offline) ||
-                        m_MipiConfiguration.Value == MipiParBERTConfigE.M8195 && m_M8195_1.Offline)
+                    if (m_MipiConfiguration.Value == MipiParBERTConfigE.M8190A && (m_M8190_1.Offline || m_M8190_2.Offline) ||
+                        m_MipiConfiguration.Value == MipiParBERTConfigE.M8195A && m_M8195_1.Offline)
                     {
                         m_AWGsOffline = true;
                         m_DPhyEditor.SetAWGOfflineMode(true);
@@ -1259,8 +1257,8 @@ namespace TelbeRen.ValiFrame.Stations
                 }
                 else
                 {
-                    m_DPhyEditor = new DPhyEditor();
-                    ((DPhyEditor)m_DPhyEditor).SetM8000(m_M8000);
+                    m_DPhyEditor = new Instruments.DPhyEditor();
+                    ((Instruments.DPhyEditor)m_DPhyEditor).SetM8000(m_M8000);
                     m_DPhyEditor.SetAWGModel(m_MipiConfiguration.Value.ToString().Substring(0, m_MipiConfiguration.Value.ToString().Length - 1));
                     // The M8197A address stays empty when the module is missing or offline, which
                     // includes every M8190 configuration.
@@ -1270,8 +1268,8 @@ namespace TelbeRen.ValiFrame.Stations
                     m_DPhyEditor.SetInstruments(addressesAWGs, m8197adr, m_Dso.Address);
                     // An offline M8000 alone is enough to put the editor into AWG offline mode,
                     // even if every AWG is online.
-                    if (m_M8000.Offline || (m_MipiConfiguration.Value == MipiParBERTConfigE.M8190 && (m_M8190_1.Offline || m_M8190_2.Offline) ||
-                        m_MipiConfiguration.Value == MipiParBERTConfigE.M8195 && m_M8195_1.Offline))
+                    if (m_M8000.Offline || (m_MipiConfiguration.Value == MipiParBERTConfigE.M8190A && (m_M8190_1.Offline || m_M8190_2.Offline) ||
+                        m_MipiConfiguration.Value == MipiParBERTConfigE.M8195A && m_M8195_1.Offline))
                     {
                         m_AWGsOffline = true;
                         m_DPhyEditor.SetAWGOfflineMode(true);
@@ -1299,7 +1297,7 @@ namespace TelbeRen.ValiFrame.Stations
             }
             catch (Exception ex)
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to initialize instruments. " + ex.Message);
+                Log(VFLogSeverityTypeE.Critical, "Failed to initialize instruments. " + ex.Message);
                 return false;
             }
             return true;
@@ -1457,7 +1455,7 @@ namespace TelbeRen.ValiFrame.Stations
                     instrument.Description = "The Tx test automation software running on the scope!";
                     instrument.DllName = "VFAgU7238A.dll";
                     instrument.TimeOut = new TimeSpan(0, 10, 0);
-                    if (VFFeatureManager.Instance.FeatureAvailable(VFFeatureE.FeatureMipiTx))
+                    if (VFFeatureManager.Instance.FeatureAvailable(VFFeatureE.MipiDPhy1_Tx))
                         InstrumentManager.InstrumentList.Add(instrument);
                 }
 
@@ -1471,7 +1469,7 @@ namespace TelbeRen.ValiFrame.Stations
                     base.UpdateInstrumentInUseList();
                 else
                 {
-                    if (MipiConfiguration == MipiParBERTConfigE.M8190)
+                    if (MipiConfiguration == MipiParBERTConfigE.M8190A)
                     {
                         InstrumentManager.ClearInstrumentInUseList();
                         InstrumentManager.AddInstrumentInUse(typeof(VFAgM8190A), 0);
@@ -1480,7 +1478,7 @@ namespace TelbeRen.ValiFrame.Stations
                             InstrumentManager.AddInstrumentInUse(typeof(VFAgM8000), 0);
                         InstrumentManager.AddInstrumentInUse(typeof(IVFOscilloscope), 0);
                     }
-                    else if (MipiConfiguration == MipiParBERTConfigE.M8195)
+                    else if (MipiConfiguration == MipiParBERTConfigE.M8195A)
                     {
                         InstrumentManager.ClearInstrumentInUseList();
                         InstrumentManager.AddInstrumentInUse(typeof(VFAgM8197A), 0);

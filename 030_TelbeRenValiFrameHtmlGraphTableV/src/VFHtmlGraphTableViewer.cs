@@ -185,6 +185,9 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
                 throw new Exception("More than 2 views is not supported yet!");
             }
                         
+            // The handle is made here first: until it exists, InvokeRequired is false and the
+            // caller's calls would touch the form from the caller's thread.
+            IntPtr handle = m_HtmlViewerForm.Handle;
             // Signals before ShowHtmlViewer, which keeps this thread busy until the form closes.
             waitThread.Set();
 

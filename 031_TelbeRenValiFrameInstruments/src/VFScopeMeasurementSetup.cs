@@ -590,6 +590,7 @@ namespace TelbeRen.ValiFrame.Instruments
         CalTable0dim = 0,
         CalTable1dim = 1,
         CalTable2dim = 2,
+        String = 3,
         NotDefined = 4
     }
 
@@ -1674,6 +1675,7 @@ namespace TelbeRen.ValiFrame.Instruments
         MipiParBERTConfig4Dim,
         MipiTx,
         NoParBERT,
+        ParBERT4Lanes,
         ReceiverLongTransp,
         Single,
         Split,

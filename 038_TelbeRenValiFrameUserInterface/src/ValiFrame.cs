@@ -1080,6 +1080,10 @@ namespace TelbeRen.ValiFrame.UserInterface
             m_Sequencer.EndVirtualRun();
 
             //we need at least one product configuration.
+            if (Family.Products.Count == 0)
+            {
+                return false;
+            }
             do
             {
                 for (int i = 0; i < Family.Products.Count; i++)

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using TelbeRen.ValiFrame.ValiFrameRemote;
 
 namespace ValiFrameRemoteExample
@@ -7,7 +9,8 @@ namespace ValiFrameRemoteExample
 	/// <summary>
 	/// Drives the program as a host does: list the applications, initialise one, list and select
 	/// procedures, run two of them, print the XML results; dialogs are answered with their default.
-	/// Argument: the application ("CPhy", "DPhy"); default the first one found.
+	/// Arguments: the application ("CPhy", "DPhy"; default the first one found), then the IDs of
+	/// the procedures to run (default the first two).
 	/// </summary>
 	public static class Program
 	{
@@ -40,6 +43,7 @@ namespace ValiFrameRemoteExample
 					return 1;
 				}
 
+				remote.ConfigureProductNoDialog();
 				int[] ids;
 				string[] names;
 				remote.GetProcedures(out ids, out names);
@@ -49,8 +53,17 @@ namespace ValiFrameRemoteExample
 				}
 
 				remote.SetXmlResultFormat(ResultFormatE.Version2);
-				string[] results;
-				remote.RunProcedures(ids.Take(2).ToArray(), out results);
+				string[] results = null;
+				int[] selected = args.Length > 1 ? args.Skip(1).Select(int.Parse).ToArray() : ids.Take(2).ToArray();
+				// RunProcedures blocks; the sequencer updates the tree of this thread meanwhile,
+				// so this thread keeps handling its messages as a host's UI thread does.
+				Thread run = new Thread(() => remote.RunProcedures(selected, out results));
+				run.Start();
+				while (run.IsAlive)
+				{
+					Application.DoEvents();
+					Thread.Sleep(50);
+				}
 				foreach (string result in results)
 				{
 					Console.WriteLine(result);

@@ -15,43 +15,19 @@ using Xunit;
 namespace TelbeRen.Tests
 {
 	/// <summary>
-	/// A main window on its own UI thread, as the program has one; the dialogs go there through VFDialogManager.
-	/// </summary>
-	public sealed class UserInterfaceMainWindow : IDisposable
-	{
-		public readonly Form Main = new Form { Text = "Main", ShowInTaskbar = false, StartPosition = FormStartPosition.Manual, Bounds = new Rectangle(0, 0, 200, 100) };
-
-		public UserInterfaceMainWindow()
-		{
-			ManualResetEvent shown = new ManualResetEvent(false);
-			Main.Shown += (s, e) => shown.Set();
-			Thread ui = new Thread(() => Application.Run(Main)) { IsBackground = true, Name = "UI" };
-			ui.SetApartmentState(ApartmentState.STA);
-			ui.Start();
-			Assert.True(shown.WaitOne(20000));
-		}
-
-		public void Dispose()
-		{
-			Main.Invoke((Action)Main.Close);
-		}
-	}
-
-	/// <summary>
 	/// Part 037 (TelbeRen.ValiFrame.UserInterface): the jobs of issue 7. Dialogs are opened from a "sequence" thread and
 	/// answered from the test thread like an operator would; every wait ends after a timeout.
 	/// </summary>
 	[Collection("TelbeRen static state")]
-	public class UserInterfaceTests : IClassFixture<UserInterfaceMainWindow>, IDisposable
+	public class UserInterfaceTests : IDisposable
 	{
 		private enum Slope { Rising, Falling }
 
-		private readonly Form m_Main;
+		private readonly Form m_Main = TestUi.Main;
 		private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "UserInterfaceTests_" + Guid.NewGuid().ToString("N"));
 
-		public UserInterfaceTests(UserInterfaceMainWindow window)
+		public UserInterfaceTests()
 		{
-			m_Main = window.Main;
 			Directory.CreateDirectory(m_Dir);
 		}
 
@@ -62,7 +38,7 @@ namespace TelbeRen.Tests
 			Directory.Delete(m_Dir, true);
 		}
 
-		private T OnUI<T>(Func<T> f) { return (T)m_Main.Invoke(f); }
+		private static T OnUI<T>(Func<T> f) { return TestUi.Invoke(f); }
 
 		private static T Done<T>(Task<T> sequence) { Assert.True(sequence.Wait(20000), "the sequence thread is still waiting"); return sequence.Result; }
 
@@ -71,7 +47,7 @@ namespace TelbeRen.Tests
 			for (int i = 0; i < 200; i++)
 			{
 				T form = OnUI(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible));
-				if (form != null && (ready == null || (bool)form.Invoke((Func<bool>)(() => ready(form)))))
+				if (form != null && (ready == null || OnUI(() => ready(form))))
 					return form;
 				Thread.Sleep(50);
 			}
@@ -80,9 +56,9 @@ namespace TelbeRen.Tests
 
 		private static Control[] All(Control c) { return c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k))).ToArray(); }
 
-		private static T Get<T>(Form f, Func<T, bool> which) where T : Control { return (T)f.Invoke((Func<T>)(() => All(f).OfType<T>().First(which))); }
+		private static T Get<T>(Form f, Func<T, bool> which) where T : Control { return OnUI(() => All(f).OfType<T>().First(which)); }
 
-		private static void Click(Form f, string text) { Button b = Get<Button>(f, x => x.Text == text); f.Invoke((Action)b.PerformClick); }
+		private static void Click(Form f, string text) { Button b = Get<Button>(f, x => x.Text == text); TestUi.Invoke(b.PerformClick); }
 
 		private VFPropertyGrid ShowGrid(VFPropertyOwner owner)
 		{
@@ -163,8 +139,8 @@ namespace TelbeRen.Tests
 			Task<string> sequence = Task.Run(() => input.ShowDialog());
 			VFUserInputDialog shown = Await<VFUserInputDialog>();
 			TextBox field = Get<TextBox>(shown, t => t.Enabled);
-			Assert.Equal("DUT-", shown.Invoke((Func<string>)(() => field.Text)));
-			shown.Invoke((Action)(() => field.Text = "DUT-0042"));
+			Assert.Equal("DUT-", OnUI(() => field.Text));
+			TestUi.Invoke(() => field.Text = "DUT-0042");
 			Click(shown, "OK");
 			Assert.Equal("DUT-0042", Done(sequence));
 		}
@@ -178,7 +154,7 @@ namespace TelbeRen.Tests
 			Click(shown, "OK");
 			Thread.Sleep(300);
 			Assert.False(sequence.IsCompleted);
-			shown.Invoke((Action)(() => Get<TextBox>(shown, t => true).Text = "4"));
+			TestUi.Invoke(() => Get<TextBox>(shown, t => true).Text = "4");
 			Click(shown, "OK");
 			Assert.Equal(DialogResult.OK, Done(sequence));
 			Assert.Equal("4", dialog.InputData);
@@ -239,7 +215,7 @@ namespace TelbeRen.Tests
 			ConnectionSetupDialog dialog = new ConnectionSetupDialog(setup, null);
 			Task<DialogResult> procedure = Task.Run(() => VFDialogManager.GetInstance().ShowDialog(dialog));
 			ConnectionSetupDialog shown = Await<ConnectionSetupDialog>();
-			string text = (string)shown.Invoke((Func<string>)(() => Get<RichTextBox>(shown, r => true).Text));
+			string text = OnUI(() => Get<RichTextBox>(shown, r => true).Text);
 			Assert.Contains("AWG Channel 1  -> Scope Channel 4", text);
 			Assert.DoesNotContain("\\b", text);
 			Click(shown, "Cancel");
@@ -281,7 +257,7 @@ namespace TelbeRen.Tests
 		public void Job4_ResultCommentIsTakenWhenTheButtonIsPressed()
 		{
 			VFProcedureResultCommentDialog dialog = OnUI(() => { VFProcedureResultCommentDialog d = new VFProcedureResultCommentDialog("Cable replaced"); d.Show(); return d; });
-			dialog.Invoke((Action)(() => Get<TextBox>(dialog, t => true).Text = "Cable replaced\r\nretest ok"));
+			TestUi.Invoke(() => Get<TextBox>(dialog, t => true).Text = "Cable replaced\r\nretest ok");
 			Click(dialog, "Update Comment in Database");
 			Assert.Equal("Cable replaced\nretest ok", dialog.Comment);
 		}

@@ -12,7 +12,6 @@ using System.Xml;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Sequence;
 using Agilent.SeriesM80XX.Api.InstrumentState;
-using TelbeRen.ValiFrame.Tools;
 using System.Drawing;
 using System.ComponentModel;
 using TelbeRen.ConformanceTestsPlugInFramework.ConfigureModel;
@@ -586,7 +585,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.MainModel
         {
             switch (logEntry.Severity)
             {
-                case ValiFrame.Log2.VFLogSeverityTypeE.Error:
+                case ValiFrame.Log2.VFLogSeverityTypeE.Critical:
                     this.Logger.Error(
                         new ExecutionState(-300, 59000, logEntry.Text)
                         );
@@ -600,7 +599,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.MainModel
                         );
                     RaiseStepMessageChanged("", logEntry.Text);
                     break;
-                case ValiFrame.Log2.VFLogSeverityTypeE.Fine:
+                case ValiFrame.Log2.VFLogSeverityTypeE.Internal:
                     this.Logger.Debug(logEntry.Text);
                     break;
                 case ValiFrame.Log2.VFLogSeverityTypeE.Info:

@@ -1,12 +1,6 @@
 using TelbeRen.ConformanceTestsPlugInFramework.TestModel;
 using TelbeRen.ConformanceTestsPlugInFramework.UserInterface;
-using TelbeRenPlugInBase;
-using TelbeRenPlugInData;
-using TelbeRenPlugInData.AppSettings;
-using TelbeRenPlugInData.Datalog;
-using TelbeRenPlugInData.Serialize;
 using System.Windows.Forms;
-using static TelbeRenPlugInData.PlugInData;
 using static System.Resources.ResXFileRef;
 
 namespace TelbeRen.ConformanceTestsPlugInFramework.MainModel

@@ -1,13 +1,6 @@
-using LeCroy.ValiFrame;
 using TelbeRen.ConformanceTestsPlugInFramework.UserInterface;
 using System.Windows.Forms;
-using LeCroy.ValiFrame.ProcessTest;
 using Microsoft.Practices.Prism.Commands;
-using TelbeRenPlugInData.AppSettings;
-using TelbeRenPlugInData;
-using TelbeRenPlugInData.Serialize;
-using TelbeRenPlugInData.Datalog;
-using static TelbeRenPlugInData.PlugInData;
 
 namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
 {

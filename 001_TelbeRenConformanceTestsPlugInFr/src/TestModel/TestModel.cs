@@ -1,4 +1,5 @@
 using System;
+using TelbeRen.ConformanceTestsPlugInFramework.MainModel;
 
 namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
 {
@@ -18,7 +19,6 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
 
   using Agilent.SeriesM80XX.Api.InstrumentState;
 
-  using TelbeRen.ConformanceTestsPlugInFramework.MainModel;
   using TelbeRen.ConformanceTestsPlugInFramework.Utilities;
 
   using TelbeRen.ValiFrame.Base;
@@ -209,21 +209,21 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
     // @param state                 procedure state
     private ProcedureResultE GetHistoricProcedureState(SequenceTargetStateE state)
     {
-      // Idle, Done and Aborted all map to PassedOnline and Running maps to PassedOffline. Any
+      // Passed, Failed and Incomplete map to their online results and Running maps to PassedOffline. Any
       // other state means NotRun.
       ProcedureResultE result = ProcedureResultE.NotRun;
 
       // read from procedures that are completed
       switch (state)
       {
-        case SequenceTargetStateE.Idle:
+        case SequenceTargetStateE.Passed:
           result = ProcedureResultE.PassedOnline;
           break;
-        case SequenceTargetStateE.Done:
-          result = ProcedureResultE.PassedOnline;
+        case SequenceTargetStateE.Failed:
+          result = ProcedureResultE.FailOnline;
           break;
-        case SequenceTargetStateE.Aborted:
-          result = ProcedureResultE.PassedOnline;
+        case SequenceTargetStateE.Incomplete:
+          result = ProcedureResultE.Incomplete;
           break;
         case SequenceTargetStateE.Running:
           result = ProcedureResultE.PassedOffline;

@@ -1,19 +1,15 @@
 using System;
-// TelbeRen.ValiFrame.Sequence declares an Action of its own; this file means System's.
-using Action = System.Action;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using System.Windows;
 using System.Xml.Linq;
 using Agilent.SeriesM80XX.Api.ApplicationPlugins;
 using Agilent.SeriesM80XX.Api.Errors.Plugin;
 using Agilent.SeriesM80XX.Api.Errors;
 using Agilent.SeriesM80XX.Api.InstrumentState;
 using Agilent.SeriesM80XX.Api.Logging;
-using Agilent.SeriesM80XX.Api.Presentation.Service;
 using TelbeRen.ConformanceTestsPlugInFramework.MainModel;
 using TelbeRen.ConformanceTestsPlugInFramework.Utilities;
 using TelbeRen.ValiFrame.Base;
@@ -46,6 +42,11 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
         private IHardwareDriver m_HardwareDriver;
         private ILogger m_Logger;
         private bool m_IsTestRunning;
+
+        /// <summary>
+        /// Opens the procedure dialogs in the host; set by the WPF side (MainViewModel).
+        /// </summary>
+        public static IDialogHost DialogHost { get; set; }
 
         public ILogger Logger
         {
@@ -329,28 +330,35 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
 
         private void ShowSynchronizedUserActionForm(VFDialogInformation dialogInformation)
         {
-            if (!Application.Current.Dispatcher.CheckAccess())
+            if (DialogHost == null)
             {
-                // Engine callbacks come from outside the UI thread; the form is opened by
-                // re-entering this method on the dispatcher, which waits at most 3 seconds.
-                Application.Current.Dispatcher.Invoke(new Action(() => ShowSynchronizedUserActionForm(dialogInformation)), TimeSpan.FromSeconds(3));
+                AnswerWithDefault(dialogInformation);
                 return;
             }
 
-            Shell.OpenInteraction("TelbeRen.ConformanceTestsPlugInFramework.UserInterface.SynchronizedUserActionForm",
+            DialogHost.OpenInteraction("TelbeRen.ConformanceTestsPlugInFramework.UserInterface.SynchronizedUserActionForm",
                                   dialogInformation);
         }
 
         private void ShowSynchronizedUserDecisionForm(VFDialogInformation dialogInformation)
         {
-            if (!Application.Current.Dispatcher.CheckAccess())
+            if (DialogHost == null)
             {
-                Application.Current.Dispatcher.Invoke(new Action(() => ShowSynchronizedUserDecisionForm(dialogInformation)), TimeSpan.FromSeconds(3));
+                AnswerWithDefault(dialogInformation);
                 return;
             }
 
-            Shell.OpenInteraction("TelbeRen.ConformanceTestsPlugInFramework.UserInterface.SynchronizedUserDecisionForm",
+            DialogHost.OpenInteraction("TelbeRen.ConformanceTestsPlugInFramework.UserInterface.SynchronizedUserDecisionForm",
                                   dialogInformation);
+        }
+
+        /// <summary>
+        /// Without a host view (no WPF) the dialog is logged and takes its default answer, so the run goes on.
+        /// </summary>
+        private void AnswerWithDefault(VFDialogInformation dialogInformation)
+        {
+            m_Logger.Info(dialogInformation.DialogText);
+            dialogInformation.DialogResult = dialogInformation.DefaultDialogResult;
         }
 
         private void vfRemote_ProcedureCompleted(int procedureId, string xmlResult)

@@ -90,6 +90,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.UserInterface
 				ChildSelectionViewModel = childSelectionViewModel;
 				ShowContentForViewMode(m_DisplayMode);
 			}
+			TestModuleAbstractionLayer.DialogHost = new WpfDialogHost();
 		}
 
 		~MainViewModel()

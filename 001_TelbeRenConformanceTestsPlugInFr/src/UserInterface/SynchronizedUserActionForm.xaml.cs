@@ -1,5 +1,4 @@
 using Agilent.SeriesM80XX.Api.Presentation;
-using TelbeRen.ValiFrame.PlugIn;
 using TelbeRen.ValiFrame.ValiFrameRemote;
 using System;
 using System.ComponentModel;

@@ -1,19 +1,9 @@
-using TelbeRenPlugInBase;
-using LeCroy.ValiFrame.Ui;
 using Microsoft.Practices.Prism.Commands;
 using System.Windows.Controls;
-using TelbeRenPlugInData;
 using System.Windows.Forms;
-using LeCroy.ValiFrame;
-using LeCroy.ValiFrame.ProcessTest;
-using TelbeRenPlugInData.Serialize;
-using TelbeRenPlugInData.Datalog;
-using TelbeRenPlugInData.AppSettings;
-using TelbeRenPlugInData.ParameterClasses;
 using System.Drawing;
 using TelbeRen.ConformanceTestsPlugInFramework.TestModel;
 using TelbeRen.ConformanceTestsPlugInFramework.UserInterface;
-using static TelbeRenPlugInData.PlugInData;
 using System.Security;
 
 namespace TelbeRen.ConformanceTestsPlugInFramework.UserInterface

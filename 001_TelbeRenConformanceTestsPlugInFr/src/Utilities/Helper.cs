@@ -5,7 +5,7 @@ using System.Xml.Linq;
 
 namespace TelbeRen.ConformanceTestsPlugInFramework.Utilities
 {
-    public class Helper
+    public static class Helper
     {
         /// <summary>
         /// "Bit/s" is rewritten before "/" becomes "_", so it reads "bps" rather than "Bit_s".
@@ -54,17 +54,17 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.Utilities
             return x;
         }
 
-        public static void AddQueryGetPropertyValue(ICommandGetProperty cmd, XElement property)
+        public static void AddQueryGetPropertyValue(this ICommandGetProperty cmd, XElement property)
         {
             cmd.QuerySet.Add(new PropertyReading(property, PropertyReadingType.Value));
         }
 
-        public static void AddQueryGetPropertyDefaultValue(ICommandGetProperty cmd, XElement property)
+        public static void AddQueryGetPropertyDefaultValue(this ICommandGetProperty cmd, XElement property)
         {
             cmd.QuerySet.Add(new PropertyReading(property, PropertyReadingType.Default));
         }
 
-        public static void AddQuerySetPropertyValue(ICommandSetProperty cmd, XElement property, dynamic value)
+        public static void AddQuerySetPropertyValue(this ICommandSetProperty cmd, XElement property, dynamic value)
         {
             cmd.ChangeSet.Add(new PropertySetting(property, value));
         }
@@ -73,7 +73,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.Utilities
         /// FirstOrDefault gives null when no reading matches this property, so reading Value then
         /// throws.
         /// </summary>
-        public static dynamic GetQuerySetValue(ICommandGetProperty cmd, XElement property)
+        public static dynamic GetQuerySetValue(this ICommandGetProperty cmd, XElement property)
         {
             dynamic value =
                 cmd.QuerySet.FirstOrDefault(element => element.PpnEntry == property).Value;

@@ -72,7 +72,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.Utilities
             xmlContent += "\r\n";
 
             // Properties with these names are left out because they appear as duplicates, and
-            // properties with Never visibility are never shown. Name matching is exact and
+            // properties with NotVisible visibility are never shown. Name matching is exact and
             // case-sensitive.
             for (int i = 0; i < properties.Length; i++)
             {                              
@@ -80,7 +80,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.Utilities
                 if (properties[i].Name == "Procedure Error Case Behavior" ||
                     properties[i].Name == "Procedure Failed Case Behavior" ||
                     properties[i].Name == "Repetitions" ||
-                    properties[i].Visibility == VFVisibilityE.Never)
+                    properties[i].Visibility == VFVisibilityE.NotVisible)
                     continue;
 
                 string fblockname = functionalBlockName;
@@ -130,9 +130,9 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.Utilities
                             // Use the casting to extract the values like "min" and ""max" specifically defined for VFValue
                             VFValue prop = (VFValue)properties[i];
                             string unit = "";
-                            // The two placeholder units _ and __ produce no unit attribute at all,
+                            // The two placeholder units NoUnit and Unknown produce no unit attribute at all,
                             // not an empty one.
-                            if(prop.Unit != VFValue.UnitE._ && prop.Unit != VFValue.UnitE.__)
+                            if(prop.Unit != UnitType.NoUnit && prop.Unit != UnitType.Unknown)
                             {
                                 unit = "unit=\"" + VFValue.UnitText(prop.Unit) + "\"";
                             }
@@ -172,15 +172,14 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.Utilities
                         {
                             // VFEnum is generic, so its runtime type name carries the arity suffix
                             // "`1" and there is no single closed type to cast to. Going through
-                            // dynamic reaches AllowedValues and Value for whichever enum it wraps.
-                            // The first and last allowed values become min and max, so an empty
-                            // AllowedValues array throws IndexOutOfRangeException. The value's
+                            // dynamic reaches GetEnumValues and Value for whichever enum it wraps.
+                            // The first and last enum value names become min and max. The value's
                             // full type name and its assembly name are written so the reader can
                             // load that enum type.
                             dynamic enumprops = Convert.ChangeType(properties[i], t);
                             propertyLine += "<Value min=\""
-                                + enumprops.AllowedValues[0].ToString()
-                                + "\" max=\"" + enumprops.AllowedValues[enumprops.AllowedValues.Length-1].ToString()
+                                + enumprops.GetEnumValues()[0].ToString()
+                                + "\" max=\"" + enumprops.GetEnumValues()[enumprops.GetEnumValues().Length-1].ToString()
                                 + "\" default=\"" + enumprops.Value.ToString()
                                 + "\" type=\"" + enumprops.Value.GetType().ToString()
                                 + "\" AssemblyName=\"" + enumprops.Value.GetType().Assembly.GetName().Name + "\"></Value>";
@@ -245,17 +244,17 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.Utilities
 
                 propertyLine += "\r\n";
 
-                // Normal and Advanced properties are always written as not editable and read-only.
-                // Expert and Always properties follow expertMode, so IsEditable and IsReadOnly are
+                // ReadOnly and ReadOnlyVisibleInReport properties are always written as not editable and read-only.
+                // EditableInExpertMode and Editable properties follow expertMode, so IsEditable and IsReadOnly are
                 // always opposites. Any other visibility value gets neither element.
-                if (properties[i].Visibility == VFVisibilityE.Normal || properties[i].Visibility == VFVisibilityE.Advanced)
+                if (properties[i].Visibility == VFVisibilityE.ReadOnly || properties[i].Visibility == VFVisibilityE.ReadOnlyVisibleInReport)
                 {
                     propertyLine += "<IsEditable type=\"System.Boolean\">False</IsEditable>";
                     propertyLine += "\r\n";
                     propertyLine += "<IsReadOnly type=\"System.Boolean\">True</IsReadOnly>";
                     propertyLine += "\r\n";
                 }
-                else if (properties[i].Visibility == VFVisibilityE.Expert || properties[i].Visibility == VFVisibilityE.Always)
+                else if (properties[i].Visibility == VFVisibilityE.EditableInExpertMode || properties[i].Visibility == VFVisibilityE.Editable)
                 {
                     // bool.ToString yields "True" or "False", which matches the capitalisation of
                     // the hidden switch's flags.

@@ -6,10 +6,8 @@ using System.Xml.Linq;
 
 using Agilent.SeriesM80XX.Api.InstrumentState;
 using Agilent.SeriesM80XX.Api.Errors;
-using Agilent.SeriesM80XX.Api.Values;
 using Agilent.SeriesM80XX.Api;
 using System.Reflection.Emit;
-using Agilent.SeriesM80XX.Api.Base;
 #endregion
 
 namespace TelbeRen.CPhyConformanceTests.ConfigureModel

@@ -15,7 +15,6 @@ using Agilent.SeriesM80XX.Api.Presentation.ViewModels;
 using Agilent.SeriesM80XX.Api.ApplicationPlugins;
 using Agilent.SeriesM80XX.Api.InstrumentState;
 
-using TelbeRen.CPhyConformanceTests.InstrumentState;
 using TelbeRen.CPhyConformanceTests.ConfigureModel;
 
 #endregion

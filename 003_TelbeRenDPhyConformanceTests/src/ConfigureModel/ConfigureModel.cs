@@ -1,6 +1,5 @@
 using Agilent.SeriesM80XX.Api.ApplicationPlugins;
 using Agilent.SeriesM80XX.Api.Errors;
-using Agilent.SeriesM80XX.Api.InstrumentControl;
 using Agilent.SeriesM80XX.Api.InstrumentState;
 using TelbeRen.ConformanceTestsPlugInFramework.ConfigureModel;
 using TelbeRen.ValiFrame.Base;

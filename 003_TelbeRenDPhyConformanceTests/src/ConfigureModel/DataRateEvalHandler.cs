@@ -3,8 +3,6 @@ using Agilent.SeriesM80XX.Api.InstrumentState;
 using System;
 using System.Reflection;
 using System.Xml.Linq;
-using Agilent.SeriesM80XX.Api.MIPIDSI;
-using TelbeRen.ValiFrame.Core;
 using TelbeRen.ValiFrame.Instruments;
 
 namespace TelbeRen.DPhyConformanceTests.ConfigureModel

@@ -407,11 +407,11 @@ namespace TelbeRen.DPhyConformanceTests.UserInterface {
 		}
 
 		/// <summary>
-		/// FullMenToAgCtc shows only the Configure document. Any other mode shows the diagram,
+		/// Configuration shows only the Configure document. Any other mode shows the diagram,
 		/// history and logger panels and hides Configure.
 		/// </summary>
 		private void SyncCurrentViewMode (ViewMode mode) {
-			if (mode == ViewMode.FullMenToAgCtc) {
+			if (mode == ViewMode.Configuration) {
 				m_DockHost.GetToolView("HistoryView").Close();
 				m_DockHost.GetDocumentView("Diagram").Close();
 				m_DockHost.GetDocumentView("PrimaryTableData").Close();

@@ -10,9 +10,7 @@ namespace TelbeRen.DPhyConformanceTests.UserInterface {
 	using Agilent.SeriesM80XX.Api.Presentation.ViewModels.ToolBar;
 	using TelbeRen.ConformanceTestsPlugInFramework.MainModel;
 	using TelbeRen.ConformanceTestsPlugInFramework.UserInterface;
-	using TelbeRen.ValiFrame.PlugInBase;
 	using TelbeRen.ValiFrame.PlugInGraphTableViewer;
-	using Agilent.SeriesM80XX.Api.TestExecution;
 
 	/// <summary>
 	/// A new instance is made for each import, so every main view gets its own view model and event

@@ -3,23 +3,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using Agilent.SeriesM80XX.Api.ApplicationPlugins;
-using Agilent.SeriesM80XX.Api.ExpressionParsing;
 using Agilent.SeriesM80XX.Api.Errors;
-using Agilent.SeriesM80XX.Api.Flows;
-using Agilent.SeriesM80XX.Api.FunctionCatalogue;
 using Agilent.SeriesM80XX.Api.InstrumentState;
-using Agilent.SeriesM80XX.Api.IntegrationLaboratory;
 using Agilent.SeriesM80XX.Api.Logging;
-using Agilent.SeriesM80XX.Api.Plugins;
-using Agilent.SeriesM80XX.Api.Services;
-using Agilent.SeriesM80XX.Api.VariableStore;
 using System.ComponentModel.Composition;
-using Agilent.SeriesM80XX.Api.Helpers;
 using System.Runtime.Versioning;
-using Agilent.SeriesM80XX.Api.ProcedureEngine.ProcedureModel;
 using System.Text;
-using Agilent.SeriesM80XX.Api.DataTypes;
-using Agilent.SeriesM80XX.Api.OwnedInstruments;
 using TelbeRen.ValiFrame.Instruments;
 
 

@@ -1,6 +1,5 @@
 using TelbeRen.DPhyEditor.DPhy.Model;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Mvvm;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
@@ -78,7 +77,19 @@ namespace TelbeRen.DPhyEditor.DPhy.UserInterface
         { 
             get 
             {   
-                return m_PluginModel.ConnectionDiagram; 
+                // The M8190 set-up has one diagram, the other AWGs one with the clock on a module
+                // of its own and one with clock and data on the same module.
+                System.Drawing.Bitmap bitmap = (AwgModelType)m_PluginModel.AwgModel.Value == AwgModelType.M8190 ? Resources.D_PHY_Receiver_AWG_ConnectionDiagrams
+                    : (bool)m_PluginModel.ClockSeparated.Value ? Resources.DPhyM8195AConfiguration_clockSeparate : Resources.DPhyM8195AConfiguration_clockDataSameModule;
+                BitmapImage image = new BitmapImage();
+                System.IO.MemoryStream stream = new System.IO.MemoryStream();
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                stream.Position = 0;
+                image.BeginInit();
+                image.StreamSource = stream;
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.EndInit();
+                return image;
             } 
         }
 
@@ -457,7 +468,8 @@ namespace TelbeRen.DPhyEditor.DPhy.UserInterface
         {
             get
             {
-                return m_PluginModel.BurstFieldsVisibility;
+                PatternModeType mode = (PatternModeType)m_PluginModel.DataMode.Value;
+                return (mode == PatternModeType.Burst || mode == PatternModeType.BCHClock) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
@@ -469,7 +481,7 @@ namespace TelbeRen.DPhyEditor.DPhy.UserInterface
         {
             get
             {
-                return m_PluginModel.TriggeredStartFieldsVisibility;
+                return ((bool)m_PluginModel.TriggeredStart.Value) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 

@@ -126,7 +126,8 @@ namespace Agilent.SeriesM80XX.Api.ApplicationPlugins
 
         private XDocument ReadTemplate(string name, string definitionFolder, Type modelType)
         {
-            foreach (string folder in new[] { definitionFolder, m_Environment.GetUserComponentTemplatesDirectory(modelType) })
+            // The user's templates folder first: a definition and its template may share a file name.
+            foreach (string folder in new[] { m_Environment.GetUserComponentTemplatesDirectory(modelType), definitionFolder })
             {
                 string path = Path.Combine(folder, name);
                 if (File.Exists(path)) return XDocument.Load(path);

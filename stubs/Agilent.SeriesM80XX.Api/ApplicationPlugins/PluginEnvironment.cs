@@ -75,11 +75,11 @@ namespace Agilent.SeriesM80XX.Api.ApplicationPlugins
         }
 
         /// <summary>
-        /// The folder of the assembly that holds the type.
+        /// The plug-in's installation root: the folder above the bin folder that holds the type's assembly (where it was loaded from, not a shadow copy).
         /// </summary>
         public string GetInstallationRoot(Type type)
         {
-            return Path.GetDirectoryName(Path.GetFullPath(type.Assembly.Location));
+            return Path.GetDirectoryName(Path.GetDirectoryName(new Uri(type.Assembly.CodeBase).LocalPath));
         }
 
         public string GetUserComponentTemplatesDirectory(Type type)

@@ -73,6 +73,12 @@ namespace Agilent.SeriesM80XX.Api.InstrumentState
             get { return m_Logger; }
         }
 
+        /// <summary>
+        /// When set, a setting of a property that the definition does not hold adds the property,
+        /// of the type of the value set (a plain plug-in that keeps what it is given).
+        /// </summary>
+        public bool KeepsAnyProperty { get; set; }
+
         #region Definition
 
         /// <summary>
@@ -222,9 +228,10 @@ namespace Agilent.SeriesM80XX.Api.InstrumentState
 
         internal List<StateProperty> FindProperties(string location, string functionalBlockRegex, string nameRegex)
         {
-            return m_Properties.Where(p => p.Matches(location, null, null, null)
-                && Regex.IsMatch(p.FunctionalBlock ?? "", "^(?:" + functionalBlockRegex + ")$")
-                && Regex.IsMatch(p.Name ?? "", "^(?:" + nameRegex + ")$")).ToList();
+            // The location may also be a pattern of location.group; a null pattern matches any.
+            return m_Properties.Where(p => (p.Matches(location, null, null, null) || Regex.IsMatch(p.Location + "." + p.Group, "^(?:" + location + ")$"))
+                && Regex.IsMatch(p.FunctionalBlock ?? "", "^(?:" + (functionalBlockRegex ?? ".*") + ")$")
+                && Regex.IsMatch(p.Name ?? "", "^(?:" + (nameRegex ?? ".*") + ")$")).ToList();
         }
 
         internal StateProperty Property(XElement element)
@@ -246,6 +253,17 @@ namespace Agilent.SeriesM80XX.Api.InstrumentState
             }
             property = FindProperty(setting.Location, setting.Group, setting.FunctionalBlock, setting.Name);
             if (property != null) setting.PpnEntry = property.Element;
+            return property;
+        }
+
+        private StateProperty AddProperty(PropertySetting setting)
+        {
+            XElement element = new XElement("Property", new XElement("FunctionalBlock", setting.FunctionalBlock), new XElement("Name", setting.Name),
+                new XElement("Value", new XAttribute("type", setting.Value == null ? "System.String" : setting.Value.GetType().FullName)));
+            StateProperty property = new StateProperty(element, m_Location, setting.Group);
+            m_Properties.Add(property);
+            m_PropertiesByElement.Add(element, property);
+            setting.PpnEntry = element;
             return property;
         }
 
@@ -398,7 +416,7 @@ namespace Agilent.SeriesM80XX.Api.InstrumentState
             {
                 foreach (PropertySetting setting in set.ChangeSet)
                 {
-                    StateProperty property = Resolve(setting);
+                    StateProperty property = Resolve(setting) ?? (KeepsAnyProperty ? AddProperty(setting) : null);
                     if (property == null) state.Append(-300, PropertyNotFoundCode, "Property " + setting.FunctionalBlock + "." + setting.Name + " not found.");
                     else state.Append(WriteValue(property, setting.Value, true));
                 }

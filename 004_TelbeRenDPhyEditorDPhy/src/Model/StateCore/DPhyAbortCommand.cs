@@ -1,8 +1,6 @@
 using System;
 using System.Xml.Linq;
 using Agilent.SeriesM80XX.Api.Errors;
-using Agilent.SeriesM80XX.Api.Errors.CoreErrors.DataError;
-using Agilent.SeriesM80XX.Api.Errors.CoreErrors.InstrumentStateCoreError;
 using Agilent.SeriesM80XX.Api.InstrumentState;
 using TelbeRen.DPhyEditor.Utilities;
 

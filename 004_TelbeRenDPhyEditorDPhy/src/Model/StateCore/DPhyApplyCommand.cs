@@ -2,13 +2,8 @@ using System;
 using System.Reflection;
 using System.Xml.Linq;
 using Agilent.SeriesM80XX.Api.Errors;
-using Agilent.SeriesM80XX.Api.Model.SystemModel;
 using Agilent.SeriesM80XX.Api.InstrumentState;
 using TelbeRen.DPhyEditor.Utilities;
-using TelbeRen.DPhyEditor.ViewModel;
-using TelbeRen.DPhyEditor.DPhyFrameGenerator;
-using Agilent.SeriesM80XX.Api.Model;
-using Agilent.SeriesM80XX.Api.Model.ConfigurationModel;
 using Agilent.SeriesM80XX.Api;
 
 namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore

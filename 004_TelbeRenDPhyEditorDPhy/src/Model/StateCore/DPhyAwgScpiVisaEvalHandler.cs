@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Xml.Linq;
 using Agilent.SeriesM80XX.Api.Enums;
 using Agilent.SeriesM80XX.Api.Errors;
-using Agilent.SeriesM80XX.Api.Infrastructure;
 using Agilent.SeriesM80XX.Api.InstrumentState;
 
 namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore

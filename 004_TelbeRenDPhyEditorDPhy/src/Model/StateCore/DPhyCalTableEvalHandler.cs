@@ -2,11 +2,8 @@ using System;
 using System.Linq;
 using System.Timers;
 using System.Xml.Linq;
-using TelbeRen.DPhyEditor.DPhy.ViewModels;
 using Agilent.SeriesM80XX.Api.Enums;
 using Agilent.SeriesM80XX.Api.Errors;
-using Agilent.SeriesM80XX.Api.Errors.CoreErrors.DataError;
-using Agilent.SeriesM80XX.Api.Errors.CoreErrors.InstrumentStateCoreError;
 using Agilent.SeriesM80XX.Api.InstrumentState;
 using TelbeRen.DPhyEditor.Utilities;
 

@@ -172,16 +172,16 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             try
             {
                 var get = (ICommandGetProperty)m_Handler.CommandFactory.GetCommand<ICommandGetProperty>();
-                get.AddQueryGetPropertyValue(m_XChannel);
-                get.AddQueryGetPropertyValue(m_XType);
-                get.AddQueryGetPropertyValue(m_XContent);
+                PropertiesHelper.AddQueryGetPropertyValue(get, m_XChannel);
+                PropertiesHelper.AddQueryGetPropertyValue(get, m_XType);
+                PropertiesHelper.AddQueryGetPropertyValue(get, m_XContent);
                 // All three values are queried in one batch, and the call waits until it completes
                 // before they are read.
                 m_Handler.PostCommandAndWait(get);
 
-                string ch = get.GetQuerySetValue(m_XChannel);
-                MipiCalibrationTypeE type = get.GetQuerySetValue(m_XType);
-                string content = get.GetQuerySetValue(m_XContent);
+                string ch = PropertiesHelper.GetQuerySetValue(get, m_XChannel);
+                MipiCalibrationTypeE type = PropertiesHelper.GetQuerySetValue(get, m_XType);
+                string content = PropertiesHelper.GetQuerySetValue(get, m_XContent);
 
                 // With no channel the command returns Ok without reading the content, so the frame
                 // generator is left unchanged.
@@ -213,23 +213,23 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                     // error.
                     switch (cType)
                     {
-                        case CalTableBasicType.Csv0dim:
+                        case CalTableBasicType.CalTable0dim:
                             vlfCalTables[i] = new VFCalTable0dim("TempName");
                             break;
 
-                        case CalTableBasicType.Csv1dim:
+                        case CalTableBasicType.CalTable1dim:
                             vlfCalTables[i] = new VFCalTable1dim("TempName");
 
-                            ((VFCalTable1dim) vlfCalTables[i]).MonotonyX = Base.MonotonyType.NoSorting;
-                            ((VFCalTable1dim) vlfCalTables[i]).MonotonyY = Base.MonotonyType.NoSorting;
+                            ((VFCalTable1dim) vlfCalTables[i]).MonotonyX = Base.MonotonyType.None;
+                            ((VFCalTable1dim) vlfCalTables[i]).MonotonyY = Base.MonotonyType.None;
                             break;
 
-                        case CalTableBasicType.Csv2dim:
+                        case CalTableBasicType.CalTable2dim:
                             vlfCalTables[i] = new VFCalTable2dim("TempName");
-                            ((VFCalTable2dim) vlfCalTables[i]).MonotonyX = Base.MonotonyType.NoSorting;
-                            ((VFCalTable2dim) vlfCalTables[i]).MonotonyY = Base.MonotonyType.NoSorting;
-                            ((VFCalTable2dim) vlfCalTables[i]).MonotonyZAlongXAxis = Base.MonotonyType.NoSorting;
-                            ((VFCalTable2dim) vlfCalTables[i]).MonotonyZAlongYAxis = Base.MonotonyType.NoSorting;
+                            ((VFCalTable2dim) vlfCalTables[i]).MonotonyX = Base.MonotonyType.None;
+                            ((VFCalTable2dim) vlfCalTables[i]).MonotonyY = Base.MonotonyType.None;
+                            ((VFCalTable2dim) vlfCalTables[i]).MonotonyZAlongXAxis = Base.MonotonyType.None;
+                            ((VFCalTable2dim) vlfCalTables[i]).MonotonyZAlongYAxis = Base.MonotonyType.None;
                             break;
                         case CalTableBasicType.String:
                             // String tables are held in a 0-dim table, the same container used for
@@ -434,16 +434,16 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             try
             {
                 var get = (ICommandGetProperty)m_Handler.CommandFactory.GetCommand<ICommandGetProperty>();
-                get.AddQueryGetPropertyValue(m_XCalTableContent);
-                get.AddQueryGetPropertyValue(m_XCalTablePath);
-                get.AddQueryGetPropertyValue(m_XOfflineMode);
-                get.AddQueryGetPropertyValue(m_XOscilloscopeOfflineMode);
+                PropertiesHelper.AddQueryGetPropertyValue(get, m_XCalTableContent);
+                PropertiesHelper.AddQueryGetPropertyValue(get, m_XCalTablePath);
+                PropertiesHelper.AddQueryGetPropertyValue(get, m_XOfflineMode);
+                PropertiesHelper.AddQueryGetPropertyValue(get, m_XOscilloscopeOfflineMode);
                 m_Handler.PostCommandAndWait(get);
 
-                string tableContent = get.GetQuerySetValue(m_XCalTableContent);
-                string tablePath = get.GetQuerySetValue(m_XCalTablePath);
-                bool offlineMode = get.GetQuerySetValue(m_XOfflineMode);
-                bool oscillosocopeOfflineMode = get.GetQuerySetValue(m_XOscilloscopeOfflineMode);
+                string tableContent = PropertiesHelper.GetQuerySetValue(get, m_XCalTableContent);
+                string tablePath = PropertiesHelper.GetQuerySetValue(get, m_XCalTablePath);
+                bool offlineMode = PropertiesHelper.GetQuerySetValue(get, m_XOfflineMode);
+                bool oscillosocopeOfflineMode = PropertiesHelper.GetQuerySetValue(get, m_XOscilloscopeOfflineMode);
 
                 // An empty or null content is turned into an error state instead of writing an
                 // empty file.
@@ -458,23 +458,23 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                 VFCalTable.GetTypeFromCalTableString(tableContent, out nType, out cType);
                 switch (cType)
                 {
-                    case CalTableBasicType.Csv0dim:
+                    case CalTableBasicType.CalTable0dim:
                         table = new VFCalTable0dim("TempName");
                         break;
 
-                    case CalTableBasicType.Csv1dim:
+                    case CalTableBasicType.CalTable1dim:
                         table = new VFCalTable1dim("TempName");
 
-                        ((VFCalTable1dim) table).MonotonyX = Base.MonotonyType.NoSorting;
-                        ((VFCalTable1dim) table).MonotonyY = Base.MonotonyType.NoSorting;
+                        ((VFCalTable1dim) table).MonotonyX = Base.MonotonyType.None;
+                        ((VFCalTable1dim) table).MonotonyY = Base.MonotonyType.None;
                         break;
 
-                    case CalTableBasicType.Csv2dim:
+                    case CalTableBasicType.CalTable2dim:
                         table = new VFCalTable2dim("TempName");
-                        ((VFCalTable2dim) table).MonotonyX = Base.MonotonyType.NoSorting;
-                        ((VFCalTable2dim) table).MonotonyY = Base.MonotonyType.NoSorting;
-                        ((VFCalTable2dim) table).MonotonyZAlongXAxis = Base.MonotonyType.NoSorting;
-                        ((VFCalTable2dim) table).MonotonyZAlongYAxis = Base.MonotonyType.NoSorting;
+                        ((VFCalTable2dim) table).MonotonyX = Base.MonotonyType.None;
+                        ((VFCalTable2dim) table).MonotonyY = Base.MonotonyType.None;
+                        ((VFCalTable2dim) table).MonotonyZAlongXAxis = Base.MonotonyType.None;
+                        ((VFCalTable2dim) table).MonotonyZAlongYAxis = Base.MonotonyType.None;
                         break;
                     case CalTableBasicType.String:
                         table = new VFCalTable0dim("TempName");

@@ -6,19 +6,9 @@ using Agilent.SeriesM80XX.Api.InstrumentState;
 using Agilent.SeriesM80XX.Api.Errors;
 using Agilent.SeriesM80XX.Api.ApplicationPlugins;
 using Agilent.SeriesM80XX.Api;
-using Agilent.SeriesM80XX.Api.InstrumentAccess;
-using Agilent.SeriesM80XX.Api.InstrumentIdentification;
 using TelbeRen.DPhyEditor.Properties;
 using System.Reflection;
-using PlugInInstruments.Graphical;
-using PlugInInstruments.Conceptual;
-using PlugInInstruments.Types;
 using TelbeRen.DPhyEditor.Utilities;
-using TelbeRen.DPhyEditor.DPhy.Model.TxSource;
-using TelbeRen.DPhyEditor.DPhy.Model.AcquiredDataAnalysis;
-using TelbeRen.DPhyEditor.DPhy.Model.Analysis;
-using TelbeRen.DPhyEditor.DPhy.Model.SymbolTable;
-using TelbeRen.DPhyEditor.DPhy.Model.ValidationTest;
 
 namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 {

@@ -5,7 +5,6 @@ using System.Xml.Linq;
 
 using Agilent.SeriesM80XX.Api.Errors;
 using Agilent.SeriesM80XX.Api.InstrumentState;
-using Agilent.SeriesM80XX.InstrumentState;
 
 namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 {
@@ -36,7 +35,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             m_XAwgModel = Handler.AttachToProperty(Handler.Location, "AWG Setup", "AwgModel");
             m_XNumberOfLanes = Handler.AttachToProperty(Handler.Location, "AWG Setup", "Lanes");
             m_XOfflineMode = Handler.GetProperty(Handler.Location, "AWG Setup", "OfflineMode");
-            m_XAwgHostIpAddress = Handler.GetProperty(Handler.Location, "AWG Setup", "AwgIpAddress");
+            m_XAwgHostIpAddress = Handler.GetProperty(Handler.Location, "AWG Setup", "AwgIPAddress");
             m_XAwgOneHiSlip = Handler.GetProperty(Handler.Location, "AWG Setup", "AwgOneHiSlip");
             m_XAwgTwoHiSlip = Handler.GetProperty(Handler.Location, "AWG Setup", "AwgTwoHiSlip");
             m_XAwgThreeHiSlip = Handler.GetProperty(Handler.Location, "AWG Setup", "AwgThreeHiSlip");

@@ -9,15 +9,12 @@ using System.Reflection;
 using Agilent.SeriesM80XX.Api.Errors;
 using Agilent.SeriesM80XX.Api.InstrumentState;
 using Agilent.SeriesM80XX.Api.Enums;
-using Agilent.SeriesM80XX.Api.PlugIn;
 using Agilent.SeriesM80XX.Api.Utilities;
-using Agilent.SeriesM80XX.Api.Reflection;
 
 using TelbeRen.ValiFrame.Errors;
 using TelbeRen.ValiFrame.DPhy;
 using TelbeRen.ValiFrame.Instruments;
 
-using XmlFrames = TelbeRen.ValiFrame.Xml;
 
 namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 {

@@ -1,5 +1,4 @@
 using Agilent.SeriesM80XX.Api.InstrumentState;
-using Agilent.SeriesM80XX.InstrumentState;
 using System;
 using System.Reflection;
 using System.Xml.Linq;

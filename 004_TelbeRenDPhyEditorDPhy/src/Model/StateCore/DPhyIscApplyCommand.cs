@@ -540,13 +540,13 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                 switch(patternMode)
                 {
                     case PatternModeType.PUREhs:
-                        mode = MipiModeE.continuous;
+                        mode = MipiModeE.Continuous;
                         break;
                     case PatternModeType.FCHCLock:
                         mode = MipiModeE.HSLock;
                         break;
                     case PatternModeType.Frames:
-                        mode = MipiModeE.frames;
+                        mode = MipiModeE.Frames;
                         break;
                     case PatternModeType.BCHClock:
                         mode = MipiModeE.ClockCont;
@@ -1036,30 +1036,30 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                 return;
             }
             // With interference disabled, one call with zero amplitude is sent to "All".
-            m_Mal.DPhyFrameGenerator.SetInterferenceAwg("All", MipiInterferenceE.Burst, 0, 10000000);
+            m_Mal.DPhyFrameGenerator.SetInterferenceAwg("All", MipiInterferenceE.Both, 0, 10000000);
         }
 
         /// <summary>
-        /// BOTH maps to Burst. Any value without a case also yields Burst.
+        /// BOTH maps to Both. Any value without a case also yields Both.
         /// </summary>
         private MipiInterferenceE ConvertInterferenceTypes(ModeType type)
         {
-            MipiInterferenceE interf = MipiInterferenceE.Burst;
+            MipiInterferenceE interf = MipiInterferenceE.Both;
             switch(type)
             {
                 case ModeType.BOTH:
                     {
-                        interf=MipiInterferenceE.Burst;
+                        interf=MipiInterferenceE.Both;
                         break;
                     }
                 case ModeType.HSpeed:
                     {
-                        interf=MipiInterferenceE.HSpeed;
+                        interf=MipiInterferenceE.HS;
                         break;
                     }
                 case ModeType.LPower:
                     {
-                        interf=MipiInterferenceE.LPower;
+                        interf=MipiInterferenceE.LP;
                         break;
                     }
             }

@@ -112,9 +112,9 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         {
             // Link-wide setup values come from the fixed DPHY1.Link location, while the delays and
             // skews below come from this handler's own location.
-            m_XAwgModel = ((IGroupHandler)m_Handler).GetProperty("DPHY1.Link", "Awg Setup", "AwgModel");
-            m_XNumberOfLanes = ((IGroupHandler)m_Handler).GetProperty("DPHY1.Link", "Awg Setup", "Lanes");
-            m_XClockSeparateMod = ((IGroupHandler)m_Handler).GetProperty("DPHY1.Link", "Awg Setup", "ClockSeparated");
+            m_XAwgModel = ((IGroupHandler)m_Handler).GetProperty("DPHY1.Link", "AWG Setup", "AwgModel");
+            m_XNumberOfLanes = ((IGroupHandler)m_Handler).GetProperty("DPHY1.Link", "AWG Setup", "Lanes");
+            m_XClockSeparateMod = ((IGroupHandler)m_Handler).GetProperty("DPHY1.Link", "AWG Setup", "ClockSeparated");
 
             m_XClockToDataSkew = ((IGroupHandler)m_Handler).GetProperty(((IHandlerIdentity)m_Handler).Location, "Delay", "ClockToDataSkew");
             m_XData1Data0Delay = ((IGroupHandler)m_Handler).GetProperty(((IHandlerIdentity)m_Handler).Location, "Delay", "DataDelay1");

@@ -92,7 +92,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             _xAwgModel = _handler.GetProperty(_handler.Location, "AWG Setup", "AwgModel");
             // The oscilloscope setting is read from the DPHY1.LINK location, while the AWG
             // settings come from the handler's own location.
-            _xOscilloscopeOfflineMode = _handler.GetProperty("DPHY1.LINK", "Oscilloscope Setup", "OscilloscopeOfflineMode");
+            _xOscilloscopeOfflineMode = _handler.GetProperty("DPHY1.Link", "Oscilloscope Setup", "OscilloscopeOfflineMode");
             _xClockToDataSkew = _handler.GetProperty("DPHY1.Lane", "Delay", "ClockToDataSkew");
             _xData1ToData0Delay = _handler.GetProperty("DPHY1.Lane", "Delay", "DataDelay1");
             _xData2ToData0Delay = _handler.GetProperty("DPHY1.Lane", "Delay", "DataDelay2");
@@ -404,9 +404,9 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             // turned off so the deskew sees a clean signal.
             _mal.DPhyFrameGenerator.SetSJAwg(false, "Clock", 0, 10e6);
             _mal.DPhyFrameGenerator.SetSJAwg(false, "Data", 0, 10e6);
-            _mal.DPhyFrameGenerator.SetRJAwg(activated: false, source: "Clock", deviation: 0);
-            _mal.DPhyFrameGenerator.SetRJAwg(activated: false, source: "Data", deviation: 0);
-            _mal.DPhyFrameGenerator.SetInterferenceAwg("All", MipiInterferenceE.None, 0, 10e6);
+            _mal.DPhyFrameGenerator.SetRJAwg(false, "Clock", 0);
+            _mal.DPhyFrameGenerator.SetRJAwg(false, "Data", 0);
+            _mal.DPhyFrameGenerator.SetInterferenceAwg("All", MipiInterferenceE.Both, 0, 10e6);
             // An empty lane name with factors of 1 is passed for this state.
             _mal.DPhyFrameGenerator.SetIsi("", 1, 1);  //No ISI for this state
             _mal.DPhyFrameGenerator.HsDisturbance = false;

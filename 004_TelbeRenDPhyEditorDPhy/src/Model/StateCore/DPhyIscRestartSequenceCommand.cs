@@ -18,7 +18,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
     /// </summary>
     [System.Reflection.Obfuscation(Feature = "renaming", Exclude = true)]
     internal class DPhyIscRestartSequenceCommand
-        : CustomCommandBase, IOverlappedCommand
+        : CustomCommandBase, IOverlappedCommand, IDisposable
     {
         /// <summary>
         /// Reference to the Dpi module abstraction layer

@@ -5,19 +5,10 @@ using System.Windows;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Timers;
-using TelbeRen.DPhyEditor.DPhy.ViewModels;
 using Agilent.SeriesM80XX.Api.Enums;
 using Agilent.SeriesM80XX.Api.Errors;
-using Agilent.SeriesM80XX.Api.Errors.CoreErrors.AwgSystemError;
-using Agilent.SeriesM80XX.Api.Errors.CoreErrors.DataError;
-using Agilent.SeriesM80XX.Api.Errors.CoreErrors.InstrumentStateCoreError;
 using Agilent.SeriesM80XX.Api.InstrumentState;
-using Agilent.SeriesM80XX.Api.Formats;
-using Agilent.SeriesM80XX.Api.Visa;
-using Agilent.SeriesM80XX.Api.Serial;
-using Agilent.SeriesM80XX.Api.WaveformDefinition;
 using TelbeRen.DPhyEditor.Utilities;
-using DPhyLib;
 
 namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 {

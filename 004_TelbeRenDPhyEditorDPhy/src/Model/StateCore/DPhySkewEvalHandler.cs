@@ -61,9 +61,9 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             // The three Awg Setup properties are attached rather than just read, so the handler is
             // registered against the DPHY1.Link setup. The skew fields below are only looked up
             // and are not attached.
-            m_XAwgModel = Handler.AttachToProperty("DPHY1.Link","Awg Setup","AwgModel");
-            m_XNumberOfLanes = Handler.AttachToProperty("DPHY1.Link", "Awg Setup", "Lanes");
-            m_XClockSeparateMod = Handler.AttachToProperty("DPHY1.Link", "Awg Setup", "ClockSeparated");
+            m_XAwgModel = Handler.AttachToProperty("DPHY1.Link","AWG Setup","AwgModel");
+            m_XNumberOfLanes = Handler.AttachToProperty("DPHY1.Link", "AWG Setup", "Lanes");
+            m_XClockSeparateMod = Handler.AttachToProperty("DPHY1.Link", "AWG Setup", "ClockSeparated");
 
             m_XAwgMod1Channel1 = Handler.GetProperty(Handler.Location, "Skew", "AwgMod1Channel1");
             m_XAwgMod1Channel2 = Handler.GetProperty(Handler.Location, "Skew", "AwgMod1Channel2");

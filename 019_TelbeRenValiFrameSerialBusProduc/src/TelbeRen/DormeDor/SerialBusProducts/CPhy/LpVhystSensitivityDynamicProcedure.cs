@@ -1,13 +1,13 @@
-using TelbeRen.DormeDor.Base;
-using TelbeRen.DormeDor.Data;
-using TelbeRen.DormeDor.Instruments;
-using TelbeRen.DormeDor.Log2;
-using TelbeRen.DormeDor.Sequence;
-using TelbeRen.DormeDor.UserInterface;
+using TelbeRen.ValiFrame.Base;
+using TelbeRen.ValiFrame.Data;
+using TelbeRen.ValiFrame.Instruments;
+using TelbeRen.ValiFrame.Log2;
+using TelbeRen.ValiFrame.Sequence;
+using TelbeRen.ValiFrame.UserInterface;
 using System;
 using System.Threading;
 
-namespace TelbeRen.DormeDor.SerialBusProducts.CPhy
+namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 {
     public class LpVhystSensitivityDynamicProcedure : CPhyMeasurementProcedure
     {
@@ -30,13 +30,13 @@ namespace TelbeRen.DormeDor.SerialBusProducts.CPhy
             : base (procedureID, testedChannel, "V_HYST")
         {
 
-            m_VIH = new VFValue("Tested VIH", 0.0, UnitType.Volt);
-            m_VIL = new VFValue("Tested VIL", 0.0, UnitType.Volt);
-            m_VIHc = new VFValue("VIH during VIL test", 1.2, UnitType.Volt);
-            m_VILc = new VFValue("VIL during VIH test", 0.0, UnitType.Volt);
-            m_StepSize = new VFValue("Interference Step Size", 0.005, UnitType.Volt);
-            m_InterferenceAmplitude = new VFValue("Max Interference Amplitude", 0.1, UnitType.Volt);
-            m_MeasValue = new VFValue("Measured Value", 0.0, UnitType.Volt);
+            m_VIH = new VFValue("Tested VIH", 0.0, UnitType.Voltage);
+            m_VIL = new VFValue("Tested VIL", 0.0, UnitType.Voltage);
+            m_VIHc = new VFValue("VIH during VIL test", 1.2, UnitType.Voltage);
+            m_VILc = new VFValue("VIL during VIH test", 0.0, UnitType.Voltage);
+            m_StepSize = new VFValue("Interference Step Size", 0.005, UnitType.Voltage);
+            m_InterferenceAmplitude = new VFValue("Max Interference Amplitude", 0.1, UnitType.Voltage);
+            m_MeasValue = new VFValue("Measured Value", 0.0, UnitType.Voltage);
             m_TestVIH = true;
 
             Name = "Test 2.1.3b V_HYST Sensitivity " + ChannelName + " " + line + " Dynamic";
@@ -69,7 +69,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.CPhy
             Properties.Add(m_VILc);
             Properties.Add(m_VIL);
             Properties.Add(m_VIHc);
-            m_Steps.Visibility = VFVisibilityE.Invisible;
+            m_Steps.Visibility = VFVisibilityE.NotVisible;
             return true;
         }
 
@@ -84,7 +84,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.CPhy
             // note: this only checks the stuff that is really needed
             if (CheckLevelsCalibrations(ChannelName, true, true).Count > 0)
             {
-                base.Log(VFLogSeverityTypeE.Error, "Missing levels calibration. Please run the levels calibrations first.");
+                base.Log(VFLogSeverityTypeE.Critical, "Missing levels calibration. Please run the levels calibrations first.");
                 return false;
             }
 
@@ -166,7 +166,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.CPhy
             if (!base.Step(sequenceStepInfo))
                 return false;
 
-            Result.Value = ProcedureResultType.Running;
+            Result.Value = ProcedureResultType.Incomplete;
 
             if (Abort)
                 return true;
@@ -308,16 +308,16 @@ namespace TelbeRen.DormeDor.SerialBusProducts.CPhy
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = Name;
             // The column names must match the AddEntry keys in AddResults exactly.
-            m_GraphTable.AddFurtherColumn("Max Passed Interference VIH", UnitType.Volt, -3, 0, 12, true);
-            m_GraphTable.AddFurtherColumn("Min Failed Interference VIH", UnitType.Volt, -3, 0, 12, true);
-            m_GraphTable.AddFurtherColumn("Max Passed Interference VIL", UnitType.Volt, -3, 0, 12, true);
-            m_GraphTable.AddFurtherColumn("Min Failed Interference VIL", UnitType.Volt, -3, 0, 12, true);
-            m_GraphTable.AddFurtherColumn("Min Spec", UnitType.Volt, -3, 0, 12, true);
-            m_GraphTable.PassFailColumn = PassFailColumnType.Yes;
+            m_GraphTable.AddFurtherColumn("Max Passed Interference VIH", UnitType.Voltage, -3, 0, 12, true);
+            m_GraphTable.AddFurtherColumn("Min Failed Interference VIH", UnitType.Voltage, -3, 0, 12, true);
+            m_GraphTable.AddFurtherColumn("Max Passed Interference VIL", UnitType.Voltage, -3, 0, 12, true);
+            m_GraphTable.AddFurtherColumn("Min Failed Interference VIL", UnitType.Voltage, -3, 0, 12, true);
+            m_GraphTable.AddFurtherColumn("Min Spec", UnitType.Voltage, -3, 0, 12, true);
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
             return true;
@@ -344,7 +344,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.CPhy
         {
             // Puts the generator back on the default levels whether or not the sequence completed.
             m_CPhyPatternGenerator.SetLevels("All", m_DefaultLevels, true);
-            m_CPhyPatternGenerator.SetLPInterference(CPhyLineE.Clane, 0);
+            m_CPhyPatternGenerator.SetLPInterference(CPhyLineE.C, 0);
 
             return base.CleanUp(sequenceComplete);
         }

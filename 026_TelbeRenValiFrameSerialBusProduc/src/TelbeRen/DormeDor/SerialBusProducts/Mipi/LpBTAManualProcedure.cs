@@ -1,15 +1,15 @@
 using System;
 using System.Threading;
 
-using TelbeRen.DormeDor.Base;
-using TelbeRen.DormeDor.Data;
-using TelbeRen.DormeDor.Instruments;
-using TelbeRen.DormeDor.Log2;
-using TelbeRen.DormeDor.Sequence;
-using TelbeRen.DormeDor.UserInterface;
+using TelbeRen.ValiFrame.Base;
+using TelbeRen.ValiFrame.Data;
+using TelbeRen.ValiFrame.Instruments;
+using TelbeRen.ValiFrame.Log2;
+using TelbeRen.ValiFrame.Sequence;
+using TelbeRen.ValiFrame.UserInterface;
 
 
-namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
+namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 {
     internal class LpBTAManualProcedure : MipiMeasurementProcedure
     {
@@ -24,15 +24,15 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
 
         #region Constructors
 
-        protected VFValue m_StartOffset = new VFValue("Initial Offset Voltage", 1.00, UnitType.Marker_V);
+        protected VFValue m_StartOffset = new VFValue("Initial Offset Voltage", 1.00, UnitType.Voltage);
         protected VFValue m_OffsetStepSize =
-            new VFValue("Offset Voltage Step Size", 0.02, UnitType.Marker_V);
+            new VFValue("Offset Voltage Step Size", 0.02, UnitType.Voltage);
         protected VFValue m_MaxOffset =
-            new VFValue("Maximum Offset Voltage", 0.5, UnitType.Marker_V);
+            new VFValue("Maximum Offset Voltage", 0.5, UnitType.Voltage);
         protected VFValue m_MinOffset =
-            new VFValue("Minimum Offset Voltage", 0.5, UnitType.Marker_V);
+            new VFValue("Minimum Offset Voltage", 0.5, UnitType.Voltage);
         protected VFValue m_HsAmplitude =
-            new VFValue("HS Amplitude", 0.2, UnitType.Marker_V);
+            new VFValue("HS Amplitude", 0.2, UnitType.Voltage);
 
         public LpBTAManualProcedure(int procedureID, MipiChannelE testedChannel) :
             base(procedureID, testedChannel, "T_Clk-Miss")
@@ -58,8 +58,8 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
 
             InitAndSetTimingToMinimum();
 
-            m_Steps.Visibility = VFVisibilityE.Visible;
-            m_BerLimit.Visibility = VFVisibilityE.Visible;
+            m_Steps.Visibility = VFVisibilityE.Editable;
+            m_BerLimit.Visibility = VFVisibilityE.Editable;
 
             // The first assignment is overwritten by SetValueAndDefault on the next line.
             m_SetupFile.Value = ChannelName;
@@ -107,12 +107,12 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             // The levels must reach the device before the operator is asked to drive LP-11.
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Levels couldn't be applied");
+                Log(VFLogSeverityTypeE.Critical, "Levels couldn't be applied");
                 return false;
             }
 
             GenerateStepMessage();
-            Result.Value = ProcedureResultType.NotRun;
+            Result.Value = ProcedureResultType.Incomplete;
 
             // Ask the user to drive a LP11 state
             AutoResetEvent resetEvent = new AutoResetEvent(false);
@@ -132,12 +132,12 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             double hsFreq = Product.DefaultTiming.HsFrequency;
             double lpFreq = Product.DefaultTiming.LpFrequency;
             VFTriggerEdgeSetup trigSetup = new VFTriggerEdgeSetup(Station.ScopeTriggerSource,
-                DsoTriggerSlopeE.Rising);
+                DsoTriggerSlopeE.POSitive);
             // The time base shows two LP periods per division.
             m_Dso.SetTimeBaseScale(2.0/lpFreq);
             m_Dso.SetTimeBasePosition(0.5e-6);
             m_Dso.SetSampling(40e3, 10e9);
-            m_Dso.SetHistogramMode(HistogramModeE.Infinite);
+            m_Dso.SetHistogramMode(HistogramModeE.WAVeforms);
             m_Dso.ClearDisplay();
         }
 
@@ -204,14 +204,14 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             m_GraphTable.Title = m_GraphTable.Caption;
             m_GraphTable.SubTitle = Description;
             m_GraphTable.AddFurtherColumn("Test", 16, true);
-            m_GraphTable.AddFurtherColumn("First Triggered", UnitType.Marker_V, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Last Not Triggered", UnitType.Marker_V, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Min Spec", UnitType.Marker_V, -3, 0, 8, true);
-            m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Marker_V, -3, 0, 8, true);
-            m_GraphTable.PassFailColumn = PassFailColumnType.Automatic;
+            m_GraphTable.AddFurtherColumn("First Triggered", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Last Not Triggered", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Min Spec", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.AddFurtherColumn("Max Spec", UnitType.Voltage, -3, 0, 8, true);
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
             AttachViewer(false);
@@ -240,7 +240,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             m_DPhyEditor.SetLevels("All", m_Levels, true);
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Levels couldn't be applied");
+                Log(VFLogSeverityTypeE.Critical, "Levels couldn't be applied");
                 return false;
             }
 
@@ -283,7 +283,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
 
 
             // If the contention event was triggered, go to the next step using the next level
-            if (m_PressedButton == ButtonE.OK)
+            if (m_PressedButton == ButtonE.Green)
             {
                 if (m_StepCount == 0)
                 {
@@ -304,7 +304,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
                 result = true;
             }
             // If the contention event was not triggered, finish the test and go to the next state
-            else if (m_PressedButton == ButtonE.NOT_OK)
+            else if (m_PressedButton == ButtonE.Red)
             {
                 Abort = true;
                 result = true;
@@ -450,11 +450,11 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
 
                 if (m_TestPassed)
                 {
-                    Result.Value = ProcedureResultType.Pass;
+                    Result.Value = ProcedureResultType.Passed;
                 }
                 else
                 {
-                    Result.Value = ProcedureResultType.Fail;
+                    Result.Value = ProcedureResultType.Failed;
                 }
 
                 // Zeroing m_RealLevel makes the next Step treat its reading as the first of the
@@ -533,13 +533,13 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
                 m_Levels.V_OLp = 0.0;
 
                 // From here on, Result can only stay Pass if every earlier state also passed.
-                if (m_TestPassed && ((ProcedureResultType)Result.Value).Equals(ProcedureResultType.Pass))
+                if (m_TestPassed && ((ProcedureResultType)Result.Value).Equals(ProcedureResultType.Passed))
                 {
-                    Result.Value = ProcedureResultType.Pass;
+                    Result.Value = ProcedureResultType.Passed;
                 }
                 else
                 {
-                    Result.Value = ProcedureResultType.Fail;
+                    Result.Value = ProcedureResultType.Failed;
                 }
 
                 // -10 is a sentinel meaning no LP00 level was confirmed; the LP00 branch checks
@@ -597,13 +597,13 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
                 AddEntry(m_TableName, "Max Spec", specVIHCD); // Max spec = Minimum Allowed Logic High
                 AddResult(m_TableName, m_TestPassed);
 
-                if (m_TestPassed && ((ProcedureResultType)Result.Value).Equals(ProcedureResultType.Pass))
+                if (m_TestPassed && ((ProcedureResultType)Result.Value).Equals(ProcedureResultType.Passed))
                 {
-                    Result.Value = ProcedureResultType.Pass;
+                    Result.Value = ProcedureResultType.Passed;
                 }
                 else
                 {
-                    Result.Value = ProcedureResultType.Fail;
+                    Result.Value = ProcedureResultType.Failed;
                 }
             }
             // Every state begins counting its steps from zero.

@@ -1,6 +1,6 @@
-using TelbeRen.DormeDor.Base;
+using TelbeRen.ValiFrame.Base;
 
-namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
+namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 {
     /// <summary>
     /// Instance creator for the MIPI product.

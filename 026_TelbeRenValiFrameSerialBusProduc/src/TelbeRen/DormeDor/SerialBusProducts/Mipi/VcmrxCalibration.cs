@@ -1,13 +1,13 @@
 using System;
 using System.Threading;
 
-using TelbeRen.DormeDor.Base;
-using TelbeRen.DormeDor.Data;
-using TelbeRen.DormeDor.Instruments;
-using TelbeRen.DormeDor.Sequence;
-using TelbeRen.DormeDor.Log2;
+using TelbeRen.ValiFrame.Base;
+using TelbeRen.ValiFrame.Data;
+using TelbeRen.ValiFrame.Instruments;
+using TelbeRen.ValiFrame.Sequence;
+using TelbeRen.ValiFrame.Log2;
 
-namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
+namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 {
     /// <summary>
     /// This class contains all functions required to perform the LP level (V_ILHS)
@@ -34,13 +34,13 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
         #endregion  // Attributes
 
         #region Properties
-        protected VFValue m_MinValue = new VFValue("Min Level", -0.05, -0.10, +0.20, UnitType.V);
-        protected VFValue m_MaxValue = new VFValue("Max Level", 0.5, 0, 1.00, UnitType.V);
-        protected VFValue m_StepSize = new VFValue("Step Size", 0.15, 0.05, 0.5, UnitType.V);
+        protected VFValue m_MinValue = new VFValue("Min Level", -0.05, -0.10, +0.20, UnitType.Voltage);
+        protected VFValue m_MaxValue = new VFValue("Max Level", 0.5, 0, 1.00, UnitType.Voltage);
+        protected VFValue m_StepSize = new VFValue("Step Size", 0.15, 0.05, 0.5, UnitType.Voltage);
 
-        protected VFValue m_MeasValue = new VFValue("Set Value", 0, UnitType.V);
-        protected VFValue m_MeasAmplitude = new VFValue("Meas Value", 0, UnitType.V);
-        protected VFValue m_SwingCenter = new VFValue("Center of Swing", 0, UnitType.V);
+        protected VFValue m_MeasValue = new VFValue("Set Value", 0, UnitType.Voltage);
+        protected VFValue m_MeasAmplitude = new VFValue("Meas Value", 0, UnitType.Voltage);
+        protected VFValue m_SwingCenter = new VFValue("Center of Swing", 0, UnitType.Voltage);
 
         protected VFInteger m_DsoChannelNormal = new VFInteger("DSO channel Dp", (int)CalibrationChannelE.Channel1);
         protected VFInteger m_DsoChannelComplement = new VFInteger("DSO channel Dn", (int)CalibrationChannelE.Channel2);
@@ -102,7 +102,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             m_UseSwingCalibration.Value = false;
             // The returned array is indexed at 0 and 1 further on, so the station is expected to
             // deliver two VILHS tables for this channel.
-            m_CalTables = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.VILHS);
+            m_CalTables = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.VicmLp);
 
             if (m_CalTables[0] != null && m_CalTables[0].Count > 0)
             {
@@ -111,7 +111,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
                 // validating the table.
                 if (m_CalTables[0].Count == 2) //breaking point with Swing capability
                 {
-                    State = SequenceTargetStateE.Disabled;
+                    State = SequenceTargetStateE.PassedHistory;
                 }
                 else
                 {
@@ -126,16 +126,16 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
                         // stored table was itself made offline.
                         if (m_CalTables[0].IsOffline())
                         {
-                            State = SequenceTargetStateE.Offline;
+                            State = SequenceTargetStateE.PassedOfflineHistory;
                         }
                         else
                         {
-                            State = SequenceTargetStateE.Optional;
+                            State = SequenceTargetStateE.NotRun;
                         }
                     }
                     else
                     {
-                        State = SequenceTargetStateE.Error;
+                        State = SequenceTargetStateE.FailedHistory;
                     }
                 }
             }
@@ -197,11 +197,11 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
 
             // The output amplifier table is looked up by the module's channel index, not by the
             // channel name used for the VILHS tables.
-            calTables = (VFCalTable1dim[])Station.GetCalibrationTable(GetChannelIndexFromModule(m_ModuleName).ToString(), MipiCalibrationTypeE.OA);
+            calTables = (VFCalTable1dim[])Station.GetCalibrationTable(GetChannelIndexFromModule(m_ModuleName).ToString(), MipiCalibrationTypeE.OutputAmplifier);
             if (calTables[0] == null)
             {
                 GetModuleAndGeneratorString(ChannelName, out m_ModuleName, out m_GeneratorName);
-                Log(VFLogSeverityTypeE.Error, "Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
+                Log(VFLogSeverityTypeE.Critical, "Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
                 return false;
             }
 
@@ -216,7 +216,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             if (calTables[0].MaxSize == 0 || CheckConfigurationChanged(calTables[0].Count, valueX2))
             {
                 GetModuleAndGeneratorString(ChannelName, out m_ModuleName, out m_GeneratorName);
-                Log(VFLogSeverityTypeE.Error, "Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
+                Log(VFLogSeverityTypeE.Critical, "Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
                 return false;
             }
 
@@ -225,7 +225,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             if (calTables[0].IsOffline() && !Offline)
             {
                 GetModuleAndGeneratorString(ChannelName, out m_ModuleName, out m_GeneratorName);
-                Log(VFLogSeverityTypeE.Error, "Online Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
+                Log(VFLogSeverityTypeE.Critical, "Online Output Amplifier Calibration missing for " + m_ModuleName + " " + m_GeneratorName);
                 return false;
             }
             return true;
@@ -258,7 +258,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             {
                 if (m_DsoChannelNormal.Value == m_DsoChannelComplement.Value)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Calibration channels for normal and complement need to be different.");
+                    Log(VFLogSeverityTypeE.Critical, "Calibration channels for normal and complement need to be different.");
                 }
 
                 InitResults();
@@ -371,7 +371,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             // Without a successful alignment the sequence is aborted before settings are applied.
             if (!AlignClockData())
             {
-                Log(VFLogSeverityTypeE.Error, "Failed to perform the AWG alignment!");
+                Log(VFLogSeverityTypeE.Critical, "Failed to perform the AWG alignment!");
                 FireAbortRequest();
                 return;
             }
@@ -379,7 +379,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             // apply modified settings
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Setup System failed");
+                Log(VFLogSeverityTypeE.Critical, "Setup System failed");
                 FireAbortRequest();
             }
             // The hardware setting flag is set even after a failed apply, since the abort is only
@@ -397,10 +397,10 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             GetTriggerSource(m_CalibrationChannel1.Value, out dsoTriggerSource);
             ScopeSourceE scopeSource;
             GetScopeSource(m_CalibrationChannel1.Value, out scopeSource);
-            m_Dso.DisplaySource(ScopeSourceE.Channel1, false);
+            m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
             m_Dso.DisplaySource(scopeSource, true);
 
-            VFTriggerEdgeSetup edgeSetup = new VFTriggerEdgeSetup(dsoTriggerSource, DsoTriggerSlopeE.Positive);
+            VFTriggerEdgeSetup edgeSetup = new VFTriggerEdgeSetup(dsoTriggerSource, DsoTriggerSlopeE.POSitive);
 
             // Setup Measurement
             m_Dso.SetTimeBaseScale((2 / (lpFrequency)));
@@ -411,10 +411,10 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
 
             double peakScale = CenterWaveForm(m_DsoChannelNormal.Value);
             // The trigger level is placed at 1.4 times the peak returned for the normal channel.
-            m_Dso.SetTriggerLevel(ScopeSourceE.Channel1, peakScale * 1.4);
+            m_Dso.SetTriggerLevel(ScopeSourceE.CHANnel1, peakScale * 1.4);
             double peakScale2 = CenterWaveForm(m_DsoChannelComplement.Value);
 
-            m_Dso.SetTriggerSweep(DsoTriggerSweepE.Normal);
+            m_Dso.SetTriggerSweep(DsoTriggerSweepE.TRIG);
 
             // 40 GSa/s is tried first; instruments without it fall back to 20 GSa/s.
             try
@@ -426,7 +426,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
                 m_Dso.SetSampling(200000, 20000000000);
             }
 
-            m_Dso.SetHistogramMode(HistogramModeE.Measurement);
+            m_Dso.SetHistogramMode(HistogramModeE.MEASurement);
             m_Dso.ClearDisplay();
 
             SetupEmbedding();
@@ -470,7 +470,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
 
             if (!Apply())
             {
-                Log(VFLogSeverityTypeE.Error, "Measurement values cannot be applied");
+                Log(VFLogSeverityTypeE.Critical, "Measurement values cannot be applied");
                 return false;
             }
             // The X value is recorded before measuring so that the Y values below belong to this
@@ -493,7 +493,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             }
             
             m_MeasAmplitude.Value = avg;
-            AddY(TableName, "Measured Normal V_ILHS", new VFValue(avg, UnitType.V));
+            AddY(TableName, "Measured Normal V_ILHS", new VFValue(avg, UnitType.Voltage));
 
             if (Offline)
             {
@@ -529,13 +529,13 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
                 valueIAVG += avg / 2;
                 m_CalTables[0].Append(m_MeasValue.Value, valueIAVG);
                 m_CalTables[1].Append(m_MeasValue.Value, valueIAVG);
-                AddY(TableName, "Measured Complement V_IHHS", new VFValue(avg, UnitType.V));
-                AddY(TableName, "Measured V_CMTX", new VFValue(valueIAVG, UnitType.V));
+                AddY(TableName, "Measured Complement V_IHHS", new VFValue(avg, UnitType.Voltage));
+                AddY(TableName, "Measured V_CMTX", new VFValue(valueIAVG, UnitType.Voltage));
             }
             else
             {
                 m_CalTables[1].Append(m_MeasValue.Value / 2, m_MeasAmplitude.Value / 2);
-                AddY(TableName, "Measured Complement V_ILHS", new VFValue(m_MeasAmplitude.Value, UnitType.V));
+                AddY(TableName, "Measured Complement V_ILHS", new VFValue(m_MeasAmplitude.Value, UnitType.Voltage));
             }
 
             // The sweep goes on while the complement reading stays above the minimum level; the
@@ -546,11 +546,11 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
                 // 0.125 V at a 0.5 V maximum.
                 if (Math.Abs(m_MeasValue.Value - m_MeasAmplitude.Value) > m_MaxValue.Value / 4)
                 {
-                    Log(VFLogSeverityTypeE.Error, "Signal deviates from expected value. Please check connections.");
+                    Log(VFLogSeverityTypeE.Critical, "Signal deviates from expected value. Please check connections.");
                     AddResult(TableName, false);
-                    Result.Value = ProcedureResultType.Fail;
-                    SetX(TableName, new VFValue(0, UnitType.V));
-                    AddY(TableName, "Measured Normal V_ILHS", new VFValue(0, UnitType.V));
+                    Result.Value = ProcedureResultType.Failed;
+                    SetX(TableName, new VFValue(0, UnitType.Voltage));
+                    AddY(TableName, "Measured Normal V_ILHS", new VFValue(0, UnitType.Voltage));
                     AddResult(TableName, false);
                 }
                 else
@@ -573,17 +573,17 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
                 // stored.
                 if (!m_CalTables[0].CheckMonotony())
                 {
-                    Result.Value = ProcedureResultType.Fail;
-                    Log(VFLogSeverityTypeE.Error, "Array is not monotonic. Please check measurement data.");
+                    Result.Value = ProcedureResultType.Failed;
+                    Log(VFLogSeverityTypeE.Critical, "Array is not monotonic. Please check measurement data.");
                 }
                 else if (m_CalTables[0].Count < 3)
                 {
-                    Result.Value = ProcedureResultType.Fail;
-                    Log(VFLogSeverityTypeE.Error, "Not enough data. Please check measurement data.");
+                    Result.Value = ProcedureResultType.Failed;
+                    Log(VFLogSeverityTypeE.Critical, "Not enough data. Please check measurement data.");
                 }
                 else
                 {
-                    Result.Value = ProcedureResultType.Pass;
+                    Result.Value = ProcedureResultType.Passed;
                     m_CalTables[0].MonotonyY = MonotonyType.Increasing;
                     m_CalTables[0].CopyToInitialCalTable();
                     m_CalTables[0].TimeStamp = DateTime.Now;
@@ -594,7 +594,7 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
 
                     // The tables are registered with the station first and then saved, both with
                     // the offline flag of this run.
-                    Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.VILHS, (VFCalTable[])m_CalTables, Offline);
+                    Station.SetCalibrationTable(ChannelName, MipiCalibrationTypeE.VicmLp, (VFCalTable[])m_CalTables, Offline);
                     Station.SaveCalibrationTable(m_CalTables[0], Offline, "");
                     Station.SaveCalibrationTable(m_CalTables[1], Offline, "");
                     
@@ -619,21 +619,21 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
         {
             double foundLevel;
 
-            ScopeSourceE dsoInputChannel = ScopeSourceE.Channel1;
+            ScopeSourceE dsoInputChannel = ScopeSourceE.CHANnel1;
             // Channel numbers outside 1 to 4 keep Channel1 as the display source.
             switch (dsoChannel)
             {
                 case 1:
-                    dsoInputChannel = ScopeSourceE.Channel1;
+                    dsoInputChannel = ScopeSourceE.CHANnel1;
                     break;
                 case 2:
-                    dsoInputChannel = ScopeSourceE.Channel2;
+                    dsoInputChannel = ScopeSourceE.CHANnel2;
                     break;
                 case 3:
-                    dsoInputChannel = ScopeSourceE.Channel3;
+                    dsoInputChannel = ScopeSourceE.CHANnel3;
                     break;
                 case 4:
-                    dsoInputChannel = ScopeSourceE.Channel4;
+                    dsoInputChannel = ScopeSourceE.CHANnel4;
                     break;
             }
 
@@ -641,14 +641,14 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             {
                 double deltaU = 0.125;
 
-                m_Dso.DisplaySource(ScopeSourceE.Channel1, false);
-                m_Dso.DisplaySource(ScopeSourceE.Channel2, false);
-                m_Dso.DisplaySource(ScopeSourceE.Channel3, false);
-                m_Dso.DisplaySource(ScopeSourceE.Channel4, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel1, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel2, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel3, false);
+                m_Dso.DisplaySource(ScopeSourceE.CHANnel4, false);
                 m_Dso.DisplaySource(dsoInputChannel, true);
 
-                m_Dso.SetHistogramSource(HistogramSourceE.Source, dsoChannel);
-                m_Dso.SetHistogramAxis(HistogramAxisE.Vertical);
+                m_Dso.SetHistogramSource(HistogramSourceE.CHANnel, dsoChannel);
+                m_Dso.SetHistogramAxis(HistogramAxisE.VERTical);
                 ((IVFScopeInputChannel)m_Dso.GetChannel(dsoChannel)).SetOffset(deltaU * 2);
                 ((IVFScopeInputChannel)m_Dso.GetChannel(dsoChannel)).SetScale(deltaU);
 
@@ -706,10 +706,10 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
             if (minXValue > 0)
                 minXValue = 0;
 
-            m_GraphTable.DefineXAxis("Set Level", new VFValue(minXValue, UnitType.V), m_MaxValue, -3, m_GraphTable.AxisGridScaleType);
+            m_GraphTable.DefineXAxis("Set Level", new VFValue(minXValue, UnitType.Voltage), m_MaxValue, -3, m_GraphTable.AxisGridScaleType);
             // The Y axis extends 100 mV above the maximum level, minus a tiny amount so the top
             // stays just below the round value.
-            m_GraphTable.DefineY1Axis("Measured Level", new VFValue(minXValue, UnitType.V), new VFValue(m_MaxValue.Value + 100e-3 - 1e-11, UnitType.V), -3, m_GraphTable.AxisGridScaleType);
+            m_GraphTable.DefineY1Axis("Measured Level", new VFValue(minXValue, UnitType.Voltage), new VFValue(m_MaxValue.Value + 100e-3 - 1e-11, UnitType.Voltage), -3, m_GraphTable.AxisGridScaleType);
             m_GraphTable.AddXColumn("Set Level", 0, 8);
             m_GraphTable.AddY1Plot("Measured Normal V_ILHS", 0, 8, false);
             if (Station.SwitchAvailable)
@@ -722,11 +722,11 @@ namespace TelbeRen.DormeDor.SerialBusProducts.Mipi
                 m_GraphTable.AddY1Plot("Measured Complement V_ILHS", 0, 8, false);
             }
 
-            m_GraphTable.PassFailColumn = PassFailColumnType.Result;
+            m_GraphTable.PassFailColumn = PassFailColumnType.OneForAllY;
 
             if (!InitTableData(m_GraphTable))
             {
-                Log(VFLogSeverityTypeE.Error, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
+                Log(VFLogSeverityTypeE.Critical, "Could not initialize graph table \"{0}\"", m_GraphTable.Name);
                 return false;
             }
             AttachViewer(false);

@@ -1,0 +1,21 @@
+using System;
+
+using TelbeRen.ValiFrame.Base;
+
+namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
+{
+	public class Tx134HSDataTXDifferentialVoltageVod0Pulse : MipiDvdFrameworkProcedure
+	{
+		public Tx134HSDataTXDifferentialVoltageVod0Pulse(int procedureID)
+			: base(procedureID, MipiTestInfoE._134_HS_Data_TX_Differential_Voltage_VOD0_Pulse)
+		{
+			Name = "1.3.4 HS Data TX Differential Voltage(VOD0 Pulse)";
+			Description = "HS transmit differential voltage.";
+
+			TableName = @"134DiffeVoltaVOD0Pulse";
+
+			Unit = UnitType.Voltage;
+			Exponent = 1;
+		}
+	}
+}

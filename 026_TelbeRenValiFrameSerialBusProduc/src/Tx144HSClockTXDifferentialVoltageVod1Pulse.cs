@@ -1,0 +1,21 @@
+using System;
+
+using TelbeRen.ValiFrame.Base;
+
+namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
+{
+	public class Tx144HSClockTXDifferentialVoltageVod1Pulse : MipiDvdFrameworkProcedure
+	{
+		public Tx144HSClockTXDifferentialVoltageVod1Pulse(int procedureID)
+			: base(procedureID, MipiTestInfoE._144_HS_Clock_TX_Differential_Voltage_VOD1_Pulse)
+		{
+			Name = "1.4.4 HS Clock TX Differential Voltage(VOD1 Pulse)";
+			Description = "HS clock transmitter differential voltage.";
+
+			TableName = @"144DiffeVoltaVOD1Pulse";
+
+			Unit = UnitType.Voltage;
+			Exponent = 1;
+		}
+	}
+}

@@ -1,0 +1,315 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using Agilent.TMFramework.InstrumentDriverInterop.VxipnpWrappers;
+using ScpiDevice;
+using TelbeRen.ValiFrame.Base;
+using TelbeRen.ValiFrame.Instruments;
+using TelbeRen.ValiFrame.Log2;
+using TelbeRen.ValiFrame.Sequence;
+using TelbeRen.ValiFrame.SerialBusProducts.Mipi;
+using TelbeRen.ValiFrame.Stations;
+using Xunit;
+using K = Keysight.DigitalTestApps.Framework.Remote;
+using Action = System.Action;
+
+namespace TelbeRen.Tests
+{
+	/// <summary>
+	/// Part 026 (DPhyProduct.dll), issue 16: the family loads it by the D-PHY station's name as the start joins them,
+	/// with the start's settings mode and folders of its own. The station is offline by default (the virtual run).
+	/// </summary>
+	[Collection("TelbeRen static state")]
+	public class DPhyProductTests : IDisposable
+	{
+		private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "DPhyProductTests_" + Guid.NewGuid().ToString("N"));
+		private readonly SettingsModeE m_OldMode = VFComponent.SettingsMode;
+		private readonly string m_OldSettings = VFPropertyOwner.Settings.OuterXml;
+		private readonly List<string> m_Log = new List<string>();
+		private Form m_Form;
+
+		public DPhyProductTests()
+		{
+			VFComponent.SettingsMode = SettingsModeE.XmlDocument2;
+			VFPropertyOwner.ClearSettings();
+			foreach (string name in new[] { "Root", "Temp", "Calibrations" })
+			{
+				Directory.CreateDirectory(Path.Combine(m_Dir, name));
+				Assert.True(VFDirectories.SetDirectory(name, Path.Combine(m_Dir, name)));
+			}
+			Directory.CreateDirectory(Path.Combine(m_Dir, "Root", "Settings", "DPhy"));
+			foreach (string pattern in new[] { "*.html", "StyleSheet.css" })
+				foreach (string file in Directory.GetFiles(VFComponentLoader.DllFolder, pattern))
+					File.Copy(file, Path.Combine(m_Dir, "Root", Path.GetFileName(file)));
+			VFLog2.Instance.NewLogEntryInsert += OnLog;
+		}
+
+		public void Dispose()
+		{
+			TestUi.Operator = null;
+			if (m_Form != null) TestUi.Invoke(m_Form.Close);
+			VFLog2.Instance.NewLogEntryInsert -= OnLog;
+			VFComponent.SettingsMode = m_OldMode;
+			VFPropertyOwner.ClearSettings();
+			VFPropertyOwner.Settings.LoadXml(m_OldSettings);
+			try { Directory.Delete(m_Dir, true); } catch (IOException) { }
+		}
+
+		private void OnLog(object sender, VFLogEntryEventArgs e) { lock (m_Log) m_Log.Add(e.LogEntry.Text); }
+		private bool Logged(string text) { lock (m_Log) return m_Log.Any(l => l.Contains(text)); }
+
+		// Station (DPhyStation.dll) and family (SerialBusFamily.dll) by file name; the family loads DPhyProduct.dll.
+		private static MipiProduct Create(params KeyValuePair<string, object>[] settings)
+		{
+			VFComponent component;
+			IVFComponentClass station = null, family = null;
+			Assert.True(new VFComponentLoader().Load("DPhyStation.dll", out component) && component.CreateInstance(out station));
+			Assert.True(TestUi.Invoke(() => ((VFStation)station).OnCreate()));
+			Assert.True(new VFComponentLoader().Load("SerialBusFamily.dll", out component) && component.CreateInstance(out family));
+			((VFStation)station).Families.Add((VFFamily)family);
+			Assert.True(((VFFamily)family).OnCreate());
+			MipiProduct product = (MipiProduct)((VFFamily)family).Products.Cast<object>().Single();
+			product.ShowConfigDialog = false;
+			((VFValue)product.Properties.GetProperty("LA Wait Time")).Value = 0;
+			foreach (KeyValuePair<string, object> setting in settings)
+				((VFObject)product.ProductInfo.ProductProperties[setting.Key]).FromString(setting.Value.ToString());
+			return product;
+		}
+
+		private static KeyValuePair<string, object> Setting(string name, object value) { return new KeyValuePair<string, object>(name, value); }
+
+		private static IEnumerable<VFSequenceTarget> All(VFSequenceTarget target)
+		{
+			foreach (VFSequenceTarget child in target.Children)
+				foreach (VFSequenceTarget item in new[] { child }.Concat(All(child)))
+					yield return item;
+		}
+
+		private static VFSequenceTarget[] Tree(MipiProduct product) { return All(product.CurrentProcedureSet).ToArray(); }
+
+		private static T Find<T>(Form form, string name) where T : Control { return form.Controls.Find(name, true).OfType<T>().Single(); }
+
+		// The operator: each dialog type is answered once, after the timer tick that found it (its steps may open dialogs).
+		private static void Answer(Dictionary<string, Action<Form>> steps)
+		{
+			TestUi.Operator = f =>
+			{
+				Action<Form> step;
+				if (f.Tag == null && steps.TryGetValue(f.GetType().Name, out step))
+				{
+					f.Tag = "answered";
+					f.BeginInvoke(new Action(() => step(f)));
+				}
+			};
+		}
+
+		private static void Click(Form form, string button) { Find<Button>(form, button).PerformClick(); }
+
+		// The tree shows the station on the UI thread with only the procedures named checked; the sequencer runs it.
+		private void Run(MipiProduct product, params string[] names)
+		{
+			Answer(new Dictionary<string, Action<Form>> { { "ConnectionSetupDialog", f => Click(f, "m_okButton") }, { "VFHtmlForm", f => f.Close() } });
+			TestUi.Invoke(() =>
+			{
+				m_Form = new Form { ShowInTaskbar = false };
+				TreeView tree = new TreeView();
+				m_Form.Controls.Add(tree);
+				m_Form.Show();
+				new VFSequenceTreeView(tree).Init(product.Station);
+				((VFTreeNode)product.TreeNodeState.Node).RecursiveChecked = false;
+				foreach (VFProcedure procedure in Tree(product).OfType<VFProcedure>().Where(p => names.Any(n => p.Name.StartsWith(n))))
+				{
+					((VFTreeNode)procedure.TreeNodeState.Node).RecursiveChecked = true;
+					((VFTreeNode)procedure.TreeNodeState.Node.Parent).UpdateCheckBoxState();
+				}
+			});
+			VFSequencer sequencer = new VFSequencer();
+			VFSequenceTarget.Sequencer = sequencer;
+			ManualResetEvent complete = new ManualResetEvent(false);
+			sequencer.StatusChanged += (s, e) => { if (e.ChangeType == ChangeType.Complete && e.Target == null) complete.Set(); };
+			sequencer.Begin(product.Station);
+			Assert.True(complete.WaitOne(120000), "sequence did not complete");
+		}
+
+		// The page the HTML viewer wrote for the procedure (named after it), or null.
+		private string Result(string procedure)
+		{
+			string dir = Path.Combine(m_Dir, "Temp", "Results", "D-Phy Station");
+			string[] files = Directory.Exists(dir) ? Directory.GetFiles(dir, Regex.Replace(procedure, "[^A-Za-z0-9]", "_") + "*.html") : new string[0];
+			return files.Length == 1 ? File.ReadAllText(files[0]) : null;
+		}
+
+		// Job 2, without the dialog: the tree follows the lanes, data rate and spec version of the product settings.
+		[Fact]
+		public void Job2_ConfiguredWithoutDialog_TreeFollowsLanesRateAndSpec()
+		{
+			MipiProduct product = Create(Setting("Number of Channels", 1), Setting("Spec Version", "1.20"));
+			product.HsFrequencies.FromString("2 GHz");
+			Assert.True(product.Configured = product.Configure());
+			VFSequenceTarget[] tree = Tree(product);
+			Assert.Equal(new[] { "Clock", "Data0" }, tree.Single(t => t.Name == "HS Tests").Children.Cast<VFSequenceTarget>().Select(t => t.Name));
+			Assert.Contains(tree, t => t is HsVcmrxToleranceProcedure && t.Name.EndsWith("Clock"));
+			Assert.Contains(tree, t => t is HsClkDataTimingProcedureHigherDataRates);
+			Assert.DoesNotContain(tree, t => t.GetType() == typeof(HsClkDataTimingProcedure) || t.Name.StartsWith("Intrinsic Jitter"));
+			Assert.Contains(tree, t => t.Name == "Sinusoidal Jitter Calibration 2000 MBps");
+			Assert.True(Logged("Can't find Spec file 1.20"));
+		}
+
+		// Job 2, with ConfigureDialog: lanes and rates typed in, the timing and level dialogs opened and edited.
+		[Fact]
+		public void Job2_ConfigureDialogWithTimingAndLevelDialogs()
+		{
+			MipiProduct product = Create();
+			product.ShowConfigDialog = true;
+			Answer(new Dictionary<string, Action<Form>>
+			{
+				{ "ConfigureDialog", f =>
+					{
+						Find<ComboBox>(f, "ChannelCountComboBox").SelectedIndex = 3;
+						Find<TextBox>(f, "hsFrequencyTextBox").Text = "800 MHz;1.5 GHz";
+						Click(f, "defaultTimingButton");
+						Click(f, "defaultLevelsButton");
+						Click(f, "Ok_Button");
+					} },
+				{ "MipiTimingDialog", f => { Find<ListView>(f, "timingListView").Items[0].SubItems[1].Text = "120 ns"; Click(f, "okButton"); } },
+				{ "MipiLevelDialog", f => { Find<ListView>(f, "levelsListView").Items[2].SubItems[1].Text = "250 mV"; Click(f, "okButton"); } },
+			});
+			Assert.True(product.Configured = TestUi.Invoke(() => product.Configure()));
+			Assert.Equal(120e-9, product.DefaultTiming.T_HsPrepare, 12);
+			Assert.Equal(2, product.HsFrequencies.Count);
+			Assert.Equal(0.25, product.DefaultLevels.V_ODp, 6);
+			VFSequenceTarget[] tree = Tree(product);
+			Assert.Contains(tree, t => t.Name == "Data3");
+			Assert.Contains(tree, t => t.Name == "e-Spike Calibration 1500 MBps");
+		}
+
+		// Job 3: an HS and an LP receiver test and a calibration run offline; tables go to the HTML viewer's pages and the
+		// calibration table to <Calibrations>\Offline\DPhy.
+		[Fact]
+		public void Job3_ReceiverTestsAndCalibrationRunOffline()
+		{
+			MipiProduct product = Create();
+			Assert.True(product.Configured = product.Configure());
+			Run(product, "Test 2.3.2/3 V_IDTH/V_IDTL Sensitivity Data0", "Test 2.1.2 V_IL Sensitivity Data0", "Amplifier Level Calibration Module 1");
+			Assert.Matches("Min Passed V_IDTH/V_IDTL(.|\n)*>70<", Result("Test 2.3.2/3 V_IDTH/V_IDTL Sensitivity Data0"));
+			Assert.Matches("Max Passed V_IL(.|\n)*>550<", Result("Test 2.1.2 V_IL Sensitivity Data0"));
+			Assert.Matches("Target Amplitude(.|\n)*>850<", Result("Amplifier Level Calibration Module 1"));
+			Assert.True(File.Exists(Path.Combine(m_Dir, "Calibrations", "Offline", "DPhy", "OutputAmplifierm1.txt")));
+		}
+
+		// Job 5: a Tx procedure created directly (the Tx tree itself is licensed) runs its test in the compliance
+		// application stand-in through the station's framework and fills its table.
+		[Fact]
+		public void Job5_TxProcedureRunsThroughTheComplianceApplication()
+		{
+			MipiProduct product = Create(Setting("Product Type", "Transmitter"));
+			using (ScpiDeviceServer scope = new ScpiDeviceServer("Keysight Technologies,DSO91304A,MY1234,05.71.0000", 0))
+			using (K.RemoteAte app = new K.RemoteAte("MIPI D-PHY Test App", new Version(3, 10, 0, 0), Path.Combine(m_Dir, "Disk")))
+			{
+				app.AddTest(813, "Data HS Differential Voltage", "1.3.4", "VODHS", "V", 0.14, 0.27);
+				VFDvdFramework framework = ((DPhyStation)product.Station).DvdFramework;
+				framework.Offline = false;
+				framework.RemoteLibCompanyName = VFDvdFramework.RemoteLibCompanyNameE.Keysight;
+				framework.Connect("TCPIP0::127.0.0.1::" + scope.Port + "::SOCKET", TimeSpan.FromSeconds(5), true, false);
+				framework.SetConfig("VODHS", "0.2");
+				// What AddTxTests does behind its licence check: the product's HS data subset.
+				product.ClearProcedureSets();
+				VFProcedureSubset subset = product.AddProcedureSet("Tx").AddProcedureSubset("HS Data TX");
+				typeof(MipiProduct).GetField("m_HsDataProcedureSubset", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(product, subset);
+				Assert.True(subset.AddProcedure(new Tx134HSDataTXDifferentialVoltageVod(5001002)));
+				product.Configured = true;
+				Run(product, "1.3.4");
+				framework.Disconnect();
+			}
+			string table = Result("1.3.4 HS Data TX Differential Voltage(VOD)");
+			Assert.Contains("VODHS", table);
+			Assert.Contains("0.2", table);
+		}
+
+		// Job 6: the sequence selection dialog from ConfigureDialog, and the alignment dialog moving the clock edge.
+		[Fact]
+		public void Job6_SequenceSelectionAndAlignmentDialogs()
+		{
+			MipiProduct product = Create();
+			product.ShowConfigDialog = true;
+			Answer(new Dictionary<string, Action<Form>>
+			{
+				{ "ConfigureDialog", f => { Find<RadioButton>(f, "FrameRadioButton").Checked = true; Click(f, "selectSequencButton"); Click(f, "Ok_Button"); } },
+				{ "SequenceSelectionDialog", f =>
+					{
+						Find<TextBox>(f, "hsSequenceTextBox").Text = "Burst.seq";
+						Find<CheckBox>(f, "reInitSequenceAfterResetCheckBox").Checked = true;
+						Click(f, "okButton");
+					} },
+			});
+			Assert.True(TestUi.Invoke(() => product.Configure()));
+			Assert.Equal("Burst.seq", ((VFString)product.ProductInfo.ProductProperties["HS Sequence File"]).Value);
+			Assert.True(product.ReInitSequenceAfterReset.Value);
+
+			// The alignment dialog moves the clock edge of a ParBERT generator (three systems on the driver stand-in).
+			string prefix = Guid.NewGuid().ToString("N");
+			string[] generators = { "\"E4861A\", 7000 GENERATOR", "\"E4861A\", 7000 GENERATOR" };
+			foreach (string name in new[] { "Clock", "HsData", "LpData" })
+				Hp81200.AddSystem("127.0.0.1", "2203", prefix + name, "81250 7000", "DE41A00123", "5.90", new[] { new[] { "\"E4805B\", 7000 CLOCK" }, generators, generators });
+			MipiSystem system = new MipiSystem();
+			system.Connect(new MipiSystemConnectionInfo { ParBERTConfig = MipiParBERTConfigE.Lane_1, Channels = 1, ParBertHost = "127.0.0.1",
+				ClockBertSystem = prefix + "Clock", HsDataBertSystem = prefix + "HsData", LpDataBertSystem = prefix + "LpData" });
+			system.ClockSystem.CreatePort(2, false);
+			system.HsDataSystem.CreatePort(2, false);
+			MipiPatternGenerator generator = new MipiPatternGenerator();
+			generator.SetInstruments(system.ClockSystem, system.HsDataSystem, system.LpDataSystem, null, null, null, 1.0, false, null);
+			generator.SetTimings(MipiPatternGenerator.CalculateDefaultTimings(1e9, 10e6));
+			Answer(new Dictionary<string, Action<Form>>
+			{
+				{ "AlignmentDialog", f =>
+					{
+						TrackBar bar = Find<TrackBar>(f, "clockDataAlignmentTrackBar");
+						bar.Value = 50;
+						typeof(TrackBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, new object[] { EventArgs.Empty });
+						Click(f, "okButton");
+					} },
+			});
+			Assert.Equal(DialogResult.OK, TestUi.Invoke(() => new AlignmentDialog(generator).ShowDialog(TestUi.Main)));
+			double delay, alignment;
+			generator.GetAlignment(out delay, out alignment);
+			Assert.Equal(0.5e-9, alignment, 15);
+			system.Disconnect();
+		}
+
+		// The Tx tree is licensed: with the licence front end refusing every feature, a transmitter is not configured.
+		[Fact]
+		public void TransmitterWithoutTheTxFeature_IsNotConfigured()
+		{
+			Assert.False(Create(Setting("Product Type", "Transmitter")).Configure());
+		}
+
+		// No BER reader: the custom reader is selected but no DPhyCustomBerReader.dll sits beside the product.
+		[Fact]
+		public void CustomBerReaderSelectedButMissing_RunStopsBeforeAnyTest()
+		{
+			MipiProduct product = Create();
+			product.BerReader.Value = VFMipiBerReaderE.Custom_BER_Reader;
+			Assert.Null(product.SelectedBerReader);
+			Assert.True(product.Configured = product.Configure());
+			Run(product, "Test 2.1.2 V_IL Sensitivity Data0");
+			Assert.True(Logged("Custom BER reader was not loaded properly"));
+			Assert.Null(Result("Test 2.1.2 V_IL Sensitivity Data0"));
+		}
+
+		// A calibration table missing: the LP level calibration needs both modules' output amplifier tables.
+		[Fact]
+		public void CalibrationTableMissing_CalibrationNeedingItIsNotRun()
+		{
+			MipiProduct product = Create();
+			Assert.True(product.Configured = product.Configure());
+			Run(product, "LP Level Calibration Data0");
+			Assert.True(Logged("Output Amplifier Calibration missing for Module"));
+			Assert.False(Directory.Exists(Path.Combine(m_Dir, "Calibrations", "Offline", "DPhy")));
+		}
+	}
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TelbeRen.ValiFrame.ValiFrameRemote;
+using Xunit;
+
+namespace TelbeRen.Tests
+{
+	/// <summary>
+	/// Part 039 as a host (the remote example) calls it, on the D-PHY station.
+	/// </summary>
+	[Collection("TelbeRen static state")]
+	public class ValiFrameRemoteTests
+	{
+		[Fact]
+		public void RunsASelectedProcedureForwardsItsDialogAndReturnsXml()
+		{
+			// The remote's tree belongs to the thread that creates it, which must handle messages.
+			ValiFrameRemote remote = TestUi.Invoke(() => new ValiFrameRemote());
+			try
+			{
+				Assert.Contains("DPhy", remote.GetApplications());
+				Assert.True(TestUi.Invoke(() => remote.InitApplication("DPhy") && remote.ConfigureProductNoDialog()));
+				int[] ids;
+				string[] names;
+				remote.GetProcedures(out ids, out names);
+				int id = ids[Array.IndexOf(names, "Test 2.3.1 Vcmrx Tolerance Clock")];
+				List<VFDialogE> dialogs = new List<VFDialogE>();
+				remote.DialogPopUp += (s, d) => { dialogs.Add(d.DialogType); d.DialogResult = d.DefaultDialogResult; };
+
+				Task<string> run = Task.Run(() => remote.RunProcedure(id));
+				Assert.True(run.Wait(300000));
+				Assert.Contains("<ProcedureID>" + id + "</ProcedureID>", run.Result);
+				Assert.Contains(VFDialogE.ConnectionDialog, dialogs);
+			}
+			finally
+			{
+				// Unhooks the remote from the dialog manager, so later dialogs reach their own owners.
+				TestUi.Invoke(remote.Dispose);
+			}
+		}
+	}
+}

@@ -102,7 +102,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         private VFBoolean m_TxManualLoadSwitching = new VFBoolean("Manual Load Switching", true);
 
         protected VFValue m_TReot = new VFValue("TReot", 0, UnitType.Time);
-        protected VFValue m_BerLimit = new VFValue("BER Limit", 1E-6, 0, 1E-20, UnitType.Ratio);
+        protected VFValue m_BerLimit = new VFValue("BER Limit", 1E-6, 0, 1E-20, UnitType.BER);
 
         private CPhyTimings m_DefaultTiming;
         private CPhyLevels m_DefaultLevels;
@@ -1742,7 +1742,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             m_Specs.Add(spec);
 
             spec = new VFSpecification("Target BER", new VFValue(0, UnitType.NoUnit),  // UnitType.NoUnit to prevent unit conversion
-                                                     new VFValue(1e-6, UnitType.Ratio),
+                                                     new VFValue(1e-6, UnitType.BER),
                                                      new VFValue(0, UnitType.NoUnit),
                                                      new VFValue(0, UnitType.NoUnit));
             spec.Description = "Target BER";

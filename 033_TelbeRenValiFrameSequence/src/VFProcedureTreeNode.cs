@@ -33,14 +33,20 @@ namespace TelbeRen.ValiFrame.Sequence
 
 		  // Create state of tree node, which describes it
 		  // and is saved together with the procedure instance
+		  bool stateExisted = procedure.TreeNodeState != null;
+		  bool wasChecked = stateExisted && procedure.TreeNodeState.Checked;
 		  if (procedure.TreeNodeState == null)
 		  {
 			procedure.TreeNodeState = new VFTreeNodeState();
 		  }
 
 		  // The procedure's saved node state points back at this node, so this node is the one
-		  // state changes reach.
+		  // state changes reach; a rebuilt node takes over the check mark of the state.
 		  procedure.TreeNodeState.Node = this;
+		  if (stateExisted)
+		  {
+			CheckBoxState = wasChecked ? TreeNodeCheckBoxStateType.Checked : TreeNodeCheckBoxStateType.UnChecked;
+		  }
 
 		  // Link this node to the procedure
 		  SequenceTarget = procedure;

@@ -142,7 +142,7 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
-		public void SavedProjectLoadsBackAValueWithUnit()
+		public void SavedProjectLoadsBackAValueWithUnitAndTheSelection()
 		{
 			ValiFrameCore valiFrame = DPhy();
 			VFProduct product = Configured(valiFrame);
@@ -150,11 +150,15 @@ namespace TelbeRen.Tests
 			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".vfp");
 			try
 			{
+				VFProcedure unselected = product.Procedures.First();
 				timeout.Value = 20;
+				TestUi.Invoke(() => unselected.TreeNodeState.Checked = false);
 				valiFrame.SaveProjectFile(file);
 				timeout.Value = 10;
+				TestUi.Invoke(() => unselected.TreeNodeState.Checked = true);
 				valiFrame.LoadConfigurationOrProjectFile(file, product);
 				Assert.Equal(20, timeout.Value);
+				Assert.False(TestUi.Invoke(() => unselected.TreeNodeState.Checked));
 			}
 			finally
 			{

@@ -41,9 +41,6 @@ namespace TelbeRen.ValiFrame.UserInterface
 
 			VFSplashScreen.Instance.Show();
 			valiFrame.Init();
-			// No installer lays out the data folder here: unless a setting names another one,
-			// the program folder (which holds the report templates) is the Root folder.
-			VFDirectories.SetDirectory("Root", VFDirectories.GetDirectory("Root", Application.StartupPath));
 			// Init only logs its errors; CheckInit tells whether station and family are there.
 			string error = null;
 			try

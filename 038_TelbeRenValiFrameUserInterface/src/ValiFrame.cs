@@ -263,6 +263,11 @@ namespace TelbeRen.ValiFrame.UserInterface
 
                 #endregion
 
+                // No installer lays out the data folder here: unless a setting names another one,
+                // the folder of the ValiFrame assemblies (which holds the report templates) is the
+                // Root folder, for the program and for a host that starts ValiFrame remotely.
+                VFDirectories.SetDirectory("Root", VFDirectories.GetDirectory("Root", Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)));
+
                 // Must follow the settings load, because the log file name is built from the
                 // station dll name.
                 InitLogFileWriter();

@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using ScpiDevice;
 using TelbeRen.ValiFrame.Base;
@@ -100,6 +102,32 @@ namespace TelbeRen.Tests
 				master.Start();
 				awg.Disconnect();
 				master.Disconnect();
+			}
+		}
+
+		// The stand-in started as a program (README) with a settings file of the data it keeps
+		[Fact]
+		public void Device_StartedWithSettingsFile_DriverConnectsAndReadsCharacterisation()
+		{
+			string file = Path.GetTempFileName();
+			File.WriteAllLines(file, Enumerable.Range(1, 4).Select(c => ":CHAR" + c + " \"1e9,0.9,0.1,2e9,0.8,0.2\""));
+			ProcessStartInfo start = new ProcessStartInfo("mono", string.Format("\"{0}\" 0 \"Keysight Technologies,M8195A,SN1,1.0\" \"{1}\"",
+				typeof(ScpiDeviceServer).Assembly.Location, file)) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true };
+			using (Process device = Process.Start(start))
+			{
+				try
+				{
+					string port = device.StandardOutput.ReadLine().Split(':').Last();
+					VFAgM8195A awg = new VFAgM8195A();
+					awg.Connect("TCPIP0::127.0.0.1::" + port + "::SOCKET", TimeSpan.FromSeconds(5), true, true);
+					Assert.Equal(new[] { 1e9, 2e9 }, awg.Channels[3].ChannelsParameters.Select(p => p.frequency));
+					awg.Disconnect();
+				}
+				finally
+				{
+					device.Kill();
+					File.Delete(file);
+				}
 			}
 		}
 

@@ -1,13 +1,21 @@
 -- Schema of the ValiFrame result database, derived from the SQL that DataBaseAccessor sends
 -- (MySQL/MariaDB). Table names are lower case; the server code names them so.
+-- RegisterProduct(ref, settings) inserts six values without column names, the sixth its product settings ID,
+-- while SELECT * must still return ProductID: ProductID stands sixth and the trigger moves a value given
+-- for it to the (invisible) ProductSettingID, leaving ProductID to AUTO_INCREMENT. The ALTER brings a table
+-- of an earlier version of this script (ProductID first) to this form.
 CREATE TABLE IF NOT EXISTS products (
-  ProductID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   ProductNumber VARCHAR(255),
   SerialNumber VARCHAR(255),
   Options TEXT,
   CreationDate VARCHAR(64),
-  Comment TEXT
+  Comment TEXT,
+  ProductID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  ProductSettingID INT INVISIBLE
 );
+ALTER TABLE products MODIFY ProductID INT NOT NULL AUTO_INCREMENT AFTER Comment, ADD COLUMN IF NOT EXISTS ProductSettingID INT INVISIBLE;
+CREATE OR REPLACE TRIGGER products_settings BEFORE INSERT ON products FOR EACH ROW
+  SET NEW.ProductSettingID = NULLIF(NEW.ProductID, 0), NEW.ProductID = 0;
 CREATE TABLE IF NOT EXISTS productinfo (
   ProductNumber VARCHAR(255) NOT NULL PRIMARY KEY,
   Description TEXT

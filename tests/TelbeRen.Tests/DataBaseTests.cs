@@ -1,9 +1,11 @@
 using System;
+using System.Data.Odbc;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Remoting;
 using System.Threading;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
@@ -84,6 +86,15 @@ namespace TelbeRen.Tests
 					return string.Format("{0} {1} {2} {3}", r.Name, r.ProcedureID, r.Value, entry);
 				}).ToArray();
 			}
+
+			// Registers a product with its settings through the server's accessor (a remoting proxy).
+			public bool RegisterWithSettings(string serial, string settings)
+			{
+				DataBaseAccessor server = new DataBaseAccessor();
+				Assert.True(RemotingServices.IsTransparentProxy(server));
+				VFProductInfo product = new VFProductInfo("Product Info") { ProductNumber = "CPHY-RX", SerialNumber = serial, Comment = "with settings" };
+				return server.RegisterProduct(ref product, settings);
+			}
 		}
 
 		private static T InDomain<T>(System.Func<Client, T> work, string name)
@@ -100,8 +111,8 @@ namespace TelbeRen.Tests
 				catch (SocketException) { return false; }
 		}
 
-		[Fact]
-		public void Job3_ServerUnderMonoServiceStoresAndReadsBackThroughRemoting()
+		// Runs the work with the server started as users start it (mono-service, README), stopped after it.
+		private void WithServer(System.Action work)
 		{
 			string lockFile = Path.Combine(m_Dir, "VFDatabaseApplicationServer.lock");
 			ProcessStartInfo start = new ProcessStartInfo("mono-service",
@@ -114,14 +125,42 @@ namespace TelbeRen.Tests
 				// Up when mono-service has written its lock file (the server's process id) and the port listens.
 				for (int i = 0; i < 150 && !(File.Exists(lockFile) && Listening(8082)); i++) Thread.Sleep(200);
 				Assert.True(File.Exists(lockFile));
-				string serial = "SN" + DateTime.Now.Ticks;
-				string[] history = InDomain(c => { c.Connect(m_Dir, "127.0.0.1:8082"); return c.StoreAndReadHistory(serial); }, "station");
-				Assert.Equal(new[] { "Eye table 0 10 Passed 0.4", "Eye table 1 11 Failed 0.5" }, history);
+				work();
 			}
 			finally
 			{
 				try { using (Process server = Process.GetProcessById(int.Parse(File.ReadAllText(lockFile).Trim()))) { server.Kill(); server.WaitForExit(10000); } }
 				catch (Exception e) when (e is IOException || e is ArgumentException || e is FormatException) { }
+			}
+		}
+
+		[Fact]
+		public void Job3_ServerUnderMonoServiceStoresAndReadsBackThroughRemoting()
+		{
+			string serial = "SN" + DateTime.Now.Ticks;
+			string[] history = null;
+			WithServer(() => history = InDomain(c => { c.Connect(m_Dir, "127.0.0.1:8082"); return c.StoreAndReadHistory(serial); }, "station"));
+			Assert.Equal(new[] { "Eye table 0 10 Passed 0.4", "Eye table 1 11 Failed 0.5" }, history);
+		}
+
+		// The product row that RegisterProduct(ref, settings) writes, read back with its settings (setup.sh's database and user).
+		[Fact]
+		public void Job4_ProductWithSettingsRegisteredThroughServerAndReadBack()
+		{
+			string serial = "SN" + DateTime.Now.Ticks;
+			WithServer(() => Assert.True(InDomain(c => { c.Connect(m_Dir, "127.0.0.1:8082"); return c.RegisterWithSettings(serial, "HS Frequencies=2.5 GHz"); }, "station")));
+			using (OdbcConnection db = new OdbcConnection("Driver={MariaDB Unicode};Server=127.0.0.1;Database=valiframe;Uid=vfuser;Pwd=vfpass"))
+			{
+				db.Open();
+				OdbcCommand select = new OdbcCommand("SELECT p.ProductID, p.ProductNumber, p.Comment, s.SettingValue FROM products p JOIN productsettings s ON s.ProductSettingID = p.ProductSettingID WHERE p.SerialNumber = ?", db);
+				select.Parameters.AddWithValue("?", serial);
+				using (OdbcDataReader row = select.ExecuteReader())
+				{
+					Assert.True(row.Read());
+					Assert.True(row.GetInt32(0) > 0);
+					Assert.Equal("CPHY-RX with settings HS Frequencies=2.5 GHz", row.GetString(1) + " " + row.GetString(2) + " " + row.GetString(3));
+					Assert.False(row.Read());
+				}
 			}
 		}
 

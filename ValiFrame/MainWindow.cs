@@ -71,6 +71,8 @@ namespace TelbeRen.ValiFrame.UserInterface
 			file.DropDownItems.Add("Load Configuration or Project...", null, (s, e) => LoadFile());
 			file.DropDownItems.Add("Save Configuration...", null, (s, e) => SaveFile("ValiFrame configuration (*.vfc)|*.vfc", f => m_ValiFrame.SaveConfiguration(f, FirstProduct)));
 			file.DropDownItems.Add("Save Project...", null, (s, e) => SaveFile("ValiFrame project (*.vfp)|*.vfp", m_ValiFrame.SaveProjectFile));
+			file.DropDownItems.Add("Print Report...", null, (s, e) => FirstProduct.OnProductPrintReport(s, e));
+			file.DropDownItems.Add("Report Print Preview...", null, (s, e) => FirstProduct.OnProductShowReportPrintPreview(s, e));
 			file.DropDownItems.Add("Exit", null, (s, e) => Close());
 
 			ToolStripMenuItem sequence = new ToolStripMenuItem("Sequence");
@@ -85,6 +87,8 @@ namespace TelbeRen.ValiFrame.UserInterface
 			sequence.DropDownItems.Add(pause);
 			sequence.DropDownItems.Add(virtualRun);
 			sequence.DropDownItems.Add("Result Summary...", null, (s, e) => ShowResultSummary());
+			sequence.DropDownItems.Add("Start Delay...", null, (s, e) => EditStartDelay());
+			sequence.DropDownItems.Add("Result Comment...", null, (s, e) => EditResultComment());
 
 			ToolStripMenuItem station = new ToolStripMenuItem("Station");
 			station.DropDownItems.Add("Connection...", null, (s, e) => m_ValiFrame.Station.Show());
@@ -92,6 +96,7 @@ namespace TelbeRen.ValiFrame.UserInterface
 			ToolStripMenuItem help = new ToolStripMenuItem("Help");
 			help.DropDownItems.Add("Log File...", null, (s, e) => { VFLogFileViewer viewer = new VFLogFileViewer(); viewer.LoadLogFile(VFLog2.Instance.Filename, -1); viewer.Show(); });
 			help.DropDownItems.Add("Licence...", null, (s, e) => new VFLicensingDialog().ShowDialog(this));
+			help.DropDownItems.Add("Save Support Information...", null, (s, e) => SaveFile("Zip file (*.zip)|*.zip", f => Program.SaveSupportInformation(null, f)));
 
 			menu.Items.AddRange(new ToolStripItem[] { file, sequence, station, help });
 			return menu;
@@ -160,6 +165,43 @@ namespace TelbeRen.ValiFrame.UserInterface
 			if (dialog.ShowDialog(this) == DialogResult.OK)
 			{
 				save(dialog.FileName);
+			}
+		}
+
+		/// <summary>
+		/// The pauses before the first and before further starts of the selected product, subset or procedure.
+		/// </summary>
+		private void EditStartDelay()
+		{
+			VFSequenceTargetTreeNode node = m_TreeView.SelectedNode as VFSequenceTargetTreeNode;
+			if (node == null || node.SequenceTarget == null)
+			{
+				return;
+			}
+			VFSequenceTarget target = node.SequenceTarget;
+			VFStartDelayEditDialog dialog = new VFStartDelayEditDialog { PauseFirstStart = target.PauseFirstStart, PauseFurtherStarts = target.PauseFurtherStarts };
+			if (dialog.ShowDialog(this) == DialogResult.OK)
+			{
+				target.PauseFirstStart = dialog.PauseFirstStart;
+				target.PauseFurtherStarts = dialog.PauseFurtherStarts;
+			}
+		}
+
+		/// <summary>
+		/// The comment of the selected procedure result, kept on the result and stored in the database.
+		/// </summary>
+		private void EditResultComment()
+		{
+			VFProcedureResult result = m_TreeView.SelectedNode == null ? null : m_TreeView.SelectedNode.Tag as VFProcedureResult;
+			if (result == null)
+			{
+				return;
+			}
+			VFProcedureResultCommentDialog dialog = new VFProcedureResultCommentDialog(result.Comment);
+			if (dialog.ShowDialog(this) == DialogResult.OK)
+			{
+				result.Comment = dialog.Comment;
+				result.UpdateComment();
 			}
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using TelbeRen.ValiFrame.Base;
@@ -20,6 +21,8 @@ namespace TelbeRen.ValiFrame.UserInterface
 		public static int Main(string[] args)
 		{
 			VFCulture.UseInvariantCulture();
+			// An exception that nothing caught leaves the support information in Temp\SupportInformation.zip.
+			AppDomain.CurrentDomain.UnhandledException += (s, e) => SaveSupportInformation(e.ExceptionObject, Path.Combine(VFDirectories.GetDirectory("Temp"), "SupportInformation.zip"));
 			ValiFrame valiFrame = ValiFrame.Instance;
 			foreach (string arg in args)
 			{
@@ -84,6 +87,14 @@ namespace TelbeRen.ValiFrame.UserInterface
 			valiFrame.Close();
 			valiFrame.Dispose();
 			return 0;
+		}
+
+		/// <summary>
+		/// Zips logs, system and version information, screenshots and the exception (null from the Help menu).
+		/// </summary>
+		public static void SaveSupportInformation(object exception, string zipFile)
+		{
+			new VFInformationCollector().SaveInformationToFiles(Path.Combine(VFDirectories.GetDirectory("Temp"), "SupportInformation"), exception, zipFile);
 		}
 	}
 }

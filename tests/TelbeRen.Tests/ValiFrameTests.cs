@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Ionic.Zip;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily;
 using TelbeRen.ValiFrame.Sequence;
@@ -206,6 +207,133 @@ namespace TelbeRen.Tests
 				DPhy(); // the next tests need a family
 			}
 			Assert.Contains(messages, m => m.Contains(Path.Combine(folder, "SerialBusFamily.dll")));
+		}
+
+		// The main window of the program, not shown, and one of its menu items clicked on the UI thread.
+		private static MainWindow Window(ValiFrameCore valiFrame)
+		{
+			Configured(valiFrame);
+			return TestUi.Invoke(() => new MainWindow(valiFrame, true));
+		}
+
+		private static void Click(MainWindow window, string item)
+		{
+			TestUi.Invoke(() => window.Controls.OfType<MenuStrip>().Single().Items.Cast<ToolStripMenuItem>()
+				.SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).Single(i => i.Text == item).PerformClick());
+		}
+
+		// The operator answers each new dialog of type T once.
+		private static void Answer<T>(Action<T> answer) where T : Form
+		{
+			TestUi.Operator = f => { if (f is T && f.Tag == null) { f.Tag = "seen"; answer((T)f); } };
+		}
+
+		[Fact]
+		public void FileMenuPrintsAndPreviewsTheProductReport()
+		{
+			MainWindow window = Window(DPhy());
+			List<string> headers = new List<string>();
+			Answer<VFReportHeaderDialog>(f => { headers.Add(f.Text); f.DialogResult = DialogResult.Cancel; });
+			try
+			{
+				Click(window, "Print Report...");
+				Click(window, "Report Print Preview...");
+			}
+			finally
+			{
+				TestUi.Operator = null;
+			}
+			Assert.Equal(2, headers.Count);
+			Assert.All(headers, h => Assert.Contains(" for DPhy", h));
+		}
+
+		[Fact]
+		public void HelpMenuSavesTheSupportInformationWithoutAnException()
+		{
+			MainWindow window = Window(DPhy());
+			string zip = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
+			// Mono's file dialog: the file name typed into its editable combo box, then Save.
+			Answer<Form>(f =>
+			{
+				System.Func<Control, IEnumerable<Control>> all = null;
+				all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+				all(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = zip;
+				all(f).OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+			});
+			try
+			{
+				Click(window, "Save Support Information...");
+			}
+			finally
+			{
+				TestUi.Operator = null;
+			}
+			using (ZipFile archive = ZipFile.Read(zip))
+			{
+				Assert.Subset(new HashSet<string>(archive.Entries.Select(e => e.FileName)), new HashSet<string> { "ExceptionInfo.txt", "System_Information.txt", "Version_Information.txt" });
+			}
+			File.Delete(zip);
+		}
+
+		[Fact]
+		public void ResultCommentOfTheSelectedResultIsKeptAndShownAgain()
+		{
+			ValiFrameCore valiFrame = DPhy();
+			MainWindow window = Window(valiFrame);
+			VFProcedure procedure = ((VFProduct)valiFrame.Family.Products[0]).Procedures.First();
+			VFProcedureResult result = new VFProcedureResult("Result");
+			TestUi.Invoke(() =>
+			{
+				VFProcedureResultTreeNode node = new VFProcedureResultTreeNode();
+				node.Init(result, valiFrame.SequenceTreeView);
+				((TreeNode)procedure.TreeNodeState.Node).Nodes.Add(node);
+				valiFrame.SequenceTreeView.View.SelectedNode = node;
+			});
+			Queue<string> typed = new Queue<string>(new[] { "Cable replaced", "" });
+			List<string> shown = new List<string>();
+			Answer<VFProcedureResultCommentDialog>(f =>
+			{
+				TextBox text = f.Controls.OfType<TextBox>().Single();
+				shown.Add(text.Text);
+				text.Text = typed.Dequeue();
+				f.Controls.OfType<Button>().Single().PerformClick();
+			});
+			try
+			{
+				Click(window, "Result Comment...");
+				Assert.Equal("Cable replaced", result.Comment);
+				Click(window, "Result Comment...");
+			}
+			finally
+			{
+				TestUi.Operator = null;
+			}
+			Assert.Equal(new[] { "", "Cable replaced" }, shown);
+			Assert.Equal("", result.Comment);
+		}
+
+		[Fact]
+		public void StartDelayOfTheSelectedNodeIsSetOnItsTarget()
+		{
+			ValiFrameCore valiFrame = DPhy();
+			MainWindow window = Window(valiFrame);
+			VFProduct product = (VFProduct)valiFrame.Family.Products[0];
+			TimeSpan shown = TimeSpan.Zero;
+			product.PauseFurtherStarts = TimeSpan.FromMinutes(2);
+			TestUi.Invoke(() => valiFrame.SequenceTreeView.View.SelectedNode = (TreeNode)product.TreeNodeState.Node);
+			Answer<VFStartDelayEditDialog>(f => { shown = f.PauseFurtherStarts; f.PauseFirstStart = TimeSpan.FromMinutes(1); f.DialogResult = DialogResult.OK; });
+			try
+			{
+				Click(window, "Start Delay...");
+			}
+			finally
+			{
+				TestUi.Operator = null;
+				product.PauseFurtherStarts = TimeSpan.Zero;
+			}
+			Assert.Equal(TimeSpan.FromMinutes(2), shown);
+			Assert.Equal(TimeSpan.FromMinutes(1), product.PauseFirstStart);
+			product.PauseFirstStart = TimeSpan.Zero;
 		}
 
 		private static SerialBusProduct NewProduct()

@@ -800,15 +800,15 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     for (int channel = 0; channel < m_Channels; channel++)
                     {
-                        // Segment names use the block index iB together with the lane number.
-                        SendToParBert(m_HsDataSystem, hsB[channel + 1], m_OutputPath + "\\Hs" + m_GeneratedSequence.Blocks[iB].Name + channel, ("HS_" + m_GeneratedSequence.Blocks[iB].Name + channel), 2, false);
-                        SendToParBert(m_LpDataSystem, lpB[channel + 1], m_OutputPath + "\\Lp" + m_GeneratedSequence.Blocks[iB].Name + channel, ("LP_" + m_GeneratedSequence.Blocks[iB].Name + channel), 4, false);
+                        // Segment names use the entry's block name together with the lane number.
+                        SendToParBert(m_HsDataSystem, hsB[channel + 1], m_OutputPath + "\\Hs" + m_GeneratedSequence.Blocks[block].Name + channel, ("HS_" + m_GeneratedSequence.Blocks[block].Name + channel), 2, false);
+                        SendToParBert(m_LpDataSystem, lpB[channel + 1], m_OutputPath + "\\Lp" + m_GeneratedSequence.Blocks[block].Name + channel, ("LP_" + m_GeneratedSequence.Blocks[block].Name + channel), 4, false);
                         lpB[channel + 1].Remove(0, lpB[channel + 1].Length);
                     }
                     if (m_MipiTimings.Mode == MipiModeE.SPG_BP || m_MipiTimings.Mode == MipiModeE.LST)
                     {
-                        SendToParBert(m_LpDataSystem, lpB[0], m_OutputPath + "\\LpClock" + m_GeneratedSequence.Blocks[iB].Name, ("LP_Clock" + m_GeneratedSequence.Blocks[iB].Name), 4, false);
-                        SendToParBert(m_ClockSystem, hsB[0], m_OutputPath + "\\HsClock" + m_GeneratedSequence.Blocks[iB].Name, ("HS_Clock" + m_GeneratedSequence.Blocks[iB].Name), 2, false);
+                        SendToParBert(m_LpDataSystem, lpB[0], m_OutputPath + "\\LpClock" + m_GeneratedSequence.Blocks[block].Name, ("LP_Clock" + m_GeneratedSequence.Blocks[block].Name), 4, false);
+                        SendToParBert(m_ClockSystem, hsB[0], m_OutputPath + "\\HsClock" + m_GeneratedSequence.Blocks[block].Name, ("HS_Clock" + m_GeneratedSequence.Blocks[block].Name), 2, false);
                     }
                     else
                     {
@@ -821,8 +821,8 @@ namespace TelbeRen.ValiFrame.Instruments
                         // Outside SPG_BP and LST modes, a repeated clock pattern as long as the
                         // data lane is made for the clock system.
                         AddClockDataRepeated(0, hsB[1].Length / 2, lpClockBuilder, hsClockBuilder);
-                        SendToParBert(m_ClockSystem, hsClockBuilder, m_OutputPath + "\\Clock0_Loop" + iB, ("HS_Clock" + m_GeneratedSequence.Blocks[iB].Name), 2, false);
-                        SendToParBert(m_LpDataSystem, lpClockBuilder, m_OutputPath + "\\LpClock0_Loop" + iB, ("LP_Clock" + m_GeneratedSequence.Blocks[iB].Name), 4, false);
+                        SendToParBert(m_ClockSystem, hsClockBuilder, m_OutputPath + "\\Clock0_Loop" + iB, ("HS_Clock" + m_GeneratedSequence.Blocks[block].Name), 2, false);
+                        SendToParBert(m_LpDataSystem, lpClockBuilder, m_OutputPath + "\\LpClock0_Loop" + iB, ("LP_Clock" + m_GeneratedSequence.Blocks[block].Name), 4, false);
                     }
                 }
             }

@@ -268,6 +268,36 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		// Issue 24: a sequence that uses one block twice; each ParBERT segment is named after its entry's block.
+		[Fact]
+		public void ParBertMode_BlockUsedTwice_SegmentsNamedAfterTheEntrysBlock()
+		{
+			string prefix = Guid.NewGuid().ToString("N");
+			string[] generator2 = { "\"E4861A\", 7000 GENERATOR", "\"E4861A\", 7000 GENERATOR" };
+			foreach (string name in new[] { "Clock", "HsData", "LpData" })
+				Hp81200.AddSystem("127.0.0.1", "2203", prefix + name, "81250 7000", "DE41A00123", "5.90",
+					new[] { new[] { "\"E4805B\", 7000 CLOCK" }, generator2, generator2 });
+			MipiSystem system = new MipiSystem();
+			system.Connect(new MipiSystemConnectionInfo { ParBERTConfig = MipiParBERTConfigE.Lane_1, Channels = 1, ParBertHost = "127.0.0.1",
+				ClockBertSystem = prefix + "Clock", HsDataBertSystem = prefix + "HsData", LpDataBertSystem = prefix + "LpData" });
+			foreach (VFAg81200 parBert in new[] { system.ClockSystem, system.HsDataSystem })
+				parBert.CreatePort(2, false);
+			system.LpDataSystem.CreatePort(4, false);
+			system.LpDataSystem.CreatePort(4, false);
+			MipiPatternGenerator generator = new MipiPatternGenerator();
+			generator.SetInstruments(system.ClockSystem, system.HsDataSystem, system.LpDataSystem, null, null, null, 1.0, false, null);
+			generator.BusLayout = system.BusLayout;
+			generator.SetChannels(1);
+			MipiTimings timings = MipiPatternGenerator.CalculateDefaultTimings(1e9, 10e6);
+			timings.Mode = MipiModeE.SequenceFile;
+			generator.SetTimings(timings);
+			generator.CalculatePatternParameter(timings, false);
+			Assert.True(generator.LoadSequenceFromFile(Write("Twice.txt", "Blocks:\nStop: LP11N20;\nHs: C052900;\nSequence:\n1.Stop,1;\n2.Hs,1;\n3.Stop,1;\n"), false));
+			generator.StoreSequence("@Instrument");
+			Assert.Contains(":name: LP_Stop0", system.LpDataSystem.GetSegment("LP_Stop0"));
+			system.Disconnect();
+		}
+
 		// Job 5
 		[Fact]
 		public void CalibrationTables_LoadedFromFolderCorrectTheLevels()

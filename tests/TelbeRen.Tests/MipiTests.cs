@@ -116,6 +116,41 @@ namespace TelbeRen.Tests
 			return generator;
 		}
 
+		/// <summary>
+		/// Three ParBERT systems (clock, HS data, LP data) for one lane on the stand-in of their driver wrapper.
+		/// </summary>
+		private static MipiSystemConnectionInfo ParBertSystems()
+		{
+			string prefix = Guid.NewGuid().ToString("N");
+			string[] generator2 = { "\"E4861A\", 7000 GENERATOR", "\"E4861A\", 7000 GENERATOR" };
+			foreach (string system in new[] { "Clock", "HsData", "LpData" })
+				Hp81200.AddSystem("127.0.0.1", "2203", prefix + system, "81250 7000", "DE41A00123", "5.90",
+					new[] { new[] { "\"E4805B\", 7000 CLOCK" }, generator2, generator2 });
+			return new MipiSystemConnectionInfo { ParBERTConfig = MipiParBERTConfigE.Lane_1, Channels = 1, ParBertHost = "127.0.0.1",
+				ClockBertSystem = prefix + "Clock", HsDataBertSystem = prefix + "HsData", LpDataBertSystem = prefix + "LpData" };
+		}
+
+		/// <summary>
+		/// The generator on the connected systems, with the ports that the ParBERT setting files set up (the stand-in
+		/// keeps setting text as it is), in sequence file mode.
+		/// </summary>
+		private static MipiPatternGenerator ParBertGenerator(MipiSystem system)
+		{
+			system.ClockSystem.CreatePort(2, false);
+			system.HsDataSystem.CreatePort(2, false);
+			system.LpDataSystem.CreatePort(4, false);
+			system.LpDataSystem.CreatePort(4, false);
+			MipiPatternGenerator generator = new MipiPatternGenerator();
+			generator.SetInstruments(system.ClockSystem, system.HsDataSystem, system.LpDataSystem, system.ClockSignalGenerator, null, null, 1.0, false, null);
+			generator.BusLayout = system.BusLayout;
+			generator.SetChannels(1);
+			MipiTimings timings = MipiPatternGenerator.CalculateDefaultTimings(1e9, 10e6);
+			timings.Mode = MipiModeE.SequenceFile;
+			generator.SetTimings(timings);
+			generator.CalculatePatternParameter(timings, false);
+			return generator;
+		}
+
 		/// <summary>Peak-to-peak of the 8-bit samples in a block "#&lt;n&gt;&lt;length&gt;&lt;samples&gt;".</summary>
 		private static int Swing(string block)
 		{
@@ -220,35 +255,19 @@ namespace TelbeRen.Tests
 		public void ParBertMode_SystemConnectedLevelsTimingsJitterSequenceUploadedStartedStopped()
 		{
 			string sequenceFile = WriteSequence();
-			string prefix = Guid.NewGuid().ToString("N");
-			string[] generator2 = { "\"E4861A\", 7000 GENERATOR", "\"E4861A\", 7000 GENERATOR" };
-			foreach (string system in new[] { "Clock", "HsData", "LpData" })
-				Hp81200.AddSystem("127.0.0.1", "2203", prefix + system, "81250 7000", "DE41A00123", "5.90",
-					new[] { new[] { "\"E4805B\", 7000 CLOCK" }, generator2, generator2 });
 			using (ScpiDeviceServer signalGenerator = new ScpiDeviceServer("Agilent Technologies, E4438C, SN9, C.05", 0))
 			{
+				MipiSystemConnectionInfo info = ParBertSystems();
+				info.ClockSignalGeneratorAvailable = true;
+				info.ClockSignalGenerator = "TCPIP0::127.0.0.1::" + signalGenerator.Port + "::SOCKET";
 				MipiSystem system = new MipiSystem();
-				system.Connect(new MipiSystemConnectionInfo { ParBERTConfig = MipiParBERTConfigE.Lane_1, Channels = 1, ParBertHost = "127.0.0.1",
-					ClockBertSystem = prefix + "Clock", HsDataBertSystem = prefix + "HsData", LpDataBertSystem = prefix + "LpData",
-					ClockSignalGeneratorAvailable = true, ClockSignalGenerator = "TCPIP0::127.0.0.1::" + signalGenerator.Port + "::SOCKET" });
+				system.Connect(info);
 				system.SaveConnectionInfo(Path.Combine(m_Dir, "Connection.xml"));
 				MipiSystem stored = new MipiSystem();
 				stored.LoadConnectionInfo(Path.Combine(m_Dir, "Connection.xml"));
-				Assert.Equal(prefix + "LpData", stored.ConnectionInfo.LpDataBertSystem);
+				Assert.Equal(info.LpDataBertSystem, stored.ConnectionInfo.LpDataBertSystem);
 
-				// The ports the ParBERT setting files set up (the stand-in keeps setting text as it is).
-				system.ClockSystem.CreatePort(2, false);
-				system.HsDataSystem.CreatePort(2, false);
-				system.LpDataSystem.CreatePort(4, false);
-				system.LpDataSystem.CreatePort(4, false);
-				MipiPatternGenerator generator = new MipiPatternGenerator();
-				generator.SetInstruments(system.ClockSystem, system.HsDataSystem, system.LpDataSystem, system.ClockSignalGenerator, null, null, 1.0, false, null);
-				generator.BusLayout = system.BusLayout;
-				generator.SetChannels(1);
-				MipiTimings timings = MipiPatternGenerator.CalculateDefaultTimings(1e9, 10e6);
-				timings.Mode = MipiModeE.SequenceFile;
-				generator.SetTimings(timings);
-				generator.CalculatePatternParameter(timings, false);
+				MipiPatternGenerator generator = ParBertGenerator(system);
 				generator.SetLevels("All", Levels(), false);
 				Assert.True(generator.LoadSequenceFromFile(sequenceFile, false));
 				generator.SetDelay("Clock", 1e-9);
@@ -272,26 +291,9 @@ namespace TelbeRen.Tests
 		[Fact]
 		public void ParBertMode_BlockUsedTwice_SegmentsNamedAfterTheEntrysBlock()
 		{
-			string prefix = Guid.NewGuid().ToString("N");
-			string[] generator2 = { "\"E4861A\", 7000 GENERATOR", "\"E4861A\", 7000 GENERATOR" };
-			foreach (string name in new[] { "Clock", "HsData", "LpData" })
-				Hp81200.AddSystem("127.0.0.1", "2203", prefix + name, "81250 7000", "DE41A00123", "5.90",
-					new[] { new[] { "\"E4805B\", 7000 CLOCK" }, generator2, generator2 });
 			MipiSystem system = new MipiSystem();
-			system.Connect(new MipiSystemConnectionInfo { ParBERTConfig = MipiParBERTConfigE.Lane_1, Channels = 1, ParBertHost = "127.0.0.1",
-				ClockBertSystem = prefix + "Clock", HsDataBertSystem = prefix + "HsData", LpDataBertSystem = prefix + "LpData" });
-			foreach (VFAg81200 parBert in new[] { system.ClockSystem, system.HsDataSystem })
-				parBert.CreatePort(2, false);
-			system.LpDataSystem.CreatePort(4, false);
-			system.LpDataSystem.CreatePort(4, false);
-			MipiPatternGenerator generator = new MipiPatternGenerator();
-			generator.SetInstruments(system.ClockSystem, system.HsDataSystem, system.LpDataSystem, null, null, null, 1.0, false, null);
-			generator.BusLayout = system.BusLayout;
-			generator.SetChannels(1);
-			MipiTimings timings = MipiPatternGenerator.CalculateDefaultTimings(1e9, 10e6);
-			timings.Mode = MipiModeE.SequenceFile;
-			generator.SetTimings(timings);
-			generator.CalculatePatternParameter(timings, false);
+			system.Connect(ParBertSystems());
+			MipiPatternGenerator generator = ParBertGenerator(system);
 			Assert.True(generator.LoadSequenceFromFile(Write("Twice.txt", "Blocks:\nStop: LP11N20;\nHs: C052900;\nSequence:\n1.Stop,1;\n2.Hs,1;\n3.Stop,1;\n"), false));
 			generator.StoreSequence("@Instrument");
 			Assert.Contains(":name: LP_Stop0", system.LpDataSystem.GetSegment("LP_Stop0"));

@@ -160,6 +160,20 @@ namespace TelbeRen.Tests
 			Assert.True(Logged("Can't find Spec file 1.20"));
 		}
 
+		// Issue 24: the sequence files that the product and its procedures name ship in Pattern\DPhy of the program folder,
+		// the start's Root, and read there as sequences (a name without a folder is looked up there, as LoadSequenceFromAnyFile does).
+		[Fact]
+		public void SequenceFilesOfProductAndProcedures_ShipUnderRootAndRead()
+		{
+			Assert.True(VFDirectories.SetDirectory("Root", VFComponentLoader.DllFolder));
+			MipiProduct product = Create();
+			Assert.True(product.Configured = product.Configure());
+			string[] files = new[] { product.HsSequenceFile, product.LpSequenceFile, product.UlpSequenceFile, product.BehavioralSequenceFile }
+				.Concat(Tree(product).OfType<VFProcedure>().SelectMany(p => p.Properties.OfType<VFString>())).Select(s => s.Value).Where(v => v.EndsWith(".seq")).Distinct().ToArray();
+			foreach (string file in files)
+				Assert.NotEmpty(new PatternParser(1).ReadSequence(false, false, file.Contains("\\") ? file : Path.Combine(VFComponentLoader.DllFolder, "Pattern\\DPhy", file), -1, -1, null).BlockNumber);
+		}
+
 		// Job 2, with ConfigureDialog: lanes and rates typed in, the timing and level dialogs opened and edited.
 		[Fact]
 		public void Job2_ConfigureDialogWithTimingAndLevelDialogs()

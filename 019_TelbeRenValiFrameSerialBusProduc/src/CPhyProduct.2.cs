@@ -102,7 +102,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         private VFBoolean m_TxManualLoadSwitching = new VFBoolean("Manual Load Switching", true);
 
         protected VFValue m_TReot = new VFValue("TReot", 0, UnitType.Time);
-        protected VFValue m_BerLimit = new VFValue("BER Limit", 1E-6, 0, 1E-20, UnitType.BER);
+        protected VFValue m_BerLimit = new VFValue("BER Limit", 1E-6, 0, 1E-2, UnitType.BER);
 
         private CPhyTimings m_DefaultTiming;
         private CPhyLevels m_DefaultLevels;

@@ -148,7 +148,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     Name += "; " + m_LastCalibrationDate.ToString();
                     // A stored table only counts as calibrated if its Y values rise with X.
                     // Otherwise the state shows NotMonotonic.
-                    m_CalTable.MonotonyY = MonotonyType.Increasing;
+                    m_CalTable.MonotonyY = MonotonyType.Decreasing;
                     if (m_CalTable.CheckMonotony())
                     {
                         if (m_CalTable.IsOffline())
@@ -379,7 +379,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     }
                     else
                     {
-                        m_CalTable.MonotonyY = MonotonyType.Increasing;
+                        m_CalTable.MonotonyY = MonotonyType.Decreasing;
                         if (m_CalTable.CheckMonotony())
                         {
                             Result.Value = ProcedureResultType.Passed;
@@ -438,7 +438,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                     else
                     {
                         Result.Value = ProcedureResultType.Passed;
-                        m_CalTable.MonotonyY = MonotonyType.Increasing;
+                        m_CalTable.MonotonyY = MonotonyType.Decreasing;
                         m_CalTable.CopyToInitialCalTable();
                         m_CalTable.TimeStamp = DateTime.Now;
                         Station.CalData.SaveCalTable(m_CalTable, Offline);

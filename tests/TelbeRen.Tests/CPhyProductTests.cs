@@ -282,6 +282,41 @@ namespace TelbeRen.Tests
 			Assert.True(Logged("No License installed for MIPI C-Phy Rx Tests."));
 		}
 
+		// The sequence files that the product and its procedures name, and the ISI calibration's S-parameter file, ship
+		// under the program folder (Root\Pattern\CPhy, Root\SParameter\CPhy) and load through the procedures.
+		[Fact]
+		public void ShippedSequenceAndSParameterFilesLoadFromTheProgramFolder()
+		{
+			CPhyStation station = new CPhyStation();
+			CPhyProduct product = Configured(station);
+			Assert.True(VFDirectories.SetDirectory("Root", VFComponentLoader.DllFolder));
+			CPhyProcedure procedure = (CPhyProcedure)Procedure(product, "ISI Calibration");
+			foreach (string name in new[] { product.HsSequenceFile.Value, product.LpSequenceFile.Value, product.BehavioralSequenceFile.Value,
+				"CPhyJitterCalibration.seq", "ULPEntry.seq", "ULP.seq", "Init.seq" })
+				Assert.True(procedure.LoadSequenceFromFile(name, false), name);
+			Assert.True(station.CPhyFrameGenerator.SetISI("SParam.s6p"));
+		}
+
+		// The LP level sweep runs downward (InitCalTables makes the tables decreasing): the offline calibration passes and stores its table.
+		[Fact]
+		public void LpLevelsCalibration_DownwardSweepPassesAndStoresItsTable()
+		{
+			CPhyStation station = new CPhyStation();
+			CPhyProduct product = Configured(station);
+			Run(station, product, "LP Level Calibration High Data0 A");
+			Assert.Equal(ProcedureResultType.Passed, Procedure(product, "LP Level Calibration High Data0 A").Result.Value);
+			Assert.True(File.Exists(Path.Combine(m_Dir, "Calibrations", "Offline", "CPhy", "LPHighLevelCalibrationA0.txt")));
+		}
+
+		// A BER limit typed into the configuration dialog is kept (the maximum was below the default).
+		[Fact]
+		public void BerLimit_TypedValueKept()
+		{
+			CPhyProduct product = Create(new CPhyStation());
+			((VFValue)product.Properties.Cast<VFObject>().First(p => p.Name == "BER Limit")).StringValue = "1E-9";
+			Assert.Equal(1e-9, product.BerLimit);
+		}
+
 		[Fact]
 		public void JitterCalibration_UnknownTypeRefused()
 		{

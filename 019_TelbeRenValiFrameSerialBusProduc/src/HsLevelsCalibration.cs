@@ -110,7 +110,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 				{
 					m_LastCalibrationDate.Value = m_CalTable.TimeStamp;
 					Name = Name + "; " + m_LastCalibrationDate;
-					m_CalTable.MonotonyY = MonotonyType.Increasing;
+					m_CalTable.MonotonyY = MonotonyType.Decreasing;
 					if (m_CalTable.CheckMonotony())
 					{
 						if (m_CalTable.IsOffline())
@@ -426,7 +426,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 					}
 					else
 					{
-						m_CalTable.MonotonyY = MonotonyType.Increasing;
+						m_CalTable.MonotonyY = MonotonyType.Decreasing;
 						// Check if monotonous, then make this the initial caltable
 						if (m_CalTable.CheckMonotony())
 						{
@@ -482,7 +482,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 					else
 					{
 						Result.Value = ProcedureResultType.Passed;
-						m_CalTable.MonotonyY = MonotonyType.Increasing;
+						m_CalTable.MonotonyY = MonotonyType.Decreasing;
 						m_CalTable.CopyToInitialCalTable();
 						m_CalTable.TimeStamp = DateTime.Now;
 						Station.CalData.SaveCalTable(m_CalTable, Offline);

@@ -297,15 +297,26 @@ namespace TelbeRen.Tests
 			Assert.True(station.CPhyFrameGenerator.SetISI("SParam.s6p"));
 		}
 
-		// The LP level sweep runs downward (InitCalTables makes the tables decreasing): the offline calibration passes and stores its table.
+		// The LP and HS level sweeps run downward (InitCalTables makes the tables decreasing): the offline calibrations pass and store
+		// their tables (HS after the LP calibrations of the lane).
 		[Fact]
-		public void LpLevelsCalibration_DownwardSweepPassesAndStoresItsTable()
+		public void LevelCalibrations_DownwardSweepsPassAndStoreTheirTables()
 		{
 			CPhyStation station = new CPhyStation();
 			CPhyProduct product = Configured(station);
-			Run(station, product, "LP Level Calibration High Data0 A");
+			string dir = Path.Combine(m_Dir, "Calibrations", "Offline", "CPhy");
+			Run(station, product, "LP Level Calibration High Data0 A", "LP Level Calibration Low Data0 A");
 			Assert.Equal(ProcedureResultType.Passed, Procedure(product, "LP Level Calibration High Data0 A").Result.Value);
-			Assert.True(File.Exists(Path.Combine(m_Dir, "Calibrations", "Offline", "CPhy", "LPHighLevelCalibrationA0.txt")));
+			Assert.True(File.Exists(Path.Combine(dir, "LPHighLevelCalibrationA0.txt")));
+			// Wires B and C take A's tables, so that the HS calibration finds the lane's LP calibrations.
+			foreach (string table in new[] { "LPHighLevelCalibration", "LPLowLevelCalibration" })
+				foreach (string wire in new[] { "B0.txt", "C0.txt" })
+					File.Copy(Path.Combine(dir, table + "A0.txt"), Path.Combine(dir, table + wire));
+			// A coarser step than the default that still ends on the minimum level.
+			((VFValue)Procedure(product, "HS Level Calibration Data0 A").Properties.Cast<VFObject>().First(p => p.Name == "Step Size")).Value = 0.13;
+			Run(station, product, "HS Level Calibration Data0 A");
+			Assert.Equal(ProcedureResultType.Passed, Procedure(product, "HS Level Calibration Data0 A").Result.Value);
+			Assert.True(File.Exists(Path.Combine(dir, "HSLevelCalibrationA0.txt")));
 		}
 
 		// A BER limit typed into the configuration dialog is kept (the maximum was below the default).

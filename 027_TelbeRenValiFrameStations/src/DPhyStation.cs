@@ -337,10 +337,18 @@ namespace TelbeRen.ValiFrame.Stations
             AddConnection(new VFConnectionSetup("LP Levels Calibration Data0 M8190A", "Connect the outputs of the AWG to the Oscilloscope via the RTB, with termination disabled.\\par " +
                  " - {\\b Second AWG Module, Channel 1, AMP OUT (Normal) \\b0} -> {\\b Oscilloscope, Channel 1 \\b0} \\par " +
                  " - {\\b Second AWG Module, Channel 2, AMP OUT (Normal) \\b0} -> {\\b Oscilloscope, Channel 2 \\b0}", @"DPhy\M8190\LPandESpikeCalibrationData0.png"));
+            // Data1 is driven by the second AWG module like Data0 (MipiProcedure.GetModuleAndGenerator), so its level
+            // calibrations have the same wiring; without these setups they got the placeholder text with no scope channels.
+            AddConnection(new VFConnectionSetup("LP Levels Calibration Data1 M8190A", "Connect the outputs of the AWG to the Oscilloscope via the RTB, with termination disabled.\\par " +
+                 " - {\\b Second AWG Module, Channel 1, AMP OUT (Normal) \\b0} -> {\\b Oscilloscope, Channel 1 \\b0} \\par " +
+                 " - {\\b Second AWG Module, Channel 2, AMP OUT (Normal) \\b0} -> {\\b Oscilloscope, Channel 2 \\b0}", @"DPhy\M8190\LPandESpikeCalibrationData0.png"));
             AddConnection(new VFConnectionSetup("HS Levels Calibration Clock M8190A", "Connect the outputs of the AWG to the Oscilloscope via the RTB, with termination enabled.\\par " +
                 " - {\\b First AWG Module, Channel 1, AMP OUT (Normal) \\b0} -> {\\b Oscilloscope, Channel 1 \\b0} \\par " +
                 " - {\\b First AWG Module, Channel 2, AMP OUT (Normal) \\b0} -> {\\b Oscilloscope, Channel 2 \\b0}", @"DPhy\M8190\HSCalibrationClock.png"));
             AddConnection(new VFConnectionSetup("HS Levels Calibration Data0 M8190A", "Connect the outputs of the AWG to the Oscilloscope via the RTB, with termination enabled.\\par " +
+                " - {\\b Second AWG Module, Channel 1, AMP OUT (Normal) \\b0} -> {\\b Oscilloscope, Channel 1 \\b0} \\par " +
+                " - {\\b Second AWG Module, Channel 2, AMP OUT (Normal) \\b0} -> {\\b Oscilloscope, Channel 2 \\b0}", @"DPhy\M8190\HSCalibrationData0.png"));
+            AddConnection(new VFConnectionSetup("HS Levels Calibration Data1 M8190A", "Connect the outputs of the AWG to the Oscilloscope via the RTB, with termination enabled.\\par " +
                 " - {\\b Second AWG Module, Channel 1, AMP OUT (Normal) \\b0} -> {\\b Oscilloscope, Channel 1 \\b0} \\par " +
                 " - {\\b Second AWG Module, Channel 2, AMP OUT (Normal) \\b0} -> {\\b Oscilloscope, Channel 2 \\b0}", @"DPhy\M8190\HSCalibrationData0.png"));
             AddConnection(new VFConnectionSetup("Jitter Calibration M8190A", "Connect the outputs of the AWG to the 100 Ohm Differential Probe and the Probe to the Oscilloscope.\\par " +

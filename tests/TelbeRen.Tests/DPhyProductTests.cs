@@ -325,5 +325,18 @@ namespace TelbeRen.Tests
 			Assert.True(Logged("Output Amplifier Calibration missing for Module"));
 			Assert.False(Directory.Exists(Path.Combine(m_Dir, "Calibrations", "Offline", "DPhy")));
 		}
+
+		// Issue 29: on the M8190A bench (the default) the Data1 LP and HS level calibrations find their wiring in the station,
+		// with the two scope channels their ModifyConnectionSetupText sets (the "not found" placeholder has none).
+		[Fact]
+		public void Data1LevelCalibrations_FindTheirM8190AWiring()
+		{
+			MipiProduct product = Create();
+			Assert.True(product.Configured = product.Configure());
+			MipiProcedure[] calibrations = Tree(product).OfType<MipiProcedure>().Where(p => (p is LpLevelsCalibration || p is SwingCalibration) && p.ChannelName == "Data1").ToArray();
+			Assert.Equal(2, calibrations.Length);
+			foreach (MipiProcedure calibration in calibrations)
+				Assert.Equal(3, product.Station.GetConnection(calibration.GetConnectionName()).Description.Split(new[] { " Oscilloscope, Channel " }, StringSplitOptions.None).Length);
+		}
 	}
 }

@@ -1317,7 +1317,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // calibration shows up later, at run time.
                 try
                 {
-                    string calibrationDirectory = Path.Combine(VFDirectories.GetDirectory("Root"), @"Calibrations\DPhy");
+                    // The calibrations save their tables to the Calibrations folder (CalData) and the
+                    // station loads them from there; Root\Calibrations is another folder when Root is
+                    // set elsewhere, and reloading from it put every table back to its default.
+                    string calibrationDirectory = Path.Combine(VFDirectories.GetDirectory("Calibrations"), "DPhy");
 
                     if (((DPhyStation)Station).MipiFrameGenerator != null)
                     {

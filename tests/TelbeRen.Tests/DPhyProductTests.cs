@@ -325,5 +325,21 @@ namespace TelbeRen.Tests
 			Assert.True(Logged("Output Amplifier Calibration missing for Module"));
 			Assert.False(Directory.Exists(Path.Combine(m_Dir, "Calibrations", "Offline", "DPhy")));
 		}
+
+		// Issue 29: the amplifier table that Module 2's calibration saved in one start counts in a later start (a new
+		// station and product): the product reloads the tables from the Calibrations folder they were saved to.
+		[Fact]
+		public void AmplifierCalibrationSavedInOneStart_CountsInALaterStart()
+		{
+			MipiProduct product = Create();
+			Assert.True(product.Configured = product.Configure());
+			Run(product, "Amplifier Level Calibration Module 2");
+			TestUi.Invoke(m_Form.Close);
+			product = Create();
+			Assert.True(product.Configured = product.Configure());
+			Run(product, "LP Level Calibration Data0");
+			Assert.False(Logged("Output Amplifier Calibration missing"));
+			Assert.NotNull(Result("LP Level Calibration Data0"));
+		}
 	}
 }

@@ -645,9 +645,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             else if (m_TestParameter.Equals("T_Init"))
             {
                 AddEntry(m_TableName, "T_Init", m_MeasValue.Value);
-                // The Init verdict depends only on whether the tested time exceeds the spec
-                // minimum, not on the BER result.
-                m_TestPassed = m_MeasValue.Value > m_Spec.MinAbsolute.Value;
+                // The Init verdict depends only on whether the tested time reaches the spec
+                // minimum, not on the BER result (a run at the minimum, as in compliance mode,
+                // passes; it could never pass with '>').
+                m_TestPassed = m_MeasValue.Value >= m_Spec.MinAbsolute.Value;
             }
             else
             {

@@ -189,23 +189,24 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             SetLevels();
             bool calOk = true;
             VFCalTable calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeA, Offline);
-            // calOk short-circuits. Once one line's table is offline, the later lines' thresholds
-            // are not read and Init fails below.
-            calOk = calOk && !calTable.IsOffline();
+            // calOk short-circuits. Once one line's table is refused, the later lines' thresholds
+            // are not read and Init fails below. As in CheckLevelsCalibrations, a table taken
+            // offline is refused only online (it was refused in offline runs too).
+            calOk = calOk && !(!Offline && calTable.IsOffline());
             if (calOk)
             {
                 m_LPHighThresholdA.Value = Convert.ToDouble(calTable.GetParameter("Logic1").Value);
                 m_LPLowThresholdA.Value = Convert.ToDouble(calTable.GetParameter("Logic0").Value);
             }
             calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeB, Offline);
-            calOk = calOk && !calTable.IsOffline();
+            calOk = calOk && !(!Offline && calTable.IsOffline());
             if (calOk)
             {
                 m_LPHighThresholdB.Value = Convert.ToDouble(calTable.GetParameter("Logic1").Value);
                 m_LPLowThresholdB.Value = Convert.ToDouble(calTable.GetParameter("Logic0").Value);
             }
             calTable = m_CPhyPatternGenerator.GetCalibrationTable(ChannelName, CPhyCalibrationTypeE.ESpikeC, Offline);
-            calOk = calOk && !calTable.IsOffline();
+            calOk = calOk && !(!Offline && calTable.IsOffline());
             if (calOk)
             {
                 m_LPHighThresholdC.Value = Convert.ToDouble(calTable.GetParameter("Logic1").Value);

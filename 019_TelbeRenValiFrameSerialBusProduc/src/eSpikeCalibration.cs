@@ -32,8 +32,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
         protected VFValue m_LPLowThreshold;
         protected CPhyLineE m_Line;
 
+        // The product adds the e-Spike calibrations for lane Data0 only, and the frame generator
+        // and 2.1.5 keep its tables under "Data0" ("ESpikeA0"); built for "Automatic" it threw.
         public ESpikeCalibration(int procedureID, CPhyLineE line)
-            : base(procedureID, CPhyChannelE.Automatic)
+            : base(procedureID, CPhyChannelE.Channel_0)
         {
             m_MinValue = new VFValue("Min Energy Value", 2e-10, 0, 1, UnitType.VoltSec);
             m_MaxValue = new VFValue("Max Energy Value", 8e-10, 0, 1, UnitType.VoltSec);
@@ -123,7 +125,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
         public override string GetConnectionName()
         {
-            string connectionName = "LP Levels Calibration" + " " + ChannelName + " " + m_Line;
+            // No separator between lane and line, as the station names it ("... Data0A M8190A").
+            string connectionName = "LP Levels Calibration" + " " + ChannelName + m_Line;
 
             if (m_CPhyPatternGenerator.Configuration == CPhyConfigE.M8190A)
                 connectionName += " M8190A";
@@ -443,11 +446,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             else
             {
                 m_MeasAmplitudes.Clear();
-                // The monotony rules are set before the check: the X and Y axes must strictly
-                // increase, and Z must not decrease along Y.
+                // The monotony rules are set before the check: the X (energy) and Y (threshold)
+                // axes must strictly increase, and Z falls along Y: the energy measured above the
+                // threshold shrinks as the threshold rises (Increasing failed every calibration).
                 m_CalTable.MonotonyX = MonotonyType.Increasing;
                 m_CalTable.MonotonyY = MonotonyType.Increasing;
-                m_CalTable.MonotonyZAlongYAxis = MonotonyType.Increasing;
+                m_CalTable.MonotonyZAlongYAxis = MonotonyType.Decreasing;
                 if (m_CalTable.CheckMonotony())
                 {
                     // Only a monotonic table becomes the initial table and gets a timestamp.

@@ -43,7 +43,7 @@ namespace TelbeRen.Tests
 		{
 			foreach (string dir in new[] { "Root", "Temp", "Calibrations", "Documents", Path.Combine("Root", "Pattern", "CPhy") })
 				Directory.CreateDirectory(Path.Combine(m_Dir, dir));
-			foreach (string name in new[] { "CPhyCompliance.seq", "CPhyLsCompliance.seq", "CPhyBehavioral.seq", "Other.seq", "ULPEntry.seq", "ULP.seq", "CPhyJitterCalibration.seq" })
+			foreach (string name in new[] { "CPhyCompliance.seq", "CPhyLsCompliance.seq", "CPhyBehavioral.seq", "Other.seq", "ULPEntry.seq", "ULP.seq", "CPhyJitterCalibration.seq", "Init.seq" })
 				File.WriteAllText(Path.Combine(m_Dir, "Root", "Pattern", "CPhy", name), Sequence);
 			foreach (string pattern in new[] { "*.html", "StyleSheet.css", "jscript.js", "logo*.png" })
 				foreach (string file in Directory.GetFiles(VFComponentLoader.DllFolder, pattern))
@@ -317,6 +317,60 @@ namespace TelbeRen.Tests
 			Run(station, product, "HS Level Calibration Data0 A");
 			Assert.Equal(ProcedureResultType.Passed, Procedure(product, "HS Level Calibration Data0 A").Result.Value);
 			Assert.True(File.Exists(Path.Combine(dir, "HSLevelCalibrationA0.txt")));
+		}
+
+		// The e-Spike calibration is lane Data0's (the only lane the product adds it for): it passes and stores ESpikeA0, and its
+		// connection is the station's LP levels connection of the line (it ran for "Automatic", which the generator refuses).
+		[Fact]
+		public void ESpikeCalibration_Data0PassesStoresItsTableAndFindsItsConnection()
+		{
+			CPhyStation station = new CPhyStation();
+			CPhyProduct product = Configured(station);
+			StoreLevelCalibrations(station);
+			CPhyProcedure espike = (CPhyProcedure)product.Procedures.First(p => p.ProcedureID == 5110080);
+			// Two energies at two thresholds.
+			foreach (var p in new[] { Tuple.Create("Max Energy Value", 3e-10), Tuple.Create("Max Threshold Difference", 0.1) })
+				((VFValue)espike.Properties.Cast<VFObject>().First(o => o.Name == p.Item1)).Value = p.Item2;
+			Run(station, product, espike.Name);
+			Assert.Equal(ProcedureResultType.Passed, espike.Result.Value);
+			Assert.True(File.Exists(Path.Combine(m_Dir, "Calibrations", "Offline", "CPhy", "ESpikeA0.txt")));
+			Assert.DoesNotContain("not found", station.GetConnection(espike.GetConnectionName()).Description);
+		}
+
+		// 2.1.5 takes the e-Spike tables stored offline in an offline run (as CheckLevelsCalibrations does; refused only online).
+		[Fact]
+		public void PulseRejection_OfflineRunTakesOfflineESpikeTables()
+		{
+			CPhyStation station = new CPhyStation();
+			CPhyProduct product = Configured(station);
+			StoreLevelCalibrations(station);
+			foreach (CPhyCalibrationTypeE type in new[] { CPhyCalibrationTypeE.ESpikeA, CPhyCalibrationTypeE.ESpikeB, CPhyCalibrationTypeE.ESpikeC })
+			{
+				VFCalTable2dim table = (VFCalTable2dim)station.CPhyFrameGenerator.GetCalibrationTable("Data0", type, true);
+				table.Clear();
+				List<double> energies = new List<double> { 2e-10, 4e-10, 6e-10 };
+				table.AppendFirstColumn(0.05, energies, energies.Select(e => e - 0.05 * 2e-10).ToList());
+				foreach (double threshold in new[] { 0.1, 0.15 })
+					table.AppendFurtherColumn(threshold, new System.Collections.ArrayList(energies.Select(e => e - threshold * 2e-10).ToList()));
+				table.CopyToInitialCalTable();
+				table.AddParameter("Logic1", "0.74");
+				table.AddParameter("Logic0", "0.55");
+				Assert.True(station.CalData.SaveCalTable(table, Path.Combine(m_Dir, "Calibrations", "CPhy"), true));
+			}
+			Run(station, product, "Test 2.1.5 LP-RX Input pos.");
+			Assert.False(Logged("One or more of the e-Spike calibration is missing"));
+			Assert.Equal(ProcedureResultType.Passed, Procedure(product, "Test 2.1.5 LP-RX Input pos.").Result.Value);
+		}
+
+		// 2.2.1 in compliance mode (the default) tests T_INIT at the spec minimum alone, and passes there.
+		[Fact]
+		public void TInit_ComplianceModePassesAtTheSpecMinimum()
+		{
+			CPhyStation station = new CPhyStation();
+			CPhyProduct product = Configured(station);
+			Assert.True(product.ComplianceMode);
+			Run(station, product, "Test 2.2.1");
+			Assert.Equal(ProcedureResultType.Passed, Procedure(product, "Test 2.2.1").Result.Value);
 		}
 
 		// A BER limit typed into the configuration dialog is kept (the maximum was below the default).

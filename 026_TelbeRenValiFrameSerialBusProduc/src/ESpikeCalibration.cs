@@ -89,9 +89,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
 					// Monotony rules must be set before CheckMonotony; NextState sets the same
 					// three rules again before copying a finished table to its initial state.
+					// The measured energy falls as the threshold difference (y) rises: less of the
+					// spike lies beyond a higher threshold, and the sweep ends once the lowest
+					// energy measures zero. z decreases along y (Increasing failed every table).
 					m_CalTable.MonotonyX = MonotonyType.Increasing;
 					m_CalTable.MonotonyY = MonotonyType.Increasing;
-					m_CalTable.MonotonyZAlongYAxis = MonotonyType.Increasing;
+					m_CalTable.MonotonyZAlongYAxis = MonotonyType.Decreasing;
 
 					if (m_CalTable.CheckMonotony())
 					{
@@ -652,9 +655,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 			}
 
 			m_MeasAmplitudes.Clear();
+			// Energy falls with a rising threshold difference: z decreases along y (as in OnCreate).
 			m_CalTable.MonotonyX = MonotonyType.Increasing;
 			m_CalTable.MonotonyY = MonotonyType.Increasing;
-			m_CalTable.MonotonyZAlongYAxis = MonotonyType.Increasing;
+			m_CalTable.MonotonyZAlongYAxis = MonotonyType.Decreasing;
 
 			if (m_CalTable.CheckMonotony())
 			{

@@ -630,8 +630,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 			AddEntry(m_TableName, "max. Spec. " + m_ParameterName, maxSpec);
 
 			// An incomplete result is logged as not failed, but the procedure reports
-			// NotAvailable.
-			AddResult(m_TableName, failed);
+			// NotAvailable. AddResult takes the passed flag (it got the failed one, so a
+			// failed test wrote a pass row).
+			AddResult(m_TableName, !failed);
 
 			if (incompleteResult) {
 				Result.Value = ProcedureResultType.Incomplete;

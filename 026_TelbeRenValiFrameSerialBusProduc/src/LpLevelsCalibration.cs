@@ -151,11 +151,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     m_LastCalibrationDate.Value = m_CalTablesLow[0].TimeStamp;
                     Name += "; " + m_LastCalibrationDate.ToString();
 
-                    // check data monotony
-                    m_CalTablesLow[0].MonotonyY = MonotonyType.Increasing;
-                    m_CalTablesHigh[0].MonotonyY = MonotonyType.Increasing;
+                    // check data monotony: the sweep fills the tables downward (1.3 V to 0.7 V,
+                    // low levels from their maximum) and InitCalTables makes them decreasing, so
+                    // y decreases (Increasing refused every stored table).
+                    m_CalTablesLow[0].MonotonyY = MonotonyType.Decreasing;
+                    m_CalTablesHigh[0].MonotonyY = MonotonyType.Decreasing;
 
-                    // Both normal tables must rise with the set level; otherwise the stored
+                    // Both normal tables must follow the downward sweep; otherwise the stored
                     // calibration is marked invalid.
                     if (m_CalTablesLow[0].CheckMonotony() && m_CalTablesHigh[0].CheckMonotony())
                     {
@@ -750,17 +752,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 							Result.Value = ProcedureResultType.Passed;
 						
 							// sort all data-columns
-							m_CalTablesLow[0].MonotonyY = MonotonyType.Increasing;
+							m_CalTablesLow[0].MonotonyY = MonotonyType.Decreasing;
 							m_CalTablesLow[0].CopyToInitialCalTable();
 							m_CalTablesLow[0].TimeStamp = DateTime.Now;						
-							m_CalTablesLow[1].MonotonyY = MonotonyType.Increasing;
+							m_CalTablesLow[1].MonotonyY = MonotonyType.Decreasing;
 							m_CalTablesLow[1].CopyToInitialCalTable();
 							m_CalTablesLow[1].TimeStamp = DateTime.Now;
 
-							m_CalTablesHigh[0].MonotonyY = MonotonyType.Increasing;
+							m_CalTablesHigh[0].MonotonyY = MonotonyType.Decreasing;
 							m_CalTablesHigh[0].CopyToInitialCalTable();
 							m_CalTablesHigh[0].TimeStamp = DateTime.Now;
-							m_CalTablesHigh[1].MonotonyY = MonotonyType.Increasing;
+							m_CalTablesHigh[1].MonotonyY = MonotonyType.Decreasing;
 							m_CalTablesHigh[1].CopyToInitialCalTable();
 							m_CalTablesHigh[1].TimeStamp = DateTime.Now;
 
@@ -805,17 +807,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         Result.Value = ProcedureResultType.Passed;
 
 						// sort all data-columns
-						m_CalTablesLow[0].MonotonyY = MonotonyType.Increasing;
+						m_CalTablesLow[0].MonotonyY = MonotonyType.Decreasing;
 						m_CalTablesLow[0].CopyToInitialCalTable();
 						m_CalTablesLow[0].TimeStamp = DateTime.Now;
-						m_CalTablesLow[1].MonotonyY = MonotonyType.Increasing;
+						m_CalTablesLow[1].MonotonyY = MonotonyType.Decreasing;
 						m_CalTablesLow[1].CopyToInitialCalTable();
 						m_CalTablesLow[1].TimeStamp = DateTime.Now;
 
-						m_CalTablesHigh[0].MonotonyY = MonotonyType.Increasing;
+						m_CalTablesHigh[0].MonotonyY = MonotonyType.Decreasing;
 						m_CalTablesHigh[0].CopyToInitialCalTable();
 						m_CalTablesHigh[0].TimeStamp = DateTime.Now;
-						m_CalTablesHigh[1].MonotonyY = MonotonyType.Increasing;
+						m_CalTablesHigh[1].MonotonyY = MonotonyType.Decreasing;
 						m_CalTablesHigh[1].CopyToInitialCalTable();
 						m_CalTablesHigh[1].TimeStamp = DateTime.Now;
 

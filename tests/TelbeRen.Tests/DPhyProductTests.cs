@@ -315,6 +315,62 @@ namespace TelbeRen.Tests
 			Assert.Null(Result("Test 2.1.2 V_IL Sensitivity Data0"));
 		}
 
+		// The station setting "Use Graphics" off, beside the test's folders: no result viewer (whose window the operator closes
+		// while a long run may still write to it) where the checks need no page.
+		private const string NoGraphics = "<Folder name=\"Stations\"><Folder name=\"D-Phy Station\"><Folder name=\"Properties\">" +
+			"<Property name=\"Use Graphics\">False</Property></Folder></Folder></Folder>";
+
+		// Issue 29: the e-Spike energy falls as the threshold difference rises (the sweep stops once the lowest energy
+		// measures zero): the offline calibration passes, saves its table, and the procedure after it runs.
+		[Fact]
+		public void ESpikeCalibration_EnergyFallingWithThresholdPassesAndRunGoesOn()
+		{
+			VFPropertyOwner.Settings.DocumentElement.InnerXml += NoGraphics;
+			MipiProduct product = Create();
+			Assert.True(product.Configured = product.Configure());
+			VFProcedure eSpike = Tree(product).OfType<VFProcedure>().Single(p => p.Name.StartsWith("e-Spike Calibration"));
+			// Two threshold columns are enough for the rule along the threshold axis.
+			((VFValue)eSpike.Properties.GetProperty("Max Threshold Difference")).Value = 0.13;
+			Run(product, "Amplifier Level Calibration Module", "LP Level Calibration Data0", "V_ILHS Calibration Data0", "e-Spike Calibration", "Intrinsic Jitter Calibration");
+			Assert.Equal(ProcedureResultType.Passed, eSpike.Result.Value);
+			Assert.True(File.Exists(Path.Combine(m_Dir, "Calibrations", "Offline", "DPhy", "MipiESpike.txt")));
+			Assert.Equal(ProcedureResultType.Passed, Tree(product).OfType<VFProcedure>().Single(p => p.Name.StartsWith("Intrinsic Jitter Calibration")).Result.Value);
+		}
+
+		// Issue 29: the LP level sweep fills its tables downward (InitCalTables makes them decreasing): the saved table
+		// re-loads, and a new start takes it as calibrated (the Calibrations folder under Root, where Configure reloads tables from).
+		[Fact]
+		public void LpLevelsCalibration_DownwardTablesReloadAndCountInANewStart()
+		{
+			Assert.True(VFDirectories.SetDirectory("Calibrations", Path.Combine(m_Dir, "Root", "Calibrations")));
+			VFPropertyOwner.Settings.DocumentElement.InnerXml += NoGraphics;
+			MipiProduct product = Create();
+			Assert.True(product.Configured = product.Configure());
+			Run(product, "Amplifier Level Calibration Module 1", "LP Level Calibration Clock");
+			Assert.Equal(ProcedureResultType.Passed, Tree(product).OfType<VFProcedure>().Single(p => p.Name == "LP Level Calibration Clock").Result.Value);
+			Assert.False(Logged("Could not re-load calibration data after saving it"));
+			product = Create();
+			Assert.True(product.Configure());
+			Assert.Contains(Tree(product), t => t.Name.StartsWith("LP Level Calibration Clock; "));
+			Assert.False(Logged("Cal table y values show an unexpected monotonic behavior"));
+		}
+
+		// Issue 29: a failed 2.4.3 T_HS-Settle (it fails offline) writes a fail row on its page, not a pass row.
+		[Fact]
+		public void HsSettleFailed_PageShowsFailRow()
+		{
+			MipiProduct product = Create();
+			Assert.True(product.Configured = product.Configure());
+			VFProcedure settle = Tree(product).OfType<VFProcedure>().Single(p => p.Name.StartsWith("Test 2.4.3 T_HS-Settle - Data0"));
+			// Coarser steps that still reach the first failing value (92.5 ns at 800 MBps).
+			((VFInteger)settle.Properties.GetProperty("Step Size in UI")).Value = 4;
+			Run(product, "Test 2.4.3 T_HS-Settle - Data0");
+			Assert.Equal(ProcedureResultType.Failed, settle.Result.Value);
+			string page = Result("Test 2.4.3 T_HS");
+			Assert.Contains("*** FAIL ***", page);
+			Assert.DoesNotContain(">pass<", page);
+		}
+
 		// A calibration table missing: the LP level calibration needs both modules' output amplifier tables.
 		[Fact]
 		public void CalibrationTableMissing_CalibrationNeedingItIsNotRun()

@@ -338,11 +338,10 @@ namespace TelbeRen.Tests
 		}
 
 		// Issue 29: the LP level sweep fills its tables downward (InitCalTables makes them decreasing): the saved table
-		// re-loads, and a new start takes it as calibrated (the Calibrations folder under Root, where Configure reloads tables from).
+		// re-loads, and a new start takes it as calibrated.
 		[Fact]
 		public void LpLevelsCalibration_DownwardTablesReloadAndCountInANewStart()
 		{
-			Assert.True(VFDirectories.SetDirectory("Calibrations", Path.Combine(m_Dir, "Root", "Calibrations")));
 			VFPropertyOwner.Settings.DocumentElement.InnerXml += NoGraphics;
 			MipiProduct product = Create();
 			Assert.True(product.Configured = product.Configure());

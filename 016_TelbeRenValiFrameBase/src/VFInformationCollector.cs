@@ -118,7 +118,7 @@ namespace TelbeRen.ValiFrame.Base
 
         public void SaveCalibrationFiles(string targetFilePath)
         {
-            string calDirectoryPath = Path.Combine(VFDirectories.GetDirectory("Root"), "Calibrations");
+            string calDirectoryPath = VFDirectories.GetDirectory("Calibrations");
             ZipFiles(calDirectoryPath, targetFilePath);
         }
 

@@ -346,6 +346,11 @@ namespace TelbeRen.Tests
 			Assert.True(VFDirectories.SetDirectory("Temp", logDir));
 			Directory.CreateDirectory(logDir);
 			File.WriteAllText(Path.Combine(logDir, "CPhy_2024_01_01_00_00_00_Logfile.txt"), "log");
+			// The calibration tables are zipped from the Calibrations folder they are saved to, wherever Root is.
+			string calDir = Path.Combine(m_Dir, "Calibrations");
+			Assert.True(VFDirectories.SetDirectory("Root", Path.Combine(m_Dir, "Root")) && VFDirectories.SetDirectory("Calibrations", calDir));
+			Directory.CreateDirectory(Path.Combine(calDir, "DPhy"));
+			File.WriteAllText(Path.Combine(calDir, "DPhy", "VicmCalibrationLpm2g1.txt"), "table");
 			new VFInformationCollector().SaveInformationToFiles(Path.Combine(m_Dir, "Staging"), new InvalidOperationException("Broken"), zip);
 
 			using (ZipFile archive = ZipFile.Read(zip))
@@ -354,6 +359,11 @@ namespace TelbeRen.Tests
 					"ExceptionInfo.txt", "System_Information.txt", "Version_Information.txt", "CPhy_2024_01_01_00_00_00_Logfile.txt" });
 				using (StreamReader reader = new StreamReader(archive["ExceptionInfo.txt"].OpenReader()))
 					Assert.Contains("Broken", reader.ReadToEnd());
+				MemoryStream calibrationsZip = new MemoryStream();
+				archive["Calibrations.zip"].Extract(calibrationsZip);
+				calibrationsZip.Position = 0;
+				using (ZipFile calibrations = ZipFile.Read(calibrationsZip))
+					Assert.Contains("DPhy/VicmCalibrationLpm2g1.txt", calibrations.EntryFileNames);
 			}
 		}
 	}

@@ -354,6 +354,23 @@ namespace TelbeRen.Tests
 			Assert.False(Logged("Cal table y values show an unexpected monotonic behavior"));
 		}
 
+		// Issue 32: the V_ILHS sweep steps the level down into the decreasing tables: they re-load after saving, and in a
+		// later start the calibration is listed with its date, not as failed.
+		[Fact]
+		public void VilhsCalibration_DownwardTablesReloadAndCountInANewStart()
+		{
+			VFPropertyOwner.Settings.DocumentElement.InnerXml += NoGraphics;
+			MipiProduct product = Create();
+			Assert.True(product.Configured = product.Configure());
+			Run(product, "Amplifier Level Calibration Module 2", "V_ILHS Calibration Data0");
+			Assert.Equal(ProcedureResultType.Passed, Tree(product).OfType<VFProcedure>().Single(p => p.Name == "V_ILHS Calibration Data0").Result.Value);
+			Assert.False(Logged("Could not re-load calibration data after saving it"));
+			product = Create();
+			Assert.True(product.Configure());
+			Assert.NotEqual(SequenceTargetStateE.FailedHistory, Tree(product).Single(t => t.Name.StartsWith("V_ILHS Calibration Data0; ")).State);
+			Assert.False(Logged("Cal table y values show an unexpected monotonic behavior"));
+		}
+
 		// Issue 29: a failed 2.4.3 T_HS-Settle (it fails offline) writes a fail row on its page, not a pass row.
 		[Fact]
 		public void HsSettleFailed_PageShowsFailRow()

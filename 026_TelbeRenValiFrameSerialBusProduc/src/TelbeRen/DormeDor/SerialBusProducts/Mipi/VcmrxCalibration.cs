@@ -117,9 +117,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 {
                     m_LastCalibrationDate.Value = m_CalTables[0].TimeStamp;
                     Name += "; " + m_LastCalibrationDate;
-                    // Stored tables are rechecked against an increasing Y order; a table that
-                    // fails this leaves the procedure in the error state.
-                    m_CalTables[0].MonotonyY = MonotonyType.Increasing;
+                    // Stored tables are rechecked against a decreasing Y order (the sweep steps
+                    // the level down and InitCalTables makes these tables decreasing); a table
+                    // that fails this leaves the procedure in the error state.
+                    m_CalTables[0].MonotonyY = MonotonyType.Decreasing;
                     if (m_CalTables[0].CheckMonotony())
                     {
                         // A monotonic table makes the calibration optional, and offline when the
@@ -584,10 +585,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 else
                 {
                     Result.Value = ProcedureResultType.Passed;
-                    m_CalTables[0].MonotonyY = MonotonyType.Increasing;
+                    m_CalTables[0].MonotonyY = MonotonyType.Decreasing;
                     m_CalTables[0].CopyToInitialCalTable();
                     m_CalTables[0].TimeStamp = DateTime.Now;
-                    m_CalTables[1].MonotonyY = MonotonyType.Increasing;
+                    m_CalTables[1].MonotonyY = MonotonyType.Decreasing;
                     m_CalTables[1].CopyToInitialCalTable();
                     m_CalTables[1].TimeStamp = DateTime.Now;
 

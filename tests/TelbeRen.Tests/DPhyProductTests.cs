@@ -110,10 +110,12 @@ namespace TelbeRen.Tests
 
 		private static void Click(Form form, string button) { Find<Button>(form, button).PerformClick(); }
 
-		// The tree shows the station on the UI thread with only the procedures named checked; the sequencer runs it.
+		// The tree shows the station on the UI thread with only the procedures named checked; the sequencer runs it. Each
+		// procedure closes its own result viewer when it cleans up: closed earlier, while the run still writes to it, the
+		// viewer's thread may end between 030's IsAlive check and its Invoke, which then waits for ever (Mono).
 		private void Run(MipiProduct product, params string[] names)
 		{
-			Answer(new Dictionary<string, Action<Form>> { { "ConnectionSetupDialog", f => Click(f, "m_okButton") }, { "VFHtmlForm", f => f.Close() } });
+			Answer(new Dictionary<string, Action<Form>> { { "ConnectionSetupDialog", f => Click(f, "m_okButton") } });
 			TestUi.Invoke(() =>
 			{
 				m_Form = new Form { ShowInTaskbar = false };
@@ -315,8 +317,7 @@ namespace TelbeRen.Tests
 			Assert.Null(Result("Test 2.1.2 V_IL Sensitivity Data0"));
 		}
 
-		// The station setting "Use Graphics" off, beside the test's folders: no result viewer (whose window the operator closes
-		// while a long run may still write to it) where the checks need no page.
+		// The station setting "Use Graphics" off, beside the test's folders: no result viewer where the checks need no page.
 		private const string NoGraphics = "<Folder name=\"Stations\"><Folder name=\"D-Phy Station\"><Folder name=\"Properties\">" +
 			"<Property name=\"Use Graphics\">False</Property></Folder></Folder></Folder>";
 
@@ -391,6 +392,7 @@ namespace TelbeRen.Tests
 		[Fact]
 		public void CalibrationTableMissing_CalibrationNeedingItIsNotRun()
 		{
+			VFPropertyOwner.Settings.DocumentElement.InnerXml += NoGraphics;
 			MipiProduct product = Create();
 			Assert.True(product.Configured = product.Configure());
 			Run(product, "LP Level Calibration Data0");

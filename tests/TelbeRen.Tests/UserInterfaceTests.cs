@@ -33,8 +33,10 @@ namespace TelbeRen.Tests
 
 		public void Dispose()
 		{
+			// Without waiting: a form another class left open may belong to a thread that no longer takes messages, and a
+			// blocking Invoke onto it waits for ever under Mono (a CI run hung here).
 			foreach (Form f in OnUI(() => Application.OpenForms.Cast<Form>().Where(f => f != m_Main).ToArray()))
-				f.Invoke((Action)f.Close);
+				f.BeginInvoke((Action)f.Close);
 			Directory.Delete(m_Dir, true);
 		}
 

@@ -188,7 +188,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.ConfigureModel
                         // Reading is strict: the root must be ModelSpecific, its first child must
                         // be OriginalParentModelId, and the element must then close. Any extra or
                         // reordered node throws.
-                        if (!reader.Read())
+                        if (reader.MoveToContent() == XmlNodeType.None)
                         {
                             throw new XmlException("unexpected end");
                         }

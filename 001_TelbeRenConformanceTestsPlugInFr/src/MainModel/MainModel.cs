@@ -282,12 +282,8 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.MainModel
         static
         void AcquireLock()
         {
-            // Checking IsLocked first and then waiting are two separate steps. Two callers can
-            // both see the lock as free, and the second caller then blocks inside Wait.
-            if (!IsLocked)
-            {
-                s_Lock.Wait();
-            }
+            // Waits until the shared lock is free, then takes it.
+            s_Lock.Wait();
         }
 
         /// <summary>
@@ -542,6 +538,8 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.MainModel
                 XmlFileWriter.WriteModelFile(globalModelPath, templateFilename, procedureProperties, "TelbeRen.ConformanceTestsPlugInFramework.TestModel.HardwareDrivers.TestHardwareDriver", !m_ConfigureModel.ComplianceMode);
             }
 
+            string firstChildName = null;
+
             for (int i = 0; i < m_ProceduresIDs.Length; i++)
             {
                 VFProcedure procedure = m_VFRemote.GetProcedure(m_ProceduresIDs[i]);
@@ -557,12 +555,16 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.MainModel
                     // Adding a name that is already a key throws, so friendly names must be
                     // unique.
                     base.ChildModels.Add(m_ProceduresNames[i], child);
+                    if (firstChildName == null)
+                    {
+                        firstChildName = m_ProceduresNames[i];
+                    }
                 }
             }
 
             // Selects the first child model to display in Configuration Panel
             IPluginChildModel pcm1;
-            if (base.ChildModels.TryGetValue(m_ProceduresNames[0], out pcm1))
+            if (firstChildName != null && base.ChildModels.TryGetValue(firstChildName, out pcm1))
             {
                 SelectedChildModel = pcm1;
             }

@@ -17,6 +17,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel.EvalHandlers
         private IDependencyResolver m_Handler;
         private IList<XElement> m_Properties;
         private XElement m_Editable;
+        private readonly HashSet<XElement> m_Locked = new HashSet<XElement>();
 
         public IExecutionState Initialize(
           IDependencyResolver containingHandler,
@@ -57,11 +58,19 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel.EvalHandlers
 
             foreach (var bp in m_Properties)
             {
-                // Only properties that currently report as editable are changed. Properties that
-                // are already fixed keep their own state.
-                if (m_Handler.IsPropertyEditable(bp))
+                // Only properties that currently report as editable, or that this handler locked,
+                // are changed. Properties that are already fixed keep their own state.
+                if (m_Handler.IsPropertyEditable(bp) || m_Locked.Contains(bp))
                 {
                     m_Handler.SetReadOnly(bp, !enabled);
+                    if (enabled)
+                    {
+                        m_Locked.Remove(bp);
+                    }
+                    else
+                    {
+                        m_Locked.Add(bp);
+                    }
                 }
             }
 

@@ -314,8 +314,8 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
         // Save table list if it is available
         if (m_TableList.Count != 0)
         {
-          // Tables are written as Table0, Table1 and so on. OpenPluginModel restores only Table0
-          // and Table1.
+          // Tables are written as Table0, Table1 and so on. OpenPluginModel restores each of them
+          // in order.
           for (int i = 0; i < m_TableList.Count; i++)
           {
             storage.WriteStartElement("Table" + i);
@@ -427,9 +427,9 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
 
               m_TableList.Add(dt);
             }
-            if (storage.Name == "Table1")
+            while (storage.Name.StartsWith("Table", StringComparison.Ordinal))
             {
-              // read second table
+              // read each further table
               string dataText = storage.ReadInnerXml();
 
               DataSet readDataSet = new DataSet();
@@ -502,7 +502,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
             writer.Flush();
           }
         }
-        else if (format == ResultResponseFormat.Raw)
+        else if (format == ResultResponseFormat.Raw && !string.IsNullOrEmpty(m_XmlResults))
         {
           XmlDocument doc = new XmlDocument();
 

@@ -468,7 +468,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.UserInterface
 				UnregisterEvents();
 				RegisterEvents();
 				ToolBarViewModel.SelectedHistoryModel = PluginHistoryViewModel.SelectedPluginModel as IPluginChildModel;
-                if ((ToolBarViewModel.SelectedHistoryModel as TestModel.TestModel).XmlResults != null)
+                if (ToolBarViewModel.SelectedHistoryModel is TestModel.TestModel && (ToolBarViewModel.SelectedHistoryModel as TestModel.TestModel).XmlResults != null)
 				{
 					// The stored XmlResults are prefixed with this declaration before conversion.
 					// Only the first converted result is shown, and its TableDataList is taken

@@ -99,8 +99,9 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.UserInterface
         {
             lock (this)
             {
-                m_Context.Close();
+                System.Windows.Application.Current.MainWindow.Closing -= this.SynchronizedUserActionForm_Closing;
                 m_DialogInformation.DialogResult = System.Windows.Forms.DialogResult.OK;
+                m_Context.Close();
             }
         }
 

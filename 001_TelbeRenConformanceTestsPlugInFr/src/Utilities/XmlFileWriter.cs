@@ -137,9 +137,9 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.Utilities
                                 unit = "unit=\"" + VFValue.UnitText(prop.Unit) + "\"";
                             }
 
-                            // Min, max and default come from the default ToString of the numeric
-                            // values, so they appear in whatever textual form that produces.
-                            propertyLine += "<Value min=\"" + prop.MinLimit + "\" max=\"" + prop.MaxLimit + "\" default=\"" + prop.Value + "\" " + unit + " type=\"System.Double\"></Value>";
+                            // Min, max and default are converted with the invariant culture, so they
+                            // always use a dot as the decimal separator.
+                            propertyLine += "<Value min=\"" + Convert.ToString(prop.MinLimit, System.Globalization.CultureInfo.InvariantCulture) + "\" max=\"" + Convert.ToString(prop.MaxLimit, System.Globalization.CultureInfo.InvariantCulture) + "\" default=\"" + Convert.ToString(prop.Value, System.Globalization.CultureInfo.InvariantCulture) + "\" " + unit + " type=\"System.Double\"></Value>";
                         }
                         break;
                     case "VFRange":

@@ -59,7 +59,7 @@ namespace TelbeRen.CPhyConformanceTests.ConfigureModel
                 m_Handler.SetPropertyValue(m_XNumberOfAwgs, NumberOfAwgsType.AWG1);
             // Marked pending for every model, including those that left the value unchanged.
             m_Handler.MakePropertyPending(m_XNumberOfAwgs);
-            m_Handler.SetReadOnly(m_XNumberOfAwgs, false);
+            m_Handler.SetReadOnly(m_XNumberOfAwgs, awgModel == AwgModelType.M8190 || awgModel == AwgModelType.M8195);
             return retVal;
         }
         #endregion

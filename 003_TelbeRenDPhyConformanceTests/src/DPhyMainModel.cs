@@ -166,9 +166,9 @@ namespace TelbeRen.DPhyConformanceTests
             (ConfigureModel as ConfigureModel.ConfigureModel).AwgThreeHiSlip.Value = awgFourStringParts[2];
             (ConfigureModel as ConfigureModel.ConfigureModel).ClockSyncHiSlip.Value = clockStringParts[2];
 
-            // The clock module's offline flag is not part of this result; only the three
-            // generators count.
-            awgOffline = Convert.ToBoolean(awgTwoOffline.InnerText) && Convert.ToBoolean(awgThreeOffline.InnerText) && Convert.ToBoolean(awgFourOffline.InnerText);
+            // The clock module's offline flag is not part of this result; only the first
+            // generator counts, since it is written for every number of generators.
+            awgOffline = Convert.ToBoolean(awgTwoOffline.InnerText);
 
             return awgOffline;
         }

@@ -190,16 +190,19 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                     return retVal;
                 }
 
-                // Each '$'-separated segment becomes one table, so "a$b" yields two tables; a
-                // trailing '$' leaves an empty last segment.
-                string[] strTables = content.Split('$');
+                // Each non-empty '$'-separated segment becomes one table, so "a$b" yields two
+                // tables; empty segments, such as from a trailing '$', are skipped.
+                string[] strTables = content.Split(new[] { '$' }, StringSplitOptions.RemoveEmptyEntries);
+                if (strTables.Length == 0)
+                {
+                    return retVal;
+                }
                 var vlfCalTables = new VFCalTable[strTables.Length];
 
                 for (int i = 0; i < strTables.Length; i++)
                 {
-                    // An empty segment ends the whole command at once, so SetCalibrationTable is
-                    // never called and tables parsed before it are dropped. For example, "a$$b"
-                    // loads nothing.
+                    // Empty segments are removed by the split, so this check does not end the
+                    // command for content such as "a$$b".
                     if (strTables[i] == "")
                     {
                         return retVal;

@@ -54,7 +54,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 			// this group's location, so every group using this handler follows the same link
 			// settings.
 			m_XNumberOfLanes = m_Handler.AttachToProperty("DPHY1.Link", "AWG Setup", "Lanes");
-		    m_XAwgModel = m_Handler.GetProperty("DPHY1.Link", "AWG Setup", "AwgModel");
+		    m_XAwgModel = m_Handler.AttachToProperty("DPHY1.Link", "AWG Setup", "AwgModel");
 
 			// ClockToDataSkew is looked up but its editability is never changed here, so it stays
 			// as the repository defines it.
@@ -77,9 +77,8 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 			
 			var goState = ExecutionState.Ok();
 
-		    // Only a lane count change reruns the editability rules; a change to the AWG model
-		    // alone does not, because the model property is fetched and not attached.
-		    var numberOfLanes = m_Handler.IsPropertyChanged(m_XNumberOfLanes);
+		    // A change to the lane count or to the AWG model reruns the editability rules.
+		    var numberOfLanes = m_Handler.IsPropertyChanged(m_XNumberOfLanes) || m_Handler.IsPropertyChanged(m_XAwgModel);
 
             if (numberOfLanes)
             {

@@ -315,6 +315,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 		private XElement m_XInitLength;
 		private XElement m_XInitSkewCalLength;
 		private XElement m_XPeriodicSkewCalLength;
+		private IExecutionState m_SetTimingsState;
 		private bool m_Disposed;
 
 		public OverlappedCommandState Status
@@ -396,6 +397,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 				// read before any timing is written.
 				MipiTimings timings = MipiPatternGenerator.CalculateMinimumTimings(hsrate, lprate);
 				SetTimings(timings);
+				state.Append(m_SetTimingsState);
 			}
 			catch (Exception ex)
 			{
@@ -431,8 +433,8 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 			PropertiesHelper.AddQuerySetPropertyValue(querySetProp, m_XInitSkewCalLength, timings.T_InitialSkewCal);
 			PropertiesHelper.AddQuerySetPropertyValue(querySetProp, m_XPeriodicSkewCalLength, timings.T_PeriodicSkewCal);
 			// A single post applies all sixteen values as one batch. Its returned state is
-			// discarded, so Go reports success unless an exception is thrown.
-			m_Handler.PostCommandAndWait(querySetProp);
+			// kept so that Go can append it to the reported state.
+			m_SetTimingsState = m_Handler.PostCommandAndWait(querySetProp);
 		}
 
 		#endregion

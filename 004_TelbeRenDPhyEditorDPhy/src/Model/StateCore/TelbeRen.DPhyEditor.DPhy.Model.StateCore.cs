@@ -241,10 +241,11 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                     // current setting, not a stale one.
                     this.m_Handler.PostCommandAndWait(command);
                     string payloadSettings = PropertiesHelper.GetQuerySetValue(command, this.m_XModifyBlockPayload);
-                    // An empty or missing setting is treated as nothing to do and returns Ok; note
-                    // this early return leaves Status at Executing.
+                    // An empty or missing setting is treated as nothing to do and returns Ok; this
+                    // early return sets Status to Complete.
                     if (string.IsNullOrEmpty(payloadSettings))
                     {
+                        this.m_Status = Agilent.SeriesM80XX.Api.InstrumentState.OverlappedCommandState.Complete;
                         return actionsResult;
                     }
                     // Expects exactly three ';'-separated fields, e.g. "a;b;c"; empty entries are

@@ -1111,8 +1111,7 @@ namespace TelbeRen.DPhyEditor.DPhy.UserInterface
 
         /// <summary>
         /// Unregistering from the plugin administration runs on both the Dispose path and the
-        /// finalizer path. It dereferences m_PluginModel, so a model must have been assigned before
-        /// either one runs.
+        /// finalizer path. It is skipped when no model has been assigned.
         /// </summary>
         protected virtual void Dispose(bool disposeManagedResources)
         {
@@ -1122,7 +1121,10 @@ namespace TelbeRen.DPhyEditor.DPhy.UserInterface
                 m_MeasurementCommands.Dispose();
             }
 
-            m_PluginModel.Environment.PluginAdministration.Unregister(this.m_PluginModel, this);
+            if (m_PluginModel != null)
+            {
+                m_PluginModel.Environment.PluginAdministration.Unregister(this.m_PluginModel, this);
+            }
         }
 
         /// <summary>

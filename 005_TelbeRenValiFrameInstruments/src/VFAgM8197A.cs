@@ -164,9 +164,9 @@ namespace TelbeRen.ValiFrame.Instruments
         [VFDescription("Sets slope of arming.")]
         public void SetTriggerParameters(double threshold, ArmSlopeE slope, ArmOperationE operation)
         {
-            // Each value is sent as its default string form, so enum values are sent by name and
-            // the threshold uses the current culture's number format.
-            SendCommand(":ARM:TRIG:LEV " + threshold);
+            // Enum values are sent by name and the threshold is written in the invariant culture's
+            // number format.
+            SendCommand(":ARM:TRIG:LEV " + threshold.ToString(System.Globalization.CultureInfo.InvariantCulture));
             SendCommand(":ARM:TRIG:SLOP " + slope);
             SendCommand("ARM:TRIG:OPER " + operation);
         }
@@ -278,9 +278,9 @@ namespace TelbeRen.ValiFrame.Instruments
         [VFDescription("Sets Frequency.")]
         public void SetFrequency(double frequency)
         {
-            // The value is sent as the sample clock frequency, written in the current culture's
+            // The value is sent as the sample clock frequency, written in the invariant culture's
             // default number format.
-            SendCommand(":FREQ:RAST " + frequency);
+            SendCommand(":FREQ:RAST " + frequency.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
 

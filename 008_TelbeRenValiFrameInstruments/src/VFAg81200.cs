@@ -175,9 +175,8 @@ namespace TelbeRen.ValiFrame.Instruments
                     this.StartFirmwareServer(pathSTARTUP_EXE, "-bs");
                 }
 
-                // The wrapper is created before Connect so that a failure at any later step still
-                // leaves m_PnP set, and Connected then reports true even though the connection did
-                // not finish.
+                // The wrapper is created before Connect; if any later step fails, m_PnP is cleared
+                // again so that Connected reports false.
                 m_PnP = new Hp81200("VXI::0::INSTR", false, false);
 
                 status += "PnP Driver Created.";
@@ -201,7 +200,9 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 // status holds the steps that succeeded, so the message shows how far the connect
                 // got before it failed.
-                throw new ApplicationException(GetDetailedErrorMessage("Could not connect to ParBERT system. " + status + ex.Message, ex), ex);
+                string message = GetDetailedErrorMessage("Could not connect to ParBERT system. " + status + ex.Message, ex);
+                m_PnP = null;
+                throw new ApplicationException(message, ex);
             }
             finally
             {
@@ -1514,8 +1515,8 @@ namespace TelbeRen.ValiFrame.Instruments
 
             try
             {
-                // Unlike the port overload, there is no finally here, so an exception leaves the
-                // transaction open.
+                // Unlike the port overload, there is no finally here; the transaction is closed in
+                // the catch block when an exception occurs.
                 m_PnP.BeginTransaction();
                 m_PnP.TerminalChaAddLowLevel(command, port, terminal, lowLevel2);
                 m_PnP.TerminalHighLowLevel(command, port, terminal, highLevel, lowLevel, terminationVoltage, termibationResistor);
@@ -1523,7 +1524,9 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception ex)
             {
-                throw new ApplicationException(GetDetailedErrorMessage("Could not set channel add voltage levels.", ex), ex);
+                string message = GetDetailedErrorMessage("Could not set channel add voltage levels.", ex);
+                try { m_PnP.EndTransaction(); } catch (Exception) { }
+                throw new ApplicationException(message, ex);
             }
         }
 
@@ -1685,7 +1688,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 // Checking is turned off so that the channel add edge and the normal edge can be
                 // set one after the other without the first failing against the old value of the
-                // second; if either call throws, checking stays off.
+                // second; if either call throws, checking is turned back on in the catch block.
                 m_PnP.Call1(":syst:chec off");
                 m_PnP.PortChaAddLeadTraEdges("DATA", port, riseTime, riseTime);
                 m_PnP.PortLeadTraEdges("DATA", port, riseTime, riseTime);
@@ -1693,7 +1696,9 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             catch (Exception ex)
             {
-                throw new ApplicationException(GetDetailedErrorMessage("Could not set Rise Time.", ex), ex);
+                string message = GetDetailedErrorMessage("Could not set Rise Time.", ex);
+                try { m_PnP.Call1(":syst:chec on"); } catch (Exception) { }
+                throw new ApplicationException(message, ex);
             }
         }
 

@@ -1,5 +1,6 @@
 using TelbeRen.ValiFrame.Log2;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 
@@ -278,9 +279,9 @@ namespace TelbeRen.ValiFrame.Instruments
         private double ParseValue(string sVal)
         {
             double val;
-            // Parsing uses the current culture. Empty or unparsable text becomes NaN instead of
+            // Parsing uses the invariant culture. Empty or unparsable text becomes NaN instead of
             // throwing, unlike the int.Parse calls on the status fields.
-            if (!double.TryParse(sVal, out val))
+            if (!double.TryParse(sVal, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
             {
                 val = Double.NaN;
             }

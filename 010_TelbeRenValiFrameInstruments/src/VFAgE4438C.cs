@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 
@@ -93,12 +94,12 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetOutputNormal(bool enable)
         {
-            SetOutput(true);
+            SetOutput(enable);
         }
 
         public void SetOutputComplement(bool enable)
         {
-            SetOutput(true);
+            SetOutput(enable);
         }
 
         public bool GetOutput()
@@ -121,7 +122,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (Connected)
             {
-                SendCommand(":FREQuency " + frequency + "Hz");
+                SendCommand(":FREQuency " + frequency.ToString(CultureInfo.InvariantCulture) + "Hz");
                 Thread.Sleep(m_SettleTime);
                 m_Frequency = frequency;
             }
@@ -184,7 +185,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 // The peak-to-peak value is turned into sine RMS before it is sent in volts.
                 // Example: 1 Vpp gives about 0.354 V RMS.
                 double voltageRms = voltagePeakPeak/2.0/Math.Sqrt(2);
-                SendCommand(":POWer " + voltageRms + "V");
+                SendCommand(":POWer " + voltageRms.ToString(CultureInfo.InvariantCulture) + "V");
             }
         }
         
@@ -193,7 +194,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (Connected)
             {
                 double voltageRms = voltagePeakPeak / 2.0 / Math.Sqrt(2);
-                SendCommand(":POWer " + voltageRms + "V");
+                SendCommand(":POWer " + voltageRms.ToString(CultureInfo.InvariantCulture) + "V");
             }
         }
 
@@ -253,15 +254,16 @@ namespace TelbeRen.ValiFrame.Instruments
                 throw new Exception("Offset!=0 is not supported!");
 
             double voltageRms = voltagePeakPeak / 2.0 / Math.Sqrt(2);
-            SendCommand(":POWer " + voltageRms + "V");
+            SendCommand(":POWer " + voltageRms.ToString(CultureInfo.InvariantCulture) + "V");
         }
 
         public void SetModulation(bool state)
         {
-            // The command is skipped when the requested state matches m_ModulationState. That
-            // field is never updated here, so it stays at its initial value.
+            // The command is skipped when the requested state matches m_ModulationState, which
+            // holds the last modulation state sent.
             if (Connected && m_ModulationState != state)
             {
+                m_ModulationState = state;
                 if(state)
                 {
                     SendCommand(":OUTPut:MODulation ON");
@@ -367,6 +369,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (Connected)
                 {
                     SendCommand(":OUTPut:MODulation OFF");
+                    m_ModulationState = false;
                 }
                 return;
             }
@@ -375,8 +378,12 @@ namespace TelbeRen.ValiFrame.Instruments
             // The sample count per jitter cycle is truncated, so the arb clock is then rescaled so
             // that exactly one jitter cycle fits. Example: 100e6 / 3e6 gives 33 samples, so the
             // arb clock becomes 99e6 S/s. A jitter frequency above the arb clock gives 0 here, and
-            // the loop below never ends.
+            // is rejected below.
             int jitterFundPeriod = (int)(clockRate / frequency);       // Number of samples per Jitter cycle (approx).
+            if (jitterFundPeriod == 0)
+            {
+                throw new Exception("Jitter frequency too high for ESG.");
+            }
             double realClockRate = frequency * jitterFundPeriod;	// Actual Arb clock rate that will be used		
             int nSamples = jitterFundPeriod;						// Number of samples to be output as arb point.
             // The sample count grows in whole jitter periods until it is at least 60 and even, so
@@ -438,7 +445,7 @@ namespace TelbeRen.ValiFrame.Instruments
             SendBlock(":MEM:DATA " + waveform + ",", block);
             SendCommand(":RADio:ARB:WAVeform " + waveform);
             // Set the number of points per second for I/Q pairs to be output from Arb playback.
-            SendCommand(":RADio:ARB:SCLock:RATE " + realClockRate);
+            SendCommand(":RADio:ARB:SCLock:RATE " + realClockRate.ToString(CultureInfo.InvariantCulture));
             // Designate marker points which can trigger an internal sweep routine
             SendCommand(":RADio:ARB:MARKer " + waveform + ",1,1,1,0");
             // Turn on Arb and turn off I/Q Arb for playback of above generated Arb
@@ -451,6 +458,7 @@ namespace TelbeRen.ValiFrame.Instruments
             SendCommand(":OUTPut:MODulation ON");
             // Wait until 'opc' is returned from the generator indicating that all the previous commands are finished
             QueryString("*OPC?");
+            m_ModulationState = true;
             Thread.Sleep(m_SettleTime);
         }
 
@@ -475,6 +483,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (amplitudePeakPeak1 < 0 || frequency1 <= 0)
             {
                 SendCommand(":OUTPut:MODulation OFF");
+                m_ModulationState = false;
                 return;
             }
 
@@ -541,7 +550,7 @@ namespace TelbeRen.ValiFrame.Instruments
             SendBlock(":MEM:DATA " + waveform + ",", block);
             SendCommand(":RADio:ARB:WAVeform " + waveform);
             // Set the number of points per second for I/Q pairs to be output from Arb playback.
-            SendCommand(":RADio:ARB:SCLock:RATE " + realClockRate);
+            SendCommand(":RADio:ARB:SCLock:RATE " + realClockRate.ToString(CultureInfo.InvariantCulture));
             // Designate marker points which can trigger an internal sweep routine
             SendCommand(":RADio:ARB:MARKer " + waveform + ",1,1,1,0");
             // Turn on Arb and turn off I/Q Arb for playback of above generated Arb
@@ -554,6 +563,7 @@ namespace TelbeRen.ValiFrame.Instruments
             SendCommand(":OUTPut:MODulation ON");
             // Wait until 'opc' is returned from the generator indicating that all the previous commands are finished
             QueryString("*OPC?");
+            m_ModulationState = true;
             Thread.Sleep(m_SettleTime);
         }
 
@@ -615,6 +625,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (SscAmplitudePeakPeak < 0 || SscFrequency <= 0)
             {
                 SendCommand(":OUTPut:MODulation OFF");
+                m_ModulationState = false;
                 return;
             }
 
@@ -665,7 +676,7 @@ namespace TelbeRen.ValiFrame.Instruments
             SendBlock(":MEM:DATA " + waveform + ",", block);
             SendCommand(":RADio:ARB:WAVeform " + waveform);
             // Set the number of points per second for I/Q pairs to be output from Arb playback.
-            SendCommand(":RADio:ARB:SCLock:RATE " + realClockRate);
+            SendCommand(":RADio:ARB:SCLock:RATE " + realClockRate.ToString(CultureInfo.InvariantCulture));
             // Designate marker points which can trigger an internal sweep routine
             SendCommand(":RADio:ARB:MARKer " + waveform + ",1,1,1,0");
             // Turn on Arb and turn off I/Q Arb for playback of above generated Arb
@@ -682,6 +693,7 @@ namespace TelbeRen.ValiFrame.Instruments
             SetFrequency(modFreq);
             
             SendCommand(":OUTPut:MODulation ON");
+            m_ModulationState = true;
 
             // Wait until 'opc' is returned from the generator indicating that all the previous commands are finished
             QueryString("*OPC?");
@@ -700,6 +712,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (SscAmplitudePeakPeak < 0 || SscFrequency <= 0 || SjAmplitudePeakPeak == 0)
             {
                 SendCommand(":OUTPut:MODulation OFF");
+                m_ModulationState = false;
                 return;
             }
 
@@ -709,6 +722,10 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             double clockRate = m_ArbMaxClockRate;
             int jitterFundPeriod = (int)(clockRate / (SscFrequency * multipierToSscFrequency));    // Number of samples per Jitter cycle (approx).
+            if (jitterFundPeriod == 0)
+            {
+                throw new Exception("Jitter frequency too high for ESG.");
+            }
 
             // As in the two-tone jitter, the period is rounded to a multiple of the multiplier so
             // that both components wrap cleanly.
@@ -759,7 +776,7 @@ namespace TelbeRen.ValiFrame.Instruments
             SendBlock(":MEM:DATA " + waveform + ",", block);
             SendCommand(":RADio:ARB:WAVeform " + waveform);
             // Set the number of points per second for I/Q pairs to be output from Arb playback.
-            SendCommand(":RADio:ARB:SCLock:RATE " + realClockRate);
+            SendCommand(":RADio:ARB:SCLock:RATE " + realClockRate.ToString(CultureInfo.InvariantCulture));
             // Designate marker points which can trigger an internal sweep routine
             SendCommand(":RADio:ARB:MARKer " + waveform + ",1,1,1,0");
             // Turn on Arb and turn off I/Q Arb for playback of above generated Arb
@@ -771,6 +788,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 SendCommand(":DM:SOURce INT");
 
             SendCommand(":OUTPut:MODulation ON");
+            m_ModulationState = true;
 
             // Wait until 'opc' is returned from the generator indicating that all the previous commands are finished
             QueryString("*OPC?");

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace TelbeRen.ValiFrame.Instruments
@@ -40,10 +41,10 @@ namespace TelbeRen.ValiFrame.Instruments
             string[] tempString = pointString.Split(',');
 
             // GHz to Hz.
-            double freq1 = double.Parse((tempString[0].Split(':')[0]))*1e9;
-            double iLoss1 = double.Parse((tempString[0].Split(':')[1]));
-            double freq2 = double.Parse((tempString[1].Split(':')[0]))*1e9;
-            double iLoss2 = double.Parse((tempString[1].Split(':')[1]));
+            double freq1 = double.Parse((tempString[0].Split(':')[0]), CultureInfo.InvariantCulture)*1e9;
+            double iLoss1 = double.Parse((tempString[0].Split(':')[1]), CultureInfo.InvariantCulture);
+            double freq2 = double.Parse((tempString[1].Split(':')[0]), CultureInfo.InvariantCulture)*1e9;
+            double iLoss2 = double.Parse((tempString[1].Split(':')[1]), CultureInfo.InvariantCulture);
 
             return Build(freq1, iLoss1, freq2, iLoss2);
         }

@@ -924,6 +924,12 @@ namespace TelbeRen.ValiFrame.Instruments
 			if (resetAfterFillerRemove != null) {
 				xmlNode.SetAttribute ("resetAfterFillerRemove", resetAfterFillerRemove.Value ? "true" : "false");
 			}
+			if (resetValue != null) {
+				xmlNode.SetAttribute ("resetValue", resetValue);
+			}
+			if (resetValueAfterHold != null) {
+				xmlNode.SetAttribute ("resetValueAfterHold", resetValueAfterHold);
+			}
 			if (resetPrimitive != null) {
 				AddPrimitiveNode (xmlDocument, xmlNode, "resetPrimitive", resetPrimitive);
 			}

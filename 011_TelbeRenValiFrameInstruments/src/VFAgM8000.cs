@@ -553,10 +553,10 @@ namespace TelbeRen.ValiFrame.Instruments
                 // in the doc example.
                 if (channel.IsGroup && groupName == channel.Identifier)
                 {
+                    // The identifier is sent in quotes, like the DEFine command, which quotes
+                    // the group name.
+                    SendCommand(":SYSTem:INSTrument:GROup:DELete '" + channel.Identifier + "'");
                     m_Channels.Remove(channel);
-                    // The identifier is sent without quotes, unlike the DEFine command, which
-                    // quotes the group name.
-                    SendCommand(":SYSTem:INSTrument:GROup:DELete " + channel.Identifier);
                     return;
                 }
             }
@@ -830,9 +830,9 @@ namespace TelbeRen.ValiFrame.Instruments
             string sequenceNames = QueryString(":DATA:SEQ:NAM?");
             foreach (string name in sequenceNames.Split(','))
             {
-                // Uses a substring match, so an existing sequence named "VFDataOutSequence2" also
-                // counts as a match for "VFDataOutSequence", and no new sequence is created.
-                if (name.Contains(sequenceName))
+                // Compares the unquoted, trimmed name exactly, so "VFDataOutSequence2" does not
+                // count as a match for "VFDataOutSequence".
+                if (name.Trim().Trim('"') == sequenceName)
                 {
                     return;
                 }

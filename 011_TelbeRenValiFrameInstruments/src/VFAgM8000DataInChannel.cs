@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -62,7 +63,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetInputSamplingEdgeDelay(double delay)
             {
-            SendCommand(string.Format(":INP:DEL '{0}',{1}", Identifier, delay));
+            SendCommand(string.Format(CultureInfo.InvariantCulture, ":INP:DEL '{0}',{1}", Identifier, delay));
             }
 
         public void SetInputPolarity(M8000PolarityE polarity)
@@ -281,11 +282,11 @@ namespace TelbeRen.ValiFrame.Instruments
             string erg = s.Trim(new char[] { '(', ')' });
             string[] counters = erg.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
-            retVal.TimeStamp = double.Parse(counters[0]);
-            retVal.Counted1s = double.Parse(counters[2]);
-            retVal.Counted0s = double.Parse(counters[3]);
-            retVal.Erroneous1s = double.Parse(counters[4]);
-            retVal.Erroneous0s = double.Parse(counters[5]);
+            retVal.TimeStamp = double.Parse(counters[0], CultureInfo.InvariantCulture);
+            retVal.Counted1s = double.Parse(counters[2], CultureInfo.InvariantCulture);
+            retVal.Counted0s = double.Parse(counters[3], CultureInfo.InvariantCulture);
+            retVal.Erroneous1s = double.Parse(counters[4], CultureInfo.InvariantCulture);
+            retVal.Erroneous0s = double.Parse(counters[5], CultureInfo.InvariantCulture);
 
             if (counters.Length > 6)
                 {
@@ -405,7 +406,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetSyncMode(M8000SyncModeE syncMode)
             {
-            SendCommand(":DATA:SYNC:MODE " + Identifier +", " +  syncMode);
+            SendCommand(":DATA:SYNC:MODE '" + Identifier +"', " +  syncMode);
             }
 
         public double GetInputCdrPeakingMinimum()

@@ -19,6 +19,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // Clearing the flag forces the next IsOutputIsiAvailable call to probe the newly
             // connected instrument again.
             m_IsiAvailabilityQueried = false;
+            base.Connect();
         }
 
         public override void Disconnect()
@@ -593,12 +594,14 @@ namespace TelbeRen.ValiFrame.Instruments
             if (state == true)
             {
                 // Steepest transition is sent before ISI is switched on, since SetTransionTime
-                // refuses to send while ISI is on. This call also overwrites the stored transition
-                // time with STEep.
+                // refuses to send while ISI is on. The stored transition time is kept so it can
+                // be restored when ISI is turned off.
                 if (IsTransitionAdjustmentAvailable())
                 {
                     //Need to make sure the transition time is set to steepest when ISI is turned ON
+                    M8000TransitionTimeE storedTransitionTime = m_TransitionTime;
                     SetTransionTime(M8000TransitionTimeE.STEep);
+                    m_TransitionTime = storedTransitionTime;
                 }
 
                 SendCommand(String.Format(":SOUR:INT:ISYM '{0}',{1}", Identifier, "ON"));

@@ -11,17 +11,17 @@ namespace TelbeRen.ValiFrame.Instruments
 		}
 
 		/// <summary>
-		/// The threshold value is formatted with the current culture like every other number here,
-		/// so a culture with a decimal comma changes the command text.
+		/// The threshold value is formatted with the invariant culture,
+		/// so the command text always uses a decimal point.
 		/// </summary>
 		public void SetInputVoltageTreshold(double threshold)
 		{
-			SendCommand(string.Format(":INP:THR '{0}',{1}", Identifier, threshold));
+			SendCommand(string.Format(System.Globalization.CultureInfo.InvariantCulture, ":INP:THR '{0}',{1}", Identifier, threshold));
 		}
 
 		public void SetInputTerminationVoltage(double voltage)
 		{
-			SendCommand(string.Format(":INP:TVOL '{0}',{1}", Identifier, voltage));
+			SendCommand(string.Format(System.Globalization.CultureInfo.InvariantCulture, ":INP:TVOL '{0}',{1}", Identifier, voltage));
 		}
 	}
 }

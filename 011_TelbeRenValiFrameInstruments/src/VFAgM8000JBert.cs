@@ -1705,7 +1705,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     }
                 case JBertStatusE.labRunning:
                     {
-                        return !IsGeneratorRunning();
+                        return IsGeneratorRunning();
                     }
                 default:
                     {

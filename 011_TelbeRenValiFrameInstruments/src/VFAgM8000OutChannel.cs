@@ -54,7 +54,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 		public void SetAmplitude(double amplitude)
 		{
-			SendCommand(string.Format(":SOUR:VOLT '{0}',{1}", Identifier, amplitude));
+			SendCommand(string.Format(System.Globalization.CultureInfo.InvariantCulture, ":SOUR:VOLT '{0}',{1}", Identifier, amplitude));
 		}
 
 		public double GetMaxAmplitude()

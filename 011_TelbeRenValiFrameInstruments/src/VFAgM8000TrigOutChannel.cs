@@ -44,7 +44,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetOutputTriggerDelay(double delay)
         {
             // Command
-            SendCommand(string.Format(":SOUR:PULS:DEL '{0}',{1}", Identifier, delay));
+            SendCommand(string.Format(System.Globalization.CultureInfo.InvariantCulture, ":SOUR:PULS:DEL '{0}',{1}", Identifier, delay));
         }
 
         public void SetOutputTriggerDivider(int divider)

@@ -771,9 +771,8 @@ namespace TelbeRen.ValiFrame.Instruments
             SetUserFunctionData(data);
             SetUserFunction("VOLATILE");
             SetFunction(SignalFunctionE.User);
-            // The sample rate is chosen so that one pass of arbLength samples matches the assumed
-            // 4 GS/s timing.
-            SetFrequency(4.0E9 / arbLength);
+            // The sample rate is the assumed 4 GS/s that patternLength was computed for.
+            SetFrequency(4.0E9);
             SetAmplitude(amplitude1 + amplitude2);
         }
 

@@ -354,7 +354,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetTriggerParameters(double threshold, ArmSlopeE slope, ArmOperationE operation)
         {
-            SendCommand(":ARM:TRIG:LEV " + threshold);
+            SendCommand(":ARM:TRIG:LEV " + threshold.ToString(CultureInfo.InvariantCulture));
             SendCommand(":ARM:TRIG:SLOP " + slope);
             SendCommand("ARM:TRIG:OPER " + operation);
         }
@@ -425,7 +425,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetDelay(double seconds)
         {
             string command = ":ARM:MDEL";
-            SendCommand(command + " " + seconds);
+            SendCommand(command + " " + seconds.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -689,7 +689,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public void SetFrequency(double frequency)
         {
-            SendCommand(":FREQ:RAST " + frequency);
+            SendCommand(":FREQ:RAST " + frequency.ToString(CultureInfo.InvariantCulture));
             m_Awg.SamplingRate = frequency / m_Awg.SampleRateDivider;
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using TelbeRen.ValiFrame.Base;
@@ -73,15 +74,15 @@ namespace TelbeRen.ValiFrame.Instruments
             sparams = sparams.Trim('\"');
             string[] lsParams = sparams.Split(',');
                // The response is a flat list of frequency, magnitude and phase triples. Any count
-               // that is not a multiple of 3 throws IndexOutOfRange. Parsing uses the current
+               // that is not a multiple of 3 throws IndexOutOfRange. Parsing uses the invariant
                // culture.
                for (int nRow = 0; nRow < lsParams.Length; nRow += 3)
             {
                 VFsParameter freqPoint = new VFsParameter();
 
-                freqPoint.frequency = double.Parse(lsParams[nRow]);
-                double dMag =  double.Parse(lsParams[nRow + 1]);
-                double dPhase =  double.Parse(lsParams[nRow + 2].Trim(new char[] {'\n', '\r', '"'}));
+                freqPoint.frequency = double.Parse(lsParams[nRow], CultureInfo.InvariantCulture);
+                double dMag =  double.Parse(lsParams[nRow + 1], CultureInfo.InvariantCulture);
+                double dPhase =  double.Parse(lsParams[nRow + 2].Trim(new char[] {'\n', '\r', '"'}), CultureInfo.InvariantCulture);
 
                 freqPoint.si = new double[2, 2];
                 freqPoint.sr = new double[2, 2];
@@ -206,7 +207,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     SetFunction(m_CurrentFunction);
                 }
             }
-            SendCommand(":VOLT" + m_Channel + ":AMPL " + amplitude);
+            SendCommand(":VOLT" + m_Channel + ":AMPL " + amplitude.ToString(CultureInfo.InvariantCulture));
             m_Amplitude = amplitude;
         }
 
@@ -515,7 +516,7 @@ namespace TelbeRen.ValiFrame.Instruments
             
             double dFreq = GetFrequency();
             var dFirDelayInsaSeconds = QueryDouble("FIR delay", ":OUTP" + m_Channel + ":FILT:" + Parent.GetSampleRateDividerSubSystemName() + ":DEL?");
-            var dBarrelDelayInsaSeconds = QueryDouble("Barrel shifter delay", ":ARM:DEL" + m_Channel + "?");
+            var dBarrelDelayInsaSeconds = QueryDouble("Barrel shifter delay", ":ARM:SDEL" + m_Channel + "?");
             // The barrel delay is queried in samples and converted to seconds using the current
             // sample rate.
             var dBarrelDelayInSaSeconds = dBarrelDelayInsaSeconds / dFreq;
@@ -771,7 +772,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // The 128-sample marker starts m_MarkerDelay samples before the end, wrapped into
             // range. If the waveform is shorter than 129 samples, no marker is set.
             int nIdx =  lsData.Length - m_MarkerDelay;
-            while (nIdx + 128 > lsData.Length)
+            while (nIdx >= lsData.Length)
             {
                 nIdx = nIdx - lsData.Length;
             }
@@ -779,11 +780,11 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 nIdx = nIdx + lsData.Length;
             }
-            if (nIdx + 128 < lsData.Length )
+            if (128 < lsData.Length )
             {
                 for (int i = nIdx; i < nIdx + 128; ++i)
                 {
-                    lsData[i] |= 3;
+                    lsData[i % lsData.Length] |= 3;
                 }
             }
 
@@ -996,7 +997,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             SetFunction(SignalFunctionE.User);
 
-            this.SetFrequency(4e9 / nLength);
+            this.SetFrequency(4e9);
             this.SetAmplitude(amplitude1 + amplitude2);
         }
 
@@ -1025,7 +1026,7 @@ namespace TelbeRen.ValiFrame.Instruments
             double dToneSpacing = 0, dPeriod1 = 0, dPeriod2 = 0;
             int nLength = 0;
             // The two-tone length and periods are derived for a 12e9 rate and at most 64000
-            // samples. The tone spacing sets the repetition frequency.
+            // samples. nLength samples span one combined period of dToneSpacing seconds.
             VFMath.CalculateTwoToneSinusParameters(frequency1, frequency2, 1.2e10/*12G sa^m-1 */, 64000, out nLength, out dToneSpacing, out dPeriod1, out dPeriod2);
 
             var lData = new float[nLength];
@@ -1043,7 +1044,7 @@ namespace TelbeRen.ValiFrame.Instruments
             SetUserFunction("VOLATILE");
             SetFunction(SignalFunctionE.User);
             
-            SetFrequency(1.0d / dToneSpacing);
+            SetFrequency(nLength / dToneSpacing);
             SetAmplitude(amplitude1 + amplitude2);
         }
 

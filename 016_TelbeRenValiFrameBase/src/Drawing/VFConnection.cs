@@ -524,11 +524,12 @@ namespace TelbeRen.ValiFrame.Base.Drawing
                 Name = "Connection from " + m_Owner1.Name + " to " + m_Owner2.Name + "#1";
 
                 End = new VFConnectionStartEnd(m_Owner2.Name, connectionPointName);
-                // A connection whose end is its start is rejected. The start point is unhooked,
-                // and false tells the caller to discard the connection.
+                // A connection whose end is its start is rejected. The point is unhooked for both
+                // ends, and false tells the caller to discard the connection.
                 if (End.Equals(Start))
                 {
                     m_Point1.RemoveConnection(this);
+                    m_Point2.RemoveConnection(this);
                     return false;
                 }
             }

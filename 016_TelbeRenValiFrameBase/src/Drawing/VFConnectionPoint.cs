@@ -308,7 +308,7 @@ namespace TelbeRen.ValiFrame.Base.Drawing
             {
                 // Only the first matching end is renamed; a wire whose start and end both use the
                 // old name has only its start updated.
-                if (conn.Start.ConnPtName == m_OldName)
+                if (conn.Start.ConnPtName == m_OldName && conn.Owner1 == ownerOrThis)
                 {
                     conn.Start = new VFConnectionStartEnd(ownerOrThis.Name, Name);
                     // The wire name is rebuilt by text replacement: with m_OldName "A1" renamed to
@@ -321,7 +321,7 @@ namespace TelbeRen.ValiFrame.Base.Drawing
                     }
                     conn.OnMoveOrResize();
                 }
-                else if (conn.End.ConnPtName == m_OldName)
+                else if (conn.End.ConnPtName == m_OldName && conn.Owner2 == ownerOrThis)
                 {
                     conn.End = new VFConnectionStartEnd(ownerOrThis.Name, Name);
                     string newConnName = conn.Name.Replace(m_OldName, m_Name).Replace(conn.End.InstIntName, ownerOrThis.Name);

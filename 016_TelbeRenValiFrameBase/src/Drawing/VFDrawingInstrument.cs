@@ -7,6 +7,7 @@ using System.IO;
 using System.Drawing.Imaging;
 using System.Xml.Serialization;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace TelbeRen.ValiFrame.Base.Drawing
 {
@@ -65,9 +66,9 @@ namespace TelbeRen.ValiFrame.Base.Drawing
 		{
             m_Points = new List<VFConnectionPoint>();
 
-            // With no root given, a relative xml path is resolved against its own directory.
+            // With no root given, a relative xml path is used as it is.
             if (root == string.Empty || root == null)
-                root = Path.GetDirectoryName(xml);
+                root = string.Empty;
 
             if (Path.IsPathRooted(xml))
                 XmlFileName = xml;
@@ -112,12 +113,12 @@ namespace TelbeRen.ValiFrame.Base.Drawing
                                     if (subtree.HasAttributes)
                                         pName = subtree["name"];
                                     string val = subtree.ReadElementString();
-                                    // Point text is "x|y". Parsing uses the current culture, so
-                                    // "12.5|40" reads differently where the decimal separator is a
-                                    // comma.
+                                    // Point text is "x|y". Parsing uses the invariant culture, so
+                                    // "12.5|40" reads the same whatever the decimal separator of
+                                    // the system.
                                     string[] coords = val.Split(new char[] { '|' });
-                                    float x = float.Parse(coords[0]);
-                                    float y = float.Parse(coords[1]);
+                                    float x = float.Parse(coords[0], CultureInfo.InvariantCulture);
+                                    float y = float.Parse(coords[1], CultureInfo.InvariantCulture);
 
                                     VFConnectionPoint cp = new VFConnectionPoint(new PointF(x, y), pName);
                                     AddConnectionPoint(cp);

@@ -346,10 +346,9 @@ namespace TelbeRen.ValiFrame.Base.Drawing
 
 
 
-            // Serializing and reading the file back both run with VFImage.m_SaveMode set. On the
-            // success path and after the first failed read-back it is cleared again at the end. If
-            // the retry also fails, the early return leaves it set, and so does any exception from
-            // the writer or the serializer.
+            // Serializing and reading the file back both run with VFImage.m_SaveMode set, the retry
+            // too; each read-back clears it when it ends. Only a read-back that succeeds marks the
+            // list saved.
             VFImage.m_SaveMode = true;
 
             using (StreamWriter sw = new StreamWriter(path))
@@ -376,6 +375,7 @@ namespace TelbeRen.ValiFrame.Base.Drawing
                             if (MessageBox.Show("It seems some drawing objects' names are wrong. Do you want the Connection Diagram Editor to rename your drawing objects? (Custom names will usually not be lost.)", "Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                                 this.CheckDrawingObjectNames();
 
+                        VFImage.m_SaveMode = true;
                         using (StreamWriter swNew = new StreamWriter(path))
                         {
                             serializer.Serialize(swNew, DrawingObjects);
@@ -405,13 +405,13 @@ namespace TelbeRen.ValiFrame.Base.Drawing
                             try { File.Delete(path); }
                             catch { }
                         }
+                        return;
                     }
                    
                 }
                 VFImage.m_SaveMode = false;
-                // This is also reached after the user declines the retry or deletes the corrupt
-                // file. In those cases the list is still marked saved even though no valid file
-                // exists.
+                // This is reached only after a read-back succeeded, so a valid file exists when
+                // the list is marked saved.
                 m_IsSaved = true;
             }
         }
@@ -794,10 +794,8 @@ namespace TelbeRen.ValiFrame.Base.Drawing
                 to.AddConnection(c);
                 c.Start = new VFConnectionStartEnd(to.Owner.Name, to.Name);
                 c.Owner1 = to.Owner;
-                // This branch raises Changed directly, not through TryInvokeEvent, so it does not
-                // mark the list unsaved.
-                if (m_InvokeEventEnable && Changed != null)
-                    Changed(this, new EventArgs());
+                // This branch raises Changed through TryInvokeEvent, so it marks the list unsaved.
+                TryInvokeEvent();
             }
             else if (c.End.ConnPtName == from.Name)
             {

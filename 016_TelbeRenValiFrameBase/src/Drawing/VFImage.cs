@@ -192,11 +192,11 @@ namespace TelbeRen.ValiFrame.Base.Drawing
 				return false;
 
 			// When the stored path does not exist and holds the [CommonAppData] token, the token
-			// is replaced by the common application data folder. Assigning through ImagePath makes
-			// the path absolute and reloads the file.
+			// is replaced by the common application data folder and the path is made absolute
+			// before the file is loaded below.
 			if (!File.Exists(ImagePath) && ImagePath.Contains("[CommonAppData]"))
 			{
-				ImagePath = m_ImagePath.Replace("[CommonAppData]", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + Path.DirectorySeparatorChar);
+				m_ImagePath = Path.GetFullPath(m_ImagePath.Replace("[CommonAppData]", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + Path.DirectorySeparatorChar));
 			}
 
 			if (File.Exists(ImagePath))
@@ -334,6 +334,8 @@ namespace TelbeRen.ValiFrame.Base.Drawing
 		private void Tilt()
 		{
 			// Tilt requires a loaded image.
+			if (m_Image == null)
+				return;
 			int oldHeight = m_Image.Height;
 			int oldWidth = m_Image.Width;
 			Bitmap tmpimage = new Bitmap(oldHeight, oldWidth);

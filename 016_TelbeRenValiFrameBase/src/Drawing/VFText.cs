@@ -217,7 +217,7 @@ namespace TelbeRen.ValiFrame.Base.Drawing
 			set
 			{
 				m_Text = value;
-				InitializeSize();
+				if (!m_Deserialized) InitializeSize();
 			}
 		}
 
@@ -308,7 +308,7 @@ namespace TelbeRen.ValiFrame.Base.Drawing
                 // ratio positive after a mirror flips one side negative. A zero old area is
                 // skipped to avoid dividing by zero, so the font stays unchanged on the first
                 // resize from an empty box.
-                if (oldArea != 0)
+                if (oldArea != 0 && newArea != 0)
                     m_Font = new Font(m_Font.FontFamily, m_Font.Size * (float)Math.Sqrt(Math.Abs(newArea / oldArea)), m_Font.Style);
 
                 // Only a change of sign in the width (a horizontal mirror) switches the text

@@ -204,7 +204,7 @@ namespace TelbeRen.ValiFrame.Log2
       int indexEndSplit = split[1].IndexOf(',', indexStartSplit + 1);
       string message = "";
       message = split[1].Substring(indexStartSplit + 1, indexEndSplit - indexStartSplit - 1).Trim();
-      indexStartSplit = split[1].IndexOf(", Details:");
+      indexStartSplit = split[1].IndexOf(",Details:");
       indexEndSplit = split[1].IndexOf(", Trace:");
       string sender = "";
       string details = "";
@@ -213,8 +213,9 @@ namespace TelbeRen.ValiFrame.Log2
       // that also appears earlier in the line would shift this start.
       int x = split[1].IndexOf(message) + message.Length + 1;
       
-      // The branches depend on which of the ", Details:" and ", Trace:" markers are present. Each
-      // marker chooses where the sender ends and where details or the trace begin.
+      // The branches depend on which of the ",Details:" and ", Trace:" markers are present. Each
+      // marker chooses where the sender ends and where details or the trace begin. After details,
+      // the sender follows the last ", " before the trace, so details may hold commas.
       if (indexStartSplit == -1 && indexEndSplit == -1)
         sender = split[1].Substring(x).Trim();
       else if (indexStartSplit == -1)
@@ -224,12 +225,15 @@ namespace TelbeRen.ValiFrame.Log2
       }
       else if (indexEndSplit == -1)
       {
-        sender = split[1].Substring(x, indexStartSplit - x).Trim();
-        details = split[1].Substring(indexStartSplit + 9).Trim();
+        int indexSender = split[1].LastIndexOf(", ");
+        sender = split[1].Substring(indexSender + 2).Trim();
+        details = split[1].Substring(indexStartSplit + 9, indexSender - indexStartSplit - 9).Trim();
       }
       else
       {
-        details = split[1].Substring(indexStartSplit + 9 + 1, indexEndSplit - indexStartSplit ).Trim();
+        int indexSender = split[1].LastIndexOf(", ", indexEndSplit - 1);
+        sender = split[1].Substring(indexSender + 2, indexEndSplit - indexSender - 2).Trim();
+        details = split[1].Substring(indexStartSplit + 9, indexSender - indexStartSplit - 9).Trim();
         trace = split[1].Substring(indexEndSplit + 7 + 1).Trim();
       }
       VFLogEntry newEntry = new VFLogEntry();

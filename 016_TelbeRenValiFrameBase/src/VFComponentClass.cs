@@ -34,8 +34,13 @@ namespace TelbeRen.ValiFrame.Base
 		public System.DateTime GetBuildDateTime()
 		{
 			// The calling assembly is read, not this one, so the result depends on who calls this
-			// method.
-			string filePath = Assembly.GetCallingAssembly().Location;
+			// method; calls from within this library read the component's own assembly.
+			Assembly callingAssembly = Assembly.GetCallingAssembly();
+			if(callingAssembly == typeof(VFComponentClass).Assembly)
+			{
+				callingAssembly = this.GetType().Assembly;
+			}
+			string filePath = callingAssembly.Location;
 			byte[] buffer = new byte[2048];
 			Stream stream = null;
 			

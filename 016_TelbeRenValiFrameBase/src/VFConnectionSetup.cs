@@ -216,6 +216,8 @@ namespace TelbeRen.ValiFrame.Base
                         {
                             obj.Draw(g);
                         }
+                    g.Dispose();
+                    image.Dispose();
                     image = bmp;
                 }
 
@@ -229,6 +231,7 @@ namespace TelbeRen.ValiFrame.Base
                         g.DrawImage(image,
                                     new System.Drawing.Rectangle(m_PicturePadding, m_PicturePadding, image.Width, image.Height));
                     }
+                    image.Dispose();
                     image = btmp;
                 }
                 return image;

@@ -11,9 +11,8 @@ namespace TelbeRen.ValiFrame.Base
 	public class VFEnum<Enum> : VFParameter<Enum>, IVFEnumValue
 	{
 		/// <summary>
-		/// Maps every enum value to its visibility. Visibility is filled only by the name/value
-		/// constructors; other constructors leave it empty, so GetVisibleEnumValues throws a
-		/// KeyNotFoundException.
+		/// Maps every enum value to its visibility. Visibility is filled by every constructor;
+		/// the copy constructor takes over the visibility of the source.
 		/// </summary>
 		private Dictionary<Enum, bool> m_Visibility = new Dictionary<Enum, bool>();
 
@@ -44,7 +43,7 @@ namespace TelbeRen.ValiFrame.Base
 		{
 			if (m_Visibility.Count == 0)
 				foreach (Enum enumVal in System.Enum.GetValues(typeof(Enum)))
-					m_Visibility.Add(enumVal, true);
+					m_Visibility[enumVal] = true;
 		}
 
 		/// <summary>
@@ -52,7 +51,12 @@ namespace TelbeRen.ValiFrame.Base
 		/// </summary>
 		/// <param name="obj"></param>
 		public VFEnum(VFEnum<Enum> obj)
-			: base(obj.Name, obj.Value, obj.Default, obj.Description)	{}
+			: base(obj.Name, obj.Value, obj.Default, obj.Description)
+		{
+			Initialize();
+			foreach (KeyValuePair<Enum, bool> entry in obj.m_Visibility)
+				m_Visibility[entry.Key] = entry.Value;
+		}
 
 		/// <summary>
 		/// Deserializer
@@ -62,6 +66,7 @@ namespace TelbeRen.ValiFrame.Base
 		protected VFEnum(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
 			: base(info.GetString("Name"), (Enum)info.GetValue("Value", typeof(Enum)))
 		{			
+			Initialize();
 		}
 
 		#region VFParameter overrides
@@ -139,13 +144,13 @@ namespace TelbeRen.ValiFrame.Base
 		{
 			try
 			{
-				// Spaces turn back into underscores. On failure a leading underscore is tried, so
-				// "5 V" can match a member named "_5_V". A second failure throws.
-				Value = (Enum)System.Enum.Parse(Value.GetType(), value.Replace(' ', '_'));
+				// Spaces, except those after commas, turn back into underscores. On failure a leading
+				// underscore is tried, so "5 V" can match a member named "_5_V". A second failure throws.
+				Value = (Enum)System.Enum.Parse(Value.GetType(), value.Replace(", ", ",").Replace(' ', '_'));
 			}
 			catch (ArgumentException)
 			{
-                Value = (Enum)System.Enum.Parse(Value.GetType(), "_" + value.Replace(' ', '_'));
+                Value = (Enum)System.Enum.Parse(Value.GetType(), "_" + value.Replace(", ", ",").Replace(' ', '_'));
 			}
 		}
 

@@ -53,6 +53,7 @@ namespace TelbeRen.ValiFrame.Base
         public override void CopyTo(VFObject obj)
         {
             base.CopyTo(obj);
+            ((VFGenericList)obj).ListType = this.ListType;
             ((VFGenericList)obj).Value = this.Value;
         }
 

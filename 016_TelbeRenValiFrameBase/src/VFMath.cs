@@ -2644,6 +2644,9 @@ namespace TelbeRen.ValiFrame.Base
                             daughter2[d] = chromosome0[d];
                         }
                     }
+
+                    chromosomes[pairs[p, 0]] = daughter1;
+                    chromosomes[pairs[p, 1]] = daughter2;
                 }
 
                 // mutation:
@@ -2660,7 +2663,7 @@ namespace TelbeRen.ValiFrame.Base
                             // mutating one bit
                             int bit = m_random.Next(31);
                             uint mask = ~(uint)(1 << bit);
-                            bool state = (chromosome[d] & mask) != 0;
+                            bool state = (chromosome[d] & ~mask) != 0;
                             if(state)
                             {
                                 chromosome[d] = chromosome[d] & mask;

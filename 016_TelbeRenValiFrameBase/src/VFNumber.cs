@@ -50,10 +50,10 @@ namespace TelbeRen.ValiFrame.Base {
 		/// <param name="name"></param>
 		/// <param name="number"></param>
 		public VFNumber(string name, double number) : base(name,number) {            
-            // Every new number starts with both limits marked as set, so CheckMinLimit and
-            // CheckMaxLimit always apply unless a caller replaces these bounds.
-            MinLimit = -1000;
-            MaxLimit = 1e12;
+            // Every new number starts with default bounds that are not marked as set, so
+            // CheckMinLimit and CheckMaxLimit apply only once a caller assigns a limit.
+            m_MinLimit = -1000;
+            m_MaxLimit = 1e12;
         }
 		/// <summary>
 		/// This copyconstructor can be used in case you need to assign parameter variables to exemplary variables.
@@ -62,8 +62,8 @@ namespace TelbeRen.ValiFrame.Base {
 		public VFNumber(VFNumber number) : base(number.Name,number.Value,number.Default,number.Description) { 
             // The copy does not take over the source limits; it gets the same -1000 and 1e12
             // bounds as a freshly built number.
-            MinLimit = -1000;
-            MaxLimit = 1e12;
+            m_MinLimit = -1000;
+            m_MaxLimit = 1e12;
         }
 		/// <summary>
 		/// All VFNumber classes use this copy

@@ -140,12 +140,12 @@ namespace TelbeRen.ValiFrame.Base {
 
 		protected override string ToString(ArrayList value) {
 			if (value.Count > 0) {
-				double d = this[0];
+				double d = (double)value[0];
 				// The "G" format gives a round-trippable text under the current culture, and
 				// FromString reads it back with the same culture.
 				StringBuilder stringBuilder = new StringBuilder(d.ToString("G"));
 				for (int i = 1; i < value.Count; i++) {
-					stringBuilder.Append(";" + this[i].ToString("G"));
+					stringBuilder.Append(";" + ((double)value[i]).ToString("G"));
 				}
 				return stringBuilder.ToString();
 			}

@@ -472,10 +472,10 @@ namespace TelbeRen.ValiFrame.Base {
 			if (value.Count > 0) {
 				// The 1D helper is handed the live row without a copy; it is used here only for
 				// formatting.
-				VFNumberArray1D _one = new VFNumberArray1D("Row",this[0]);
+				VFNumberArray1D _one = new VFNumberArray1D("Row",(ArrayList)value[0]);
 				StringBuilder builder = new StringBuilder(_one.ToString());
 				for (int i = 1; i < value.Count; i++) {
-					_one.Value = this[i];
+					_one.Value = (ArrayList)value[i];
 					builder.Append("|" + _one.ToString());
 				}
 				return builder.ToString();

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
 using System.Threading;
+using System.Runtime.CompilerServices;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Log2;
 
@@ -27,6 +28,7 @@ namespace TelbeRen.ValiFrame.Base
 
 		private static string m_caption="";
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public static long Show(string caption)
 		{
 			m_running = false;
@@ -34,7 +36,7 @@ namespace TelbeRen.ValiFrame.Base
 			{
 				
 				// The id is bumped before the thread starts, and Run reads the counter to pick its
-				// id. Two Show calls at the same time could therefore share an id.
+				// id. Show is synchronized, so only one call at a time bumps and hands out an id.
 				Thread t = new Thread(new ThreadStart(Run));
 				
 				m_progressBarIDCounter += 1; 
@@ -61,7 +63,7 @@ namespace TelbeRen.ValiFrame.Base
 		}
 
 		/// <summary>
-		/// Sets Value directly, without Invoke, even though the bar belongs to the progress thread.
+		/// Marshals the value onto the progress thread that owns the bar.
 		/// Progress outside 0..100 is clamped, and an unknown id is ignored.
 		/// </summary>
 		public static void UpdateProgress(long progressBarID, int progress)
@@ -77,8 +79,14 @@ namespace TelbeRen.ValiFrame.Base
 			}
 			if(p != null)
 			{
-				
-				p.Value = progress;
+				if (p.InvokeRequired)
+				{
+					p.Invoke(new MethodInvoker(() => p.Value = progress));
+				}
+				else
+				{
+					p.Value = progress;
+				}
 			}
 		}
 
@@ -202,7 +210,7 @@ namespace TelbeRen.ValiFrame.Base
 		}
 
 		/// <summary>
-		/// Calls Close directly without Invoke, then clears both tables. Any Run threads still
+		/// Closes each window on its own thread, then clears both tables. Any Run threads still
 		/// ending will try to remove ids that are already gone, which a Hashtable allows.
 		/// </summary>
 		public static void HideAll()
@@ -210,11 +218,18 @@ namespace TelbeRen.ValiFrame.Base
 			try
 			{
 				Thread.Sleep(200);
-				foreach (Form f in m_progressBarWindows.Values)
+				foreach (Form f in new ArrayList(m_progressBarWindows.Values))
 				{
 					if (f != null)
 					{
-						f.Close();
+						if (f.InvokeRequired)
+						{
+							f.Invoke(new MethodInvoker(() => f.Close()));
+						}
+						else
+						{
+							f.Close();
+						}
 					}
 				}
 				m_progressBarWindows.Clear();

@@ -50,10 +50,13 @@ namespace TelbeRen.ValiFrame.Base
             }
             if (versions.Length > 2)
             {
-                // The third part goes through culture-dependent DateTime.TryParse, which differs
-                // from the yyyyMMdd written by BuildNumber. On failure the time becomes
-                // DateTime.MinValue.
-                DateTime.TryParse(versions[2], out BuildDateTime);
+                // The third part is read first as the yyyyMMdd written by BuildNumber, then through
+                // culture-dependent DateTime.TryParse. On failure the time becomes DateTime.MinValue.
+                string datePart = versions[2].Length >= 8 ? versions[2].Substring(0, 8) : versions[2];
+                if (!DateTime.TryParseExact(datePart, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out BuildDateTime))
+                {
+                    DateTime.TryParse(versions[2], out BuildDateTime);
+                }
             }
             // The custom part is read only when there are exactly four parts.
             if (versions.Length == 4)

@@ -579,6 +579,8 @@ namespace TelbeRen.ValiFrame.Base
             try
             {
                 Value = Convert.ToDouble(leftPart) * prefixFactor;
+                if (unit != UnitType.NoUnit)
+                    m_unit = unit;
             }
             catch (VFOutOfRangeException e) //outofrange gets thrown further
             {
@@ -701,14 +703,14 @@ namespace TelbeRen.ValiFrame.Base
                     // The substring starts one character past the word, so a single separator such
                     // as a space is skipped. For example, "Infinity V" leaves "V".
                     indexLastNumber = "Infinity".Length;
-                    string right = str.Substring(indexLastNumber + 1).Trim();
+                    string right = str.Substring(Math.Min(indexLastNumber + 1, str.Length)).Trim();
                     VFValue.UnitFromString(right, out prefixFactor, out unit);
                     val = new VFValue(double.PositiveInfinity, unit);
                 }
                 else if (str.StartsWith("-Infinity"))
                 {
                     indexLastNumber = "-Infinity".Length;
-                    string right = str.Substring(indexLastNumber + 1).Trim();
+                    string right = str.Substring(Math.Min(indexLastNumber + 1, str.Length)).Trim();
                     VFValue.UnitFromString(right, out prefixFactor, out unit);
                     val = new VFValue(double.NegativeInfinity, unit);
                 }
@@ -895,7 +897,7 @@ namespace TelbeRen.ValiFrame.Base
                             retVal = new VFValue(name, Math.Pow(10.0, Value / 20.0), unit);
                         else if (unit.Value == (int)UnitType.Ratio)
                             retVal = new VFValue(name, Math.Pow(10.0, Value / 20.0), unit);
-                        else if (unit.Value == (int)UnitType.Percentage && Value > 0.0)
+                        else if (unit.Value == (int)UnitType.Percentage)
                             retVal = new VFValue(name, 100 * Math.Pow(10.0, Value / 20.0), unit);
                         break;
                     case (int)UnitType.Time:

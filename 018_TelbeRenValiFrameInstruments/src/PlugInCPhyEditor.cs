@@ -302,8 +302,10 @@ namespace TelbeRen.ValiFrame.Instruments
         // read properties value
         public IExecutionState GetPropertyValues(params PropertyReading[] readings)
         {
-            // No Connected check here; when disconnected ExecuteCommand returns Ok without
-            // querying.
+            // When disconnected this returns Ok without querying.
+            if (Connected == false)
+                return ExecutionState.Ok();
+
             if (m_stateCore == null)
                 Attach();
 
@@ -800,12 +802,18 @@ namespace TelbeRen.ValiFrame.Instruments
             SetPropertyValues(awgState);
         }
         /// <summary>
-        /// Reads m_stateCore directly, so Attach must already have run. The lookup by the key
+        /// Does nothing while disconnected and attaches first if needed. The lookup by the key
         /// "CPHY1.AWG Setup.TriggerSequenceStart" throws KeyNotFoundException if the plugin returns
         /// no command under that key.
         /// </summary>
         public void SendAWGStartTrigger()
         {
+            if (Connected == false)
+                return;
+
+            if (m_stateCore == null)
+                Attach();
+
 			IReadOnlyDictionary<string, ICommandBase> commands = this.m_stateCore.CommandActionHandler.GetCommandActionCommand(null, null, "AWG Setup", "TriggerSequenceStart");
             var cmd = commands["CPHY1.AWG Setup.TriggerSequenceStart"];
             IExecutionState execState = ExecuteCommand(cmd);

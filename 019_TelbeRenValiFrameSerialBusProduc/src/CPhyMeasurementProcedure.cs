@@ -325,9 +325,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
             }
 
             if(m_TestHsBer)
-                measureTimeFactor = m_CPhyPatternGenerator.CPhyTiming.HsFrequency * targetBER * 10 * BitCorrection;
+                measureTimeFactor = 10 * 1000 * BitCorrection / (m_CPhyPatternGenerator.CPhyTiming.HsFrequency * targetBER);
             else
-                measureTimeFactor = m_CPhyPatternGenerator.CPhyTiming.LpFrequency * targetBER * 10 * BitCorrection;
+                measureTimeFactor = 10 * 1000 * BitCorrection / (m_CPhyPatternGenerator.CPhyTiming.LpFrequency * targetBER);
 
             double compareTime = measureTimeFactor;
             // The measuring time has a floor of one second, so a low rate or target never yields a
@@ -419,9 +419,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
             }
             if (totalBits == -1) //Tranceiver is in Stop Mode -> No Idle Pattern transmitted
             {
-                // Estimates the bit count from compareTime (in ms) times the HS rate, so the
-                // estimate carries a factor of 1000 relative to bits per second.
-                totalBits = compareTime * m_CPhyPatternGenerator.CPhyTiming.HsFrequency;
+                // Estimates the bit count from compareTime (in ms, converted to s) times the HS
+                // rate.
+                totalBits = compareTime / 1000 * m_CPhyPatternGenerator.CPhyTiming.HsFrequency;
                 bitsPerFrame = 0; //Set to interval typ expectation
             }
 
@@ -511,7 +511,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy{
             Log(VFLogSeverityTypeE.Internal, "BitCounter: " + frequencyErrorBits + "; ErrorCounter: " + ddrFrequencyErrorBits);
             if (frequencyErrorBits == -1)//Tranceiver is in Stop Mode -> No Idle Pattern transmitted
             {
-                frequencyErrorBits = compareTime* m_CPhyPatternGenerator.CPhyTiming.HsFrequency;
+                frequencyErrorBits = compareTime / 1000 * m_CPhyPatternGenerator.CPhyTiming.HsFrequency;
                 bitsPerFrame = 0;					//Set to interval typ expectation
                 // The pre-read counts are discarded once the main gate reports -1, so the ratio
                 // uses only the estimated main-gate bits.

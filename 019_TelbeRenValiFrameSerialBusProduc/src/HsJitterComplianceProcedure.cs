@@ -103,9 +103,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
     protected override bool CleanUp(bool sequenceComplete)
     {
-      // Turns off jitter and ISI stress at the end, so later procedures do not inherit them.
+      // Turns off jitter, ISI and DCD stress and puts TRTF back to the default timing at the end,
+      // so later procedures do not inherit them.
       m_CPhyPatternGenerator.SetSJitter(false, 0, 100000000);
       m_CPhyPatternGenerator.SetISIState(false);
+      m_CPhyPatternGenerator.SetDCD(false, 0);
+      m_CPhyPatternGenerator.SetTRTF(true, Product.DefaultTiming.T_Trtf);
       return base.CleanUp(sequenceComplete);
     }
 

@@ -200,6 +200,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             SetAndApplyTimings(m_Timings);
 
+            SetSpecLimit(m_Spec);
+
             m_stepFailed = false;
 
             if (m_ParameterName.Equals(ProgSeqString))

@@ -246,6 +246,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 }
 
                 InitHardware();
+                if (Abort)
+                {
+                    return false;
+                }
             }
             else if (m_SetupProcedureType == SetupProcedureE.Repeated)
             {
@@ -325,7 +329,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
                 m_CPhyPatternGenerator.SetLevels("All", m_DefaultLevels, true);
 
-                SetSequenceAndTimings(m_Sequence.Value, m_MipiTiming);
+                if (!SetSequenceAndTimings(m_Sequence.Value, m_MipiTiming))
+                {
+                    Log(VFLogSeverityTypeE.Critical, "InitBert failed. Sequence or timings could not be set.");
+                    Abort = true;
+                    return;
+                }
+
                 SetOutputs(true);
 
                 Log(VFLogSeverityTypeE.Info, "Setup System ready");

@@ -189,7 +189,7 @@ namespace TelbeRen.ValiFrame.Data
         // before use.
         if (UseGraph && GraphList.Count != 0)
         {
-          return (VFGraphData)GraphList[ActiveGraphIndex];
+          return (VFGraphData)GraphList[Math.Max(0, Math.Min(ActiveGraphIndex, GraphList.Count - 1))];
         }
         else
           return null;
@@ -1047,7 +1047,6 @@ namespace TelbeRen.ValiFrame.Data
     /// <param name="filename"></param>
     public void AddImageFilename(string filename) 
     {
-      m_imageFilenames.Add(filename);
       Bitmap image;
       // The copy is drawn from a temporary bitmap that is disposed straight away. GDI+ keeps a
       // file-based Bitmap's file locked, so this frees the file while keeping the pixels.
@@ -1056,9 +1055,10 @@ namespace TelbeRen.ValiFrame.Data
         image = new Bitmap(tempImage);
       }
       // Running total of all image heights, for example 100 and 250 pixel images give 350. The
-      // file must exist and be a readable image, or the Bitmap constructor throws after the name
-      // has already been added.
+      // file must exist and be a readable image, or the Bitmap constructor throws before the name
+      // is added.
       m_ImageHeight += image.Height;
+      m_imageFilenames.Add(filename);
       m_Images.Add(image);
     }
 
@@ -1129,8 +1129,9 @@ namespace TelbeRen.ValiFrame.Data
       // The position must be valid or ArrayList throws before anything is removed.
       string filename = (string)m_imageFilenames[position];
       m_imageFilenames.RemoveAt(position);
+      m_Images.RemoveAt(position);
       // The height is found by opening the file again, so the file must still exist at this point.
-      // Only the filename list shrinks; the Images list is left as it is.
+      // The image at the same position is removed from the Images list as well.
       Bitmap image = new Bitmap(filename);
       m_ImageHeight -= image.Height;
     }

@@ -928,7 +928,7 @@ namespace TelbeRen.ValiFrame.Data
                 }
 
                 // Which is next all or string? Create correspondent column ...
-                if ((allColumn_Order < strColumn_Order) || (strColumn_Order < 0))
+                if ((allColumn_Order <= strColumn_Order) || (strColumn_Order < 0))
                 {
                     if (allColumn_Order >= 0)
                     {

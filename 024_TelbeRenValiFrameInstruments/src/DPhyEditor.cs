@@ -1648,7 +1648,10 @@ namespace TelbeRen.ValiFrame.Instruments
                         }
                         break;
                     default:
-                        calTab0Dim[i] = (VFCalTable0dim)calTab[i];
+                        if (i < 1)
+                        {
+                            calTab0Dim[i] = (VFCalTable0dim)calTab[i];
+                        }
                         if (i == calTab.Length - 1)
                         {
                             return calTab0Dim;

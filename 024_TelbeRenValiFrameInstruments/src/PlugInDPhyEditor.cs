@@ -152,8 +152,8 @@ namespace TelbeRen.ValiFrame.Instruments
 
         /// <summary>
         /// Sends all collected settings as one command. If ExecuteCommand throws, m_CommandSet and
-        /// m_Transaction stay set, so the next StartTransaction reuses the pending change set and
-        /// adds to it.
+        /// m_Transaction are still cleared, so the pending change set is dropped and the next
+        /// StartTransaction begins a new one.
         /// </summary>
         public void EndTransaction()
         {
@@ -163,8 +163,15 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else
             {
-                ExecuteCommand(m_CommandSet);
-                m_CommandSet = null;
+                try
+                {
+                    ExecuteCommand(m_CommandSet);
+                }
+                finally
+                {
+                    m_CommandSet = null;
+                    m_Transaction = false;
+                }
             }
             m_Transaction = false;
         }

@@ -120,8 +120,8 @@ namespace TelbeRen.ValiFrame.Instruments
                     if (ActiveBusses == 1)
                     {
                         busIndex = 0;
-                        for (int b = 0; b < Active.Length; b++)
-                            if (Active[b] == false) busIndex++;
+                        for (int b = 0; b < Active.Length && !Active[b]; b++)
+                            busIndex++;
                     }
                 }
                 else
@@ -136,8 +136,8 @@ namespace TelbeRen.ValiFrame.Instruments
                     if (ActiveBusses == 1)
                     {
                         busIndex = 0;
-                        for (int b = 0; b < Active.Length; b++)
-                            if (Active[b] == false) busIndex++;
+                        for (int b = 0; b < Active.Length && !Active[b]; b++)
+                            busIndex++;
                     }
                 }
                 else
@@ -153,8 +153,8 @@ namespace TelbeRen.ValiFrame.Instruments
                         if (ActiveBusses == 1)
                         {
                             busIndex = 0;
-                            for (int b = 0; b < Length; b++)
-                                if (Active[b] == false) busIndex++;
+                            for (int b = 0; b < Length && !Active[b]; b++)
+                                busIndex++;
                             channelIndex = Int32.Parse(channel.Substring(4));
                         }
                         else

@@ -252,7 +252,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
             }
 
-            // Two outputs per name; this must match the arrays sized in InitCalTables.
+            // Two outputs per name; the loop below stops at the arrays sized in InitCalTables.
             n = channels.Length * 2;
 
             // Stored before InitCalTables so the parameterless LoadFrequencyDependentCalTables
@@ -260,7 +260,7 @@ namespace TelbeRen.ValiFrame.Instruments
             CalibrationTablePath = path;
             // Loading needs the named table objects, so InitCalTables must run first.
             InitCalTables();
-            for (i = 0; i < n; i += 2)
+            for (i = 0; i < n && i < m_DiffAmplCalibrationHsOutput.Length; i += 2)
             {
                 if (LoadCalTable(m_DiffAmplCalibrationHsOutput[i], path, true) == false)
                 {
@@ -636,7 +636,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         // The index comes from the channel name, and m_InterModuleSkew has only
                         // two entries in that case.
-                        zero[0] = m_InterModuleSkew[i];
+                        zero[0] = i < m_InterModuleSkew.Length ? m_InterModuleSkew[i] : null;
                     }
                     else
                     {

@@ -238,9 +238,13 @@ namespace TelbeRen.ValiFrame.Instruments
                     }
                     SetAwgOutputLevels(generatoNo, amplitude, offset);
 
-                    // The negative output does not get the M8197A bus shift that the positive
-                    // output gets.
+                    // The negative output gets the same M8197A bus shift as the positive output.
                     GetAwgGeneratorFromChannel(i, false, out busNumber, out busChannelNumber, out generatoNo);
+
+                    if (m_Awgs[0] is VFAgM8197A)
+                    {
+                        busNumber -= 1;
+                    }
 
                     if (m_OutAmplifierCalibration == null || m_OutAmplifierCalibration.Length <= busNumber || m_OutAmplifierCalibration[busNumber].Count <= busChannelNumber ||
                         m_OutAmplifierCalibration[busNumber].Get(busChannelNumber, out amplitude, out offset) == false || amplitude == 0)

@@ -39,7 +39,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         if (m_MipiBusLayout.Active[i])
                         {
                             string busClkChannel = "Clock" + i;
-                            corrLevels = GetCorrectedLevels(channel, ml, useCalibration);
+                            corrLevels = GetCorrectedLevels(busClkChannel, ml, useCalibration);
                             if (m_AwgMode)
                             {
                                 // GetAwgGenerators throws when the bus index parsed from the name
@@ -151,9 +151,17 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 // The per-lane slots follow the first 2 * Length entries. Slot 0 holds the clock
                 // levels and slot Length the all-data levels. Example: two buses with 4 and 2
-                // lanes. For "Data1.1", totalChannel is 4, so the slot is 2 * 2 + 4 + 1 = 9. The
-                // slot is written before the lane index is checked.
-                m_Setting.Levels[(m_MipiBusLayout.Length * 2) + totalChannel + busChannelIndex] = ml;
+                // lanes. For "Data1.1", totalChannel is 4, so the slot is 2 * 2 + 4 + 1 = 9. A lane
+                // index of -1 writes the slots of every lane of the bus.
+                if (busChannelIndex == -1)
+                {
+                    for (int i = 0; i < m_MipiBusLayout.NumberOfLanes[busIndex]; i++)
+                        m_Setting.Levels[(m_MipiBusLayout.Length * 2) + totalChannel + i] = ml;
+                }
+                else
+                {
+                    m_Setting.Levels[(m_MipiBusLayout.Length * 2) + totalChannel + busChannelIndex] = ml;
+                }
 
                 // A lane index of -1 addresses every lane of the bus.
                 if (busChannelIndex == -1)

@@ -100,14 +100,14 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 int index = m_MipiBusLayout.GetCalibrationIndex(testChannel);
                     // Each channel owns two adjacent entries in every table: index*2 for the p
-                    // line and index*2+1 for the n line. The check allows Length == index*2, in
-                    // which case the index*2 lookups below fall outside the array.
+                    // line and index*2+1 for the n line. The check requires both entries to be
+                    // present in every table.
                     if (
-                        m_DiffAmplCalibrationHsOutput != null && m_DiffAmplCalibrationHsOutput.Length >= index * 2
-                        && m_LowLevelCalibrationHsOutput != null && m_LowLevelCalibrationHsOutput.Length >= index * 2
-                        && m_LowLevelCalibrationLpOutput != null && m_LowLevelCalibrationLpOutput.Length >= index * 2
-                        && m_HighLevelCalibrationLpOutput != null && m_HighLevelCalibrationLpOutput.Length >= index * 2
-                        && m_VicmCalibrationLpOutput != null && m_VicmCalibrationLpOutput.Length >= index * 2
+                        m_DiffAmplCalibrationHsOutput != null && m_DiffAmplCalibrationHsOutput.Length > index * 2 + 1
+                        && m_LowLevelCalibrationHsOutput != null && m_LowLevelCalibrationHsOutput.Length > index * 2 + 1
+                        && m_LowLevelCalibrationLpOutput != null && m_LowLevelCalibrationLpOutput.Length > index * 2 + 1
+                        && m_HighLevelCalibrationLpOutput != null && m_HighLevelCalibrationLpOutput.Length > index * 2 + 1
+                        && m_VicmCalibrationLpOutput != null && m_VicmCalibrationLpOutput.Length > index * 2 + 1
                         )
                     {
 
@@ -133,9 +133,8 @@ namespace TelbeRen.ValiFrame.Instruments
                                 VFCalTable1dim[] lowLevelInterference = (VFCalTable1dim[])GetCalibrationTable(calibrationType, MipiCalibrationTypeE.LowLevelLpInterference);
                                 VFCalTable1dim[] highLevelInterference = (VFCalTable1dim[])GetCalibrationTable(calibrationType, MipiCalibrationTypeE.HighLevelLpInterference);
 
-                                // Either table may be null and this branch is still taken, so both
-                                // tables must be present for the [0] lookups to succeed.
-                                if (lowLevelInterference != null || highLevelInterference != null)
+                                // Both tables must be present for the [0] lookups to succeed.
+                                if (lowLevelInterference != null && highLevelInterference != null)
                                 {
                                     if (m_InterferenceChannel.EndsWith("p"))
                                     {

@@ -305,7 +305,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // much faster/wider Arbs for the delay modulation.
             // We also have to setup a jitter on SelectIsiThroughDelay == false, as of the missing
             // AWG
-            if (m_HsDataSystem.Connected &&
+            if (m_HsDataSystem != null && m_HsDataSystem.Connected &&
                 Configuration == MipiParBERTConfigE.ClockDataAwgDelay)
             {
                 double delayModulationAmplitude = ConvertSJAmplitude(useCalibration,
@@ -703,15 +703,15 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         // When ClockDataSkew is not positive, it is applied as a negative offset
                         // on the data ports instead of on the clock.
-                        SetDelay(m_HsDataSystem, 1, 1, 0.0, skew1 + hsDelay);
+                        SetDelay(m_HsDataSystem, 1, 1, 0.0, percdelay + hsDelay);
                         for (int j = 1; j <= m_Channels; j++)
                         {
                             if (!notSkewedChannel.Equals("Data" + (j - 1)))
                             {
-                                SetDelay(m_HsDataSystem, j + 1, 1, 0.0, skew1 + -1.0 * m_InstrumentParameter.ClockDataSkew);
+                                SetDelay(m_HsDataSystem, j + 1, 1, 0.0, skew1 + hsDelay + -1.0 * m_InstrumentParameter.ClockDataSkew);
                                 if (!m_SwitchAvailable)
                                 {
-                                    SetDelay(m_HsDataSystem, 1 + j, 2, 0.0, skew1 + -1.0 * m_InstrumentParameter.ClockDataSkew);
+                                    SetDelay(m_HsDataSystem, 1 + j, 2, 0.0, skew1 + hsDelay + -1.0 * m_InstrumentParameter.ClockDataSkew);
                                 }
                             }
                             else

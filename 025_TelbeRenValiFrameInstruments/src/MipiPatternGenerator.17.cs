@@ -491,7 +491,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 else if (testChannel == MipiChannelE.Clock1)
                 {
                     m_ClockSystem.SetCableDelay(2, 1, m_DefaultCableSkew);
-                    if (m_SwitchAvailable == true)
+                    if (m_SwitchAvailable == false)
                     {
                         m_ClockSystem.SetCableDelay(2, 2, m_DefaultCableSkew + skew);
                     }

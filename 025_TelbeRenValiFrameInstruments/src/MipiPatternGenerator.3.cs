@@ -66,7 +66,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 AddLp00(0, m_InstrumentParameter.LpBitMultiplicator, lpDataList[0], hsDataList[0]);
             }
             // Stop LSC
-            AddLp00(0, m_InstrumentParameter.LpBitMultiplicator * command.Length, lpDataList[0], hsDataList[0]);
+            AddLp00(0, m_InstrumentParameter.LpBitMultiplicator * command.Length * 2, lpDataList[0], hsDataList[0]);
 
             // Index 0 is the clock lane, so the escape sequence starts at lane 1.
             for (int i = 1; i < lpDataList.Count; i++)

@@ -420,6 +420,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         // without an LP11 run stops the search.
                         if (clockInLpvm || !checkClock)
                         {
+                            insertIndex = -1;
                             break;
                         }
                         if (missingBits > 0)
@@ -701,6 +702,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 // The HS insert point follows the LP one, converted from LP characters to HS
                 // characters. If no LP change was needed, it starts at 0.
                 index = (int)(index * m_InstrumentParameter.HsFrequency / (2d * m_InstrumentParameter.LpFrequency));
+                int hsIndex = index;
                 // Idle zero bits are tried first. Whole clock periods are used only if no zero run
                 // is long enough.
                 FindSuccessivePattern(hsClock, "00", index, out index, out end, Math.Abs(missingHsBits));
@@ -732,7 +734,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     // Bits are converted to clock periods, as in AlignBlocks, so only whole
                     // periods are changed.
                     missingHsBits = missingHsBits * 2 / clockPattern.Length;
-                    FindSuccessivePattern(hsClock, clockPattern, index, out index, out end, Math.Abs(missingHsBits));
+                    FindSuccessivePattern(hsClock, clockPattern, hsIndex, out index, out end, Math.Abs(missingHsBits));
                     if (index >= 0)
                     {
                         if (missingHsBits < 0)

@@ -64,9 +64,8 @@ namespace TelbeRen.ValiFrame.Instruments
 
             int lieHSData = 0, ende = 0, tHS = 0;
 
-            // Iterates over m_HsData.Length, so m_HsData must be non-null even when lenHsData is
-            // 0.
-            for (int i = 0; i < m_HsData.Length; i++)
+            // Iterates over m_HsData.Length, or over m_Channels when no HS data is given.
+            for (int i = 0; i < (m_HsData != null ? m_HsData.Length : m_Channels); i++)
             {
                 t = 0;
 
@@ -215,10 +214,10 @@ namespace TelbeRen.ValiFrame.Instruments
 
                     // lp data with apply correct alignment with a lp11 prefix.
                     int lpcount = (int)Math.Round(m_InstrumentParameter.LpHsTimingAdjustment * m_InstrumentParameter.LpFrequency);
-                    // Appends lpcount LP11 states and then deletes lpcount states before the final
+                    // Inserts lpcount LP11 states at the front and then deletes lpcount states before the final
                     // character. The net length stays the same while the content shifts.
                     for (int j = 0; j < lpcount; j++)
-                        lp.Append(LP11);
+                        lp.Insert(0, LP11);
 
                     // Removes lpcount * 4 characters that end one character before the end of the
                     // stream. This keeps the last character.

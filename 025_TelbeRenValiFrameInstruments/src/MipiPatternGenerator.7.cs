@@ -204,9 +204,8 @@ namespace TelbeRen.ValiFrame.Instruments
             introDescription.DescriptionType = MipiDataTypeE.LpStates;
 
             int introBlockIndex;
-            // The name compared here ends with an accent character, so it does not match the
-            // "Intro" name used below.
-            if (m_GeneratedSequence.Blocks[m_GeneratedSequence.Blocks.Length - 1].Name == "Intro´")
+            // The name compared here is the "Intro" name used below.
+            if (m_GeneratedSequence.Blocks[m_GeneratedSequence.Blocks.Length - 1].Name == "Intro")
             {
                 introBlockIndex = m_GeneratedSequence.BlockNumber[1];
             }
@@ -710,9 +709,9 @@ namespace TelbeRen.ValiFrame.Instruments
                             int r = bits / 256;
                             for (int index = 0; index < m_GeneratedSequence.BlockNumber.Length; index++)
                             {
-                                // This compares iB with block numbers, not with positions, when it
-                                // sets the loop counter.
-                                if (iB == m_GeneratedSequence.BlockNumber[index])
+                                // This compares iB with sequence positions when it sets the loop
+                                // counter.
+                                if (iB == index)
                                 {
                                     m_GeneratedSequence.LoopCounter[index] = r;
                                 }

@@ -22,6 +22,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
     private TextBox instructionsTextBox;
     private MipiPatternGenerator m_MipiPatternGenerator;
     private double m_HsDelay;
+    private double m_OriginalAlignment;
     private Button cancelButton;
 
 		public AlignmentDialog()
@@ -65,6 +66,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
       m_MipiPatternGenerator.GetAlignment(out delay, out clockDataAlignment);
       // Kept so SetSkew passes the delay back unchanged while only the alignment moves.
       m_HsDelay = delay;
+      m_OriginalAlignment = clockDataAlignment;
       // Converts the alignment to unit intervals; SetSkew divides by the same frequency to convert
       // back.
       double fractionalAlignment = clockDataAlignment * m_MipiPatternGenerator.MipiTiming.HsFrequency;
@@ -124,7 +126,18 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
     private void cancelButton_Click(object sender, EventArgs e)
     {
-      // Only closes; the last offset applied while scrolling stays on the instrument.
+      // Puts back the alignment read when the dialog opened, then closes.
+      if (m_MipiPatternGenerator != null)
+      {
+        try
+        {
+          m_MipiPatternGenerator.AdjustAlignment(m_HsDelay, m_OriginalAlignment);
+        }
+        catch (Exception ex)
+        {
+          MessageBox.Show((IWin32Window) this, ex.Message, "Alignment Set Error");
+        }
+      }
       this.DialogResult = DialogResult.Cancel;
       Close();
     }

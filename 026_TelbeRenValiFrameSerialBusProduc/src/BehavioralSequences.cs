@@ -586,8 +586,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             else
             {
                 AddEntry(m_TableName, "Test Pattern", m_TestPatterns[m_CurrentStep]);
-                // A single failing pattern fails the whole test. m_TestPassed starts false in
-                // Init, so passes alone never set it to true.
+                // A single failing pattern fails the whole test. Init sets m_TestPassed to
+                // true (in base.Init), so passes leave it unchanged.
                 if (!passed) //Invalid Escape Mode data shoudn't have any errors
                 {
                     m_TestPassed = false;

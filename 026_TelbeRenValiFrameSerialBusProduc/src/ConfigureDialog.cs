@@ -929,7 +929,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 return;
             }
 
-            RegisterProduct();
+            if (m_DatbaseOffline)
+                RegisterProduct();
             if (!m_DatbaseOffline)
             {
                 if (!m_DatbaseOffline && CheckValues())

@@ -210,8 +210,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 				else
 				{
 					calTbls2 = (VFCalTable2dim[])Station.GetCalibrationTable("Data0", MipiCalibrationTypeE.LowLevelLp);
-					calTbls2[0].Get(1, 1, out off, out amp, out th);
-					if (calTbls2 != null && calTbls2[0].CountX <= 2 && off == 0 && amp == 0 && th == 0)
+					if (calTbls2 != null)
+						calTbls2[0].Get(1, 1, out off, out amp, out th);
+					if (calTbls2 == null || (calTbls2[0].CountX <= 2 && off == 0 && amp == 0 && th == 0))
 					{
 						cal.Add("LP Level Calibration Data0");
 					}

@@ -271,7 +271,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     case ("T_Clk-Prepare+Zero"):
                         {
                             m_StartValue.SetValueAndDefault(timings.T_ClockPrepare + timings.T_ClockZero);
-                            m_EndValue.SetValueAndDefault(timings.T_ClockZero);
+                            m_EndValue.SetValueAndDefault(clkPrepareZero.MinAbsolute.Value + clkPrepareZero.MinRelative.Value / timings.HsFrequency);
                             SetSpecLimit(clkPrepareZero);
                         }
                         break;

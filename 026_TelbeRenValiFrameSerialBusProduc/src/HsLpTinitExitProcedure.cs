@@ -107,9 +107,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 						- m_DisturbancePattern.Value.Length);
 					break;
 				case "T_HS-Skip":
-					// For HS-Skip the whole start value counts, because the padding is appended
+					// For HS-Skip no prepare time is subtracted, because the padding is appended
 					// after the pattern rather than placed after the prepare time.
-					m_ZeroCounter = (int) Math.Floor((m_StartValue.Value) * m_Timings.HsFrequency);
+					m_ZeroCounter = (int) Math.Floor((m_StartValue.Value) * m_Timings.HsFrequency
+						- m_DisturbancePattern.Value.Length);
 					break;
 				case "T_HS-Settle":
 					m_ZeroCounter = (int) Math.Floor((m_StartValue.Value - m_HsPrepare.Value) * m_Timings.HsFrequency
@@ -520,6 +521,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi {
 				if ((m_ZeroCounter / m_Timings.HsFrequency + startValue) >= m_EndValue.Value) { // Valid timing;
 					// The check used the unclamped count, so a negative count still reaches this
 					// clamp before the pattern is built.
+					if (m_ZeroCounter < 0 && m_ZeroCounter + m_StepSize.Value <= 0) return false;
 					if (m_ZeroCounter < 0) m_ZeroCounter = 0;
 					GetNextValues();
 					return true;

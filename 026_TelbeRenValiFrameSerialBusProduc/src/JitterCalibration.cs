@@ -242,7 +242,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 // The SJ baseline is measured with the SJ amplitude set to zero in SetupSystem.
                 // Every later SJ histogram result has this baseline subtracted.
                 m_JitterOffset = HistogramMeasurements(0.0);
-                if (m_JitterOffset == double.PositiveInfinity)
+                if (m_JitterOffset == Double.MinValue || m_JitterOffset == 0)
                 {
                     Log(VFLogSeverityTypeE.Critical, "Jitter is too high, please check setup");
                     return false;
@@ -444,7 +444,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             // A nonzero set value that reads back 0 ends the step, for example when the eye was
             // not formed correctly.
-            if (m_MeasValue.Value != 0 && result == 0 || this.Abort)
+            if (m_MeasValue.Value != 0 && result == 0 || result == Double.MinValue || this.Abort)
                 return false;
             if (m_CalType != "SJ")
             {

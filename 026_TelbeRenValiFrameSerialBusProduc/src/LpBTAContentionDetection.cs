@@ -406,8 +406,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
 
             // Stepping continues only while the BER is within its limit and the driven common-mode
-            // level stays inside the default level plus the maximum offset.
-            if (ber <= m_BerLimit.Value && Math.Abs(m_Levels.V_CMTXp) <= m_DefaultLevels.V_CMTXp + m_MaxOffset.Value)
+            // level stays inside the default level plus the maximum offset and, on the downward
+            // sweep, not below the minimum offset.
+            if (ber <= m_BerLimit.Value && Math.Abs(m_Levels.V_CMTXp) <= m_DefaultLevels.V_CMTXp + m_MaxOffset.Value &&
+                (m_StepCount == 0 || m_Levels.V_CMTXp >= m_MinOffset.Value))
             {
                 if (NextStep())
                 {
@@ -592,6 +594,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     return false;
                 }
 
+                channel2samples = 0;
                 var previousPosition = channel2samples;
 
                 do

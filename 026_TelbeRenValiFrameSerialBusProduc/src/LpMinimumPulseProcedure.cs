@@ -201,7 +201,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 AddEntry( m_TableName, "Min Passed", m_MinPassed );
                 AddEntry( m_TableName, "Min Spec", spec );
-                AddResult( m_TableName, true );
+                AddResult( m_TableName, false );
                 Result.Value = ProcedureResultType.Failed;
             }
             return true;

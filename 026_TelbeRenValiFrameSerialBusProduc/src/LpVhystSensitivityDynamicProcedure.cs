@@ -280,6 +280,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         else // End last step and add Results
         {
           AddResults();
+          m_MaxPassed = double.NaN;
+          m_MinFailed = double.NaN;
         }
       }
       else
@@ -292,8 +294,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         else
         {
           AddResults();
-          // After the second sweep the passed value is cleared so a further run starts empty.
+          // The values are cleared so the next sweep reports only its own.
           m_MaxPassed = double.NaN;
+          m_MinFailed = double.NaN;
           GenerateStepMessage();
         }
       }
@@ -338,10 +341,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
       mipiLevels = m_DefaultLevels;
 
-      // Only the low levels change to the tested VIL; the high levels come from the restored
-      // defaults.
+      // The low levels change to the tested VIL; the high levels take the complementary VIH.
       mipiLevels.V_OLp = m_VIL.Value;
       mipiLevels.V_OLn = m_VIL.Value;
+      mipiLevels.V_OHp = m_VIHc.Value;
+      mipiLevels.V_OHn = m_VIHc.Value;
       m_DPhyEditor.SetLevels("All", mipiLevels, true);
       GenerateStepMessage();
       FireNextStepRequest();
@@ -359,6 +363,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         AddEntry(m_TableName, "Min Failed Interference VIH (pk)", m_MinFailed);
         if (Math.Round(m_MaxPassed, 3) < Product.GetSpec("V_HYST").MinAbsolute.Value)
         {
+          m_TestPassed = false;
           Result.Value = ProcedureResultType.Failed;
         }
       }
@@ -369,7 +374,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         AddEntry(m_TableName, "Min Failed Interference VIL (pk)", m_MinFailed);
         // The procedure passes only if both sweeps reach the V_HYST minimum; a VIH failure stays
         // even if VIL passes.
-        if (Math.Round(m_MaxPassed, 3) >= Product.GetSpec("V_HYST").MinAbsolute.Value && Result.Value != ProcedureResultType.Failed)
+        if (Math.Round(m_MaxPassed, 3) >= Product.GetSpec("V_HYST").MinAbsolute.Value && m_TestPassed)
         {
           m_TestPassed = true;
           Result.Value = ProcedureResultType.Passed;

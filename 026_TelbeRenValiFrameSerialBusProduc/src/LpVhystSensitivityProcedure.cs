@@ -208,7 +208,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             
             // Phase one ends at the first failure. Results are saved only after the fine pass,
             // because a coarse failure only brackets the threshold.
-            if ( m_TestMinLimit && ber >= m_BerLimit.Value )          //We are testing lower Voh limit, and device is failing test
+            if ( m_TestMinLimit && ber > m_BerLimit.Value )          //We are testing lower Voh limit, and device is failing test
             {
                 if( m_FineSteps )                       // Save results if the bert has been zoomed in with fine steps
                     AddResults();

@@ -927,9 +927,9 @@ The D-PHY specification for VOL recommends -0.05 - 0.05V. This value should be g
         {
             if (this.Name.Contains("HS Entry") || this.Name.Contains("HS Exit"))
             {
-                // The HS data Entry/Exit properties depend on continuous clock mode, while the
-                // shared subset for these procedures checks continuous data mode.
-                if (!t.UseContinuousClockMode.Value)
+                // The HS data Entry/Exit properties depend on continuous data mode, the same
+                // flag the shared subset for these procedures checks.
+                if (!t.UseContinuousDataMode.Value)
                 {
                     this.Properties.Add(m_Vil);
                     this.Properties.Add(m_Vih);
@@ -1145,10 +1145,10 @@ The D-PHY specification for VOL recommends -0.05 - 0.05V. This value should be g
         {
             if (this.Name.Contains("HS Entry") || this.Name.Contains("HS Exit"))
             {
-                // This HS Entry/Exit branch for data procedures is gated on continuous clock mode,
-                // the same flag used when registering m_Vil, m_Vih and m_Vidth. It does not use
-                // the data-mode flag that gates the GUI subset.
-                if (!t.UseContinuousClockMode.Value)
+                // This HS Entry/Exit branch for data procedures is gated on continuous data mode,
+                // the same flag used when registering m_Vil, m_Vih and m_Vidth and when filling
+                // the GUI subset.
+                if (!t.UseContinuousDataMode.Value)
                 {
                     m_Framework.SetConfig("VILMax", m_Vil.Value.ToString());
                     m_Framework.SetConfig("VIHMin", m_Vih.Value.ToString());

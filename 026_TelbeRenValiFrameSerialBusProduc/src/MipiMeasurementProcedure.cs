@@ -451,7 +451,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (counter == -1)
             {
                 // No bit count is available, so it is estimated from compareTime and the HS rate.
-                counter = compareTime * m_HSFreq.Value;
+                counter = compareTime / 1000.0 * m_HSFreq.Value;
                 fpb = 0;
             }
             // Offline readers signal a fatal state with an error count of double.MaxValue. The
@@ -515,7 +515,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 // The interim counts are dropped when the second read has no bit count, so only
                 // the estimated second interval is used.
-                counter2 = compareTime * m_HSFreq.Value;
+                counter2 = compareTime / 1000.0 * m_HSFreq.Value;
                 fpb = 0;
                 counter = 0;
                 errorCounter = 0;

@@ -48,8 +48,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             string modeSetup = mode + "Setup.ala";
             if (modeSetup != m_LogicAnalyzerSetupFile)
             {
+                m_LogicAnalyzer.LoadConfigFromLA(m_LogicAnalyzerSetupFilePath + "\\" + modeSetup);
                 m_LogicAnalyzerSetupFile = modeSetup;
-                m_LogicAnalyzer.LoadConfigFromLA(m_LogicAnalyzerSetupFilePath + "\\" + m_LogicAnalyzerSetupFile);
                 // LAWaitTime is in seconds; the sleep gives the analyzer time to apply the loaded
                 // setup, e.g. 2.5 gives 2500 ms.
                 Thread.Sleep((int)(m_LaWaitTime*1000));

@@ -101,10 +101,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 VFCalTable1dim amplifierTable = (VFCalTable1dim)amplifierTables[0];
                 double firstValue = 0;
                 double secondValue = 0;
-                // The point at index 2 is read only when there are more than three points. With
-                // exactly three points both values stay 0, so the zero check below still applies
-                // to them.
-                if (amplifierTable.Count > 3)
+                // The point at index 2 is read only when there are at least three points. With
+                // fewer points both values stay 0.
+                if (amplifierTable.Count >= 3)
                 {
                     amplifierTable.Get(2, out firstValue, out secondValue);
                 }

@@ -127,7 +127,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             {
                 m_MeasValue.Value = ((m_Spec.GetUpperLimit(new VFValue(0.0, UnitType.NoUnit)) + m_Spec.GetLowerLimit(new VFValue(0.0, UnitType.NoUnit))) / 2.0);
             }
-            else if ((lowerLimit > 1000.0))
+            else if ((lowerLimit <= -1000.0))
             {
                 m_MeasValue.Value = upperLimit - 0.05;
                 lowerLimit = m_MeasValue.Value;

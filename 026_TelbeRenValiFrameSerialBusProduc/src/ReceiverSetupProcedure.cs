@@ -368,7 +368,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     Product.InitHWSetting = false;
                 }
 
-                SetSequenceAndTimings(m_Sequence.Value, m_MipiTiming);
+                if (!SetSequenceAndTimings(m_Sequence.Value, m_MipiTiming))
+                {
+                    Log(VFLogSeverityTypeE.Critical, "InitBert failed. Sequence and timings could not be set.");
+                    Abort = true;
+                    return;
+                }
                 // The default levels are written to all lanes here. Init then overrides the
                 // selected lane with the user's values after InitHardware returns.
                 m_DPhyEditor.SetLevels("All", m_DefaultLevels, true);

@@ -756,6 +756,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                                 double[] xVal, yVal;
                                 m_JitterCalTable[0].Get(out xVal, out yVal);
                                 int count = xVal.Length;
+                                if (count < 2)
+                                {
+                                    Log(VFLogSeverityTypeE.Warning, "The data rate selected during configuration is lower than minimum data rate");
+                                    Result.Value = ProcedureResultType.Failed;
+                                    return true;
+                                }
                                 // Linear extrapolation back from the last two points to the
                                 // configured data rate; the table holds ISI divided by rate, so
                                 // the result is multiplied by the rate again before it is passed
@@ -981,9 +987,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 {
                     nettoJitter = jitterData.TotalJitter;
                     // Intrinsic ISI measured in Init is subtracted so that only added jitter
-                    // remains; it is 0 during Init's own measurement. Unlike the histogram path
-                    // this subtraction is in seconds.
-                    nettoJitter -= m_IntrinsicIsiData0; //remove ISI, which is measured at the beginning of this class
+                    // remains; it is 0 during Init's own measurement. As in the histogram path
+                    // it is held in UI and converted to seconds before being subtracted.
+                    nettoJitter -= m_IntrinsicIsiData0 / m_HsFrequency.Value; //remove ISI, which is measured at the beginning of this class
                     nettoJitter *= m_HsFrequency.Value;
                 }
             }
@@ -1290,6 +1296,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 catch (Exception ex)
                 {
                     Log(VFLogSeverityTypeE.Warning, ex.Message);
+                    FireAbortRequest();
                     return Double.MinValue;
                 }
             }

@@ -368,7 +368,10 @@ namespace TelbeRen.ValiFrame.Instruments
             for (int i = 0; i < count; i++)
             {
                 IVFDvdMeasurementResult measResult;
-                RunTest(id, m_AdditionalDescription, out measResult, new int[0]);
+                if (!RunTest(id, m_AdditionalDescription, out measResult, new int[0]))
+                {
+                    return false;
+                }
                 result.AddResult(id, measResult);
             }
             return true;
@@ -618,13 +621,13 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             public void StartVirtualRun()
             {
+                m_DvdFramework.m_VirtualRunEnableCounter++;
                 try
                 {
-                    if (m_DvdFramework.m_VirtualRunEnableCounter == 0)
+                    if (m_DvdFramework.m_VirtualRunEnableCounter == 1)
                     {
                         m_RemoteTester.ExecuteArsl("VirtualRunEnabled True");
                         m_RemoteTester.ExecuteArsl("VirtualRunStarting");
-                        m_DvdFramework.m_VirtualRunEnableCounter++;
                     }
                 }
                 catch (Exception)
@@ -933,6 +936,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     else
                     {
                         result = null;
+                        return false;
                     }
                 }
                 catch (Keysight.DigitalTestApps.Framework.Remote.Exceptions.TestCancelledException e)
@@ -1837,13 +1841,13 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             public void StartVirtualRun()
             {
+                m_DvdFramework.m_VirtualRunEnableCounter++;
                 try
                 {
-                    if (m_DvdFramework.m_VirtualRunEnableCounter == 0)
+                    if (m_DvdFramework.m_VirtualRunEnableCounter == 1)
                     {
                         m_RemoteTester.ExecuteArsl("VirtualRunEnabled True");
                         m_RemoteTester.ExecuteArsl("VirtualRunStarting");
-                        m_DvdFramework.m_VirtualRunEnableCounter++;
                     }
                 }
                 catch (Exception)
@@ -2151,6 +2155,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     else
                     {
                         result = null;
+                        return false;
                     }
                 }
                 catch (Agilent.Infiniium.AppFW.Remote.Exceptions.TestCancelledException e)

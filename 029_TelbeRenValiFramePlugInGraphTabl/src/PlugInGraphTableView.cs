@@ -79,12 +79,18 @@ namespace TelbeRen.ValiFrame.PlugInGraphTableViewer
                 m_TableView = m_MainView.SecondaryResultsTableView;
             }
 
-            //close all default tableview and chartplotter
-            m_MainView.HidePrimaryTableData();
+            //close the default tableviews and chartplotters; the second pane leaves the first one's open
+            if (m_ViewNumber == 0)
+            {
+                m_MainView.HidePrimaryTableData();
+            }
             m_MainView.HideSecondaryTableData();
             // Plotters stay hidden until the graph check below shows this pane's plotter, and only
             // when a graph is defined.
-            m_MainView.HidePrimaryChartPlotter();
+            if (m_ViewNumber == 0)
+            {
+                m_MainView.HidePrimaryChartPlotter();
+            }
             m_MainView.HideSecondaryChartPlotter();
 
             //dispose existing viewModels if exist.
@@ -181,6 +187,11 @@ namespace TelbeRen.ValiFrame.PlugInGraphTableViewer
         /// </summary>
         private void Update()
         {
+            if (m_MainView == null)
+            {
+                return;
+            }
+
             if (!m_MainView.GetDispatcher().CheckAccess())
             {
                 m_MainView.GetDispatcher().BeginInvoke((Action)(() =>

@@ -126,6 +126,7 @@ namespace TelbeRen.ValiFrame.PlugInGraphTableViewer
         public void InitializeTable(VFTableData table)
         {
             m_TableData = table;
+            m_Results = null;
             m_ListOfProperties = new List<string>();
             for (int i = 0; i < m_TableData.ColumnList.Count; i++)
             {
@@ -135,7 +136,7 @@ namespace TelbeRen.ValiFrame.PlugInGraphTableViewer
         }
         public void UpdateTable()
         {
-            // The collection is created once and reused. Later calls overwrite the existing rows
+            // The collection is created once per InitializeTable and reused. Later calls overwrite the existing rows
             // in place, raising PropertyChanged for each cell.
             if (m_Results == null)
             {
@@ -213,7 +214,7 @@ namespace TelbeRen.ValiFrame.PlugInGraphTableViewer
         /// </summary>
         private int GetMaxTableElements()
         {
-            int maxElements = Int32.MaxValue;
+            int maxElements = m_TableData.ColumnList.Count == 0 ? 0 : Int32.MaxValue;
             foreach (VFColumnData vfcolumn in m_TableData.ColumnList)
             {
                 VFColumnData column = (VFColumnData)m_TableData.ColumnHashTable[vfcolumn.Name];

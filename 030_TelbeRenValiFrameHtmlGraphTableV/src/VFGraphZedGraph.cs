@@ -423,7 +423,8 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
         private void SetXAxisScale(double min, double max)
         {
             ZedGraph.Axis axis = m_GraphPane.XAxis;
-            // Log limits are used as given. Linear limits are rounded to one decimal.
+            // Log limits are used as given. Linear limits are rounded to one decimal, unless the
+            // span is too small for one-decimal steps.
             if (axis.Type == ZedGraph.AxisType.Log)
             {
                 axis.Scale.Min = min;
@@ -431,12 +432,13 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             }
             else if (axis.Type == ZedGraph.AxisType.Linear)
             {
-                axis.Scale.Min = Math.Round(min, 1);
-                axis.Scale.Max = Math.Round(max, 1);
+                bool roundToOneDecimal = Math.Round((max - min) / 5, 1) != 0;
+                axis.Scale.Min = roundToOneDecimal ? Math.Round(min, 1) : min;
+                axis.Scale.Max = roundToOneDecimal ? Math.Round(max, 1) : max;
                 // Gives about five major steps over the range. For example, min 0 and max 13 give
-                // a step of 2.6 and a minor step of 0.52. The step is rounded to one decimal, so a
-                // span under 0.25 gives a step of 0.
-                axis.Scale.MajorStep = Math.Round((max - min) / 5, 1);
+                // a step of 2.6 and a minor step of 0.52. The step is rounded to one decimal, but
+                // a span under 0.25 keeps the unrounded step.
+                axis.Scale.MajorStep = roundToOneDecimal ? Math.Round((max - min) / 5, 1) : (max - min) / 5;
                 axis.Scale.MinorStep = (axis.Scale.MajorStep / 5);
                 axis.Scale.BaseTic = min;
             }

@@ -78,6 +78,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             mainWebBrowser.Focus();
             mainWebBrowser.GotFocus += HighlightMainBrowser;
             secondaryWebBrowser.GotFocus += HighlightSecondaryBrowser;
+            mainWebBrowser.DocumentCompleted += delegate { UpdateForm(); };
 
             HideSecondaryBrowser();
 

@@ -503,9 +503,9 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
         private string[] CleanHyperlink(string hyperLinkValue)
         {
             string[] cleanedStringArray = { "", "" };
-            // Exactly one comma is expected, as in a spreadsheet
-            // HYPERLINK("file#Target!A1","Title") formula.
-            string[] pieces = hyperLinkValue.Split(new[] { ',' });
+            // Split at the first comma only, as in a spreadsheet
+            // HYPERLINK("file#Target!A1","Title") formula; the title may hold further commas.
+            string[] pieces = hyperLinkValue.Split(new[] { ',' }, 2);
             if (pieces.Length == 2)
             {
                 // Cleans the user space portion out, leaving: hyperlink value
@@ -529,7 +529,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             }
             else
             {
-                // Also thrown when there is no comma at all, not only for more than two pieces.
+                // Thrown when there is no comma at all.
                 throw new Exception("More than two item after a split was not expected!");
             }
 

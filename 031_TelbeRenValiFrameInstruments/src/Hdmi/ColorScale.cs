@@ -607,7 +607,7 @@ namespace TelbeRen.ValiFrame.Instruments.Hdmi
 							red = m_ColorTableData[n][i].D0;
 							green = m_ColorTableData[n][i].D1;
 							blue = m_ColorTableData[n][i].D2;
-							continue;
+							break;
 						}
 					}
 				}
@@ -772,7 +772,7 @@ namespace TelbeRen.ValiFrame.Instruments.Hdmi
 				{
 					x = (m_HResolution / PixelRepetition) - x;
 				}
-				if (m_HResolution < m_MaxColorValue)
+				if ((m_HResolution / PixelRepetition) < m_MaxColorValue)
 				{
 					red = (int)(((Double)m_MaxColorValue / (Double)((m_HResolution / PixelRepetition) - 1)) * x + (Double)0);
 					green = (int)(((Double)m_MaxColorValue / (Double)((m_HResolution / PixelRepetition) - 1)) * x + (Double)0);
@@ -796,7 +796,7 @@ namespace TelbeRen.ValiFrame.Instruments.Hdmi
 			}
 			else if (this.ColorSource == ColorSourceE.YCbCrTestImage)
 			{
-				GetColor(x, y, out red, out green, out blue);
+				GetColor(x * PixelRepetition, y, out red, out green, out blue);
 			}
 			else if (this.ColorSource == ColorSourceE.YCbCrTestColorBar7)
 			{
@@ -991,6 +991,7 @@ namespace TelbeRen.ValiFrame.Instruments.Hdmi
 		protected ColorScale(SerializationInfo info, StreamingContext context)
 		{
 			m_ColorDepth = info.GetInt32("ColorDepth");
+			m_MaxColorValue = (Int32)Math.Pow(2, m_ColorDepth) - 1;
 			ColorSource = (ColorSourceE)Enum.Parse(typeof(ColorSourceE), info.GetString("ColorSource"));
 			m_Red.BitMask = info.GetUInt32("RedBitMask");
 			m_Red.StartValue = info.GetInt32("RedStart");

@@ -440,12 +440,13 @@ namespace TelbeRen.ValiFrame.Instruments.Hdmi
                     }
                     break;
                 case DataPacketE.MpegInfo:
-                    dataDescription[0] = "Bit rate (bits 7..0)";
-                    dataDescription[1] = "Bit rate (bits 15..8)";
-                    dataDescription[2] = "Bit rate (bits 23..16)";
-                    dataDescription[3] = "Bit rate (bits 31..24)";
-                    dataDescription[4] = "000|FR0|00|MF1|MF0";
-                    for (int i = 5; i < 28; i++)
+                    dataDescription[0] = "Checksum";
+                    dataDescription[1] = "Bit rate (bits 7..0)";
+                    dataDescription[2] = "Bit rate (bits 15..8)";
+                    dataDescription[3] = "Bit rate (bits 23..16)";
+                    dataDescription[4] = "Bit rate (bits 31..24)";
+                    dataDescription[5] = "000|FR0|00|MF1|MF0";
+                    for (int i = 6; i < 28; i++)
                     {
                         dataDescription[i] = "Null Byte";
                     }

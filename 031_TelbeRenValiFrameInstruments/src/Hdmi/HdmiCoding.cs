@@ -1016,7 +1016,7 @@ namespace TelbeRen.ValiFrame.Instruments.Hdmi
             char[] cresult = new char[length];
             for (int i = 0; i < length; i++)
             {
-                if (data[i] == p[length - i - 1])
+                if (data[i] == p[p.Length - i - 1])
                 {
                     cresult[i] = '0';
                 }

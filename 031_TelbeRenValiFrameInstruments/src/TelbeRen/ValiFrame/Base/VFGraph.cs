@@ -979,6 +979,8 @@ namespace TelbeRen.ValiFrame.Base
 		{
 			try
 			{
+				if (m_selection.Contains(graphicObject))
+					Deselect(graphicObject);
 				m_graphicObjectList.Remove(graphicObject);
 				if (AutoUpdate)
 					m_panelMain.Invalidate();

@@ -477,7 +477,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Numeric parts compare by value, so "010" equals "10". Non-numeric parts are equal
             // only if the text is identical; otherwise CannotCompare.
-            if (IsWholeNumber(subversion1) && IsWholeNumber(subversion2))
+            if (subversion1 != "" && subversion2 != "" && IsWholeNumber(subversion1) && IsWholeNumber(subversion2))
             {
                 if (int.Parse(subversion1) > int.Parse(subversion2))
                 {

@@ -26,9 +26,6 @@ namespace TelbeRen.ValiFrame.Instruments
 
     public VFCMID_EEPROM(string name) : base(name)
     {
-      // Adds the name string itself as the first list entry, ahead of the value fields.
-      Add(name);
-
       // Assy Number and Manufacturer Code are not added to the list, so they are reachable only
       // through their properties.
       Add(m_handleNumber);

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using System.Data.SqlTypes;
@@ -146,7 +147,7 @@ public class VFCalTable0dim : VFCalTable
         case CalTableType.FLOAT_VALUES: 
           // The cast to float drops precision, so a round trip through this string may not return
           // the exact doubles.
-          sb.AppendFormat(",{0}f",(float)m_x[i]);
+          sb.AppendFormat(CultureInfo.InvariantCulture,",{0}f",(float)m_x[i]);
           break;
             
         default:

@@ -736,9 +736,9 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             ArrayList temp;
             bool result = GetColumn(j, out temp);
-            // The column is converted even when the lookup failed; a false result leaves temp
-            // null, so this line throws instead of returning false.
-            z = new List<double>((double[])temp.ToArray(typeof(double)));
+            // The column is converted only when the lookup succeeded; a false result leaves z
+            // null and returns false.
+            z = result ? new List<double>((double[])temp.ToArray(typeof(double))) : null;
             return result;
         }
         /// <summary>
@@ -930,13 +930,13 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 return false;
             }
-            // x1 and x2 come from the initial x list, while the rows below come from the current
+            // x1 and x2 come from the initial x list, and the rows below come from the initial
             // table.
             double x1 = (double)((VFNumberArray1D)m_xInitial).Value[ix1];
             double x2 = (double)((VFNumberArray1D)m_xInitial).Value[ix2];
             double z1;
             ArrayList row1;
-            if (!GetRow(ix1, out row1))
+            if (!GetInitialRow(ix1, out row1))
             {
                 return false;
             }
@@ -945,7 +945,7 @@ namespace TelbeRen.ValiFrame.Instruments
             z1 = VFMath.Max((double[])row1.ToArray(typeof(double)));
             double z2;
             ArrayList row2;
-            if (!GetRow(ix2, out row2))
+            if (!GetInitialRow(ix2, out row2))
             {
                 return false;
             }
@@ -1644,10 +1644,14 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 else
                 {
+                    if (!GetInitial(x, setY, out initialZ1))
+                    {
+                        return false;
+                    }
                     a = 0.0; // If the measured value and the appended new value are equal no interpolation needs to be done
                 }
-                // With a = 0 this adds initialZ1, which stays at -99.0 when set and measured y are
-                // equal, so the stored z is -99.0 in that case. Otherwise the result is initialZ1
+                // With a = 0 this adds initialZ1, the initial z at the set y, so that value is
+                // stored when set and measured y are equal. Otherwise the result is initialZ1
                 // minus (measY-setY)*slope, i.e. 2*initialZ1 - initialZ2; example initialZ1 = 10,
                 // initialZ2 = 12 gives 8.
                 newZ.Add(initialZ1 - (((double)measY[j]) - setY) * a);
@@ -1726,10 +1730,14 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 else
                 {
+                    if (!GetInitial(setX, y, out initialZ1))
+                    {
+                        return false;
+                    }
                     a = 0.0; // If the measured value and the appended new value are equal no interpolation needs to be done
                 }
-                // With a = 0 the stored z is -99.0; otherwise it is 2*initialZ1 - initialZ2, as
-                // for rows.
+                // With a = 0 the stored z is the initial z at the set x; otherwise it is
+                // 2*initialZ1 - initialZ2, as for rows.
                 newZ.Add(initialZ1 - (((double)measX[j]) - setX) * a);
             }
             for (int j = 0; j < CountX; ++j)

@@ -126,7 +126,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 // simply recalculates to compact format, data is reduced to the number of points selected
                 // by the user in the correct relationship to the number of raw datapoints.
-                int column = (int)((colorGrade.Data.NumberOfColumns - 1) / (double)(numPoints - 1) * i + 0.5);
+                int column = numPoints > 1 ? (int)((colorGrade.Data.NumberOfColumns - 1) / (double)(numPoints - 1) * i + 0.5) : 0;
                 levels.Clear();
                 for (int currentLevel = 0; currentLevel < colorGrade.Data.NumberOfRows; currentLevel++)
                 {

@@ -47,7 +47,7 @@ namespace TelbeRen.ValiFrame.Instruments
         private VFBoolean m_measPreShoot = new VFBoolean("Measure Preshoot", false);
         private VFMeasurementResult m_preShoot = new VFMeasurementResult("Preshoot", 0.0, 0, UnitType.Percentage);
         private VFMeasurementResult m_preShoot2 = new VFMeasurementResult("Preshoot 2", 0.0, 0, UnitType.Percentage);
-        private VFBoolean  m_measRinging = new VFBoolean ("Measure Preshoot", false);
+        private VFBoolean  m_measRinging = new VFBoolean ("Measure Ringing", false);
         private VFMeasurementResult  m_ringing = new VFMeasurementResult ("Ringing", 0.0, 0, UnitType.Percentage);
         private VFMeasurementResult  m_ringing2 = new VFMeasurementResult ("Ringing 2", 0.0, 0, UnitType.Percentage);
         private VFBoolean m_measRmsJitter = new VFBoolean("Measure RMS Jitter", false);
@@ -108,6 +108,7 @@ namespace TelbeRen.ValiFrame.Instruments
             Properties.Add(m_measFallingTransitionTime);
             Properties.Add(m_measOverShoot);
             Properties.Add(m_measPreShoot);
+            Properties.Add(m_measRinging);
             Properties.Add(m_measRmsJitter);
             Properties.Add(m_measPeakPeakJitter);
             Properties.Add(m_measRmsNoise);

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Threading;
+using System.Windows.Threading;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Instruments;
 
@@ -23,6 +24,9 @@ namespace BerReader
 
         // Global helper variable
         protected AutoResetEvent m_UserClickedEvent = new AutoResetEvent(false);
+
+        // Signalled when a button of the decision dialog is pressed
+        protected AutoResetEvent m_UserDecidedEvent = new AutoResetEvent(false);
 
         // Bits per frame as indicated in the test parameter plugin
         protected double m_BitsPerFrame = -1;
@@ -48,7 +52,9 @@ namespace BerReader
         {
             if (modal)
             {
+                m_UserClickedEvent.Reset();
                 ShowUserActionDialog();
+                WaitForUserEvent(m_UserClickedEvent);
             }
             else
             {
@@ -82,7 +88,7 @@ namespace BerReader
             commutationFormData.Title = m_SyncActionFormTitle;
             commutationFormData.ContentLabelText = m_SyncActionFormText;
             commutationFormData.ActionButtonText = m_SyncActionFormButtonText;
-            // The button on the form signals this event; nothing in this class waits on it.
+            // The button on the form signals this event; the modal path waits on it.
             commutationFormData.ActionEvent = m_UserClickedEvent;
 
             Agilent.SeriesM80XX.Api.Presentation.Service.Shell.OpenInteraction("TelbeRen.ValiFrame.Instruments.SynchronizedUserActionForm", commutationFormData);
@@ -126,6 +132,22 @@ namespace BerReader
             {
                 m_PressedButton = button;
             }
+            m_UserDecidedEvent.Set();
+        }
+
+        /// <summary>
+        /// Waits until the handle is signalled; on the UI thread the dispatcher keeps running meanwhile
+        /// </summary>
+        private void WaitForUserEvent(WaitHandle handle)
+        {
+            if (!System.Windows.Application.Current.Dispatcher.CheckAccess())
+            {
+                handle.WaitOne();
+                return;
+            }
+            DispatcherFrame frame = new DispatcherFrame();
+            ThreadPool.RegisterWaitForSingleObject(handle, (state, timedOut) => { frame.Continue = false; }, null, Timeout.Infinite, true);
+            Dispatcher.PushFrame(frame);
         }
         #endregion //private methodes
 
@@ -195,16 +217,23 @@ namespace BerReader
 
         public void GetCounter(out double bitCounter, out double errorCounter)
         {
+            m_UserDecidedEvent.Reset();
             ShowUserDecisionDialog();
+            WaitForUserEvent(m_UserDecidedEvent);
+            ButtonE pressedButton;
+            lock(this)
+            {
+                pressedButton = m_PressedButton;
+            }
             bitCounter = 100;
             errorCounter = 100;
             // Green ("Yes") reports 100 bits and 0 errors, so the ratio is zero.
-            if (m_PressedButton == ButtonE.Green)
+            if (pressedButton == ButtonE.Green)
             {
                 bitCounter = 100;
                 errorCounter = 0;
             }
-            else if (m_PressedButton == ButtonE.Cancel)
+            else if (pressedButton == ButtonE.Cancel)
             {
                 errorCounter = Double.MaxValue;
             }

@@ -35,6 +35,15 @@ namespace TelbeRen.ValiFrame.Instruments {
 		}
 		public SynchronizedUserActionForm() {
 			this.InitializeComponent();
+			this.Unloaded += this.SynchronizedUserActionForm_Unloaded;
+		}
+		private void SynchronizedUserActionForm_Unloaded(object sender, System.Windows.RoutedEventArgs e) {
+			lock (this) {
+				if (this.m_ActionEvent != null) {
+					this.m_ActionEvent.Set();
+					this.m_ActionEvent = null;
+				}
+			}
 		}
 		/// <summary>
 		/// The parameter must be a SynchronizedUserActionFormData; any other type makes the cast
@@ -66,6 +75,7 @@ namespace TelbeRen.ValiFrame.Instruments {
 				// A null event means no worker is waiting; the dialog still closes.
 				if (this.m_ActionEvent != null) {
 					this.m_ActionEvent.Set();
+					this.m_ActionEvent = null;
 				}
 				this.m_Context.Close();
 			}

@@ -138,10 +138,10 @@ namespace TelbeRen.ValiFrame.Sequence
         {
             this.m_StepParameterType = StepParameterE.NumberOfSteps;
 
-            // With a step count, the fine pass takes the lower half and the coarse pass the rest;
-            // e.g. 7 steps give 3 fine and 4 coarse.
-            this.m_FineStep = (int) (numberOfSteps / 2u);
-            this.m_CoarseStep = numberOfSteps - this.m_FineStep;
+            // With a step count, the fine pass takes the lower half but at least one, and the coarse
+            // pass the rest of the count; e.g. 7 steps give 3 fine and 4 coarse.
+            this.m_FineStep = (int) Max(1u, numberOfSteps / 2u);
+            this.m_CoarseStep = numberOfSteps - numberOfSteps / 2u;
 
             this.m_Range = SweepRange.FromNumberOfSteps(startValue,
                                                         stopValue,
@@ -263,11 +263,11 @@ namespace TelbeRen.ValiFrame.Sequence
         {
             this.m_StepParameterType = StepParameterE.NumberOfSteps;
 
-            // With a step count, fine and recovery each take a third rounded down, the coarse pass
-            // the rest; e.g. 10 steps give 3, 3 and 4.
-            this.m_FineStep = (int)(numberOfSteps / 3u);
-            this.m_RecoverStep = (int)(numberOfSteps / 3u);
-            this.m_CoarseStep = numberOfSteps - (this.m_FineStep + this.m_RecoverStep);
+            // With a step count, fine and recovery each take a third rounded down but at least one,
+            // the coarse pass the rest of the count; e.g. 10 steps give 3, 3 and 4.
+            this.m_FineStep = (int)Max(1u, numberOfSteps / 3u);
+            this.m_RecoverStep = (int)Max(1u, numberOfSteps / 3u);
+            this.m_CoarseStep = numberOfSteps - 2u * (numberOfSteps / 3u);
 
             this.m_Range = SweepRange.FromNumberOfSteps(startValue,
                                                         stopValue,
@@ -539,7 +539,7 @@ namespace TelbeRen.ValiFrame.Sequence
                     case ScaleType.Linear:
                         // Step between n evenly spaced values; e.g. 0 to 10 with 5 steps gives
                         // 2.5.
-                        stepParameter = Abs(start - stop) / (numberOfSteps - 1);
+                        stepParameter = (stop - start) / (numberOfSteps - 1);
                         break;
                        
                     case ScaleType.Logarithmic:
@@ -631,10 +631,13 @@ namespace TelbeRen.ValiFrame.Sequence
                                                             double stop)
         {
             double nextValue = value * stepFactor;
+            double snapLimit = stop / Pow(stepFactor, 0.2);
 
-            // Snaps to stop if the next value would come within the fifth root of the factor below
-            // it; e.g. factor 2 and stop 100 snaps once the next value reaches about 87.
-            if ((nextValue < stop / Pow(stepFactor, 0.2)) || (value >= stop))
+            // Snaps to stop if the next value would come within the fifth root of the factor short
+            // of it; e.g. factor 2 and stop 100 snaps once the next value reaches about 87.
+            if ((stepFactor < 1)
+                    ? ((nextValue > snapLimit) || (value <= stop))
+                    : ((nextValue < snapLimit) || (value >= stop)))
             {
                 value = nextValue;
             }

@@ -1,6 +1,7 @@
 namespace TelbeRen.ValiFrame.Sequence
 {
 	using System;
+	using System.Globalization;
 	using System.Windows.Forms;
 	using TelbeRen.ValiFrame.Base;
 
@@ -15,10 +16,10 @@ namespace TelbeRen.ValiFrame.Sequence
 		VFString m_Manufacturer = new VFString("Manufacturer", "");
 		VFString m_traceNumber = new VFString("Trace Number", "");
 		/// <summary>
-		/// Calibration due date is kept as a short-date string, defaulting to the day of
+		/// Calibration due date is kept as a culture-neutral date string, defaulting to the day of
 		/// construction.
 		/// </summary>
-		VFString m_calDueDate = new VFString("Cal Due Date", DateTime.Now.ToShortDateString());
+		VFString m_calDueDate = new VFString("Cal Due Date", DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
 		VFString m_DUTProductNumbers = new VFString("DUT Model Numbers", "");
 
 		public VFMeasurementInstrument(string name) : base(name)
@@ -68,11 +69,17 @@ namespace TelbeRen.ValiFrame.Sequence
 		} 
 		public DateTime CalDueDate
 		{
-			// Parsing uses the current culture; a value saved under another culture's date format
-			// can misparse or throw.
-			get {return DateTime.Parse(m_calDueDate.Value);}
+			// Culture-neutral values are read first; older values saved as short dates fall back
+			// to the current culture.
+			get
+			{
+				DateTime date;
+				if (DateTime.TryParseExact(m_calDueDate.Value, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+					return date;
+				return DateTime.Parse(m_calDueDate.Value);
+			}
 			// Time of day is dropped; only the date part is kept.
-			set {m_calDueDate.Value = value.ToShortDateString();}
+			set {m_calDueDate.Value = value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);}
 		} 
 		public string DUTProductNumbers
 		{

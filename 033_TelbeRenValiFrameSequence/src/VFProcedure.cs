@@ -371,7 +371,8 @@ namespace TelbeRen.ValiFrame.Sequence
             ResetResult();
 
 			Result.HistoryCount = ResultHistory.Count;
-			this[1] = m_Result;
+			// Slot 2 is the result's: the base classes add Properties and Children before it.
+			this[2] = m_Result;
         }
 
         protected virtual void ResetResult()
@@ -2280,7 +2281,7 @@ namespace TelbeRen.ValiFrame.Sequence
                     }
 
                     // The number of columns is capped at the total calibration value count. Values
-                    // are still read only from calTable[0], by column position.
+                    // are read across the calibration tables in list order, by column position.
                     if (additionalColumns > calCount)
                     {
                         Log(VFLogSeverityTypeE.Warning, "graphTable has more columns than caltable");
@@ -2290,7 +2291,14 @@ namespace TelbeRen.ValiFrame.Sequence
                     double value = 0;
                     for (int i = 0; i < additionalColumns; i++)
                     {
-                        (calTable[0] as VFCalTable0dim).Get(i, out value);
+                        int calIdx = 0;
+                        int localIdx = i;
+                        while (localIdx >= (calTable[calIdx] as VFCalTable0dim).Count)
+                        {
+                            localIdx -= (calTable[calIdx] as VFCalTable0dim).Count;
+                            calIdx++;
+                        }
+                        (calTable[calIdx] as VFCalTable0dim).Get(localIdx, out value);
                         AddEntry(graphTable.Name, (string)furtherColumn_name[i], value);
                     }
                 }

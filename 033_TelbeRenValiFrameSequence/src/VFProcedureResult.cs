@@ -83,7 +83,7 @@ namespace TelbeRen.ValiFrame.Sequence
 		/// with the source, not cloned.
 		/// </summary>
 		public VFProcedureResult(VFProcedureResult procedureResult)
-			: base("")
+			: this("")
 		{
 			// CopyTo runs first so the shared references and the name assigned below are set after
 			// it.
@@ -92,6 +92,9 @@ namespace TelbeRen.ValiFrame.Sequence
 			SequenceInfo = procedureResult.SequenceInfo;
 			ProductInfo = procedureResult.ProductInfo;
 
+			// CopyTo has filled the result data with copies; the source's tables are shared
+			// instead.
+			ResultData.Clear();
 			foreach (VFTableData obj in procedureResult.ResultData)
 			{
 				ResultData.Add(obj);

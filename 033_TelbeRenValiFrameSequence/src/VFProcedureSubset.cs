@@ -119,13 +119,14 @@ namespace TelbeRen.ValiFrame.Sequence
 
 	/// <summary>
 	/// For each child of the given subset, a nested subset with a matching name is merged
-	/// recursively. The child is then inserted at its stored position: beyond the end it is
-	/// appended, a negative position inserts it at 0. Only the AddChild path checks procedure IDs.
+	/// recursively into that one. Any other child is inserted at its stored position: beyond the
+	/// end it is appended, a negative position inserts it at 0. Only the AddChild path checks procedure IDs.
 	/// </summary>
 	public void MergeProcedureSubset(VFProcedureSubset newProcedureSubset)
 	{
 	  foreach (VFSequenceTarget oChild in newProcedureSubset.Children)
 	  {
+		bool merged = false;
 		if (oChild is VFProcedureSubset)
 		{
 		  foreach (VFSequenceTarget oExistingChild in this.Children)
@@ -135,12 +136,15 @@ namespace TelbeRen.ValiFrame.Sequence
             {
 			  if (childExistingSubset.Name == oChild.Name)
 			  {
-					MergeProcedureSubset ((VFProcedureSubset)oChild);
+					childExistingSubset.MergeProcedureSubset ((VFProcedureSubset)oChild);
+					merged = true;
 					break;
 			  }
 			}
 		  }
 		}
+		if (merged)
+			continue;
 		if (oChild.Position > Children.Count)
 			{
 				AddChild(oChild);

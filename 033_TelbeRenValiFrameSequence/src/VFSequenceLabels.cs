@@ -49,9 +49,9 @@ namespace TelbeRen.ValiFrame.Sequence
             foreach (VFString label in this)
             {
                 LabelHashTable.Remove(label.Name);
-                // This stores the label's value string, whereas AddLabel stores the VFString
-                // itself, so the entry type depends on which path filled the table.
-                LabelHashTable.Add(label.Name, label.Value);
+                // This stores the VFString itself, as AddLabel does, so the entry type is the
+                // same whichever path filled the table.
+                LabelHashTable.Add(label.Name, label);
             }
         }
     }

@@ -404,11 +404,11 @@ namespace TelbeRen.ValiFrame.Sequence
 
             // End test series
             VFSequenceTarget leaf = this.m_CurrentStation.GetFirstChecked();
-            VFSequenceTarget procedure = leaf.GetFirstChecked();
+            VFSequenceTarget procedure = leaf != null ? leaf.GetFirstChecked() : null;
 
             bool hasError = false;
-            if (!Cleanup(procedure)) hasError = true;
-            if (!Cleanup(leaf)) hasError = true;
+            if (procedure != null && !Cleanup(procedure)) hasError = true;
+            if (leaf != null && !Cleanup(leaf)) hasError = true;
             if (!Cleanup(this.m_CurrentStation)) hasError = true;
 
             this.m_FrameworkInitialized = false;

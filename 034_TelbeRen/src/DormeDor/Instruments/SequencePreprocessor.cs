@@ -109,7 +109,7 @@ namespace TelbeRen.ValiFrame.Instruments {
                     RepetitionDescription repetition = (RepetitionDescription)description;
                     // Inner descriptions are expanded first, so each inserted copy is already
                     // flat.
-                    ProcessDescriptions(sequence, blockIndex, repetition.Descriptions);
+                    if (repetition.Descriptions != null) ProcessDescriptions(sequence, blockIndex, repetition.Descriptions);
                     descriptions.RemoveAt(k);
                     if (repetition.Descriptions != null) {
                         // The same description objects are inserted once per repetition, not
@@ -124,15 +124,15 @@ namespace TelbeRen.ValiFrame.Instruments {
                 else if (description is BlockReferenceDescription) {
                     // first expand the referenced block
                     BlockReferenceDescription reference = (BlockReferenceDescription)description;
-                    // If no block matches the name, the index stays 0 and the block-order check
-                    // below decides whether this throws.
-                    int otherBlockIndex = 0;
+                    // If no block matches the name, the index stays -1 and an error is raised.
+                    int otherBlockIndex = -1;
                     for (int l = 0; l < sequence.Blocks.Length; l++) {
                         if (sequence.Blocks[l].Name == reference.ReferencedBlockName) {
                             otherBlockIndex = l;
                             break;
                         }
                     }
+                    if (otherBlockIndex < 0) throw new PlaintextScriptException("Script Pre-Processor", "Referenced block " + reference.ReferencedBlockName + " is not defined", null);
                     // Only earlier blocks may be referenced; this also rules out self-reference
                     // and cycles, which would otherwise recurse without end.
                     if (blockIndex <= otherBlockIndex) throw new PlaintextScriptException("Script Pre-Processor", "A block can only reference block that are defined before the referencing block", null);
@@ -155,16 +155,16 @@ namespace TelbeRen.ValiFrame.Instruments {
                     List<PatternBlockDescription> refdescr = SequenceParser.ParsePatternFile(fileref.Filename);
                     for (int i = 0; i < refdescr.Count; i++) {
                         if (refdescr[i] != null) {
-                            descriptions.Insert(k + i, refdescr[i]);
+                            descriptions.Insert(k, refdescr[i]);
+                            k++;
                         }
                     }
-                    // k skips the full count even when null entries were dropped, so up to that
-                    // many following descriptions may be left unprocessed.
-                    k += refdescr.Count;
+                    // k has moved past exactly the inserted entries; null entries are dropped.
                 }
                 else if (description is IPatternDescriptionContainer) {
                     // find and insert blocks in other container descriptions
                     ProcessDescriptions(sequence, blockIndex, ((IPatternDescriptionContainer)description).Descriptions);
+                    k++;
                 }
                 else {
                     k++;

@@ -68,12 +68,12 @@ namespace TelbeRen.ValiFrame.Instruments
 		    if (macro.InvocationInfo.Valid)
 		    {
 		        // Check, if invalidation of buffer is necessary because gate attributes have changed
-		        bool invalidationRequired = false;
+		        bool invalidationRequired = (macro.InvocationInfo.GateAttributeDefinitions.Count() != this.m_GateAttributes.Count);
 		        foreach (MacroGateAttributeDefinition newGate in this.m_GateAttributes)
 		        {
 		            // Compares each current gate with every cached gate, so a list of two or more
-		            // different gates always forces a rebind. An empty current gate list never
-		            // does.
+		            // different gates always forces a rebind. A change in the number of gates
+		            // also does.
 		            foreach (MacroGateAttributeDefinition bufferGate in macro.InvocationInfo.GateAttributeDefinitions)
 		            {
 		                if (newGate.AttributeType != bufferGate.AttributeType || newGate.RequiredState != bufferGate.RequiredState)
@@ -263,7 +263,7 @@ namespace TelbeRen.ValiFrame.Instruments
 		                foundNamedDeclaration = true;
 		                object arrayArgument;
 		                // A value that parses as the whole array type is spread into its elements;
-		                // otherwise it is parsed again and added as one element.
+		                // otherwise it is parsed as one value of the element type and added.
 		                if (TryParseArgument(macroParameter, providedArguments[A].ArgumentValue, out arrayArgument))
 		                {       // Wrapped array declaration
 		                    providedArguments.RemoveAt(A);
@@ -274,7 +274,7 @@ namespace TelbeRen.ValiFrame.Instruments
 		                        argumentArray.Add(arrayEntry);
 		                    }
 		                }
-		                else if (TryParseArgument(macroParameter, providedArguments[A].ArgumentValue, out arrayArgument))
+		                else if (TryParseArgument(new ElementParameterInfo(macroParameter), providedArguments[A].ArgumentValue, out arrayArgument))
 		                {       // Array element
 		                    providedArguments.RemoveAt(A);
 		                    A--;
@@ -627,6 +627,27 @@ namespace TelbeRen.ValiFrame.Instruments
 		        innerType = innerType.GetGenericArguments()[0];
 		    }
 		    return innerType;
+		}
+		
+		private class ElementParameterInfo : ParameterInfo
+		{
+		    private ParameterInfo m_ArrayParameter;
+		    
+		    public ElementParameterInfo(ParameterInfo arrayParameter)
+		    {
+		        m_ArrayParameter = arrayParameter;
+		        ClassImpl = arrayParameter.ParameterType.GetElementType();
+		    }
+		    
+		    public override Type ParameterType
+		    {
+		        get { return ClassImpl; }
+		    }
+		    
+		    public override object[] GetCustomAttributes(Type attributeType, bool inherit)
+		    {
+		        return m_ArrayParameter.GetCustomAttributes(attributeType, inherit);
+		    }
 		}
 		
 		/// <summary>

@@ -224,8 +224,8 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 variationSpeed = 2 * Math.PI / m_VariationSpeed;
             }
-            // totalEncodedLength is summed here but is not used afterwards; only the outputs at
-            // lines 217 and 218 leave the method.
+            // totalEncodedLength is summed here and leaves the method as correctedBitLength, the
+            // target length for the encoded pattern.
             int totalEncodedLength = 0;
             diff = 0;
             for (int i = 0; i < patternLength; i++)
@@ -249,7 +249,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 totalEncodedLength += totalBits;
             }
-            correctedBitLength = 1;
+            correctedBitLength = totalEncodedLength;
             correctionFactor = 1;
         }
     }

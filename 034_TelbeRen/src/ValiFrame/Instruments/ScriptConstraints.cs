@@ -109,6 +109,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
                 for (int i = 0; i < m_NumberOfChannels; i++)
                     m_ElectricalIdleMethods[i] = value[i];
+                UpdateTotalNumberOfGenerators();
             }
         }
 
@@ -119,6 +120,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 for (int i = 0; i < m_NumberOfChannels; i++)
                     m_ElectricalIdleMethods[i] = value;
+                UpdateTotalNumberOfGenerators();
             }
         }
 

@@ -589,7 +589,7 @@ public partial class SequenceParser : Parser
     	string repValue = "";
     	// A trailing nN or sN suffix is split off only when the value part has hex or binary
     	// characters alone. For example "0xFFn4" gives data "0xFF" repeated 4 times.
-    	Match spaceMatch = Regex.Match(data, "^([xb0-9A-F\\s]+)([nNsS][0-9]+)$");
+    	Match spaceMatch = Regex.Match(data, "^([xb0-9a-fA-F\\s]+)([nNsS][0-9]+)$");
     	if (spaceMatch.Success)
     	{
     		data = spaceMatch.Groups[1].Value;

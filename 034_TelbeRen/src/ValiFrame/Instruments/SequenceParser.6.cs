@@ -62,7 +62,7 @@ public partial class SequenceParser : Parser {
         return hex;
     }
     /// <summary>
-    /// Unlike FixHexLength, this rejects an odd digit count instead of padding it. Whitespace
+    /// Unlike FixHexLength, this rejects an odd digit count without a "0x" prefix instead of padding it. Whitespace
     /// inside the digits is counted in the length.
     /// </summary>
     void VerifyHexLength(string hex, IToken token) {
@@ -73,7 +73,7 @@ public partial class SequenceParser : Parser {
         if (match.Success) {
             // check hex number length
             string hexNum = match.Groups[2].Value;
-            if ((hexNum.Length & 1) != 0)
+            if (!match.Groups[1].Success && (hexNum.Length & 1) != 0)
                 throw new PlaintextScriptException(
                         "Script Parser",
                         "Hexadecimal data must either be preceded by '0x' or be given in byte-granularity",

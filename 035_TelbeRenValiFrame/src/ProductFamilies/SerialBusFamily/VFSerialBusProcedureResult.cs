@@ -326,9 +326,10 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                     // Moves the second-to-last table to the front, then the last table in front of
                     // it, so the workbook starts with the former last table followed by the former
                     // second-to-last one. Example with tables A,B,C,D: after the first move
-                    // C,A,B,D; after the second D,C,A,B. This needs at least two tables; with
-                    // exactly one, index Count - 2 is -1 and the indexer throws outside the try
-                    // block.
+                    // C,A,B,D; after the second D,C,A,B. This needs at least two tables, so it is
+                    // skipped when there is only one.
+                    if (TableDataList.Count > 1)
+                    {
                     VFTableData td = (VFTableData)TableDataList[TableDataList.Count - 2];
                     TableDataList.Remove(td);
                     TableDataList.Insert(0, td);
@@ -336,6 +337,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
                     VFTableData tdd = (VFTableData)TableDataList[TableDataList.Count - 1];
                     TableDataList.Remove(tdd);
                     TableDataList.Insert(0, tdd);
+                    }
                     
                     try
                     {

@@ -4,6 +4,7 @@ using TelbeRen.ValiFrame.Log2;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -296,7 +297,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
 
             double resultValue = 0.0;
             // INF is checked before NaN, and any text containing INF maps to positive infinity.
-            // Other text goes to double.Parse, which uses the current culture and throws on
+            // Other text goes to double.Parse, which uses the invariant culture and throws on
             // unparsable input.
             if (result.Contains("INF"))
             {
@@ -308,7 +309,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             }
             else
             {
-                resultValue = double.Parse(result);
+                resultValue = double.Parse(result, CultureInfo.InvariantCulture);
             }
             return resultValue;
         }

@@ -157,7 +157,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     "SELECT * FROM Win32_PnPEntity WHERE ConfigManagerErrorCode = 0");
                 foreach (ManagementObject queryObj in searcher.Get())
                 {
-                    if (queryObj["Caption"].ToString().Contains(portName))
+                    if (queryObj["Caption"].ToString().Contains("(" + portName + ")"))
                     {
                         return queryObj["Caption"].ToString();
                     }
@@ -249,9 +249,12 @@ namespace TelbeRen.ValiFrame.Instruments
             if (m_RemoteServer != null)
                 return m_RemoteServer.ReadLine();
             String retStr = "";
+            DateTime start = DateTime.UtcNow;
             do 
             {
                 retStr += m_SerialPort.ReadExisting();
+                if (!retStr.Contains("\n") && DateTime.UtcNow.Subtract(start) > TimeOut)
+                    throw new TimeoutException("No line terminator received from " + Name);
             } while (!retStr.Contains("\n"));
             Log(VFLogSeverityTypeE.Internal, "Read from " + Name + ": " + retStr);
             return retStr;

@@ -98,6 +98,12 @@ namespace TelbeRen.ValiFrame.UserInterface
                 return;
             }
 
+            // Unedited rounded text is not parsed back, so the exact stored number is kept.
+            if (m_ShowRoundedNumbers && Text == m_Value.ToFormattedNumberString())
+            {
+                return;
+            }
+
             // Kept so that ValueEntered fires only when the stored number really changes.
             double oldValue = m_Value.Value;
 

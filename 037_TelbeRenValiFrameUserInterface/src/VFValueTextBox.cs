@@ -129,7 +129,8 @@ namespace TelbeRen.ValiFrame.UserInterface
             // Kept so that ValueEntered fires only when the stored number really changes.
             double oldValue = m_Value.Value;
 
-            m_Value.FromString(Text);
+            if (!m_ShowRoundedNumbers || Modified)
+                m_Value.FromString(Text);
 
             // The maximum is checked only if the minimum passes. An out-of-range entry is clamped
             // to the violated limit, e.g. limits 0..10 and entry -3 store 0.

@@ -304,6 +304,11 @@ namespace TelbeRen.ValiFrame.UserInterface
                 VFSplashScreen.Instance.SetStatusMessage(  "Loading Family" );
                 LoadFamily(out new_family);
 
+                if (new_family == null)
+                {
+                    throw new Exception("Family could not be loaded");
+                }
+
                 // The station and family fields are assigned only after both dlls have loaded. A
                 // failure in either leaves the previous station and family objects in place.
                 m_Station = new_station;

@@ -57,20 +57,17 @@ namespace TelbeRen.ValiFrame.Instruments
             int interval;
             for (int i = 0; i < m_RawData.Count; i++) {
                 intervalFound = false;
-                // For each sample only the first kernel entry whose offset lands inside the data
-                // is used, then the loop breaks; with offsets ≥ 0 that is always entry 0, so the
-                // output is the raw data scaled by m_IntervalData[0].
+                float sum = 0;
+                // For each sample every kernel entry whose offset lands inside the data adds its
+                // weighted raw value to the sum.
                 for (interval = 0; interval < m_IntervalData.Count; interval++) {
                     int x = i + interval;    // for convolution
                     if ((x >= 0) && (x < m_RawData.Count)) {
-                        results.Add(m_RawData[x] * m_IntervalData[interval]);
+                        sum += m_RawData[x] * m_IntervalData[interval];
                         intervalFound = true;
-                        break;
                     }
                 }
-                if (!intervalFound) {
-                    results.Add(0);
-                }
+                results.Add(intervalFound ? sum : 0);
             }
             return results;
         }

@@ -50,8 +50,8 @@ namespace TelbeRen.ValiFrame.Instruments
             //adjust frequency to avoid beat frequencies with data array length
             //max upmapling of 100times
             var intervalMultiplier = 1;
-            // Frequency must be positive; at zero or below this loop never ends.
-            while (m < 10)//frequency down to 10Hz
+            // Upsampling stops at the 100 times cap, also for zero or negative frequencies.
+            while (m < 10 && intervalMultiplier < 100)//frequency down to 10Hz
             {
                 intervalMultiplier += 1;
                 m = unadjustedFrequency * m_RawDataCount * intervalMultiplier;

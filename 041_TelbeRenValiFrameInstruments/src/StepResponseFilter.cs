@@ -132,7 +132,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             // start by finding first point which is ABOVE threshold
             float sum = 0;
-            int startIndex = 0, endIndex = m_InputData.GetLength(1);
+            int startIndex = 0, endIndex = m_InputData.GetLength(1) - 1;
 
             // find start of step, which is the first point above threshold in the data
             bool found = false;
@@ -241,10 +241,10 @@ namespace TelbeRen.ValiFrame.Instruments
             // remove all "very small" bits in the beginning and the end of the output
             // this is done by going along from the beginning and the end until the
             // threshold is reached and cutting the data there
-            while (Math.Abs(m_IntervalData[1]) < m_Parameters[1].Value) {
+            while ((m_IntervalData.Count > 2) && (Math.Abs(m_IntervalData[1]) < m_Parameters[1].Value)) {
                 m_IntervalData.RemoveAt(0);
             }
-            while (Math.Abs(m_IntervalData[m_IntervalData.Count - 2]) < m_Parameters[1].Value) {
+            while ((m_IntervalData.Count > 2) && (Math.Abs(m_IntervalData[m_IntervalData.Count - 2]) < m_Parameters[1].Value)) {
                 m_IntervalData.RemoveAt(m_IntervalData.Count - 1);
             }
 

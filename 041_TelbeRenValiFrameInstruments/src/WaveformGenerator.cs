@@ -149,6 +149,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     m_Awg.SamplingRate = m_Awg.MaxSamplingRate;
                     return;
                 }
+                m_Awg.SamplingRate = m_SbRatio * dataRate;
             }
             else
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.VisaInstrument;
 
@@ -647,7 +648,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     double no;
                     // A field that does not parse becomes NaN, or -1 for the state and count,
                     // instead of throwing, so callers must check these values.
-                    if (double.TryParse(measurements[i + 1], out no))
+                    if (double.TryParse(measurements[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out no))
                     {
                         result.Current = no;
                     }
@@ -657,7 +658,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     }
                     if (isValid)
                     {
-                        if (double.TryParse(measurements[i + 2], out no))
+                        if (double.TryParse(measurements[i + 2], NumberStyles.Float, CultureInfo.InvariantCulture, out no))
                         {
                             result.ResultState = (int)no;
                         }
@@ -673,7 +674,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         result.ResultState = -1;
                     }
-                    if (double.TryParse(measurements[i + 2], out no))
+                    if (double.TryParse(measurements[i + 2], NumberStyles.Float, CultureInfo.InvariantCulture, out no))
                     {
                         // Min and Max come from the instrument's accumulated statistics, which is
                         // why the peak-to-peak TIE below is computed from them rather than from
@@ -684,7 +685,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         result.Min = double.NaN;
                     }
-                    if (double.TryParse(measurements[i + 3], out no))
+                    if (double.TryParse(measurements[i + 3], NumberStyles.Float, CultureInfo.InvariantCulture, out no))
                     {
                         result.Max = no;
                     }
@@ -692,7 +693,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         result.Max = double.NaN;
                     }
-                    if (double.TryParse(measurements[i + 4], out no))
+                    if (double.TryParse(measurements[i + 4], NumberStyles.Float, CultureInfo.InvariantCulture, out no))
                     {
                         result.Mean = no;
                     }
@@ -700,7 +701,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         result.Mean = double.NaN;
                     }
-                    if (double.TryParse(measurements[i + 5], out no))
+                    if (double.TryParse(measurements[i + 5], NumberStyles.Float, CultureInfo.InvariantCulture, out no))
                     {
                         result.StdDev = no;
                     }
@@ -708,7 +709,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         result.StdDev = double.NaN;
                     }
-                    if (double.TryParse(measurements[i + 6], out no))
+                    if (double.TryParse(measurements[i + 6], NumberStyles.Float, CultureInfo.InvariantCulture, out no))
                     {
                         result.NoOfMeas = (int)no;
                     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using TelbeRen.ValiFrame;
 
@@ -131,9 +132,8 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (!Offline)
             {
-                // The double is appended with the current culture's formatting, so the same number
-                // can be written with a different decimal separator.
-                SendCommand(":TIMebase:WINDow:POSition " + position);
+                // The double is written in the invariant culture, with a decimal point.
+                SendCommand(":TIMebase:WINDow:POSition " + position.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -660,7 +660,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     patternSetup.PatternCondition = DsoTriggerPatternCondition.GT;
                 }
-                patternSetup.Time = double.Parse(strArray[1]);
+                patternSetup.Time = double.Parse(strArray[1], CultureInfo.InvariantCulture);
             }
             else
             {
@@ -670,7 +670,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 if (strArray[0].StartsWith("G"))
                 {
                     patternSetup.PatternCondition = DsoTriggerPatternCondition.GT;
-                    patternSetup.Time = double.Parse(strArray[1]);
+                    patternSetup.Time = double.Parse(strArray[1], CultureInfo.InvariantCulture);
                     string gtModeString = strArray[2];
                     if (gtModeString.StartsWith("P"))
                     {
@@ -684,8 +684,8 @@ namespace TelbeRen.ValiFrame.Instruments
                 else
                 {
                     patternSetup.PatternCondition = DsoTriggerPatternCondition.RANGe;
-                    patternSetup.GtTime = double.Parse(strArray[1]);
-                    patternSetup.LtTime = double.Parse(strArray[2]);
+                    patternSetup.GtTime = double.Parse(strArray[1], CultureInfo.InvariantCulture);
+                    patternSetup.LtTime = double.Parse(strArray[2], CultureInfo.InvariantCulture);
                 }
             }
 

@@ -328,9 +328,8 @@ namespace TelbeRen.ValiFrame.Instruments
             SetTriggerMode(DsoTriggerModeE.ADV);
             SendCommand(":TRIGger:ADVanced:MODE TV");
             SendCommand(":TRIGger:ADVanced:TV:MODE UDTV");
-            // The numbers are appended with default ToString formatting, so the current culture
-            // decides the decimal separator for MinPulseWidth.
-            SendCommand(":TRIGger:ADVanced:TV:UDTV:ENUMber " + udtvSetup.NumberOfEvents + ";:TRIGger:ADVanced:TV:UDTV:PGTHan " + udtvSetup.MinPulseWidth + ";:TRIGger:ADVanced:TV:UDTV:POLarity " + udtvSetup.Polarity.ToString() + ";:TRIGger:ADVanced:TV:UDTV:SOURce " + udtvSetup.Source.ToString());
+            // MinPulseWidth is written in the invariant culture, with a decimal point.
+            SendCommand(":TRIGger:ADVanced:TV:UDTV:ENUMber " + udtvSetup.NumberOfEvents + ";:TRIGger:ADVanced:TV:UDTV:PGTHan " + udtvSetup.MinPulseWidth.ToString(System.Globalization.CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:TV:UDTV:POLarity " + udtvSetup.Polarity.ToString() + ";:TRIGger:ADVanced:TV:UDTV:SOURce " + udtvSetup.Source.ToString());
         }
 
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using TelbeRen.ValiFrame.Log2;
@@ -573,12 +574,12 @@ namespace TelbeRen.ValiFrame.Instruments
                 else if (values[0].StartsWith("T"))
                 {
                     runMode = MaskRunModeE.TIME;
-                    units = double.Parse(values[1]);
+                    units = double.Parse(values[1], CultureInfo.InvariantCulture);
                 }
                 else
                 {
                     runMode = MaskRunModeE.WAVEFORMS;
-                    units = double.Parse(values[1]);
+                    units = double.Parse(values[1], CultureInfo.InvariantCulture);
                 }
                 return true;
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 
 namespace TelbeRen.ValiFrame.Instruments
@@ -545,10 +546,10 @@ namespace TelbeRen.ValiFrame.Instruments
 			if (!Offline)
 			{
 				string response2 = QueryString(":WAVeform:BANDpass?");
-				// The response is expected to be "low,high"; parsing uses the current culture.
+				// The response is expected to be "low,high"; parsing uses the invariant culture.
 				string[] change = response2.Split(',');
-				lowCutOff = double.Parse(change[0]);
-				highCutOff = double.Parse(change[1]);
+				lowCutOff = double.Parse(change[0], CultureInfo.InvariantCulture);
+				highCutOff = double.Parse(change[1], CultureInfo.InvariantCulture);
 				return true;
 			}
 			return false;

@@ -821,8 +821,8 @@ namespace TelbeRen.ValiFrame.Instruments
                     throw new ApplicationException("Funtion " + operation.ToString() + " is not supported");
             }
 
-            // The value uses the current culture's ToString format.
-            this.SendCommand(":" + function.ToString() + operationCommand + " " + source + "," + val.ToString());
+            // The value is written in the invariant culture, with a decimal point.
+            this.SendCommand(":" + function.ToString() + operationCommand + " " + source + "," + val.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public void SetUserFunction(string function)

@@ -124,13 +124,13 @@ namespace TelbeRen.Tests
 			e = Assert.Throws<ApplicationException>(() => parBert.SetOutputState(3, true));
 			Assert.Contains("PnP driver error message: \"Data out of range; port 3\"", e.Message);
 
-			// no such system: the wrapper's text for the status; the wrapper exists, so Connected
+			// no such system: the wrapper's text for the status; the failed connect leaves no wrapper
 			VFAg81200 other = new VFAg81200();
 			other.Offline = false;
 			e = Assert.Throws<ApplicationException>(() => other.Connect("127.0.0.1:NoSuchSystem", TimeSpan.FromSeconds(5), true, false));
 			Assert.Contains("Could not connect to ParBERT system. PnP Driver Created.Connected to 127.0.0.1 at Port 2203.", e.Message);
 			Assert.Contains(";Insufficient location information or resource not present in the system", e.Message);
-			Assert.True(other.Connected);
+			Assert.False(other.Connected);
 		}
 
 		[Fact]

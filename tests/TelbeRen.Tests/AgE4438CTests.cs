@@ -44,6 +44,8 @@ namespace TelbeRen.Tests
 				// 1 Vpp of a sine is sent as its rms value
 				Assert.Equal(0.5 / Math.Sqrt(2), generator.QueryDouble("Level", ":POW?"), 12);
 				Assert.True(generator.GetOutput());
+				generator.SetOutputNormal(false);
+				Assert.False(generator.GetOutput());
 
 				// 0.2 UI at 3 MHz: 33 samples per cycle at 99 MSa/s, repeated to 66 (at least 60, even)
 				generator.SetSJitter(0.2, 3e6);
@@ -76,6 +78,8 @@ namespace TelbeRen.Tests
 
 				generator.SetSJitter(0.1, 0);
 				Assert.Equal("OFF", generator.QueryString(":OUTP:MOD?"));
+				generator.SetModulation(true);
+				Assert.Equal("ON", generator.QueryString(":OUTP:MOD?"));
 				Assert.Equal(2 * 198, Waveform(generator).Length);
 				Assert.Throws<Exception>(() => generator.SetOffset(0.1));
 			}

@@ -93,6 +93,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                // without touching the generator.
                if (string.IsNullOrEmpty(sequenceBlockData))
                {
+                  m_Status = OverlappedCommandState.Complete;
                   return ratc;
                }
 

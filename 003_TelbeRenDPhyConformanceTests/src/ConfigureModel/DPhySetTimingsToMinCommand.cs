@@ -310,7 +310,7 @@ namespace TelbeRen.DPhyConformanceTests.ConfigureModel
                 tempCMD.AddQuerySetPropertyValue(m_XInitialSkewCalLength, wakeupT);
                 tempCMD.AddQuerySetPropertyValue(m_XPeriodicSkewCalLength, initT);
 
-                m_Handler.PostCommandAndWait(tempCMD);
+                executionState.Append(m_Handler.PostCommandAndWait(tempCMD));
             }
             catch (Exception e)
             {

@@ -380,7 +380,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
             // Reads the storage objects, and stores it to local instance of storage objects
-            if (!storage.Read()) // ModelSpecific element
+            if (storage.MoveToContent() == XmlNodeType.None) // ModelSpecific element
             {
               throw new XmlException("unexpected end");
             }

@@ -800,7 +800,7 @@ namespace TelbeRen.ValiFrame.Instruments
             double rate, f1, f2;
             int len;
             // Limits are a 12 GS/s rate and 64000 samples; f1 and f2 come back as periods in
-            // samples, which is why 2π is divided by them.
+            // samples, which is why 2π is divided by them, and len samples span rate seconds.
             VFMath.CalculateTwoToneSinusParameters(frequency1, frequency2, 12.0e9, 64000,
                                                 out len, out rate, out f1, out f2);
             float[] data = new float[len];
@@ -814,7 +814,7 @@ namespace TelbeRen.ValiFrame.Instruments
             SetUserFunctionData(data);
             SetUserFunction("VOLATILE");
             SetFunction(SignalFunctionE.User);
-            SetFrequency(1.0 / rate);
+            SetFrequency(len / rate);
             SetAmplitude(amplitude1 + amplitude2);
         }
 

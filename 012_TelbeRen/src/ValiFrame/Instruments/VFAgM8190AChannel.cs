@@ -594,16 +594,16 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             int markerBit = 3 << 8;
             int marker = arbData.Length - m_MarkerDelay;
-            // The marker block is 128 samples long and is wrapped back until it fits; data with
-            // 128 samples or fewer gets no marker, because the condition below never holds.
-            while (marker + 128 > arbData.Length) //wrap + DDC overhang
+            // The marker block is 128 samples long and wraps past the end to the start; data with
+            // 128 samples or fewer gets no marker.
+            while (marker >= arbData.Length) //wrap + DDC overhang
                 marker -= arbData.Length;
             while (marker < 0)
                 marker += arbData.Length;
-            if (marker + 128 < arbData.Length)
+            if (128 < arbData.Length)
             {
                 for (int i = marker; i < marker + 128; i++)
-                    arbData[i] |= (short)markerBit;
+                    arbData[i % arbData.Length] |= (short)markerBit;
             }
             // Output is stopped and all segments are deleted before the data is loaded into
             // segment 1 and restarted.

@@ -444,7 +444,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetTriggerParameters(double threshold, ArmSlopeE slope, bool terminated)
         {
-            SendCommand(":ARM:TRIG:LEV " + threshold);
+            SendCommand(":ARM:TRIG:LEV " + threshold.ToString(CultureInfo.InvariantCulture));
             SendCommand(":ARM:TRIG:SLOP " + slope);
             if (terminated)
             {
@@ -609,12 +609,12 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetFrequency( double frequency )
         {
-            SendCommand( ":FREQ:RAST " + frequency);
+            SendCommand( ":FREQ:RAST " + frequency.ToString(CultureInfo.InvariantCulture));
         }
         
         public void SetExternalFrequency(double frequency)
         {
-            SendCommand(":FREQ:RAST:EXT " + frequency);
+            SendCommand(":FREQ:RAST:EXT " + frequency.ToString(CultureInfo.InvariantCulture));
             m_Awg.SamplingRate=frequency;
         }
 

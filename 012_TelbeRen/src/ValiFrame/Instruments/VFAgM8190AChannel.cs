@@ -3,6 +3,7 @@ namespace TelbeRen.ValiFrame.Instruments
     using TelbeRen.ValiFrame.Base;
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
 
     /// <summary>
     /// Channel driver that builds SCPI strings for one output; level, termination and offset
@@ -173,9 +174,9 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="frequency">sampling frequency</param>
         public void SetFrequency(double frequency)
         {
-            SendCommand(":FREQ:RAST " + frequency);
+            SendCommand(":FREQ:RAST " + frequency.ToString(CultureInfo.InvariantCulture));
             // The same value goes to both the internal and the external sample clock settings.
-            SendCommand(":FREQ:RAST:EXT " + frequency);
+            SendCommand(":FREQ:RAST:EXT " + frequency.ToString(CultureInfo.InvariantCulture));
         }
 
         public double GetFrequency()
@@ -210,7 +211,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     SetFunction(m_CurrentFunction);
             }
 
-            SendCommand(":" + m_Route + "" + m_Channel + ":VOLT:AMPL " + amplitude);
+            SendCommand(":" + m_Route + "" + m_Channel + ":VOLT:AMPL " + amplitude.ToString(CultureInfo.InvariantCulture));
             m_Amplitude = amplitude;
         }
 
@@ -331,7 +332,7 @@ namespace TelbeRen.ValiFrame.Instruments
             double fineDelay = Math.Round(seconds % stepSize, 12);
             double coarseDelay = Math.Floor(seconds / stepSize) * stepSize;
 
-            SendCommand(":ARM:CDEL" + m_Channel + " " + coarseDelay + ";:ARM:DEL" + m_Channel + " " + fineDelay);
+            SendCommand(":ARM:CDEL" + m_Channel + " " + coarseDelay.ToString(CultureInfo.InvariantCulture) + ";:ARM:DEL" + m_Channel + " " + fineDelay.ToString(CultureInfo.InvariantCulture));
         }
 
         public double GetDelay()

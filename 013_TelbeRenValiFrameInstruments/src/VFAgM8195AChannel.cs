@@ -175,7 +175,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetFrequency(double frequency)
         {
-            SendCommand(":FREQ:RAST " + frequency);
+            SendCommand(":FREQ:RAST " + frequency.ToString(CultureInfo.InvariantCulture));
         }
 
         public double GetFrequency()
@@ -439,7 +439,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else
             {
-                commandString = commandString + ":DEL " + dDelayInSeconds + "s";
+                commandString = commandString + ":DEL " + dDelayInSeconds.ToString(CultureInfo.InvariantCulture) + "s";
             }
             
             SendCommand(commandString);

@@ -88,7 +88,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetInputCommonModeVoltage(double commonModeVoltage)
             {
-            SendCommand(string.Format(":INP:CMV '{0}',{1}", Identifier, commonModeVoltage));
+            SendCommand(string.Format(CultureInfo.InvariantCulture, ":INP:CMV '{0}',{1}", Identifier, commonModeVoltage));
             }
 
         public void SetInputTerminationConfiguration(M8000TerminationModelE terminationConfig)
@@ -295,24 +295,24 @@ namespace TelbeRen.ValiFrame.Instruments
                 // skipped in both.
                 if(counters.Length > 13)
                     {
-                    retVal.ComparedSymbols = double.Parse(counters[6]);
-                    retVal.ErroredSymbols = double.Parse(counters[7]);
-                    retVal.IllegalSymbols = double.Parse(counters[8]);
-                    retVal.WrongDisparity = double.Parse(counters[9]);
-                    retVal.FillerSymbols = double.Parse(counters[10]);
-                    retVal.ReceivedSymbols = double.Parse(counters[11]);
-                    retVal.Frames = double.Parse(counters[12]);
-                    retVal.ErroredFrames = double.Parse(counters[13]);
+                    retVal.ComparedSymbols = double.Parse(counters[6], CultureInfo.InvariantCulture);
+                    retVal.ErroredSymbols = double.Parse(counters[7], CultureInfo.InvariantCulture);
+                    retVal.IllegalSymbols = double.Parse(counters[8], CultureInfo.InvariantCulture);
+                    retVal.WrongDisparity = double.Parse(counters[9], CultureInfo.InvariantCulture);
+                    retVal.FillerSymbols = double.Parse(counters[10], CultureInfo.InvariantCulture);
+                    retVal.ReceivedSymbols = double.Parse(counters[11], CultureInfo.InvariantCulture);
+                    retVal.Frames = double.Parse(counters[12], CultureInfo.InvariantCulture);
+                    retVal.ErroredFrames = double.Parse(counters[13], CultureInfo.InvariantCulture);
                     }
                 else
                     {
-                    retVal.Blocks = double.Parse(counters[6]);
-                    retVal.ErroredBlocks = double.Parse(counters[7]);
-                    retVal.IllegalSyncHeaders = double.Parse(counters[8]);
-                    retVal.FillerSymbols = double.Parse(counters[9]);
-                    retVal.ModifiedFillerSymbols = double.Parse(counters[10]);
-                    retVal.Frames = double.Parse(counters[11]);
-                    retVal.ErroredFrames = double.Parse(counters[12]);
+                    retVal.Blocks = double.Parse(counters[6], CultureInfo.InvariantCulture);
+                    retVal.ErroredBlocks = double.Parse(counters[7], CultureInfo.InvariantCulture);
+                    retVal.IllegalSyncHeaders = double.Parse(counters[8], CultureInfo.InvariantCulture);
+                    retVal.FillerSymbols = double.Parse(counters[9], CultureInfo.InvariantCulture);
+                    retVal.ModifiedFillerSymbols = double.Parse(counters[10], CultureInfo.InvariantCulture);
+                    retVal.Frames = double.Parse(counters[11], CultureInfo.InvariantCulture);
+                    retVal.ErroredFrames = double.Parse(counters[12], CultureInfo.InvariantCulture);
                     }
                 }
             return retVal;
@@ -335,8 +335,8 @@ namespace TelbeRen.ValiFrame.Instruments
             string erg = s.Trim(new char[] { '(', ')' });
             string[] counters = erg.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
-            retVal.TimeStamp = double.Parse(counters[0]);
-            retVal.BitErrorRatio = double.Parse(counters[2]);
+            retVal.TimeStamp = double.Parse(counters[0], CultureInfo.InvariantCulture);
+            retVal.BitErrorRatio = double.Parse(counters[2], CultureInfo.InvariantCulture);
 
             if (counters.Length > 3)
                 {
@@ -344,17 +344,17 @@ namespace TelbeRen.ValiFrame.Instruments
                 // layout. Field 1 is never read.
                 if(counters.Length > 7)
                     {
-                    retVal.SymbolErrorRatio = double.Parse(counters[3]);
-                    retVal.IllegalSymbolRatio = double.Parse(counters[4]);
-                    retVal.DisparityErrorRatio = double.Parse(counters[5]);
-                    retVal.FillerSymbolRatio = double.Parse(counters[6]);
-                    retVal.FrameErrorRatio = double.Parse(counters[7]);
+                    retVal.SymbolErrorRatio = double.Parse(counters[3], CultureInfo.InvariantCulture);
+                    retVal.IllegalSymbolRatio = double.Parse(counters[4], CultureInfo.InvariantCulture);
+                    retVal.DisparityErrorRatio = double.Parse(counters[5], CultureInfo.InvariantCulture);
+                    retVal.FillerSymbolRatio = double.Parse(counters[6], CultureInfo.InvariantCulture);
+                    retVal.FrameErrorRatio = double.Parse(counters[7], CultureInfo.InvariantCulture);
                     }
                 else
                     {
-                    retVal.BlockErrorRatio = double.Parse(counters[3]);
-                    retVal.FillerSymbolRatio = double.Parse(counters[4]);
-                    retVal.FrameErrorRatio = double.Parse(counters[5]);
+                    retVal.BlockErrorRatio = double.Parse(counters[3], CultureInfo.InvariantCulture);
+                    retVal.FillerSymbolRatio = double.Parse(counters[4], CultureInfo.InvariantCulture);
+                    retVal.FrameErrorRatio = double.Parse(counters[5], CultureInfo.InvariantCulture);
                 }
                 }
             return retVal;
@@ -401,7 +401,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetSyncLossThreshold(double syncLossThreshold)
             {
-            SendCommand(string.Format(":DATA:SYNC:THReshold '{0}',{1}", Identifier, syncLossThreshold));
+            SendCommand(string.Format(CultureInfo.InvariantCulture, ":DATA:SYNC:THReshold '{0}',{1}", Identifier, syncLossThreshold));
             }
 
         public void SetSyncMode(M8000SyncModeE syncMode)
@@ -447,19 +447,19 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetInputCdrFirstOrderTransitionDensity(double transitionDensity)
             {
-            SendCommand(string.Format(":INP:CDR:FIRSt:TDEN '{0}',{1}", Identifier, transitionDensity));
+            SendCommand(string.Format(CultureInfo.InvariantCulture, ":INP:CDR:FIRSt:TDEN '{0}',{1}", Identifier, transitionDensity));
             }
         public void SetInputCdrFirstOrderLoopBandwidth(double loopbandWidth)
             {
-            SendCommand(string.Format(":INP:CDR:FIRSt:LBAN '{0}',{1}", Identifier, loopbandWidth));
+            SendCommand(string.Format(CultureInfo.InvariantCulture, ":INP:CDR:FIRSt:LBAN '{0}',{1}", Identifier, loopbandWidth));
             }
         public void SetInputCdrSecondOrderTransitionDensity(double transitionDensity)
             {
-            SendCommand(string.Format(":INP:CDR:SECond:TDEN '{0}',{1}", Identifier, transitionDensity));
+            SendCommand(string.Format(CultureInfo.InvariantCulture, ":INP:CDR:SECond:TDEN '{0}',{1}", Identifier, transitionDensity));
             }
         public void SetInputCdrSecondOrderLoopBandwidth(double loopbandWidth)
             {
-            SendCommand(string.Format(":INP:CDR:SECond:LBAN '{0}',{1}", Identifier, loopbandWidth));
+            SendCommand(string.Format(CultureInfo.InvariantCulture, ":INP:CDR:SECond:LBAN '{0}',{1}", Identifier, loopbandWidth));
             }
         public void SetInputCdrSecondOrderParameterDomain(M8000CdrParameterDomainE paramDomain)
             {
@@ -467,15 +467,15 @@ namespace TelbeRen.ValiFrame.Instruments
             }
         public void SetInputCdrSecondOrderPeaking(double peaking)
             {
-            SendCommand(string.Format(":INP:CDR:SECond:PEAK '{0}',{1}", Identifier, peaking));
+            SendCommand(string.Format(CultureInfo.InvariantCulture, ":INP:CDR:SECond:PEAK '{0}',{1}", Identifier, peaking));
             }
         public void SetInputCdrSecondOrderNaturalFrequency(double naturalFrequency)
             {
-            SendCommand(string.Format(":INP:CDR:SECond:NFRequency '{0}',{1}", Identifier, naturalFrequency));
+            SendCommand(string.Format(CultureInfo.InvariantCulture, ":INP:CDR:SECond:NFRequency '{0}',{1}", Identifier, naturalFrequency));
             }
         public void SetInputCdrSecondOrderDampingFactor(double dampingFactor)
             {
-            SendCommand(string.Format(":INP:CDR:SECond:DFACtor '{0}',{1}", Identifier, dampingFactor));
+            SendCommand(string.Format(CultureInfo.InvariantCulture, ":INP:CDR:SECond:DFACtor '{0}',{1}", Identifier, dampingFactor));
             }
 
         public M8000AutoAlignStateE AutoAlign(TimeSpan timeout, VFFunc<bool> abort = null, M8000AlignTypeE alignType=M8000AlignTypeE.Full)
@@ -634,7 +634,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetAlignBerThreshold(double berThreshold)
             {
-            this.SendCommand(string.Format(":INP:ALIG:EYE:THR '{0}',{1}", Identifier, berThreshold));
+            this.SendCommand(string.Format(CultureInfo.InvariantCulture, ":INP:ALIG:EYE:THR '{0}',{1}", Identifier, berThreshold));
             }
 
         public void SetCaptureMode(CaptureModeE mode)

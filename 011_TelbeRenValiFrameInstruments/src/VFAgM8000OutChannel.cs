@@ -74,7 +74,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 		public void SetOffset(double offset)
 		{
-			SendCommand(string.Format(":SOUR:VOLT:OFFS '{0}',{1}", Identifier, offset));
+			SendCommand(string.Format(System.Globalization.CultureInfo.InvariantCulture, ":SOUR:VOLT:OFFS '{0}',{1}", Identifier, offset));
 		}
 
 		public double GetOffset()
@@ -138,7 +138,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 		public void SetTerminationVoltage(double dcTermAmplitude)
 		{
-			SendCommand(string.Format(":OUTP:TVOL '{0}',{1}", Identifier, dcTermAmplitude));
+			SendCommand(string.Format(System.Globalization.CultureInfo.InvariantCulture, ":OUTP:TVOL '{0}',{1}", Identifier, dcTermAmplitude));
 		}
 
 		/// <summary>

@@ -335,7 +335,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetExternalClockFrequency(double frequency)
         {
-            SendCommand(":ROSC:FREQ " + frequency);
+            SendCommand(":ROSC:FREQ " + frequency.ToString(CultureInfo.InvariantCulture));
         }
 
         public void SetChannelCoupling(bool enable)

@@ -218,7 +218,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetOffset(double offset)
         {
-            SendCommand(":VOLT" + m_Channel + ":OFFS " + offset);
+            SendCommand(":VOLT" + m_Channel + ":OFFS " + offset.ToString(CultureInfo.InvariantCulture));
             m_Offset = offset;
         }
 
@@ -231,14 +231,14 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // The amplitude and offset are sent as one chained command, so the instrument applies
             // them together.
-            SendCommand(":VOLT" + m_Channel + " " + amplitude + ";:VOLT" + m_Channel + ":OFFS " + offset);
+            SendCommand(":VOLT" + m_Channel + " " + amplitude.ToString(CultureInfo.InvariantCulture) + ";:VOLT" + m_Channel + ":OFFS " + offset.ToString(CultureInfo.InvariantCulture));
             m_Amplitude = amplitude;
             m_Offset = offset;
         }
 
         public void SetLevels(double amplitude, double offset, double termination)
         {
-            SendCommand(":VOLT" + m_Channel + " " + amplitude + ";:VOLT" + m_Channel + ":OFFS " + offset + ";:VOLT" + m_Channel + ":TERM " + termination);
+            SendCommand(":VOLT" + m_Channel + " " + amplitude.ToString(CultureInfo.InvariantCulture) + ";:VOLT" + m_Channel + ":OFFS " + offset.ToString(CultureInfo.InvariantCulture) + ";:VOLT" + m_Channel + ":TERM " + termination.ToString(CultureInfo.InvariantCulture));
             // The termination is sent but not stored in m_DCTermAmplitude, unlike SetTermination.
             m_Amplitude = amplitude;
             m_Offset = offset;

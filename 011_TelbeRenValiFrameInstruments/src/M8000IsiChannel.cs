@@ -53,7 +53,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // One-point channels also print their implied 0 GHz: 0 dB first point, so Parse maps
             // the text back to the same mode.
-            string result = string.Format("{0} GHz: {1} dB, {2} GHz: {3} dB", GetFrequency(1)/1e9, GetInsertionLoss(1), GetFrequency(2)/1e9, GetInsertionLoss(2));
+            string result = string.Format(CultureInfo.InvariantCulture, "{0} GHz: {1} dB, {2} GHz: {3} dB", GetFrequency(1)/1e9, GetInsertionLoss(1), GetFrequency(2)/1e9, GetInsertionLoss(2));
 
             return result;
         }

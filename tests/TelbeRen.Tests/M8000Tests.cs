@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using ScpiDevice;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Instruments.Variable_ISI;
@@ -175,6 +177,49 @@ namespace TelbeRen.Tests
 			Assert.Throws<ArgumentException>(() => M8000IsiChannel.Parse("2 GHz: -8 dB, 8 GHz: -20 dB"));
 			Assert.Throws<ArgumentException>(() => M8000IsiPointFactory.Create(20e9, -3));
 			Assert.Throws<ArgumentException>(() => M8000IsiPointFactory.Create(8e9, -30));
+		}
+
+		[Fact]
+		public void Sequence_CreatedBesideALongerNameAndIsiOffRestoresTransitionTime()
+		{
+			using (ScpiDeviceServer dev = Device())
+			{
+				VFAgM8000JBert jbert = Connect(dev);
+				dev.Configure(":DATA:SEQ:NAM \"VFDataOutSequence2\"");
+				jbert.CreateSequenceEntry(jbert.DataOutSequenceName);
+				Assert.Equal("'VFDataOutSequence'", jbert.QueryString(":DATA:SEQ:NEW?"));
+
+				VFAgM8000DataOutChannel dataOut = jbert.DataOutChannel1;
+				dataOut.SetTransionTime(M8000TransitionTimeE.SMOoth);
+				dataOut.SetOutputIsiState(true);
+				Assert.Equal("STEep", jbert.QueryString(":SOUR:PULS:TRAN:FIX? 'M1.DataOut1'"));
+				dataOut.SetOutputIsiState(false);
+				Assert.Equal("SMOoth", jbert.QueryString(":SOUR:PULS:TRAN:FIX? 'M1.DataOut1'"));
+				jbert.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void DecimalCommaCulture_LevelsSentAndCountersReadWithDecimalPoint()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			using (ScpiDeviceServer dev = Device())
+			{
+				VFAgM8000JBert jbert = Connect(dev);
+				try
+				{
+					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+					jbert.DataOutChannel1.SetAmplitude(0.6);
+					Assert.Equal("0.6", jbert.QueryString(":SOUR:VOLT? 'M1.DataOut1'"));
+					dev.Configure(":FETC:BCO 'M1.DataIn1',(1.5,0,5500,5500,3,4)");
+					Assert.Equal(1.5, jbert.DataInChannel1.GetBerCounters().TimeStamp);
+				}
+				finally
+				{
+					Thread.CurrentThread.CurrentCulture = culture;
+				}
+				jbert.Disconnect();
+			}
 		}
 
 		[Fact]

@@ -152,6 +152,27 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void UserWaveform_MarkerWrapsPastEndAndJitterPlaysAtItsSampleRate()
+		{
+			using (ScpiDeviceServer dev = Device())
+			{
+				VFAgM8195A awg = Connect(dev);
+				VFAgM8195AChannel channel = awg.Channels[0];
+				channel.SetMarkerDelay(10);
+				channel.SetUserFunctionData(new float[1000]);
+				byte[] block = awg.QueryUInt8Array("Trace", ":TRAC" + channel.Channel + ":DATA? 1,0,1000");
+				int[] marked = Enumerable.Range(0, 1000).Where(i => block[2 * i] != 0 || block[2 * i + 1] != 0).ToArray();
+				Assert.Equal(Enumerable.Range(990, 10).Concat(Enumerable.Range(0, 118)).OrderBy(i => i), marked);
+
+				channel.SetSJitterByWaveform(0.1, 1e7, 0.1, 1);
+				Assert.Equal(4e9, awg.QueryDouble("Rate", ":FREQ:RAST?"));
+				channel.SetSJitterByWaveform(0.1, 1e6, 0.1, 1.5e6);
+				Assert.Equal(1.2e10, awg.QueryDouble("Rate", ":FREQ:RAST?"));
+				awg.Disconnect();
+			}
+		}
+
+		[Fact]
 		public void DeviceErrorOnLevelRaisedAndOfflineChannelKeepsDefaultRate()
 		{
 			using (ScpiDeviceServer dev = Device())

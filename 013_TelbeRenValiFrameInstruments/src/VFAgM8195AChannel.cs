@@ -484,10 +484,10 @@ namespace TelbeRen.ValiFrame.Instruments
             skesker.SetParameter("Skew", dSamples); // in samples!
             // The coefficients are scaled by the sample rate divider.
             skesker.SetParameter("Normalize", Parent.m_Awg.SampleRateDivider);
-            var coefficientsString = skesker.FilterPoints[0].ToString();
+            var coefficientsString = skesker.FilterPoints[0].ToString(CultureInfo.InvariantCulture);
             for (int i = 1; i < skesker.FilterPoints.Length; ++i)
             {
-                coefficientsString = coefficientsString + "," + skesker.FilterPoints[i].ToString();
+                coefficientsString = coefficientsString + "," + skesker.FilterPoints[i].ToString(CultureInfo.InvariantCulture);
             }
 
             return coefficientsString;

@@ -32,11 +32,12 @@ namespace TelbeRen.ValiFrame.Base
         public VFValue(double number, UnitType unit)
             : base("Value", number)
         {
-            // Every constructor without explicit limits uses -1000 to 1E+12. Only this constructor
+            // Every constructor without explicit limits keeps -1000 to 1E+12 as bounds that are not
+            // marked as set, so no limit applies until a caller assigns one. Only this constructor
             // derives Name from the unit.
             m_unit = unit;
-            MinLimit = -1000.0;
-            MaxLimit = 1000000000000;
+            m_MinLimit = -1000.0;
+            m_MaxLimit = 1000000000000;
             switch (Unit.Value)
             {
                 case (int)UnitType.NoUnit:
@@ -100,8 +101,8 @@ namespace TelbeRen.ValiFrame.Base
             : base(name, number)
         {
             m_unit = unit;
-            MinLimit = -1000.0;
-            MaxLimit = 1000000000000;
+            m_MinLimit = -1000.0;
+            m_MaxLimit = 1000000000000;
         }
 
         /// <summary>
@@ -165,8 +166,8 @@ namespace TelbeRen.ValiFrame.Base
         public VFValue(string value)
             : base("",0)
         {
-            MinLimit = -1000.0;
-            MaxLimit = 1000000000000;
+            m_MinLimit = -1000.0;
+            m_MaxLimit = 1000000000000;
             if (!FromString(value))
                 throw new System.ArgumentException("Could not parse " + value + "!");
         }

@@ -92,6 +92,29 @@ namespace TelbeRen.Tests
 			Assert.Null(VFValue.Parse("1 s").ConvertTo("Level", UnitType.Voltage));
 		}
 
+		[Fact]
+		public void Values_TextKeepsItsUnitAndOnlyRequestedLimitsApply()
+		{
+			Assert.True(new VFValue("10 mV").Unit == UnitType.Voltage);
+			VFValue ber = new VFValue("BER", 1e-12, UnitType.BER);
+			Assert.True(ber.FromString(ber.ToString()) && ber.Unit == UnitType.BER);
+			VFUncertainValue jitter = new VFUncertainValue("Jitter", 0, 0, UnitType.Time);
+			Assert.True(jitter.FromString("5 ps +- 1 ps"));
+			Assert.Equal(1e-12, jitter.Uncertainty, 15);
+			Assert.Equal(double.PositiveInfinity, VFValue.Parse("Infinity").Value);
+			Assert.Equal(50.1, new VFValue("Loss", -6, UnitType.Decibel).ConvertTo("Loss", UnitType.Percentage).Value, 1);
+			VFValue rate = new VFValue("Rate", 1e9, UnitType.Frequency);
+			rate.StringValue = "2 THz";
+			Assert.Equal(2e12, rate.Value);
+		}
+
+		[Fact]
+		public void Enum_CopyShowsTheSameValues()
+		{
+			VFEnum<VFLogSeverityTypeE> severity = new VFEnum<VFLogSeverityTypeE>("Severity", VFLogSeverityTypeE.Info);
+			Assert.Equal(severity.GetVisibleEnumValues(), new VFEnum<VFLogSeverityTypeE>(severity).GetVisibleEnumValues());
+		}
+
 		[Theory]
 		[InlineData("2 V", 1.0)]
 		[InlineData("-1 V", 0.0)]
@@ -334,6 +357,26 @@ namespace TelbeRen.Tests
 				Assert.Contains(Enumerable.Range(0, picture.Width * picture.Height),
 					i => picture.GetPixel(i % picture.Width, i / picture.Width).GetBrightness() < 0.5f);
 			}
+		}
+
+		[Fact]
+		public void Drawing_RenamesMoveOnlyTheWireEndOfTheRenamedPoint()
+		{
+			VFDrawingObjectList drawing = new VFDrawingObjectList();
+			VFDrawingInstrument awg = CreateInstrument("AWG", 0, 80), scope = CreateInstrument("Scope", 200, 0);
+			drawing.Add(awg);
+			drawing.Add(scope);
+			drawing.AddConnection(awg, awg.OwnConnectionPoints[0], scope, scope.OwnConnectionPoints[0]);
+			string file = Path.Combine(m_Dir, "Setup.xml");
+			drawing.Save(file);
+
+			VFDrawingObjectList loaded = VFDrawingObjectList.Load(file);
+			scope = loaded.DrawingObjects.OfType<VFDrawingInstrument>().Single(i => i.Name == "Scope");
+			scope.OwnConnectionPoints[0].Name = "Input";
+			scope.Name = "DSO";
+			VFConnection connection = VFDrawingObjectList.LookForAllConnectionsIn(loaded).Single();
+			Assert.Equal(new[] { "AWG", "Port", "DSO", "Input" },
+				new[] { connection.Start.InstIntName, connection.Start.ConnPtName, connection.End.InstIntName, connection.End.ConnPtName });
 		}
 
 		// Job 7: the support bundle

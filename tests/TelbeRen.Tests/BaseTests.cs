@@ -335,8 +335,7 @@ namespace TelbeRen.Tests
 			return instrument;
 		}
 
-		[Fact]
-		public void Drawing_SavedLoadedAndRendered()
+		private string SaveAwgToScopeDrawing()
 		{
 			VFDrawingObjectList drawing = new VFDrawingObjectList();
 			VFDrawingInstrument awg = CreateInstrument("AWG", 0, 80), scope = CreateInstrument("Scope", 200, 0);
@@ -345,6 +344,13 @@ namespace TelbeRen.Tests
 			drawing.AddConnection(awg, awg.OwnConnectionPoints[0], scope, scope.OwnConnectionPoints[0]);
 			string file = Path.Combine(m_Dir, "Setup.xml");
 			drawing.Save(file);
+			return file;
+		}
+
+		[Fact]
+		public void Drawing_SavedLoadedAndRendered()
+		{
+			string file = SaveAwgToScopeDrawing();
 
 			VFConnectionSetup setup = new VFConnectionSetup("Receiver Test", "Connect the AWG to the scope.", null, file);
 			Assert.Equal(new[] { "AWG", "Scope" }, setup.DrawingObjects.OfType<VFDrawingInstrument>().Select(i => i.Name).ToArray());
@@ -362,16 +368,10 @@ namespace TelbeRen.Tests
 		[Fact]
 		public void Drawing_RenamesMoveOnlyTheWireEndOfTheRenamedPoint()
 		{
-			VFDrawingObjectList drawing = new VFDrawingObjectList();
-			VFDrawingInstrument awg = CreateInstrument("AWG", 0, 80), scope = CreateInstrument("Scope", 200, 0);
-			drawing.Add(awg);
-			drawing.Add(scope);
-			drawing.AddConnection(awg, awg.OwnConnectionPoints[0], scope, scope.OwnConnectionPoints[0]);
-			string file = Path.Combine(m_Dir, "Setup.xml");
-			drawing.Save(file);
+			string file = SaveAwgToScopeDrawing();
 
 			VFDrawingObjectList loaded = VFDrawingObjectList.Load(file);
-			scope = loaded.DrawingObjects.OfType<VFDrawingInstrument>().Single(i => i.Name == "Scope");
+			VFDrawingInstrument scope = loaded.DrawingObjects.OfType<VFDrawingInstrument>().Single(i => i.Name == "Scope");
 			scope.OwnConnectionPoints[0].Name = "Input";
 			scope.Name = "DSO";
 			VFConnection connection = VFDrawingObjectList.LookForAllConnectionsIn(loaded).Single();

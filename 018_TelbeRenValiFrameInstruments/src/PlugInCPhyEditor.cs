@@ -204,8 +204,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         /// <summary>
         /// Sends every setting collected since StartTransaction as one command. Throws if no batch
-        /// exists. On a failed result it throws before clearing, so the batch and the transaction
-        /// flag stay in place.
+        /// exists. On a failed result it clears the batch and the transaction flag, then throws.
         /// </summary>
         public void EndTransaction()
         {
@@ -218,13 +217,13 @@ namespace TelbeRen.ValiFrame.Instruments
             //
             // end the transaction and send the command
             IExecutionState execState = ExecuteCommand(m_CommandSet);
-            if (execState.IsOk == false)
-                throw new Exception(execState.ListAllMessages());
 
-			// Cleared only after a successful send, so the next StartTransaction creates a fresh
-			// command set.
+			// Cleared also after a failed send, so the next StartTransaction creates a fresh
+			// command set and later settings are sent.
 			this.m_CommandSet = null;
             m_Transaction = false;
+            if (execState.IsOk == false)
+                throw new Exception(execState.ListAllMessages());
         }
 	                
         // 

@@ -462,8 +462,10 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
                 axis.Scale.Min = min;
                 axis.Scale.Max = max;
                 // Gives ten major steps, and Abs keeps the step positive when max is below min.
-                // For example, a range of 0 to 50 gives a step of 5 and a minor step of 1.
-                axis.Scale.MajorStep = Math.Abs(Math.Round((max - min) / 10, 1));
+                // For example, a range of 0 to 50 gives a step of 5 and a minor step of 1. The step
+                // is rounded to one decimal, but a span under 0.5 keeps the unrounded step.
+                bool roundToOneDecimal = Math.Round((max - min) / 10, 1) != 0;
+                axis.Scale.MajorStep = Math.Abs(roundToOneDecimal ? Math.Round((max - min) / 10, 1) : (max - min) / 10);
                 axis.Scale.MinorStep = (axis.Scale.MajorStep / 5);
                 axis.Scale.BaseTic = min;
             }

@@ -158,5 +158,35 @@ namespace TelbeRen.Tests
 			Assert.Single(((VFColumnData)td.ColumnList[0]).EntryList);
 			Assert.Single(((VFColumnData)td.ColumnList[1]).EntryList);
 		}
+
+		// Image names and images stay paired: a file that cannot be read adds neither, a removal takes both.
+		[Fact]
+		public void Images_FilenamesAndImagesStayInStep()
+		{
+			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "DataTests_" + Guid.NewGuid().ToString("N"))).FullName;
+			VFTableData td = new VFTableData("Eye", false, true);
+			for (int height = 10; height <= 30; height += 10)
+			{
+				using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(5, height))
+					image.Save(Path.Combine(dir, height + ".png"));
+				td.AddImageFilename(Path.Combine(dir, height + ".png"));
+			}
+			Assert.ThrowsAny<Exception>(() => td.AddImageFilename(Path.Combine(dir, "missing.png")));
+			td.RemoveFilenameAt(0);
+			Assert.Equal(new[] { Path.Combine(dir, "20.png"), Path.Combine(dir, "30.png") }, td.GetImageFilenameList());
+			Assert.Equal(new[] { 20, 30 }, Array.ConvertAll(td.GetImageList(), image => image.Height));
+			Directory.Delete(dir, true);
+		}
+
+		// A graph chosen before any exists is the first one once added.
+		[Fact]
+		public void Graph_ChosenBeforeAnyExistsIsTheFirst()
+		{
+			VFTableData td = new VFTableData("Eye", true, true);
+			td.ActiveGraphIndex = 0;
+			VFGraphData graph = new VFGraphData("Main");
+			Assert.True(td.AddGraph(graph));
+			Assert.Same(graph, td.Graph);
+		}
 	}
 }

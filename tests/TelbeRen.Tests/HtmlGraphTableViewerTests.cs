@@ -204,5 +204,18 @@ namespace TelbeRen.Tests
 			Exception e = Assert.Throws<Exception>(() => new VFHtmlWorkBookBuilder(tables, m_Dir + "\\book.html").SaveWorkBook());
 			Assert.Contains("WorkBook template was not found", e.Message);
 		}
+
+		// A link to a test whose name holds a comma keeps its whole title.
+		[Fact]
+		public void Converter_LinkTitleWithACommaIsKept()
+		{
+			VFTableData td = new VFTableData("Summary", false, true);
+			td.AddColumn(new VFColumnData("Test name"));
+			Assert.True(td.AddEntry("Test name", "=HYPERLINK(\"#Eye!A1\",\"Eye, lane 0\")"));
+			VFTableDataHtmlConverter converter = new VFTableDataHtmlConverter(td, "Summary");
+			converter.SetGraphImgPath(m_Dir, ".", true);
+			converter.Render();
+			Assert.Contains("onclick=\"ShowOnly(&#39;Eye&#39;)\">Eye, lane 0</a>", converter.ResultsTableHtml);
+		}
 	}
 }

@@ -206,5 +206,24 @@ namespace TelbeRen.Tests
 				framework.Disconnect();
 			}
 		}
+
+		// Nested virtual runs: the application completes once, when the outer one ends.
+		[Fact]
+		public void VirtualRuns_NestedOnesCompleteOnceAtTheOuterEnd()
+		{
+			using (ScpiDeviceServer device = Scope())
+			using (K.RemoteAte app = StartApplication("MIPI D-PHY Test App"))
+			{
+				VFAgU7238A framework = Connect(device, "");
+				int completions = 0;
+				framework.ScopeCompleteEventHandler += (src, args) => completions++;
+				framework.StartVirtualRun();
+				framework.StartVirtualRun();
+				framework.EndVirtualRun();
+				Assert.Equal(0, completions);
+				framework.EndVirtualRun();
+				Assert.Equal(1, completions);
+			}
+		}
 	}
 }

@@ -193,5 +193,18 @@ namespace TelbeRen.Tests
 			editor.Dispose();
 			Assert.False(editor.Connected);
 		}
+
+		// A batch the plug-in refuses ends the transaction: the next setting is sent at once.
+		[Fact]
+		public void PlugInEditor_RefusedBatchEndsTheTransaction()
+		{
+			PlugInDPhyEditor editor = PlugIn();
+			editor.StartTransaction();
+			editor.SetPropertyValues(new PropertySetting(null, null, "Pattern", "NoSuchProperty", 1));
+			Assert.Throws<Exception>(() => editor.EndTransaction());
+			editor.SetPatternMode(MipiModeE.dphFrame);
+			Assert.Equal(PatternModeType.Frames, Read(editor, "Pattern", "PatternMode"));
+			editor.Dispose();
+		}
 	}
 }

@@ -216,5 +216,17 @@ namespace TelbeRen.Tests
 			generator.SetInstruments(new VFAgM8195A { Offline = false }, null, null);
 			Assert.False(generator.AdjustAlignment(1e-9, 0));
 		}
+
+		// Offline in the host, the start trigger does nothing, as the settings do.
+		[Fact]
+		public void PlugInEditor_OfflineStartTriggerDoesNothing()
+		{
+			PluginEnvironment host = new PluginEnvironment(Path.Combine(Path.GetTempPath(), "CPhyHost"));
+			CPhyFrameGenerator generator = new CPhyFrameGenerator();
+			generator.SetInstruments(new VFAgM8195A(), null, null);
+			generator.SetPlugInEnvironment(host);
+			generator.SetHsDataRate(2.5e9);
+			generator.SendAWGStartTrigger();
+		}
 	}
 }

@@ -300,6 +300,44 @@ namespace TelbeRen.Tests
 			system.Disconnect();
 		}
 
+		// A ULP exit block placed at another position than its block number: the wake-up loop is
+		// set on its own sequence entry.
+		[Fact]
+		public void ParBertMode_UlpExitLoopedForTheWakeupTime()
+		{
+			MipiSystem system = new MipiSystem();
+			system.Connect(ParBertSystems());
+			MipiPatternGenerator generator = ParBertGenerator(system);
+			MipiTimings timings = generator.MipiTiming;
+			timings.T_Wakeup = 1e-3;
+			generator.SetTimings(timings);
+			Assert.True(generator.LoadSequenceFromFile(Write("Ulp.txt", "Blocks:\nExit: ULPExit;\nStop: LP11N20;\nSequence:\n1.Stop,1;\n2.Exit,1;\n"), false));
+			generator.StoreSequence("@Instrument");
+			// 1 ms at 1 Gb/s: 3906 loops of 256 bits.
+			Assert.Contains("(LOOP3,0,3906,\"00\",(BLOCK,0,128,0,\"00\",(),\"LP_ClockExit\",0,0,\"LP_Exit0\",0,0))", system.LpDataSystem.GetSequence());
+			system.Disconnect();
+		}
+
+		// Two busses: the one active bus is found ahead of an inactive one; with two active
+		// busses the calibration tables load and calibrated levels are set on each bus.
+		[Fact]
+		public void TwoBusses_ActiveBusFoundAndCalibrationLoaded()
+		{
+			MipiBusLayout layout = new MipiBusLayout();
+			layout.Parse("2,2n");
+			int bus, lane;
+			layout.GetBusChannelIndex("Data1", out bus, out lane);
+			Assert.Equal(new[] { 0, 1 }, new[] { bus, lane });
+			Assert.Equal(3, layout.GetCalibrationIndex("Data1"));
+
+			MipiPatternGenerator generator = new MipiPatternGenerator();
+			generator.BusLayout = new MipiBusLayout { Active = new[] { true, true }, NumberOfLanes = new[] { 1, 1 } };
+			generator.SetChannels(2);
+			generator.LoadCalibrationData(m_Dir);
+			generator.SetLevels("Clock", Levels(), true);
+			generator.SetLevels("Data1", Levels(), true);
+		}
+
 		// Job 5
 		[Fact]
 		public void CalibrationTables_LoadedFromFolderCorrectTheLevels()

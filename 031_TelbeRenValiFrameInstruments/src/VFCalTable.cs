@@ -665,9 +665,9 @@ namespace TelbeRen.ValiFrame.Instruments
         }
         protected Double CalTableFloatToDouble(String str)
         {
-            // Drops the last character before parsing, using the current culture's number format.
+            // Drops the last character before parsing, with a dot as decimal separator.
             String temp = str.Substring(0, str.Length - 1);
-            return Convert.ToDouble(temp);
+            return Convert.ToDouble(temp, System.Globalization.CultureInfo.InvariantCulture);
         }
         protected String CalTableStringToString(String str)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using System.IO;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Log2;
@@ -318,14 +319,14 @@ namespace TelbeRen.ValiFrame.Instruments
 			stringBuilder.AppendFormat("#H{0:x}u,", MaxDAC);
 			// Doubles are narrowed to float before writing, so a round trip through this string
 			// keeps single precision only.
-			stringBuilder.AppendFormat("{0}f,", (float)Temperature);
-            stringBuilder.AppendFormat("{0}f,", (float)TempCoeffRel);
-            stringBuilder.AppendFormat("{0}f", (float)TempCoeffAbs);
+			stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0}f,", (float)Temperature);
+            stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0}f,", (float)TempCoeffRel);
+            stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0}f", (float)TempCoeffAbs);
             // All x values are written before all y values, matching the layout FromString
             // expects.
             for (int index = 0; index < Count; index++)
             {
-                stringBuilder.AppendFormat(",{0}f", (float)(m_x[index]));
+                stringBuilder.AppendFormat(CultureInfo.InvariantCulture, ",{0}f", (float)(m_x[index]));
             }
             for (int index = 0; index < Count; index++)
             {
@@ -348,7 +349,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         stringBuilder.AppendFormat(",#H{0:x}u", (uint)(VFMath.DoubleToUnsignedInt(setVal)));
                         break;
                     case CalTableType.FLOAT_CAL1:
-                        stringBuilder.AppendFormat(",{0}f", (float)(setVal));
+                        stringBuilder.AppendFormat(CultureInfo.InvariantCulture, ",{0}f", (float)(setVal));
                         break;
                     default:
                         VFLog2.Instance.Log(VFLogSeverityTypeE.Critical,

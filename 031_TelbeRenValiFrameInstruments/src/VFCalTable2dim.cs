@@ -268,18 +268,18 @@ namespace TelbeRen.ValiFrame.Instruments
             // Hex fields use the "#H...u" form and floats the "...f" form, matching what
             // FromString parses; the sixth and seventh fields are the used counts CountX and
             // CountY, not the maximum sizes.
-            strB.AppendFormat("(\"{0}\",#H{1:x}u,#H{2:x}u,#H{3:x}u,#H{4:x}u,#H{5:x}u,#H{6:x}u,#H{7:x}u,#H{8:x}u,{9}f,{10}f,{11}f",
+            strB.AppendFormat(CultureInfo.InvariantCulture, "(\"{0}\",#H{1:x}u,#H{2:x}u,#H{3:x}u,#H{4:x}u,#H{5:x}u,#H{6:x}u,#H{7:x}u,#H{8:x}u,{9}f,{10}f,{11}f",
                 InternalCalTableName, (int)TableType, Reserved, MaxSizeX, MaxSizeY, CountX, CountY,
                 TempCoeffPar, MaxDAC, (float)Temperature, (float)TempCoeffRel, (float)TempCoeffAbs);
             for (int i = 0; i < CountX; i++)
             {
                 // Values are narrowed to float, so a round trip through the string form can lose
                 // precision against the stored doubles.
-                strB.AppendFormat(",{0}f", (float)m_x[i]);
+                strB.AppendFormat(CultureInfo.InvariantCulture, ",{0}f", (float)m_x[i]);
             }
             for (int j = 0; j < CountY; j++)
             {
-                strB.AppendFormat(",{0}f", (float)m_y[j]);
+                strB.AppendFormat(CultureInfo.InvariantCulture, ",{0}f", (float)m_y[j]);
             }
             for (int i = 0; i < CountX; i++)
             {
@@ -305,7 +305,7 @@ namespace TelbeRen.ValiFrame.Instruments
                             strB.AppendFormat(",#H{0:x}u", VFMath.DoubleToUnsignedInt(val));
                             break;
                         case CalTableType.FLOAT_CAL2:
-                            strB.AppendFormat(",{0}f", (float)val);
+                            strB.AppendFormat(CultureInfo.InvariantCulture, ",{0}f", (float)val);
                             break;
                         default:
                             VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Cal table type \"{0}\" not yet implemented", TableType.ToString());

@@ -964,9 +964,10 @@ namespace TelbeRen.ValiFrame.Base
 		{
 			try
 			{
-				// Only the drawing list is emptied; m_selection and its objects are left
-				// untouched.
+				// The selection is emptied with the drawing list, so no removed object stays
+				// selected.
 				m_graphicObjectList.Clear();
+				m_selection.Clear();
 				if (AutoUpdate)
 					m_panelMain.Invalidate();
 			}

@@ -272,6 +272,37 @@ namespace TelbeRen.Tests
 			Assert.Equal(0, dac.Count);
 		}
 
+		// The string form is what the instrument exchanges: dot decimals on any culture.
+		[Fact]
+		public void CalTable_StringFormRoundTripsOnCommaCulture()
+		{
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				VFCalTable0dim levels = new VFCalTable0dim("Levels");
+				levels.Append(0.25);
+				levels.Append(1.5);
+				VFCalTable1dim gain = new VFCalTable1dim("Gain");
+				Assert.True(gain.Append(0.5, 2.5) && gain.Append(1.5, 7.25));
+				Assert.EndsWith(",0.25f,1.5f)", levels.ToString());
+
+				VFCalTable0dim levelsIn = new VFCalTable0dim("Levels");
+				VFCalTable1dim gainIn = new VFCalTable1dim("Gain");
+				Assert.True(levelsIn.FromString(levels.ToString()) && gainIn.FromString(gain.ToString()));
+				double x, y;
+				Assert.True(levelsIn.Get(1, out x));
+				Assert.Equal(1.5, x, 6);
+				Assert.True(gainIn.Get(1, out x, out y));
+				Assert.Equal(1.5, x, 6);
+				Assert.Equal(7.25, y, 6);
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+
 		// Job 4: specifications
 		[Fact]
 		public void Specifications_CheckValuesAgainstLimits()

@@ -154,6 +154,23 @@ namespace TelbeRen.Tests
 			Assert.Equal(0, wave.Length * rollOut % 64);
 		}
 
+		[Fact]
+		public void SampleRate_SynchronousModeKeepsDataRate()
+		{
+			WaveformGenerator generator = new WaveformGenerator();
+			AwgParameter awg = generator.Awg;
+			awg.FixedSampleRate = false;
+			awg.MinSamplingRate = 1e9;
+			awg.MaxSamplingRate = 2e9;
+			generator.Awg = awg;
+			generator.TrySynchronous = true;
+
+			// 2 GS/s at 300 Mb/s: six whole samples per bit, so 1.8 GS/s.
+			generator.SetDataRate(300e6);
+			Assert.Equal(6, generator.GetSampleRatio(), 9);
+			Assert.Equal(1.8e9, generator.Awg.SamplingRate, 0);
+		}
+
 		private static void AssertRefused(string message, Action action)
 		{
 			Assert.Contains(message, Assert.ThrowsAny<Exception>(action).Message);

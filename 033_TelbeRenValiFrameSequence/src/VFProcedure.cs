@@ -343,7 +343,7 @@ namespace TelbeRen.ValiFrame.Sequence
             if (this.Result == null)
             {
                 this.Result = result;
-                this[0] = this.Result;
+                this[2] = this.Result;
             }
             else
             {

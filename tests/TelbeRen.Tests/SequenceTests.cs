@@ -466,5 +466,16 @@ namespace TelbeRen.Tests
 			m_Sequencer.EndVirtualRun();
 			Assert.Contains("Init Test Station", Run());
 		}
+
+		[Fact]
+		public void SearchDownwardsWalksEveryStepAndEndsOnTheStopValue()
+		{
+			List<double> tried = new List<double>();
+			VFSearch search = new VFSearch(AlgorithmE.LinearUp, new PassProc(1, "Group A")) { TestFunction = v => { tried.Add(v); return true; } };
+			Assert.Equal(0, search.FindLimit(10, 0, 5, StepParameterE.NumberOfSteps));
+			Assert.Equal(new[] { 10, 7.5, 5, 2.5, 0 }, tried);
+			search = new VFSearch(AlgorithmE.LogarithmicUp, new PassProc(2, "Group A")) { TestFunction = v => true };
+			Assert.Equal(1, search.FindLimit(100, 1, 0.3, StepParameterE.StepSizeOrFactor));
+		}
 	}
 }

@@ -168,6 +168,15 @@ namespace TelbeRen.Tests
 			Assert.Equal("0000000011" + "0011111111" + "0011111111" + "0000000011", Bits(seq, 1));
 		}
 
+		[Fact]
+		public void PwmWithAVariationSpeedKeepsTheLastBit()
+		{
+			PwmEncoder pwm = new PwmEncoder();
+			pwm.SetParams(250e6, 2.5e9, 0.75, 0, 500e6, false, 20, 1, 1, 1);
+			Assert.Equal("0000000011" + "0011111111" + "0011111111" + "0000000011", pwm.EncodePattern("0110"));
+			Assert.Equal(40, pwm.CalculateEncodedLength(4));
+		}
+
 		[Theory]
 		[InlineData("Blocks:\n  A: 0xFF, 0x12 # 0x34;\nSequence:\n  1. A;\n", "Unexpected input \"#\" in line 2, column 17")]
 		[InlineData("Blocks:\n  A: 0xFF,\nSequence:\n  1. A;\n", "Unrecognized input at/near \"Sequence:\" in line 3, column 1")]

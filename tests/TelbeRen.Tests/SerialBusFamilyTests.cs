@@ -291,6 +291,15 @@ namespace TelbeRen.Tests
 			Assert.Throws<System.Xml.XmlException>(() => new XmlReportReader("<ComplianceReporter>", TxAppE.Generic));
 		}
 
+		[Fact]
+		public void XmlReportReaderReadsTheReportsDecimalPointUnderACommaCulture()
+		{
+			System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try { Assert.Equal(0.5, new XmlReportReader(Report, TxAppE.Generic).GetResultValue()); }
+			finally { Thread.CurrentThread.CurrentCulture = culture; }
+		}
+
 		// Issue 10, job 3: the D-PHY compliance application (014) run through the Tx procedures' path.
 		[Fact]
 		public void DvdFrameworkProcedureRunsATestOfTheComplianceApplication()

@@ -413,6 +413,38 @@ namespace TelbeRen.Tests
 				Assert.Equal(3, product.Station.GetConnection(calibration.GetConnectionName()).Description.Split(new[] { " Oscilloscope, Channel " }, StringSplitOptions.None).Length);
 		}
 
+		// A reader that gives no bit count (-1) and 10,000 errors.
+		private class NoBitCountReader : IBerReader
+		{
+			public void Connect(string address) { }
+			public void Disconnect() { }
+			public void Init(string mode) { }
+			public void ResetDut() { }
+			public void Start() { }
+			public void Stop() { }
+			public void GetCounter(out double bitCounter, out double errorCounter) { bitCounter = -1; errorCounter = 1e4; }
+			public bool GetReadCounterWithoutStopSupported() { return false; }
+			public double BitsPerFrame { get; set; }
+			public double CountedBitsPerFrame { get; set; }
+		}
+
+		// The setup procedure takes lane Data1 of two lanes; its reader counts no bits, so they are estimated from the
+		// wait of one second at 800 MBps: 10,000 errors fail the BER limit of 1e-6.
+		[Fact]
+		public void SetupProcedureOnLastLane_ReaderWithoutBitCountFailsOnItsErrors()
+		{
+			VFPropertyOwner.Settings.DocumentElement.InnerXml += NoGraphics;
+			MipiProduct product = Create(Setting("Number of Channels", 2));
+			product.BerReader.Value = VFMipiBerReaderE.Custom_BER_Reader;
+			typeof(MipiProduct).GetField("m_CustomBerReader", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(product, new NoBitCountReader());
+			Assert.True(product.Configured = product.Configure());
+			VFProcedure setup = Tree(product).OfType<VFProcedure>().Single(p => p.Name == "Setup Procedure Full");
+			((VFEnum<MipiChannelE>)setup.Properties.GetProperty("Voltages for lane")).Value = MipiChannelE.Data1;
+			Run(product, "Setup Procedure Full");
+			Assert.False(Logged("Invalid Lane Specified"));
+			Assert.Equal(ProcedureResultType.Failed, setup.Result.Value);
+		}
+
 		// Issue 29: the amplifier table that Module 2's calibration saved in one start counts in a later start (a new
 		// station and product): the product reloads the tables from the Calibrations folder they were saved to.
 		[Fact]

@@ -883,8 +883,7 @@ namespace TelbeRen.ValiFrame.Instruments
             StringBuilder sb = new StringBuilder();
             foreach (double v in values)
             {
-                double vo = (double)v;
-                sb.Append(vo + ",");
+                sb.Append(v + ",");
             }
             SendCommand(":DIG" + m_Channel + ":TRAN VOLATILE," + sb.ToString(0, sb.Length - 1));
         }

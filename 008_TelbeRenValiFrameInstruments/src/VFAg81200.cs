@@ -3117,7 +3117,7 @@ namespace TelbeRen.ValiFrame.Instruments
             this.SetSegmentResolutionMode(SegmentResolutionModeE.MANual);
             try
             {
-                m_PnP.SystemMux(System.Convert.ToDouble(resolution));
+                m_PnP.SystemMux(resolution);
             }
             catch (Exception ex)
             {

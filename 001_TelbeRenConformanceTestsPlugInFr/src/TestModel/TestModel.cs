@@ -422,7 +422,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
               DataSet readDataSet = new DataSet();
               readDataSet.ReadXml(new StringReader(dataText));
 
-              VFTableData dt = new VFTableData("New Table", true, true) as VFTableData;
+              VFTableData dt = new VFTableData("New Table", true, true);
               dt.FromDataSet(readDataSet);
 
               m_TableList.Add(dt);
@@ -435,7 +435,7 @@ namespace TelbeRen.ConformanceTestsPlugInFramework.TestModel
               DataSet readDataSet = new DataSet();
               readDataSet.ReadXml(new StringReader(dataText));
 
-              VFTableData dt = new VFTableData("New Table", true, true) as VFTableData;
+              VFTableData dt = new VFTableData("New Table", true, true);
               dt.FromDataSet(readDataSet);
 
               m_TableList.Add(dt);

@@ -78,9 +78,9 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 			var goState = ExecutionState.Ok();
 
 		    // A change to the lane count or to the AWG model reruns the editability rules.
-		    var numberOfLanes = m_Handler.IsPropertyChanged(m_XNumberOfLanes) || m_Handler.IsPropertyChanged(m_XAwgModel);
+		    var linkChanged = m_Handler.IsPropertyChanged(m_XNumberOfLanes) || m_Handler.IsPropertyChanged(m_XAwgModel);
 
-            if (numberOfLanes)
+            if (linkChanged)
             {
                 DefineEditableParameters();
             }

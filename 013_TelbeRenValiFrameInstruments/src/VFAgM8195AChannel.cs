@@ -478,16 +478,16 @@ namespace TelbeRen.ValiFrame.Instruments
                     " a maximum of ±" + dMaximumPsDelayAvailable + " ps.");
             }
 
-            SkewFilter skesker = new SkewFilter();
-            skesker.SetParameter("Sigma", 1);
-            skesker.SetParameter("Time Interval", (double)(numOfTabs / 2));
-            skesker.SetParameter("Skew", dSamples); // in samples!
+            SkewFilter skewFilter = new SkewFilter();
+            skewFilter.SetParameter("Sigma", 1);
+            skewFilter.SetParameter("Time Interval", (double)(numOfTabs / 2));
+            skewFilter.SetParameter("Skew", dSamples); // in samples!
             // The coefficients are scaled by the sample rate divider.
-            skesker.SetParameter("Normalize", Parent.m_Awg.SampleRateDivider);
-            var coefficientsString = skesker.FilterPoints[0].ToString(CultureInfo.InvariantCulture);
-            for (int i = 1; i < skesker.FilterPoints.Length; ++i)
+            skewFilter.SetParameter("Normalize", Parent.m_Awg.SampleRateDivider);
+            var coefficientsString = skewFilter.FilterPoints[0].ToString(CultureInfo.InvariantCulture);
+            for (int i = 1; i < skewFilter.FilterPoints.Length; ++i)
             {
-                coefficientsString = coefficientsString + "," + skesker.FilterPoints[i].ToString(CultureInfo.InvariantCulture);
+                coefficientsString = coefficientsString + "," + skewFilter.FilterPoints[i].ToString(CultureInfo.InvariantCulture);
             }
 
             return coefficientsString;

@@ -406,7 +406,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // sources are switched. The register clock path and divider come last.
             this.SetClockSource(ClockSourceE.INTernal);
             this.SetFrequency(12000000000.0);
-            this.SetFrequency((double)clockRate);
+            this.SetFrequency(clockRate);
             this.SetChannelCoupling(false);
             // Passes the currently stored SamplingRate, which SetExternalFrequency then stores
             // again.

@@ -14,7 +14,7 @@ using Xunit;
 namespace TelbeRen.Tests
 {
 	/// <summary>
-	/// Part 016: the jobs of issue 2 and the rules they rest on. The tests change static state
+	/// Part 016: its jobs and the rules they rest on. The tests change static state
 	/// (SettingsMode, the settings document, the log), which Dispose restores; classes that touch
 	/// it join this collection so that they do not run in parallel.
 	/// </summary>

@@ -65,7 +65,6 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public void SetM8000StateCore(object environment, string uniqueName)
         {
-            ExecutionState.Ok();
             m_Environment = (IPluginEnvironment)environment;
             m_UniqueName = uniqueName;
             Attach();
@@ -82,16 +81,13 @@ namespace TelbeRen.ValiFrame.Instruments
 
             if (m_PlugInModel == null)
             {
-                var plugin_kind = m_FrameGeneratorPluginKind;
-                var plugin_model = m_FrameGeneratorModel;
-
-                m_PlugInModel = m_Environment.PluginAdministration.GetPluginModel(plugin_kind, plugin_model);
+                m_PlugInModel = m_Environment.PluginAdministration.GetPluginModel(m_FrameGeneratorPluginKind, m_FrameGeneratorModel);
 
                 if (m_PlugInModel == null)
                 {
                     // A failure here is only appended, not thrown. If creation leaves
                     // m_PlugInModel null, the cast below throws NullReferenceException.
-                    es.Append(m_Environment.PluginAdministration.CreateNewPluginModel(plugin_kind, plugin_model, out m_PlugInModel));
+                    es.Append(m_Environment.PluginAdministration.CreateNewPluginModel(m_FrameGeneratorPluginKind, m_FrameGeneratorModel, out m_PlugInModel));
                     es.Append(m_Environment.PluginAdministration.Register(m_PlugInModel, m_UniqueName));
                 }
 
@@ -146,7 +142,7 @@ namespace TelbeRen.ValiFrame.Instruments
             m_Transaction = true;
             if (m_CommandSet == null)
             {
-                m_CommandSet = (ICommandSetProperty)m_StateCore.CommandExecution.CommandFactory.GetCommand<ICommandSetProperty>();
+                m_CommandSet = m_StateCore.CommandExecution.CommandFactory.GetCommand<ICommandSetProperty>();
             }
         }
 
@@ -193,7 +189,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else // no transaction, start action directly 
             {
-                var cmd = (ICommandSetProperty)m_StateCore.CommandExecution.CommandFactory.GetCommand<ICommandSetProperty>();
+                var cmd = m_StateCore.CommandExecution.CommandFactory.GetCommand<ICommandSetProperty>();
                 foreach (PropertySetting setting in settings)
                 {
                     cmd.ChangeSet.Add(setting);
@@ -208,7 +204,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public IExecutionState GetPropertyValues(out ICommandGetProperty cmd, params PropertyReading[] readings)
         {
             var es = ExecutionState.Ok();
-            cmd = (ICommandGetProperty)m_StateCore.CommandExecution.CommandFactory.GetCommand<ICommandGetProperty>();
+            cmd = m_StateCore.CommandExecution.CommandFactory.GetCommand<ICommandGetProperty>();
             foreach (PropertyReading reading in readings)
             {
                 cmd.QuerySet.Add(reading);

@@ -92,8 +92,6 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public void SetM8000StateCore(Object environment, string uniqueName)
         {
-            IExecutionState execState = ExecutionState.Ok();
-
             m_environment = (IPluginEnvironment)environment;
             m_uniqueName = uniqueName;
 

@@ -287,7 +287,7 @@ namespace TelbeRen.Tests
 			}
 		}
 
-		// Issue 24: a sequence that uses one block twice; each ParBERT segment is named after its entry's block.
+		// A sequence that uses one block twice; each ParBERT segment is named after its entry's block.
 		[Fact]
 		public void ParBertMode_BlockUsedTwice_SegmentsNamedAfterTheEntrysBlock()
 		{

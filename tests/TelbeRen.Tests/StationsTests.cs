@@ -77,7 +77,7 @@ namespace TelbeRen.Tests
 			});
 		}
 
-		// Job 1 of issue 16
+		// Job 1
 		[Fact]
 		public void DPhyJob1_CreatedOfflineWithSetupsCalTablesEditorAndPanel()
 		{

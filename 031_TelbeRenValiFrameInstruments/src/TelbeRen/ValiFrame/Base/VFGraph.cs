@@ -27,7 +27,7 @@ namespace TelbeRen.ValiFrame.Base
 		private System.Collections.ArrayList m_selection = new System.Collections.ArrayList();
 		private System.Collections.ArrayList m_graphicObjectList = new System.Collections.ArrayList();
 		private bool m_autoUpdate = true;
-		private EventHandler n;
+		private EventHandler m_selectionChanged;
 
 		public DelegateSelectionMove SelectionMove;
 		public DelegateSelectionResize SelectionResize;
@@ -128,9 +128,9 @@ namespace TelbeRen.ValiFrame.Base
 			m_selection.Clear();
 
 
-			// Handlers are copied to a local first, so a concurrent removal cannot null n between
+			// Handlers are copied to a local first, so a concurrent removal cannot null the field between
 			// the check and the call.
-			EventHandler h = n;
+			EventHandler h = m_selectionChanged;
 			if (h != null)
 				h(this, new EventArgs());
 
@@ -147,7 +147,7 @@ namespace TelbeRen.ValiFrame.Base
 				m_selection.Add(graphicObject);
 			}
 
-			EventHandler h = n;
+			EventHandler h = m_selectionChanged;
 			if (h != null)
 				h(this, new EventArgs());
 		}
@@ -164,7 +164,7 @@ namespace TelbeRen.ValiFrame.Base
 				}
 			}
 
-			EventHandler h = n;
+			EventHandler h = m_selectionChanged;
 			if (h != null)
 				h(this, new EventArgs());
 		}
@@ -177,7 +177,7 @@ namespace TelbeRen.ValiFrame.Base
 				m_selection.Remove(graphicObject);
 			}
 
-			EventHandler h = n;
+			EventHandler h = m_selectionChanged;
 			if (h != null)
 				h(this, new EventArgs());
 		}
@@ -193,7 +193,7 @@ namespace TelbeRen.ValiFrame.Base
 				}
 			}
 
-			EventHandler h = n;
+			EventHandler h = m_selectionChanged;
 			if (h != null)
 				h(this, new EventArgs());
 		}
@@ -202,26 +202,26 @@ namespace TelbeRen.ValiFrame.Base
 		{
 			add
 			{
-				// Lock-free add: the combined delegate is only stored if n was not changed in
+				// Lock-free add: the combined delegate is only stored if the field was not changed in
 				// between; otherwise it retries with the new value.
-				EventHandler h = n;
+				EventHandler h = m_selectionChanged;
 				EventHandler previous;
 				do
 				{
 					previous = h;
 					EventHandler c = (EventHandler)System.Delegate.Combine(previous, value);
-					h = System.Threading.Interlocked.CompareExchange(ref n, c, previous);
+					h = System.Threading.Interlocked.CompareExchange(ref m_selectionChanged, c, previous);
 				} while (h != previous);
 			}
 			remove 
 			{
-				EventHandler h = n;
+				EventHandler h = m_selectionChanged;
 				EventHandler previous;
 				do
 				{
 					previous = h;
 					EventHandler c = (EventHandler)System.Delegate.Remove(previous, value);
-					h = System.Threading.Interlocked.CompareExchange(ref n, c, previous);
+					h = System.Threading.Interlocked.CompareExchange(ref m_selectionChanged, c, previous);
 				} while (h != previous);
 			}
 		}
@@ -282,7 +282,7 @@ namespace TelbeRen.ValiFrame.Base
 					
 					if (selectionHasChanged)
 					{
-						EventHandler h = n;
+						EventHandler h = m_selectionChanged;
 						if (h != null)
 							h(this, new EventArgs());    
 					}

@@ -16,7 +16,7 @@ using Xunit;
 namespace TelbeRen.Tests
 {
 	/// <summary>
-	/// Part 031: the jobs of issue 3 and the rules they rest on. The manager test changes
+	/// Part 031: its jobs and the rules they rest on. The manager test changes
 	/// SettingsMode and the settings document (restored), hence the collection.
 	/// </summary>
 	[Collection("TelbeRen static state")]

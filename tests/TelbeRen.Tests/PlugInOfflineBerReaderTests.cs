@@ -7,7 +7,7 @@ using Xunit;
 namespace TelbeRen.Tests
 {
 	/// <summary>
-	/// Part 032 (PlugInOfflineBerReader): job 2 of issue 8. Init/ResetDut/Stop/GetCounter open their forms through
+	/// Part 032 (PlugInOfflineBerReader): the operator's decision. Init/ResetDut/Stop/GetCounter open their forms through
 	/// Application.Current (WPF), which Mono lacks; the decision the form reports back is tested.
 	/// </summary>
 	[Collection("TelbeRen static state")]

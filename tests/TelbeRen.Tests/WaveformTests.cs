@@ -10,7 +10,7 @@ using Xunit;
 namespace TelbeRen.Tests
 {
 	/// <summary>
-	/// Part 041 (waveform generator): job 8 of issue 2 and the rules it rests on.
+	/// Part 041 (waveform generator): its job and the rules it rests on.
 	/// </summary>
 	public class WaveformTests : IDisposable
 	{

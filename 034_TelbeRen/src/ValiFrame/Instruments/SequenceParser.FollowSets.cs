@@ -4,7 +4,7 @@ namespace TelbeRen.ValiFrame.Instruments
 {
 public partial class SequenceParser : Parser {
 	#region Follow sets
-	// The follow sets of the rules in SequenceParser.2-5, as SequenceParser.7.cs gives them.
+	// The follow sets of the parser rules, as SequenceParser.OtherRevision.cs gives them.
 	private static readonly BitSet FOLLOW_ANASEQKEYWORD_in_anaseqarea203 = new BitSet(new ulong[]{1073872896UL, 0UL});
 	private static readonly BitSet FOLLOW_sequenceitem_in_anaseqarea205 = new BitSet(new ulong[]{1073872898UL, 0UL});
 	private static readonly BitSet FOLLOW_fpoint_in_datarate217 = new BitSet(new ulong[]{2UL, 0UL});

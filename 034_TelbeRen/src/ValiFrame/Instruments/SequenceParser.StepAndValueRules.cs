@@ -215,7 +215,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "sequencestep"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class sequencenumber_return : ParserRuleReturnScope
 	{
 	};
@@ -261,7 +261,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "sequencenumber"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class sequenceblock_return : ParserRuleReturnScope
 	{
 	};
@@ -381,7 +381,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "loopto"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class seqBranchDef_return : ParserRuleReturnScope
 	{
 	};
@@ -454,7 +454,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "seqBranchDef"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class seqLoopDef_return : ParserRuleReturnScope
 	{
 	};
@@ -531,7 +531,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "seqLoopDef"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class seqTrigOutDef_return : ParserRuleReturnScope
 	{
 	};
@@ -571,7 +571,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "seqTrigOutDef"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class seqSyncDef_return : ParserRuleReturnScope
 	{
 	};
@@ -611,7 +611,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "seqSyncDef"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class integer_return : ParserRuleReturnScope
 	{
 	};
@@ -668,7 +668,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "integer"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class fpoint_return : ParserRuleReturnScope
 	{
 	};
@@ -722,7 +722,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "fpoint"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class fpointtext_return : ParserRuleReturnScope
 	{
 	};
@@ -838,7 +838,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "unit"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class unittext_return : ParserRuleReturnScope
 	{
 	};
@@ -983,7 +983,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "ordinal"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class blockname_return : ParserRuleReturnScope
 	{
 	};
@@ -1036,7 +1036,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "blockname"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class macroname_return : ParserRuleReturnScope
 	{
 	};
@@ -1087,7 +1087,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "macroname"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class macroargname_return : ParserRuleReturnScope
 	{
 	};
@@ -1138,7 +1138,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "macroargname"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class symbol_return : ParserRuleReturnScope
 	{
 	};
@@ -1261,7 +1261,7 @@ public partial class SequenceParser : Parser {
     // $ANTLR end "symbolname"
 
 
-#if false // built from SequenceParser.8.cs
+#if false // built from SequenceParser.ReturnScopes.cs
     public class pattern_return : ParserRuleReturnScope
 	{
 	};

@@ -16,7 +16,7 @@ using Action = System.Action;
 namespace TelbeRen.Tests
 {
 	/// <summary>
-	/// Part 033 (TelbeRen.ValiFrame.Sequence): the six jobs of issue 6 and the sequencer's error paths, with a small
+	/// Part 033 (TelbeRen.ValiFrame.Sequence): its six jobs and the sequencer's error paths, with a small
 	/// station, family, product and procedures of the test's own (the real ones come with 019/020/026/027). The tree
 	/// lives in a form on the test UI thread, where the operator answers dialogs. The report preview needs an installed
 	/// printer (CI starts cupsd with a PDF queue).

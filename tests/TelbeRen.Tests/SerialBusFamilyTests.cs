@@ -300,7 +300,7 @@ namespace TelbeRen.Tests
 			finally { Thread.CurrentThread.CurrentCulture = culture; }
 		}
 
-		// Issue 10, job 3: the D-PHY compliance application (014) run through the Tx procedures' path.
+		// The D-PHY compliance application (014) run through the Tx procedures' path.
 		[Fact]
 		public void DvdFrameworkProcedureRunsATestOfTheComplianceApplication()
 		{

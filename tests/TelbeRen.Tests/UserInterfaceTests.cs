@@ -15,7 +15,7 @@ using Xunit;
 namespace TelbeRen.Tests
 {
 	/// <summary>
-	/// Part 037 (TelbeRen.ValiFrame.UserInterface): the jobs of issue 7. Dialogs are opened from a "sequence" thread and
+	/// Part 037 (TelbeRen.ValiFrame.UserInterface): its jobs. Dialogs are opened from a "sequence" thread and
 	/// answered from the test thread like an operator would; every wait ends after a timeout.
 	/// </summary>
 	[Collection("TelbeRen static state")]

@@ -54,7 +54,7 @@ namespace TelbeRen.ValiFrame.Sequence
             VFProcedureResult procedureResult = (VFProcedureResult)this.Tag;
 
             // Fallback icon for any result value other than Passed, Failed or Incomplete.
-            this.ImageIndex = 38;
+            this.ImageIndex = (int)SequenceIconType.White;
             this.SelectedImageIndex = this.ImageIndex;
             switch (procedureResult.Value)
             {
@@ -63,35 +63,35 @@ namespace TelbeRen.ValiFrame.Sequence
                     // passed results separate offline ones.
                     if (procedureResult.GeneratedInCurrentRunTime)
                     {
-                        this.ImageIndex = 0;
+                        this.ImageIndex = (int)SequenceIconType.ProcedurePassed;
                     }
                     else if (procedureResult.IsOffline())
                     {
-                        this.ImageIndex = 39;
+                        this.ImageIndex = (int)SequenceIconType.ProcedurePassedOfflineHistory;
                     }
                     else
                     {
-                        this.ImageIndex = 1;
+                        this.ImageIndex = (int)SequenceIconType.ProcedurePassedHistory;
                     }
                     break;
                 case ProcedureResultType.Failed:
                     if (procedureResult.GeneratedInCurrentRunTime)
                     {
-                        this.ImageIndex = 8;
+                        this.ImageIndex = (int)SequenceIconType.ProcedureFailed;
                     }
                     else
                     {
-                        this.ImageIndex = 9;
+                        this.ImageIndex = (int)SequenceIconType.ProcedureFailedHistory;
                     }
                     break;
                 case ProcedureResultType.Incomplete:
                     if (procedureResult.GeneratedInCurrentRunTime)
                     {
-                        this.ImageIndex = 16;
+                        this.ImageIndex = (int)SequenceIconType.ProcedureIncomplete;
                     }
                     else
                     {
-                        this.ImageIndex = 17;
+                        this.ImageIndex = (int)SequenceIconType.ProcedureIncompleteHistory;
                     }
                     break;
             }
@@ -110,13 +110,13 @@ namespace TelbeRen.ValiFrame.Sequence
                         switch (procedureResult.Value)
                         {
                             case ProcedureResultType.Passed:
-                                this.ImageIndex = 35;
+                                this.ImageIndex = (int)SequenceIconType.ProcedurePassedButTooOld;
                                 break;
                             case ProcedureResultType.Failed:
-                                this.ImageIndex = 36;
+                                this.ImageIndex = (int)SequenceIconType.ProcedureFailedButTooOld;
                                 break;
                             case ProcedureResultType.Incomplete:
-                                this.ImageIndex = 37;
+                                this.ImageIndex = (int)SequenceIconType.ProcedureIncompleteButTooOld;
                                 break;
                         }
                     }

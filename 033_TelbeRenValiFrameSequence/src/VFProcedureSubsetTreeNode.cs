@@ -78,16 +78,16 @@ namespace TelbeRen.ValiFrame.Sequence
             switch (procedureSubset.State)
             {
                 case SequenceTargetStateE.NotRun:
-                    this.ImageIndex = 29;
+                    this.ImageIndex = (int)SequenceIconType.ProcedureSubsetNotRun;
                     break;
                 case SequenceTargetStateE.Incomplete:
-                    this.ImageIndex = 31;
+                    this.ImageIndex = (int)SequenceIconType.ProcedureSubsetIncomplete;
                     break;
                 case SequenceTargetStateE.PassedButUncertainHistory:
-                    this.ImageIndex = 32;
+                    this.ImageIndex = (int)SequenceIconType.ProcedureSubsetPassedButUncertainHistory;
                     break;
                 case SequenceTargetStateE.Passed:
-                    this.ImageIndex = 30;
+                    this.ImageIndex = (int)SequenceIconType.ProcedureSubsetPassed;
                     break;
             }
             this.SelectedImageIndex = this.ImageIndex;

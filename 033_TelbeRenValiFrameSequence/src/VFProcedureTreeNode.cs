@@ -98,130 +98,130 @@ namespace TelbeRen.ValiFrame.Sequence
 			VFProcedure procedure = (VFProcedure) SequenceTarget;
 
 			//default
-			ImageIndex = 38;
+			ImageIndex = (int)SequenceIconType.White;
 			SelectedImageIndex = ImageIndex;
 
 			switch(procedure.State)
 			{
 				case SequenceTargetStateE.Passed:
-					ImageIndex = 0;
+					ImageIndex = (int)SequenceIconType.ProcedurePassed;
 					break;
 
 				case SequenceTargetStateE.PassedHistory:
-					ImageIndex = 1;
+					ImageIndex = (int)SequenceIconType.ProcedurePassedHistory;
 					break;
 
 				case SequenceTargetStateE.PassedOfflineHistory:
-					ImageIndex = 39;
+					ImageIndex = (int)SequenceIconType.ProcedurePassedOfflineHistory;
 					break;
 
 				case SequenceTargetStateE.PassedButUncertainHistory:
-					ImageIndex = 2;
+					ImageIndex = (int)SequenceIconType.ProcedurePassedButUncertainHistory;
 					break;
 
 				case SequenceTargetStateE.PassedButIncompleteHistory:
-					ImageIndex = 3;
+					ImageIndex = (int)SequenceIconType.ProcedurePassedButIncompleteHistory;
 					break;
 
 				case SequenceTargetStateE.PassedButFailedHistory:
-					ImageIndex = 4;
+					ImageIndex = (int)SequenceIconType.ProcedurePassedButFailedHistory;
 					break;
 
 				case SequenceTargetStateE.LastRunPassedButUncertainHistory:
-					ImageIndex = 5;
+					ImageIndex = (int)SequenceIconType.ProcedureLastRunPassedButUncertainHistory;
 					break;
 
 				case SequenceTargetStateE.LastRunPassedButIncompleteHistory:
-					ImageIndex = 6;
+					ImageIndex = (int)SequenceIconType.ProcedureLastRunPassedButIncompleteHistory;
 					break;
 
 				case SequenceTargetStateE.LastRunPassedButFailedHistory:
-					ImageIndex = 7;
+					ImageIndex = (int)SequenceIconType.ProcedureLastRunPassedButFailedHistory;
 					break;
 
 				case SequenceTargetStateE.Failed:
-					ImageIndex = 8;
+					ImageIndex = (int)SequenceIconType.ProcedureFailed;
 					break;
 
 				case SequenceTargetStateE.FailedHistory:
-					ImageIndex = 9;
+					ImageIndex = (int)SequenceIconType.ProcedureFailedHistory;
 					break;
 
 				case SequenceTargetStateE.FailedButUncertainHistory:
-					ImageIndex = 10;
+					ImageIndex = (int)SequenceIconType.ProcedureFailedButUncertainHistory;
 					break;
 
 				case SequenceTargetStateE.FailedButIncompleteHistory:
-					ImageIndex = 11;
+					ImageIndex = (int)SequenceIconType.ProcedureFailedButIncompleteHistory;
 					break;
 
 				case SequenceTargetStateE.FailedButPassedHistory:
-					ImageIndex = 12;
+					ImageIndex = (int)SequenceIconType.ProcedureFailedButPassedHistory;
 					break;
 
 				case SequenceTargetStateE.LastRunFailedButUncertainHistory:
-					ImageIndex = 13;
+					ImageIndex = (int)SequenceIconType.ProcedureLastRunFailedButUncertainHistory;
 					break;
 
 				case SequenceTargetStateE.LastRunFailedButIncompleteHistory:
-					ImageIndex = 14;
+					ImageIndex = (int)SequenceIconType.ProcedureLastRunFailedButIncompleteHistory;
 					break;
 
 				case SequenceTargetStateE.LastRunFailedButPassedHistory:
-					ImageIndex = 15;
+					ImageIndex = (int)SequenceIconType.ProcedureLastRunFailedButPassedHistory;
 					break;
 
 
 				case SequenceTargetStateE.Incomplete:
-					ImageIndex = 16;
+					ImageIndex = (int)SequenceIconType.ProcedureIncomplete;
 					break;
 
 				case SequenceTargetStateE.IncompleteHistory:
-					ImageIndex = 17;
+					ImageIndex = (int)SequenceIconType.ProcedureIncompleteHistory;
 					break;
 
 				case SequenceTargetStateE.IncompleteButUncertainHistory:
-					ImageIndex = 18;
+					ImageIndex = (int)SequenceIconType.ProcedureIncompleteButUncertainHistory;
 					break;
 
 				case SequenceTargetStateE.IncompleteButFailedHistory:
-					ImageIndex = 19;
+					ImageIndex = (int)SequenceIconType.ProcedureIncompleteButFailedHistory;
 					break;
 
 				case SequenceTargetStateE.IncompleteButPassedHistory:
-					ImageIndex = 20;
+					ImageIndex = (int)SequenceIconType.ProcedureIncompleteButPassedHistory;
 					break;
 
 				case SequenceTargetStateE.LastRunIncompleteButUncertainHistory:
-					ImageIndex = 21;
+					ImageIndex = (int)SequenceIconType.ProcedureLastRunIncompleteButUncertainHistory;
 					break;
 
 				case SequenceTargetStateE.LastRunIncompleteButFailedHistory:
-					ImageIndex = 22;
+					ImageIndex = (int)SequenceIconType.ProcedureLastRunIncompleteButFailedHistory;
 					break;
 
 				case SequenceTargetStateE.LastRunIncompleteButPassedHistory:
-					ImageIndex = 23;
+					ImageIndex = (int)SequenceIconType.ProcedureLastRunIncompleteButPassedHistory;
 					break;
 
 				case SequenceTargetStateE.NotRun:
-					ImageIndex = 24;
+					ImageIndex = (int)SequenceIconType.ProcedureNotRun;
 					break;
 
 				case SequenceTargetStateE.PassedButTooOld:
-					ImageIndex = 35;
+					ImageIndex = (int)SequenceIconType.ProcedurePassedButTooOld;
 					break;
 
 				case SequenceTargetStateE.FailedButTooOld:
-					ImageIndex = 36;
+					ImageIndex = (int)SequenceIconType.ProcedureFailedButTooOld;
 					break;
 
 				case SequenceTargetStateE.IncompleteButTooOld:
-					ImageIndex = 37;
+					ImageIndex = (int)SequenceIconType.ProcedureIncompleteButTooOld;
 					break;
 
 				case SequenceTargetStateE.Running:
-					ImageIndex = 33;
+					ImageIndex = (int)SequenceIconType.ProcedureRunning;
 					break;
 			}
 			// The selected image is kept the same as the normal image, so selecting a node does

@@ -90,9 +90,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         TableName = TableName + "p";
       }
 
-      VFSpecification specVIH = (VFSpecification)Product.GetSpec("V_IH");
+      VFSpecification specVIH = Product.GetSpec("V_IH");
 
-      VFSpecification specVIL = (VFSpecification)Product.GetSpec("V_IL");
+      VFSpecification specVIL = Product.GetSpec("V_IL");
 
       if (!Station.SwitchAvailable)
       {

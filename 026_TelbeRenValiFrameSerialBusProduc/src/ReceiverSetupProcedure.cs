@@ -329,12 +329,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 {
                     if (m_Lane.Value == MipiChannelE.All || m_Lane.Value == MipiChannelE.Clock || m_Lane.Value == MipiChannelE.Data)
                     {
-                        SetLevels(((MipiChannelE)m_Lane.Value).ToString(), levels);
+                        SetLevels(m_Lane.Value.ToString(), levels);
                     }
                     // Specific Lane
                     else if ((int.Parse(m_Lane.Value.ToString().Substring(4))) < Product.NumberOfChannels)
                     {
-                        SetLevels(((MipiChannelE)m_Lane.Value).ToString(), levels);
+                        SetLevels(m_Lane.Value.ToString(), levels);
                     }
                     else
                     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace TelbeRen.Tests
 {
 	/// <summary>
-	/// Part 009: the oscilloscope driver VFAgDso against the SCPI device stand-in (issue 10, job 1).
+	/// Part 009: the oscilloscope driver VFAgDso against the SCPI device stand-in.
 	/// The connect lock is static and shared with 028, hence the collection.
 	/// </summary>
 	[Collection("TelbeRen static state")]

@@ -21,7 +21,7 @@ using Action = System.Action;
 namespace TelbeRen.Tests
 {
 	/// <summary>
-	/// Part 026 (DPhyProduct.dll), issue 16: the family loads it by the D-PHY station's name as the start joins them,
+	/// Part 026 (DPhyProduct.dll): the family loads it by the D-PHY station's name as the start joins them,
 	/// with the start's settings mode and folders of its own. The station is offline by default (the virtual run).
 	/// </summary>
 	[Collection("TelbeRen static state")]
@@ -162,7 +162,7 @@ namespace TelbeRen.Tests
 			Assert.True(Logged("Can't find Spec file 1.20"));
 		}
 
-		// Issue 24: the sequence files that the product and its procedures name ship in Pattern\DPhy of the program folder,
+		// The sequence files that the product and its procedures name ship in Pattern\DPhy of the program folder,
 		// the start's Root, and read there as sequences (a name without a folder is looked up there, as LoadSequenceFromAnyFile does).
 		[Fact]
 		public void SequenceFilesOfProductAndProcedures_ShipUnderRootAndRead()
@@ -321,7 +321,7 @@ namespace TelbeRen.Tests
 		private const string NoGraphics = "<Folder name=\"Stations\"><Folder name=\"D-Phy Station\"><Folder name=\"Properties\">" +
 			"<Property name=\"Use Graphics\">False</Property></Folder></Folder></Folder>";
 
-		// Issue 29: the e-Spike energy falls as the threshold difference rises (the sweep stops once the lowest energy
+		// The e-Spike energy falls as the threshold difference rises (the sweep stops once the lowest energy
 		// measures zero): the offline calibration passes, saves its table, and the procedure after it runs.
 		[Fact]
 		public void ESpikeCalibration_EnergyFallingWithThresholdPassesAndRunGoesOn()
@@ -338,7 +338,7 @@ namespace TelbeRen.Tests
 			Assert.Equal(ProcedureResultType.Passed, Tree(product).OfType<VFProcedure>().Single(p => p.Name.StartsWith("Intrinsic Jitter Calibration")).Result.Value);
 		}
 
-		// Issue 29: the LP level sweep fills its tables downward (InitCalTables makes them decreasing): the saved table
+		// The LP level sweep fills its tables downward (InitCalTables makes them decreasing): the saved table
 		// re-loads, and a new start takes it as calibrated.
 		[Fact]
 		public void LpLevelsCalibration_DownwardTablesReloadAndCountInANewStart()
@@ -355,7 +355,7 @@ namespace TelbeRen.Tests
 			Assert.False(Logged("Cal table y values show an unexpected monotonic behavior"));
 		}
 
-		// Issue 32: the V_ILHS sweep steps the level down into the decreasing tables: they re-load after saving, and in a
+		// The V_ILHS sweep steps the level down into the decreasing tables: they re-load after saving, and in a
 		// later start the calibration is listed with its date, not as failed.
 		[Fact]
 		public void VilhsCalibration_DownwardTablesReloadAndCountInANewStart()
@@ -372,7 +372,7 @@ namespace TelbeRen.Tests
 			Assert.False(Logged("Cal table y values show an unexpected monotonic behavior"));
 		}
 
-		// Issue 29: a failed 2.4.3 T_HS-Settle (it fails offline) writes a fail row on its page, not a pass row.
+		// A failed 2.4.3 T_HS-Settle (it fails offline) writes a fail row on its page, not a pass row.
 		[Fact]
 		public void HsSettleFailed_PageShowsFailRow()
 		{
@@ -400,7 +400,7 @@ namespace TelbeRen.Tests
 			Assert.False(Directory.Exists(Path.Combine(m_Dir, "Calibrations", "Offline", "DPhy")));
 		}
 
-		// Issue 29: on the M8190A bench (the default) the Data1 LP and HS level calibrations find their wiring in the station,
+		// On the M8190A bench (the default) the Data1 LP and HS level calibrations find their wiring in the station,
 		// with the two scope channels their ModifyConnectionSetupText sets (the "not found" placeholder has none).
 		[Fact]
 		public void Data1LevelCalibrations_FindTheirM8190AWiring()
@@ -445,7 +445,7 @@ namespace TelbeRen.Tests
 			Assert.Equal(ProcedureResultType.Failed, setup.Result.Value);
 		}
 
-		// Issue 29: the amplifier table that Module 2's calibration saved in one start counts in a later start (a new
+		// The amplifier table that Module 2's calibration saved in one start counts in a later start (a new
 		// station and product): the product reloads the tables from the Calibrations folder they were saved to.
 		[Fact]
 		public void AmplifierCalibrationSavedInOneStart_CountsInALaterStart()

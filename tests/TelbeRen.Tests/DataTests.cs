@@ -9,7 +9,7 @@ using Xunit;
 namespace TelbeRen.Tests
 {
 	/// <summary>
-	/// Part 021 (TelbeRen.ValiFrame.Data): job 1 of issue 4 and the rules of the table model it rests on.
+	/// Part 021 (TelbeRen.ValiFrame.Data): its first job and the rules of the table model it rests on.
 	/// </summary>
 	public class DataTests
 	{

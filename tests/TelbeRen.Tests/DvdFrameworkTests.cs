@@ -16,7 +16,7 @@ namespace TelbeRen.Tests
 	/// <summary>
 	/// Parts 028 and 014: the D-PHY compliance application VFAgU7238A (a VFDvdFramework) against the
 	/// scope (ScpiDevice) and the application's remote API stand-in, served in-process on
-	/// 127.0.0.1:9950 (issue 10, job 2). The dialogs the framework opens go through VFDialogManager,
+	/// 127.0.0.1:9950. The dialogs the framework opens go through VFDialogManager,
 	/// where the test answers them as the operator. Fixed remoting ports and the dialog manager are
 	/// static, hence the collection.
 	/// </summary>

@@ -12,7 +12,7 @@ using Xunit;
 namespace TelbeRen.Tests
 {
 	/// <summary>
-	/// Part 030 (VFHtmlGraphTableViewer): jobs 2-4 of issue 4 and their error paths. VFDirectories "Root" (templates) and
+	/// Part 030 (VFHtmlGraphTableViewer): its jobs and their error paths. VFDirectories "Root" (templates) and
 	/// "Temp" (pages) point at the test's folders; the settings are restored afterwards.
 	/// </summary>
 	[Collection("TelbeRen static state")]

@@ -11,7 +11,7 @@ using Xunit;
 namespace TelbeRen.Tests
 {
 	/// <summary>
-	/// Part 029 (PlugInGraphTableViewer): job 1 of issue 8 and the rules it rests on. The panes (PlugInGraphTableView.CreateViewer
+	/// Part 029 (PlugInGraphTableViewer): its job and the rules it rests on. The panes (PlugInGraphTableView.CreateViewer
 	/// with the host's IVFMainView and PlugInTableView) are WPF and do not load on Mono: the view models they feed are tested.
 	/// </summary>
 	public class PlugInGraphTableViewerTests : IDisposable

@@ -98,7 +98,7 @@ namespace TelbeRen.Tests
 			Assert.DoesNotContain(station.InstrumentManager.GetInstrument(typeof(VFAgM8190A), 0), station.InstrumentManager.InstrumentInUseList);
 		}
 
-		// Job 1 of issue 17
+		// The C-PHY station's first job
 		[Fact]
 		public void CPhyJob1_CreatedOfflineWithFrameGeneratorSetupsAndPanel()
 		{

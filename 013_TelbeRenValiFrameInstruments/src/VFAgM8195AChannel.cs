@@ -981,9 +981,9 @@ namespace TelbeRen.ValiFrame.Instruments
 
             var lData = new float[nLength];
             // The two tones are weighted by their share of the total amplitude, so the sum stays
-            // within ±1. If both amplitudes are 0, this divides 0 by 0 and gives NaN.
-            double dPercent1 = amplitude1 / (amplitude1 + amplitude2);
-            double dPercent2 = amplitude2 / (amplitude1 + amplitude2);
+            // within ±1. Without any amplitude both weights are 0 and the waveform is flat.
+            double dPercent1 = (amplitude1 + amplitude2) == 0 ? 0 : amplitude1 / (amplitude1 + amplitude2);
+            double dPercent2 = (amplitude1 + amplitude2) == 0 ? 0 : amplitude2 / (amplitude1 + amplitude2);
 
             double dOmega1 = 2.0 * Math.PI / nPeriod3;
             double dOmega2 = 2.0 * Math.PI / nPeriod16;
@@ -1030,8 +1030,8 @@ namespace TelbeRen.ValiFrame.Instruments
             VFMath.CalculateTwoToneSinusParameters(frequency1, frequency2, 1.2e10/*12G sa^m-1 */, 64000, out nLength, out dToneSpacing, out dPeriod1, out dPeriod2);
 
             var lData = new float[nLength];
-            double dPercent1 = amplitude1 / (amplitude1 + amplitude2);
-            double dPercent2 = amplitude2 / (amplitude1 + amplitude2);
+            double dPercent1 = (amplitude1 + amplitude2) == 0 ? 0 : amplitude1 / (amplitude1 + amplitude2);
+            double dPercent2 = (amplitude1 + amplitude2) == 0 ? 0 : amplitude2 / (amplitude1 + amplitude2);
 
             double dOmega1 = 2.0 * Math.PI / dPeriod1;
             double dOmega2 = 2.0 * Math.PI / dPeriod2;

@@ -758,10 +758,10 @@ namespace TelbeRen.ValiFrame.Instruments
             int arbLength = VFMath.kgV(patternLength, freq2);
             float[] data = new float[arbLength];
 
-            // The two tones are normalized by the total amplitude so their sum stays within ±1; if
-            // both amplitudes are 0 this divides 0 by 0 and gives NaN.
-            double jitterLevel1 = amplitude1 / (amplitude1 + amplitude2);
-            double jitterLevel2 = amplitude2 / (amplitude1 + amplitude2);
+            // The two tones are normalized by the total amplitude so their sum stays within ±1;
+            // without any amplitude both levels are 0 and the waveform is flat.
+            double jitterLevel1 = (amplitude1 + amplitude2) == 0 ? 0 : amplitude1 / (amplitude1 + amplitude2);
+            double jitterLevel2 = (amplitude1 + amplitude2) == 0 ? 0 : amplitude2 / (amplitude1 + amplitude2);
 
             double step1 = 2 * Math.PI / patternLength;
             double step2 = 2 * Math.PI / freq2;
@@ -805,8 +805,8 @@ namespace TelbeRen.ValiFrame.Instruments
             VFMath.CalculateTwoToneSinusParameters(frequency1, frequency2, 12.0e9, 64000,
                                                 out len, out rate, out f1, out f2);
             float[] data = new float[len];
-            double jitterLevel1 = amplitude1 / (amplitude1 + amplitude2);
-            double jitterLevel2 = amplitude2 / (amplitude1 + amplitude2);
+            double jitterLevel1 = (amplitude1 + amplitude2) == 0 ? 0 : amplitude1 / (amplitude1 + amplitude2);
+            double jitterLevel2 = (amplitude1 + amplitude2) == 0 ? 0 : amplitude2 / (amplitude1 + amplitude2);
             double step1 = 2 * Math.PI / f1;
             double step2 = 2 * Math.PI / f2;
             for (int i = 0; i < len; i++)

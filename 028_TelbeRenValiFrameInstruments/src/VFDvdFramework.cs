@@ -222,7 +222,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
             }
             BinaryServerFormatterSinkProvider serverProvider = new BinaryServerFormatterSinkProvider();
-            serverProvider.TypeFilterLevel = TypeFilterLevel.Full;
+            serverProvider.TypeFilterLevel = TypeFilterLevel.Low;
             BinaryClientFormatterSinkProvider clientProvider = new BinaryClientFormatterSinkProvider();
             Hashtable properties = new Hashtable();
             properties["name"] = channelName;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Windows.Forms;
 using ScpiDevice;
 using TelbeRen.ValiFrame.Instruments;
@@ -105,6 +106,21 @@ namespace TelbeRen.Tests
 				Assert.Equal(DialogResult.OK, prompt.Response);
 				Assert.Equal("0", prompt.Data);
 				framework.Disconnect();
+			}
+		}
+
+		// The callback port takes the prompts the application sends, and refuses an object passed by reference.
+		[Fact]
+		public void CallbackPort_TakesPromptsAndRefusesObjectReferences()
+		{
+			using (ScpiDeviceServer device = Scope())
+			using (K.RemoteAte app = StartApplication("MIPI D-PHY Test App"))
+			{
+				Connect(device, "");
+				K.RemoteAte viaCallbackPort = (K.RemoteAte)Activator.GetObject(typeof(K.RemoteAte), "tcp://127.0.0.1:9946/" + typeof(K.RemoteAte).FullName);
+				K.MessageEventArgs prompt = viaCallbackPort.ShowMessage(new K.MessageEventArgs { Caption = "[Remote]Continue and Delete Results?", Message = "Results exist.", Buttons = MessageBoxButtons.YesNo, DefaultButton = MessageBoxDefaultButton.Button2 });
+				Assert.Equal(DialogResult.Yes, prompt.Response);
+				Assert.Throws<SecurityException>(() => viaCallbackPort.SetMessageSink(new K.Advanced.AteEventSink(app)));
 			}
 		}
 

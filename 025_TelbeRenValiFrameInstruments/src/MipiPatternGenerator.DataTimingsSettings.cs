@@ -1306,6 +1306,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 try
                 {
                     System.Runtime.Serialization.Formatters.Soap.SoapFormatter formatter = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
+                    formatter.SurrogateSelector = new SettingTypeFilter(typeof(FrameGeneratorSetting), typeof(MipiTimings), typeof(MipiModeE), typeof(MipiLevels[]), typeof(MipiLevels), typeof(MipiLpModeE), typeof(SequenceStartBlockE), typeof(string), typeof(double), typeof(int), typeof(bool));
 
                     m_Setting = (FrameGeneratorSetting)formatter.Deserialize(fs);
                     m_MipiTimings = m_Setting.Timing;

@@ -330,6 +330,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 try
                 {
                     SoapFormatter formatter = new SoapFormatter();
+                    formatter.SurrogateSelector = new SettingTypeFilter(typeof(MipiSystemConnectionInfo), typeof(MipiParBERTConfigE), typeof(string[]), typeof(string), typeof(double), typeof(int), typeof(bool));
                     m_ConnectionInfo = (MipiSystemConnectionInfo)formatter.Deserialize(stream);
                 }
                 catch (SerializationException e)

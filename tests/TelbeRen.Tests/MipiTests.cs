@@ -422,6 +422,27 @@ namespace TelbeRen.Tests
 			Assert.Equal(new[] { init, exit }, new[] { generator.Setting.InitDisturbance, generator.Setting.ExitDisturbance });
 		}
 
+		// Settings saved by the program load again; a file holding another type is refused.
+		[Fact]
+		public void SettingsFiles_SavedOnesLoadOthersAreRefused()
+		{
+			MipiPatternGenerator generator = new MipiPatternGenerator();
+			generator.SetSyncByte("1D");
+			generator.SaveSetting(Path.Combine(m_Dir, "Generator"));
+			MipiPatternGenerator loaded = new MipiPatternGenerator();
+			loaded.LoadSetting(Path.Combine(m_Dir, "Generator.mset"));
+			Assert.Equal(generator.Setting.SyncByte, loaded.Setting.SyncByte);
+			MipiSystem system = new MipiSystem();
+			system.SaveConnectionInfo(Path.Combine(m_Dir, "Connection.xml"));
+			system.LoadConnectionInfo(Path.Combine(m_Dir, "Connection.xml"));
+
+			string other = Write("Other.xml", "<SOAP-ENV:Envelope xmlns:SOAP-ENV=\"http://schemas.xmlsoap.org/soap/envelope/\"><SOAP-ENV:Body>"
+				+ "<a1:Version id=\"ref-1\" xmlns:a1=\"http://schemas.microsoft.com/clr/ns/System\"><_Major>1</_Major><_Minor>2</_Minor><_Build>-1</_Build><_Revision>-1</_Revision></a1:Version>"
+				+ "</SOAP-ENV:Body></SOAP-ENV:Envelope>");
+			Assert.Contains("System.Version", Assert.Throws<VFException>(() => loaded.LoadSetting(other)).Message);
+			Assert.Throws<System.Runtime.Serialization.SerializationException>(() => system.LoadConnectionInfo(other));
+		}
+
 		[Fact]
 		public void CPhySequenceFile_ReadIntoDataSequence()
 		{

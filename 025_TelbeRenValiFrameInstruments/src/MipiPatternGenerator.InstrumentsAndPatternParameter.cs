@@ -1122,7 +1122,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     align = 0;
 
-                    while ((hsBitCount + align) % m_InstrumentParameter.HsBitMultiplicator != 0)
+                    while ((hsBitCount - align) % m_InstrumentParameter.HsBitMultiplicator != 0)
                     {
                         align++;
                     }

@@ -250,6 +250,25 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		// Continuous clock at 250 Mb/s (4 AWG bits per HS bit): 9 HS bits of LP11 leave the clock
+		// lane as long as the data lane.
+		[Fact]
+		public void AwgMode_ContinuousClockLaneAsLongAsTheDataLane()
+		{
+			WriteAwgFiles(m_Dir);
+			using (ScpiDeviceServer dev = M8195A())
+			{
+				VFAgM8195A awg;
+				MipiPatternGenerator generator = AwgGenerator(dev, m_Dir, out awg);
+				generator.CalculatePatternParameter(MipiPatternGenerator.CalculateDefaultTimings(250e6, 10e6), false);
+				var lp = new[] { new StringBuilder(), new StringBuilder() }.ToList();
+				var hs = new[] { new StringBuilder(), new StringBuilder() }.ToList();
+
+				generator.AddLpHsState(MipiLpCodingE.Lp11, MipiChannelE.All, true, 9, lp, hs);
+				Assert.Equal(new[] { 18, 18 }, hs.Select(h => h.Length));
+			}
+		}
+
 		// Job 4
 		[Fact]
 		public void ParBertMode_SystemConnectedLevelsTimingsJitterSequenceUploadedStartedStopped()

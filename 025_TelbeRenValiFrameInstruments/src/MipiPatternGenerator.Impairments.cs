@@ -1156,8 +1156,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 // Each AWG's common delay is its smallest channel value plus the default, clamped
                 // to 0..10 ns. For example, values of 1 ns and 3 ns with a default of 5 ns give 6
-                // ns. Without clamping, the channel delays are then 0 and 2 ns.
-                dExtList[awg] = mim + m_DefaultAwgDelay;
+                // ns. Without clamping, the channel delays are then 0 and 2 ns. An AWG without a
+                // common delay (M8190A) keeps 0 here, so its channels carry the whole delay.
+                dExtList[awg] = (m_Awgs[awg] is VFAgM8195A) ? mim + m_DefaultAwgDelay : 0.0;
                 // bordercheck...
                 if (dExtList[awg] < 0.0)
                 {
@@ -1175,7 +1176,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 GetAwgGeneratorFromChannel(channel, true, out awg, out awgChannel, out generator);
 
                 // set external delays of all AWGs...
-                if (awgChannel == 0)
+                if (awgChannel == 0 && m_Awgs[awg] is VFAgM8195A)
                 {
                     ((VFAgM8195A)m_Awgs[awg]).SetDelay(dExtList[awg]);
                 }

@@ -250,6 +250,28 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		// Two M8190A (clock, one data lane): the recalculated delays go onto their channels, the
+		// clock 1 ns later than the data.
+		[Fact]
+		public void AwgMode_M8190ADelaysRecalculatedOnTheChannels()
+		{
+			using (ScpiDeviceServer clockDev = new ScpiDeviceServer("Keysight Technologies,M8190A,SN1,1.0", 0))
+			using (ScpiDeviceServer dataDev = new ScpiDeviceServer("Keysight Technologies,M8190A,SN2,1.0", 0))
+			{
+				VFAgM8190A clock = new VFAgM8190A(), data = new VFAgM8190A();
+				clock.Connect("TCPIP0::127.0.0.1::" + clockDev.Port + "::SOCKET", TimeSpan.FromSeconds(5), true, false);
+				data.Connect("TCPIP0::127.0.0.1::" + dataDev.Port + "::SOCKET", TimeSpan.FromSeconds(5), true, false);
+				MipiPatternGenerator generator = new MipiPatternGenerator();
+				generator.BusLayout = OneLane();
+				generator.SetInstruments(new IVFArb[] { clock, data }, false, new VFAgDso());
+				generator.SetChannels(1);
+				generator.SetDelay("Clock", 1e-9);
+
+				Assert.True(generator.RecalculatAndSetM8195ADelays());
+				Assert.Equal(new[] { 6e-9, 6e-9, 5e-9, 5e-9 }, new[] { clock.GetChannel(0), clock.GetChannel(1), data.GetChannel(0), data.GetChannel(1) }.Select(c => Math.Round(c.GetDelay(), 15)));
+			}
+		}
+
 		// Continuous clock at 250 Mb/s (4 AWG bits per HS bit): 9 HS bits of LP11 leave the clock
 		// lane as long as the data lane.
 		[Fact]

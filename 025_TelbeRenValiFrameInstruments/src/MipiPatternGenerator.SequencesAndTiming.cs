@@ -429,7 +429,7 @@ namespace TelbeRen.ValiFrame.Instruments
 								sequenceSetting[1] = sequenceVectorLp;
 
 								hsClockString = GenerateNoBurstSequence(false, sequenceSetting,
-									new int[] { m_InstrumentParameter.HsPatternLength, m_InstrumentParameter.HsPatternLength });
+									new int[] { m_InstrumentParameter.HsPatternLength, m_InstrumentParameter.HsPatternLength2 });
 							}
 							else
 							{

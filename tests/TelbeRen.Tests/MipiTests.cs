@@ -359,6 +359,32 @@ namespace TelbeRen.Tests
 			system.Disconnect();
 		}
 
+		// Continuous HS on two busses, with the pattern lengths of a forced-init burst: the clock
+		// of the busses loops in blocks as long as the data loop.
+		[Fact]
+		public void ParBertMode_TwoBussesContinuousHs_ClockLoopAsLongAsTheDataLoop()
+		{
+			MipiSystem system = new MipiSystem();
+			system.Connect(ParBertSystems());
+			MipiPatternGenerator generator = ParBertGenerator(system);
+			system.ClockSystem.CreatePort(2, false);
+			system.HsDataSystem.CreatePort(2, false);
+			system.LpDataSystem.CreatePort(4, false);
+			system.LpDataSystem.CreatePort(4, false);
+			generator.BusLayout = new MipiBusLayout { Active = new[] { true, true }, NumberOfLanes = new[] { 1, 1 } };
+			generator.SetChannels(2);
+			generator.SetHsData("AA BB CC DD");
+			MipiTimings timings = generator.MipiTiming;
+			timings.Mode = MipiModeE.Forced_Init;
+			generator.CalculatePatternParameter(timings, false);
+			timings.Mode = MipiModeE.ContHs;
+			generator.SetTimings(timings);
+			generator.StoreSequence("@Instrument");
+			Assert.Contains("(BLOCK,0,1024,0,\"00\",(),\"HS_Data0_Loop\"", system.HsDataSystem.GetSequence());
+			Assert.Contains("(BLOCK,0,1024,0,\"00\",(),\"Clock_Loop\"", system.ClockSystem.GetSequence());
+			system.Disconnect();
+		}
+
 		// Two busses: the one active bus is found ahead of an inactive one; with two active
 		// busses the calibration tables load and calibrated levels are set on each bus.
 		[Fact]

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using Agilent.SeriesM80XX.Api.ApplicationPlugins;
 using Agilent.SeriesM80XX.Api.Errors;
 using Agilent.SeriesM80XX.Api.InstrumentState;
@@ -215,6 +217,47 @@ namespace TelbeRen.Tests
 			Assert.Contains("Failed to connect to instruments", state.ListAllMessages());
 			Assert.False(model.IsConnected || model.IsConnecting);
 			Assert.True(model.ShowConnectionView);
+		}
+
+		/// <summary>Cancels the command that runs now from another thread, as the host's abort does.</summary>
+		private static void CancelFromAnotherThread(DPhyPluginModel model)
+		{
+			ICommandExecution execution = model.PublicStateCore.CommandExecution;
+			ICommandCancelOverlappedCommand cancel = execution.CommandFactory.GetCommand<ICommandCancelOverlappedCommand>();
+			cancel.AbortActiveCommandExecution = true;
+			execution.Clients.RegisterClient("abort");
+			Task.Run(() =>
+			{
+				using (CommandExecutionSynchronization sync = new CommandExecutionSynchronization())
+					execution.CommandQ.Enqueue(execution.Clients.GetTicket("abort"), cancel, sync);
+			}).Wait();
+		}
+
+		/// <summary>The status of the inner command that a System command action runs, as the host reads it.</summary>
+		private static OverlappedCommandState InnerStatus(DPhyPluginModel model, string name, string field)
+		{
+			object action = model.PublicStateCore.CommandActionHandler.GetCommandActionCommand(null, null, "System", name)["DPhy" + name + "Command"];
+			object handler = action.GetType().GetProperty("Handler").GetValue(action);
+			object behaviour = handler.GetType().GetProperty("Behaviour").GetValue(handler);
+			return ((IOverlappedCommand)behaviour.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(behaviour)).Status;
+		}
+
+		[Fact]
+		public void Cancel_WhileACommandRunsStaysCancelled()
+		{
+			DPhyPluginModel model = ConnectOffline(Model());
+			model.LicenseAvailable = true;
+			File.WriteAllText(Path.Combine(m_Dir, "seq.txt"), "HsFreq: 1e9\nLpFreq: 10e6\nBlocks:\nInit: LP11N20, LP110100;\nSequence:\n1.Init,1;\n");
+			Set(model, "Data.Pattern.SequenceFileName", Path.Combine(m_Dir, "seq.txt"));
+			// Apply is cancelled at the generator's first progress report, before its abort checks.
+			bool cancelled = false;
+			model.DPhyPluginModuleAbstractionLayer.DPhyFrameGenerator.Progress += (sender, e) =>
+			{
+				if (!cancelled) CancelFromAnotherThread(model);
+				cancelled = true;
+			};
+			Ok(model.ExecuteCommandAction("System", "Apply"));
+			Assert.Equal(OverlappedCommandState.Cancelled, InnerStatus(model, "Apply", "m_IscApplyCommand"));
 		}
 	}
 }

@@ -168,7 +168,11 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             ratc.Append(ExecuteApply());
          }
 
-         m_Status = OverlappedCommandState.Complete;
+         lock (m_LockStatusFlag)
+         {
+            if (m_Status != OverlappedCommandState.Cancelled)
+               m_Status = OverlappedCommandState.Complete;
+         }
          return ratc;
       }
 
@@ -195,9 +199,9 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
       /// </summary>
       public void Cancel()
       {
-         // Only the flag changes; Go still sets Complete when its action finishes, overwriting
-         // Cancelled.
-         m_Status = OverlappedCommandState.Cancelled;
+         // Only the flag changes; Go keeps it when its action finishes.
+         lock (m_LockStatusFlag)
+            m_Status = OverlappedCommandState.Cancelled;
       }
    };
 
@@ -357,7 +361,11 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             ratc.Append(ExecuteApply());
          }
 
-         m_Status = OverlappedCommandState.Complete;
+         lock (m_LockStatusFlag)
+         {
+            if (m_Status != OverlappedCommandState.Cancelled)
+               m_Status = OverlappedCommandState.Complete;
+         }
          return ratc;
       }
 
@@ -383,9 +391,10 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
       /// </summary>
       public void Cancel()
       {
-         // Only the flag changes; a running action is not stopped, and Go later overwrites this
-         // with Complete.
-         m_Status = OverlappedCommandState.Cancelled;
+         // Only the flag changes; a running action is not stopped, and Go keeps this when it
+         // ends.
+         lock (m_LockStatusFlag)
+            m_Status = OverlappedCommandState.Cancelled;
       }
    };
 }

@@ -217,7 +217,8 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             this.m_Mal.PluginModel.IsCalibrated = false;
             this.m_Mal.PluginModel.IsSequenceApplied = false;
             this.m_Mal.PluginModel.IsSequenceAppliedWithTrigger = false;
-            this.m_Status = OverlappedCommandState.Complete;
+            if (this.m_Status != OverlappedCommandState.Cancelled)
+                this.m_Status = OverlappedCommandState.Complete;
             this.m_Mal.PluginModel.Progress = 0;
             this.m_Mal.PluginModel.DetailedStatus = "";
             this.m_Mal.PluginModel.RunStatus = RunStatus.Idle;
@@ -243,9 +244,10 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             this.m_Mal.PluginModel.IsSequenceApplied = false;
             this.m_Mal.PluginModel.IsSequenceAppliedWithTrigger = false;
             this.m_Mal.PluginModel.IsConnected = false;
-            // The state becomes Complete, not a failed state. The failure shows up only in the
-            // returned status.
-            this.m_Status = OverlappedCommandState.Complete;
+            // The state becomes Complete (Cancelled after a Cancel), not a failed state. The
+            // failure shows up only in the returned status.
+            if (this.m_Status != OverlappedCommandState.Cancelled)
+                this.m_Status = OverlappedCommandState.Complete;
 
             ICommandSetProperty cmdSetProperty = (ICommandSetProperty)this.m_Handler.CommandFactory.GetCommand<ICommandSetProperty>();
             PropertiesHelper.AddQuerySetPropertyValue(cmdSetProperty, m_XConnected, false);

@@ -34,7 +34,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         #region members
         /// <summary>
         /// Written by Go and Cancel. InProgress is set at the start of Go, Done only when no
-        /// exception occurs, and Aborted by Cancel.
+        /// exception occurs and no Cancel came in, and Aborted by Cancel.
         /// </summary>
         public OverlappedCommandState Status
         {
@@ -360,7 +360,12 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                         executionState.Append(-241, 58080, errorMessageText.ToString());
                     }
 
-                    m_Status = OverlappedCommandState.Complete;
+                    // A Cancel that came in during the apply keeps its Cancelled status.
+                    lock (m_LockStatusFlag)
+                    {
+                        if (m_Status != OverlappedCommandState.Cancelled)
+                            m_Status = OverlappedCommandState.Complete;
+                    }
                 }
                 catch (Exception exception)
                 {
@@ -1355,8 +1360,9 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         {
             m_Mal.DPhyFrameGenerator.Abort();
             // ApplyConfigurationOnAwgs reads this status to skip its remaining timing and delay
-            // steps.
-            m_Status = OverlappedCommandState.Cancelled;
+            // steps, and Go leaves it in place when it ends.
+            lock (m_LockStatusFlag)
+                m_Status = OverlappedCommandState.Cancelled;
             m_Mal.PluginModel.RunStatus = Agilent.SeriesM80XX.Api.ApplicationPlugins.RunStatus.Idle;
 
 

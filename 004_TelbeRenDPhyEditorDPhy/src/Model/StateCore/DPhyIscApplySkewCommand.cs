@@ -144,8 +144,8 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         public override IExecutionState Go()
         {
             IExecutionState retVal = ExecutionState.Ok();
-            // Status is Executing for the whole run and is overwritten with Completed at the end,
-            // even if Cancel set Cancelled meanwhile.
+            // Status is Executing for the whole run and becomes Completed at the end, unless
+            // Cancel set Cancelled meanwhile.
             m_Status = OverlappedCommandState.Running;
 
             // Some PropertiesHelper.GetQuerySetValue(command, xElement) APIs require culture to be explicitly set.
@@ -188,9 +188,10 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                 retVal.Append(-241, 58080, errMsg.ToString());
             }
 
-            // Completed is set on every path, including after an error, so callers must inspect
-            // the returned state to see whether Apply succeeded.
-            m_Status = OverlappedCommandState.Complete;
+            // Completed is set on every path but a cancelled one, including after an error, so
+            // callers must inspect the returned state to see whether Apply succeeded.
+            if (m_Status != OverlappedCommandState.Cancelled)
+                m_Status = OverlappedCommandState.Complete;
             return retVal;
         }
         /// <summary>

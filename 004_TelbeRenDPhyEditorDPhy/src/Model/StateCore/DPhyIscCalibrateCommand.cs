@@ -248,7 +248,8 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                 foreach (var error in warningState.ErrorMessages)
                     _handler.Logger.Warning("{0} : {1}", error.UniqueId, error.Message);
             }
-            _status = OverlappedCommandState.Complete;
+            if (_status != OverlappedCommandState.Cancelled)
+                _status = OverlappedCommandState.Complete;
             return executionState;
         }
 

@@ -93,7 +93,8 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
                // without touching the generator.
                if (string.IsNullOrEmpty(sequenceBlockData))
                {
-                  m_Status = OverlappedCommandState.Complete;
+                  if (m_Status != OverlappedCommandState.Cancelled)
+                     m_Status = OverlappedCommandState.Complete;
                   return ratc;
                }
 
@@ -129,8 +130,9 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
             ratc.Append(-241, 58080, sb.ToString());
          }
 
-         // Set execution flag to complete.
-         m_Status = OverlappedCommandState.Complete;
+         // Set execution flag to complete, unless the command was cancelled meanwhile.
+         if (m_Status != OverlappedCommandState.Cancelled)
+            m_Status = OverlappedCommandState.Complete;
 
          return ratc;
       }

@@ -179,7 +179,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
     /// <summary>
     /// Runs the whole connect sequence. If the plugin already reports a connection, nothing is
     /// reconnected: the warning is only written to the log, and the returned state stays Ok. Status
-    /// always ends as Completed, including after a failure or a Cancel call, because Go never
+    /// ends as Completed, including after a failure, or as Cancelled after a Cancel call; Go never
     /// checks for cancellation.
     /// </summary>
     public override IExecutionState Go()
@@ -241,7 +241,11 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         }
       }
 
-      Status = OverlappedCommandState.Complete;
+      lock (m_StatusLocker)
+      {
+        if (m_Status != OverlappedCommandState.Cancelled)
+          m_Status = OverlappedCommandState.Complete;
+      }
       return retVal;
     }
 
@@ -741,8 +745,8 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
     }
 
     /// <summary>
-    /// Only marks the command as cancelled. A Go call already in progress keeps running and sets
-    /// Completed at the end.
+    /// Only marks the command as cancelled. A Go call already in progress keeps running and leaves
+    /// Cancelled in place at the end.
     /// </summary>
     public void Cancel()
     {

@@ -258,6 +258,18 @@ namespace TelbeRen.Tests
 			};
 			Ok(model.ExecuteCommandAction("System", "Apply"));
 			Assert.Equal(OverlappedCommandState.Cancelled, InnerStatus(model, "Apply", "m_IscApplyCommand"));
+
+			// A reset cancelled while it writes the defaults is not followed by an apply, which
+			// would report the missing licence here.
+			model = ConnectOffline(Model());
+			cancelled = false;
+			model.PropertyChanged += (sender, e) =>
+			{
+				if (e.PropertyName == "PropertiesEditable" && !cancelled) CancelFromAnotherThread(model);
+				cancelled = true;
+			};
+			Ok(model.ExecuteCommandAction("System", "ResetToDefault"));
+			Assert.Equal(OverlappedCommandState.Cancelled, InnerStatus(model, "ResetToDefault", "m_IscResetToDefaultCommand"));
 		}
 	}
 }

@@ -187,9 +187,11 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 					PropertiesHelper.AddQuerySetPropertyValue(querySetProp, m_AllProperties[i], value);
 				}
 				state.Append(m_Handler.PostCommandAndWait(querySetProp));
-				// Set to complete only when both queries return without throwing. Cancel only
-				// changes this status, so a reset already in progress still runs to the end.
-				m_Status = OverlappedCommandState.Complete;
+				// Set to complete only when both queries return without throwing and no Cancel came
+				// in. Cancel only changes this status, so a reset already in progress still runs to
+				// the end.
+				if (m_Status != OverlappedCommandState.Cancelled)
+					m_Status = OverlappedCommandState.Complete;
 			}
 			catch (Exception ex)
 			{

@@ -96,7 +96,8 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         {
             if (this.m_IscResetToDefaultCommand != null)
             {
-                // Canceling the reset only marks its status; a Go already running is not stopped.
+                // Canceling the reset only marks its status; a Go already running is not stopped,
+                // but it ends Cancelled and apply is skipped.
                 this.m_IscResetToDefaultCommand.Cancel();
             }
 
@@ -145,7 +146,7 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
         IList<XElement> m_AllProperties;
         /// <summary>
         /// Moves from Running to Complete only on a full run;
-        /// Cancel sets Cancelled.
+        /// Cancel sets Cancelled, which the run keeps.
         /// </summary>
         OverlappedCommandState m_Status;
 
@@ -248,8 +249,10 @@ namespace TelbeRen.DPhyEditor.DPhy.Model.StateCore
 
                 m_Mal.PluginModel.PropertiesEditable = false;
 
-                // Reaching this status is what lets the outer handler go on to run apply.
-                m_Status = OverlappedCommandState.Complete;
+                // Reaching this status is what lets the outer handler go on to run apply; a Cancel
+                // that came in meanwhile keeps Cancelled, so no apply follows.
+                if (m_Status != OverlappedCommandState.Cancelled)
+                    m_Status = OverlappedCommandState.Complete;
             }
 
             catch (Exception e)

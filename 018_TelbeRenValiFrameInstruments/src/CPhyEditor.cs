@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using TelbeRen.ValiFrame;
@@ -194,7 +195,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Each setter builds its command first and then either sends it at once or appends it
             // with a ';' separator while a transaction is open.
-            string cmd = ":PLUG:CPHY:HSM:SYMR " + m_CPhyFgHandle + ", " + symbolRate;
+            string cmd = ":PLUG:CPHY:HSM:SYMR " + m_CPhyFgHandle + ", " + symbolRate.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -212,7 +213,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="resistorValue"></param>
         public void SetHsTerminationResistor(double resistorValue)
         {
-            string cmd = ":PLUG:CPHY:HSM:TERM:RES " + m_CPhyFgHandle + ", " + resistorValue;
+            string cmd = ":PLUG:CPHY:HSM:TERM:RES " + m_CPhyFgHandle + ", " + resistorValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -228,7 +229,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="voltageValue"></param>
         public void SetHsTerminationVoltage(double voltageValue)
         {
-            string cmd = ":PLUG:CPHY:HSM:TERM:VOLT " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:HSM:TERM:VOLT " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -271,7 +272,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             // The wire name becomes part of the command path. For example, line A gives
             // ":PLUG:CPHY:HSM:VOLT:WIRE1:HIGH".
-            string cmd = ":PLUG:CPHY:HSM:VOLT:" + Wire(line) + ":HIGH " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:HSM:VOLT:" + Wire(line) + ":HIGH " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -308,7 +309,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 return;
             }
             // The wire name goes into the path, and the handle and value follow as arguments.
-            string cmd = ":PLUG:CPHY:HSM:VOLT:" + Wire(line) + ":LOW " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:HSM:VOLT:" + Wire(line) + ":LOW " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -344,7 +345,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 return;
             }
-            string cmd = ":PLUG:CPHY:HSM:VOLT:" + Wire(line) + ":MID " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:HSM:VOLT:" + Wire(line) + ":MID " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -360,7 +361,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="timeValue"></param>
         public void SetHsFallTime(double timeValue)
         {
-            string cmd = ":PLUG:CPHY:IMP:HSFT " + m_CPhyFgHandle + ", " + timeValue;
+            string cmd = ":PLUG:CPHY:IMP:HSFT " + m_CPhyFgHandle + ", " + timeValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -377,7 +378,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="timeValue"></param>
         public void SetHsRiseTime(double timeValue)
         {
-            string cmd = ":PLUG:CPHY:IMP:HSRT " + m_CPhyFgHandle + ", " + timeValue;
+            string cmd = ":PLUG:CPHY:IMP:HSRT " + m_CPhyFgHandle + ", " + timeValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -394,7 +395,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="rmsValue"></param>
         public void SetBUJRms(double rmsValue)
         {
-            string cmd = ":PLUG:CPHY:IMP:JIT:BUJ:RMS " + m_CPhyFgHandle + ", " + rmsValue;
+            string cmd = ":PLUG:CPHY:IMP:JIT:BUJ:RMS " + m_CPhyFgHandle + ", " + rmsValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -415,8 +416,8 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Amplitude and frequency are joined with ';' so they are always sent or queued
             // together, amplitude first.
-            string cmd = ":PLUG:CPHY:IMP:JIT:SIN:AMP " + m_CPhyFgHandle + ", " + amplitude;
-            cmd += ";:PLUG:CPHY:IMP:JIT:SIN:FREQ " + m_CPhyFgHandle + ", " + frequency;
+            string cmd = ":PLUG:CPHY:IMP:JIT:SIN:AMP " + m_CPhyFgHandle + ", " + amplitude.ToString(CultureInfo.InvariantCulture);
+            cmd += ";:PLUG:CPHY:IMP:JIT:SIN:FREQ " + m_CPhyFgHandle + ", " + frequency.ToString(CultureInfo.InvariantCulture);
 
             if (m_M8000 == null)
                 return;
@@ -437,7 +438,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="amplitude"></param>
         public void SetHsDcd(double amplitude)
         {
-            string cmd = ":PLUG:CPHY:IMP:HISP:DCD " + m_CPhyFgHandle + ", " + amplitude;
+            string cmd = ":PLUG:CPHY:IMP:HISP:DCD " + m_CPhyFgHandle + ", " + amplitude.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -457,9 +458,9 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // The same width is set for pulses A, B and C together, as three commands joined with
             // ';'.
-            string cmd = ":PLUG:CPHY:IMP:LOWP:PULS:A " + m_CPhyFgHandle + ", " + value;
-            cmd += ";:PLUG:CPHY:IMP:LOWP:PULS:B " + m_CPhyFgHandle + ", " + value;
-            cmd += ";:PLUG:CPHY:IMP:LOWP:PULS:C " + m_CPhyFgHandle + ", " + value;
+            string cmd = ":PLUG:CPHY:IMP:LOWP:PULS:A " + m_CPhyFgHandle + ", " + value.ToString(CultureInfo.InvariantCulture);
+            cmd += ";:PLUG:CPHY:IMP:LOWP:PULS:B " + m_CPhyFgHandle + ", " + value.ToString(CultureInfo.InvariantCulture);
+            cmd += ";:PLUG:CPHY:IMP:LOWP:PULS:C " + m_CPhyFgHandle + ", " + value.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -514,7 +515,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 return;
             }
             // No level suffix here: the wire name ends the path and the amplitude is the argument.
-            string cmd = ":PLUG:CPHY:HYST:VOLT:" + Wire(line) + " " + m_CPhyFgHandle + ", " + amplitudePK;
+            string cmd = ":PLUG:CPHY:HYST:VOLT:" + Wire(line) + " " + m_CPhyFgHandle + ", " + amplitudePK.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -552,7 +553,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 return;
             }
             // Delay is sent as a per-wire skew command.
-            string cmd = ":PLUG:CPHY:IMP:SKEW:" + Wire(line) + " " + m_CPhyFgHandle + ", " + timeValue;
+            string cmd = ":PLUG:CPHY:IMP:SKEW:" + Wire(line) + " " + m_CPhyFgHandle + ", " + timeValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -568,7 +569,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="symbolRate"></param>
         public void SetLpSymbolRate(double symbolRate)
         {
-            string cmd = ":PLUG:CPHY:LPM:SYMR " + m_CPhyFgHandle + ", " + symbolRate;
+            string cmd = ":PLUG:CPHY:LPM:SYMR " + m_CPhyFgHandle + ", " + symbolRate.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -584,7 +585,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="resistorValue"></param>
         public void SetLpTerminationResistor(double resistorValue)
         {
-            string cmd = ":PLUG:CPHY:LPM:TERM:RES " + m_CPhyFgHandle + ", " + resistorValue;
+            string cmd = ":PLUG:CPHY:LPM:TERM:RES " + m_CPhyFgHandle + ", " + resistorValue.ToString(CultureInfo.InvariantCulture);
 
             if (m_M8000 == null)
                 return;
@@ -601,7 +602,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="voltageValue"></param>
         public void SetLpTerminationVoltage(double voltageValue)
         {
-            string cmd = ":PLUG:CPHY:LPM:TERM:VOLT " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:LPM:TERM:VOLT " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
 
             if (m_M8000 == null)
                 return;
@@ -638,7 +639,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 return;
             }
-            string cmd = ":PLUG:CPHY:LPM:VOLT:" + Wire(line) + ":HIGH " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:LPM:VOLT:" + Wire(line) + ":HIGH " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
 
             if (m_M8000 == null)
                 return;
@@ -675,7 +676,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 return;
             }
-            string cmd = ":PLUG:CPHY:LPM:VOLT:" + Wire(line) + ":LOW " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:LPM:VOLT:" + Wire(line) + ":LOW " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -781,7 +782,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="timeValue"></param>
         public void SetProtocolHsRequestDuration(double timeValue)
         {
-            string cmd = ":PLUG:CPHY:PROT:REQ:DUR " + m_CPhyFgHandle + ", " + timeValue;
+            string cmd = ":PLUG:CPHY:PROT:REQ:DUR " + m_CPhyFgHandle + ", " + timeValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -796,7 +797,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="timeValue"></param>
         public void SetProtocolHsPrepareDuration(double timeValue)
         {
-            string cmd = ":PLUG:CPHY:PROT:PREP:DUR " + m_CPhyFgHandle + ", " + timeValue;
+            string cmd = ":PLUG:CPHY:PROT:PREP:DUR " + m_CPhyFgHandle + ", " + timeValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -889,7 +890,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="timeValue"></param>
         public void SetProtocolHsExitDuration(double timeValue)
         {
-            string cmd = ":PLUG:CPHY:PROT:EXIT:DUR " + m_CPhyFgHandle + ", " + timeValue;
+            string cmd = ":PLUG:CPHY:PROT:EXIT:DUR " + m_CPhyFgHandle + ", " + timeValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -905,7 +906,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="samplingValue"></param>
         public void SetAWGSampleRate(double samplingValue)
         {
-            string cmd = ":PLUG:CPHY:LINK:SAMP " + m_CPhyFgHandle + ", " + samplingValue;
+            string cmd = ":PLUG:CPHY:LINK:SAMP " + m_CPhyFgHandle + ", " + samplingValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -1074,7 +1075,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetTriggerHighLevel(double levelValue)
         {
             // The trigger levels follow the same send-or-queue pattern as the signal setters.
-            string cmd = ":PLUG:CPHY:TRIG:VOLT:HIGH " + m_CPhyFgHandle + ", " + levelValue;
+            string cmd = ":PLUG:CPHY:TRIG:VOLT:HIGH " + m_CPhyFgHandle + ", " + levelValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -1090,7 +1091,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="levelValue"></param>
         public void SetTriggerLowLevel(double levelValue)
         {
-            string cmd = ":PLUG:CPHY:TRIG:VOLT:LOW " + m_CPhyFgHandle + ", " + levelValue;
+            string cmd = ":PLUG:CPHY:TRIG:VOLT:LOW " + m_CPhyFgHandle + ", " + levelValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -1130,9 +1131,9 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetESpikeArea(CPhyLineE line, double eSpikeArea)
         {
             // Same choice between the ALL command and the per-wire command as in SetESpikeMode.
-            string cmd = ":PLUG:CPHY:ESP:AREA " + m_CPhyFgHandle + ", " + eSpikeArea;
+            string cmd = ":PLUG:CPHY:ESP:AREA " + m_CPhyFgHandle + ", " + eSpikeArea.ToString(CultureInfo.InvariantCulture);
             if (line != CPhyLineE.All)
-                cmd = ":PLUG:CPHY:ESP:AREA:" + Wire(line) + " " + m_CPhyFgHandle + ", " + eSpikeArea;
+                cmd = ":PLUG:CPHY:ESP:AREA:" + Wire(line) + " " + m_CPhyFgHandle + ", " + eSpikeArea.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -1151,9 +1152,9 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetESpikeLogicalOneInputVoltage(CPhyLineE line, double voltageValue)
         {
             // Same choice between the ALL command and the per-wire command as in SetESpikeMode.
-            string cmd = ":PLUG:CPHY:ESP:LHIG " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:ESP:LHIG " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
             if (line != CPhyLineE.All)
-                cmd = ":PLUG:CPHY:ESP:LHIG:" + Wire(line) + " " + m_CPhyFgHandle + ", " + voltageValue;
+                cmd = ":PLUG:CPHY:ESP:LHIG:" + Wire(line) + " " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -1172,9 +1173,9 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetESpikeLogicalZeroInputVoltage(CPhyLineE line, double voltageValue)
         {
             // Same choice between the ALL command and the per-wire command as in SetESpikeMode.
-            string cmd = ":PLUG:CPHY:ESP:LLOW " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:ESP:LLOW " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
             if (line != CPhyLineE.All)
-                cmd = ":PLUG:CPHY:ESP:LLOW:" + Wire(line) + " " + m_CPhyFgHandle + ", " + voltageValue;
+                cmd = ":PLUG:CPHY:ESP:LLOW:" + Wire(line) + " " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -1191,7 +1192,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="voltageValue"></param>
         public void SetOutOffset(double voltageValue)
         {
-            string cmd = ":PLUG:CPHY:VOLT:OFFS " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:VOLT:OFFS " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -1208,7 +1209,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="voltageValue"></param>
         public void SetOutAmplitude(double voltageValue)
         {
-            string cmd = ":PLUG:CPHY:VOLT:AMP " + m_CPhyFgHandle + ", " + voltageValue;
+            string cmd = ":PLUG:CPHY:VOLT:AMP " + m_CPhyFgHandle + ", " + voltageValue.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 
@@ -1324,7 +1325,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="value"></param>
         public void SetISIScale(double value)
         {
-            string cmd = ":PLUG:CPHY:ISI:SCALE " + m_CPhyFgHandle + ", " + value;
+            string cmd = ":PLUG:CPHY:ISI:SCALE " + m_CPhyFgHandle + ", " + value.ToString(CultureInfo.InvariantCulture);
             if (m_M8000 == null)
                 return;
 

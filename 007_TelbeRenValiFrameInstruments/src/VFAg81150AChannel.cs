@@ -407,9 +407,10 @@ namespace TelbeRen.ValiFrame.Instruments
             float[] uData = new float[pattern_length];
 
             // The weights add up to 1, so the sum stays within ±1, the range SetUserFunctionData
-            // maps without clipping. Both cosines are 1 at i = 0, so the peak reaches 1.
-            double factor1 = amplitude1 / (amplitude1 + amplitude2);
-            double factor2 = amplitude2 / (amplitude1 + amplitude2);
+            // maps without clipping. Both cosines are 1 at i = 0, so the peak reaches 1. Without
+            // any amplitude both weights are 0 and the waveform is flat.
+            double factor1 = (amplitude1 + amplitude2) == 0 ? 0 : amplitude1 / (amplitude1 + amplitude2);
+            double factor2 = (amplitude1 + amplitude2) == 0 ? 0 : amplitude2 / (amplitude1 + amplitude2);
 
             for (int i = 0; i < pattern_length; i++)
             {
@@ -497,9 +498,9 @@ namespace TelbeRen.ValiFrame.Instruments
             float[] uData = new float[numberOfSamples];
 
             // Tone 1 uses sine and tone 2 cosine. The weights add up to 1, which keeps the sum
-            // within ±1.
-            double sinFactor = amplitude1 / (amplitude1 + amplitude2);
-            double cosFactor = amplitude2 / (amplitude1 + amplitude2);
+            // within ±1. Without any amplitude both weights are 0 and the waveform is flat.
+            double sinFactor = (amplitude1 + amplitude2) == 0 ? 0 : amplitude1 / (amplitude1 + amplitude2);
+            double cosFactor = (amplitude1 + amplitude2) == 0 ? 0 : amplitude2 / (amplitude1 + amplitude2);
 
             for (int i = 0; i < numberOfSamples; i++)
             {

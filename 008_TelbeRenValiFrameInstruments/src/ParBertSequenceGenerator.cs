@@ -532,7 +532,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			else
 			{
 				output.Write(",(LOOP2,0," + loops + ",\"00\",");
-				output.Write("(BLOCK,0," + blockLen + "," + "0,\"00\",()" + ",");
+				output.Write("(BLOCK,0," + period + "," + "0,\"00\",()" + ",");
 				output.Write("PAUSE,0,0" + ")" + "),\"\",");
 			}
 

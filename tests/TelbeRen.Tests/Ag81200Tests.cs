@@ -114,6 +114,17 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void AnalyzerSequence_WaitBlockIsThePeriodTheLoopCountIsBasedOn()
+		{
+			ParBertSequenceGenerator generator = new ParBertSequenceGenerator { NumberOfChannels = 2, BlockLengthGranularity = 48 };
+			StringWriter sequence = new StringWriter();
+			// 1056 bits: the first multiple of 48 from 1024; 2 * 1E8 / 1056 rounds to 189394 loops
+			generator.GenerateAnalyzerSequenceData(sequence, Script("  1. Sync;\n"), true, 1e8);
+			Assert.Equal("(3.0,\"\",(SEQ,(LOOP2,0,189394,\"00\",(BLOCK,0,1056,0,\"00\",(),PAUSE,0,0)),\"\",(BLOCK,0,1024,0,\"00\",SYNC,\"Sync0\",0,0),"
+				+ "\"\",(LOOP5,1,INF,\"00\",(BLOCK,0,1024,0,\"00\",(),\"Sync0\",0,0))))", sequence.ToString());
+		}
+
+		[Fact]
 		public void DriverErrors_CarryTheFirmwareErrorQueueOrTheStatusText()
 		{
 			VFAg81200 parBert = Connect(AddSystem());

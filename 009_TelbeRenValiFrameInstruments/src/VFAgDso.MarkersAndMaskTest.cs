@@ -161,10 +161,10 @@ namespace TelbeRen.ValiFrame.Instruments
             if (Offline == false)
             {
                 string result = QueryString(":MARKer:MODE?");
-                // The reply is matched by its prefix. MA is needed to tell MEASUREMENTS apart from
+                // The reply is matched by its prefix. ME is needed to tell MEASUREMENT apart from
                 // MANUAL, and anything unmatched becomes MANUAL.
                 if (result.StartsWith("O")) mode = MarkerModeE.OFF;
-                else if (result.StartsWith("MA")) mode = MarkerModeE.MEASUREMENT;
+                else if (result.StartsWith("ME")) mode = MarkerModeE.MEASUREMENT;
                 else if (result.StartsWith("W")) mode = MarkerModeE.WAVEFORM;
                 else mode = MarkerModeE.MANUAL;
                 return true;

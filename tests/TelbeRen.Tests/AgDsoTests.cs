@@ -181,5 +181,21 @@ namespace TelbeRen.Tests
 				Assert.Empty(dso.GetWaveFormYData(ScopeSourceE.CHANnel1, true));
 			}
 		}
+
+		[Fact]
+		public void MarkerMode_ManualAndMeasurementReadBackAsSet()
+		{
+			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0", 0))
+			{
+				VFAgDso dso = Connect(device);
+				MarkerModeE mode;
+				foreach (MarkerModeE set in new[] { MarkerModeE.MANUAL, MarkerModeE.MEASUREMENT })
+				{
+					dso.SetMarkerMode(set);
+					Assert.True(dso.GetMarkerMode(out mode));
+					Assert.Equal(set, mode);
+				}
+			}
+		}
 	}
 }

@@ -51,12 +51,9 @@ namespace TelbeRen.ValiFrame.Base
 		/// <returns>The converted Value</returns>
 		protected override string ToString(DateTime value)
 		{
-			// Changes the culture of the whole calling thread, not just this call, and the change
-			// remains after the method returns.
-			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US", false);
 			// The en-US general format gives a fixed text such as "3/4/2021 2:05:00 PM" regardless
 			// of the user's locale.
-			return value.ToString();
+			return value.ToString(new CultureInfo("en-US", false));
 		}
 
 		/// <summary>
@@ -66,12 +63,10 @@ namespace TelbeRen.ValiFrame.Base
 		/// <returns>True if this was succesfull</returns>
 		public override bool FromString(string str)
 		{
-			// Parsing uses the same en-US culture as ToString so that the text round-trips; the
-			// thread culture again stays changed.
-			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US", false);
+			// Parsing uses the same en-US culture as ToString so that the text round-trips.
 			try
 			{
-				this.Value = Convert.ToDateTime(str);
+				this.Value = Convert.ToDateTime(str, new CultureInfo("en-US", false));
 			}
             catch (Exception e)
             {

@@ -619,9 +619,10 @@ namespace TelbeRen.ValiFrame.Base
 				}
 				else
 				{	// If child object could not be created then continue with next data table row
-					// The row is skipped so the loop still moves on when no object can be made for
-					// it.
-					++index;
+					// A stand-in list that is not kept reads the row and the rows of its children,
+					// so the loop still moves on to the next child when no object can be made for it.
+					new VFObjectList(childName).FromDataTable(dataTable, ref index);
+					VFReference.LoadedObjectsHashTable.Remove(unqiueChildObjectID);
 				}
 			}
 
@@ -747,9 +748,20 @@ namespace TelbeRen.ValiFrame.Base
 					}
 					else
 					{
-						// If no child object exists, the stream has moved past only the header;
-						// the loop then reads the record body as the next header.
+						// If no child object exists, a stand-in that is not kept reads the record, so
+						// that the loop goes on at the next one: a list reads its children, any other
+						// object the string that ToBinary writes.
 						this.Log(VFLogSeverityTypeE.Warning, "There is either no object in the object list \"{0}\" (data table ID {1}) which corresponds to the loaded child data \"{2}\" (data table ID {3}) or this object could not be created", this.Name, loadedID, childName, unqiueChildObjectID);
+						Type childType = null;
+						foreach(Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+						{
+							childType = childType ?? assembly.GetType((string)VFObject.TypeNameHashTable[typeID]);
+						}
+						VFObject standIn = typeof(VFObjectList).IsAssignableFrom(childType) ? new VFObjectList(childName) : new VFObject(childName);
+						binaryReader.BaseStream.Position = childPosition;
+						long standInID;
+						standIn.FromBinaryReader(binaryReader, out standInID);
+						VFReference.LoadedObjectsHashTable.Remove(unqiueChildObjectID);
 					}
 				}
 

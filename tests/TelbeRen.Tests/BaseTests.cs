@@ -214,6 +214,34 @@ namespace TelbeRen.Tests
 			Assert.False(VFPropertyOwner.LoadSettingsFile(corrupt));
 		}
 
+		// Types that a list without CreateItem cannot create when it loads them.
+		public class TestLeaf : VFObject { public TestLeaf(string name) : base(name) { SubscribeType(2000, typeof(TestLeaf).ToString()); } }
+		public class TestList : VFObjectList { public TestList(string name) : base(name) { SubscribeType(2001, typeof(TestList).ToString()); } }
+
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void Storage_ChildThatCannotBeCreatedIsPassedOverAndLaterChildrenLoad(bool binary)
+		{
+			TestList unknownList = new TestList("Gone List");
+			unknownList.Add(new VFString("Inner", "x"));
+			VFObjectList saved = new VFObjectList("Saved");
+			saved.AddRange(new object[] { new TestLeaf("Gone"), unknownList, new VFString("Kept", "after") });
+			VFObjectList loaded = new VFObjectList("Saved");
+			loaded.Add(new VFString("Kept", ""));
+			if (binary)
+			{
+				MemoryStream stream = new MemoryStream();
+				Assert.True(saved.SaveBinaryTo(stream));
+				stream.Position = 0;
+				Assert.True(loaded.LoadBinaryFrom(stream));
+			}
+			else
+				Assert.True(loaded.FromDataSet(saved.ToDataSet()));
+			Assert.Equal(1, loaded.Count);
+			Assert.Equal("after", ((VFString)loaded[0]).Value);
+		}
+
 		// Job 3: the log
 		[Fact]
 		public void Log_EntriesReachFileAndListAndSeveritiesFilter()

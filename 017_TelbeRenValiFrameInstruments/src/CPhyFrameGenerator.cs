@@ -1897,10 +1897,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 while ((configSetting % m_CPhyTimings.HsFrequency) != 0)
                 {
                     configSetting -= 10e6;
-                    // This bails out to the configuration default only if the stepped value lands
-                    // exactly on 1 Hz; the loop otherwise keeps running until the floating-point
-                    // remainder reaches zero.
-                    if (configSetting == 1)
+                    // No multiple was found above 0 Hz (0 would divide evenly), so the
+                    // configuration default is used.
+                    if (configSetting <= 0)
                     {
                         if (Configuration == CPhyConfigE.M8190A)
                         {

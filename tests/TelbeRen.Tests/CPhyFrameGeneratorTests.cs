@@ -172,6 +172,21 @@ namespace TelbeRen.Tests
 			Assert.Equal(StartupMode.OnStart, properties.GetPropertyProxiesByFullName("StartupMode$").Single().Value);
 		}
 
+		// 1234.5 MSps has no multiple in 10 MHz steps up to 16.25 GHz: the AWG keeps the default sample rate.
+		[Fact]
+		public void ScpiEditor_SymbolRateWithoutAMultipleKeepsTheDefaultSampleRate()
+		{
+			using (ScpiDeviceServer dev = new ScpiDeviceServer("Keysight Technologies,M8020A,SN1,1.0", 0))
+			{
+				VFAgM8000JBert m8000 = M8000(dev);
+				CPhyFrameGenerator generator = new CPhyFrameGenerator();
+				generator.SetInstruments(m8000, null, null, null);
+				generator.SetHsDataRate(1.2345e9);
+				generator.SetFrequency();
+				Assert.Equal("16250000000", Query(m8000, ":PLUG:CPHY:LINK:SAMP"));
+			}
+		}
+
 		[Fact]
 		public void Sequence_MalformedFileAndPrbsInTheInitBlockAreRefused()
 		{

@@ -582,6 +582,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             levels.Add(DefaultLevels.V_CHigh);
             levels.Add(DefaultLevels.V_CMid);
             levels.Add(DefaultLevels.V_CLow);
+            levels.Add(DefaultLevels.V_LPHighA);
+            levels.Add(DefaultLevels.V_LPLowA);
+            levels.Add(DefaultLevels.V_LPHighB);
+            levels.Add(DefaultLevels.V_LPLowB);
+            levels.Add(DefaultLevels.V_LPHighC);
+            levels.Add(DefaultLevels.V_LPLowC);
             levels.Add(DefaultLevels.HSTermResistor);
             levels.Add(DefaultLevels.LPTermResistor);
             ((VFNumberArray1D)ProductInfo.ProductProperties["Levels"]).Value = levels.Value;

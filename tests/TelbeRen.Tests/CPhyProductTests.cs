@@ -219,6 +219,20 @@ namespace TelbeRen.Tests
 			Assert.Contains("Calibration", product.CurrentProcedureSet.Children.Cast<VFProcedureSubset>().Select(s => s.Name));
 		}
 
+		// Job 2: the stored levels (as a remote client edits them after the product is created) become the defaults at Configure.
+		[Fact]
+		public void Job2_StoredLevelsRestoredByConfigure()
+		{
+			CPhyProduct product = Create(new CPhyStation());
+			product.SavedLevels.Value[0] = 0.444;
+			product.SavedLevels.Value[9] = 1.1;
+			product.ShowConfigDialog = false;
+			Assert.True(product.Configure());
+			Assert.Equal(0.444, product.DefaultLevels.V_AHigh, 6);
+			Assert.Equal(1.1, product.DefaultLevels.V_LPHighA, 6);
+			Assert.Equal(50, product.DefaultLevels.HSTermResistor, 6);
+		}
+
 		// Job 3: a level calibration and a receiver test in the offline run: graph tables, results and HTML pages.
 		[Fact]
 		public void Job3_OfflineRunOfCalibrationAndReceiverTestFillsTablesAndHtmlViewer()

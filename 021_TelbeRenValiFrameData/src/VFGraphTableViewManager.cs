@@ -165,8 +165,7 @@ namespace TelbeRen.ValiFrame.Data
     {
       if (ViewerManager == null)
         return false;
-      // Parameters 3 to 5 hold the colour values; the viewer thread reads only the first three
-      // parameters of this command.
+      // Parameters 3 to 5 hold the colour values; the viewer thread passes them on to the view.
       VFViewerCommand command = new VFViewerCommand(ViewerCommandType.ViewAddEntry, new object[] { Index, columnID, entry.ToString(), Red, Green, Blue });
       ViewerManager.CommandList.Add(command);
       return true;

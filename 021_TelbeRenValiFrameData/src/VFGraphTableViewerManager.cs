@@ -174,9 +174,14 @@ namespace TelbeRen.ValiFrame.Data
                     IVFGraphTableView view = ((VFGraphTableViewManager)ViewManagerList[(int)cmd.ParameterList[0]]).View;
                     if (view != null)
                     {
-                      // Parameter 2 is a string or a VFValue, matching the AddEntry overload used.
-                      // Extra colour arguments from the coloured overload are ignored here.
-                      if (cmd.ParameterList[2].GetType() == typeof(string))
+                      // Parameter 2 is a string or a VFValue, matching the AddEntry overload used;
+                      // the coloured overload adds the colour values as parameters 3 to 5.
+                      if (cmd.ParameterList.Length > 3)
+                      {
+                        if (view.AddEntry((long)cmd.ParameterList[1], (string)cmd.ParameterList[2], (int)cmd.ParameterList[3], (int)cmd.ParameterList[4], (int)cmd.ParameterList[5]) == false)
+                          Log(VFLogSeverityTypeE.Critical, "Could not add coloured string entry to graph table view");
+                      }
+                      else if (cmd.ParameterList[2].GetType() == typeof(string))
                       {
                         if (view.AddEntry((long)cmd.ParameterList[1], (string)cmd.ParameterList[2]) == false)
                           Log(VFLogSeverityTypeE.Critical, "Could not add string entry to graph table view");

@@ -1,7 +1,11 @@
 using System;
 using System.Data;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Text;
+using System.Threading;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Data;
 using Xunit;
@@ -176,6 +180,35 @@ namespace TelbeRen.Tests
 			Assert.Equal(new[] { Path.Combine(dir, "20.png"), Path.Combine(dir, "30.png") }, td.GetImageFilenameList());
 			Assert.Equal(new[] { 20, 30 }, Array.ConvertAll(td.GetImageList(), image => image.Height));
 			Directory.Delete(dir, true);
+		}
+
+		// Stands in for a viewer plug-in: records each call it gets; Create... returns the next stand-in.
+		private class Recorder : RealProxy
+		{
+			private readonly List<string> m_Calls;
+			private readonly Recorder m_Created;
+			public Recorder(Type type, List<string> calls, Recorder created) : base(type) { m_Calls = calls; m_Created = created; }
+			public override IMessage Invoke(IMessage msg)
+			{
+				IMethodCallMessage call = (IMethodCallMessage)msg;
+				m_Calls.Add(call.MethodName + "(" + string.Join(",", call.Args) + ")");
+				object result = call.MethodName.StartsWith("Create") ? m_Created.GetTransparentProxy() : (object)true;
+				return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+			}
+		}
+
+		// The asynchronous viewer passes each call on to the plug-in's view as it was made, a coloured entry with its colour.
+		[Fact]
+		public void Viewer_QueuedEntriesReachTheViewAsMade()
+		{
+			List<string> calls = new List<string>();
+			Recorder view = new Recorder(typeof(IVFGraphTableView), calls, null);
+			Recorder factory = new Recorder(typeof(IVFGraphTableViewerFactory), calls, new Recorder(typeof(IVFGraphTableViewer), calls, view));
+			VFGraphTableViewerManager viewer = (VFGraphTableViewerManager)new VFGraphTableViewerFactoryManager((IVFGraphTableViewerFactory)factory.GetTransparentProxy()).CreateViewer();
+			while (!viewer.Running) Thread.Sleep(10);
+			IVFGraphTableView manager = viewer.CreateView();
+			Assert.True(manager.AddEntry(7, "pass", 0, 255, 0) && manager.AddEntry(7, "plain") && viewer.Close());
+			Assert.Equal(new[] { "CreateViewer()", "CreateView()", "AddEntry(7,pass,0,255,0)", "AddEntry(7,plain)", "Close()" }, calls);
 		}
 
 		// A graph chosen before any exists is the first one once added.

@@ -83,6 +83,7 @@ namespace TelbeRen.ValiFrame.Instruments
           try
           {
             var soap = new SoapFormatter();
+            soap.SurrogateSelector = new SettingTypeFilter(typeof(MipiTimings), typeof(MipiModeE), typeof(double));
             MipiTimings ts = (MipiTimings)soap.Deserialize(fs);
 
             HsFrequency = ts.HsFrequency;

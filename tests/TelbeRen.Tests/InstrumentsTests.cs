@@ -412,6 +412,10 @@ namespace TelbeRen.Tests
 			MipiTimings timings = new MipiTimings();
 			Assert.Throws<VFException>(() => timings.Load(Path.Combine(m_Dir, "Missing.xml")));
 			Assert.Throws<VFException>(() => timings.Load(file));
+			File.WriteAllText(file, "<SOAP-ENV:Envelope xmlns:SOAP-ENV=\"http://schemas.xmlsoap.org/soap/envelope/\"><SOAP-ENV:Body>"
+				+ "<a1:Version id=\"ref-1\" xmlns:a1=\"http://schemas.microsoft.com/clr/ns/System\"><_Major>1</_Major><_Minor>2</_Minor><_Build>-1</_Build><_Revision>-1</_Revision></a1:Version>"
+				+ "</SOAP-ENV:Body></SOAP-ENV:Envelope>");
+			Assert.Contains("System.Version", Assert.Throws<VFException>(() => timings.Load(file)).Message);
 		}
 
 		// Job 7: switch matrix routing

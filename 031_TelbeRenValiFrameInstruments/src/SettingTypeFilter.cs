@@ -7,7 +7,7 @@ namespace TelbeRen.ValiFrame.Instruments
     /// Set as a formatter's surrogate selector, which is asked about the type of every value read:
     /// lets a settings file hold only the given types and refuses a file naming any other type.
     /// </summary>
-    internal class SettingTypeFilter : ISurrogateSelector
+    public class SettingTypeFilter : ISurrogateSelector
     {
         private readonly Type[] m_Types;
 

@@ -61,6 +61,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 
             m_SingleScan = true;
 
+            // The baseline check in base.Init drives the configured levels, not those left by an
+            // earlier sweep.
+            m_testedHigh = m_HighLevel.Value;
+            m_testedLow = m_LowLevel.Value;
+
             if (!base.Init())
             {
                 return false;
@@ -148,6 +153,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
                 m_MeasValue.Value = val;
             }
             #endregion
+
+            // The first step drives the levels of the first swing about the common mode, as
+            // NextStep does for the later steps.
+            m_testedHigh = m_HsOffset.Value + m_MeasValue.Value / 4;
+            m_testedLow = m_HsOffset.Value - m_MeasValue.Value / 4;
 
             // Both tested limits start at the first swing, so with binary search the initial step
             // size m_MaxTested - m_MinTested is zero.

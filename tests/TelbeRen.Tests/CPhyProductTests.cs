@@ -387,6 +387,23 @@ namespace TelbeRen.Tests
 			Assert.Equal(ProcedureResultType.Passed, Procedure(product, "Test 2.2.1").Result.Value);
 		}
 
+		// 2.3.2 with V_IHHS edited after the product was created: the first step (it fails) drives the edited
+		// levels, those of the swing it reports.
+		[Fact]
+		public void Vidth_FirstStepDrivesTheLevelsEditedAfterCreation()
+		{
+			CPhyStation station = new CPhyStation();
+			CPhyProduct product = Configured(station);
+			StoreLevelCalibrations(station);
+			((VFValue)Procedure(product, "Test 2.3.2").Properties.Cast<VFObject>().First(p => p.Name == "V_IHHS")).Value = 0.35;
+			m_Answers.Enqueue(ButtonE.Green);
+			m_Answers.Enqueue(ButtonE.Red);
+			Run(station, product, "Test 2.3.2");
+			Assert.True(Logged("Testing V_OD = 350 mV, V_CM = 262.5 mV"));
+			Assert.Equal(0.35, station.CPhyFrameGenerator.CPhyLevels.V_AHigh, 6);
+			Assert.Equal(0.175, station.CPhyFrameGenerator.CPhyLevels.V_ALow, 6);
+		}
+
 		// A BER limit typed into the configuration dialog is kept (the maximum was below the default).
 		[Fact]
 		public void BerLimit_TypedValueKept()

@@ -259,9 +259,12 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_firstTime = true;
 
             InitializeComponent();
-            UpdateDialog(true);
-            m_Database = ((SerialBusStation)Product.Station).DataBase;
-            m_DatbaseOffline = ((SerialBusStation)Product.Station).DataBaseOffline;
+            if (Product != null)
+            {
+                UpdateDialog(true);
+                m_Database = ((SerialBusStation)Product.Station).DataBase;
+                m_DatbaseOffline = ((SerialBusStation)Product.Station).DataBaseOffline;
+            }
         }
 
         public MipiProduct Product

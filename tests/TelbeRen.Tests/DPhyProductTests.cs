@@ -204,6 +204,13 @@ namespace TelbeRen.Tests
 			Assert.Contains(tree, t => t.Name == "e-Spike Calibration 1500 MBps");
 		}
 
+		// Made with the parameterless constructor, without a product, the dialog still has its controls.
+		[Fact]
+		public void ConfigureDialogWithoutProduct_IsMade()
+		{
+			TestUi.Invoke(() => { using (ConfigureDialog dialog = new ConfigureDialog()) Assert.NotNull(Find<Button>(dialog, "Ok_Button")); });
+		}
+
 		// Job 3: an HS and an LP receiver test and a calibration run offline; tables go to the HTML viewer's pages and the
 		// calibration table to <Calibrations>\Offline\DPhy.
 		[Fact]

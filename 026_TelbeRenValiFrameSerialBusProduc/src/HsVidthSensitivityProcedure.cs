@@ -175,13 +175,13 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (m_TestMaxLimit)
             {
                 AddEntry(m_TableName, "Max Passed " + m_ParameterName, m_MaxPassed);
-                AddEntry(m_TableName, "Max Tested " + m_ParameterName, m_MaxTested);
+                AddEntry(m_TableName, "Max Tested " + m_ParameterName, m_Max);
                 AddEntry(m_TableName, "Max Spec " + m_ParameterName, upLimit);
             }
             if (m_TestMinLimit)
             {
                 AddEntry(m_TableName, "Min Passed " + m_ParameterName, m_MinPassed);
-                AddEntry(m_TableName, "Min Tested " + m_ParameterName, m_MinTested);
+                AddEntry(m_TableName, "Min Tested " + m_ParameterName, m_Min);
                 AddEntry(m_TableName, "Min Spec " + m_ParameterName, lowLimit);
             }
             if (m_SingleScan)

@@ -220,6 +220,8 @@ namespace TelbeRen.Tests
 			Assert.True(product.Configured = product.Configure());
 			Run(product, "Test 2.3.2/3 V_IDTH/V_IDTL Sensitivity Data0", "Test 2.1.2 V_IL Sensitivity Data0", "Amplifier Level Calibration Module 1");
 			Assert.Matches("Min Passed V_IDTH/V_IDTL(.|\n)*>70<", Result("Test 2.3.2/3 V_IDTH/V_IDTL Sensitivity Data0"));
+			// The fifth cell, Min Tested, is the lowest V_OD the sweep applied, not its start.
+			Assert.Matches("<tr>\\s*(<td[^>]*>[^<]*</td>){4}<td[^>]*>70</td>", Result("Test 2.3.2/3 V_IDTH/V_IDTL Sensitivity Data0"));
 			Assert.Matches("Max Passed V_IL(.|\n)*>550<", Result("Test 2.1.2 V_IL Sensitivity Data0"));
 			Assert.Matches("Target Amplitude(.|\n)*>850<", Result("Amplifier Level Calibration Module 1"));
 			Assert.True(File.Exists(Path.Combine(m_Dir, "Calibrations", "Offline", "DPhy", "OutputAmplifierm1.txt")));

@@ -80,6 +80,8 @@ namespace TelbeRen.ValiFrame.Instruments
             double[,] s1 = new double[4, 4];
             double[,] s2 = new double[4, 4];
             int nPorts = 4;
+            // Frequencies are kept in Hz; the option line names the file's unit, GHz by default.
+            double frequencyUnit = 1.0E9;
             bool invert = true;
             if (Path.GetExtension(fileName).ToLower().Contains("s2p"))
                 nPorts = 2;
@@ -101,6 +103,8 @@ namespace TelbeRen.ValiFrame.Instruments
                     if (line.StartsWith("!")) continue;
                     if (line.StartsWith("#"))
                     {
+                        string unit = line.ToLower();
+                        frequencyUnit = unit.Contains("ghz") ? 1.0E9 : unit.Contains("mhz") ? 1.0E6 : unit.Contains("khz") ? 1.0E3 : unit.Contains("hz") ? 1.0 : 1.0E9;
                         // The RI and dB tests are case-sensitive, but the MA test is not. A header
                         // that matches none of them is rejected.
                         if (line.Contains("Hz S RI"))
@@ -138,7 +142,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     // lines of 8 values each.
                     if ((words.Length < 9 && nPorts == 4) || (words.Length < 5 && nPorts == 2))
                         throw (new Exception("Syntax Error in Line " + lineNo + ": " + line));
-                    parameter.frequency = double.Parse(words[0]);
+                    parameter.frequency = double.Parse(words[0]) * frequencyUnit;
                     parameter.sr = new double[4, 4];
                     parameter.si = new double[4, 4];
 

@@ -40,14 +40,25 @@ namespace TelbeRen.Tests
 		}
 
 		// Touchstone 2-port (S11 S21 S12 S22) of a channel with 1 ns delay and a 2 GHz pole, 0 to 10 GHz.
-		private string WriteChannelFile()
+		private string WriteChannelFile(string unit = "Hz", double hzPerUnit = 1)
 		{
-			return WriteFile("Channel.s2p", new[] { "# Hz S RI R 50" }.Concat(Enumerable.Range(0, 101).Select(i =>
+			return WriteFile("Channel" + unit + ".s2p", new[] { "# " + unit + " S RI R 50" }.Concat(Enumerable.Range(0, 101).Select(i =>
 			{
 				double f = i * 1e8, phase = -2 * Math.PI * f * 1e-9 - Math.Atan(f / 2e9), magnitude = 1 / Math.Sqrt(1 + f * f / 4e18);
 				double re = magnitude * Math.Cos(phase), im = magnitude * Math.Sin(phase);
-				return Numbers(f, 0, 0, re, im, re, im, 0, 0);
+				return Numbers(f / hzPerUnit, 0, 0, re, im, re, im, 0, 0);
 			})));
+		}
+
+		[Theory]
+		[InlineData("GHz", 1e9)]
+		[InlineData("MHz", 1e6)]
+		public void SparamFilter_OptionLineUnitGivesFrequenciesInHz(string unit, double hzPerUnit)
+		{
+			SparamFilter hz = Read(new SparamFilter(), WriteChannelFile());
+			SparamFilter scaled = Read(new SparamFilter(), WriteChannelFile(unit, hzPerUnit));
+			Assert.Equal(hz.sParameter.Select(p => p.frequency), scaled.sParameter.Select(p => Math.Round(p.frequency)));
+			Assert.Equal(hz.ComplexFilter[0, 1], scaled.ComplexFilter[0, 1], 15);
 		}
 
 		// Step response "time value" lines (as Mipi_M8195ADeembedding.dat): a tanh step at 3 ns, 20 ps apart.

@@ -613,11 +613,11 @@ namespace TelbeRen.ValiFrame.Sequence
         /// <returns>The <see cref="VFConnectionSetup"/> object which has been set as active connection.</returns>
         public virtual VFConnectionSetup SetActiveConnection(string connection)
         {
-            // Choosing "No Connection" replaces an existing active connection with an empty
-            // placeholder but leaves null as null, and always returns null.
+            // Choosing "No Connection" makes an empty placeholder of that name the active
+            // connection, and always returns null.
             if (connection == NOCONNECTION)
             {
-                if (m_ActiveConnection != null)
+                if ((m_ActiveConnection == null) || (m_ActiveConnection.PureName != connection))
                 {
                     m_ActiveConnection = new VFConnectionSetup(connection, "", "");
                 }

@@ -468,6 +468,14 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void NoConnectionChosenFirst_IsTheActiveConnection()
+		{
+			TestStation station = new TestStation();
+			Assert.Null(station.SetActiveConnection(VFStation.NOCONNECTION));
+			Assert.Equal(VFStation.NOCONNECTION, station.ActiveConnection);
+		}
+
+		[Fact]
 		public void SearchDownwardsWalksEveryStepAndEndsOnTheStopValue()
 		{
 			List<double> tried = new List<double>();

@@ -1679,7 +1679,7 @@ public partial class SequenceParser : Parser {
 				}
 				else if ( (LA25_3 == RPAREN || LA25_3 == EOF || LA25_3 == COMMA) )
 				{
-					alt25 = 3;
+					alt25 = 6;
 				}
 				else if ( ((LA25_3 >= UINT && LA25_3 <= SINT) || (LA25_3 >= OLDHEXINT && LA25_3 <= ORDINALINT) || LA25_3 == SYMBOL || (LA25_3 >= LONGHEX && LA25_3 <= BINPAT)) )
 				{
@@ -1697,7 +1697,7 @@ public partial class SequenceParser : Parser {
 				break;
 			case FILENAME:
 				{
-				alt25 = 3;
+				alt25 = 4;
 				}
 				break;
 			default:

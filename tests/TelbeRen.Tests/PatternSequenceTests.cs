@@ -169,6 +169,14 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void FlipDisparity_CodesTheNextSymbolWithTheOtherDisparityAndFlipsNoBit()
+		{
+			PatternSequence seq = Process("Blocks:\n  A: K28.5-, FlipDisparity(), K28.5;\n  B: 0xFF, FlipDisparity();\nSequence:\n  1. A;\n  2. B;\n");
+			Assert.Equal("0011111010" + "0011111010", Bits(seq, 0));
+			Assert.Equal("11111111", Bits(seq, 1));
+		}
+
+		[Fact]
 		public void PwmWithAVariationSpeedKeepsTheLastBit()
 		{
 			PwmEncoder pwm = new PwmEncoder();

@@ -1611,8 +1611,8 @@ namespace TelbeRen.ValiFrame.Instruments
         }
 
         /// <summary>
-        /// Inverts the first bit of the first non-empty pattern sub-block after each error marker.
-        /// The channel must hold such data after the marker, or an error is raised.
+        /// Inverts the first bit of the first non-empty pattern sub-block after each bit-flip error
+        /// marker. The channel must hold such data after the marker, or an error is raised.
         /// </summary>
         private void DoErrorInsertion(List<List<SubBlock>> subBlocks)
         {
@@ -1620,7 +1620,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 for (int i = 0; i < subBlocks[iChannel].Count; i++)
                 {
-                    if (subBlocks[iChannel][i] is ErrorSubBlock)
+                    if (subBlocks[iChannel][i] is ErrorSubBlock && ((ErrorSubBlock)subBlocks[iChannel][i]).FlipBit)
                     {
                         bool didIt = false;
                         for (int j = i + 1; j < subBlocks[iChannel].Count; j++)

@@ -292,6 +292,12 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void XmlReportReaderGivesTheShortTestDescriptionOfTheResult()
+		{
+			Assert.Equal("0.2 V < VALUE < 0.8 V", new XmlReportReader(Report, TxAppE.Generic).GetShortTestDecription());
+		}
+
+		[Fact]
 		public void XmlReportReaderReadsTheReportsDecimalPointUnderACommaCulture()
 		{
 			System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;

@@ -375,8 +375,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
         {
             try
             {
-                // This path is evaluated from the document node, not from ResultRoot.
-                XmlNode comment = m_doc.SelectNodes("ComplianceResult/ShortTestDescriptor")[0];
+                XmlNode comment = m_doc.SelectNodes(m_ResultRoot + "/TestDescription/ShortTestDescriptor")[0];
                 if (comment.HasChildNodes)
                     return comment.FirstChild.Value.Trim();
                 else

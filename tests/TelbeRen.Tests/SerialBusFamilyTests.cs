@@ -297,6 +297,24 @@ namespace TelbeRen.Tests
 			Assert.Equal("0.2 V < VALUE < 0.8 V", new XmlReportReader(Report, TxAppE.Generic).GetShortTestDecription());
 		}
 
+		// A result that cannot be written (a parameter without a value) is left out; the results after it stay readable.
+		[Fact]
+		public void ResultXmlKeepsTheResultsAfterOneThatCannotBeWritten()
+		{
+			VFSerialBusProcedureResult[] results = new[] { 1, 2 }.Select(id =>
+			{
+				VFSerialBusProcedureResult result = new VFSerialBusProcedureResult("Eye " + id) { ProcedureName = "Eye " + id, ProcedureID = id, Value = ProcedureResultType.Passed };
+				VFTableData table = new VFTableData("Eye table " + id, false, false);
+				table.AddParameter("Lot", id == 1 ? null : "7");
+				result.ResultData.Add(table);
+				return result;
+			}).ToArray();
+			VFProcedureResultXmlConverter converter = new VFProcedureResultXmlConverter();
+			VFSerialBusProcedureResult[] read = converter.ConvertXmlToProcedureResult(converter.ConvertProcedureResultsToXml(results));
+			Assert.Equal(new[] { "Eye 2" }, read.Select(r => r.ProcedureName));
+			Assert.Equal("7", ((VFTableData)read[0].TableDataList[0]).ParameterHashTable["Lot"]);
+		}
+
 		[Fact]
 		public void XmlReportReaderReadsTheReportsDecimalPointUnderACommaCulture()
 		{

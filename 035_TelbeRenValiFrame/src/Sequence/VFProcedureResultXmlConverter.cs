@@ -57,17 +57,19 @@ namespace TelbeRen.ValiFrame.Sequence
             // own encoding, so this setting mainly governs what the XML declaration names.
             xmlWriterSettings.Encoding = new UnicodeEncoding(false, true);
             xmlWriterSettings.Indent = true;
-            XmlWriter xmlWriter = XmlWriter.Create(stringWriter, xmlWriterSettings);
-            xmlWriter.WriteStartDocument();
-            xmlWriter.WriteStartElement("TestResults");
-            xmlWriter.WriteAttributeString("version", "2.0");
-            // Each result is written inside its own try block, so a failing result is logged and
-            // the loop moves on to the next one.
+            XmlWriter documentWriter = XmlWriter.Create(stringWriter, xmlWriterSettings);
+            documentWriter.WriteStartDocument();
+            documentWriter.WriteStartElement("TestResults");
+            documentWriter.WriteAttributeString("version", "2.0");
+            XmlWriterSettings resultWriterSettings = new XmlWriterSettings();
+            resultWriterSettings.OmitXmlDeclaration = true;
+            // Each result is written inside its own try block to a writer of its own, and copied
+            // into the report only once it is complete. A failing result is logged and left out,
+            // and the loop moves on to the next one with the report's elements still balanced.
             foreach (TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily.VFSerialBusProcedureResult result in results)
             {
-                // If an exception is thrown partway through, the elements already opened for this
-                // result stay open. The next result or the final end calls then close them at
-                // whatever depth the writer has reached, so the output can be malformed.
+                StringWriter resultText = new StringWriter();
+                XmlWriter xmlWriter = XmlWriter.Create(resultText, resultWriterSettings);
                 try
                 {
                     xmlWriter.WriteStartElement("TestResult");
@@ -284,15 +286,17 @@ namespace TelbeRen.ValiFrame.Sequence
                     }
                     xmlWriter.WriteEndElement();
                     xmlWriter.WriteEndElement();
+                    xmlWriter.Close();
+                    documentWriter.WriteNode(XmlReader.Create(new StringReader(resultText.ToString())), false);
                 }
                 catch (Exception ex)
                 {
                     VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Could not save current test result. " + ex.Message);
                 }
             }
-            xmlWriter.WriteEndElement();
-            xmlWriter.WriteEndDocument();
-            xmlWriter.Close();
+            documentWriter.WriteEndElement();
+            documentWriter.WriteEndDocument();
+            documentWriter.Close();
             return stringWriter.ToString();
         }
 

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
+using System.Text.RegularExpressions;
 using TelbeRen.ValiFrame.Log2;
 
 
@@ -232,12 +233,12 @@ namespace TelbeRen.ValiFrame.UserInterface
                 String entryIDStr = entryID.ToString();
                 pos1 = 0;
                 int i = 0;
-                // Stops at the first line that contains the id's digits after its first character.
-                // If no line matches, the loop ends on the last element, and that line is
-                // selected.
+                // Stops at the first line that holds the id as a whole number after the time
+                // stamp, which ends at the line's first '>'. If no line matches, the loop ends on
+                // the last element, and that line is selected.
                 for (; i < (lineCount - 1); i++)
                 {
-                    if (lines[i].IndexOf(entryIDStr) > 0)
+                    if (Regex.IsMatch(lines[i], "^[^>]*>.*(?<![0-9])" + entryIDStr + "(?![0-9])"))
                         break;
                     pos1 += lines[i].Length;
                     pos1 += lineBreak;

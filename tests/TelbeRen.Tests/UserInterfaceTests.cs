@@ -115,6 +115,16 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void LogFileViewerHighlightsTheEntryNotItsDigitsInAnEarlierTimeStampOrId()
+		{
+			string file = Path.Combine(m_Dir, "digits.log");
+			File.WriteAllText(file, "12/17/2026 06:04:12> Info: Procedure 5010017 passed, Seq\n12/17/2026 06:04:13> Info: Procedure 17 needs calibration, Seq\n");
+			VFLogFileViewer viewer = OnUI(() => new VFLogFileViewer());
+			Assert.True(OnUI(() => viewer.LoadLogFile(file, 17)));
+			Assert.Contains("Procedure 17 needs calibration", SelectedLogLine(viewer));
+		}
+
+		[Fact]
 		public void LogFileViewerWithoutEntrySelectsTheLastLineAlsoInCrLfFiles()
 		{
 			string file = Path.Combine(m_Dir, "windows.log");

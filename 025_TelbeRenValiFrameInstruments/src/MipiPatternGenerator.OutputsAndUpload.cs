@@ -434,7 +434,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
 
             // Only a stalled worker triggers the retry. A worker that failed with an exception
-            // (-1) falls through and the method still returns true.
+            // (-1) falls through and the method returns false.
             if (m_SetupSystemSuccessful == 0)
             {
                 VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Restart pattern upload");
@@ -500,7 +500,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
             }
 
-            return true;
+            return m_SetupSystemSuccessful == 1;
         }
 
         /// <summary>

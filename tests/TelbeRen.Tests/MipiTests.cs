@@ -328,6 +328,18 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		// An upload whose worker fails (the AWG has gone from the network) reports the failure.
+		[Fact]
+		public void AwgMode_UploadToAwgGone_Fails()
+		{
+			WriteAwgFiles(m_Dir);
+			VFAgM8195A awg;
+			MipiPatternGenerator generator;
+			using (ScpiDeviceServer dev = M8195A())
+				generator = AwgGenerator(dev, m_Dir, out awg);
+			Assert.False(generator.UploadPattern());
+		}
+
 		// A sequence that uses one block twice; each ParBERT segment is named after its entry's block.
 		[Fact]
 		public void ParBertMode_BlockUsedTwice_SegmentsNamedAfterTheEntrysBlock()

@@ -1035,12 +1035,17 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 if (m_MultiBusLayout.ActiveBusses == 0)
                     throw new Exception("At least one bus must be active");
                 m_TestDataLanesSimultaneously.Value = m_MultiBusLayout.ActiveBusses == 1 ? false : true;
-                patterngenerator.TestAllLanesSimultaneously = m_TestDataLanesSimultaneously.Value;
-                patterngenerator.BusLayout = m_MultiBusLayout;
                 // The channel count is overwritten with the total lane count of all busses, so the
                 // stored "Number of Channels" follows the layout.
                 m_NumberOfChannels.Value = m_MultiBusLayout.TotalLength;
-                patterngenerator.SetChannels(m_MultiBusLayout.TotalLength);
+                // Only the local generator (M8000 offline, not plug-in) takes the layout here; the
+                // editor gets the lane count from Configure.
+                if (patterngenerator != null)
+                {
+                    patterngenerator.TestAllLanesSimultaneously = m_TestDataLanesSimultaneously.Value;
+                    patterngenerator.BusLayout = m_MultiBusLayout;
+                    patterngenerator.SetChannels(m_MultiBusLayout.TotalLength);
+                }
             }
             else
             {
@@ -1252,6 +1257,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_DefaultTiming.LpFrequency = m_LpFrequency.Value;
 
             m_MultiBusLayout = new MipiBusLayout();
+            ParseMultiBusSetting();
 
             m_ChannelList = new List<MipiChannelE>(NumberOfChannels);
 

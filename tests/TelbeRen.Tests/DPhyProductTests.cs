@@ -162,6 +162,16 @@ namespace TelbeRen.Tests
 			Assert.True(Logged("Can't find Spec file 1.20"));
 		}
 
+		// Multi-bus on: the layout gives the lanes. One active bus of three lanes is its clock and three data lanes.
+		[Fact]
+		public void Job2_MultiBusLayout_TreeAndLanesFollowTheLayout()
+		{
+			MipiProduct product = Create(Setting("MultiBus Enabled", true), Setting("MultiBus Layout", "3"));
+			Assert.True(product.Configured = product.Configure());
+			Assert.Equal(3, product.NumberOfChannels);
+			Assert.Equal(new[] { "Clock0", "Data0", "Data1", "Data2" }, Tree(product).Single(t => t.Name == "HS Tests").Children.Cast<VFSequenceTarget>().Select(t => t.Name));
+		}
+
 		// The sequence files that the product and its procedures name ship in Pattern\DPhy of the program folder,
 		// the start's Root, and read there as sequences (a name without a folder is looked up there, as LoadSequenceFromAnyFile does).
 		[Fact]

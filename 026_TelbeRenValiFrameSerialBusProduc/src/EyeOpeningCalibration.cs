@@ -1237,7 +1237,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                     // Both readings must be below 10 (seconds) before the transition counts as
                     // found. After 10 retries, about 20 s, an exception is thrown and caught
-                    // below, and double.MinValue is returned.
+                    // below, and zero is returned, which makes the caller abort.
                     if (channelCenterMax < 10 && bestCross < 10)
                     {
                         break;
@@ -1278,7 +1278,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             catch (Exception ex)
             {
                 Log(VFLogSeverityTypeE.Critical, ex.Message);
-                return double.MinValue;
+                return 0;
             }
         }
 

@@ -432,6 +432,28 @@ namespace TelbeRen.Tests
 				Assert.Equal(3, product.Station.GetConnection(calibration.GetConnectionName()).Description.Split(new[] { " Oscilloscope, Channel " }, StringSplitOptions.None).Length);
 		}
 
+		// The eye-opening calibration on a scope whose width histogram shows no data transition: the width reads 0,
+		// which stops the calibration, not a huge negative width that the jitter would be adjusted by.
+		[Fact]
+		public void EyeOpeningCalibration_NoDataTransition_WidthReadsZero()
+		{
+			MipiProduct product = Create(Setting("Spec Version", "1.20"));
+			product.HsFrequencies.FromString("2 GHz");
+			Assert.True(product.Configured = product.Configure());
+			EyeOpeningCalibration calibration = Tree(product).OfType<EyeOpeningCalibration>().Single();
+			using (ScpiDeviceServer scope = new ScpiDeviceServer("Keysight Technologies,DSO91304A,MY1234,05.71.0000", 0))
+			{
+				scope.Configure(":MEAS:HIST:MIN 100;:MEAS:HIST:MAX 100");
+				VFAgDso dso = new VFAgDso();
+				dso.Connect("TCPIP0::127.0.0.1::" + scope.Port + "::SOCKET", TimeSpan.FromSeconds(5), true, false);
+				typeof(MipiProcedure).GetField("m_Dso", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(calibration, dso);
+				calibration.SetRequiredInstruments(dso);
+				VFSequenceTarget.Sequencer = new VFSequencer();
+				Assert.Equal(0.0, typeof(EyeOpeningCalibration).GetMethod("MeasureEyeWidth", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(calibration, new object[] { false }));
+				dso.Disconnect();
+			}
+		}
+
 		// A reader that gives no bit count (-1) and 10,000 errors.
 		private class NoBitCountReader : IBerReader
 		{

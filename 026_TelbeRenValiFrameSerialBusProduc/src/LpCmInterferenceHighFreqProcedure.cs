@@ -128,7 +128,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
             m_TestPassed = true;
             m_MinPassed = m_MeasValue.Value;
-            m_MaxPassed = m_MeasValue.Value;
+            // Starts from zero, as for each later frequency, so no amplitude of an earlier run
+            // counts as passed.
+            m_MaxPassed = 0;
             m_ComplianceMode = (Product as VFProduct).ComplianceMode;
             
             if (m_ComplianceMode)
@@ -282,8 +284,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 {
                     m_InterferenceFrequency.Value = m_FrequenciesD[m_FrequencyIndex];
                     // Reset so the next frequency starts from zero; without this a pass at an
-                    // earlier frequency would carry over. Note that the first frequency instead
-                    // starts from the value set in Init.
+                    // earlier frequency would carry over. Init does the same for the first
+                    // frequency.
                     m_MaxPassed = 0;
                     m_TestRange.GetFirst(out value);
                     m_MeasValue.Value = value;

@@ -501,5 +501,42 @@ namespace TelbeRen.Tests
 			Assert.False(Logged("Output Amplifier Calibration missing"));
 			Assert.NotNull(Result("LP Level Calibration Data0"));
 		}
+
+		// A reader that counts 1e8 bits with the errors queued, none once the queue is empty.
+		private class QueuedErrorsReader : IBerReader
+		{
+			public readonly Queue<double> Errors = new Queue<double>();
+			public void Connect(string address) { }
+			public void Disconnect() { }
+			public void Init(string mode) { }
+			public void ResetDut() { }
+			public void Start() { }
+			public void Stop() { }
+			public void GetCounter(out double bitCounter, out double errorCounter) { bitCounter = 1e8; errorCounter = Errors.Count > 0 ? Errors.Dequeue() : 0; }
+			public bool GetReadCounterWithoutStopSupported() { return false; }
+			public double BitsPerFrame { get; set; }
+			public double CountedBitsPerFrame { get; set; }
+		}
+
+		// The LP interference test run a second time, where the first amplitude (150 mV) fails at 450 MHz: no amplitude
+		// passed there, so the test fails, whatever amplitude the first run ended on (250 mV, above the 200 mV spec).
+		[Fact]
+		public void LpInterferenceRunAgain_FirstAmplitudeFailingFailsTheTest()
+		{
+			VFPropertyOwner.Settings.DocumentElement.InnerXml += NoGraphics;
+			MipiProduct product = Create();
+			QueuedErrorsReader reader = new QueuedErrorsReader();
+			product.BerReader.Value = VFMipiBerReaderE.Custom_BER_Reader;
+			typeof(MipiProduct).GetField("m_CustomBerReader", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(product, reader);
+			Assert.True(product.Configured = product.Configure());
+			VFProcedure test = Tree(product).OfType<VFProcedure>().Single(p => p is LpCmInterferenceHighFreqProcedure && p.Name.EndsWith("Data0"));
+			Run(product, test.Name);
+			Assert.Equal(ProcedureResultType.Passed, test.Result.Value);
+			TestUi.Invoke(m_Form.Close);
+			reader.Errors.Enqueue(0);
+			reader.Errors.Enqueue(1e8);
+			Run(product, test.Name);
+			Assert.Equal(ProcedureResultType.Failed, test.Result.Value);
+		}
 	}
 }

@@ -250,6 +250,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_SynchronizedUserDecisionForm.SetOkButtonText("&Yes");
             m_SynchronizedUserDecisionForm.SetNotOkButtonText("&No");
             m_SynchronizedUserDecisionForm.SetText("Was the contention event triggered?");
+            // Cleared first, so a form closed without an answer does not reuse an earlier one.
+            m_PressedButton = ButtonE.None;
             m_SynchronizedUserDecisionForm.ShowDialog();
 
             bool result = false;

@@ -111,6 +111,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         public void GetCounter(out double bitCounter, out double errorCounter)
         {
             m_SynchronizedUserDecisionForm.SetText("Was the test data received without errors?");
+            // Cleared first, so a form closed without an answer does not reuse an earlier one.
+            m_PressedButton = ButtonE.None;
             m_SynchronizedUserDecisionForm.ShowDialog();
             // Default when neither button is recorded: 100 bits with 100 errors reads as a full
             // failure.

@@ -418,5 +418,25 @@ namespace TelbeRen.Tests
 		{
 			Assert.Throws<NotImplementedException>(() => new JitterCalibration(1, CPhyChannelE.Channel_0, 2.5e9, "RJ"));
 		}
+
+		// The offline reader asked twice: Yes, then the decision form closed without Yes or No, which reads as the
+		// failure default (100 errors in 100 bits), not as the earlier Yes.
+		[Fact]
+		public void OfflineReaderFormClosedWithoutAnswer_ReadsTheFailureDefault()
+		{
+			Operate(f =>
+			{
+				if (!(f is VFSynchronizedUserDecisionForm)) return false;
+				if (f.Tag as string == "asked") f.BeginInvoke(new System.Action(f.Close));
+				else { f.Tag = "asked"; ((VFSynchronizedUserDecisionForm)f).PerformClick(ButtonE.Green); }
+				return true;
+			});
+			CPhyOfflineBerReader reader = TestUi.Invoke(() => new CPhyOfflineBerReader());
+			double bits, errors;
+			reader.GetCounter(out bits, out errors);
+			Assert.Equal(0, errors);
+			reader.GetCounter(out bits, out errors);
+			Assert.Equal(100, errors);
+		}
 	}
 }

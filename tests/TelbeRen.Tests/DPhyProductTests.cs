@@ -14,9 +14,11 @@ using TelbeRen.ValiFrame.Log2;
 using TelbeRen.ValiFrame.Sequence;
 using TelbeRen.ValiFrame.SerialBusProducts.Mipi;
 using TelbeRen.ValiFrame.Stations;
+using TelbeRen.ValiFrame.UserInterface;
 using Xunit;
 using K = Keysight.DigitalTestApps.Framework.Remote;
 using Action = System.Action;
+using ButtonE = TelbeRen.ValiFrame.UserInterface.ButtonE;
 
 namespace TelbeRen.Tests
 {
@@ -537,6 +539,28 @@ namespace TelbeRen.Tests
 			reader.Errors.Enqueue(1e8);
 			Run(product, test.Name);
 			Assert.Equal(ProcedureResultType.Failed, test.Result.Value);
+		}
+
+		// The offline reader asked twice: Yes, then the decision form closed without Yes or No, which reads as the
+		// failure default (100 errors in 100 bits), not as the earlier Yes.
+		[Fact]
+		public void OfflineReaderFormClosedWithoutAnswer_ReadsTheFailureDefault()
+		{
+			int asked = 0;
+			TestUi.Operator = f =>
+			{
+				if (!(f is VFSynchronizedUserDecisionForm) || f.Tag != null) return;
+				f.Tag = "answered";
+				f.VisibleChanged += (s, e) => { if (!f.Visible) f.Tag = null; };
+				if (asked++ == 0) ((VFSynchronizedUserDecisionForm)f).PerformClick(ButtonE.Green);
+				else f.BeginInvoke(new Action(f.Close));
+			};
+			MipiOfflineBerReader reader = TestUi.Invoke(() => new MipiOfflineBerReader());
+			double bits, errors;
+			reader.GetCounter(out bits, out errors);
+			Assert.Equal(0, errors);
+			reader.GetCounter(out bits, out errors);
+			Assert.Equal(100, errors);
 		}
 	}
 }

@@ -284,7 +284,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             }
 
 
-            // If the contention event was triggered, go to the next step using the next level
+            // If the contention event was triggered, the threshold is found: go to the next state
             if (m_PressedButton == ButtonE.Green)
             {
                 if (m_StepCount == 0)
@@ -305,11 +305,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 }
                 result = true;
             }
-            // If the contention event was not triggered, finish the test and go to the next state
+            // If the contention event was not triggered, go on to the next level
             else if (m_PressedButton == ButtonE.Red)
             {
-                Abort = true;
-                result = true;
+                result = false;
             }
 
             // A zero m_RealLevel marks the first step of a state, because NextState and Init reset

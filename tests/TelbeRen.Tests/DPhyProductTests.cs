@@ -115,9 +115,13 @@ namespace TelbeRen.Tests
 		// The tree shows the station on the UI thread with only the procedures named checked; the sequencer runs it. Each
 		// procedure closes its own result viewer when it cleans up: closed earlier, while the run still writes to it, the
 		// viewer's thread may end between 030's IsAlive check and its Invoke, which then waits for ever (Mono).
-		private void Run(MipiProduct product, params string[] names)
+		private void Run(MipiProduct product, params string[] names) { Run(product, new Dictionary<string, Action<Form>>(), names); }
+
+		// The same, with the operator answering the dialogs of the given types as well.
+		private void Run(MipiProduct product, Dictionary<string, Action<Form>> answers, params string[] names)
 		{
-			Answer(new Dictionary<string, Action<Form>> { { "ConnectionSetupDialog", f => Click(f, "m_okButton") } });
+			answers["ConnectionSetupDialog"] = f => Click(f, "m_okButton");
+			Answer(answers);
 			TestUi.Invoke(() =>
 			{
 				m_Form = new Form { ShowInTaskbar = false };
@@ -561,6 +565,34 @@ namespace TelbeRen.Tests
 			Assert.Equal(0, errors);
 			reader.GetCounter(out bits, out errors);
 			Assert.Equal(100, errors);
+		}
+
+		// The LP contention detector test run offline (the scope offline: the set level falls 18 mV a step from 1 V in the
+		// LP-11 states, rises 18 mV a step from 30 mV in LP-00); 'triggered' answers the operator's n-th question (from 1).
+		private VFProcedure RunLpContention(System.Func<int, bool> triggered, out int asked)
+		{
+			VFPropertyOwner.Settings.DocumentElement.InnerXml += NoGraphics;
+			MipiProduct product = Create();
+			Assert.True(product.Configured = product.Configure());
+			VFProcedure test = Tree(product).OfType<VFProcedure>().Single(p => p.Name == "Test 2.1.8 LP CD Thresholds");
+			int step = 0;
+			Run(product, new Dictionary<string, Action<Form>>
+			{
+				{ "VFSynchronizedUserActionForm", f => ((VFSynchronizedUserActionForm)f).PerformActionButtonClick() },
+				{ "VFSynchronizedUserDecisionForm", f => ((VFSynchronizedUserDecisionForm)f).PerformClick(triggered(++step) ? ButtonE.Green : ButtonE.Red) },
+			}, test.Name);
+			asked = step;
+			return test;
+		}
+
+		// "Not triggered" ten times, then "triggered", in each of the three states: the levels searched meet the spec.
+		[Fact]
+		public void LpContentionNotTriggered_SearchGoesOnToTheThreshold()
+		{
+			int asked;
+			VFProcedure test = RunLpContention(n => n % 11 == 0, out asked);
+			Assert.Equal(33, asked);
+			Assert.Equal(ProcedureResultType.Passed, test.Result.Value);
 		}
 	}
 }

@@ -565,8 +565,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_Spec = ((VFProduct)Product).GetSpec("V_ILCD");
                 double specVIHCD = ((VFProduct)Product).GetSpec("V_IHCD").MinAbsolute.Value;
                 // LP00 is checked against the contention-detector limits V_ILCD and V_IHCD, not
-                // V_IL and V_IH.
-                if (m_RealLevel < m_Spec.MaxAbsolute.Value || m_MinPassed > specVIHCD)
+                // V_IL and V_IH. It fails as well when no level triggered (m_MinPassed still -10).
+                if (m_MinPassed == -10 || m_RealLevel < m_Spec.MaxAbsolute.Value || m_MinPassed > specVIHCD)
                 {
                     m_TestPassed = false;
                 }

@@ -594,5 +594,16 @@ namespace TelbeRen.Tests
 			Assert.Equal(33, asked);
 			Assert.Equal(ProcedureResultType.Passed, test.Result.Value);
 		}
+
+		// The LP-11 states as above, then "not triggered" at every LP-00 level up to the highest (516 mV, above the
+		// 450 mV of V_IHCD): no LP-00 threshold was found, so the test fails.
+		[Fact]
+		public void LpContentionNeverTriggeredInLp00_TestFails()
+		{
+			int asked;
+			VFProcedure test = RunLpContention(n => n == 11 || n == 22, out asked);
+			Assert.Equal(50, asked);
+			Assert.Equal(ProcedureResultType.Failed, test.Result.Value);
+		}
 	}
 }

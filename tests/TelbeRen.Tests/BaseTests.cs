@@ -264,6 +264,20 @@ namespace TelbeRen.Tests
 			Assert.Equal("warning " + tag, written[1].Text);
 		}
 
+		// A message may hold commas and may equal a part of the severity name or be empty.
+		[Theory]
+		[InlineData(VFLogSeverityTypeE.Warning, "Limit 1,5 V, reached", "", "Sender")]
+		[InlineData(VFLogSeverityTypeE.Info, "Limit 1,5 V, reached", "step 2, lane 1", "Sender")]
+		[InlineData(VFLogSeverityTypeE.Critical, "Limit 1,5 V, reached", "", "Sender")]
+		[InlineData(VFLogSeverityTypeE.Warning, "Limit 1,5 V, reached", "", "Bench.Step(String name, Int32 lane)")]
+		[InlineData(VFLogSeverityTypeE.Progress, "Progress", "", "Sender")]
+		[InlineData(VFLogSeverityTypeE.Info, "", "", "Sender")]
+		public void LogEntry_LineRoundTripsMessageAndSender(VFLogSeverityTypeE severity, string text, string details, string sender)
+		{
+			VFLogEntry entry = VFLogEntry.FromString(new VFLogEntry(sender, text, details, severity).ToString());
+			Assert.Equal(new[] { text, sender, details }, new[] { entry.Text, entry.Sender, entry.Details });
+		}
+
 		[Fact]
 		public void Log_UnopenableFileIsReportedAndListStillFills()
 		{

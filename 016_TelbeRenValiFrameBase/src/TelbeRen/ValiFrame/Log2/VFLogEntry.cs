@@ -192,7 +192,8 @@ namespace TelbeRen.ValiFrame.Log2
     /// <summary>
     /// Parses the layout produced by ToString. Everything before the first '&gt;' is the date in
     /// invariant "G" format. Two characters later come the severity up to ':' and the message up to
-    /// the next ','.
+    /// ",Details:" or, without details, up to the last ", " before the sender, which ends at
+    /// ", Trace:" or the line end, so the message may hold commas.
     /// </summary>
     public static VFLogEntry FromString(string text)
     {
@@ -201,18 +202,24 @@ namespace TelbeRen.ValiFrame.Log2
       split[1] = text.Substring(text.IndexOf(dateString) + dateString.Length + 2);
       int indexStartSplit = split[1].IndexOf(':');
       string severity = split[1].Substring(0, indexStartSplit).Trim();
-      int indexEndSplit = split[1].IndexOf(',', indexStartSplit + 1);
+      int indexEndSplit = split[1].IndexOf(",Details:");
+      if (indexEndSplit == -1)
+      {
+        int indexSenderEnd = split[1].IndexOf(", Trace:") == -1 ? split[1].Length - 1 : split[1].IndexOf(", Trace:") - 1;
+        // A sender taken from the stack ends with its parameter list, which may hold ", ".
+        if (split[1][indexSenderEnd] == ')')
+          indexSenderEnd = split[1].LastIndexOf('(', indexSenderEnd);
+        indexEndSplit = split[1].LastIndexOf(", ", indexSenderEnd);
+      }
       string message = "";
       message = split[1].Substring(indexStartSplit + 1, indexEndSplit - indexStartSplit - 1).Trim();
+      // The sender starts one character after the end of the message.
+      int x = indexEndSplit + 1;
       indexStartSplit = split[1].IndexOf(",Details:");
       indexEndSplit = split[1].IndexOf(", Trace:");
       string sender = "";
       string details = "";
       string trace = "";
-      // The sender starts one character after the first occurrence of the message text. A message
-      // that also appears earlier in the line would shift this start.
-      int x = split[1].IndexOf(message) + message.Length + 1;
-      
       // The branches depend on which of the ",Details:" and ", Trace:" markers are present. Each
       // marker chooses where the sender ends and where details or the trace begin. After details,
       // the sender follows the last ", " before the trace, so details may hold commas.

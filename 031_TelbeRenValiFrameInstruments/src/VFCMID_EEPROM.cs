@@ -26,10 +26,10 @@ namespace TelbeRen.ValiFrame.Instruments
 
     public VFCMID_EEPROM(string name) : base(name)
     {
-      // Assy Number and Manufacturer Code are not added to the list, so they are reachable only
-      // through their properties.
       Add(m_handleNumber);
+      Add(m_assyNumber);
       Add(m_revisionNumber);
+      Add(m_manufacturerCode);
       Add(m_dateCode);
       Add(m_assySerialNumber);
       Add(m_assyID);

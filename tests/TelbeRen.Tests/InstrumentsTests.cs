@@ -418,6 +418,18 @@ namespace TelbeRen.Tests
 			Assert.Contains("System.Version", Assert.Throws<VFException>(() => timings.Load(file)).Message);
 		}
 
+		[Fact]
+		public void CmidEeprom_EveryFieldIsCopiedWithTheList()
+		{
+			VFCMID_EEPROM source = new VFCMID_EEPROM("Board");
+			source.AssyNumber = "A-1234";
+			source.ManufacturerCode = "M7";
+			source.AssyID = 3;
+			VFCMID_EEPROM copy = new VFCMID_EEPROM("Board");
+			source.CopyTo(copy);
+			Assert.Equal(new object[] { "A-1234", "M7", 3 }, new object[] { copy.AssyNumber, copy.ManufacturerCode, copy.AssyID });
+		}
+
 		// Job 7: switch matrix routing
 		private class SwitchRecorder : IVFSwitch
 		{

@@ -296,31 +296,38 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
         /// <param name="fileName">FileDescriptor object</param>
         public override bool SaveTo(string fileName)
         {
-            // Save in different cultures
+            // Save in en-US number and date formats; the caller's culture is restored afterwards.
+            System.Globalization.CultureInfo callerCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US", false);
-            
-            // One view is moved to the target file by its builder. Several views are written
-            // together as one workbook.
-            if (m_GraphTableViews.Count == 1)
+            try
             {
-                foreach (VFHtmlGraphTableView htmlView in m_GraphTableViews)
+                // One view is moved to the target file by its builder. Several views are written
+                // together as one workbook.
+                if (m_GraphTableViews.Count == 1)
                 {
-                    htmlView.HtmlBuilder.RelocateToStationTemp(fileName);
+                    foreach (VFHtmlGraphTableView htmlView in m_GraphTableViews)
+                    {
+                        htmlView.HtmlBuilder.RelocateToStationTemp(fileName);
+                    }
+                }
+                else if (m_GraphTableViews.Count > 1)
+                {
+                    //to make the HtmlBuilder work for Multiple VFTableData the same way as for one VFTableData
+                    //first the tabledatas have to be found from the htmlview's
+                    VFObjectList tableDataList = new VFObjectList();
+            
+                    foreach (VFHtmlGraphTableView graphView in m_GraphTableViews)
+                    {
+                        tableDataList.Add(graphView.TableData);
+                    }
+
+                    VFHtmlWorkBookBuilder htmlBuilder = new VFHtmlWorkBookBuilder(tableDataList, fileName);
+                    htmlBuilder.SaveWorkBook();
                 }
             }
-            else if (m_GraphTableViews.Count > 1)
+            finally
             {
-                //to make the HtmlBuilder work for Multiple VFTableData the same way as for one VFTableData
-                //first the tabledatas have to be found from the htmlview's
-                VFObjectList tableDataList = new VFObjectList();
-            
-                foreach (VFHtmlGraphTableView graphView in m_GraphTableViews)
-                {
-                    tableDataList.Add(graphView.TableData);
-                }
-
-                VFHtmlWorkBookBuilder htmlBuilder = new VFHtmlWorkBookBuilder(tableDataList, fileName);
-                htmlBuilder.SaveWorkBook();
+                System.Threading.Thread.CurrentThread.CurrentCulture = callerCulture;
             }
 
             return true;

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -89,6 +90,26 @@ namespace TelbeRen.Tests
 			Assert.Contains("<th style=\"width:96px;\">Rise Time [ps]</th>", html);
 			Assert.Contains("102.5</td><td style=\"background-color:#FF0000;\">*** FAIL ***</td>", html);
 			Assert.Contains("<td style=\"background-color:;\">added after attach</td><td></td><td></td>", html);
+		}
+
+		[Fact]
+		public void Job2_SaveWritesUsNumbersAndCallerKeepsItsCulture()
+		{
+			IVFGraphTableViewer viewer = CreateViewer();
+			IVFGraphTableView view;
+			Assert.True(BuildPlainTable("Summary").AttachViewer(viewer, true, out view));
+			CultureInfo old = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.True(viewer.SaveTo(m_Dir + "\\summary"));
+				Assert.Equal("de-DE", Thread.CurrentThread.CurrentCulture.Name);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = old;
+			}
+			Assert.Contains("102.5</td>", File.ReadAllText(Path.Combine(m_Dir, "summary.html")));
 		}
 
 		[Fact]

@@ -222,6 +222,20 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void WorkbookSaveLeavesTheCallersCulture()
+		{
+			VFSerialBusProcedureResult result = new VFSerialBusProcedureResult("Result") { Procedure = new Eye(1) };
+			System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				Assert.True(result.SaveResultsInOneWorkbook(Path.Combine(m_Dir, "Results.html")));
+				Assert.Equal("de-DE", Thread.CurrentThread.CurrentCulture.Name);
+			}
+			finally { Thread.CurrentThread.CurrentCulture = culture; }
+		}
+
+		[Fact]
 		public void StationRule_OnlineDatabaseWithoutLicenceFallsBackToOffline()
 		{
 			VFPropertyOwner settings = new VFPropertyOwner("Database");

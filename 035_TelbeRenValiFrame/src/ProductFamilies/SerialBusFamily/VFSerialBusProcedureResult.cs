@@ -288,72 +288,78 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
         public bool SaveResultsInOneWorkbook(string path)
         {
             
-            // Replaces the calling thread's culture for the rest of the thread's life, not just
-            // this call, so number and date text in the saved workbook is formatted as en-US. The
-            // culture is never restored afterwards.
+            // Number and date text in the saved workbook is formatted as en-US; the caller's
+            // culture is restored afterwards.
+            System.Globalization.CultureInfo callerCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US", false);
-
-            // Uses the base ShowResults rather than this class's override, so no viewer windows
-            // open while saving.
-            if (!base.ShowResults())               
-                return false;
+            try
+            {
+                // Uses the base ShowResults rather than this class's override, so no viewer windows
+                // open while saving.
+                if (!base.ShowResults())               
+                    return false;
             
-            if (!this.ImportResults())
-            {
-                Log(VFLogSeverityTypeE.Critical, "Import Results fails");
-                return false;
-            }
-            if (TableDataList.Count > 0)
-            {
-                VFStation station = Procedure.Station;
-                if (station != null)
+                if (!this.ImportResults())
                 {
-                    IVFGraphTableViewerFactory viewerFactory = station.CreateViewerFactory();
-                    if (viewerFactory == null)
-                    {
-                        Log(VFLogSeverityTypeE.Critical, "Could not create graph/table viewer factory");
-                        return false;
-                    }
-
-                    foreach (VFTableData tableData in TableDataList )
-	                {
-                        if (tableData.ParameterHashTable["<Header>"] == null)
-                            tableData.AddParameter("<Header>", GetHeader());
-                        if (tableData.ParameterHashTable["<Footer>"] == null)
-                            tableData.AddParameter("<Footer>", GetFooter());
-                    }
-
-                    // Moves the second-to-last table to the front, then the last table in front of
-                    // it, so the workbook starts with the former last table followed by the former
-                    // second-to-last one. Example with tables A,B,C,D: after the first move
-                    // C,A,B,D; after the second D,C,A,B. This needs at least two tables, so it is
-                    // skipped when there is only one.
-                    if (TableDataList.Count > 1)
-                    {
-                    VFTableData td = (VFTableData)TableDataList[TableDataList.Count - 2];
-                    TableDataList.Remove(td);
-                    TableDataList.Insert(0, td);
-
-                    VFTableData tdd = (VFTableData)TableDataList[TableDataList.Count - 1];
-                    TableDataList.Remove(tdd);
-                    TableDataList.Insert(0, tdd);
-                    }
-                    
-                    try
-                    {
-                        // Any exception from building or writing the workbook is logged by its
-                        // message and reported as false, not rethrown.
-                        VFHtmlWorkBookBuilder workBookBuilder = new VFHtmlWorkBookBuilder(TableDataList, path);
-                        workBookBuilder.SaveWorkBook();
-                    }
-                    catch (Exception e)
-                    { 
-                        Log(VFLogSeverityTypeE.Critical, e.Message);
-                        return false;
-                    }
+                    Log(VFLogSeverityTypeE.Critical, "Import Results fails");
+                    return false;
                 }
+                if (TableDataList.Count > 0)
+                {
+                    VFStation station = Procedure.Station;
+                    if (station != null)
+                    {
+                        IVFGraphTableViewerFactory viewerFactory = station.CreateViewerFactory();
+                        if (viewerFactory == null)
+                        {
+                            Log(VFLogSeverityTypeE.Critical, "Could not create graph/table viewer factory");
+                            return false;
+                        }
+
+                        foreach (VFTableData tableData in TableDataList )
+    	                {
+                            if (tableData.ParameterHashTable["<Header>"] == null)
+                                tableData.AddParameter("<Header>", GetHeader());
+                            if (tableData.ParameterHashTable["<Footer>"] == null)
+                                tableData.AddParameter("<Footer>", GetFooter());
+                        }
+
+                        // Moves the second-to-last table to the front, then the last table in front of
+                        // it, so the workbook starts with the former last table followed by the former
+                        // second-to-last one. Example with tables A,B,C,D: after the first move
+                        // C,A,B,D; after the second D,C,A,B. This needs at least two tables, so it is
+                        // skipped when there is only one.
+                        if (TableDataList.Count > 1)
+                        {
+                        VFTableData td = (VFTableData)TableDataList[TableDataList.Count - 2];
+                        TableDataList.Remove(td);
+                        TableDataList.Insert(0, td);
+
+                        VFTableData tdd = (VFTableData)TableDataList[TableDataList.Count - 1];
+                        TableDataList.Remove(tdd);
+                        TableDataList.Insert(0, tdd);
+                        }
+                    
+                        try
+                        {
+                            // Any exception from building or writing the workbook is logged by its
+                            // message and reported as false, not rethrown.
+                            VFHtmlWorkBookBuilder workBookBuilder = new VFHtmlWorkBookBuilder(TableDataList, path);
+                            workBookBuilder.SaveWorkBook();
+                        }
+                        catch (Exception e)
+                        { 
+                            Log(VFLogSeverityTypeE.Critical, e.Message);
+                            return false;
+                        }
+                    }
 
                 
+                }
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = callerCulture;
             }
             return true;
         }

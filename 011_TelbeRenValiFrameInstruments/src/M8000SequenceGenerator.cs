@@ -1198,9 +1198,9 @@ namespace TelbeRen.ValiFrame.Instruments
 			} else {
 				throw new NotImplementedException();
 			}
-			// Infinite and manual loops get no count attribute. A trigger loop is written as
-			// count="trigger".
-			if (loop.LoopType != SequenceStepLoopE.Infinite && loop.LoopType != SequenceStepLoopE.Manual) {
+			// Infinite loops get no count attribute. A manual loop is written as count="manual" and
+			// a trigger loop as count="trigger".
+			if (loop.LoopType != SequenceStepLoopE.Infinite) {
 				xmlLoopNode.SetAttribute("count", loopCountString);
 			}
 			sequenceNode.AppendChild(loopComment);

@@ -145,6 +145,21 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		[Fact]
+		public void Sequence_LoopUntilManualBreakWrittenWithItsCount()
+		{
+			SequenceParser.InitializeSyntax(new SequenceParserConfig {
+				Known8b10bAliases = new[] { "COM" }, DefaultDatarates = new[] { 1e9m }, AllowBranching = false });
+			ScriptConstraints m8000 = new ScriptConstraints();
+			m8000.LoadM8000Constraints(1, ElectricalIdleMethodE.M8000Idle, 64);
+			PatternSequence sequence = SequenceParser.ParseSequenceFromString("Blocks:\n  Idle: 0x00n8;\n  Data: 0xAB, 0xCDn7;\nSequence:\n  1. Idle;\n  2. Data;\n  LoopTo 1, manual;\n  3. Idle;\n");
+			new SequencePreprocessor { Constraints = m8000 }.ProcessSequence(sequence);
+			new SequencePostprocessor { Constraints = m8000, CheckRestrictions = true }.ProcessSequence(sequence);
+			StringWriter xml = new StringWriter();
+			new M8000SequenceGenerator().GenerateSequenceData(xml, sequence, M8000SequenceTypeE.Generator);
+			Assert.Contains("<loop count=\"manual\">", xml.ToString());
+		}
+
 		// Job 4
 		[Fact]
 		public void Isi_OneAndTwoPointChannelsFromLossesSetOnDataOutWithinLimits()

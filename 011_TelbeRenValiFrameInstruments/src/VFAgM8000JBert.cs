@@ -668,7 +668,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     bujPRBSType = M8000BUJPrbsTypeE.PRBS9;
                     break;
                 case JBertBUjPRBSTypeE.PRBS10:
-                    bujPRBSType = M8000BUJPrbsTypeE.PRBS11;
+                    bujPRBSType = M8000BUJPrbsTypeE.PRBS10;
                     break;
                 case JBertBUjPRBSTypeE.PRBS11:
                     bujPRBSType = M8000BUJPrbsTypeE.PRBS11;

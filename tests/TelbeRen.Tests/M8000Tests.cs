@@ -160,6 +160,18 @@ namespace TelbeRen.Tests
 			Assert.Contains("<loop count=\"manual\">", xml.ToString());
 		}
 
+		[Fact]
+		public void Bert_BoundedUncorrelatedJitterPrbs10SentAsPrbs10()
+		{
+			using (ScpiDeviceServer dev = Device())
+			{
+				VFAgM8000JBert jbert = Connect(dev);
+				jbert.SetBoundedUncorrelatedJitterPRBS(JBertBUjPRBSTypeE.PRBS10);
+				Assert.Equal("PRBS10", jbert.QueryString(":SOUR:JITT:HFR:BUNC:PRBS? 'DataJitterChannels'"));
+				jbert.Disconnect();
+			}
+		}
+
 		// Job 4
 		[Fact]
 		public void Isi_OneAndTwoPointChannelsFromLossesSetOnDataOutWithinLimits()

@@ -12,6 +12,11 @@ namespace TelbeRen.ValiFrame.Instruments
         private const int MinBarrelSample = 0;
         private SignalFunctionE m_CurrentFunction;
         private bool m_ForceAmplitudeToZeroMode;
+        /// <summary>
+        /// Waveform last loaded by SetUserFunctionData; loaded again when a forced zero amplitude ends.
+        /// </summary>
+        private float[] m_UserFunctionData;
+        private bool m_ForcedToZero;
         private VFAgM8195AFirFilterTypeE m_CurrentFirFilterType = VFAgM8195AFirFilterTypeE.USER;
         private double m_Amplitude = 0;
         private double m_DCTermAmplitude = 0;
@@ -192,19 +197,25 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetAmplitude(double amplitude)
         {
             // In this mode, an amplitude of 0 is produced with a two-sample all-zero waveform
-            // rather than a zero level. Any nonzero value restores the remembered function first.
+            // rather than a zero level. Any nonzero value restores the remembered function and the
+            // waveform the zeros replaced first.
             if (m_ForceAmplitudeToZeroMode)
             {
                 if (amplitude==0)
                 {
                     var data = new float[2];
+                    var userData = m_UserFunctionData;
                     SetUserFunctionData(data);
+                    m_UserFunctionData = userData;
+                    m_ForcedToZero = true;
                     SetUserFunction("VOLATILE");
                     SetFunctionInternally(SignalFunctionE.User);
                 }
                 else
                 {
                     SetFunction(m_CurrentFunction);
+                    if (m_ForcedToZero && m_UserFunctionData != null)
+                        SetUserFunctionData(m_UserFunctionData);
                 }
             }
             SendCommand(":VOLT" + m_Channel + ":AMPL " + amplitude.ToString(CultureInfo.InvariantCulture));
@@ -797,6 +808,8 @@ namespace TelbeRen.ValiFrame.Instruments
             SendBlock(":TRAC" + m_Channel + ":DATA 1,0,", lsData);
 
             SendCommand(":INIT:IMM");
+            m_UserFunctionData = data;
+            m_ForcedToZero = false;
         }
 
         public void SetSegment(int id, int length, int markerPos, int markerLength, float[] data)

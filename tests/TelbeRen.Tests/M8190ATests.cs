@@ -156,6 +156,24 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void ForceToZero_NonzeroAmplitudeLoadsTheWaveformAgain()
+		{
+			using (ScpiDeviceServer dev = new ScpiDeviceServer("Keysight Technologies,M8190A,SN1,1.0", 0))
+			{
+				VFAgM8190A awg = Connect(dev);
+				VFAgM8190AChannel channel = awg.Channels[0];
+				float[] wave = Enumerable.Range(0, 1000).Select(i => (float)Math.Sin(i / 10.0)).ToArray();
+				channel.SetUserFunctionData(wave);
+				byte[] loaded = awg.QueryUInt8Array("Trace", ":TRAC1:DATA? 1,0," + wave.Length);
+				channel.ForceAmplitudeToZeroMode = true;
+				channel.SetAmplitude(0);
+				channel.SetAmplitude(0.5);
+				Assert.Equal(loaded, awg.QueryUInt8Array("Trace", ":TRAC1:DATA? 1,0," + wave.Length));
+				awg.Disconnect();
+			}
+		}
+
+		[Fact]
 		public void HiSlipAddress_GetsDataSocketPortAndOfflineDriverSendsNothing()
 		{
 			VFAgM8190A awg = new VFAgM8190A();

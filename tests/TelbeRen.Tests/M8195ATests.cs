@@ -173,6 +173,23 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void ForceToZero_NonzeroAmplitudeLoadsTheWaveformAgain()
+		{
+			using (ScpiDeviceServer dev = Device())
+			{
+				VFAgM8195A awg = Connect(dev);
+				VFAgM8195AChannel channel = awg.Channels[0];
+				channel.SetUserFunctionData(Enumerable.Range(0, 1000).Select(i => (float)Math.Sin(i / 10.0)).ToArray());
+				byte[] loaded = awg.QueryUInt8Array("Trace", ":TRAC" + channel.Channel + ":DATA? 1,0,1000");
+				channel.ForceAmplitudeToZeroMode = true;
+				channel.SetAmplitude(0);
+				channel.SetAmplitude(0.5);
+				Assert.Equal(loaded, awg.QueryUInt8Array("Trace", ":TRAC" + channel.Channel + ":DATA? 1,0,1000"));
+				awg.Disconnect();
+			}
+		}
+
+		[Fact]
 		public void DeviceErrorOnLevelRaisedAndOfflineChannelKeepsDefaultRate()
 		{
 			using (ScpiDeviceServer dev = Device())

@@ -14,6 +14,11 @@ namespace TelbeRen.ValiFrame.Instruments
         private SignalFunctionE m_CurrentFunction;
         private bool m_ForceAmplitudeToZeroMode;
         /// <summary>
+        /// Waveform last loaded by SetUserFunctionData; loaded again when a forced zero amplitude ends.
+        /// </summary>
+        private float[] m_UserFunctionData;
+        private bool m_ForcedToZero;
+        /// <summary>
         /// Starts as DC, so level commands address the DC route until SetOutputRoute is called.
         /// </summary>
         private string m_Route = OutputRouteE.DC.ToString();
@@ -192,7 +197,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // In force-to-zero mode, amplitude 0 loads a two-sample all-zero waveform instead of
             // relying on the amplitude setting, and any other amplitude restores the remembered
-            // function.
+            // function and the waveform the zeros replaced.
             if (m_ForceAmplitudeToZeroMode)
             {
                 if (amplitude == 0)  // enter 0 amplitude mode
@@ -200,15 +205,22 @@ namespace TelbeRen.ValiFrame.Instruments
                     // Two samples are the minimum length accepted for user data, and a new float
                     // array is all zeros.
                     float[] data = new float[2];// 2 samples are a minimum
+                    float[] userData = m_UserFunctionData;
                     // send array for all "zero" conditions to force the instrument to an DC output
                     SetUserFunctionData(data);
+                    m_UserFunctionData = userData;
+                    m_ForcedToZero = true;
                     SetUserFunction("VOLATILE");
                     // Uses the internal setter so m_CurrentFunction keeps the function to restore
                     // when the amplitude becomes nonzero again.
                     SetFunctionInternally(SignalFunctionE.User);
                 }
                 else
+                {
                     SetFunction(m_CurrentFunction);
+                    if (m_ForcedToZero && m_UserFunctionData != null)
+                        SetUserFunctionData(m_UserFunctionData);
+                }
             }
 
             SendCommand(":" + m_Route + "" + m_Channel + ":VOLT:AMPL " + amplitude.ToString(CultureInfo.InvariantCulture));
@@ -613,6 +625,8 @@ namespace TelbeRen.ValiFrame.Instruments
             SendCommand(":TRAC" + m_Channel + ":DEF 1," + arbData.Length);
             SendBlock(":TRAC" + m_Channel + ":DATA 1,0,", arbData);
             SendCommand(":INIT:IMM");
+            m_UserFunctionData = data;
+            m_ForcedToZero = false;
         }
 
         public void SetSegment(int id, int length, int markerPos, int markerLength, float[] data)

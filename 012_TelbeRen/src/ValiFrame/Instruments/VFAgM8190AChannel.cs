@@ -153,7 +153,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// <param name="dcTermAmplitude">termination voltage</param>
         public void SetTermination(double dcTermAmplitude)
         {
-            SendCommand(":" + m_Route + "" + m_Channel + ":VOLT:TERM " + dcTermAmplitude);
+            SendCommand(":" + m_Route + "" + m_Channel + ":VOLT:TERM " + dcTermAmplitude.ToString(CultureInfo.InvariantCulture));
             m_DCTermAmplitude = dcTermAmplitude;
         }
 
@@ -234,7 +234,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetOffset(double offset)
         {
-            SendCommand(":" + m_Route + "" + m_Channel + ":VOLT:OFFS " + offset);
+            SendCommand(":" + m_Route + "" + m_Channel + ":VOLT:OFFS " + offset.ToString(CultureInfo.InvariantCulture));
             m_Offset = offset;
         }
 
@@ -245,25 +245,25 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetLevels(double amplitude, double offset)
         {
-            SendCommand(":" + m_Route + "" + m_Channel + ":VOLT:AMPL " + amplitude + ";:" + m_Route + "" + m_Channel + ":VOLT:OFFS " + offset);
+            SendCommand(":" + m_Route + "" + m_Channel + ":VOLT:AMPL " + amplitude.ToString(CultureInfo.InvariantCulture) + ";:" + m_Route + "" + m_Channel + ":VOLT:OFFS " + offset.ToString(CultureInfo.InvariantCulture));
             m_Amplitude = amplitude;
             m_Offset = offset;
         }
 
         public void SetSampleMarkerLevels(double amplitude, double offset)
         {
-            SendCommand(":MARK" + m_Channel + ":SAMP:VOLT:AMPL " + amplitude + ";:MARK" + m_Channel + ":SAMP:VOLT:OFFS " + offset);
+            SendCommand(":MARK" + m_Channel + ":SAMP:VOLT:AMPL " + amplitude.ToString(CultureInfo.InvariantCulture) + ";:MARK" + m_Channel + ":SAMP:VOLT:OFFS " + offset.ToString(CultureInfo.InvariantCulture));
         }
 
         public void SetSyncMarkerLevels(double amplitude, double offset)
         {
-            SendCommand(":MARK" + m_Channel + ":SYNC:VOLT:AMPL " + amplitude + ";:MARK" + m_Channel + ":SYNC:VOLT:OFFS " + offset);
+            SendCommand(":MARK" + m_Channel + ":SYNC:VOLT:AMPL " + amplitude.ToString(CultureInfo.InvariantCulture) + ";:MARK" + m_Channel + ":SYNC:VOLT:OFFS " + offset.ToString(CultureInfo.InvariantCulture));
         }
 
         public void SetLevels(double amplitude, double offset, double termination)
         {
             // Termination is sent but not stored in m_DCTermAmplitude, unlike SetTermination.
-            SendCommand(":" + m_Route + "" + m_Channel + ":VOLT:AMPL " + amplitude + ";:" + m_Route + "" + m_Channel + ":VOLT:OFFS " + offset + ";:" + m_Route + "" + m_Channel + ":VOLT:TERM " + termination);
+            SendCommand(":" + m_Route + "" + m_Channel + ":VOLT:AMPL " + amplitude.ToString(CultureInfo.InvariantCulture) + ";:" + m_Route + "" + m_Channel + ":VOLT:OFFS " + offset.ToString(CultureInfo.InvariantCulture) + ";:" + m_Route + "" + m_Channel + ":VOLT:TERM " + termination.ToString(CultureInfo.InvariantCulture));
             m_Amplitude = amplitude;
             m_Offset = offset;
         }

@@ -164,7 +164,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public void SetTermination(double dcTermAmplitude)
         {
-            SendCommand(":VOLT" + m_Channel + ":TERM " + dcTermAmplitude);
+            SendCommand(":VOLT" + m_Channel + ":TERM " + dcTermAmplitude.ToString(CultureInfo.InvariantCulture));
             m_DCTermAmplitude = dcTermAmplitude;
         }
 
@@ -350,7 +350,7 @@ namespace TelbeRen.ValiFrame.Instruments
             }
 
             var sSetScaleCommand = ":OUTP" + m_Channel + ":FILT:" + Parent.GetSampleRateDividerSubSystemName() + ":SCALe";
-            SendCommand(sSetScaleCommand +" "+scale);
+            SendCommand(sSetScaleCommand +" "+scale.ToString(CultureInfo.InvariantCulture));
         }
 
         public void SetDelay(double seconds)
@@ -468,7 +468,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     " a maximum of ±" + dMaximumPsDelayAvailable + " ps and a minimum of 0 ps.");
             }
 
-            SendCommand(":ARM:SDEL" + m_Channel + " " + delayInSamples);
+            SendCommand(":ARM:SDEL" + m_Channel + " " + delayInSamples.ToString(CultureInfo.InvariantCulture));
         }
 
         private string GetUserDefinedFirFilterCoefficients(double seconds)

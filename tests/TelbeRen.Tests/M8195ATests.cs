@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using ScpiDevice;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Instruments;
@@ -185,6 +187,29 @@ namespace TelbeRen.Tests
 				channel.SetAmplitude(0);
 				channel.SetAmplitude(0.5);
 				Assert.Equal(loaded, awg.QueryUInt8Array("Trace", ":TRAC" + channel.Channel + ":DATA? 1,0,1000"));
+				awg.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void DecimalCommaCulture_TerminationAndFilterScaleSentWithDecimalPoint()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			using (ScpiDeviceServer dev = Device())
+			{
+				VFAgM8195A awg = Connect(dev);
+				try
+				{
+					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+					awg.Channels[0].SetTermination(0.5);
+					awg.Channels[0].SetFirFilterScale(0.25);
+				}
+				finally
+				{
+					Thread.CurrentThread.CurrentCulture = culture;
+				}
+				Assert.Equal("0.5", awg.QueryString(":VOLT1:TERM?"));
+				Assert.Equal("0.25", awg.QueryString(":OUTP1:FILT:FRAT:SCALe?"));
 				awg.Disconnect();
 			}
 		}

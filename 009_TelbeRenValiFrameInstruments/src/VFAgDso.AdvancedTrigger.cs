@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using TelbeRen.ValiFrame;
 
@@ -400,9 +401,9 @@ namespace TelbeRen.ValiFrame.Instruments
             SetTriggerMode(DsoTriggerModeE.ADV);
             SendCommand(":TRIGger:ADVanced:MODE VIOLation");
             SendCommand(":TRIGger:ADVanced:VIOLation:MODE PWIDth");
-            // Width uses default double.ToString. A small value such as 1.5e-9 is sent in exponent
-            // form, "1.5E-09".
-            SendCommand(":TRIGger:ADVanced:VIOLation:PWIDth:DIRection " + pwSetup.Direction.ToString() + ";:TRIGger:ADVanced:VIOLation:PWIDth:POLarity " + pwSetup.Polarity.ToString() + ";:TRIGger:ADVanced:VIOLation:PWIDth:SOURce " + pwSetup.Source.ToString() + ";:TRIGger:ADVanced:VIOLation:PWIDth:WIDTh " + pwSetup.Width.ToString());
+            // Width is written in the invariant culture. A small value such as 1.5e-9 is sent in
+            // exponent form, "1.5E-09".
+            SendCommand(":TRIGger:ADVanced:VIOLation:PWIDth:DIRection " + pwSetup.Direction.ToString() + ";:TRIGger:ADVanced:VIOLation:PWIDth:POLarity " + pwSetup.Polarity.ToString() + ";:TRIGger:ADVanced:VIOLation:PWIDth:SOURce " + pwSetup.Source.ToString() + ";:TRIGger:ADVanced:VIOLation:PWIDth:WIDTh " + pwSetup.Width.ToString(CultureInfo.InvariantCulture));
 
         }
         /// <summary>
@@ -488,17 +489,17 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 // Level and threshold commands send "CHANnel<n>,<value>". The channel numbers come
                 // from the Channel... fields, not from ClockSource or DataSource.
-                SendCommand(":TRIGger:ADVanced:VIOLation:SETup:SETup:CSOurce " + setupModeSetup.ClockSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:CSOurce:EDGE " + setupModeSetup.ClockEdge.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:CSOurce:LEVel CHANnel" + setupModeSetup.ChannelClockSourceLevel + "," + setupModeSetup.ClockSourceLevel + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:DSOurce " + setupModeSetup.DataSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:DSOurce:HTHReshold CHANnel" + setupModeSetup.ChannelHighThreshold + "," + setupModeSetup.HighThreshold + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:DSOurce:LTHReshold CHANnel" + setupModeSetup.ChannelLowThreshold + "," + setupModeSetup.LowThreshold + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:TIME " + setupModeSetup.SetupTime);
+                SendCommand(":TRIGger:ADVanced:VIOLation:SETup:SETup:CSOurce " + setupModeSetup.ClockSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:CSOurce:EDGE " + setupModeSetup.ClockEdge.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:CSOurce:LEVel CHANnel" + setupModeSetup.ChannelClockSourceLevel + "," + setupModeSetup.ClockSourceLevel.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:DSOurce " + setupModeSetup.DataSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:DSOurce:HTHReshold CHANnel" + setupModeSetup.ChannelHighThreshold + "," + setupModeSetup.HighThreshold.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:DSOurce:LTHReshold CHANnel" + setupModeSetup.ChannelLowThreshold + "," + setupModeSetup.LowThreshold.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:VIOLation:SETup:SETup:TIME " + setupModeSetup.SetupTime.ToString(CultureInfo.InvariantCulture));
             }
             else if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.HOLD)
             {
-                SendCommand(":TRIGger:ADVanced:VIOLation:SETup:HOLD:CSOurce " + setupModeSetup.ClockSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:CSOurce:EDGE " + setupModeSetup.ClockEdge.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:CSOurce:LEVel CHANnel" + setupModeSetup.ChannelClockSourceLevel + "," + setupModeSetup.ClockSourceLevel + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:DSOurce " + setupModeSetup.DataSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:DSOurce:HTHReshold CHANnel" + setupModeSetup.ChannelHighThreshold + "," + setupModeSetup.HighThreshold + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:DSOurce:LTHReshold CHANnel" + setupModeSetup.ChannelLowThreshold + "," + setupModeSetup.LowThreshold + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:TIME " + setupModeSetup.HoldTime);
+                SendCommand(":TRIGger:ADVanced:VIOLation:SETup:HOLD:CSOurce " + setupModeSetup.ClockSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:CSOurce:EDGE " + setupModeSetup.ClockEdge.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:CSOurce:LEVel CHANnel" + setupModeSetup.ChannelClockSourceLevel + "," + setupModeSetup.ClockSourceLevel.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:DSOurce " + setupModeSetup.DataSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:DSOurce:HTHReshold CHANnel" + setupModeSetup.ChannelHighThreshold + "," + setupModeSetup.HighThreshold.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:DSOurce:LTHReshold CHANnel" + setupModeSetup.ChannelLowThreshold + "," + setupModeSetup.LowThreshold.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:VIOLation:SETup:HOLD:TIME " + setupModeSetup.HoldTime.ToString(CultureInfo.InvariantCulture));
             }
             else if (setupModeSetup.Mode == DsoTriggerSetupViolationModeE.SHOLd)
             {
                 // The setup-and-hold branch sends both HoldTime and SetupTime. The setup branch
                 // sends only SetupTime, and the hold branch sends only HoldTime.
-                SendCommand(":TRIGger:ADVanced:VIOLation:SETup:SHOLd:CSOurce " + setupModeSetup.ClockSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:CSOurce:EDGE " + setupModeSetup.ClockEdge.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:CSOurce:LEVel CHANnel" + setupModeSetup.ChannelClockSourceLevel + "," + setupModeSetup.ClockSourceLevel + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:DSOurce " + setupModeSetup.DataSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:DSOurce:HTHReshold CHANnel" + setupModeSetup.ChannelHighThreshold + "," + setupModeSetup.HighThreshold + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:DSOurce:LTHReshold CHANnel" + setupModeSetup.ChannelLowThreshold + "," + setupModeSetup.LowThreshold + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:HoldTIMe " + setupModeSetup.HoldTime + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:SetupTIMe " + setupModeSetup.SetupTime);
+                SendCommand(":TRIGger:ADVanced:VIOLation:SETup:SHOLd:CSOurce " + setupModeSetup.ClockSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:CSOurce:EDGE " + setupModeSetup.ClockEdge.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:CSOurce:LEVel CHANnel" + setupModeSetup.ChannelClockSourceLevel + "," + setupModeSetup.ClockSourceLevel.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:DSOurce " + setupModeSetup.DataSource.ToString() + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:DSOurce:HTHReshold CHANnel" + setupModeSetup.ChannelHighThreshold + "," + setupModeSetup.HighThreshold.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:DSOurce:LTHReshold CHANnel" + setupModeSetup.ChannelLowThreshold + "," + setupModeSetup.LowThreshold.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:HoldTIMe " + setupModeSetup.HoldTime.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:VIOLation:SETup:SHOLd:SetupTIMe " + setupModeSetup.SetupTime.ToString(CultureInfo.InvariantCulture));
             }
         }
         /// <summary>

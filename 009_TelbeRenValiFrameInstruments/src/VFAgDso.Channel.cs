@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Timers;
 
@@ -195,7 +196,7 @@ namespace TelbeRen.ValiFrame.Instruments
             //
             // Send the channel vertical offset message
             //
-            SendCommand(m_Chan + ":OFFS " + offset);
+            SendCommand(m_Chan + ":OFFS " + offset.ToString(CultureInfo.InvariantCulture));
         }
 
 
@@ -216,7 +217,7 @@ namespace TelbeRen.ValiFrame.Instruments
             //
             // Send the channel skew message
             //
-            SendCommand(m_Chan + ":PROB:SKEW " + skew);
+            SendCommand(m_Chan + ":PROB:SKEW " + skew.ToString(CultureInfo.InvariantCulture));
         }
 
 
@@ -239,7 +240,7 @@ namespace TelbeRen.ValiFrame.Instruments
             //
             // Send the channel range message
             //
-            SendCommand(m_Chan + ":RANG " + range);
+            SendCommand(m_Chan + ":RANG " + range.ToString(CultureInfo.InvariantCulture));
         }
 
 
@@ -265,9 +266,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 //
             // Send the channel scale message
             //
-                SendCommand(m_Chan + ":RANG " + scale * 8);
+                SendCommand(m_Chan + ":RANG " + (scale * 8).ToString(CultureInfo.InvariantCulture));
             else
-                SendCommand(m_Chan + ":SCAL " + scale);
+                SendCommand(m_Chan + ":SCAL " + scale.ToString(CultureInfo.InvariantCulture));
         }
 
 
@@ -317,7 +318,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public void SetDisplayOffset(double offset)
         {
-            SendCommand(m_Chan + ":DISP:OFFS " + offset);
+            SendCommand(m_Chan + ":DISP:OFFS " + offset.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -333,7 +334,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public void SetDisplayRange(double range)
         {
-            SendCommand(m_Chan + ":DISP:RANG " + range);
+            SendCommand(m_Chan + ":DISP:RANG " + range.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -351,7 +352,7 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public void SetDisplayScale(double scale)
         {
-            SendCommand(m_Chan + ":DISP:SCAL " + scale);
+            SendCommand(m_Chan + ":DISP:SCAL " + scale.ToString(CultureInfo.InvariantCulture));
         }
 
 
@@ -402,15 +403,15 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 // The trailing token tells the instrument whether the gain is given as a ratio or
                 // in decibels.
-                SendCommand(m_Chan + ":PROB:EXT:GAIN " + gain + ", RATIO");
+                SendCommand(m_Chan + ":PROB:EXT:GAIN " + gain.ToString(CultureInfo.InvariantCulture) + ", RATIO");
             }
             else
             {
-                SendCommand(m_Chan + ":PROB:EXT:GAIN " + gain + ", DEC");
+                SendCommand(m_Chan + ":PROB:EXT:GAIN " + gain.ToString(CultureInfo.InvariantCulture) + ", DEC");
             }
             // Gain, offset and unit are all sent before scaling is switched on, so the instrument
             // never applies scaling with part of the new settings.
-            SendCommand(m_Chan + ":PROB:EXT:OFFS " + offset);
+            SendCommand(m_Chan + ":PROB:EXT:OFFS " + offset.ToString(CultureInfo.InvariantCulture));
             SendCommand(m_Chan + ":PROB:EXT:UNIT " + unit);
             SendCommand(m_Chan + ":PROB:EXT ON");
         }
@@ -495,7 +496,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // Only internal termination carries a voltage argument; the enum name is sent as the
             // SCPI token, so its member names must match the instrument's keywords.
             if (terminationType == VFDsoProbeHeadTerminationE.INT)
-                SendCommand(m_Chan + ":PROBe:HEAD:VTERm " + terminationType + "," + voltageForInternalTermination);
+                SendCommand(m_Chan + ":PROBe:HEAD:VTERm " + terminationType + "," + voltageForInternalTermination.ToString(CultureInfo.InvariantCulture));
             else
                 SendCommand(m_Chan + ":PROBe:HEAD:VTERm " + terminationType);
         }
@@ -525,7 +526,7 @@ namespace TelbeRen.ValiFrame.Instruments
         [InstrumentOption("N5465A InfiniiSim")]
         public void DeEmbSetBandwidthLimit(double bandwidth)
         {
-            SendCommand(":CHAN" + Channel + ":ISIM:BANDwidth " + bandwidth);
+            SendCommand(":CHAN" + Channel + ":ISIM:BANDwidth " + bandwidth.ToString(CultureInfo.InvariantCulture));
         }
 
         [InstrumentOption("N5465A InfiniiSim")]

@@ -27,15 +27,15 @@ namespace TelbeRen.ValiFrame.Instruments
             // semicolon inside the compound command below.
             string boolValue = "";
             if (transitionSetup.LessThan == true)
-                boolValue = "TRIGger:ADVanced:VIOLation:TRANsition:LTHan " + transitionSetup.Time;
+                boolValue = "TRIGger:ADVanced:VIOLation:TRANsition:LTHan " + transitionSetup.Time.ToString(CultureInfo.InvariantCulture);
             else
-                boolValue = "TRIGger:ADVanced:VIOLation:TRANsition:GTHan " + transitionSetup.Time;
+                boolValue = "TRIGger:ADVanced:VIOLation:TRANsition:GTHan " + transitionSetup.Time.ToString(CultureInfo.InvariantCulture);
 
             // Both thresholds, the time limit, the source and the type go in one command string,
             // separated by semicolons, so they are sent together.
             SendCommand(":TRIGger:ADVanced:VIOLation:TRANsition:SOURce:HTHReshold CHANnel" + transitionSetup.ChannelHighThreshold
-                                + "," + transitionSetup.HighThreshold + ";" + ":TRIGger:ADVanced:VIOLation:TRANsition:SOURce:LTHReshold CHANnel"
-                                + transitionSetup.ChannelLowThreshold + "," + transitionSetup.LowThreshold + ";" + boolValue + ";:TRIGger:ADVanced:VIOLation:TRANsition:SOURce "
+                                + "," + transitionSetup.HighThreshold.ToString(CultureInfo.InvariantCulture) + ";" + ":TRIGger:ADVanced:VIOLation:TRANsition:SOURce:LTHReshold CHANnel"
+                                + transitionSetup.ChannelLowThreshold + "," + transitionSetup.LowThreshold.ToString(CultureInfo.InvariantCulture) + ";" + boolValue + ";:TRIGger:ADVanced:VIOLation:TRANsition:SOURce "
                                 + transitionSetup.Source.ToString() + ";:TRIGger:ADVanced:VIOLation:TRANsition:TYPE " + transitionSetup.Type.ToString());
 
         }
@@ -63,7 +63,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // number, so term N is always edge N on channel N.
             SendCommand(":TRIGger:SEQuence:TERM" + source + " EDGE" + source);
             SendCommand(":TRIGger:EDGE" + source + ":SOURce CHANnel" + source + ";:TRIGger:EDGE" + source + ":SLOPe " + trigger.GetSlope());
-            SendCommand(":TRIGger:LEVel CHANnel" + source + ", " + trigger.GetTriggerLevel());
+            SendCommand(":TRIGger:LEVel CHANnel" + source + ", " + trigger.GetTriggerLevel().ToString(CultureInfo.InvariantCulture));
         }
         public void SetTriggerSequenceTermGlitch(VFTriggerSetup trigger)
         {
@@ -73,8 +73,8 @@ namespace TelbeRen.ValiFrame.Instruments
             // after the source number.
             SendCommand(":TRIGger:GLITch2:SOURce CHANnel" + source);
             SendCommand(":TRIGger:GLITch2:POLarity " + trigger.GetGlitchPolarity());
-            SendCommand(":TRIGger:GLITch2:WIDTh " + trigger.GetGlitchWidth());
-            SendCommand(":TRIGger:LEVel CHANnel" + source + ", " + trigger.GetTriggerLevel());
+            SendCommand(":TRIGger:GLITch2:WIDTh " + trigger.GetGlitchWidth().ToString(CultureInfo.InvariantCulture));
+            SendCommand(":TRIGger:LEVel CHANnel" + source + ", " + trigger.GetTriggerLevel().ToString(CultureInfo.InvariantCulture));
         }
         /// <summary>
         /// Values that cannot be queried are first filled with fixed values: CHANNEL1, 0 V high,
@@ -132,7 +132,7 @@ namespace TelbeRen.ValiFrame.Instruments
         }
         public void SetMarkerAx(double markerAx)
         {
-            SendCommand(":MARKer:X1Position " + markerAx);
+            SendCommand(":MARKer:X1Position " + markerAx.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetMarkerBx(double markerBx)
         {
             if (Offline == false)
-                SendCommand(":MARKer:X2Position " + markerBx);
+                SendCommand(":MARKer:X2Position " + markerBx.ToString(CultureInfo.InvariantCulture));
         }
         public void SetMarkerMode(MarkerModeE markerMode)
         {
@@ -282,7 +282,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetMarkerAy(double markerAy)
         {
             if (Offline == false)
-                SendCommand(":MARKer:Y1Position " + markerAy);
+                SendCommand(":MARKer:Y1Position " + markerAy.ToString(CultureInfo.InvariantCulture));
         }
         public double GetMarkerAy()
         {
@@ -294,7 +294,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetMarkerBy(double markerBy)
         {
             if (Offline == false)
-                SendCommand(":MARKer:Y2Position " + markerBy);
+                SendCommand(":MARKer:Y2Position " + markerBy.ToString(CultureInfo.InvariantCulture));
         }
         public double GetMarkerBy()
         {
@@ -381,7 +381,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetMaskTolerance(double deltaX, double deltaY)
         {
             if (Offline == true) return;
-            SendCommand(":MTES:AMAS:XDEL " + deltaX + ";:MTES:AMAS:YDEL " + deltaY);
+            SendCommand(":MTES:AMAS:XDEL " + deltaX.ToString(CultureInfo.InvariantCulture) + ";:MTES:AMAS:YDEL " + deltaY.ToString(CultureInfo.InvariantCulture));
         }
         public void SetMaskAverage(bool enable, int count)
         {
@@ -505,11 +505,11 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public void SetMaskEyeHorizontalPosition(double position)
         {
-            SendCommand(":MTES:FOLD:TPOS " + position);
+            SendCommand(":MTES:FOLD:TPOS " + position.ToString(CultureInfo.InvariantCulture));
         }
         public void SetMaskEyeHorizontalScale(double scale)
         {
-            SendCommand(":MTES:FOLD:TSC " + scale);
+            SendCommand(":MTES:FOLD:TSC " + scale.ToString(CultureInfo.InvariantCulture));
         }
         public double GetMaskMaxAmplitude()
         {
@@ -519,7 +519,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetMaskMaxAmplitude(double maxAmplitude)
         {
             if (Offline == true) return;
-            SendCommand(":MTES:HAMP " + maxAmplitude);
+            SendCommand(":MTES:HAMP " + maxAmplitude.ToString(CultureInfo.InvariantCulture));
         }
         public double GetMaskMinAmplitude()
         {
@@ -529,7 +529,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetMaskMinAmplitude(double minAmplitude)
         {
             if (Offline == true) return;
-            SendCommand(":MTES:LAMP " + minAmplitude);
+            SendCommand(":MTES:LAMP " + minAmplitude.ToString(CultureInfo.InvariantCulture));
         }
         public bool GetMaskInvert()
         {
@@ -554,9 +554,9 @@ namespace TelbeRen.ValiFrame.Instruments
             if (runMode == MaskRunModeE.FOREVER)
                 SendCommand(":MTES:RUM  FOR");
             else if (runMode == MaskRunModeE.TIME)
-                SendCommand(":MTES:RUM  TIME, " + units);
+                SendCommand(":MTES:RUM  TIME, " + units.ToString(CultureInfo.InvariantCulture));
             else
-                SendCommand(":MTES:RUM  WAV, " + units);
+                SendCommand(":MTES:RUM  WAV, " + units.ToString(CultureInfo.InvariantCulture));
         }
         /// <summary>
         /// units stays 0 for FOREVER. TIME and WAVEFORMS need a second comma-separated field, and
@@ -623,7 +623,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetMaskScaleX1(double scaleX1)
         {
             if (Offline == true) return;
-            SendCommand(":MTES:SCAL:X1 " + scaleX1);
+            SendCommand(":MTES:SCAL:X1 " + scaleX1.ToString(CultureInfo.InvariantCulture));
         }
         public double GetMaskScaleXDelta()
         {
@@ -633,7 +633,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetMaskScaleXDelta(double scaleXDelta)
         {
             if (Offline == true) return;
-            SendCommand(":MTES:SCAL:XDEL " + scaleXDelta);
+            SendCommand(":MTES:SCAL:XDEL " + scaleXDelta.ToString(CultureInfo.InvariantCulture));
         }
         public double GetMaskScaleY1()
         {
@@ -643,7 +643,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetMaskScaleY1(double scaleY1)
         {
             if (Offline == true) return;
-            SendCommand(":MTES:SCAL:Y1 " + scaleY1);
+            SendCommand(":MTES:SCAL:Y1 " + scaleY1.ToString(CultureInfo.InvariantCulture));
         }
         public double GetMaskScaleY2()
         {
@@ -653,7 +653,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetMaskScaleY2(double scaleY2)
         {
             if (Offline == true) return;
-            SendCommand(":MTES:SCAL:Y2 " + scaleY2);
+            SendCommand(":MTES:SCAL:Y2 " + scaleY2.ToString(CultureInfo.InvariantCulture));
         }
         public void SetMaskSource(MaskSourceE source, int number)
         {
@@ -905,7 +905,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (Offline == false)
             {
-                SendCommand(":MTESt:AMASk:XDELta " + xDelta);
+                SendCommand(":MTESt:AMASk:XDELta " + xDelta.ToString(CultureInfo.InvariantCulture));
             }
         }
         public double GetAMaskXDelta()
@@ -919,7 +919,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (Offline == false)
             {
-                SendCommand(":MTESt:AMASk:YDELta " + yDelta);
+                SendCommand(":MTESt:AMASk:YDELta " + yDelta.ToString(CultureInfo.InvariantCulture));
             }
         }
         public double GetAMaskYDelta()

@@ -117,12 +117,12 @@ namespace TelbeRen.ValiFrame.Instruments
             // edges that apply to the type are sent; other types get both.
             if (type != VFTIETypeE.LOWPass)
             {
-                SendCommand(":MEASure:TIEFilter:STARt " + startFreq);
+                SendCommand(":MEASure:TIEFilter:STARt " + startFreq.ToString(CultureInfo.InvariantCulture));
             }
 
             if (type != VFTIETypeE.HIGHpass)
             {
-                SendCommand(":MEASure:TIEFilter:STOP " + stopFreq);
+                SendCommand(":MEASure:TIEFilter:STOP " + stopFreq.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -233,9 +233,9 @@ namespace TelbeRen.ValiFrame.Instruments
                                 {
                                     cmd = ":MEAS:DEF THR";
                                     cmd += ", VOLT";
-                                    cmd += ", " + measurementSetup.ThresholdUpperVoltage;
-                                    cmd += ", " + measurementSetup.ThresholdMiddleVoltage;
-                                    cmd += ", " + measurementSetup.ThresholdLowerVoltage;
+                                    cmd += ", " + measurementSetup.ThresholdUpperVoltage.ToString(CultureInfo.InvariantCulture);
+                                    cmd += ", " + measurementSetup.ThresholdMiddleVoltage.ToString(CultureInfo.InvariantCulture);
+                                    cmd += ", " + measurementSetup.ThresholdLowerVoltage.ToString(CultureInfo.InvariantCulture);
                                     cmd += ", " + measurementSetup.Source;
                                     SendCommand(cmd);
                                 }
@@ -259,9 +259,9 @@ namespace TelbeRen.ValiFrame.Instruments
                                     SendCommand(":MEAS:THR:METH " + measurementSetup.Source + ", ABS");
                                     cmd = ":MEAS:THR:ABS ";
                                     cmd += measurementSetup.Source;
-                                    cmd += ", " + measurementSetup.ThresholdUpperVoltage;
-                                    cmd += ", " + measurementSetup.ThresholdMiddleVoltage;
-                                    cmd += ", " + measurementSetup.ThresholdLowerVoltage;
+                                    cmd += ", " + measurementSetup.ThresholdUpperVoltage.ToString(CultureInfo.InvariantCulture);
+                                    cmd += ", " + measurementSetup.ThresholdMiddleVoltage.ToString(CultureInfo.InvariantCulture);
+                                    cmd += ", " + measurementSetup.ThresholdLowerVoltage.ToString(CultureInfo.InvariantCulture);
                                     SendCommand(cmd);
                                 }
                             }
@@ -284,8 +284,8 @@ namespace TelbeRen.ValiFrame.Instruments
                                         cmd += ", MINM";
                                         break;
                                     case ThresholdMethodE.Absolute:  // 1
-                                        cmd += ", " + measurementSetup.ThresholdUpperVoltage;
-                                        cmd += ", " + measurementSetup.ThresholdLowerVoltage;
+                                        cmd += ", " + measurementSetup.ThresholdUpperVoltage.ToString(CultureInfo.InvariantCulture);
+                                        cmd += ", " + measurementSetup.ThresholdLowerVoltage.ToString(CultureInfo.InvariantCulture);
                                         break;
 
                                 }
@@ -302,11 +302,11 @@ namespace TelbeRen.ValiFrame.Instruments
                                         SendCommand(":MEAS:THR:TOPB:METH " + measurementSetup.Source + ", HISTONLY");
                                         break;
                                     case ThresholdMethodE.Min: // 3
-                                        SendCommand(":MEAS:THR:TOPB:METH " + measurementSetup.Source + ", ABS, " + measurementSetup.ThresholdUpperVoltage + ", " + measurementSetup.ThresholdLowerVoltage);
+                                        SendCommand(":MEAS:THR:TOPB:METH " + measurementSetup.Source + ", ABS, " + measurementSetup.ThresholdUpperVoltage.ToString(CultureInfo.InvariantCulture) + ", " + measurementSetup.ThresholdLowerVoltage.ToString(CultureInfo.InvariantCulture));
                                         break;
                                     case ThresholdMethodE.Absolute:  // 1
                                         SendCommand(":MEAS:THR:TOPB:METH " + measurementSetup.Source + ", ABS");
-                                        SendCommand(":MEAS:THR:TOPB:ABS " + measurementSetup.Source + ", " + measurementSetup.ThresholdUpperVoltage + ", " + measurementSetup.ThresholdLowerVoltage);
+                                        SendCommand(":MEAS:THR:TOPB:ABS " + measurementSetup.Source + ", " + measurementSetup.ThresholdUpperVoltage.ToString(CultureInfo.InvariantCulture) + ", " + measurementSetup.ThresholdLowerVoltage.ToString(CultureInfo.InvariantCulture));
                                         break;
                                 }
                             }
@@ -319,9 +319,9 @@ namespace TelbeRen.ValiFrame.Instruments
                                 // Hysteresis is sent as a voltage threshold band centred on the
                                 // level. Example: level 0.2 V and range 0.05 V send upper 0.25,
                                 // middle 0.2, lower 0.15.
-                                cmd += "," + (measurementSetup.ThresholdHysteresisLevel + measurementSetup.ThresholdHysteresisRange);
-                                cmd += "," + measurementSetup.ThresholdHysteresisLevel;
-                                cmd += "," + (measurementSetup.ThresholdHysteresisLevel - measurementSetup.ThresholdHysteresisRange);
+                                cmd += "," + (measurementSetup.ThresholdHysteresisLevel + measurementSetup.ThresholdHysteresisRange).ToString(CultureInfo.InvariantCulture);
+                                cmd += "," + measurementSetup.ThresholdHysteresisLevel.ToString(CultureInfo.InvariantCulture);
+                                cmd += "," + (measurementSetup.ThresholdHysteresisLevel - measurementSetup.ThresholdHysteresisRange).ToString(CultureInfo.InvariantCulture);
                                 cmd += "," + measurementSetup.Source;
                                 SendCommand(cmd);
 
@@ -336,8 +336,8 @@ namespace TelbeRen.ValiFrame.Instruments
                                 SendCommand(cmd);
                                 cmd = ":MEAS:THR:HYST ";
                                 cmd += measurementSetup.Source;
-                                cmd += ", " + measurementSetup.ThresholdHysteresisRange;
-                                cmd += ", " + measurementSetup.ThresholdHysteresisLevel;
+                                cmd += ", " + measurementSetup.ThresholdHysteresisRange.ToString(CultureInfo.InvariantCulture);
+                                cmd += ", " + measurementSetup.ThresholdHysteresisLevel.ToString(CultureInfo.InvariantCulture);
                                 SendCommand(cmd);
                             }
                             break;
@@ -368,9 +368,9 @@ namespace TelbeRen.ValiFrame.Instruments
                                 {
                                     cmd = ":MEAS:DEF THR";
                                     cmd += ", VOLT";
-                                    cmd += ", " + measurementSetup.ThresholdUpperVoltage;
-                                    cmd += ", " + measurementSetup.ThresholdMiddleVoltage;
-                                    cmd += ", " + measurementSetup.ThresholdLowerVoltage;
+                                    cmd += ", " + measurementSetup.ThresholdUpperVoltage.ToString(CultureInfo.InvariantCulture);
+                                    cmd += ", " + measurementSetup.ThresholdMiddleVoltage.ToString(CultureInfo.InvariantCulture);
+                                    cmd += ", " + measurementSetup.ThresholdLowerVoltage.ToString(CultureInfo.InvariantCulture);
                                     cmd += ", " + measurementSetup.Source;
                                     SendCommand(cmd);
                                 }
@@ -389,8 +389,8 @@ namespace TelbeRen.ValiFrame.Instruments
                                         cmd += ", MINM";
                                         break;
                                     case ThresholdMethodE.Absolute:  // 1
-                                        cmd += ", " + measurementSetup.ThresholdUpperVoltage;
-                                        cmd += ", " + measurementSetup.ThresholdLowerVoltage;
+                                        cmd += ", " + measurementSetup.ThresholdUpperVoltage.ToString(CultureInfo.InvariantCulture);
+                                        cmd += ", " + measurementSetup.ThresholdLowerVoltage.ToString(CultureInfo.InvariantCulture);
                                         break;
                                 }
                                 SendCommand(cmd);
@@ -419,9 +419,9 @@ namespace TelbeRen.ValiFrame.Instruments
                                     SendCommand(":MEAS:THR:METH " + measurementSetup.Source + ", ABS");
                                     cmd = ":MEAS:THR:ABS ";
                                     cmd += measurementSetup.Source;
-                                    cmd += ", " + measurementSetup.ThresholdUpperVoltage;
-                                    cmd += ", " + measurementSetup.ThresholdMiddleVoltage;
-                                    cmd += ", " + measurementSetup.ThresholdLowerVoltage;
+                                    cmd += ", " + measurementSetup.ThresholdUpperVoltage.ToString(CultureInfo.InvariantCulture);
+                                    cmd += ", " + measurementSetup.ThresholdMiddleVoltage.ToString(CultureInfo.InvariantCulture);
+                                    cmd += ", " + measurementSetup.ThresholdLowerVoltage.ToString(CultureInfo.InvariantCulture);
                                     SendCommand(cmd);
                                 }
 
@@ -435,11 +435,11 @@ namespace TelbeRen.ValiFrame.Instruments
                                         break;
                                     case ThresholdMethodE.Min:  // 3
                                         SendCommand(":MEAS:THR:TOPB:METH " + measurementSetup.Source + ", ABS");
-                                        SendCommand(":MEAS:THR:TOPB:ABS " + measurementSetup.Source + ", " + measurementSetup.ThresholdUpperVoltage + ", " + measurementSetup.ThresholdLowerVoltage);
+                                        SendCommand(":MEAS:THR:TOPB:ABS " + measurementSetup.Source + ", " + measurementSetup.ThresholdUpperVoltage.ToString(CultureInfo.InvariantCulture) + ", " + measurementSetup.ThresholdLowerVoltage.ToString(CultureInfo.InvariantCulture));
                                         break;
                                     case ThresholdMethodE.Absolute: // 1
                                         SendCommand(":MEAS:THR:TOPB:METH " + measurementSetup.Source + ", ABS");
-                                        SendCommand(":MEAS:THR:TOPB:ABS " + measurementSetup.Source + ", " + measurementSetup.ThresholdUpperVoltage + ", " + measurementSetup.ThresholdLowerVoltage);
+                                        SendCommand(":MEAS:THR:TOPB:ABS " + measurementSetup.Source + ", " + measurementSetup.ThresholdUpperVoltage.ToString(CultureInfo.InvariantCulture) + ", " + measurementSetup.ThresholdLowerVoltage.ToString(CultureInfo.InvariantCulture));
                                         break;
                                 }
                             }
@@ -801,7 +801,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 case DsoClockMethodE.EXPFOPLL:
                     {
                         SendCommand(":MEAS:CLOCk:METHod EXPFOPLL, " + clockSetup.Source + ", " + clockSetup.GetSCPIforTransitions(clockSetup.ClockEdges) + ", " + clockSetup.ClockMultiplier +
-                                     ", " + clockSetup.Frequency + ", " + clockSetup.LoopBandwidth);
+                                     ", " + clockSetup.Frequency.ToString(CultureInfo.InvariantCulture) + ", " + clockSetup.LoopBandwidth.ToString(CultureInfo.InvariantCulture));
                     }
                     break;
                 case DsoClockMethodE.EXPlicit:
@@ -809,8 +809,8 @@ namespace TelbeRen.ValiFrame.Instruments
                     SendCommand(cmd);
                     break;
                 case DsoClockMethodE.EXPSOPLL:
-                    SendCommand(":MEAS:CLOCk:METHod EXPSOPLL, " + clockSetup.Source + ", " + clockSetup.GetSCPIforTransitions(clockSetup.ClockEdges) + ", " + clockSetup.ClockMultiplier + ", " + clockSetup.Frequency +
-                                 ", " + clockSetup.LoopBandwidth + ", " + clockSetup.DampingFactor);
+                    SendCommand(":MEAS:CLOCk:METHod EXPSOPLL, " + clockSetup.Source + ", " + clockSetup.GetSCPIforTransitions(clockSetup.ClockEdges) + ", " + clockSetup.ClockMultiplier + ", " + clockSetup.Frequency.ToString(CultureInfo.InvariantCulture) +
+                                 ", " + clockSetup.LoopBandwidth.ToString(CultureInfo.InvariantCulture) + ", " + clockSetup.DampingFactor.ToString(CultureInfo.InvariantCulture));
                     break;
                 case DsoClockMethodE.FIXed:
                     // A fixed mode not listed sends no command, which leaves the previous clock
@@ -821,18 +821,18 @@ namespace TelbeRen.ValiFrame.Instruments
                     }
                     else if (clockSetup.FixedMode == FixedModeE.SEMI)
                     {
-                        SendCommand(":MEAS:CLOCk:METHod FIXed, " + FixedModeE.SEMI.ToString() + ", " + clockSetup.Frequency);
+                        SendCommand(":MEAS:CLOCk:METHod FIXed, " + FixedModeE.SEMI.ToString() + ", " + clockSetup.Frequency.ToString(CultureInfo.InvariantCulture));
                     }
                     else if (clockSetup.FixedMode == FixedModeE.MAN)
                     {
-                        SendCommand(":MEAS:CLOCk:METHod FIXed, " + clockSetup.Frequency);
+                        SendCommand(":MEAS:CLOCk:METHod FIXed, " + clockSetup.Frequency.ToString(CultureInfo.InvariantCulture));
                     }
                     break;
                 case DsoClockMethodE.FOPLL:
-                    SendCommand(":MEAS:CLOCk:METHod FOPLL, " + clockSetup.Frequency + ", " + clockSetup.LoopBandwidth);
+                    SendCommand(":MEAS:CLOCk:METHod FOPLL, " + clockSetup.Frequency.ToString(CultureInfo.InvariantCulture) + ", " + clockSetup.LoopBandwidth.ToString(CultureInfo.InvariantCulture));
                     break;
                 case DsoClockMethodE.SOPLL:
-                    SendCommand(":MEAS:CLOCk:METHod SOPLL, " + clockSetup.Frequency + ", " + clockSetup.LoopBandwidth + ", " + clockSetup.DampingFactor);
+                    SendCommand(":MEAS:CLOCk:METHod SOPLL, " + clockSetup.Frequency.ToString(CultureInfo.InvariantCulture) + ", " + clockSetup.LoopBandwidth.ToString(CultureInfo.InvariantCulture) + ", " + clockSetup.DampingFactor.ToString(CultureInfo.InvariantCulture));
                     break;
             }
         }
@@ -845,8 +845,8 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Start and stop are sent before the type here, the reverse of the order used in
             // ConfigureTIEFilter.
-            SendCommand(":MEASure:TIEFilter:STARt " + setup.StartFrequency);
-            SendCommand(":MEASure:TIEFilter:STOP " + setup.StopFrequency);
+            SendCommand(":MEASure:TIEFilter:STARt " + setup.StartFrequency.ToString(CultureInfo.InvariantCulture));
+            SendCommand(":MEASure:TIEFilter:STOP " + setup.StopFrequency.ToString(CultureInfo.InvariantCulture));
             SendCommand(":MEASure:TIEFilter:TYPE " + setup.FilterType);
             if (setup.State)
             {

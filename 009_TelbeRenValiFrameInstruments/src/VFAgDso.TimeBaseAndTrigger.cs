@@ -152,7 +152,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (!Offline)
             {
-                SendCommand(":TIMebase:WINDow:RANGe " + range);
+                SendCommand(":TIMebase:WINDow:RANGe " + range.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -171,7 +171,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (!Offline)
             {
-                SendCommand(":TIMebase:WINDow:SCALe " + scale);
+                SendCommand(":TIMebase:WINDow:SCALe " + scale.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -225,7 +225,7 @@ namespace TelbeRen.ValiFrame.Instruments
         // :TRIGger:HOLDoff
         public void SetHoldOffTime(double holdOffTime)
         {
-            SendCommand(":TRIGger:HOLDoff " + holdOffTime);
+            SendCommand(":TRIGger:HOLDoff " + holdOffTime.ToString(CultureInfo.InvariantCulture));
         }
 
         public double GetHoldOffTime()
@@ -238,7 +238,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // channel is placed straight after "CHANnel", so 2 becomes "CHANnel2"; the existing
             // comment lists 1 to 4.
-            SendCommand(":TRIGger:HTHReshold CHANnel" + channel + "," + value);
+            SendCommand(":TRIGger:HTHReshold CHANnel" + channel + "," + value.ToString(CultureInfo.InvariantCulture));
         }
 
         public double GetHighThresHoldVoltage(int channel) //channel:---1/2/3/4
@@ -280,7 +280,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetTriggerLevel(ScopeSourceE source, double level)
         {
             // The source name and the level are separated by a comma and a space.
-            SendCommand(":TRIGger:LEVel " + source + ", " + level);
+            SendCommand(":TRIGger:LEVel " + source + ", " + level.ToString(CultureInfo.InvariantCulture));
         }
 
         public double GetTriggerLevel(ScopeSourceE source)
@@ -291,7 +291,7 @@ namespace TelbeRen.ValiFrame.Instruments
         // :TRIGger:LTHReshold
         public void SetLowThresHoldVoltage(int channel, double value) //channel:---1/2/3/4
         {
-            SendCommand(":TRIGger:LTHReshold CHANnel" + channel + "," + value);
+            SendCommand(":TRIGger:LTHReshold CHANnel" + channel + "," + value.ToString(CultureInfo.InvariantCulture));
         }
 
         public double GetLowThresHoldVoltage(int channel) //channel:---1/2/3/4
@@ -411,7 +411,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Glitch mode is selected before its source, polarity and width are set.
             SetTriggerMode(DsoTriggerModeE.GLIT);
-            SendCommand(":TRIGger:GLITch:SOURce " + glitchSetup.Source.ToString() + ";:TRIGger:GLITch:POLarity " + glitchSetup.Polarity.ToString() + ";:TRIGger:GLITch:WIDTh " + glitchSetup.Width);
+            SendCommand(":TRIGger:GLITch:SOURce " + glitchSetup.Source.ToString() + ";:TRIGger:GLITch:POLarity " + glitchSetup.Polarity.ToString() + ";:TRIGger:GLITch:WIDTh " + glitchSetup.Width.ToString(CultureInfo.InvariantCulture));
         }
 
         public bool GetTriggerGlitchMode(out VFTriggerGlitchSetup glitchSetup)
@@ -483,7 +483,7 @@ namespace TelbeRen.ValiFrame.Instruments
             SendCommand(":TRIGger:ADVanced:MODE COMM");
             // The level is tied to ChannelNumber, while Source is sent separately, so the level
             // channel and the source can differ.
-            SendCommand(":TRIGger:ADVanced:COMM:BWIDth " + commSetup.BitWidth + ";:TRIGger:ADVanced:COMM:ENCode " + commSetup.Encoding.ToString() + ";:TRIGger:ADVanced:COMM:LEVel CHANnel" + commSetup.ChannelNumber + "," + commSetup.Level + ";:TRIGger:ADVanced:COMM:PATTern " + commSetup.Pattern + ";:TRIGger:ADVanced:COMM:POLarity " + commSetup.Polarity.ToString() + ";:TRIGger:ADVanced:COMM:SOURce " + commSetup.Source.ToString());
+            SendCommand(":TRIGger:ADVanced:COMM:BWIDth " + commSetup.BitWidth.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:COMM:ENCode " + commSetup.Encoding.ToString() + ";:TRIGger:ADVanced:COMM:LEVel CHANnel" + commSetup.ChannelNumber + "," + commSetup.Level.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:COMM:PATTern " + commSetup.Pattern + ";:TRIGger:ADVanced:COMM:POLarity " + commSetup.Polarity.ToString() + ";:TRIGger:ADVanced:COMM:SOURce " + commSetup.Source.ToString());
         }
 
         /// <summary>
@@ -589,19 +589,19 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else if (patternSetup.PatternCondition == DsoTriggerPatternCondition.GT)
             {
-                str = ":TRIGger:ADVanced:PATTern:CONDition " + patternSetup.PatternCondition.ToString() + "," + patternSetup.Time + "," + patternSetup.GtMode;
+                str = ":TRIGger:ADVanced:PATTern:CONDition " + patternSetup.PatternCondition.ToString() + "," + patternSetup.Time.ToString(CultureInfo.InvariantCulture) + "," + patternSetup.GtMode;
             }
             else if (patternSetup.PatternCondition == DsoTriggerPatternCondition.LT)
             {
-                str = ":TRIGger:ADVanced:PATTern:CONDition " + patternSetup.PatternCondition.ToString() + "," + patternSetup.Time;
+                str = ":TRIGger:ADVanced:PATTern:CONDition " + patternSetup.PatternCondition.ToString() + "," + patternSetup.Time.ToString(CultureInfo.InvariantCulture);
             }
             else if (patternSetup.PatternCondition == DsoTriggerPatternCondition.RANGe)
             {
-                str = ":TRIGger:ADVanced:PATTern:CONDition " + patternSetup.PatternCondition.ToString() + "," + patternSetup.GtTime + "," + patternSetup.LtTime;
+                str = ":TRIGger:ADVanced:PATTern:CONDition " + patternSetup.PatternCondition.ToString() + "," + patternSetup.GtTime.ToString(CultureInfo.InvariantCulture) + "," + patternSetup.LtTime.ToString(CultureInfo.InvariantCulture);
             }
             // If the condition matches none of the cases, str stays empty and only the logic and
             // threshold commands are sent.
-            SendCommand(str + ";:TRIGger:ADVanced:PATTern:LOGic CHANnel" + patternSetup.ChannelPatternLogic + "," + patternSetup.PatternLogic.ToString() + ";:TRIGger:ADVanced:PATTern:THReshold:LEVel CHANnel" + patternSetup.ChannelThreshold + "," + patternSetup.ThresholdLevel);
+            SendCommand(str + ";:TRIGger:ADVanced:PATTern:LOGic CHANnel" + patternSetup.ChannelPatternLogic + "," + patternSetup.PatternLogic.ToString() + ";:TRIGger:ADVanced:PATTern:THReshold:LEVel CHANnel" + patternSetup.ChannelThreshold + "," + patternSetup.ThresholdLevel.ToString(CultureInfo.InvariantCulture));
         }
 
 
@@ -740,7 +740,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 str = ":TRIGger:ADVanced:STATe:CLOCk " + stateSetup.ClockSource.ToString();
             }
-            SendCommand(str + ";:TRIGger:ADVanced:STATe:LOGic CHANnel" + stateSetup.ChannelPatternLogic + "," + stateSetup.PatternLogic.ToString() + ";:TRIGger:ADVanced:STATe:LTYPe " + stateSetup.LogicType.ToString() + ";:TRIGger:ADVanced:STATe:SLOPe " + stateSetup.Slope.ToString() + ";:TRIGger:ADVanced:STATe:THReshold:LEVel CHANnel" + stateSetup.ChannelThreshold + "," + stateSetup.ThresholdLevel);
+            SendCommand(str + ";:TRIGger:ADVanced:STATe:LOGic CHANnel" + stateSetup.ChannelPatternLogic + "," + stateSetup.PatternLogic.ToString() + ";:TRIGger:ADVanced:STATe:LTYPe " + stateSetup.LogicType.ToString() + ";:TRIGger:ADVanced:STATe:SLOPe " + stateSetup.Slope.ToString() + ";:TRIGger:ADVanced:STATe:THReshold:LEVel CHANnel" + stateSetup.ChannelThreshold + "," + stateSetup.ThresholdLevel.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -866,7 +866,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 command = ":TRIGger:ADVanced:DELay:MODE TDLY";
                 SendCommand(command);
-                SendCommand(":TRIGger:ADVanced:DELay:TDLY:ARM:SOURce " + delaySetup.ArmSource.ToString() + ";:TRIGger:ADVanced:DELay:TDLY:ARM:SLOPe " + delaySetup.ArmSlope.ToString() + ";:TRIGger:ADVanced:DELay:TDLY:DELay " + delaySetup.TimeDelay + ";:TRIGger:ADVanced:DELay:TDLY:TRIGger:SOURce " + delaySetup.TriggerSource.ToString() + ";:TRIGger:ADVanced:DELay:TDLY:TRIGger:SLOPe " + delaySetup.TriggerSlope.ToString());
+                SendCommand(":TRIGger:ADVanced:DELay:TDLY:ARM:SOURce " + delaySetup.ArmSource.ToString() + ";:TRIGger:ADVanced:DELay:TDLY:ARM:SLOPe " + delaySetup.ArmSlope.ToString() + ";:TRIGger:ADVanced:DELay:TDLY:DELay " + delaySetup.TimeDelay.ToString(CultureInfo.InvariantCulture) + ";:TRIGger:ADVanced:DELay:TDLY:TRIGger:SOURce " + delaySetup.TriggerSource.ToString() + ";:TRIGger:ADVanced:DELay:TDLY:TRIGger:SLOPe " + delaySetup.TriggerSlope.ToString());
             }
             else
             {

@@ -715,32 +715,32 @@ namespace TelbeRen.ValiFrame.Instruments
 
 		public void SetEqualCtleAcGain(double dcGain)
 		{
-			SendCommand(":SPR:CTL:ACG " + dcGain);
+			SendCommand(":SPR:CTL:ACG " + dcGain.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public void SetEqualCtleDcGain(double dcGain)
 		{
-			SendCommand(":SPR:CTL:DCG " + dcGain);
+			SendCommand(":SPR:CTL:DCG " + dcGain.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public void SetEqualCtleDataRate(double dataRate)
 		{
-			SendCommand(":SPR:CTL:RAT " + dataRate);
+			SendCommand(":SPR:CTL:RAT " + dataRate.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public void SetEqualCtlePole1(double pole1)
 		{
-			SendCommand(":SPR:CTL:P1 " + pole1);
+			SendCommand(":SPR:CTL:P1 " + pole1.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public void SetEqualCtlePole2(double pole2)
 		{
-			SendCommand(":SPR:CTL:P2 " + pole2);
+			SendCommand(":SPR:CTL:P2 " + pole2.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public void SetEqualCtlePole3(double pole3)
 		{
-			SendCommand(":SPR:CTL:P3 " + pole3);
+			SendCommand(":SPR:CTL:P3 " + pole3.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public void SetEqualCtleNumberOfPoles(int nPoles)
@@ -762,7 +762,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 		public void SetEqualCtleZero(double zero)
 		{
-			SendCommand(":SPR:CTL:ZER " + zero);
+			SendCommand(":SPR:CTL:ZER " + zero.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public void SetEqualCtleVerticalMode(VerticalScaleModeE mode)
@@ -772,12 +772,12 @@ namespace TelbeRen.ValiFrame.Instruments
 
 		public void SetEqualCtleVerticalOffset(double offset)
 		{
-			SendCommand(":SPR:CTL:VERT:OFFS " + offset);
+			SendCommand(":SPR:CTL:VERT:OFFS " + offset.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public void SetEqualCtleVerticalRange(double range)
 		{
-			SendCommand(":SPR:CTL:VERT:RANG " + range);
+			SendCommand(":SPR:CTL:VERT:RANG " + range.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public double GetEqualCtleVerticalRange()

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -278,7 +279,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 return;
             }
 
-            SendCommand(":ACQuire:BANDwidth " + bandwidth);
+            SendCommand(":ACQuire:BANDwidth " + bandwidth.ToString(CultureInfo.InvariantCulture));
         }
 
         public double GetCurrentBandwidth()
@@ -306,7 +307,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     // A failed restore is only logged, so after this call the scope may be left at
                     // maximum bandwidth.
-                    SendCommand(":ACQuire:BANDwidth " + currentBandWidth);
+                    SendCommand(":ACQuire:BANDwidth " + currentBandWidth.ToString(CultureInfo.InvariantCulture));
                 }
                 catch (Exception)
                 {
@@ -393,7 +394,7 @@ namespace TelbeRen.ValiFrame.Instruments
             noOfPoints = Math.Ceiling(noOfPoints);
 
             // Set inputs
-            this.SendCommand(":ACQ:POIN " + noOfPoints + ";:ACQ:SRAT " + sampleRate);
+            this.SendCommand(":ACQ:POIN " + noOfPoints.ToString(CultureInfo.InvariantCulture) + ";:ACQ:SRAT " + sampleRate.ToString(CultureInfo.InvariantCulture));
 
             // Control Points
             double noOfPointsRead = this.GetPoints();
@@ -895,7 +896,7 @@ namespace TelbeRen.ValiFrame.Instruments
             // A voltage is appended only in DC mode. In other modes dcVoltage is ignored.
             if (mode == AuxOutputModeE.DC)
             {
-                cmd = cmd + "," + dcVoltage;
+                cmd = cmd + "," + dcVoltage.ToString(CultureInfo.InvariantCulture);
             }
 
             this.SendCommand(cmd);

@@ -29,8 +29,8 @@ namespace TelbeRen.ValiFrame.Instruments
                 SendCommand(":MEASure:JITTer:TRENd:VERTical MANual");
                 // Offset and range only take effect in manual mode, so manual mode is selected
                 // first.
-                SendCommand(":MEASure:JITTer:TRENd:VERTical:OFFSet " + setup.Offset);
-                SendCommand(":MEASure:JITTer:TRENd:VERTical:RANGe " + setup.Range);
+                SendCommand(":MEASure:JITTer:TRENd:VERTical:OFFSet " + setup.Offset.ToString(CultureInfo.InvariantCulture));
+                SendCommand(":MEASure:JITTer:TRENd:VERTical:RANGe " + setup.Range.ToString(CultureInfo.InvariantCulture));
             }
             else
             {
@@ -567,9 +567,9 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // initial setup
             SetMeasurementParameter(measurementSetup);
-            SendCommand(":MEAS:VTIM " + time + "," + source);
+            SendCommand(":MEAS:VTIM " + time.ToString(CultureInfo.InvariantCulture) + "," + source);
             System.Threading.Thread.Sleep((int)(integrationTimeInSeconds * 1000));
-            double value = QueryDouble("Voltage Time", ":MEAS:VTIM? " + time + "," + source);
+            double value = QueryDouble("Voltage Time", ":MEAS:VTIM? " + time.ToString(CultureInfo.InvariantCulture) + "," + source);
 
             return value;
         }
@@ -579,7 +579,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
             // get acquisition
             System.Threading.Thread.Sleep((int)(integrationTimeInSeconds * 1000));
-            double value = QueryDouble("Voltage Time", ":MEAS:VTIM? " + time + "," + source);
+            double value = QueryDouble("Voltage Time", ":MEAS:VTIM? " + time.ToString(CultureInfo.InvariantCulture) + "," + source);
 
             return value;
         }
@@ -685,8 +685,8 @@ namespace TelbeRen.ValiFrame.Instruments
             if (this.Offline) return;
             // Y1 takes the low value and Y2 the high value, in the opposite order to the
             // parameters. The getter returns them as [Y1, Y2], so low comes first.
-            SendCommand(":HIST:WIND:Y1P " + lowValue);
-            SendCommand(":HIST:WIND:Y2P " + highValue);
+            SendCommand(":HIST:WIND:Y1P " + lowValue.ToString(CultureInfo.InvariantCulture));
+            SendCommand(":HIST:WIND:Y2P " + highValue.ToString(CultureInfo.InvariantCulture));
         }
 
         public double[] GetHistogramVerticalLimits()
@@ -700,8 +700,8 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetHistogramHorizontalLimits(double startValue, double endValue)
         {
             if (this.Offline) return;
-            SendCommand(":HIST:WIND:X1P " + startValue);
-            SendCommand(":HIST:WIND:X2P " + endValue);
+            SendCommand(":HIST:WIND:X1P " + startValue.ToString(CultureInfo.InvariantCulture));
+            SendCommand(":HIST:WIND:X2P " + endValue.ToString(CultureInfo.InvariantCulture));
         }
 
         public double[] GetHistogramHorizontalLimits()
@@ -952,12 +952,12 @@ namespace TelbeRen.ValiFrame.Instruments
         public void SetTimeBaseScale (double scale )
         {
             // This is sent without an offline check, unlike the getter.
-            SendCommand (":TIMEBASE:SCALE " + scale );
+            SendCommand (":TIMEBASE:SCALE " + scale.ToString(CultureInfo.InvariantCulture) );
             // After emailing with Agilent support on 18 Nov 2015 it is implied that another command must be issued to have the scale set in the jitter analysis software
             // and thus only issue the equivalent command if we are talking to a DCA system!
             if (this.InstrumentRevisionObject.Major >= 5 && m_Options.Contains("SDA") && Is90kScope)
             {
-                SendCommand(":MTES:FOLD:TSC " + scale);
+                SendCommand(":MTES:FOLD:TSC " + scale.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -973,7 +973,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
                 // There is no offline check here, so behaviour without a connection depends on
                 // SendCommand.
-                SendCommand (":TIMEBASE:POSITION " + position );
+                SendCommand (":TIMEBASE:POSITION " + position.ToString(CultureInfo.InvariantCulture) );
         }
         public double GetTimeBasePosition ()
         {
@@ -986,7 +986,7 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             if (!this.Offline)
             {
-                SendCommand(":TIMebase:RANGe " + scaleRange);            }
+                SendCommand(":TIMebase:RANGe " + scaleRange.ToString(CultureInfo.InvariantCulture));            }
         }
         #endregion
     }

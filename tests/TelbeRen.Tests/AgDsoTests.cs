@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading;
 using ScpiDevice;
 using TelbeRen.ValiFrame.Base;
@@ -179,6 +180,33 @@ namespace TelbeRen.Tests
 				Assert.Equal(new[] { 2.0, 0.0 }, dso.GetWaveFormYData(ScopeSourceE.CHANnel1, false));
 				dso.SendCommand(":WAVeform:POINts 0");
 				Assert.Empty(dso.GetWaveFormYData(ScopeSourceE.CHANnel1, true));
+			}
+		}
+
+		[Fact]
+		public void DecimalCommaCulture_TriggerChannelAndClockNumbersSentWithADecimalPoint()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0", 0))
+			{
+				VFAgDso dso = Connect(device);
+				try
+				{
+					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+					VFTriggerAdvancedViolationPWidthSetup pw = new VFTriggerAdvancedViolationPWidthSetup();
+					pw.Source = DsoTriggerSourceE.CHANnel2;
+					pw.Width = 1.5e-9;
+					dso.SetTriggerAdvancedViolationPWidthMode(pw);
+					dso.GetChannel(1).SetScale(0.125);
+					dso.SetClockMethod(DsoClockMethodE.SOPLL, new VFScopeClockMethodSetup("Clock"));
+				}
+				finally
+				{
+					Thread.CurrentThread.CurrentCulture = culture;
+				}
+				Assert.Equal("1.5E-09", dso.QueryString(":TRIGger:ADVanced:VIOLation:PWIDth:WIDTh?"));
+				Assert.Equal("0.125", dso.QueryString(":CHAN1:SCAL?"));
+				Assert.EndsWith(",0.707", dso.QueryString(":MEAS:CLOCk:METHod?"));
 			}
 		}
 

@@ -750,7 +750,10 @@ namespace TelbeRen.ValiFrame.Instruments
             double oldDelayPos = GetTimeBasePosition();
             //check timebase scale
             if ((oldDelaySc * 10) < maskWidth)
+            {
                 SetTimeBaseScale(maskWidth / 10);
+                oldDelaySc = GetTimeBaseScale();
+            }
             // set start mask position left on delay position
             if (GetMaskFailureCount(frontRegion) != 0 ||
                 GetMaskFailureCount(backRegion) != 0)

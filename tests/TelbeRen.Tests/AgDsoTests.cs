@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using ScpiDevice;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Instruments;
@@ -207,6 +212,60 @@ namespace TelbeRen.Tests
 				Assert.Equal("1.5E-09", dso.QueryString(":TRIGger:ADVanced:VIOLation:PWIDth:WIDTh?"));
 				Assert.Equal("0.125", dso.QueryString(":CHAN1:SCAL?"));
 				Assert.EndsWith(",0.707", dso.QueryString(":MEAS:CLOCk:METHod?"));
+			}
+		}
+
+		[Fact]
+		public void MaskMargin_MaskWiderThanTheScreenIsSweptOnTheWidenedScreen()
+		{
+			// A 1 ns mask on a 100 ps screen; the front region fails left of X1 = -0.4 ns, the back
+			// region right of X1 = -0.1 ns, so the mask can slide 0.3 ns.
+			Dictionary<string, string> values = new Dictionary<string, string> {
+				{ ":MTES:SCAL:XDEL", "1e-9" }, { ":TIMEBASE:SCALE", "1e-11" }, { ":MTES:SCAL:X1", "-2.5e-10" } };
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			TcpClient client = null;
+			new Thread(() =>
+			{
+				try
+				{
+					client = listener.AcceptTcpClient();
+					StreamReader reader = new StreamReader(client.GetStream());
+					StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\n" };
+					for (string line; (line = reader.ReadLine()) != null; )
+					{
+						string[] unit = line.Split(new[] { ' ' }, 2);
+						if (!unit[0].EndsWith("?"))
+							values[unit[0]] = unit.Length > 1 ? unit[1] : "";
+						else if (unit[0] == ":MTES:COUN:FAIL?")
+						{
+							double x1 = double.Parse(values[":MTES:SCAL:X1"], CultureInfo.InvariantCulture);
+							writer.WriteLine((unit[1] == "REG1" ? x1 < -4e-10 : x1 > -1e-10) ? "3" : "0");
+						}
+						else if (unit[0] == "*IDN?")
+							writer.WriteLine("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0");
+						else
+							writer.WriteLine(unit[0] == "SYST:ERR?" ? "0,\"No error\"" : values.ContainsKey(unit[0].TrimEnd('?')) ? values[unit[0].TrimEnd('?')] : "0");
+					}
+				}
+				catch (Exception)
+				{
+					// connection closed
+				}
+			}) { IsBackground = true }.Start();
+			try
+			{
+				VFAgDso dso = new VFAgDso();
+				dso.Connect("TCPIP0::127.0.0.1::" + ((IPEndPoint)listener.LocalEndpoint).Port + "::SOCKET", TimeSpan.FromSeconds(5), true, false);
+				Task<double> margin = Task.Run(() => dso.MeasureVerticalMaskMargin(false, 1, 2));
+				Assert.True(margin.Wait(TimeSpan.FromSeconds(30)), "the margin search did not end");
+				Assert.InRange(margin.Result, 2.9e-10, 3.1e-10);
+			}
+			finally
+			{
+				listener.Stop();
+				if (client != null)
+					client.Close();
 			}
 		}
 

@@ -23,13 +23,14 @@ namespace TelbeRen.ValiFrame.Instruments
             SendCommand(":TRIGger:ADVanced:MODE VIOLation");
             SendCommand(":TRIGger:ADVanced:VIOLation:MODE TRANsition");
             // The time threshold is sent as either less-than or greater-than, never both,
-            // depending on LessThan. The string has no leading colon because it follows a
-            // semicolon inside the compound command below.
+            // depending on LessThan. The string has a leading colon because it follows a
+            // semicolon inside the compound command below, where a header without one would be
+            // read below the path of the command before it.
             string boolValue = "";
             if (transitionSetup.LessThan == true)
-                boolValue = "TRIGger:ADVanced:VIOLation:TRANsition:LTHan " + transitionSetup.Time.ToString(CultureInfo.InvariantCulture);
+                boolValue = ":TRIGger:ADVanced:VIOLation:TRANsition:LTHan " + transitionSetup.Time.ToString(CultureInfo.InvariantCulture);
             else
-                boolValue = "TRIGger:ADVanced:VIOLation:TRANsition:GTHan " + transitionSetup.Time.ToString(CultureInfo.InvariantCulture);
+                boolValue = ":TRIGger:ADVanced:VIOLation:TRANsition:GTHan " + transitionSetup.Time.ToString(CultureInfo.InvariantCulture);
 
             // Both thresholds, the time limit, the source and the type go in one command string,
             // separated by semicolons, so they are sent together.

@@ -666,8 +666,8 @@ namespace TelbeRen.ValiFrame.Instruments
         }
 
         /// <summary>
-        /// There is no offline check here, so this always queries. The reply must end in a
-        /// two-character number.
+        /// There is no offline check here, so this always queries. The number is taken from the
+        /// last character of the reply.
         /// </summary>
         public void GetMaskSource(out MaskSourceE source, out int number)
         {
@@ -678,7 +678,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 source = MaskSourceE.CHANNEL;
             else
                 source = MaskSourceE.FUNCTION;
-            number = int.Parse(result.Substring(length - 2));
+            number = int.Parse(result.Substring(length - 1));
         }
         public void MaskTestStart()
         {

@@ -270,6 +270,21 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void MaskSource_ReadsBackAsSet()
+		{
+			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0", 0))
+			{
+				VFAgDso dso = Connect(device);
+				MaskSourceE source;
+				int number;
+				dso.SetMaskSource(MaskSourceE.FUNCTION, 2);
+				dso.GetMaskSource(out source, out number);
+				Assert.Equal(MaskSourceE.FUNCTION, source);
+				Assert.Equal(2, number);
+			}
+		}
+
+		[Fact]
 		public void MarkerMode_ManualAndMeasurementReadBackAsSet()
 		{
 			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0", 0))

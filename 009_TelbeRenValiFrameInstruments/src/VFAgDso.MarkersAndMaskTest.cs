@@ -331,13 +331,13 @@ namespace TelbeRen.ValiFrame.Instruments
         public void MaskSave(string filename)
         {
             if (Offline == true) return;
-            SendCommand(":MTES:AMAS:SAVE " + filename);
+            SendCommand(":MTES:AMAS:SAVE \"" + filename + "\"");
         }
         //-------------
         public void MaskLoad(string filename)
         {
             // This is guarded by Connected, not Offline like the other mask calls. The file name
-            // is quoted here, unlike in MaskSave.
+            // is quoted, as in MaskSave.
             if (Connected == false) return;
             SendCommand(":MTES:LOAD \"" + filename + "\"");
             // On 90k scopes at major revision 5 or later, the main display is turned off and one

@@ -755,6 +755,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 case DsoMeasE.V_middle:
                     measurementString = "V middle";
                     break;
+                case DsoMeasE.Vp_p:
+                    measurementString = "V p-p";
+                    break;
                 case DsoMeasE.V_amptd:
                     measurementString = "V amptd";
                     break;

@@ -165,6 +165,17 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void ResultByType_PeakToPeakReadsItsRecord()
+		{
+			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0", 0))
+			{
+				VFAgDso dso = Connect(device);
+				dso.SendCommand(":MEASure:RESults V p-p(2),0.8,0.7,0.9,0.81,0.02,30");
+				Assert.Equal(0.81, dso.GetResult(DsoMeasE.Vp_p, ScopeSourceE.CHANnel2).Mean);
+			}
+		}
+
+		[Fact]
 		public void Waveform_IsReadInBlocksOfHalfAMegaPointOffNinetyKScopesAsBytesOrNotAtAllWhenEmpty()
 		{
 			using (ScpiDeviceServer device = new ScpiDeviceServer("AGILENT TECHNOLOGIES,DSO9254A,SN1,1.0", 0))

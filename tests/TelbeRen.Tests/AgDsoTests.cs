@@ -202,24 +202,18 @@ namespace TelbeRen.Tests
 		[Fact]
 		public void DecimalCommaCulture_TriggerChannelAndClockNumbersSentWithADecimalPoint()
 		{
-			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
 			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0", 0))
 			{
 				VFAgDso dso = Connect(device);
-				try
+				TestUi.InCommaCulture(() =>
 				{
-					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 					VFTriggerAdvancedViolationPWidthSetup pw = new VFTriggerAdvancedViolationPWidthSetup();
 					pw.Source = DsoTriggerSourceE.CHANnel2;
 					pw.Width = 1.5e-9;
 					dso.SetTriggerAdvancedViolationPWidthMode(pw);
 					dso.GetChannel(1).SetScale(0.125);
 					dso.SetClockMethod(DsoClockMethodE.SOPLL, new VFScopeClockMethodSetup("Clock"));
-				}
-				finally
-				{
-					Thread.CurrentThread.CurrentCulture = culture;
-				}
+				});
 				Assert.Equal("1.5E-09", dso.QueryString(":TRIGger:ADVanced:VIOLation:PWIDth:WIDTh?"));
 				Assert.Equal("0.125", dso.QueryString(":CHAN1:SCAL?"));
 				Assert.EndsWith(",0.707", dso.QueryString(":MEAS:CLOCk:METHod?"));

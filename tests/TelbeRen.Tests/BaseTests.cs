@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -120,20 +119,14 @@ namespace TelbeRen.Tests
 		[Fact]
 		public void DateTime_TextIsUsFormatAndThreadKeepsItsCulture()
 		{
-			CultureInfo old = Thread.CurrentThread.CurrentCulture;
-			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-			try
+			TestUi.InCommaCulture(() =>
 			{
 				VFDateTime date = new VFDateTime("Issue Date", new DateTime(2021, 3, 4, 14, 5, 0));
 				Assert.Equal("3/4/2021 2:05:00 PM", date.ToString());
 				Assert.True(date.FromString("12/1/2020 8:00:00 AM"));
 				Assert.Equal(new DateTime(2020, 12, 1, 8, 0, 0), date.Value);
 				Assert.Equal("de-DE", Thread.CurrentThread.CurrentCulture.Name);
-			}
-			finally
-			{
-				Thread.CurrentThread.CurrentCulture = old;
-			}
+			});
 		}
 
 		[Theory]

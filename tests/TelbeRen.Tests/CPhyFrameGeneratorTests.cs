@@ -1,8 +1,6 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Agilent.SeriesM80XX.Api.ApplicationPlugins;
 using Agilent.SeriesM80XX.Api.InstrumentState;
 using Agilent.SeriesM80XX.Mipi.CPhy;
@@ -249,23 +247,17 @@ namespace TelbeRen.Tests
 		[Fact]
 		public void ScpiEditor_NumbersSentWithADecimalPointUnderACommaCulture()
 		{
-			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
 			using (ScpiDeviceServer dev = new ScpiDeviceServer("Keysight Technologies,M8020A,SN1,1.0", 0))
 			{
 				VFAgM8000JBert m8000 = M8000(dev);
 				CPhyEditor editor = new CPhyEditor();
 				editor.SetM8000(m8000);
-				try
+				TestUi.InCommaCulture(() =>
 				{
-					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 					editor.SetHsHighLevel(CPhyLineE.All, 0.4);
 					editor.SetSJ(0.05, 1.5e6);
 					editor.SetESpikeArea(CPhyLineE.B, 2.5e-12);
-				}
-				finally
-				{
-					Thread.CurrentThread.CurrentCulture = culture;
-				}
+				});
 				Assert.Equal("0.4", Query(m8000, ":PLUG:CPHY:HSM:VOLT:WIRE3:HIGH"));
 				Assert.Equal("0.05", Query(m8000, ":PLUG:CPHY:IMP:JIT:SIN:AMP"));
 				Assert.Equal("1500000", Query(m8000, ":PLUG:CPHY:IMP:JIT:SIN:FREQ"));

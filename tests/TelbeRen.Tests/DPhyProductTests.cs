@@ -460,21 +460,6 @@ namespace TelbeRen.Tests
 			}
 		}
 
-		// A reader that gives no bit count (-1) and 10,000 errors.
-		private class NoBitCountReader : IBerReader
-		{
-			public void Connect(string address) { }
-			public void Disconnect() { }
-			public void Init(string mode) { }
-			public void ResetDut() { }
-			public void Start() { }
-			public void Stop() { }
-			public void GetCounter(out double bitCounter, out double errorCounter) { bitCounter = -1; errorCounter = 1e4; }
-			public bool GetReadCounterWithoutStopSupported() { return false; }
-			public double BitsPerFrame { get; set; }
-			public double CountedBitsPerFrame { get; set; }
-		}
-
 		// The setup procedure takes lane Data1 of two lanes; its reader counts no bits, so they are estimated from the
 		// wait of one second at 800 MBps: 10,000 errors fail the BER limit of 1e-6.
 		[Fact]
@@ -483,7 +468,7 @@ namespace TelbeRen.Tests
 			VFPropertyOwner.Settings.DocumentElement.InnerXml += NoGraphics;
 			MipiProduct product = Create(Setting("Number of Channels", 2));
 			product.BerReader.Value = VFMipiBerReaderE.Custom_BER_Reader;
-			typeof(MipiProduct).GetField("m_CustomBerReader", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(product, new NoBitCountReader());
+			typeof(MipiProduct).GetField("m_CustomBerReader", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(product, new QueuedErrorsReader { BitCount = -1, ErrorsOnceEmpty = 1e4 });
 			Assert.True(product.Configured = product.Configure());
 			VFProcedure setup = Tree(product).OfType<VFProcedure>().Single(p => p.Name == "Setup Procedure Full");
 			((VFEnum<MipiChannelE>)setup.Properties.GetProperty("Voltages for lane")).Value = MipiChannelE.Data1;
@@ -508,17 +493,20 @@ namespace TelbeRen.Tests
 			Assert.NotNull(Result("LP Level Calibration Data0"));
 		}
 
-		// A reader that counts 1e8 bits with the errors queued, none once the queue is empty.
+		// A reader that counts BitCount bits (1e8 unless set) with the errors queued, ErrorsOnceEmpty (none unless set)
+		// once the queue is empty.
 		private class QueuedErrorsReader : IBerReader
 		{
 			public readonly Queue<double> Errors = new Queue<double>();
+			public double BitCount = 1e8;
+			public double ErrorsOnceEmpty;
 			public void Connect(string address) { }
 			public void Disconnect() { }
 			public void Init(string mode) { }
 			public void ResetDut() { }
 			public void Start() { }
 			public void Stop() { }
-			public void GetCounter(out double bitCounter, out double errorCounter) { bitCounter = 1e8; errorCounter = Errors.Count > 0 ? Errors.Dequeue() : 0; }
+			public void GetCounter(out double bitCounter, out double errorCounter) { bitCounter = BitCount; errorCounter = Errors.Count > 0 ? Errors.Dequeue() : ErrorsOnceEmpty; }
 			public bool GetReadCounterWithoutStopSupported() { return false; }
 			public double BitsPerFrame { get; set; }
 			public double CountedBitsPerFrame { get; set; }

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -98,17 +97,11 @@ namespace TelbeRen.Tests
 			IVFGraphTableViewer viewer = CreateViewer();
 			IVFGraphTableView view;
 			Assert.True(BuildPlainTable("Summary").AttachViewer(viewer, true, out view));
-			CultureInfo old = Thread.CurrentThread.CurrentCulture;
-			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-			try
+			TestUi.InCommaCulture(() =>
 			{
 				Assert.True(viewer.SaveTo(m_Dir + "\\summary"));
 				Assert.Equal("de-DE", Thread.CurrentThread.CurrentCulture.Name);
-			}
-			finally
-			{
-				Thread.CurrentThread.CurrentCulture = old;
-			}
+			});
 			Assert.Contains("102.5</td>", File.ReadAllText(Path.Combine(m_Dir, "summary.html")));
 		}
 

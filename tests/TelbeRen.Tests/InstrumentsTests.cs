@@ -276,9 +276,7 @@ namespace TelbeRen.Tests
 		[Fact]
 		public void CalTable_StringFormRoundTripsOnCommaCulture()
 		{
-			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-			try
+			TestUi.InCommaCulture(() =>
 			{
 				VFCalTable0dim levels = new VFCalTable0dim("Levels");
 				levels.Append(0.25);
@@ -296,11 +294,7 @@ namespace TelbeRen.Tests
 				Assert.True(gainIn.Get(1, out x, out y));
 				Assert.Equal(1.5, x, 6);
 				Assert.Equal(7.25, y, 6);
-			}
-			finally
-			{
-				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
-			}
+			});
 		}
 
 		// Job 4: specifications

@@ -1,9 +1,7 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using ScpiDevice;
 using TelbeRen.ValiFrame.Instruments;
 using TelbeRen.ValiFrame.Instruments.Variable_ISI;
@@ -229,22 +227,16 @@ namespace TelbeRen.Tests
 		[Fact]
 		public void DecimalCommaCulture_LevelsSentAndCountersReadWithDecimalPoint()
 		{
-			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
 			using (ScpiDeviceServer dev = Device())
 			{
 				VFAgM8000JBert jbert = Connect(dev);
-				try
+				TestUi.InCommaCulture(() =>
 				{
-					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 					jbert.DataOutChannel1.SetAmplitude(0.6);
 					Assert.Equal("0.6", jbert.QueryString(":SOUR:VOLT? 'M1.DataOut1'"));
 					dev.Configure(":FETC:BCO 'M1.DataIn1',(1.5,0,5500,5500,3,4)");
 					Assert.Equal(1.5, jbert.DataInChannel1.GetBerCounters().TimeStamp);
-				}
-				finally
-				{
-					Thread.CurrentThread.CurrentCulture = culture;
-				}
+				});
 				jbert.Disconnect();
 			}
 		}

@@ -1,7 +1,5 @@
 using System;
-using System.Globalization;
 using System.Linq;
-using System.Threading;
 using Microsoft.Win32;
 using ScpiDevice;
 using TelbeRen.ValiFrame.Base;
@@ -178,20 +176,14 @@ namespace TelbeRen.Tests
 		[Fact]
 		public void DecimalCommaCulture_LevelsSentWithDecimalPoint()
 		{
-			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
 			using (ScpiDeviceServer dev = new ScpiDeviceServer("Keysight Technologies,M8190A,SN1,1.0", 0))
 			{
 				VFAgM8190A awg = Connect(dev);
-				try
+				TestUi.InCommaCulture(() =>
 				{
-					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 					awg.Channels[0].SetLevels(0.5, 0.1, 0.2);
 					awg.Channels[0].SetSampleMarkerLevels(0.3, 0.05);
-				}
-				finally
-				{
-					Thread.CurrentThread.CurrentCulture = culture;
-				}
+				});
 				Assert.Equal("0.5 0.1 0.2 0.05", string.Join(" ", new[] { ":DC1:VOLT:AMPL?", ":DC1:VOLT:OFFS?", ":DC1:VOLT:TERM?", ":MARK1:SAMP:VOLT:OFFS?" }.Select(q => awg.QueryString(q))));
 				awg.Disconnect();
 			}

@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using ScpiDevice;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Instruments;
@@ -194,20 +192,14 @@ namespace TelbeRen.Tests
 		[Fact]
 		public void DecimalCommaCulture_TerminationAndFilterScaleSentWithDecimalPoint()
 		{
-			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
 			using (ScpiDeviceServer dev = Device())
 			{
 				VFAgM8195A awg = Connect(dev);
-				try
+				TestUi.InCommaCulture(() =>
 				{
-					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 					awg.Channels[0].SetTermination(0.5);
 					awg.Channels[0].SetFirFilterScale(0.25);
-				}
-				finally
-				{
-					Thread.CurrentThread.CurrentCulture = culture;
-				}
+				});
 				Assert.Equal("0.5", awg.QueryString(":VOLT1:TERM?"));
 				Assert.Equal("0.25", awg.QueryString(":OUTP1:FILT:FRAT:SCALe?"));
 				awg.Disconnect();

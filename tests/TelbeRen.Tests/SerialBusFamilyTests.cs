@@ -225,14 +225,11 @@ namespace TelbeRen.Tests
 		public void WorkbookSaveLeavesTheCallersCulture()
 		{
 			VFSerialBusProcedureResult result = new VFSerialBusProcedureResult("Result") { Procedure = new Eye(1) };
-			System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-			Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-			try
+			TestUi.InCommaCulture(() =>
 			{
 				Assert.True(result.SaveResultsInOneWorkbook(Path.Combine(m_Dir, "Results.html")));
 				Assert.Equal("de-DE", Thread.CurrentThread.CurrentCulture.Name);
-			}
-			finally { Thread.CurrentThread.CurrentCulture = culture; }
+			});
 		}
 
 		[Fact]
@@ -332,10 +329,7 @@ namespace TelbeRen.Tests
 		[Fact]
 		public void XmlReportReaderReadsTheReportsDecimalPointUnderACommaCulture()
 		{
-			System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-			Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-			try { Assert.Equal(0.5, new XmlReportReader(Report, TxAppE.Generic).GetResultValue()); }
-			finally { Thread.CurrentThread.CurrentCulture = culture; }
+			TestUi.InCommaCulture(() => Assert.Equal(0.5, new XmlReportReader(Report, TxAppE.Generic).GetResultValue()));
 		}
 
 		// The D-PHY compliance application (014) run through the Tx procedures' path.

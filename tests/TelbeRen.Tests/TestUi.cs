@@ -25,6 +25,15 @@ namespace TelbeRen.Tests
 
 		public static void Invoke(Action action) { Invoke<object>(() => { action(); return null; }); }
 
+		// Runs the action under a culture with a decimal comma (de-DE) and gives the thread its culture back.
+		public static void InCommaCulture(Action action)
+		{
+			System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try { action(); }
+			finally { Thread.CurrentThread.CurrentCulture = culture; }
+		}
+
 		public static T Invoke<T>(Func<T> func)
 		{
 			if (!Main.InvokeRequired) return func();

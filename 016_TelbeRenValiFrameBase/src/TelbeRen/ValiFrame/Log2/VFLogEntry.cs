@@ -205,7 +205,8 @@ namespace TelbeRen.ValiFrame.Log2
       int indexEndSplit = split[1].IndexOf(",Details:");
       if (indexEndSplit == -1)
       {
-        int indexSenderEnd = split[1].IndexOf(", Trace:") == -1 ? split[1].Length - 1 : split[1].IndexOf(", Trace:") - 1;
+        int indexSenderEnd = split[1].IndexOf(", Trace:");
+        indexSenderEnd = (indexSenderEnd == -1 ? split[1].Length : indexSenderEnd) - 1;
         // A sender taken from the stack ends with its parameter list, which may hold ", ".
         if (split[1][indexSenderEnd] == ')')
           indexSenderEnd = split[1].LastIndexOf('(', indexSenderEnd);

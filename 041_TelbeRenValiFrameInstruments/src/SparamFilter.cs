@@ -105,9 +105,9 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         string unit = line.ToLower();
                         frequencyUnit = unit.Contains("ghz") ? 1.0E9 : unit.Contains("mhz") ? 1.0E6 : unit.Contains("khz") ? 1.0E3 : unit.Contains("hz") ? 1.0 : 1.0E9;
-                        // The RI and dB tests are case-sensitive, but the MA test is not. A header
-                        // that matches none of them is rejected.
-                        if (line.Contains("Hz S RI"))
+                        // The option line is case-insensitive. A header that matches none of the
+                        // formats is rejected.
+                        if (unit.Contains("hz s ri"))
                         {
                             ri = true;
                             continue;
@@ -117,7 +117,7 @@ namespace TelbeRen.ValiFrame.Instruments
                             mag = true;
                             continue;
                         }
-                        if (line.Contains("Hz S dB"))
+                        if (unit.Contains("hz s db"))
                         {
                             dBScale = true;
                             continue;

@@ -61,6 +61,15 @@ namespace TelbeRen.Tests
 			Assert.Equal(hz.ComplexFilter[0, 1], scaled.ComplexFilter[0, 1], 15);
 		}
 
+		[Fact]
+		public void SparamFilter_OptionLineReadInAnyCase()
+		{
+			SparamFilter upper = Read(new SparamFilter(), WriteChannelFile());
+			string path = WriteChannelFile();
+			File.WriteAllLines(path, File.ReadAllLines(path).Select(l => l.ToLowerInvariant()));
+			Assert.Equal(upper.ComplexFilter[0, 1], Read(new SparamFilter(), path).ComplexFilter[0, 1], 15);
+		}
+
 		// Step response "time value" lines (as Mipi_M8195ADeembedding.dat): a tanh step at 3 ns, 20 ps apart.
 		private string WriteStepResponseFile()
 		{

@@ -343,14 +343,12 @@ namespace TelbeRen.ValiFrame.Instruments
                             break;
 
                         // All sends delay, edge window, threshold and top-base in one pass. It
-                        // builds them the same way as the single cases, except that on the
-                        // combined series the delay command has no middle-threshold token after
-                        // the start edge.
+                        // builds them the same way as the single cases.
                         case DsoMeasParTypeE.All:
                             if (series == VFDsoSeriesE._80000_Series || series == VFDsoSeriesE._50000_Series)
                             {
                                 SendCommand(":MEAS:DEF DELT, " + measurementSetup.GetSCPIforTransitions(measurementSetup.StartEdgeDirection) + ", " +
-                                        measurementSetup.StartEdgeNumber + ", " + measurementSetup.GetSCPIforTransitions(measurementSetup.StopEdgeDirection) + ", " + measurementSetup.StopEdgeNumber + ", MIDD");
+                                        measurementSetup.StartEdgeNumber + ", MIDD, " + measurementSetup.GetSCPIforTransitions(measurementSetup.StopEdgeDirection) + ", " + measurementSetup.StopEdgeNumber + ", MIDD");
                                 SendCommand(":MEAS:DEF EWIN, " + measurementSetup.HorizontalStartingPoint + ", " +
                                         measurementSetup.HorizontalStoppingPoint + ", " + measurementSetup.NumberOfHitsBeforeStart);
 

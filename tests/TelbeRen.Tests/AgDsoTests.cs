@@ -176,6 +176,19 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void MeasurementParameterAll_DefinesTheDelayAsTheDelayCaseDoesOnAnEightyKScope()
+		{
+			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO80804A,SN1,1.0", 0))
+			{
+				VFAgDso dso = Connect(device);
+				dso.SetMeasurementParameter(new VFScopeMeasurementSetup("Delay", new[] { DsoMeasParTypeE.DELTatime }));
+				string delay = dso.QueryString(":MEAS:DEF? DELT");
+				dso.SetMeasurementParameter(new VFScopeMeasurementSetup("All", new[] { DsoMeasParTypeE.All }));
+				Assert.Equal(delay, dso.QueryString(":MEAS:DEF? DELT"));
+			}
+		}
+
+		[Fact]
 		public void Waveform_IsReadInBlocksOfHalfAMegaPointOffNinetyKScopesAsBytesOrNotAtAllWhenEmpty()
 		{
 			using (ScpiDeviceServer device = new ScpiDeviceServer("AGILENT TECHNOLOGIES,DSO9254A,SN1,1.0", 0))

@@ -601,7 +601,7 @@ namespace TelbeRen.ValiFrame.Instruments
         public bool GetMaskStopOnFailure()
         {
             if (Offline == true) return false;
-            return QueryBool("Mask Stop on Failure", ":MTES:SOF?");
+            return QueryBool("Mask Stop on Failure", ":MTES:RUM:SOF?");
         }
         public bool GetMaskScaleBind()
         {

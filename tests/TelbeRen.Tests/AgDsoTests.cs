@@ -303,6 +303,17 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void MaskStopOnFailure_ReadsBackAsSet()
+		{
+			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0", 0))
+			{
+				VFAgDso dso = Connect(device);
+				dso.SetMaskStopOnFailure(true);
+				Assert.True(dso.GetMaskStopOnFailure());
+			}
+		}
+
+		[Fact]
 		public void MarkerMode_ManualAndMeasurementReadBackAsSet()
 		{
 			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0", 0))

@@ -719,10 +719,8 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         m_HsDataSystem.SetPrbs(10);
 
-                        // In this configuration "All" inverts output 2 only when a switch is
-                        // present, which is the opposite of the Clock and Data branches.
                         // HighSpeed3 never gets this inversion here.
-                        if (m_SwitchAvailable)
+                        if (!m_SwitchAvailable)
                         {
                             if (m_HsDataSystem.SpeedClass != BertSpeedClassE.HighSpeed3)
                             {

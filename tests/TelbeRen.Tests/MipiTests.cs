@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Agilent.TMFramework.InstrumentDriverInterop.VxipnpWrappers;
 using ScpiDevice;
@@ -338,6 +341,23 @@ namespace TelbeRen.Tests
 			using (ScpiDeviceServer dev = M8195A())
 				generator = AwgGenerator(dev, m_Dir, out awg);
 			Assert.False(generator.UploadPattern());
+		}
+
+		// PRBS on all HS channels without a switch: output 2 of the HS data ports is inverted, as
+		// for the clock or data channels alone.
+		[Fact]
+		public void ParBertMode_PrbsOnAllChannelsWithoutSwitch_Output2Inverted()
+		{
+			MipiSystem system = new MipiSystem();
+			system.Connect(ParBertSystems());
+			MipiPatternGenerator generator = ParBertGenerator(system);
+			generator.SetPrbs("All", true);
+			Func<object, string, object> field = (o, name) => o.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+			object setting = field(field(field(system.HsDataSystem, "m_PnP"), "m_System"), "Setting");
+			object polarity;
+			((Dictionary<string, object>)field(((IList)field(((IList)field(setting, "Children"))[0], "Children"))[1], "Values")).TryGetValue("OutputPolarity", out polarity);
+			Assert.Equal("INV", polarity);
+			system.Disconnect();
 		}
 
 		// A sequence that uses one block twice; each ParBERT segment is named after its entry's block.

@@ -413,8 +413,8 @@ namespace TelbeRen.ValiFrame.Instruments
 
             do
             {
-                // Starts at bit "start" once; the do-while then wraps and repeats from "start"
-                // until the pattern length is reached.
+                // Starts at bit "start" once; the do-while then wraps and repeats the whole
+                // pattern from bit 0 until the pattern length is reached.
                 for (int bitPosition = start; bitPosition < hsBytes.Length * 8; bitPosition++)
                 {
                     var newByteIndex = bitPosition / 8;
@@ -443,6 +443,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     if (hsByteIndex >= totalPatternLength)
                         break;
                 }
+                start = 0;
             } while (hsByteIndex < totalPatternLength);
 
             for (int i = 0; i < lpStartPoint; i++)

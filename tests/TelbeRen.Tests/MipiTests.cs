@@ -208,6 +208,21 @@ namespace TelbeRen.Tests
 			Assert.Equal("0001110100000000", generator.Decode89(coded));
 		}
 
+		// A repeated HS pattern that starts at bit 4 of 00 FF wraps around to the whole pattern.
+		[Fact]
+		public void RepeatedHsPatternFromABit_WrapsToTheWholePattern()
+		{
+			MipiPatternGenerator generator = new MipiPatternGenerator();
+			MipiTimings timings = MipiPatternGenerator.CalculateDefaultTimings(1e9, 10e6);
+			generator.SetTimings(timings);
+			generator.CalculatePatternParameter(timings, false);
+			StringBuilder hs = new StringBuilder();
+			typeof(MipiPatternGenerator).GetMethod("AddHsDataRepeated", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(generator, new object[] { new byte[] { 0x00, 0xFF }, 4, 24, new StringBuilder(), hs });
+			Func<string, int, string> bits = (state, count) => string.Concat(Enumerable.Repeat(state, count));
+			Assert.Equal(bits("10", 4) + bits("01", 8) + bits("10", 8) + bits("01", 4), hs.ToString());
+		}
+
 		// Job 3
 		[Fact]
 		public void AwgMode_LevelsTimingsImpairmentsSequenceUploadedStartedStoppedAndSettingsSaved()

@@ -990,11 +990,11 @@ namespace TelbeRen.ValiFrame.Base
             }
 
             // Scaling back from the normalised domain. For example, with x in [10,20] and y in
-            // [0,5], a normalised centre of 0.5 maps to b = 15. The c output is (c_norm·Δx)², that
-            // is, c squared rather than c.
+            // [0,5], a normalised centre of 0.5 maps to b = 15. The c output is c_norm·Δx, whose
+            // sign does not change the curve.
             a = hParams[0] * (yMax - yMin) / (xMax - xMin);
             b = xMin + hParams[1] * (xMax - xMin);
-            c = hParams[2] * (xMax - xMin) * hParams[2] * (xMax - xMin);
+            c = hParams[2] * (xMax - xMin);
             d = yMin + hParams[3] * (yMax - yMin);
             return true;
         }

@@ -335,6 +335,17 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void Numerics_HyperbolaFitGivesTheCurveParameters()
+		{
+			// y = 2 * sqrt((x - 15)^2 + 3^2) + 1, sampled on [10, 20].
+			double[] x = Enumerable.Range(0, 21).Select(i => 10 + i * 0.5).ToArray();
+			double[] y = x.Select(v => 2 * Math.Sqrt((v - 15) * (v - 15) + 9) + 1).ToArray();
+			double a, b, c, d;
+			Assert.True(VFMath.CalculateHyperbolaFitParameters(x, y, out a, out b, out c, out d));
+			Assert.Equal(7, a * Math.Sqrt(c * c) + d, 1);
+		}
+
+		[Fact]
 		public void Numerics_DegenerateInputIsRefused()
 		{
 			double result, a, b;

@@ -657,10 +657,9 @@ namespace TelbeRen.ValiFrame.Sequence
             MemoryStream memoryStream = new MemoryStream();
             memoryStream.Write(bytes.ToArray(), 0, bytes.Count);
             memoryStream.Position = 0L;
-            // The stream is closed while the Image still exists. GDI+ may need the source stream
-            // for as long as the image is in use.
+            // GDI+ may need the source stream for as long as the image is in use, so the stream
+            // is closed only after the save.
             System.Drawing.Image bitmap = System.Drawing.Image.FromStream(memoryStream);
-            memoryStream.Close();
             // Only the file name is kept from the stored path, so the directory in the report is
             // never used.
             string fileName = new FileInfo(path).Name;
@@ -675,6 +674,7 @@ namespace TelbeRen.ValiFrame.Sequence
             // Save with no format argument, on an image decoded from PNG, writes PNG data even
             // when the file name keeps another extension.
             bitmap.Save(targetPath);
+            memoryStream.Close();
             return targetPath;
         }
 

@@ -610,9 +610,7 @@ namespace TelbeRen.ValiFrame.ValiFrameRemote
                 result.Add(m_ResultConverter.ConvertToVersion1ResultXml(m_ResultConverter.ConvertProcedureResultToXml(pr)));
                 return result.ToArray();
             }
-            // In the non-Version1 format this returns all results collected in the last run, not
-            // only the requested procedure's result.
-            return new string[] { m_ResultConverter.ConvertProcedureResultsToXml(m_Results.ToArray()) };
+            return new string[] { m_ResultConverter.ConvertProcedureResultToXml(pr) };
         }
 
         /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily;
 using TelbeRen.ValiFrame.ValiFrameRemote;
 using Xunit;
 
@@ -36,6 +38,27 @@ namespace TelbeRen.Tests
 			finally
 			{
 				// Unhooks the remote from the dialog manager, so later dialogs reach their own owners.
+				TestUi.Invoke(remote.Dispose);
+			}
+		}
+
+		// In the version 2 format, the XML of one procedure holds that procedure's result.
+		[Fact]
+		public void XmlResultOfAProcedureInVersion2HoldsItsResult()
+		{
+			ValiFrameRemote remote = TestUi.Invoke(() => new ValiFrameRemote());
+			try
+			{
+				Assert.True(TestUi.Invoke(() => remote.InitApplication("DPhy") && remote.ConfigureProductNoDialog()));
+				int[] ids;
+				string[] names;
+				remote.GetProcedures(out ids, out names);
+				remote.GetProcedure(ids[0]).SetResult(new VFSerialBusProcedureResult("Result") { ProcedureID = ids[0] });
+				remote.SetXmlResultFormat(ResultFormatE.Version2);
+				Assert.Contains("<ProcedureID>" + ids[0] + "</ProcedureID>", remote.GetXMLProcedureResult(ids[0]).Single());
+			}
+			finally
+			{
 				TestUi.Invoke(remote.Dispose);
 			}
 		}

@@ -221,6 +221,18 @@ namespace TelbeRen.Tests
 			Assert.True(Logged("Workbook saved."));
 		}
 
+		// A run whose procedure gave no table skips the workbook, and the sequence ends without error.
+		[Fact]
+		public void CleanUpWithoutResultsSkipsTheWorkbook()
+		{
+			Station station = new Station("Bench");
+			Build(station, new SerialBusProcedure(1) { Name = "Idle" });
+			station.UserParameter = new[] { new VFString("Lot", "7") };
+			Run(station);
+			Assert.True(Logged("No results to save in workbook!"));
+			Assert.False(Logged("Error occurred"));
+		}
+
 		[Fact]
 		public void WorkbookSaveLeavesTheCallersCulture()
 		{

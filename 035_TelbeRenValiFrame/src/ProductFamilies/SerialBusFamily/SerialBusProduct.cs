@@ -250,7 +250,14 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
         {
           currentDateFileName +="_" +Station.UserParameter[i].Name + "=" + Station.UserParameter[i].Value;
         }
-        SaveResultsAsWorkbook(currentDateFileName+".xls");
+        try
+        {
+          SaveResultsAsWorkbook(currentDateFileName+".xls");
+        }
+        catch (Exception e)
+        {
+          Log(VFLogSeverityTypeE.Warning, e.Message);
+        }
       }
       return true;
     }
@@ -313,8 +320,8 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
 
       if (resultList.Count == 0)
       {
-        // An empty selection throws rather than returning, so callers such as OnCleanUp see the
-        // exception.
+        // An empty selection throws rather than returning, so the caller sees the exception;
+        // OnCleanUp logs it and skips the workbook.
         throw new Exception("No results to save in workbook!");
       }
 

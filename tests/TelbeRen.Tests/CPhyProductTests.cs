@@ -219,6 +219,20 @@ namespace TelbeRen.Tests
 			Assert.Contains("Calibration", product.CurrentProcedureSet.Children.Cast<VFProcedureSubset>().Select(s => s.Name));
 		}
 
+		// Job 2: the levels and timings accepted in the dialog's own dialogs stay through the next Configure (dialog shown again, OK).
+		[Fact]
+		public void Job2_DialogLevelsAndTimingsKeptByTheNextConfigure()
+		{
+			CPhyProduct product = Create(new CPhyStation());
+			OperateConfigureDialog("defaultLevelsButton", "defaultTimingButton");
+			Assert.True(TestUi.Invoke(() => product.Configure()));
+			OperateConfigureDialog();
+			TestUi.Invoke(() => product.ConfigDialog.Tag = null);
+			Assert.True(TestUi.Invoke(() => product.Configure()));
+			Assert.Equal(0.333, product.DefaultLevels.V_AHigh, 6);
+			Assert.Equal(120e-9, product.DefaultTiming.T_3Prepare, 12);
+		}
+
 		// Job 2: the stored levels (as a remote client edits them after the product is created) become the defaults at Configure.
 		[Fact]
 		public void Job2_StoredLevelsRestoredByConfigure()

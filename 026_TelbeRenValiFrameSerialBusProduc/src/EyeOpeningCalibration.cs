@@ -910,7 +910,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         m_Dso.SetHistogramHorizontalLimits((m_Dso.GetTimeBaseScale() / 5), leftStep);
                         channelCenterMax = m_Dso.GetHistogramMin();
                     }
-                    while (!(channelCenterMax <= 1000000000.0));
+                    while (!(channelCenterMax <= 1000000000.0 || leftStep > m_Dso.GetTimeBaseScale() * 5));
 
                     do
                     {
@@ -918,7 +918,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         m_Dso.SetHistogramHorizontalLimits((double)(rightStep), -(m_Dso.GetTimeBaseScale() / 5));
                         channelCenterMin = m_Dso.GetHistogramMin();
                     }
-                    while (!(channelCenterMin <= 1000000000.0));
+                    while (!(channelCenterMin <= 1000000000.0 || rightStep <= -(m_Dso.GetTimeBaseScale() * 5)));
 
                     if (Math.Abs(rightStep) >= m_Dso.GetTimeBaseScale() && leftStep >= m_Dso.GetTimeBaseScale())
                     {

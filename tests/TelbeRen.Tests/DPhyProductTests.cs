@@ -460,6 +460,38 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		// The eye height at a lowered swing on a scope whose horizontal histogram shows no hits: the crossing
+		// searches stop at the screen's five divisions and the height is measured, instead of searching for ever.
+		[Fact]
+		public void EyeOpeningCalibration_HeightSearchWithoutHits_EndsAtTheScreenEdge()
+		{
+			MipiProduct product = Create(Setting("Spec Version", "1.20"));
+			product.HsFrequencies.FromString("2 GHz");
+			Assert.True(product.Configured = product.Configure());
+			EyeOpeningCalibration calibration = Tree(product).OfType<EyeOpeningCalibration>().Single();
+			((VFValue)calibration.Properties.GetProperty("Differential Voltage Amplitude")).Value = 0.16;
+			using (ScpiDeviceServer scope = new ScpiDeviceServer("Keysight Technologies,DSO91304A,MY1234,05.71.0000", 0))
+			{
+				scope.Configure(":MEAS:HIST:MIN 9.99E37;:MEAS:HIST:MAX 9.99E37");
+				VFAgDso dso = new VFAgDso();
+				dso.Connect("TCPIP0::127.0.0.1::" + scope.Port + "::SOCKET", TimeSpan.FromSeconds(5), true, false);
+				dso.SetTimeBaseScale(1e-10);
+				typeof(MipiProcedure).GetField("m_Dso", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(calibration, dso);
+				calibration.SetRequiredInstruments(dso);
+				VFSequenceTarget.Sequencer = new VFSequencer();
+				Exception error = null;
+				Thread measure = new Thread(() =>
+				{
+					try { typeof(EyeOpeningCalibration).GetMethod("MeasureEyeHeight", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(calibration, null); }
+					catch (Exception e) { error = e; }
+				}) { IsBackground = true };
+				measure.Start();
+				Assert.True(measure.Join(60000), "the eye height measurement did not end");
+				Assert.Null(error);
+				dso.Disconnect();
+			}
+		}
+
 		// The setup procedure takes lane Data1 of two lanes; its reader counts no bits, so they are estimated from the
 		// wait of one second at 800 MBps: 10,000 errors fail the BER limit of 1e-6.
 		[Fact]

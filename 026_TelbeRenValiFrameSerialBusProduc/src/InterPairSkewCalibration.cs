@@ -200,6 +200,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 
             }
 
+            if (Abort)
+            {
+                return true;
+            }
+
             m_CalTables[0].Append(skewValue);
             AddEntry(TableName, "Mode", "Module 1 Generator 1- Module " + (sequenceStepInfo.StepCount + 1) + " Generator 1");
             AddEntry(TableName, "Skew Value", skewValue);

@@ -373,7 +373,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
                     // In offline mode dSkew stays 0, so this branch always reports success. A loop
                     // ended by Abort with a residual above tolerance and fewer than 10 passes logs
-                    // nothing and still stores the skew.
+                    // nothing, and the abort check below stores nothing.
                     if (Math.Abs(dSkew) < m_SkewTolerance.Value)
                         Log(VFLogSeverityTypeE.Info, "Skew tolerance of " + m_SkewTolerance + " achieved.");
                     else if (i >= 10)
@@ -386,6 +386,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
   
             }
 
+            if (this.Abort)
+            {
+                return true;
+            }
             
             // The stored value is the total correction applied to the generator, not the last
             // residual.

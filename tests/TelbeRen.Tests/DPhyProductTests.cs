@@ -492,6 +492,33 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		// Module 1's skew calibration on the M8190A bench, aborted by the user in its last step while the scope still
+		// reads a skew of 50 ps (tolerance 10 ps): the unrefined skew is not saved as the calibration table.
+		[Fact]
+		public void IntraPairSkewCalibration_AbortedInTheLastStep_SavesNoTable()
+		{
+			MipiProduct product = Create();
+			Assert.True(product.Configured = product.Configure());
+			IntraPairSkewCalibration calibration = Tree(product).OfType<IntraPairSkewCalibration>().First();
+			using (ScpiDeviceServer scope = new ScpiDeviceServer("Keysight Technologies,DSO91304A,MY1234,05.71.0000", 0))
+			{
+				scope.Configure(":MEAS:RES Time(1-2),50E-12,50E-12,50E-12,50E-12,1E-12,100");
+				VFAgDso dso = new AbortingDso();
+				dso.Connect("TCPIP0::127.0.0.1::" + scope.Port + "::SOCKET", TimeSpan.FromSeconds(5), true, false);
+				typeof(MipiProcedure).GetField("m_Dso", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(calibration, dso);
+				calibration.SetRequiredInstruments(dso);
+				Run(product, "Skew Calibration Module 1");
+				dso.Disconnect();
+			}
+			Assert.False(File.Exists(Path.Combine(m_Dir, "Calibrations", "DPhy", "IntraModuleSkewm1.txt")));
+		}
+
+		// A scope at which the user aborts the run when a step resets it.
+		private class AbortingDso : VFAgDso
+		{
+			public override bool Reset() { VFSequenceTarget.Sequencer.RequestAbort(); return base.Reset(); }
+		}
+
 		// The setup procedure takes lane Data1 of two lanes; its reader counts no bits, so they are estimated from the
 		// wait of one second at 800 MBps: 10,000 errors fail the BER limit of 1e-6.
 		[Fact]

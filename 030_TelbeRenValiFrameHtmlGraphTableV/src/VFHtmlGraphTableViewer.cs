@@ -282,8 +282,12 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
         /// <returns></returns>
         public bool Print(bool printGraphs, bool printTables)
         {
-            // Starts a new viewer thread and waits for the form to exist before printing.
-            RunInSTAThread();
+            // Starts a viewer thread, unless Show already has one running, and waits for the form
+            // to exist before printing.
+            if (m_HtmlFormThread == null || !m_HtmlFormThread.IsAlive)
+            {
+                RunInSTAThread();
+            }
             m_HtmlViewerForm.Print();
             m_HtmlFormThread.Join(); //This join will make this method block since the viewer can't print if closed.
 

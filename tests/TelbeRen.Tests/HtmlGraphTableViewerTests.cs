@@ -130,6 +130,31 @@ namespace TelbeRen.Tests
 			Assert.True(shown && HtmlFormShown(false));
 		}
 
+		[Fact]
+		public void Job3_PrintAfterShowPrintsInTheOpenWindow()
+		{
+			IVFGraphTableViewer viewer = CreateViewer();
+			IVFGraphTableView view;
+			Assert.True(BuildPlainTable("Summary").AttachViewer(viewer, true, out view));
+			Assert.True(viewer.Show());
+			Assert.True(HtmlFormShown(true));
+
+			// Print blocks until the window is closed, so it runs beside the test.
+			Thread printer = new Thread(() => { try { viewer.Print(true, true); } catch (Exception) { } });
+			printer.Start();
+			Func<Form[]> forms = () => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "VFHtmlForm" && f.Visible).ToArray();
+			for (int i = 0; i < 20 && forms().Length < 2; i++) Thread.Sleep(100);
+			int windows = forms().Length;
+			// A window opened over another must close first, so closing goes on until none is left.
+			for (int i = 0; i < 20 && forms().Length > 0; i++)
+			{
+				foreach (Form form in forms()) form.BeginInvoke(new MethodInvoker(form.Close));
+				Thread.Sleep(200);
+			}
+			Assert.True(printer.Join(10000) && HtmlFormShown(false));
+			Assert.Equal(1, windows);
+		}
+
 		private static bool HtmlFormShown(bool shown)
 		{
 			Func<bool> isShown = () => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "VFHtmlForm" && f.Visible);

@@ -729,7 +729,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         /// <summary>
         /// Creates a standalone instrument that is not added to any list; returns null when the
-        /// created class is not an IVFInstrument.
+        /// driver file cannot be loaded or the created class is not an IVFInstrument.
         /// </summary>
         public IVFInstrument GetInstrumentFromDllFileName(String dllName, bool offline)
         {
@@ -739,6 +739,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!loader.Load(dllName, out dllFile))
             {
                 Log(VFLogSeverityTypeE.Critical, "Could not load instrument assembly \"{0}\"", dllName);
+                return null;
             }
             IVFComponentClass instrument;
 

@@ -121,6 +121,12 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		[Fact]
+		public void Manager_DriverFileThatCannotBeLoadedGivesNoInstrument()
+		{
+			Assert.Null(new VFInstrumentManager().GetInstrumentFromDllFileName(Path.Combine(m_Dir, "NoDriver.dll"), true));
+		}
+
 		// Job 2: a VISA driver on the SCPI device stand-in
 		[Fact]
 		public void Visa_SendsSettingsReadsThemBackAndReportsDeviceError()

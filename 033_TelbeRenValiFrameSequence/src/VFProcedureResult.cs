@@ -417,6 +417,9 @@ namespace TelbeRen.ValiFrame.Sequence
 			}
 			set
 			{
+				// The new list takes the old one's place among the children, which saving and
+				// copying go through.
+				this[IndexOf(m_resultData)] = value;
 				m_resultData = value;
 			}
 		}

@@ -371,6 +371,22 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void Job4_ResultDataAssignedAnewIsSaved()
+		{
+			VFProcedureResult result = new VFProcedureResult("Result");
+			VFObjectList tables = new VFObjectList("Result Data");
+			tables.Add(new VFTableData("Eye", false, false));
+			result.TableDataList = tables;
+			string file = Path.Combine(m_Dir, "result.xml");
+			Assert.True(result.SaveTo(file));
+			DataSet ds = new DataSet();
+			ds.ReadXml(file);
+			VFProcedureResult loaded = new VFProcedureResult("Loaded");
+			Assert.True(loaded.FromDataSet(ds));
+			Assert.Equal("Eye", ((VFTableData)loaded.ResultData.Cast<object>().Single()).Name);
+		}
+
+		[Fact]
 		public void Job5_SpecificationsSavedAndLoaded()
 		{
 			TestProduct product = new TestProduct();

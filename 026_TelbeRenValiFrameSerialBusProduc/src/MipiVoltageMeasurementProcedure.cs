@@ -379,9 +379,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             return false;
         }
         /// <summary>
-        /// Writes only the limit columns that are enabled. In single scan it fails the test if the
-        /// passed range does not reach the spec limits. It then passes the edge found to matching
-        /// V_HYST Dynamic procedures.
+        /// Writes only the limit columns that are enabled. It fails the test if the passed range
+        /// does not reach the spec limits, in a sweep only the limit of the phase just run. In
+        /// single scan it then passes the edge found to matching V_HYST Dynamic procedures.
         /// </summary>
         protected virtual void AddResults()
         {
@@ -449,6 +449,11 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                         }
                     }
                 }
+            }
+            else if ((m_TestMaxLimit) ? (m_MaxPassed < m_MaxSpec) : ((m_TestMinLimit) && (m_MinPassed > m_MinSpec)))
+            {
+                // A sweep judges the max limit in its first phase and the min limit in its second.
+                m_TestPassed = false;
             }
         }
         /// <summary>

@@ -571,6 +571,24 @@ namespace TelbeRen.Tests
 			public double CountedBitsPerFrame { get; set; }
 		}
 
+		// The V_IDTL sweep (no single scan) with every level after the sanity check failing: neither spec limit is
+		// reached, so the test fails.
+		[Fact]
+		public void VidtlSweepFailingAtBothSpecLimits_FailsTheTest()
+		{
+			VFPropertyOwner.Settings.DocumentElement.InnerXml += NoGraphics;
+			MipiProduct product = Create();
+			QueuedErrorsReader reader = new QueuedErrorsReader { ErrorsOnceEmpty = 1e8 };
+			reader.Errors.Enqueue(0);
+			product.BerReader.Value = VFMipiBerReaderE.Custom_BER_Reader;
+			typeof(MipiProduct).GetField("m_CustomBerReader", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(product, reader);
+			Assert.True(product.Configured = product.Configure());
+			HsVidtlSensitivityProcedure test = new HsVidtlSensitivityProcedure(5000990, MipiChannelE.Data0);
+			Assert.True(Tree(product).OfType<VFProcedureSubset>().First(s => s.Children.Cast<object>().Any(p => p is HsVidthSensitivityProcedure)).AddProcedure(test));
+			Run(product, test.Name);
+			Assert.Equal(ProcedureResultType.Failed, test.Result.Value);
+		}
+
 		// The LP interference test run a second time, where the first amplitude (150 mV) fails at 450 MHz: no amplitude
 		// passed there, so the test fails, whatever amplitude the first run ended on (250 mV, above the 200 mV spec).
 		[Fact]

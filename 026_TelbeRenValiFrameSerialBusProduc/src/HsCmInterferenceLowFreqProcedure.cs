@@ -196,7 +196,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
       m_VoltageIndex = 0;
 
-      // In compliance mode only the spec maximum for the first frequency is tested, in one step.
+      // In compliance mode only the spec maximum of each frequency is tested, in one step; Step
+      // and NextState set it for each later frequency.
       if (m_ComplianceMode)
       {
         m_MeasValue.Value = m_UserSpec.MaxAbsolute(this.m_InterferenceFrequency);
@@ -437,6 +438,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             // m_MaxPassed is reset for each new frequency so a level that passed at one frequency
             // is not reported for the next.
             m_MaxPassed = 0.0;
+            if (m_ComplianceMode)
+              m_TestRange.Start = m_TestRange.End = m_UserSpec.MaxAbsolute(m_InterferenceFrequency);
             m_TestRange.GetFirst(out val);
             m_MeasValue.Value = val;
             SetStepMessage();
@@ -509,6 +512,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         m_InterferenceFrequency.Value = nextinterferenceFrequency;
         m_MaxPassed = 0.0;
         Double nextValue = 0.0;
+        if (m_ComplianceMode)
+          m_TestRange.Start = m_TestRange.End = m_UserSpec.MaxAbsolute(m_InterferenceFrequency);
         m_TestRange.GetFirst(out nextValue);
         m_MeasValue.Value = nextValue;
         SetStepMessage();
@@ -612,6 +617,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
         double interferenceFrequency;
         m_FrequencyRange.GetFirst(out interferenceFrequency);
         m_InterferenceFrequency.Value = interferenceFrequency;
+        if (m_ComplianceMode)
+          val = m_TestRange.Start = m_TestRange.End = m_UserSpec.MaxAbsolute(m_InterferenceFrequency);
         m_MaxPassed = 0.0;
         m_MeasValue.Value = val;
         SetStepMessage();

@@ -136,8 +136,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             if (m_ComplianceMode)
             {
                 // In compliance mode only the spec amplitude for the first frequency is tried, as
-                // a single step. Later frequencies restart the range with GetFirst, so they are
-                // also tested at this same first-frequency value.
+                // a single step. Step sets the range to each later frequency's spec amplitude
+                // before it restarts the range with GetFirst.
                 m_MeasValue.Value = m_UserSpec.MaxAbsolute(m_InterferenceFrequency);
                 m_TestRange.Start = m_MeasValue.Value;
                 m_TestRange.End = m_MeasValue.Value;
@@ -287,6 +287,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                     // earlier frequency would carry over. Init does the same for the first
                     // frequency.
                     m_MaxPassed = 0;
+                    if (m_ComplianceMode)
+                        m_TestRange.Start = m_TestRange.End = m_UserSpec.MaxAbsolute(m_InterferenceFrequency);
                     m_TestRange.GetFirst(out value);
                     m_MeasValue.Value = value;
                     StepMessage="Testing " + m_MeasValue.ToString() + " @ " + m_InterferenceFrequency.ToString();
@@ -332,6 +334,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_MaxPassed = 0;
                     
                 double value;
+                if (m_ComplianceMode)
+                    m_TestRange.Start = m_TestRange.End = m_UserSpec.MaxAbsolute(m_InterferenceFrequency);
                 m_TestRange.GetFirst(out value);
                 m_MeasValue.Value = value;
 

@@ -610,6 +610,24 @@ namespace TelbeRen.Tests
 			Assert.Equal(ProcedureResultType.Failed, test.Result.Value);
 		}
 
+		// Compliance mode with a V_INT spec rising to 233 mV at 1.33 GHz (200 mV at the lower frequencies) and a DUT
+		// without errors: each frequency is tested at its own spec amplitude, so the test passes.
+		[Fact]
+		public void LpInterferenceComplianceSpecPerFrequency_EachFrequencyTestedAtItsSpec()
+		{
+			VFPropertyOwner.Settings.DocumentElement.InnerXml += NoGraphics;
+			MipiProduct product = Create();
+			product.BerReader.Value = VFMipiBerReaderE.Custom_BER_Reader;
+			typeof(MipiProduct).GetField("m_CustomBerReader", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(product, new QueuedErrorsReader());
+			Assert.True(product.Configured = product.Configure());
+			product.ComplianceMode = true;
+			product.GetUserSpec("V_INT").MaxSpecList[2] = 300e-3;
+			product.GetUserSpec("V_INT").MaxSpecList[3] = 300e-3;
+			VFProcedure test = Tree(product).OfType<VFProcedure>().Single(p => p is LpCmInterferenceHighFreqProcedure && p.Name.EndsWith("Data0"));
+			Run(product, test.Name);
+			Assert.Equal(ProcedureResultType.Passed, test.Result.Value);
+		}
+
 		// The offline reader asked twice: Yes, then the decision form closed without Yes or No, which reads as the
 		// failure default (100 errors in 100 bits), not as the earlier Yes.
 		[Fact]

@@ -1856,9 +1856,9 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
                 m_ClknChannel.Visibility = VFVisibilityE.ReadOnly;
                 m_SwitchMatrixProbingMethod.Visibility = VFVisibilityE.ReadOnly;
 
-                // In Differential mode the single clock channel is read-only and the P/N channels
-                // can be edited. In Single Ended mode it is the other way round.
-                if (m_ConnectionType.StringValue == "Differential")
+                // In Single Ended mode the single clock channel is read-only and the P/N channels
+                // can be edited. In Differential mode it is the other way round.
+                if (m_ConnectionType.StringValue != "Differential")
                 {
                     m_ClkChannel.Visibility = VFVisibilityE.ReadOnly;
                     m_ClkpChannel.Visibility = VFVisibilityE.Editable;

@@ -329,6 +329,18 @@ namespace TelbeRen.Tests
 			Assert.False(Create(Setting("Product Type", "Transmitter")).Configure());
 		}
 
+		// A transmitter with a differential clock: the differential channel sent to the compliance application can be
+		// edited, the P/N channels (sent only as single-ended probes) are read-only.
+		[Fact]
+		public void TransmitterWithDifferentialClock_OnlyTheDifferentialChannelIsEditable()
+		{
+			MipiProduct product = Create(Setting("Product Type", "Transmitter"), Setting("Clk Connection Type", "Differential"));
+			product.Configure();
+			Assert.Equal(VFVisibilityE.Editable, product.ClkChannel.Visibility);
+			Assert.Equal(VFVisibilityE.ReadOnly, product.ClkpChannel.Visibility);
+			Assert.Equal(VFVisibilityE.ReadOnly, product.ClknChannel.Visibility);
+		}
+
 		// No BER reader: the custom reader is selected but no DPhyCustomBerReader.dll sits beside the product.
 		[Fact]
 		public void CustomBerReaderSelectedButMissing_RunStopsBeforeAnyTest()

@@ -389,6 +389,49 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             set { m_DefaultLevels = value; }
         }
 
+        /// <summary>
+        /// Stores DefaultTiming in the "Timings" array in the order Configure restores it, so the
+        /// next Configure and a saved configuration keep it.
+        /// </summary>
+        public void StoreDefaultTiming()
+        {
+            VFNumberArray1D timings = new VFNumberArray1D("Timings");
+            timings.Add(DefaultTiming.T_3Prepare);
+            timings.Add(DefaultTiming.T_3Post);
+            timings.Add(DefaultTiming.T_HsExit);
+            timings.Add(DefaultTiming.T_Sync);
+            timings.Add(DefaultTiming.T_3PreBegin);
+            timings.Add(DefaultTiming.T_3PreEnd);
+            timings.Add(DefaultTiming.T_Request);
+            timings.Add(DefaultTiming.T_Trtf);
+            ((VFNumberArray1D)ProductInfo.ProductProperties["Timings"]).Value = timings.Value;
+        }
+        /// <summary>
+        /// Stores DefaultLevels in the "Levels" array in the order Configure restores it.
+        /// </summary>
+        public void StoreDefaultLevels()
+        {
+            VFNumberArray1D levels = new VFNumberArray1D("Levels");
+            levels.Add(DefaultLevels.V_AHigh);
+            levels.Add(DefaultLevels.V_AMid);
+            levels.Add(DefaultLevels.V_ALow);
+            levels.Add(DefaultLevels.V_BHigh);
+            levels.Add(DefaultLevels.V_BMid);
+            levels.Add(DefaultLevels.V_BLow);
+            levels.Add(DefaultLevels.V_CHigh);
+            levels.Add(DefaultLevels.V_CMid);
+            levels.Add(DefaultLevels.V_CLow);
+            levels.Add(DefaultLevels.V_LPHighA);
+            levels.Add(DefaultLevels.V_LPLowA);
+            levels.Add(DefaultLevels.V_LPHighB);
+            levels.Add(DefaultLevels.V_LPLowB);
+            levels.Add(DefaultLevels.V_LPHighC);
+            levels.Add(DefaultLevels.V_LPLowC);
+            levels.Add(DefaultLevels.HSTermResistor);
+            levels.Add(DefaultLevels.LPTermResistor);
+            ((VFNumberArray1D)ProductInfo.ProductProperties["Levels"]).Value = levels.Value;
+        }
+
         public VFString HsPatternFile
         {
             get { return m_ComplianceHsPatternFile; }
@@ -561,36 +604,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
             m_DefaultLevels.SetLevels(1.2d, 0d, 0.3d, 0.2d, 0.1d, 0.3d, 0.2d, 0.1d, 0.3d, 0.2d, 0.1d, 50, 1E6);
 
             /****** Create named parameter arrays here, not in the config dialog ***********/
-            VFNumberArray1D timings = new VFNumberArray1D("Timings");
-            timings.Add(DefaultTiming.T_3Prepare);
-            timings.Add(DefaultTiming.T_3Post);
-            timings.Add(DefaultTiming.T_HsExit);
-            timings.Add(DefaultTiming.T_Sync);
-            timings.Add(DefaultTiming.T_3PreBegin);
-            timings.Add(DefaultTiming.T_3PreEnd);
-            timings.Add(DefaultTiming.T_Request);
-            timings.Add(DefaultTiming.T_Trtf);
-            ((VFNumberArray1D)ProductInfo.ProductProperties["Timings"]).Value = timings.Value;
-
-            VFNumberArray1D levels = new VFNumberArray1D("Levels");
-            levels.Add(DefaultLevels.V_AHigh);
-            levels.Add(DefaultLevels.V_AMid);
-            levels.Add(DefaultLevels.V_ALow);
-            levels.Add(DefaultLevels.V_BHigh);
-            levels.Add(DefaultLevels.V_BMid);
-            levels.Add(DefaultLevels.V_BLow);
-            levels.Add(DefaultLevels.V_CHigh);
-            levels.Add(DefaultLevels.V_CMid);
-            levels.Add(DefaultLevels.V_CLow);
-            levels.Add(DefaultLevels.V_LPHighA);
-            levels.Add(DefaultLevels.V_LPLowA);
-            levels.Add(DefaultLevels.V_LPHighB);
-            levels.Add(DefaultLevels.V_LPLowB);
-            levels.Add(DefaultLevels.V_LPHighC);
-            levels.Add(DefaultLevels.V_LPLowC);
-            levels.Add(DefaultLevels.HSTermResistor);
-            levels.Add(DefaultLevels.LPTermResistor);
-            ((VFNumberArray1D)ProductInfo.ProductProperties["Levels"]).Value = levels.Value;
+            StoreDefaultTiming();
+            StoreDefaultLevels();
 
             m_OfflineBerReader = new CPhyOfflineBerReader();
             // Exceptions from either loader are shown in a message box and OnCreate still returns

@@ -116,10 +116,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 				timings.HsFrequency = m_Product.HsFrequencies.Value[0];
 				timings.LpFrequency = m_Product.LpFrequency.Value;
 				m_Product.DefaultTiming = timings;
-				// Stored in the order Configure restores them, so the next Configure and a saved
-				// configuration keep the edited timings.
-				m_Product.SavedTimings.Value = new System.Collections.ArrayList { timings.T_3Prepare, (double)timings.T_3Post,
-					timings.T_HsExit, (double)timings.T_Sync, (double)timings.T_3PreBegin, (double)timings.T_3PreEnd, timings.T_Request, timings.T_Trtf };
+				m_Product.StoreDefaultTiming();
 			}
 		}
 
@@ -131,10 +128,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.CPhy
 			if (dialog.ShowDialog(this) == DialogResult.OK)
 			{
 				m_Product.DefaultLevels = dialog.CPhyLevels;
-				CPhyLevels levels = dialog.CPhyLevels;
-				m_Product.SavedLevels.Value = new System.Collections.ArrayList { levels.V_AHigh, levels.V_AMid, levels.V_ALow,
-					levels.V_BHigh, levels.V_BMid, levels.V_BLow, levels.V_CHigh, levels.V_CMid, levels.V_CLow, levels.V_LPHighA, levels.V_LPLowA,
-					levels.V_LPHighB, levels.V_LPLowB, levels.V_LPHighC, levels.V_LPLowC, levels.HSTermResistor, levels.LPTermResistor };
+				m_Product.StoreDefaultLevels();
 			}
 		}
 

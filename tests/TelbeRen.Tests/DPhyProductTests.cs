@@ -85,6 +85,14 @@ namespace TelbeRen.Tests
 
 		private static KeyValuePair<string, object> Setting(string name, object value) { return new KeyValuePair<string, object>(name, value); }
 
+		// Connects the scope to its stand-in and hands it to the procedure as its oscilloscope.
+		private static void UseScope(MipiProcedure procedure, VFAgDso dso, ScpiDeviceServer scope)
+		{
+			dso.Connect("TCPIP0::127.0.0.1::" + scope.Port + "::SOCKET", TimeSpan.FromSeconds(5), true, false);
+			typeof(MipiProcedure).GetField("m_Dso", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(procedure, dso);
+			procedure.SetRequiredInstruments(dso);
+		}
+
 		private static IEnumerable<VFSequenceTarget> All(VFSequenceTarget target)
 		{
 			foreach (VFSequenceTarget child in target.Children)
@@ -463,9 +471,7 @@ namespace TelbeRen.Tests
 			{
 				scope.Configure(":MEAS:HIST:MIN 100;:MEAS:HIST:MAX 100");
 				VFAgDso dso = new VFAgDso();
-				dso.Connect("TCPIP0::127.0.0.1::" + scope.Port + "::SOCKET", TimeSpan.FromSeconds(5), true, false);
-				typeof(MipiProcedure).GetField("m_Dso", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(calibration, dso);
-				calibration.SetRequiredInstruments(dso);
+				UseScope(calibration, dso, scope);
 				VFSequenceTarget.Sequencer = new VFSequencer();
 				Assert.Equal(0.0, typeof(EyeOpeningCalibration).GetMethod("MeasureEyeWidth", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(calibration, new object[] { false }));
 				dso.Disconnect();
@@ -486,10 +492,8 @@ namespace TelbeRen.Tests
 			{
 				scope.Configure(":MEAS:HIST:MIN 9.99E37;:MEAS:HIST:MAX 9.99E37");
 				VFAgDso dso = new VFAgDso();
-				dso.Connect("TCPIP0::127.0.0.1::" + scope.Port + "::SOCKET", TimeSpan.FromSeconds(5), true, false);
+				UseScope(calibration, dso, scope);
 				dso.SetTimeBaseScale(1e-10);
-				typeof(MipiProcedure).GetField("m_Dso", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(calibration, dso);
-				calibration.SetRequiredInstruments(dso);
 				VFSequenceTarget.Sequencer = new VFSequencer();
 				Exception error = null;
 				Thread measure = new Thread(() =>
@@ -516,9 +520,7 @@ namespace TelbeRen.Tests
 			{
 				scope.Configure(":MEAS:RES Time(1-2),50E-12,50E-12,50E-12,50E-12,1E-12,100");
 				VFAgDso dso = new AbortingDso();
-				dso.Connect("TCPIP0::127.0.0.1::" + scope.Port + "::SOCKET", TimeSpan.FromSeconds(5), true, false);
-				typeof(MipiProcedure).GetField("m_Dso", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(calibration, dso);
-				calibration.SetRequiredInstruments(dso);
+				UseScope(calibration, dso, scope);
 				Run(product, "Skew Calibration Module 1");
 				dso.Disconnect();
 			}

@@ -70,11 +70,10 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             int source = trigger.GetTriggerSource();
             SendCommand(":TRIGger:SEQuence:TERM" + source + " GLITch" + source);
-            // Glitch settings always go to GLITch2 whatever the source, while the term is named
-            // after the source number.
-            SendCommand(":TRIGger:GLITch2:SOURce CHANnel" + source);
-            SendCommand(":TRIGger:GLITch2:POLarity " + trigger.GetGlitchPolarity());
-            SendCommand(":TRIGger:GLITch2:WIDTh " + trigger.GetGlitchWidth().ToString(CultureInfo.InvariantCulture));
+            // The glitch settings go to the glitch trigger the term names, GLITch<source>.
+            SendCommand(":TRIGger:GLITch" + source + ":SOURce CHANnel" + source);
+            SendCommand(":TRIGger:GLITch" + source + ":POLarity " + trigger.GetGlitchPolarity());
+            SendCommand(":TRIGger:GLITch" + source + ":WIDTh " + trigger.GetGlitchWidth().ToString(CultureInfo.InvariantCulture));
             SendCommand(":TRIGger:LEVel CHANnel" + source + ", " + trigger.GetTriggerLevel().ToString(CultureInfo.InvariantCulture));
         }
         /// <summary>

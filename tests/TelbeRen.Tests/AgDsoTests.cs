@@ -314,6 +314,20 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void TriggerSequence_GlitchTermIsSetUpOnTheGlitchTriggerItNames()
+		{
+			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0", 0))
+			{
+				VFAgDso dso = Connect(device);
+				dso.SetTriggerSequenceABMode(new VFTriggerEdgeSetupClass(1, 0.2, DsoTriggerSlopeE.POSitive),
+					new VFTriggerGlitchSetupClass(3, 0.3, DsoTriggerSlopeE.NEGative, 2e-9));
+				Assert.Equal("GLITch3", dso.QueryString(":TRIGger:SEQuence:TERM3?"));
+				Assert.Equal(new[] { "CHANnel3", "NEGative", "2E-09" }, new[] { dso.QueryString(":TRIGger:GLITch3:SOURce?"),
+					dso.QueryString(":TRIGger:GLITch3:POLarity?"), dso.QueryString(":TRIGger:GLITch3:WIDTh?") });
+			}
+		}
+
+		[Fact]
 		public void MarkerMode_ManualAndMeasurementReadBackAsSet()
 		{
 			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0", 0))

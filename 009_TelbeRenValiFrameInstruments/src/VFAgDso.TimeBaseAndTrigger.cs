@@ -836,9 +836,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 return false;
             }
-            // The state slope reply is compared against "RIS", not "POS", and is stored in the
-            // shared positive/negative slope type.
-            if (result.StartsWith("RIS"))
+            if (result.StartsWith("POS"))
             {
                 stateSetup.Slope = DsoTriggerSlopeE.POSitive;
             }

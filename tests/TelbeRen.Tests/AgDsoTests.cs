@@ -328,6 +328,24 @@ namespace TelbeRen.Tests
 		}
 
 		[Fact]
+		public void TriggerStateSlope_PositiveReadsBackAsSet()
+		{
+			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0", 0))
+			{
+				VFAgDso dso = Connect(device);
+				VFTriggerAdvancedStateSetup state = new VFTriggerAdvancedStateSetup();
+				state.ClockSource = DsoTriggerSourceE.CHANnel1;
+				state.ChannelPatternLogic = 2;
+				state.PatternLogic = DsoPatternE.HIGH;
+				state.ChannelThreshold = 1;
+				state.Slope = DsoTriggerSlopeE.POSitive;
+				dso.SetTriggerAdvancedStateMode(state);
+				Assert.True(dso.GetTriggerAdvancedStateMode(out state, 2, 1));
+				Assert.Equal(DsoTriggerSlopeE.POSitive, state.Slope);
+			}
+		}
+
+		[Fact]
 		public void MarkerMode_ManualAndMeasurementReadBackAsSet()
 		{
 			using (ScpiDeviceServer device = new ScpiDeviceServer("KEYSIGHT TECHNOLOGIES,DSO90804A,SN1,1.0", 0))

@@ -320,9 +320,9 @@ namespace TelbeRen.ValiFrame.Base
         [XmlElement(ElementName="Name")]
         public string PureName
         {
-            // This is the XML "Name" element. It is get-only, so XmlSerializer writes it but does
-            // not read it back.
+            // This is the XML "Name" element, written and read back by XmlSerializer.
             get { return m_Name; }
+            set { m_Name = value; }
         }
 
         [XmlElement(ElementName = "Description")]

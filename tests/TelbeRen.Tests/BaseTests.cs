@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Xml.Serialization;
 using Ionic.Zip;
 using Microsoft.Win32;
 using TelbeRen.ValiFrame.Base;
@@ -431,6 +432,17 @@ namespace TelbeRen.Tests
 				Assert.Contains(Enumerable.Range(0, picture.Width * picture.Height),
 					i => picture.GetPixel(i % picture.Width, i / picture.Width).GetBrightness() < 0.5f);
 			}
+		}
+
+		[Fact]
+		public void ConnectionSetup_KeepsItsNameThroughTheXmlSerializer()
+		{
+			// The remote interface hands the active connection out in this form.
+			XmlSerializer serializer = new XmlSerializer(typeof(VFConnectionSetup));
+			StringWriter xml = new StringWriter();
+			serializer.Serialize(xml, new VFConnectionSetup("Receiver Test", "Connect the AWG to the scope.", "Receiver.png"));
+			VFConnectionSetup read = (VFConnectionSetup)serializer.Deserialize(new StringReader(xml.ToString()));
+			Assert.Equal(new[] { "Receiver Test", "Connect the AWG to the scope." }, new[] { read.PureName, read.Description });
 		}
 
 		[Fact]

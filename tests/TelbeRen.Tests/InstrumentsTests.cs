@@ -380,6 +380,20 @@ namespace TelbeRen.Tests
 			Assert.Equal("10110010", coding.ScrambledByte(sent));
 		}
 
+		[Fact]
+		public void Hdmi_SourceProductDescriptionPacketLabelsChecksumBeforeItsPayload()
+		{
+			// Header 0x83, version 1, length 25: body byte 0 is the checksum, as in the other
+			// InfoFrames, and the 25 payload bytes follow it.
+			DataPacket packet = new DataPacket(new byte[] { 0x83, 0x01, 0x19 }.Concat(new byte[28]).ToArray());
+			Assert.Equal(DataPacketE.SPD, packet.PacketType);
+			Assert.Equal("Checksum", packet.DataDescription[0]);
+			Assert.Equal("Vendor Name Character 1", packet.DataDescription[1]);
+			Assert.Equal("Product Description Character 1", packet.DataDescription[9]);
+			Assert.Equal("Source Information", packet.DataDescription[25]);
+			Assert.Equal("Null Byte", packet.DataDescription[26]);
+		}
+
 		// Job 6: MIPI timings and levels
 		[Fact]
 		public void MipiTimings_SavedToFileAndLoadedBack()

@@ -458,18 +458,17 @@ namespace TelbeRen.ValiFrame.Instruments.Hdmi
                     }
                     break;
                 case DataPacketE.SPD:
-                    // Body byte 0 is labelled here as a vendor name character. This differs from
-                    // the other InfoFrame types here, which label byte 0 as the checksum.
+                    dataDescription[0] = "Checksum";
                     for (int i = 0; i < 8; i++)
                     {
-                        dataDescription[i] = "Vendor Name Character " + (i + 1);
+                        dataDescription[1 + i] = "Vendor Name Character " + (i + 1);
                     }
                     for (int i = 0; i < 16; i++)
                     {
-                        dataDescription[8 + i] = "Product Description Character " + (i + 1);
+                        dataDescription[9 + i] = "Product Description Character " + (i + 1);
                     }
-                    dataDescription[24] = "Source Information";
-                    for (int i = 25; i < 28; i++)
+                    dataDescription[25] = "Source Information";
+                    for (int i = 26; i < 28; i++)
                     {
                         dataDescription[i] = "Null Byte";
                     }

@@ -515,6 +515,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
             }
 
+            int firstLoaded = InstrumentList.Count;
             try
             {
                 VFComponentLoader loader = new VFComponentLoader();
@@ -526,8 +527,8 @@ namespace TelbeRen.ValiFrame.Instruments
                     Log(VFLogSeverityTypeE.Info, "Loading \"{0}\"", dllFileName);
                     VFComponent dllFile;
                     // A driver that fails to load is skipped, so later instruments shift down one
-                    // index; any failure to read settings aborts the whole load with the earlier
-                    // instruments already added.
+                    // index; any failure to read settings aborts the whole load, takes the earlier
+                    // instruments back out and clears the loaded flag, so a later call starts over.
                     if (!loader.Load(dllFileName, out dllFile))
                     {
                         Log(VFLogSeverityTypeE.Critical, "Could not load instrument assembly \"{0}\"", dllFileName);
@@ -546,6 +547,8 @@ namespace TelbeRen.ValiFrame.Instruments
                         if (!ae.GetSettings(registryKeyNames[i]))
                         {
                             Log(VFLogSeverityTypeE.Critical, "Could not get settings from registry for instrument {0}", i);
+                            InstrumentList.RemoveRange(firstLoaded, InstrumentList.Count - firstLoaded);
+                            m_InstrumentsLoaded = false;
                             return false;
                         }
 
@@ -561,6 +564,8 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 Log(ex);
                 Log(VFLogSeverityTypeE.Critical, "Could not load all instrument dlls");
+                InstrumentList.RemoveRange(firstLoaded, InstrumentList.Count - firstLoaded);
+                m_InstrumentsLoaded = false;
                 return false;
             }
  
@@ -571,7 +576,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
         /// <summary>
         /// Like the other loaders it marks the data as loaded, so LoadInstruments skips them on
-        /// later calls.
+        /// later calls unless creating the instruments then fails.
         /// </summary>
         private void LoadInstrumentsFromSettingFile2(string registryParentKey, ref IList<string> dllFileNames, ref IList<bool> offlineFlags, ref IList<string> registryKeyNames, ref IList<string> descriptions)
         {

@@ -49,14 +49,36 @@ namespace TelbeRen.Tests
 		}
 
 		/// <summary>
-		/// A driver DLL as the manager finds one: its VFInstanceCreator derives from ScpiDriverComponent.
+		/// A driver whose GetSettings fails while its stored address is empty.
 		/// </summary>
-		private string WriteDriverDll()
+		public class AddressRequiredDriverComponent : VFComponent
+		{
+			private class AddressRequiredInstrument : VFVisaInstrument
+			{
+				public AddressRequiredInstrument() : base("SCPI Device") { }
+
+				public override bool GetSettings(string registryParentKey) { return base.GetSettings(registryParentKey) && Address != ""; }
+			}
+
+			public override bool CreateInstance(out IVFComponentClass instance)
+			{
+				instance = new AddressRequiredInstrument();
+				return instance.OnCreate();
+			}
+
+			public override bool CreateOfflineInstance(out IVFComponentClass instance) { return CreateInstance(out instance); }
+		}
+
+		/// <summary>
+		/// A driver DLL as the manager finds one: its VFInstanceCreator derives from ScpiDriverComponent,
+		/// or from the component given.
+		/// </summary>
+		private string WriteDriverDll(Type component = null)
 		{
 			AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(
 				new AssemblyName("VFScpiDevice" + Guid.NewGuid().ToString("N")), AssemblyBuilderAccess.Save, m_Dir);
 			TypeBuilder creator = assembly.DefineDynamicModule("VFScpiDevice", "VFScpiDevice.dll")
-				.DefineType("VFInstanceCreator", TypeAttributes.Public, typeof(ScpiDriverComponent));
+				.DefineType("VFInstanceCreator", TypeAttributes.Public, component ?? typeof(ScpiDriverComponent));
 			creator.DefineDefaultConstructor(MethodAttributes.Public);
 			creator.CreateType();
 			assembly.Save("VFScpiDevice.dll");
@@ -112,6 +134,35 @@ namespace TelbeRen.Tests
 					Assert.Equal(manager.InstrumentList.Select(i => i.DllName + i.Offline + i.Address + i.TimeOut),
 						reloaded.InstrumentList.Select(i => i.DllName + i.Offline + i.Address + i.TimeOut));
 				}
+			}
+			finally
+			{
+				VFComponent.SettingsMode = oldMode;
+				VFPropertyOwner.ClearSettings();
+				VFPropertyOwner.Settings.LoadXml(oldSettings);
+			}
+		}
+
+		[Fact]
+		public void Manager_LoadThatFailedOnOneInstrumentsSettingsLoadsAllOnTheNextCall()
+		{
+			SettingsModeE oldMode = VFComponent.SettingsMode;
+			string oldSettings = VFPropertyOwner.Settings.OuterXml;
+			string dll = WriteDriverDll(typeof(AddressRequiredDriverComponent));
+			try
+			{
+				VFComponent.SettingsMode = SettingsModeE.XmlDocument2;
+				VFPropertyOwner.ClearSettings();
+				VFPropertyOwner.Settings.LoadXml("<ValiFrame><Folder name='Stations'><Folder name='Test Station'><Folder name='Instruments'>"
+					+ InstrumentFolder("Instrument0", dll, true, "TCPIP0::127.0.0.1::5025::SOCKET")
+					+ InstrumentFolder("Instrument1", dll, true, "") + "</Folder></Folder></Folder></ValiFrame>");
+				VFInstrumentManager manager = new VFInstrumentManager();
+				Assert.False(manager.LoadInstruments(@"Stations\Test Station\Instruments"));
+
+				// The missing address is entered and the station connects again.
+				VFPropertyOwner.Settings.SelectSingleNode("//Folder[@name='Instrument1']/Property[@name='Address']").InnerText = "TCPIP0::127.0.0.1::5026::SOCKET";
+				Assert.True(manager.LoadInstruments(@"Stations\Test Station\Instruments"));
+				Assert.Equal(new[] { "TCPIP0::127.0.0.1::5025::SOCKET", "TCPIP0::127.0.0.1::5026::SOCKET" }, manager.InstrumentList.Select(i => i.Address));
 			}
 			finally
 			{

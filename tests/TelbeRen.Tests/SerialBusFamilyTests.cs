@@ -244,6 +244,26 @@ namespace TelbeRen.Tests
 			});
 		}
 
+		private class Unreadable : Eye
+		{
+			public Unreadable(int id) : base(id) { }
+			public override bool ReloadResults() { return false; }
+		}
+
+		// A procedure whose results cannot be reloaded is left out of the workbook; the procedures after it stay in.
+		[Fact]
+		public void WorkbookKeepsTheProceduresAfterOneThatCannotBeReloaded()
+		{
+			Station station = new Station("Bench");
+			Build(station, new Eye(1), new Unreadable(2), new Eye(3));
+			station.UserParameter = new[] { new VFString("Lot", "7") };
+			Run(station);
+			string workbook = File.ReadAllText(Directory.GetFiles(VFDirectories.GetDirectory("Temp"), "ValiFrame_*_Lot=7.xls*").Single());
+			Assert.Contains("Eye_table_1", workbook);
+			Assert.DoesNotContain("Eye_table_2", workbook);
+			Assert.Contains("Eye_table_3", workbook);
+		}
+
 		[Fact]
 		public void StationRule_OnlineDatabaseWithoutLicenceFallsBackToOffline()
 		{

@@ -280,9 +280,8 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             if (proc.ReloadResults() == false)
             {
               Log(VFLogSeverityTypeE.Internal, "Could not load results from " + proc.Name);
-              // A failed reload stops the whole scan with break, not continue. Procedures after it
-              // are left out of the workbook.
-              break;
+              // A failed reload leaves only this procedure out of the workbook; the scan goes on.
+              continue;
             }
             if (proc.Result.ResultData.Count > 0)
             {
@@ -295,7 +294,7 @@ namespace TelbeRen.ValiFrame.ProductFamilies.SerialBusFamily
             if (proc.ReloadResults() == false)
             {
               Log(VFLogSeverityTypeE.Internal, "Could not load results from " + proc.Name);
-              break;
+              continue;
             }
 
             //Take the latest result, which is stored at the back...

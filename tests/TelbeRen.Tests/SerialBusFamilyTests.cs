@@ -358,6 +358,34 @@ namespace TelbeRen.Tests
 			Assert.Equal("7", ((VFTableData)read[0].TableDataList[0]).ParameterHashTable["Lot"]);
 		}
 
+		// A result XML written under a decimal-point culture reads back under a decimal-comma culture, and the other way round.
+		[Fact]
+		public void ResultXmlReadsBackUnderTheOtherDecimalSeparator()
+		{
+			VFSerialBusProcedureResult result = new VFSerialBusProcedureResult("Eye 1") { ProcedureName = "Eye 1", ProcedureID = 1, Value = ProcedureResultType.Passed };
+			result.TimeStamp = new DateTime(2024, 3, 5, 14, 7, 0);
+			result.Duration = TimeSpan.FromSeconds(1.5);
+			VFTableData table = new VFTableData("Eye table 1", false, false);
+			table.AddColumn(new VFColumnData("value", UnitType.Voltage));
+			Assert.True(table.AddEntry("value", new VFValue(0.25, UnitType.Voltage)));
+			result.ResultData.Add(table);
+			VFProcedureResultXmlConverter converter = new VFProcedureResultXmlConverter();
+			string pointXml = converter.ConvertProcedureResultToXml(result);
+			string commaXml = null;
+			VFSerialBusProcedureResult[] readUnderComma = null;
+			TestUi.InCommaCulture(() =>
+			{
+				commaXml = converter.ConvertProcedureResultToXml(result);
+				readUnderComma = converter.ConvertXmlToProcedureResult(pointXml);
+			});
+			foreach (VFSerialBusProcedureResult read in new[] { readUnderComma.Single(), converter.ConvertXmlToProcedureResult(commaXml).Single() })
+			{
+				Assert.Equal(0.25, ((VFColumnData)((VFTableData)read.TableDataList[0]).ColumnList[0]).EntryList[0]);
+				Assert.Equal(result.TimeStamp, read.TimeStamp);
+				Assert.Equal(result.Duration, read.Duration);
+			}
+		}
+
 		[Fact]
 		public void XmlReportReaderReadsTheReportsDecimalPointUnderACommaCulture()
 		{

@@ -84,11 +84,10 @@ namespace TelbeRen.ValiFrame.Sequence
                     xmlWriter.WriteValue(result.Value.ToString());
                     xmlWriter.WriteEndElement();
                     xmlWriter.WriteStartElement("DateTime");
-                    // TimeStamp and Duration are written with the current culture's default
-                    // format. The reader parses them with DateTime.Parse and TimeSpan.Parse, also
-                    // in the current culture, so a report may only read back correctly on a
-                    // machine with the same culture settings.
-                    xmlWriter.WriteValue(result.TimeStamp.ToString());
+                    // TimeStamp is written in the invariant culture and read back in it, so a
+                    // report reads the same on a machine with other culture settings. Duration's
+                    // default format does not depend on the culture.
+                    xmlWriter.WriteValue(result.TimeStamp.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     xmlWriter.WriteEndElement();
                     xmlWriter.WriteStartElement("Duration");
                     xmlWriter.WriteValue(result.Duration.ToString());
@@ -171,12 +170,11 @@ namespace TelbeRen.ValiFrame.Sequence
                                             axisType = "y2";
                                         }
                                         xmlWriter.WriteAttributeString("type", axisType);
-                                        // These values are formatted with the current culture, and
-                                        // the reader parses them back with double.Parse. A culture
-                                        // that uses a comma as the decimal separator must
-                                        // therefore be the same on both sides.
-                                        xmlWriter.WriteAttributeString("start", axisData.Start.Value.ToString());
-                                        xmlWriter.WriteAttributeString("end", axisData.End.Value.ToString());
+                                        // These values are formatted in the invariant culture, and
+                                        // the reader parses them back in it, whatever decimal
+                                        // separator either machine uses.
+                                        xmlWriter.WriteAttributeString("start", axisData.Start.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                        xmlWriter.WriteAttributeString("end", axisData.End.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
                                         xmlWriter.WriteAttributeString("recommendedExponent", axisData.Exponent.ToString());
                                         xmlWriter.WriteAttributeString("name", axisData.Name);
                                         xmlWriter.WriteAttributeString("unit", VFValue.UnitText(axisData.Unit));
@@ -236,12 +234,12 @@ namespace TelbeRen.ValiFrame.Sequence
                                 // matches the Invalid or NotApplicable sentinel is written as the
                                 // word "Invalid" or "N/A". A numeric column reads those words back
                                 // as the sentinels.
-                                string entryText = entry.ToString();
-                                if (entryText == VFNumber.Invalid.ToString())
+                                string entryText = Convert.ToString(entry, System.Globalization.CultureInfo.InvariantCulture);
+                                if (entryText == VFNumber.Invalid.ToString(System.Globalization.CultureInfo.InvariantCulture))
                                 {
                                     entryText = "Invalid";
                                 }
-                                else if (entryText == VFNumber.NotApplicable.ToString())
+                                else if (entryText == VFNumber.NotApplicable.ToString(System.Globalization.CultureInfo.InvariantCulture))
                                 {
                                     entryText = "N/A";
                                 }
@@ -433,7 +431,7 @@ namespace TelbeRen.ValiFrame.Sequence
                         result.ProcedureName = testResultNode.SelectSingleNode("Summary/ProcedureName").FirstChild.Value;
                         result.ProcedureID = int.Parse(testResultNode.SelectSingleNode("Summary/ProcedureID").FirstChild.Value);
                         result.Value = (ProcedureResultType)System.Enum.Parse(typeof(ProcedureResultType), testResultNode.SelectSingleNode("Summary/Result").FirstChild.Value);
-                        result.TimeStamp = System.DateTime.Parse(testResultNode.SelectSingleNode("Summary/DateTime").FirstChild.Value);
+                        result.TimeStamp = System.DateTime.Parse(testResultNode.SelectSingleNode("Summary/DateTime").FirstChild.Value, System.Globalization.CultureInfo.InvariantCulture);
                         result.Duration = System.TimeSpan.Parse(testResultNode.SelectSingleNode("Summary/Duration").FirstChild.Value);
                         // Description and Subtitle are optional text, because the writer may emit
                         // them as empty elements.
@@ -513,7 +511,7 @@ namespace TelbeRen.ValiFrame.Sequence
                                         }
                                         else
                                         {
-                                            columnData.EntryList.Add(double.Parse(valueNode.FirstChild.Value));
+                                            columnData.EntryList.Add(double.Parse(valueNode.FirstChild.Value, System.Globalization.CultureInfo.InvariantCulture));
                                         }
                                     }
                                     else if (valueNode.FirstChild == null)
@@ -551,8 +549,8 @@ namespace TelbeRen.ValiFrame.Sequence
                                     TelbeRen.ValiFrame.Base.UnitType xUnit;
                                     TelbeRen.ValiFrame.Base.VFValue.UnitFromString(xAxisNode.Attributes["unit"].Value, out xEntryBase, out xUnit);
                                     TelbeRen.ValiFrame.Data.VFAxisData xAxis = new TelbeRen.ValiFrame.Data.VFAxisData(xAxisNode.Attributes["name"].Value, xUnit);
-                                    xAxis.Start = new TelbeRen.ValiFrame.Base.VFValue(double.Parse(xAxisNode.Attributes["start"].Value), xUnit);
-                                    xAxis.End = new TelbeRen.ValiFrame.Base.VFValue(double.Parse(xAxisNode.Attributes["end"].Value), xUnit);
+                                    xAxis.Start = new TelbeRen.ValiFrame.Base.VFValue(double.Parse(xAxisNode.Attributes["start"].Value, System.Globalization.CultureInfo.InvariantCulture), xUnit);
+                                    xAxis.End = new TelbeRen.ValiFrame.Base.VFValue(double.Parse(xAxisNode.Attributes["end"].Value, System.Globalization.CultureInfo.InvariantCulture), xUnit);
                                     // The saved start and end also become the axis limits, so the
                                     // restored graph cannot be zoomed out past the written range.
                                     xAxis.MinStart = xAxis.Start;
@@ -567,8 +565,8 @@ namespace TelbeRen.ValiFrame.Sequence
                                     TelbeRen.ValiFrame.Base.UnitType y1Unit;
                                     TelbeRen.ValiFrame.Base.VFValue.UnitFromString(y1AxisNode.Attributes["unit"].Value, out y1EntryBase, out y1Unit);
                                     TelbeRen.ValiFrame.Data.VFAxisData y1Axis = new TelbeRen.ValiFrame.Data.VFAxisData(y1AxisNode.Attributes["name"].Value, y1Unit);
-                                    y1Axis.Start = new TelbeRen.ValiFrame.Base.VFValue(double.Parse(y1AxisNode.Attributes["start"].Value), y1Unit);
-                                    y1Axis.End = new TelbeRen.ValiFrame.Base.VFValue(double.Parse(y1AxisNode.Attributes["end"].Value), y1Unit);
+                                    y1Axis.Start = new TelbeRen.ValiFrame.Base.VFValue(double.Parse(y1AxisNode.Attributes["start"].Value, System.Globalization.CultureInfo.InvariantCulture), y1Unit);
+                                    y1Axis.End = new TelbeRen.ValiFrame.Base.VFValue(double.Parse(y1AxisNode.Attributes["end"].Value, System.Globalization.CultureInfo.InvariantCulture), y1Unit);
                                     y1Axis.MinStart = y1Axis.Start;
                                     y1Axis.MaxEnd = y1Axis.End;
                                     y1Axis.Exponent = int.Parse(y1AxisNode.Attributes["recommendedExponent"].Value);
@@ -581,8 +579,8 @@ namespace TelbeRen.ValiFrame.Sequence
                                     TelbeRen.ValiFrame.Base.UnitType y2Unit;
                                     TelbeRen.ValiFrame.Base.VFValue.UnitFromString(y2AxisNode.Attributes["unit"].Value, out y2EntryBase, out y2Unit);
                                     TelbeRen.ValiFrame.Data.VFAxisData y2Axis = new TelbeRen.ValiFrame.Data.VFAxisData(y2AxisNode.Attributes["name"].Value, y2Unit);
-                                    y2Axis.Start = new TelbeRen.ValiFrame.Base.VFValue(double.Parse(y2AxisNode.Attributes["start"].Value), y2Unit);
-                                    y2Axis.End = new TelbeRen.ValiFrame.Base.VFValue(double.Parse(y2AxisNode.Attributes["end"].Value), y2Unit);
+                                    y2Axis.Start = new TelbeRen.ValiFrame.Base.VFValue(double.Parse(y2AxisNode.Attributes["start"].Value, System.Globalization.CultureInfo.InvariantCulture), y2Unit);
+                                    y2Axis.End = new TelbeRen.ValiFrame.Base.VFValue(double.Parse(y2AxisNode.Attributes["end"].Value, System.Globalization.CultureInfo.InvariantCulture), y2Unit);
                                     y2Axis.MinStart = y2Axis.Start;
                                     y2Axis.MaxEnd = y2Axis.End;
                                     y2Axis.Exponent = int.Parse(y2AxisNode.Attributes["recommendedExponent"].Value);

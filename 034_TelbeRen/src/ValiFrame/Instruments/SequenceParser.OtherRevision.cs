@@ -1293,7 +1293,7 @@ public partial class SequenceParser : Parser {
 				}
 				else if ( ((LA22_2 >= UINT && LA22_2 <= SINT) || (LA22_2 >= OLDHEXINT && LA22_2 <= ORDINALINT) || LA22_2 == SYMBOL || (LA22_2 >= LONGHEX && LA22_2 <= BINPAT)) )
 				{
-					alt22 = 2;
+					alt22 = 3;
 				}
 				else 
 				{

@@ -292,6 +292,15 @@ namespace TelbeRen.Tests
 			Assert.Equal("00000010" + "01111111" + prbs + pad, Bits(seq, 0 , 1));
 		}
 
+		[Fact]
+		public void SymbolSync_PadsEachChannelWithItsOwnNumberOfSymbols()
+		{
+			// Channel 0 needs three K28.5 to reach channel 2, channel 1 needs two
+			PatternSequence seq = Process("Blocks:\n  A: [0: D21.5; 1: D21.5n2; 2: D21.5n4], Sync(K28.5);\nSequence:\n  1. A;\n",
+				new ScriptConstraints { NumberOfChannels = 3 });
+			Assert.Equal(new[] { 40, 40, 40 }, Enumerable.Range(0, 3).Select(c => Bits(seq, 0, c).Length));
+		}
+
 		#endregion
 	}
 }

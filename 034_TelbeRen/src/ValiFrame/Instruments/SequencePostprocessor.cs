@@ -1848,11 +1848,10 @@ namespace TelbeRen.ValiFrame.Instruments
                                 // coding can expand it later.
                                 if (symbolRepetitions > 0)
                                 {
-                                    SymbolSubBlock newSubBlock = new SymbolSubBlock(otherSubBlock.PaddingSymbol, otherSubBlock.Encoding);
-                                    // Repetitions is written on the symbol object passed to the
-                                    // sync macro, and that object is shared by every channel's
-                                    // sync sub-block.
-                                    newSubBlock.Symbol.Repetitions = symbolRepetitions;
+                                    // The symbol object passed to the sync macro is shared by
+                                    // every channel's sync sub-block, so each channel gets its
+                                    // own copy to hold its repetition count.
+                                    SymbolSubBlock newSubBlock = new SymbolSubBlock(new SymbolDescription(otherSubBlock.PaddingSymbol.SymbolName, symbolRepetitions, otherSubBlock.PaddingSymbol.Simultaneous, otherSubBlock.PaddingSymbol.Disparity), otherSubBlock.Encoding);
                                     subBlocks[positionInOtherChannel.Channel].RemoveAt(positionInOtherChannel.Index);
                                     subBlocks[positionInOtherChannel.Channel].Insert(positionInOtherChannel.Index, newSubBlock);
                                 }

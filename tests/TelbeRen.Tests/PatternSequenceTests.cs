@@ -301,6 +301,21 @@ namespace TelbeRen.Tests
 			Assert.Equal(new[] { 40, 40, 40 }, Enumerable.Range(0, 3).Select(c => Bits(seq, 0, c).Length));
 		}
 
+		[Fact]
+		public void PadWithBlockData_RepeatsASymbolOfSeveralRepetitionsWholeAndKeepsItInTheBlock()
+		{
+			ScriptConstraints jbert = new ScriptConstraints();
+			jbert.LoadJBertConstraints(1, ElectricalIdleMethodE.StaticZero);
+			PatternSequence seq = Process("Blocks:\n  A: K28.5s3, D21.5, Pad(UseBlockData=true);\nSequence:\n  1. A;\n", jbert);
+
+			// K28.5 alternates its forms, D21.5 keeps the disparity: the block and its padding
+			// repeat three K28.5 and one D21.5 up to a multiple of the 512 bit granularity
+			string k = "1100000101", kk = "0011111010", d = "1010101010";
+			string bits = Bits(seq, 0);
+			Assert.Equal(0, bits.Length % 512);
+			Assert.Equal(string.Concat(Enumerable.Repeat(k + kk + k + d + kk + k + kk + d, bits.Length / 80 + 1)).Substring(0, bits.Length), bits);
+		}
+
 		#endregion
 	}
 }

@@ -1958,8 +1958,8 @@ namespace TelbeRen.ValiFrame.Instruments
                                     }
                                     else if (patternBlocks[i][paddingPatternIndex] is SymbolSubBlock)
                                     {
-                                        SymbolSubBlock newSymbolSubBlock = new SymbolSubBlock(((SymbolSubBlock)patternBlocks[i][paddingPatternIndex]).Symbol, patternBlocks[i][paddingPatternIndex].Encoding);
-                                        newSymbolSubBlock.Symbol.Repetitions = 1;
+                                        SymbolDescription blockSymbol = ((SymbolSubBlock)patternBlocks[i][paddingPatternIndex]).Symbol;
+                                        SymbolSubBlock newSymbolSubBlock = new SymbolSubBlock(new SymbolDescription(blockSymbol.SymbolName, 1, blockSymbol.Simultaneous, blockSymbol.Disparity), patternBlocks[i][paddingPatternIndex].Encoding);
                                         subBlocks[i].Insert(j + subBlockCountInserted, newSymbolSubBlock);
                                         subBlockCountInserted++;
                                         paddingSymbolInserted++;

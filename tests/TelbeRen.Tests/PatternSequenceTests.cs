@@ -316,6 +316,15 @@ namespace TelbeRen.Tests
 			Assert.Equal(string.Concat(Enumerable.Repeat(k + kk + k + d + kk + k + kk + d, bits.Length / 80 + 1)).Substring(0, bits.Length), bits);
 		}
 
+		[Fact]
+		public void SymbolOfSeveralRepetitions_KeepsItsCountInEveryRepetitionAndReference()
+		{
+			// 3{D21.5n2} is six symbols; B and C reuse A's descriptions
+			PatternSequence seq = Process("Blocks:\n  A: 3{D21.5n2};\n  B: A, K28.5n2;\n  C: B, B;\nSequence:\n  1. A;\n  2. C;\n");
+			Assert.Equal(60, Bits(seq, 0).Length);
+			Assert.Equal(2 * (60 + 20), Bits(seq, Array.FindIndex(seq.Blocks, b => b.Name == "C")).Length);
+		}
+
 		#endregion
 	}
 }

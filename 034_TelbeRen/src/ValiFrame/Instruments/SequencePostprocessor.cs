@@ -1363,12 +1363,12 @@ namespace TelbeRen.ValiFrame.Instruments
                     else
                     {
                         int reps = symbolDescr.Repetitions;
-                        // Repetitions is set to 1 on the shared description, so each distributed
-                        // symbol sub-block holds one symbol.
-                        symbolDescr.Repetitions = 1;
+                        // Each distributed symbol sub-block holds one symbol, on a copy with
+                        // Repetitions 1, as repetitions and block references share the description.
+                        SymbolDescription singleSymbol = new SymbolDescription(symbolDescr.SymbolName, 1, symbolDescr.Simultaneous, symbolDescr.Disparity);
                         for (int iRep = 0; iRep < reps; iRep++)
                         {
-                            AddToSubBlocks(symbolDescr, m_CurrentDistributionChannel);
+                            AddToSubBlocks(singleSymbol, m_CurrentDistributionChannel);
                             m_BitsOnDistributionChannel += 10;
                             if (m_BitsOnDistributionChannel >= m_DistributionGranularity)
                             {

@@ -798,9 +798,9 @@ namespace TelbeRen.ValiFrame.Instruments
             if ((sp6FileName == null) || (sp6FileName == ""))
                 return false;
 
-            // The file is copied into the user's Documents folder, overwriting any existing copy.
-            // The instrument is still given the full source path.
-            String fileName = @"%USERPROFILE%\Documents\" + sp6FileName;
+            // The file is copied by its file name into the user's Documents folder, overwriting any
+            // existing copy. The instrument is still given the full source path.
+            String fileName = @"%USERPROFILE%\Documents\" + System.IO.Path.GetFileName(sp6FileName);
             string targetPath = Environment.ExpandEnvironmentVariables(fileName);
             string path = System.IO.Path.Combine(VFDirectories.GetDirectory("Root"), @"SParameter\CPhy");
 

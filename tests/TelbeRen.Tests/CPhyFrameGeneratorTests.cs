@@ -185,6 +185,25 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		// A full path (backslashes, as the user enters it) is copied to Documents under its file name and given to the editor.
+		[Fact]
+		public void ScpiEditor_IsiFileGivenByFullPathCopiedToDocumentsAndSent()
+		{
+			string documents = Documents();
+			string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "CPhySParams")).FullName;
+			File.WriteAllText(Path.Combine(folder, "Board.s6p"), "! six port");
+			string file = Path.Combine(folder, "Board.s6p").Replace('/', '\\');
+			using (ScpiDeviceServer dev = new ScpiDeviceServer("Keysight Technologies,M8020A,SN1,1.0", 0))
+			{
+				VFAgM8000JBert m8000 = M8000(dev);
+				CPhyFrameGenerator generator = new CPhyFrameGenerator();
+				generator.SetInstruments(m8000, null, null, null);
+				Assert.True(generator.SetISI(file));
+				Assert.Equal("! six port", File.ReadAllText(Path.Combine(documents, "Board.s6p")));
+				Assert.Equal("\"" + file + "\"", Query(m8000, ":PLUG:CPHY:ISI:PATH"));
+			}
+		}
+
 		[Fact]
 		public void Sequence_MalformedFileAndPrbsInTheInitBlockAreRefused()
 		{

@@ -239,9 +239,10 @@ namespace TelbeRen.ValiFrame.Data
                 return false;
             }
             // AddY has already appended the y value by this point, so a missing uncertainty column
-            // leaves y stored without a matching uncertainty entry.
+            // takes it back.
             if (UncertaintyColumn == null)
             {
+                YColumn.EntryList.RemoveAt(YColumn.EntryList.Count - 1);
                 Log(VFLog2.VFLogSeverityTypeE.Critical, "No uncertainty column found");
                 return false;
             }

@@ -146,6 +146,21 @@ namespace TelbeRen.Tests
 			Assert.Equal(accepted ? 1 : 0, ((VFColumnData)td.ColumnHashTable["BER"]).EntryList.Count);
 		}
 
+		// A y value with uncertainty on a plot without an uncertainty column is refused and not kept.
+		[Fact]
+		public void Graph_UncertainValueOnAPlotWithoutUncertaintyIsRefusedAndNotKept()
+		{
+			VFGraphTable gt = new VFGraphTable("Levels");
+			gt.DefineXAxis("Set Level", new VFValue(0, UnitType.Voltage), new VFValue(1, UnitType.Voltage), 0, ScaleType.Linear);
+			gt.DefineY1Axis("Level", new VFValue(0, UnitType.Voltage), new VFValue(1, UnitType.Voltage), 0, ScaleType.Linear);
+			gt.AddXColumn("Set Level");
+			gt.AddY1Plot("A", 1, 10, false);
+			VFTableData td;
+			Assert.True(new VFTableDataFactory().CreateTableData(gt, out td));
+			Assert.False(td.Graph.AddYdY("A", new VFUncertainValue(0.5, 0.01, UnitType.Voltage)));
+			Assert.Empty(((VFColumnData)td.ColumnHashTable["A"]).EntryList);
+		}
+
 		[Fact]
 		public void Table_EntriesThatDoNotFitAreRefused()
 		{

@@ -1609,10 +1609,11 @@ namespace TelbeRen.ValiFrame.Instruments
                 }
                 calTab[i].FromString(calTables[i]);
             }
-            // The conversion uses the dimension of the last parsed table for every element. One-
-            // and two-dimensional results keep at most the first two tables, and a
-            // zero-dimensional result keeps at most one. For example, three 1-dim tables return an
-            // array holding tables 0 and 1, and the third is dropped.
+            // The conversion uses the dimension of the last parsed table for every element; a table
+            // of another dimension leaves its slot null. One- and two-dimensional results keep at
+            // most the first two tables, and a zero-dimensional result keeps at most one. For
+            // example, three 1-dim tables return an array holding tables 0 and 1, and the third is
+            // dropped.
             for (int i = 0; i < calTab.Length; i++)
             {
                 switch (calTableBasicType)
@@ -1620,7 +1621,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     case CalTableBasicType.CalTable0dim:
                         if (i < 1)
                         {
-                            calTab0Dim[i] = (VFCalTable0dim)calTab[i];
+                            calTab0Dim[i] = calTab[i] as VFCalTable0dim;
                         }
                         if (i == calTab.Length - 1)
                         {
@@ -1630,7 +1631,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     case CalTableBasicType.CalTable1dim:
                         if (i < 2)
                         {
-                            calTab1Dim[i] = (VFCalTable1dim)calTab[i];
+                            calTab1Dim[i] = calTab[i] as VFCalTable1dim;
                         }
                         if (i == calTab.Length - 1)
                         {
@@ -1640,7 +1641,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     case CalTableBasicType.CalTable2dim:
                         if (i < 2)
                         {
-                            calTab2Dim[i] = (VFCalTable2dim)calTab[i];
+                            calTab2Dim[i] = calTab[i] as VFCalTable2dim;
                         }
                         if (i == calTab.Length - 1)
                         {
@@ -1650,7 +1651,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     default:
                         if (i < 1)
                         {
-                            calTab0Dim[i] = (VFCalTable0dim)calTab[i];
+                            calTab0Dim[i] = calTab[i] as VFCalTable0dim;
                         }
                         if (i == calTab.Length - 1)
                         {

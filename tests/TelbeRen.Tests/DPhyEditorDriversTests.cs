@@ -128,6 +128,30 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		// A reply with tables of different dimensions comes back as the last table's kind; the other table's slot stays empty.
+		[Fact]
+		public void ScpiEditor_CalibrationReplyWithTablesOfDifferentDimensionsIsRead()
+		{
+			using (ScpiDeviceServer dev = Bert())
+			{
+				ScpiDPhyEditor editor = new ScpiDPhyEditor();
+				editor.SetM8000(M8000(dev));
+				VFCalTable0dim offset = new VFCalTable0dim("Offset");
+				offset.Append(0.01);
+				VFCalTable1dim swing = new VFCalTable1dim("Swing");
+				swing.Append(0.2, 0.21);
+				swing.Append(0.4, 0.42);
+				dev.Configure(":PLUG:DPHY:DIAG:CALT:CONT 'DPhy1'," + offset + "$" + swing);
+
+				VFCalTable[] tables = editor.GetCalibrationTable("Clock", "DiffAmplHs");
+				Assert.IsType<VFCalTable1dim[]>(tables);
+				Assert.Null(tables[0]);
+				double[] x, y;
+				Assert.True(((VFCalTable1dim)tables[1]).Get(out x, out y));
+				Assert.Equal(new[] { 0.2, 0.4, 0.21, 0.42 }, x.Concat(y).Select(v => Math.Round(v, 6)));
+			}
+		}
+
 		// Job: the host plug-in driven through its command actions
 		[Fact]
 		public void PlugInEditor_AttachedToTheHostConnectsSetsPropertiesCalibratesAndRuns()

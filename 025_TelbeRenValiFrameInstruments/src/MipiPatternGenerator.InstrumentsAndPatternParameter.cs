@@ -1028,6 +1028,8 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     VFLog2.Instance.Log(VFLogSeverityTypeE.Critical, "Can't load valid eSpike calibration data for 1-bit spike");
                 }
+
+                m_SpikeCalParameter = _riseTime;
             }
 
             else

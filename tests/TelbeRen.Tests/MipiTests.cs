@@ -309,6 +309,27 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		// Calibrated eSpike in AWG mode: the spike parameter is the one the calibration table
+		// gives for the requested energy (x 0..300 against energy 0..30 at threshold 0).
+		[Fact]
+		public void AwgMode_CalibratedSpikeEnergy_ParameterTakenFromTheTable()
+		{
+			WriteAwgFiles(m_Dir);
+			using (ScpiDeviceServer dev = M8195A())
+			{
+				VFAgM8195A awg;
+				MipiPatternGenerator generator = AwgGenerator(dev, m_Dir, out awg);
+				VFCalTable2dim table = new VFCalTable2dim("MipiESpike");
+				table.AppendFirstColumn(0, new ArrayList(new double[] { 0, 300 }), new ArrayList(new double[] { 0, 30 }));
+				table.AppendFurtherColumn(1, new ArrayList(new double[] { 0, 60 }));
+				table.CopyToInitialCalTable();
+				generator.SetCalibrationTable("Clock", MipiCalibrationTypeE.ESpike, new VFCalTable[] { table });
+
+				generator.SetSpikeEnergy(10, 0, 15, true);
+				Assert.Equal(150, generator.TransitionTime, 9);
+			}
+		}
+
 		// Job 4
 		[Fact]
 		public void ParBertMode_SystemConnectedLevelsTimingsJitterSequenceUploadedStartedStopped()

@@ -314,7 +314,7 @@ namespace TelbeRen.ValiFrame.Instruments
 								sequenceSetting[1] = new[] { "Clock_Loop" };
 
 								hsClockString = GenerateNoBurstSequence(false, sequenceSetting,
-									new int[] { m_InstrumentParameter.HsPatternLength, m_InstrumentParameter.HsPatternLength2 });
+									new int[] { m_InstrumentParameter.HsPatternLength, m_InstrumentParameter.HsPatternLength });
 							}
 						}
 					}

@@ -453,6 +453,27 @@ namespace TelbeRen.Tests
 			system.Disconnect();
 		}
 
+		// No-burst sequence without HS data on one bus with its own clock system: the clock loop
+		// block is as long as the first HS pattern, as on every other no-burst system.
+		[Fact]
+		public void ParBertMode_NoBurstWithoutHsData_ClockLoopAsLongAsTheHsPattern()
+		{
+			MipiSystem system = new MipiSystem();
+			system.Connect(ParBertSystems());
+			MipiPatternGenerator generator = ParBertGenerator(system);
+			MipiTimings timings = generator.MipiTiming;
+			timings.Mode = MipiModeE.Forced_Init;
+			generator.CalculatePatternParameter(timings, false);
+			timings.Mode = MipiModeE.NoBurst;
+			generator.SetTimings(timings);
+			typeof(MipiPatternGenerator).GetField("m_SendToInstrument", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(generator, true);
+			typeof(MipiPatternGenerator).GetMethod("GenerateSequences", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(generator, null);
+			int length = generator.ParBertParameter.HsPatternLength;
+			Assert.True(length > 0);
+			Assert.Contains("(BLOCK,0," + length + ",0,\"00\",(),\"Clock_Loop\"", system.ClockSystem.GetSequence());
+			system.Disconnect();
+		}
+
 		// Two busses: the one active bus is found ahead of an inactive one; with two active
 		// busses the calibration tables load and calibrated levels are set on each bus.
 		[Fact]

@@ -1298,7 +1298,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 else
                 {
                     AddLpHsState(MipiLpCodingE.Lp11,
-                        CalculateHsLpBits(lpRawData.Length / 2 * m_InstrumentParameter.LpBitMultiplicator) / m_InstrumentParameter.HsBitMultiplicator,
+                        CalculateHsLpBits(lpRawData.Length / 2 * m_InstrumentParameter.LpBitMultiplicator),
                         lpDataList[0],
                         hsDataList[0]);
                 }

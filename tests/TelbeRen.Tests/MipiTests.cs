@@ -330,6 +330,25 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		// Raw LP states for data lane 0 alone at 250 Mb/s (every HS bit sent four times), no
+		// continuous clock: the clock lane's LP11 filler is as long as the data lane.
+		[Fact]
+		public void RawLpStatesOnADataLane_ClockLaneFillerAsLongAsTheDataLane()
+		{
+			MipiPatternGenerator generator = new MipiPatternGenerator();
+			generator.SetChannels(1);
+			generator.CalculatePatternParameter(MipiPatternGenerator.CalculateDefaultTimings(250e6, 10e6), false);
+			Assert.Equal(4, generator.ParBertParameter.HsBitMultiplicator);
+			var lp = new[] { new StringBuilder(), new StringBuilder() }.ToList();
+			var hs = new[] { new StringBuilder(), new StringBuilder() }.ToList();
+
+			typeof(MipiPatternGenerator).GetMethod("AddLpStates", BindingFlags.NonPublic | BindingFlags.Instance, null,
+				new[] { typeof(string), typeof(MipiChannelE), typeof(bool), typeof(List<StringBuilder>), typeof(List<StringBuilder>) }, null)
+				.Invoke(generator, new object[] { "11011000", MipiChannelE.Data0, false, lp, hs });
+			Assert.Equal(hs[1].Length, hs[0].Length);
+			Assert.Equal(lp[1].Length, lp[0].Length);
+		}
+
 		// Job 4
 		[Fact]
 		public void ParBertMode_SystemConnectedLevelsTimingsJitterSequenceUploadedStartedStopped()

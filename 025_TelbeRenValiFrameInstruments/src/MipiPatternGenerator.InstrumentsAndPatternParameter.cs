@@ -355,8 +355,9 @@ namespace TelbeRen.ValiFrame.Instruments
                     if (m_ClockSystem.SpeedClass == BertSpeedClassE.P70GHz
                         || m_ClockSystem.SpeedClass == BertSpeedClassE.P83GHz)
                     {
-                        if (m_HsDataSystem.SpeedClass == BertSpeedClassE.P16GHz
-                            || m_HsDataSystem.SpeedClass == BertSpeedClassE.P17GHz)
+                        if (m_HsDataSystem != null
+                            && (m_HsDataSystem.SpeedClass == BertSpeedClassE.P16GHz
+                            || m_HsDataSystem.SpeedClass == BertSpeedClassE.P17GHz))
                         {
                             return MipiParBERTConfigE.Lane_6;
                         }

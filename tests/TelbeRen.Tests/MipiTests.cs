@@ -493,6 +493,18 @@ namespace TelbeRen.Tests
 			system.Disconnect();
 		}
 
+		// A 70 GHz clock system (the speed class a real one reports) without an HS data system:
+		// the configuration is the 4-lane one.
+		[Fact]
+		public void ParBertMode_FastClockSystemWithoutHsDataSystem_Lane4()
+		{
+			VFAg81200 clock = new VFAg81200();
+			typeof(VFAg81200).GetField("m_SpeedClass", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(clock, BertSpeedClassE.P70GHz);
+			MipiPatternGenerator generator = new MipiPatternGenerator();
+			generator.SetInstruments(clock, null, null, null, null, null, 1.0, false, null);
+			Assert.Equal(MipiParBERTConfigE.Lane_4, generator.Configuration);
+		}
+
 		// Two busses: the one active bus is found ahead of an inactive one; with two active
 		// busses the calibration tables load and calibrated levels are set on each bus.
 		[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using TelbeRen.ValiFrame.Base;
 using AForge.Math;
 
@@ -142,48 +143,48 @@ namespace TelbeRen.ValiFrame.Instruments
                     // lines of 8 values each.
                     if ((words.Length < 9 && nPorts == 4) || (words.Length < 5 && nPorts == 2))
                         throw (new Exception("Syntax Error in Line " + lineNo + ": " + line));
-                    parameter.frequency = double.Parse(words[0]) * frequencyUnit;
+                    parameter.frequency = double.Parse(words[0], CultureInfo.InvariantCulture) * frequencyUnit;
                     parameter.sr = new double[4, 4];
                     parameter.si = new double[4, 4];
 
                     if (nPorts == 4)
                     {
-                        s1[0, 0] = double.Parse(words[1]);
-                        s2[0, 0] = double.Parse(words[2]);
-                        s1[0, 1] = double.Parse(words[3]);
-                        s2[0, 1] = double.Parse(words[4]);
-                        s1[0, 2] = double.Parse(words[5]);
-                        s2[0, 2] = double.Parse(words[6]);
-                        s1[0, 3] = double.Parse(words[7]);
-                        s2[0, 3] = double.Parse(words[8]);
+                        s1[0, 0] = double.Parse(words[1], CultureInfo.InvariantCulture);
+                        s2[0, 0] = double.Parse(words[2], CultureInfo.InvariantCulture);
+                        s1[0, 1] = double.Parse(words[3], CultureInfo.InvariantCulture);
+                        s2[0, 1] = double.Parse(words[4], CultureInfo.InvariantCulture);
+                        s1[0, 2] = double.Parse(words[5], CultureInfo.InvariantCulture);
+                        s2[0, 2] = double.Parse(words[6], CultureInfo.InvariantCulture);
+                        s1[0, 3] = double.Parse(words[7], CultureInfo.InvariantCulture);
+                        s2[0, 3] = double.Parse(words[8], CultureInfo.InvariantCulture);
                         line = readtext.ReadLine();
                         ++lineNo;
                         words = line.Trim().Split(new char[] { ' ', ';', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                         if (words.Length < 8)
                             throw (new Exception("Syntax Error in Line " + lineNo + ": " + line));
 
-                        s1[1, 0] = double.Parse(words[0]);
-                        s2[1, 0] = double.Parse(words[1]);
-                        s1[1, 1] = double.Parse(words[2]);
-                        s2[1, 1] = double.Parse(words[3]);
-                        s1[1, 2] = double.Parse(words[4]);
-                        s2[1, 2] = double.Parse(words[5]);
-                        s1[1, 3] = double.Parse(words[6]);
-                        s2[1, 3] = double.Parse(words[7]);
+                        s1[1, 0] = double.Parse(words[0], CultureInfo.InvariantCulture);
+                        s2[1, 0] = double.Parse(words[1], CultureInfo.InvariantCulture);
+                        s1[1, 1] = double.Parse(words[2], CultureInfo.InvariantCulture);
+                        s2[1, 1] = double.Parse(words[3], CultureInfo.InvariantCulture);
+                        s1[1, 2] = double.Parse(words[4], CultureInfo.InvariantCulture);
+                        s2[1, 2] = double.Parse(words[5], CultureInfo.InvariantCulture);
+                        s1[1, 3] = double.Parse(words[6], CultureInfo.InvariantCulture);
+                        s2[1, 3] = double.Parse(words[7], CultureInfo.InvariantCulture);
                         line = readtext.ReadLine();
                         ++lineNo;
                         words = line.Trim().Split(new char[] { ' ', ';', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                         if (words.Length < 8)
                             throw (new Exception("Syntax Error in Line " + lineNo + ": " + line));
 
-                        s1[2, 0] = double.Parse(words[0]);
-                        s2[2, 0] = double.Parse(words[1]);
-                        s1[2, 1] = double.Parse(words[2]);
-                        s2[2, 1] = double.Parse(words[3]);
-                        s1[2, 2] = double.Parse(words[4]);
-                        s2[2, 2] = double.Parse(words[5]);
-                        s1[2, 3] = double.Parse(words[6]);
-                        s2[2, 3] = double.Parse(words[7]);
+                        s1[2, 0] = double.Parse(words[0], CultureInfo.InvariantCulture);
+                        s2[2, 0] = double.Parse(words[1], CultureInfo.InvariantCulture);
+                        s1[2, 1] = double.Parse(words[2], CultureInfo.InvariantCulture);
+                        s2[2, 1] = double.Parse(words[3], CultureInfo.InvariantCulture);
+                        s1[2, 2] = double.Parse(words[4], CultureInfo.InvariantCulture);
+                        s2[2, 2] = double.Parse(words[5], CultureInfo.InvariantCulture);
+                        s1[2, 3] = double.Parse(words[6], CultureInfo.InvariantCulture);
+                        s2[2, 3] = double.Parse(words[7], CultureInfo.InvariantCulture);
 
                         line = readtext.ReadLine();
                         ++lineNo;
@@ -191,14 +192,14 @@ namespace TelbeRen.ValiFrame.Instruments
                         if (words.Length < 8)
                             throw (new Exception("Syntax Error in Line " + lineNo + ": " + line));
 
-                        s1[3, 0] = double.Parse(words[0]);
-                        s2[3, 0] = double.Parse(words[1]);
-                        s1[3, 1] = double.Parse(words[2]);
-                        s2[3, 1] = double.Parse(words[3]);
-                        s1[3, 2] = double.Parse(words[4]);
-                        s2[3, 2] = double.Parse(words[5]);
-                        s1[3, 3] = double.Parse(words[6]);
-                        s2[3, 3] = double.Parse(words[7]);
+                        s1[3, 0] = double.Parse(words[0], CultureInfo.InvariantCulture);
+                        s2[3, 0] = double.Parse(words[1], CultureInfo.InvariantCulture);
+                        s1[3, 1] = double.Parse(words[2], CultureInfo.InvariantCulture);
+                        s2[3, 1] = double.Parse(words[3], CultureInfo.InvariantCulture);
+                        s1[3, 2] = double.Parse(words[4], CultureInfo.InvariantCulture);
+                        s2[3, 2] = double.Parse(words[5], CultureInfo.InvariantCulture);
+                        s1[3, 3] = double.Parse(words[6], CultureInfo.InvariantCulture);
+                        s2[3, 3] = double.Parse(words[7], CultureInfo.InvariantCulture);
                     }
                     else if (nPorts == 2)
                     {
@@ -214,27 +215,27 @@ namespace TelbeRen.ValiFrame.Instruments
                         // A 2-port matrix is stored as a 4x4: S11 goes to [0,0] and [1,1], and S21
                         // goes to [0,2] and [1,3]. This places the single-ended pair on both
                         // halves of the 4-port layout.
-                        s1[1, 1] = s1[0, 0] = double.Parse(words[1]);
-                        s2[1, 1] = s2[0, 0] = double.Parse(words[2]);
-                        s1[1, 3] = s1[0, 2] = double.Parse(words[3]);
-                        s2[1, 3] = s2[0, 2] = double.Parse(words[4]);
+                        s1[1, 1] = s1[0, 0] = double.Parse(words[1], CultureInfo.InvariantCulture);
+                        s2[1, 1] = s2[0, 0] = double.Parse(words[2], CultureInfo.InvariantCulture);
+                        s1[1, 3] = s1[0, 2] = double.Parse(words[3], CultureInfo.InvariantCulture);
+                        s2[1, 3] = s2[0, 2] = double.Parse(words[4], CultureInfo.InvariantCulture);
                         // The second pair of values may sit on the same line or on the next line.
                         if(words.Length > 5)
                         {
-                            s1[3, 1] = s1[2, 0] = double.Parse(words[5]);
-                            s2[3, 1] = s2[2, 0] = double.Parse(words[6]);
-                            s1[3, 3] = s1[2, 2] = double.Parse(words[7]);
-                            s2[3, 3] = s2[2, 2] = double.Parse(words[8]);
+                            s1[3, 1] = s1[2, 0] = double.Parse(words[5], CultureInfo.InvariantCulture);
+                            s2[3, 1] = s2[2, 0] = double.Parse(words[6], CultureInfo.InvariantCulture);
+                            s1[3, 3] = s1[2, 2] = double.Parse(words[7], CultureInfo.InvariantCulture);
+                            s2[3, 3] = s2[2, 2] = double.Parse(words[8], CultureInfo.InvariantCulture);
                         }
                         else
                         {
                             line = readtext.ReadLine();
                             ++lineNo;
                             words = line.Trim().Split(new char[] { ' ', ';', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                            s1[3, 1] = s1[2, 0] = double.Parse(words[0]);
-                            s2[3, 1] = s2[2, 0] = double.Parse(words[1]);
-                            s1[3, 3] = s1[2, 2] = double.Parse(words[2]);
-                            s2[3, 3] = s2[2, 2] = double.Parse(words[3]);
+                            s1[3, 1] = s1[2, 0] = double.Parse(words[0], CultureInfo.InvariantCulture);
+                            s2[3, 1] = s2[2, 0] = double.Parse(words[1], CultureInfo.InvariantCulture);
+                            s1[3, 3] = s1[2, 2] = double.Parse(words[2], CultureInfo.InvariantCulture);
+                            s2[3, 3] = s2[2, 2] = double.Parse(words[3], CultureInfo.InvariantCulture);
                         }
 
                     }
@@ -339,7 +340,7 @@ namespace TelbeRen.ValiFrame.Instruments
                     double[,] sr = sp[i].sr;
                     double[,] si = sp[i].si;
 
-                    textout.Write(sp[i].frequency.ToString());
+                    textout.Write(sp[i].frequency.ToString(CultureInfo.InvariantCulture));
                     for (int j = 0; j < sr.GetLength(0); j++)
                     {
                         for (int k = 0; k < sr.GetLength(1); k++)
@@ -348,7 +349,7 @@ namespace TelbeRen.ValiFrame.Instruments
                             // writing. Calling this twice on the same list restores the original
                             // sign.
                             si[j, k] = -si[j, k];
-                            textout.Write("\t" + sr[j, k] + "\t" + si[j, k]);
+                            textout.Write("\t" + sr[j, k].ToString(CultureInfo.InvariantCulture) + "\t" + si[j, k].ToString(CultureInfo.InvariantCulture));
                         }
                         textout.WriteLine();
                     }
@@ -720,7 +721,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 {
                     tw2 = File.CreateText(outName);
                     tw2.WriteLine("#Version=1.0");
-                    tw2.WriteLine("#Scaling=" + (m_OriginalSum / s13.Length));
+                    tw2.WriteLine("#Scaling=" + (m_OriginalSum / s13.Length).ToString(CultureInfo.InvariantCulture));
 
                 }
                 catch (Exception)
@@ -747,7 +748,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 m_InputData[1, i - startIndex] = ReFft[i] / maxValue;
                 filterSum += m_InputData[1, i - startIndex];
                 if (tw2 != null) 
-                    tw2.WriteLine(m_InputData[0, i - startIndex] + ";" + m_InputData[1, i - startIndex]);
+                    tw2.WriteLine(m_InputData[0, i - startIndex].ToString(CultureInfo.InvariantCulture) + ";" + m_InputData[1, i - startIndex].ToString(CultureInfo.InvariantCulture));
             }
             if (tw2 != null)
                 tw2.Close();

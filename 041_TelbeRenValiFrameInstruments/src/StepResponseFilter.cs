@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using TelbeRen.ValiFrame.Base;
 using System.Linq;
@@ -48,10 +49,10 @@ namespace TelbeRen.ValiFrame.Instruments
                             m_Version = tl.Substring(tl.IndexOf('=') + 1);
                         } else if (tl.StartsWith("#Scaling=")) {
                             SetParameter("Scaling factor",
-                                double.Parse(tl.Substring(tl.IndexOf('=') + 1)));
+                                double.Parse(tl.Substring(tl.IndexOf('=') + 1), CultureInfo.InvariantCulture));
                         } else if (tl.StartsWith("#TimeScaling=")) {
                             SetParameter("Time Scaling",
-                                double.Parse(tl.Substring(tl.IndexOf('=') + 1)));
+                                double.Parse(tl.Substring(tl.IndexOf('=') + 1), CultureInfo.InvariantCulture));
                         } else {
                             counter++;
                             // Splitting on space, semicolon, tab or comma with empty entries
@@ -61,8 +62,8 @@ namespace TelbeRen.ValiFrame.Instruments
                             if (parts.Length < 2) {
                                 throw new Exception("Syntax Error in Line " + counter + ": " + tl);
                             }
-                            txl.Add(double.Parse(parts[0]));
-                            tyl.Add(double.Parse(parts[1]));
+                            txl.Add(double.Parse(parts[0], CultureInfo.InvariantCulture));
+                            tyl.Add(double.Parse(parts[1], CultureInfo.InvariantCulture));
                         }
                     }
                 }

@@ -70,6 +70,25 @@ namespace TelbeRen.Tests
 			Assert.Equal(upper.ComplexFilter[0, 1], Read(new SparamFilter(), path).ComplexFilter[0, 1], 15);
 		}
 
+		[Fact]
+		public void FilterFiles_ReadWithDotsOnDecimalCommaSystem()
+		{
+			SparamFilter channel = Read(new SparamFilter(), WriteChannelFile());
+			StepResponseFilter step = Read(new StepResponseFilter(), WriteStepResponseFile());
+			System.Threading.Thread thread = System.Threading.Thread.CurrentThread;
+			CultureInfo culture = thread.CurrentCulture;
+			try
+			{
+				thread.CurrentCulture = new CultureInfo("de-DE");
+				Assert.Equal(channel.ComplexFilter.Cast<double>(), Read(new SparamFilter(), WriteChannelFile()).ComplexFilter.Cast<double>());
+				Assert.Equal(step.m_InputData.Cast<float>(), Read(new StepResponseFilter(), WriteStepResponseFile()).m_InputData.Cast<float>());
+			}
+			finally
+			{
+				thread.CurrentCulture = culture;
+			}
+		}
+
 		// Step response "time value" lines (as Mipi_M8195ADeembedding.dat): a tanh step at 3 ns, 20 ps apart.
 		private string WriteStepResponseFile()
 		{

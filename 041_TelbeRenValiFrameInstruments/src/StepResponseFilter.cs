@@ -177,9 +177,8 @@ namespace TelbeRen.ValiFrame.Instruments
             // we do also need to adjust the input to sampled points such that
             // the maximum of the input comes on a exact sample point of the output
             double interval = 1.0 / m_Parameters[0].Value / timeScaling;
-            // count is taken from endTime alone, so the absolute time of the end point, not the
-            // window length, sets the number of output samples.
-            int count = (int)Math.Ceiling(endTime / interval);
+            // The window length from start to end sets the number of output samples.
+            int count = (int)Math.Ceiling((endTime - startTime) / interval);
             // Shifting the start by the fractional part of (peak - start) / interval puts the peak
             // exactly on an output sample; e.g. peak 2.3 intervals after start moves the start by
             // 0.3 intervals.

@@ -90,10 +90,21 @@ namespace TelbeRen.Tests
 		}
 
 		// Step response "time value" lines (as Mipi_M8195ADeembedding.dat): a tanh step at 3 ns, 20 ps apart.
-		private string WriteStepResponseFile()
+		private string WriteStepResponseFile(double start = 0)
 		{
 			return WriteFile("Mipi_M8195ADeembedding.dat", new[] { "#Version=1.0" }.Concat(Enumerable.Range(0, 301).Select(i =>
-				Numbers(i * 20e-12, 0.5 * (1 + Math.Tanh((i * 20e-12 - 3e-9) / 4e-10))))));
+				Numbers(start + i * 20e-12, 0.5 * (1 + Math.Tanh((i * 20e-12 - 3e-9) / 4e-10))))));
+		}
+
+		[Fact]
+		public void StepResponseFilter_NegativeTimeAxisKeepsTaps()
+		{
+			StepResponseFilter zero = Read(new StepResponseFilter(), WriteStepResponseFile());
+			StepResponseFilter shifted = Read(new StepResponseFilter(), WriteStepResponseFile(-10e-9));
+			zero.SetParameter("Sample Rate", 2e9);
+			shifted.SetParameter("Sample Rate", 2e9);
+			Assert.Equal(zero.FilterPoints.Length, shifted.FilterPoints.Length);
+			Assert.All(zero.FilterPoints.Zip(shifted.FilterPoints, (a, b) => Math.Abs(a - b)), d => Assert.True(d < 1e-4));
 		}
 
 		// 200 Mb/s on the default AWG (fixed 2 GS/s): 10 samples per bit.

@@ -345,10 +345,6 @@ namespace TelbeRen.ValiFrame.Instruments
                     {
                         for (int k = 0; k < sr.GetLength(1); k++)
                         {
-                            // Flips the sign of the imaginary parts in the caller's data while
-                            // writing. Calling this twice on the same list restores the original
-                            // sign.
-                            si[j, k] = -si[j, k];
                             textout.Write("\t" + sr[j, k].ToString(CultureInfo.InvariantCulture) + "\t" + si[j, k].ToString(CultureInfo.InvariantCulture));
                         }
                         textout.WriteLine();

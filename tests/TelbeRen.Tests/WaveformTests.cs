@@ -89,6 +89,34 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		[Fact]
+		public void SparamFilter_WrittenS4pReadsBackUnchanged()
+		{
+			// A 4-port with its through path from port 1 to 3 and 2 to 4, 0 to 10 GHz.
+			List<VFsParameter> written = Enumerable.Range(0, 101).Select(i =>
+			{
+				VFsParameter s = new VFsParameter(4);
+				s.frequency = i * 1e8;
+				double phase = -2 * Math.PI * s.frequency * 1e-9 - Math.Atan(s.frequency / 2e9), magnitude = 1 / Math.Sqrt(1 + s.frequency * s.frequency / 4e18);
+				for (int j = 0; j < 4; j++)
+					for (int k = 0; k < 4; k++)
+					{
+						bool through = Math.Abs(j - k) == 2;
+						s.sr[j, k] = through ? magnitude * Math.Cos(phase) : 0.01 * (j + 1);
+						s.si[j, k] = through ? magnitude * Math.Sin(phase) : 0.001 * (k + 1);
+					}
+				return s;
+			}).ToList();
+			double[] imaginary = written.SelectMany(s => s.si.Cast<double>()).ToArray();
+			string path = Path.Combine(m_Dir, "Export.s4p");
+			new SparamFilter().WriteSParameterFile(path, written);
+
+			Assert.Equal(imaginary, written.SelectMany(s => s.si.Cast<double>()));
+			double[] readBack = Read(new SparamFilter(), path).sParameter.SelectMany(s => s.si.Cast<double>()).ToArray();
+			Assert.Equal(imaginary.Length, readBack.Length);
+			Assert.All(imaginary.Zip(readBack, (a, b) => Math.Abs(a - b)), d => Assert.True(d < 1e-12));
+		}
+
 		// Step response "time value" lines (as Mipi_M8195ADeembedding.dat): a tanh step at 3 ns, 20 ps apart.
 		private string WriteStepResponseFile(double start = 0)
 		{

@@ -688,12 +688,14 @@ namespace TelbeRen.ValiFrame.Instruments
                     maxValue = Math.Abs(ReFft[i]);
             }
 
+            // The peak with its sign, so a response of negative polarity finds its start as well.
+            float peak = Array.Find(ReFft, v => Math.Abs(v) == maxValue);
             for (int i = 0; i < ReFft.Length; i++ )
             {
-                // The start must be positive and above 10% of the peak (10 * threshold). The end
-                // is the last sample above 1% of the peak. Example: with a peak of 2.0, the start
-                // needs a value over 0.2 and the end a magnitude over 0.02.
-                if ( startIndex < 0 && (Math.Abs(ReFft[i])/maxValue > 10 * threshold && ReFft[i]/maxValue > threshold))
+                // The start must have the peak's sign and be above 10% of the peak (10 *
+                // threshold). The end is the last sample above 1% of the peak. Example: with a
+                // peak of 2.0, the start needs a value over 0.2 and the end a magnitude over 0.02.
+                if ( startIndex < 0 && (Math.Abs(ReFft[i])/maxValue > 10 * threshold && ReFft[i]/peak > threshold))
                         startIndex = i;
                 if(startIndex >= 0 && Math.Abs(ReFft[i]) / maxValue > threshold)
                         endIndex = i;

@@ -117,6 +117,25 @@ namespace TelbeRen.Tests
 			Assert.All(imaginary.Zip(readBack, (a, b) => Math.Abs(a - b)), d => Assert.True(d < 1e-12));
 		}
 
+		[Fact]
+		public void SparamFilter_InvertedChannelGivesInvertedTaps()
+		{
+			Func<double, float[]> taps = sign =>
+			{
+				SparamFilter filter = new SparamFilter();
+				filter.ConvertToTimeDomain(Enumerable.Range(0, 101).Select(i =>
+				{
+					VFsParameter s = new VFsParameter();
+					s.frequency = i * 1e8;
+					s.sr[0, 1] = sign / (1 + s.frequency / 2e10);
+					return s;
+				}).ToList(), null);
+				filter.SetParameter("Sample Rate", 2e9);
+				return filter.FilterPoints;
+			};
+			Assert.Equal(taps(1).Select(v => -v), taps(-1));
+		}
+
 		// Step response "time value" lines (as Mipi_M8195ADeembedding.dat): a tanh step at 3 ns, 20 ps apart.
 		private string WriteStepResponseFile(double start = 0)
 		{

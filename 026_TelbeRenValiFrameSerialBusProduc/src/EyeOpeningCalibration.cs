@@ -130,17 +130,19 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
             m_EyeWidthTargetMaxVariation.SetValueAndDefault(5);
            
             VFCalTable1dim[] isiCalTable1dim;
-            double y0slope, y1Intercept;
+            double y0slope = 0, y1Intercept = 0;
 
             #region Get ISI from Calibration Table
             if (Station.UseVariableIsiChannel)
             {
                 isiCalTable1dim = (VFCalTable1dim[])Station.GetCalibrationTable(ChannelName, MipiCalibrationTypeE.VariableIsi);
-                isiCalTable1dim[0].Get(0, out y0slope, out y1Intercept);
-                // The table is only read after its first entry has already been read. An empty
-                // two-point table with zero slope and intercept is treated as no variable-ISI
-                // calibration.
-                if ((isiCalTable1dim != null) && (isiCalTable1dim[0].Count <= 2) && y0slope == 0 && y1Intercept == 0)
+                if (isiCalTable1dim != null)
+                {
+                    isiCalTable1dim[0].Get(0, out y0slope, out y1Intercept);
+                }
+                // A missing table, or an empty two-point table with zero slope and intercept, is
+                // treated as no variable-ISI calibration.
+                if ((isiCalTable1dim == null) || ((isiCalTable1dim[0].Count <= 2) && y0slope == 0 && y1Intercept == 0))
                 {
                     m_VariableISIPercentage.SetValueAndDefault(0);
                     y0slope = 0;

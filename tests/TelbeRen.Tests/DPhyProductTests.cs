@@ -508,6 +508,24 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		// The eye-opening calibration's set-up with the variable ISI channel in use and no variable-ISI calibration table
+		// (the lookup returns null): no variable ISI is taken, instead of a null reference that fails its creation.
+		[Fact]
+		public void EyeOpeningCalibration_VariableIsiChannelWithoutTable_TakesNoVariableIsi()
+		{
+			MipiProduct product = Create(Setting("Spec Version", "1.20"));
+			product.HsFrequencies.FromString("2 GHz");
+			Assert.True(product.Configured = product.Configure());
+			EyeOpeningCalibration calibration = Tree(product).OfType<EyeOpeningCalibration>().Single();
+			DPhyStation station = (DPhyStation)product.Station;
+			station.UseVariableIsiChannel = true;
+			typeof(MipiPatternGenerator).GetField("m_VariableISICalibration", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(station.MipiFrameGenerator, null);
+			Assert.Null(station.GetCalibrationTable(calibration.ChannelName, MipiCalibrationTypeE.VariableIsi));
+			typeof(EyeOpeningCalibration).GetMethod("OnTestConfiguration", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(calibration, null);
+			foreach (string field in new[] { "m_VariableISIPercentage", "m_VariableISIFromMiritroBox" })
+				Assert.Equal(0.0, ((VFValue)typeof(EyeOpeningCalibration).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(calibration)).Value);
+		}
+
 		// Module 1's skew calibration on the M8190A bench, aborted by the user in its last step while the scope still
 		// reads a skew of 50 ps (tolerance 10 ps): the unrefined skew is not saved as the calibration table.
 		[Fact]

@@ -598,7 +598,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.Mipi
 
         private void NextState()
         {
-            // Any outcome other than a pass is reported as Error.
+            // Any outcome other than a pass is reported as Failed.
             if (m_TestPassed)
             {
                 Result.Value = ProcedureResultType.Passed;

@@ -31,6 +31,7 @@ namespace TelbeRen.ValiFrame.ValiFrameRemote
         private string m_WorkSheetDirectory = null;
         private IVFGraphTableViewerFactory m_ViewerFactory;
         private string m_ActualStatus = "Not Started";
+        private bool m_SequenceComplete;
         private VFProcedureResultXmlConverter m_ResultConverter = new VFProcedureResultXmlConverter();
         private ResultFormatE m_ResultFormat;
         private bool m_PlugInMode;
@@ -841,13 +842,15 @@ namespace TelbeRen.ValiFrame.ValiFrameRemote
             VFCulture.UseInvariantCulture();
             m_Results.Clear();
             m_ValiFrame.StartVirtualRun();
+            m_SequenceComplete = false;
             m_ValiFrame.Start();
-            // Blocks the calling thread, checking once per second, until the status handler stores
-            // exactly "Complete". If that status never arrives, this loop never ends.
+            // Blocks the calling thread, checking once per second, until the status handler has
+            // seen this run's "Complete", which the sequencer sends at the end of every run, also
+            // of an aborted one.
             do
             {
                 Thread.Sleep(1000);
-            } while (m_ActualStatus != "Complete");
+            } while (!m_SequenceComplete);
             xmlResult = Results;
             return true;
         }
@@ -874,11 +877,12 @@ namespace TelbeRen.ValiFrame.ValiFrameRemote
             VFCulture.UseInvariantCulture();
             m_Results.Clear();
             SelectProcedures(procedureIds);
+            m_SequenceComplete = false;
             m_ValiFrame.Start();
             do
             {
                 Thread.Sleep(1000);
-            } while (m_ActualStatus != "Complete");
+            } while (!m_SequenceComplete);
             xmlResults = Results;
             return true;
         }
@@ -938,11 +942,12 @@ namespace TelbeRen.ValiFrame.ValiFrameRemote
                 m_WorkSheetPath = worksheetPath;
             }
             m_ValiFrame.StartVirtualRun();      // we work always in simulation mode
+            m_SequenceComplete = false;
             m_ValiFrame.Start();
             do
             {
                 Thread.Sleep(1000);
-            } while (m_ActualStatus != "Complete");
+            } while (!m_SequenceComplete);
             // Results is rebuilt on every access, so it is read twice here. Without any collected
             // result the reply is "Not completed", and the method still returns true.
             if (Results.Length > 0)
@@ -1022,8 +1027,12 @@ namespace TelbeRen.ValiFrame.ValiFrameRemote
         #region Events
         void m_ValiFrame_StatusChanged(object sender, string description)
         {
-            // The status is stored before anything else because the blocking Run methods poll this
-            // field until it equals exactly "Complete".
+            // The sequence's own "Complete" is noted before anything else because the blocking Run
+            // methods poll for it; a later status, such as an abort, leaves it noted.
+            if (description == "Complete")
+            {
+                m_SequenceComplete = true;
+            }
             m_ActualStatus = description;
             if (StatusChanged != null)
             {

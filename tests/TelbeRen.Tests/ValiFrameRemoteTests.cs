@@ -42,6 +42,33 @@ namespace TelbeRen.Tests
 			}
 		}
 
+		// A host's abort that arrives as the run ends (here on the run's last status, "Complete") leaves "Abort" as the
+		// status: the blocking run still returns with the procedure's result instead of waiting for ever.
+		[Fact]
+		public void RunProcedureAbortedAsTheRunEnds_Returns()
+		{
+			ValiFrameRemote remote = TestUi.Invoke(() => new ValiFrameRemote());
+			try
+			{
+				Assert.True(TestUi.Invoke(() => remote.InitApplication("DPhy") && remote.ConfigureProductNoDialog()));
+				int[] ids;
+				string[] names;
+				remote.GetProcedures(out ids, out names);
+				int id = ids[Array.IndexOf(names, "Test 2.3.1 Vcmrx Tolerance Clock")];
+				remote.DialogPopUp += (s, d) => { d.DialogResult = d.DefaultDialogResult; };
+				remote.StatusChanged += (s, d) => { if (d == "Complete") remote.Abort(); };
+
+				Task<string> run = Task.Run(() => remote.RunProcedure(id));
+				Assert.True(run.Wait(120000), "the blocking run did not return");
+				Assert.Equal("Abort", remote.GetActualStatus());
+				Assert.Contains("<ProcedureID>" + id + "</ProcedureID>", run.Result);
+			}
+			finally
+			{
+				TestUi.Invoke(remote.Dispose);
+			}
+		}
+
 		// In the version 2 format, the XML of one procedure holds that procedure's result.
 		[Fact]
 		public void XmlResultOfAProcedureInVersion2HoldsItsResult()

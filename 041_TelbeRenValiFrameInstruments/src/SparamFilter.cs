@@ -677,6 +677,8 @@ namespace TelbeRen.ValiFrame.Instruments
             scale = 1.0;
             int startIndex = -1, endIndex = -1;
             float maxValue = 0;
+            // The peak with its sign, so a response of negative polarity finds its start as well.
+            float peak = 0;
             double threshold = 0.01;   // interpolation threshold
 
             m_OriginalSum = 0.0f;
@@ -685,11 +687,12 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 m_OriginalSum += ReFft[i];
                 if (Math.Abs(ReFft[i]) > maxValue)
+                {
                     maxValue = Math.Abs(ReFft[i]);
+                    peak = ReFft[i];
+                }
             }
 
-            // The peak with its sign, so a response of negative polarity finds its start as well.
-            float peak = Array.Find(ReFft, v => Math.Abs(v) == maxValue);
             for (int i = 0; i < ReFft.Length; i++ )
             {
                 // The start must have the peak's sign and be above 10% of the peak (10 *
